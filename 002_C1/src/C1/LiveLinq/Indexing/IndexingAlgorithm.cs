@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Linq.Expressions;
+using Re = C1.LiveLinq.Indexing.EMIndexing;
+using System.Globalization;
+using C1.LiveLinq.Expressions;
+
+namespace C1.LiveLinq.Indexing {
+    /// <summary>
+    /// Every capability flag defaults to false. Each algorithm turns on what it supports, and the
+    /// Index base methods throw for anything left off.
+    /// </summary>
+    public abstract class IndexingAlgorithm {
+        internal IndexingAlgorithm() { }
+
+        /// <summary>
+        /// Wraps a plain sequence as an observable source so that one creation path serves both
+        /// inputs.
+        /// </summary>
+        internal Index<t, v> CreateIndexFromEnumerable<t, v>(IEnumerable<t> source, Function<t, v> keySelector, bool keyIsUnique, CultureInfo locale) {
+            Argument.NotNull<IEnumerable<t>>(source, "source");
+            return this.CreateIndexCore<t, v>(new EnumerableObservableSource<t>(source), keySelector, keyIsUnique, locale);
+        }
+
+        public Index<T, TKey> CreateIndex<T, TKey>(IObservableSource<T> source, Expression<Func<T, TKey>> keySelector, bool keyIsUnique, CultureInfo locale) {
+            return this.CreateIndexCore(source, keySelector.ToFunc(), keyIsUnique, locale);
+        }
+        internal abstract Index<t, v> CreateIndexCore<t, v>(IObservableSource<t> source, Function<t, v> keySelector, bool keyIsUnique, CultureInfo locale);
+
+        /// <summary>
+        /// A single shared instance that every caller uses.
+        /// </summary>
+        public static readonly IndexingAlgorithm RedBlackTree = new RedBlackTreeAlgorithm();
+
+        internal virtual bool SupportsFind { get => false; }
+
+        internal virtual bool SupportsRangeSearch { get => false; }
+
+        internal virtual bool SupportsStartingWith { get => false; }
+
+        internal virtual bool SupportsJoin { get => false; }
+
+        internal virtual bool SupportsGroupJoin { get => false; }
+
+        internal virtual bool SubindexErrors { get => false; }
+
+        internal virtual bool SupportsRemoval { get => false; }
+    }
+}

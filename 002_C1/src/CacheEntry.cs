@@ -1,0 +1,91 @@
+internal class CacheEntry<t> : System.IEquatable<CacheEntry<t>> {
+ private Row<t> row;
+ public SourceInfo Source;
+ private object value;
+ private long version;
+ private ChangeKind kind;
+ private int ordinal;
+ public CacheEntry<t> Next;
+ public Row<t> Store { 
+  get{
+   return row;
+   }
+  private set {
+   row = value;
+   }
+ }
+ public t Item { 
+  get{
+   return (t) Value;
+   }
+ }
+ public object Value { 
+  get{
+   return this.value;
+   }
+  private set {
+   this.value = value;
+   }
+ }
+ public long Version { 
+  get{
+   return version;
+   }
+  private set {
+   version = value;
+   }
+ }
+ public ChangeKind Kind { 
+  get{
+   return kind;
+   }
+  private set {
+   kind = value;
+   }
+ }
+ public int Ordinal { 
+  get{
+   return ordinal;
+   }
+  private set {
+   ordinal = value;
+   }
+ }
+ public CacheEntry(Row<t> row, object value, ChangeKind kind, int ordinal, long version, SourceInfo source) {
+  Value=value;
+  // Moved entries never keep the row, so Store stays null and any two Moved entries with the same
+  // version compare equal whatever they moved.
+  if (kind!=ChangeKind.Moved) Store=row;
+  Version = version;
+  Kind = kind;
+  Ordinal = ordinal;
+  this.Source=source;
+ }
+ public override string ToString() {
+  return $"{'{'} Item = {Store}, Type = {Kind}, Ordinal = {Ordinal} {'}'}";
+ }
+ public bool Equals(CacheEntry<t> obj) {
+  // Ordinal, Value, Source and Next are left out, so repeated changes at different positions still
+  // match; obj must be non-null.
+  return obj.Version==Version && obj.Kind==Kind && object.Equals(obj.Store, Store);
+ }
+ public override bool Equals(object obj) {
+  // Exact type match only; a derived entry never equals a base one.
+  if (obj.GetType()!=typeof(CacheEntry<t>)) return false;
+  return Equals((CacheEntry<t>) obj);
+ }
+ public override int GetHashCode() {
+  int aw = 0;
+  if (Store!=null) aw = Store.GetHashCode();
+  // Combines the same three fields Equals compares, keeping equal entries in one hash bucket.
+  aw = aw * 397 ^ Version.GetHashCode();
+  aw = aw * 397 ^ Kind.GetHashCode();
+  return aw;
+ }
+ public static bool operator == (CacheEntry<t> left, CacheEntry<t> right) {
+  return object.Equals(left, right);
+ }
+ public static bool operator != (CacheEntry<t> left, CacheEntry<t> right) {
+  return !object.Equals(left, right);
+ }
+}

@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using C1.LiveLinq;
+using C1.LiveLinq.LiveViews;
+
+/// <summary>
+/// Immutable record of one pending change to a row; the With* methods return this instance when
+/// nothing differs, so callers may compare by reference.
+/// </summary>
+internal class ChangeRecord<t>
+{
+	public readonly Row<t> Source;
+	public readonly ChangeKind ChangeType;
+	public readonly int Ordinal;
+	public readonly object Value;
+
+	public t TypedValue { get { return (t)Value; } }
+
+	/// <summary>
+	/// Shared marker with no row; its Moved kind makes every conversion below produce a reset
+	/// rather than a per-row event.
+	/// </summary>
+	public static readonly ChangeRecord<t> ResetSentinel = new ChangeRecord<t>(null, ChangeKind.Moved);
+
+	public ChangeRecord(Row<t> row, ChangeKind type, int ordinal = -1, object details = null)
+	{
+		this.Source = row;
+		this.ChangeType = type;
+		this.Ordinal = ordinal;
+		this.Value = details;
+	}
+
+	/// <summary>
+	/// Returns the same instance when the ordinal already matches, avoiding an allocation.
+	/// </summary>
+	public ChangeRecord<t> WithOrdinal(int val)
+	{
+		return Ordinal == val ?
+			this :
+			new ChangeRecord<t>(Source, ChangeType, val, Value);
+	}
+
+	/// <summary>
+	/// The details are compared by reference, so an equal but distinct boxed value still yields a
+	/// new record.
+	/// </summary>
+	public ChangeRecord<t> WithChangeType(ChangeKind updateType, object details = null)
+	{
+		return ChangeType == updateType && this.Value == details ?
+			this :
+			new ChangeRecord<t>(Source, updateType, Ordinal, details);
+	}
+
+	public ChangeRecord<t> WithValue(object value)
+	{
+		return this.Value == value ?
+			this :
+			new ChangeRecord<t>(Source, ChangeType, Ordinal, value);
+	}
+
+	public SourceChangeEventArgs<Row<t>> ToItemEventArgs()
+	{
+		// Moved always maps to the shared Reset args, so no row or ordinal is carried for it.
+		return ChangeType == ChangeKind.Moved ?
+			SourceChangeEventArgs<Row<t>>.Reset :
+			new RowChangeEventArgs<Row<t>>(this);
+	}
+
+	public SourceChangeEventArgs<ViewRow> ToViewRowEventArgs()
+	{
+		return ChangeType == ChangeKind.Moved ?
+			SourceChangeEventArgs<ViewRow>.Reset :
+			new RowChangeEventArgs<ViewRow>(this);
+	}
+
+	/// <summary>
+	/// Source is dereferenced here, so this must not be called on a record without a row unless it
+	/// is Moved.
+	/// </summary>
+	public SourceChangeEventArgs<t> ToEventArgs()
+	{
+		return ChangeType == ChangeKind.Moved ?
+			SourceChangeEventArgs<t>.Reset :
+			new SourceChangeEventArgs<t>(Source.Item, ChangeType.ToSourceChangeType(), Ordinal);
+	}
+
+	/// <summary>
+	/// Only a removal keeps the removed item as the value, so it is still available after the row
+	/// is gone.
+	/// </summary>
+	public static ChangeRecord<t> FromEventArgs(SourceChangeEventArgs<Row<t>> args)
+	{
+		var changeType = args.ChangeType;
+		return new ChangeRecord<t>(args.Item, changeType.ToChangeType(), args.Ordinal,
+			changeType == SourceChangeType.Remove ? (object)args.Item.Item : null);
+	}
+
+	internal static ChangeRecord<t> CreateUnordered(Row<t> row)
+	{
+		return Create(row, -1);
+	}
+
+	internal static ChangeRecord<t> Create(Row<t> row, int ordinal)
+	{
+		return new ChangeRecord<t>(row, ChangeKind.Added, ordinal);
+	}
+
+	/// <summary>
+	/// For Changed the row's current internal value is captured as the value; every other kind
+	/// carries none.
+	/// </summary>
+	public static ChangeRecord<t> CreateWithValue(Row<t> row, ChangeKind type, int ordinal)
+	{
+		var details = type == ChangeKind.Changed ? row.ValueInternal : null;
+		return new ChangeRecord<t>(row, type, ordinal, details);
+	}
+
+	public override string ToString()
+	{
+		return string.Format("{0}Row={1}, Type={2}, Ordinal={3}{4}", "{", Source, ChangeType, Ordinal, "}");
+	}
+
+	/// <summary>
+	/// Event args that also carry the originating change record through Details.
+	/// </summary>
+	internal class RowChangeEventArgs<u> : SourceChangeEventArgs<u> where u : ViewRow
+	{
+		private ChangeRecord<t> info;
+		internal override object Details
+		{
+			get { return Row; }
+			set { Row = (ChangeRecord<t>)value; }
+		}
+
+		public ChangeRecord<t> Row
+		{
+			get { return info; }
+			private set { info = value; }
+		}
+
+		public RowChangeEventArgs(u row, SourceChangeType changeType, int ordinal, ChangeRecord<t> updateInfo)
+			: base(row, changeType, ordinal)
+		{
+			this.Row = updateInfo;
+		}
+
+		/// <summary>
+		/// The cast yields null when the source row is not of type u.
+		/// </summary>
+		public RowChangeEventArgs(ChangeRecord<t> info)
+			: this((object)info.Source as u, info.ChangeType.ToSourceChangeType(), info.Ordinal, info)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Does nothing when there are no subscribers.
+	/// </summary>
+	internal void RaiseChanged(object sender, EventHandler<SourceChangeEventArgs<t>> handler)
+	{
+		if (handler == null)
+			return;
+
+		// A Changed record is split into a Remove of the old value followed by an Add of the
+		// current item at the same ordinal; listeners rely on that order.
+		if (ChangeType != ChangeKind.Changed)
+		{
+			handler(sender, ToEventArgs());
+			return;
+		}
+
+		handler(sender, new SourceChangeEventArgs<t>(TypedValue, SourceChangeType.Remove, Ordinal));
+		handler(sender, new SourceChangeEventArgs<t>(Source.Item, SourceChangeType.Add, Ordinal));
+	}
+
+	internal void RaiseCollectionChanged(object sender, NotifyCollectionChangedEventHandler handler)
+	{
+		if (handler == null)
+			return;
+
+		NotifyCollectionChangedEventArgs args;
+		// The reset marker has no source row, so the row value is null for it.
+		var row = this.Source == null ? null : this.Source.ValueInternal;
+		switch (ChangeType)
+		{
+			case ChangeKind.None:
+			case ChangeKind.Removed:
+				// None corresponds to an addition here, matching ToSourceChangeType below.
+				args = new NotifyCollectionChangedEventArgs(ChangeType == ChangeKind.None ? NotifyCollectionChangedAction.Add : NotifyCollectionChangedAction.Remove, row, Ordinal);
+				break;
+
+			case ChangeKind.Changed:
+				// Replace reports the row's current value as new and the recorded value as old.
+				args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, row, TypedValue, Ordinal);
+				break;
+
+			case ChangeKind.Moved:
+				args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
+				break;
+
+			case ChangeKind.Added:
+			// Added, and any unknown kind, raises nothing.
+			default:
+				args = null;
+				break;
+		}
+
+		if (args != null)
+			handler(sender, args);
+	}
+}

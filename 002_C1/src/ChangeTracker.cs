@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using C1.LiveLinq.Listeners;
+
+/// <summary>
+/// Pending changes keyed by row; each row holds at most one entry.
+/// </summary>
+internal class ChangeTracker<t> : Dictionary<Row<t>, ChangeTracker<t>.TrackedEntry>
+{
+	internal class TrackedEntry
+	{
+		public ChangeKind ChangeType;
+		public object Value;
+		internal PendingUpdate Pending;
+		public t TypedValue { get { return (t)Value; } }
+		public SourceInfo Info;
+		public TrackedEntry(ChangeKind updateType, object value, SourceInfo listener)
+		{
+			this.ChangeType = updateType;
+			this.Value = value;
+			this.Info = listener;
+		}
+	}
+
+	public void Track(Row<t> row, ChangeKind updateType, object value, SourceInfo listener)
+	{
+		// Dictionary.Add throws when the row is already tracked, so a second change must update
+		// the existing entry.
+		Add(row, new TrackedEntry(updateType, value, listener));
+	}
+
+	public bool HasChangeType(Row<t> row, ChangeKind updateType)
+	{
+		TrackedEntry upd;
+		return TryGetValue(row, out upd) && upd.ChangeType == updateType;
+	}
+
+	/// <summary>
+	/// Only Added or Changed entries yield an update; Added becomes the primary flag.
+	/// </summary>
+	public PendingUpdate GetPending(Row<t> row)
+	{
+		TrackedEntry upd;
+		if (!TryGetValue(row, out upd))
+			return null;
+
+		if (upd.ChangeType == ChangeKind.Added || upd.ChangeType == ChangeKind.Changed)
+			return new PendingUpdate(upd.ChangeType == ChangeKind.Added, upd.Value);
+
+		return null;
+	}
+
+	/// <summary>
+	/// An addition is tracked as ChangeKind.None.
+	/// </summary>
+	public bool HasAddition(Row<t> row)
+	{
+		return HasChangeType(row, ChangeKind.None);
+	}
+
+	/// <summary>
+	/// The pending update is output whenever the row is tracked, even when the result is false.
+	/// </summary>
+	public bool TryGetRemoval(Row<t> row, out PendingUpdate mod)
+	{
+		mod = null;
+		TrackedEntry upd;
+		if (!TryGetValue(row, out upd))
+			return false;
+
+		mod = upd.Pending;
+
+		return upd.ChangeType == ChangeKind.Removed;
+	}
+
+	/// <summary>
+	/// Snapshot copy, so callers can change the tracker while iterating the result.
+	/// </summary>
+	public KeyValuePair<Row<t>, TrackedEntry>[] ToPairArray()
+	{
+		var result = new KeyValuePair<Row<t>, TrackedEntry>[Count];
+		((ICollection<KeyValuePair<Row<t>, TrackedEntry>>)this).CopyTo(result, 0);
+		return result;
+	}
+
+	internal IEnumerable<string> DescribeChanges()
+	{
+		foreach (var x in EnumerateRows())
+			yield return x.ToString();
+	}
+
+	/// <summary>
+	/// A row with a pending update is reported with that update's kind and payload in place of its
+	/// own.
+	/// </summary>
+	internal IEnumerable<ListChangeRow<t>> EnumerateRows()
+	{
+		foreach (var pair in this)
+		{
+			var row = new ListChangeRow<t>(pair.Key, pair.Value.ChangeType, -1, pair.Value.Value, pair.Value.Info);
+			var mod = pair.Value.Pending;
+			if (mod != null)
+			{
+				var update = new ListChangeRow<t>(row.Source, mod.IsPrimary ? ChangeKind.Added : ChangeKind.Changed, -1, mod.Payload, row.Metadata);
+				yield return update;
+			}
+			else
+			{
+				yield return row;
+			}
+		}
+	}
+}

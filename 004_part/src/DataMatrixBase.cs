@@ -1,0 +1,61 @@
+using C1.BarCode;
+
+internal abstract class DataMatrixBase : BarCodeBase
+{
+    #region methods
+
+    public virtual int DataCapacity { get { return 4096; } }
+    protected override void bgk()
+    {
+        base.bgk();
+        // initialize code elements
+        try
+        {
+            // Setup failures of any kind surface as BarCodeException; a BarCodeException is
+            // rethrown as is, while any other exception is replaced by a new one.
+            aix();
+        }
+        catch (BarCodeException am)
+        {
+            throw am;
+        }
+        catch
+        {
+            throw new BarCodeException();
+        }
+        // Runs only after aix has completed without throwing.
+        bhn();
+    }
+
+    protected virtual void aix()
+    {
+        // Allocates one byte per unit of DataCapacity, 4096 unless a subclass overrides it.
+        bja = new byte[DataCapacity];
+    }
+
+    protected virtual void bhn()
+    {
+    }
+
+    protected override void bgi()
+    {
+        // The margin is four times ol on all sides; for example, ol = 2 gives 8 on each edge.
+        double am = ol * 4;
+        pq.Left = am;
+        pq.Top = am;
+        pq.Right = am;
+        pq.Bottom = am;
+    }
+
+    public bool AddQuietZone;
+    public int ModuleSize = 0;
+    public DataMatrixEcc200SymbolSize SymbolSize = DataMatrixEcc200SymbolSize.SquareAuto;
+    public DataMatrixEcc000_140SymbolSize Ecc000SymbolSize = DataMatrixEcc000_140SymbolSize.Auto;
+    public DataMatrixEcc200EncodingMode EncodingMode = DataMatrixEcc200EncodingMode.Auto;
+    public DataMatrixEccMode EccMode = DataMatrixEccMode.ECC200;
+    public byte Version = 0;
+    public bool ShowText = false;
+    public const int DefaultMode = 0;
+
+    #endregion methods
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+#nullable disable
+internal struct CodeRange
+{
+  public int Start;
+  public int End;
+
+  internal CodeRange(int start, int end)
+  {
+    this.Start = start;
+    this.End = end;
+  }
+
+  /// <summary>
+  /// Expects ranges sorted by Start. Merges each range with the ranges that follow it while they
+  /// overlap or touch. For example, [1,5] and [6,9] become [1,9].
+  /// </summary>
+  internal static void MergeRanges(List<CodeRange> ranges)
+  {
+    for (int index1 = 0; index1 < ranges.Count; ++index1)
+    {
+      CodeRange current = ranges[index1];
+      bool flag = false;
+      for (int index2 = index1 + 1; index2 < ranges.Count; )
+      {
+        CodeRange next = ranges[index2];
+        if (current.End + 1 >= next.Start)
+        {
+          current.End = Math.Max(next.End, current.End);
+          ranges.RemoveAt(index2);
+          flag = true;
+        }
+        else
+          break;
+      }
+      if (flag)
+        ranges[index1] = current;
+    }
+  }
+}

@@ -1,0 +1,1020 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using GrapeCity.Documents.Text;
+
+#nullable disable
+/// <summary>
+/// Read-only list of fonts plus mutable fallback font, fallback family and special-character font
+/// lists. Mutations of those lists take the write lock, and readers get copies taken under the read
+/// lock.
+/// </summary>
+internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyCollection<GrapeCity.Documents.Text.Font>, IFontCollection
+{
+  /// <summary>
+  /// Static, so the setting is shared by every collection instance.
+  /// </summary>
+  private static bool fallbackEnabled;
+  private readonly ReaderWriterLockSlim rwLock = new(LockRecursionPolicy.NoRecursion);
+  /// <summary>
+  /// Maps a requested family name to its matching fonts, including an empty array for misses, so
+  /// repeat lookups skip the scan. Keys are compared case-sensitively, so differently cased names
+  /// get separate entries.
+  /// </summary>
+  private readonly Dictionary<string, GrapeCity.Documents.Text.Font[]> familyCache;
+  /// <summary>
+  /// Created lazily on the first append, so it stays null until then and readers must handle null.
+  /// </summary>
+  private List<GrapeCity.Documents.Text.Font> fallbackFontList;
+  /// <summary>
+  /// The caller's list is kept as is, not copied, so changes made through this class are visible to
+  /// the caller's list.
+  /// </summary>
+  private readonly List<string> fallbackFamilyList;
+  private List<GrapeCity.Documents.Text.Font> eudcFontList;
+  private GrapeCity.Documents.Text.Font defaultFont;
+
+  internal FontFallbackCollection(IList<GrapeCity.Documents.Text.Font> fonts, List<string> fallbackFamilies)
+    : base(fonts)
+  {
+    this.fallbackFamilyList = fallbackFamilies;
+    this.familyCache = new Dictionary<string, GrapeCity.Documents.Text.Font[]>();
+  }
+
+  public static bool FallbackEnabled
+  {
+    get => FontFallbackCollection.fallbackEnabled;
+    set => FontFallbackCollection.fallbackEnabled = value;
+  }
+
+  public GrapeCity.Documents.Text.Font DefaultFont
+  {
+    get => this.defaultFont;
+    set => this.defaultFont = value;
+  }
+
+  public GrapeCity.Documents.Text.Font[] GetFallbackFonts()
+  {
+    this.rwLock.EnterReadLock();
+    try
+    {
+      // A copy is returned so callers can enumerate it after the lock is released.
+      GrapeCity.Documents.Text.Font[] fallbackFonts = this.fallbackFontList?.ToArray();
+      return fallbackFonts ?? FontCollection.EmptyFontArr;
+    }
+    finally
+    {
+      this.rwLock.ExitReadLock();
+    }
+  }
+
+  /// <summary>
+  /// Null entries are skipped and a font already present (same instance) is not added twice, so
+  /// order is first-append order.
+  /// </summary>
+  public void AppendFallbackFonts(params GrapeCity.Documents.Text.Font[] fonts)
+  {
+    if (fonts != null && fonts.Length != 0)
+    {
+      this.rwLock.EnterWriteLock();
+      try
+      {
+        List<GrapeCity.Documents.Text.Font> fallbackFonts1 = this.fallbackFontList;
+        if (fallbackFonts1 == null)
+        {
+          List<GrapeCity.Documents.Text.Font> fallbackFonts2 = new List<GrapeCity.Documents.Text.Font>();
+          List<GrapeCity.Documents.Text.Font> fallbackFonts3 = fallbackFonts2;
+          this.fallbackFontList = fallbackFonts2;
+          fallbackFonts1 = fallbackFonts3;
+        }
+        for (int index1 = 0; index1 < fonts.Length; ++index1)
+        {
+          GrapeCity.Documents.Text.Font font = fonts[index1];
+          if (font != null)
+          {
+            int count = fallbackFonts1.Count;
+            bool flag = false;
+            for (int index2 = 0; index2 < count; ++index2)
+            {
+              // Reference equality: two distinct Font objects for the same face are both kept.
+              if ((object) fallbackFonts1[index2] == (object) font)
+              {
+                flag = true;
+                break;
+              }
+            }
+            if (!flag)
+              fallbackFonts1.Add(font);
+          }
+        }
+      }
+      finally
+      {
+        this.rwLock.ExitWriteLock();
+      }
+    }
+  }
+
+  /// <summary>
+  /// Removes every list entry that is the same instance as any argument. Fonts not in the list are
+  /// ignored.
+  /// </summary>
+  public void RemoveFallbackFonts(params GrapeCity.Documents.Text.Font[] fonts)
+  {
+    if (fonts == null)
+      return;
+    int length = fonts.Length;
+    if (length == 0)
+      return;
+    this.rwLock.EnterWriteLock();
+    try
+    {
+      List<GrapeCity.Documents.Text.Font> fallbackFonts = this.fallbackFontList;
+      if (fallbackFonts == null)
+        return;
+      // Walks backwards so RemoveAt does not shift entries that are still to be visited.
+      for (int index1 = fallbackFonts.Count - 1; index1 >= 0; --index1)
+      {
+        GrapeCity.Documents.Text.Font font = fallbackFonts[index1];
+        for (int index2 = 0; index2 < length; ++index2)
+        {
+          if ((object) fonts[index2] == (object) font)
+          {
+            fallbackFonts.RemoveAt(index1);
+            break;
+          }
+        }
+      }
+    }
+    finally
+    {
+      this.rwLock.ExitWriteLock();
+    }
+  }
+
+  public void ClearFallbackFonts()
+  {
+    this.rwLock.EnterWriteLock();
+    try
+    {
+      this.fallbackFontList?.Clear();
+    }
+    finally
+    {
+      this.rwLock.ExitWriteLock();
+    }
+  }
+
+  public string[] GetFallbackFontFamilies()
+  {
+    this.rwLock.EnterReadLock();
+    try
+    {
+      return this.fallbackFamilyList.ToArray();
+    }
+    finally
+    {
+      this.rwLock.ExitReadLock();
+    }
+  }
+
+  /// <summary>
+  /// Null or empty names are skipped. A name differing from an existing one only in case counts as
+  /// a duplicate.
+  /// </summary>
+  public void AppendFallbackFontFamilies(params string[] families)
+  {
+    if (families == null || families.Length == 0)
+      return;
+    this.rwLock.EnterWriteLock();
+    try
+    {
+      List<string> fontFamilies = this.fallbackFamilyList;
+      for (int index1 = 0; index1 < families.Length; ++index1)
+      {
+        string str = families[index1];
+        if (!string.IsNullOrEmpty(str))
+        {
+          int count = fontFamilies.Count;
+          bool flag = false;
+          for (int index2 = 0; index2 < count; ++index2)
+          {
+            if (string.Compare(fontFamilies[index2], str, StringComparison.OrdinalIgnoreCase) == 0)
+            {
+              flag = true;
+              break;
+            }
+          }
+          if (!flag)
+            fontFamilies.Add(str);
+        }
+      }
+    }
+    finally
+    {
+      this.rwLock.ExitWriteLock();
+    }
+  }
+
+  public void RemoveFallbackFontFamilies(params string[] families)
+  {
+    if (families == null)
+      return;
+    int length = families.Length;
+    if (length == 0)
+      return;
+    this.rwLock.EnterWriteLock();
+    try
+    {
+      List<string> fontFamilies = this.fallbackFamilyList;
+      // Backwards walk so removal does not skip the following entry.
+      for (int index1 = fontFamilies.Count - 1; index1 >= 0; --index1)
+      {
+        string str = fontFamilies[index1];
+        for (int index2 = 0; index2 < length; ++index2)
+        {
+          if (string.Compare(families[index2], str, StringComparison.OrdinalIgnoreCase) == 0)
+          {
+            fontFamilies.RemoveAt(index1);
+            break;
+          }
+        }
+      }
+    }
+    finally
+    {
+      this.rwLock.ExitWriteLock();
+    }
+  }
+
+  public void ClearFallbackFontFamilies()
+  {
+    this.rwLock.EnterWriteLock();
+    try
+    {
+      this.fallbackFamilyList.Clear();
+    }
+    finally
+    {
+      this.rwLock.ExitWriteLock();
+    }
+  }
+
+  [EditorBrowsable(EditorBrowsableState.Never)]
+  public GrapeCity.Documents.Text.Font[] GetEudcFonts()
+  {
+    this.rwLock.EnterReadLock();
+    try
+    {
+      GrapeCity.Documents.Text.Font[] eudcFonts = this.eudcFontList?.ToArray();
+      return eudcFonts ?? FontCollection.EmptyFontArr;
+    }
+    finally
+    {
+      this.rwLock.ExitReadLock();
+    }
+  }
+
+  [EditorBrowsable(EditorBrowsableState.Never)]
+  public void AppendEudcFonts(params GrapeCity.Documents.Text.Font[] fonts)
+  {
+    if (fonts != null && fonts.Length != 0)
+    {
+      this.rwLock.EnterWriteLock();
+      try
+      {
+        List<GrapeCity.Documents.Text.Font> eudcFonts1 = this.eudcFontList;
+        if (eudcFonts1 == null)
+        {
+          List<GrapeCity.Documents.Text.Font> eudcFonts2 = new List<GrapeCity.Documents.Text.Font>();
+          List<GrapeCity.Documents.Text.Font> eudcFonts3 = eudcFonts2;
+          this.eudcFontList = eudcFonts2;
+          eudcFonts1 = eudcFonts3;
+        }
+        for (int index1 = 0; index1 < fonts.Length; ++index1)
+        {
+          GrapeCity.Documents.Text.Font font = fonts[index1];
+          if (font != null)
+          {
+            int count = eudcFonts1.Count;
+            bool flag = false;
+            for (int index2 = 0; index2 < count; ++index2)
+            {
+              if ((object) eudcFonts1[index2] == (object) font)
+              {
+                flag = true;
+                break;
+              }
+            }
+            if (!flag)
+              eudcFonts1.Add(font);
+          }
+        }
+      }
+      finally
+      {
+        this.rwLock.ExitWriteLock();
+      }
+    }
+  }
+
+  [EditorBrowsable(EditorBrowsableState.Never)]
+  public void RemoveEudcFonts(params GrapeCity.Documents.Text.Font[] fonts)
+  {
+    if (fonts == null)
+      return;
+    int length = fonts.Length;
+    if (length == 0)
+      return;
+    this.rwLock.EnterWriteLock();
+    try
+    {
+      List<GrapeCity.Documents.Text.Font> eudcFonts = this.eudcFontList;
+      if (eudcFonts == null)
+        return;
+      for (int index1 = eudcFonts.Count - 1; index1 >= 0; --index1)
+      {
+        GrapeCity.Documents.Text.Font font = eudcFonts[index1];
+        for (int index2 = 0; index2 < length; ++index2)
+        {
+          if ((object) fonts[index2] == (object) font)
+          {
+            eudcFonts.RemoveAt(index1);
+            break;
+          }
+        }
+      }
+    }
+    finally
+    {
+      this.rwLock.ExitWriteLock();
+    }
+  }
+
+  [EditorBrowsable(EditorBrowsableState.Never)]
+  public void ClearEudcFonts()
+  {
+    this.rwLock.EnterWriteLock();
+    try
+    {
+      this.eudcFontList?.Clear();
+    }
+    finally
+    {
+      this.rwLock.ExitWriteLock();
+    }
+  }
+
+  public GrapeCity.Documents.Text.Font FindFullName(string fullName)
+  {
+    if (!string.IsNullOrEmpty(fullName))
+    {
+      // Items is cast to List<Font>, which holds only if the collection was built from a List. Any
+      // other IList makes this cast throw.
+      List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
+      int count = items.Count;
+      for (int index = 0; index < count; ++index)
+      {
+        GrapeCity.Documents.Text.Font font = items[index];
+        if (string.Compare(font.FullFontName, fullName, StringComparison.OrdinalIgnoreCase) == 0)
+          return font;
+      }
+    }
+    return (GrapeCity.Documents.Text.Font) null;
+  }
+
+  [EditorBrowsable(EditorBrowsableState.Never)]
+  public GrapeCity.Documents.Text.Font FindFullName(string fullName, string fileName)
+  {
+    if (!string.IsNullOrEmpty(fullName) && !string.IsNullOrEmpty(fileName))
+    {
+      List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
+      int count = items.Count;
+      CompareInfo compareInfo = CultureInfo.CurrentUICulture.CompareInfo;
+      for (int index = 0; index < count; ++index)
+      {
+        GrapeCity.Documents.Text.Font font = items[index];
+        if (string.Compare(font.FullFontName, fullName, StringComparison.OrdinalIgnoreCase) == 0 && font.EqualFileName(fileName, compareInfo))
+          return font;
+      }
+    }
+    return (GrapeCity.Documents.Text.Font) null;
+  }
+
+  /// <summary>
+  /// Returns the font whose bold/italic style matches exactly. Otherwise it returns the nearest
+  /// style by the fallback order at the end, or null if the family is unknown.
+  /// </summary>
+  public GrapeCity.Documents.Text.Font FindFamilyName(
+    string familyName,
+    bool italic = false,
+    bool bold = false)
+  {
+    if (string.IsNullOrEmpty(familyName))
+      return (GrapeCity.Documents.Text.Font) null;
+    GrapeCity.Documents.Text.Font[] fontArray;
+    // Uses a plain monitor on the lock object, not the reader/writer lock itself. It serializes
+    // cache access between the family lookups only, not against the fallback-list mutators.
+    lock (this.rwLock)
+    {
+      if (!this.familyCache.TryGetValue(familyName, out fontArray))
+      {
+        List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
+        List<GrapeCity.Documents.Text.Font> fontList = (List<GrapeCity.Documents.Text.Font>) null;
+        for (int index = 0; index < items.Count; ++index)
+        {
+          GrapeCity.Documents.Text.Font font = items[index];
+          if (font.MatchFontFamilyName(familyName))
+          {
+            if (fontList == null)
+              fontList = new List<GrapeCity.Documents.Text.Font>();
+            fontList.Add(font);
+          }
+        }
+        fontArray = fontList != null ? fontList.ToArray() : FontCollection.EmptyFontArr;
+        // Empty results are cached too, so an unknown family is scanned only once.
+        this.familyCache.Add(familyName, fontArray);
+      }
+    }
+    if (fontArray.Length == 0)
+      return (GrapeCity.Documents.Text.Font) null;
+    FontFlags style = FontFlags.None;
+    if (italic)
+      style |= FontFlags.Italic;
+    if (bold)
+      style |= FontFlags.Bold;
+    GrapeCity.Documents.Text.Font font1 = (GrapeCity.Documents.Text.Font) null;
+    GrapeCity.Documents.Text.Font font2 = (GrapeCity.Documents.Text.Font) null;
+    GrapeCity.Documents.Text.Font font3 = (GrapeCity.Documents.Text.Font) null;
+    GrapeCity.Documents.Text.Font font4 = (GrapeCity.Documents.Text.Font) null;
+    for (int index = 0; index < fontArray.Length; ++index)
+    {
+      GrapeCity.Documents.Text.Font font5 = fontArray[index];
+      // Only the bold and italic bits take part in matching. StyleMask is treated as the
+      // bold-italic case below.
+      FontFlags flags = font5.Flags & FontFlags.StyleMask;
+      if (flags == style)
+        return font5;
+      switch (flags)
+      {
+        case FontFlags.None:
+          // The first font of each style in collection order wins. Later duplicates are ignored.
+          if (font1 == null)
+          {
+            font1 = font5;
+            continue;
+          }
+          continue;
+        case FontFlags.Italic:
+          if (font2 == null)
+          {
+            font2 = font5;
+            continue;
+          }
+          continue;
+        case FontFlags.Bold:
+          if (font3 == null)
+          {
+            font3 = font5;
+            continue;
+          }
+          continue;
+        case FontFlags.StyleMask:
+          if (font4 == null)
+          {
+            font4 = font5;
+            continue;
+          }
+          continue;
+        default:
+          continue;
+      }
+    }
+    // Preference order when there is no exact match. For bold-italic: italic, then bold, then
+    // regular. For italic: regular, bold-italic, bold. For bold: regular, bold-italic, italic.
+    // Otherwise: regular, bold, italic, bold-italic. A bold-italic request never falls back to a
+    // bold-italic candidate because that would have been an exact match.
+    if (italic & bold)
+      return font2 ?? font3 ?? font1;
+    if (italic)
+      return font1 ?? font4 ?? font3;
+    if (bold)
+      return font1 ?? font4 ?? font2;
+    return font1 ?? font3 ?? font2 ?? font4;
+  }
+
+  /// <summary>
+  /// Searches the families in order and returns the first exact style match found in any of them.
+  /// Nearest-style candidates are pooled across all families, and the earliest family wins each
+  /// style slot.
+  /// </summary>
+  public GrapeCity.Documents.Text.Font FindFamilyName(
+    string[] familyNames,
+    bool italic = false,
+    bool bold = false)
+  {
+    if (familyNames == null || familyNames.Length == 0)
+      return (GrapeCity.Documents.Text.Font) null;
+    FontFlags style = FontFlags.None;
+    if (italic)
+      style |= FontFlags.Italic;
+    if (bold)
+      style |= FontFlags.Bold;
+    GrapeCity.Documents.Text.Font font1 = (GrapeCity.Documents.Text.Font) null;
+    GrapeCity.Documents.Text.Font font2 = (GrapeCity.Documents.Text.Font) null;
+    GrapeCity.Documents.Text.Font font3 = (GrapeCity.Documents.Text.Font) null;
+    GrapeCity.Documents.Text.Font font4 = (GrapeCity.Documents.Text.Font) null;
+    lock (this.rwLock)
+    {
+      List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
+      // One scratch list is reused across families. It is cleared after each copy so results do
+      // not leak into the next family.
+      List<GrapeCity.Documents.Text.Font> fontList = (List<GrapeCity.Documents.Text.Font>) null;
+      int count = items.Count;
+      for (int index1 = 0; index1 < familyNames.Length; ++index1)
+      {
+        string family = familyNames[index1];
+        if (!string.IsNullOrEmpty(family))
+        {
+          GrapeCity.Documents.Text.Font[] fontArray;
+          if (!this.familyCache.TryGetValue(family, out fontArray))
+          {
+            for (int index2 = 0; index2 < count; ++index2)
+            {
+              GrapeCity.Documents.Text.Font font5 = items[index2];
+              if (font5.MatchFontFamilyName(family))
+              {
+                if (fontList == null)
+                  fontList = new List<GrapeCity.Documents.Text.Font>();
+                fontList.Add(font5);
+              }
+            }
+            if (fontList == null || fontList.Count == 0)
+            {
+              fontArray = FontCollection.EmptyFontArr;
+            }
+            else
+            {
+              fontArray = fontList.ToArray();
+              fontList.Clear();
+            }
+            this.familyCache.Add(family, fontArray);
+          }
+          for (int index3 = 0; index3 < fontArray.Length; ++index3)
+          {
+            GrapeCity.Documents.Text.Font font6 = fontArray[index3];
+            FontFlags flags = font6.Flags & FontFlags.StyleMask;
+            if (flags == style)
+              return font6;
+            switch (flags)
+            {
+              case FontFlags.None:
+                if (font1 == null)
+                {
+                  font1 = font6;
+                  continue;
+                }
+                continue;
+              case FontFlags.Italic:
+                if (font2 == null)
+                {
+                  font2 = font6;
+                  continue;
+                }
+                continue;
+              case FontFlags.Bold:
+                if (font3 == null)
+                {
+                  font3 = font6;
+                  continue;
+                }
+                continue;
+              case FontFlags.StyleMask:
+                if (font4 == null)
+                {
+                  font4 = font6;
+                  continue;
+                }
+                continue;
+              default:
+                continue;
+            }
+          }
+        }
+      }
+    }
+    if (italic & bold)
+      return font2 ?? font3 ?? font1;
+    if (italic)
+      return font1 ?? font4 ?? font3;
+    if (bold)
+      return font1 ?? font4 ?? font2;
+    return font1 ?? font3 ?? font2 ?? font4;
+  }
+
+  public GrapeCity.Documents.Text.Font FindFileName(string fileName)
+  {
+    if (!string.IsNullOrEmpty(fileName))
+    {
+      List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
+      int count = items.Count;
+      CompareInfo compareInfo = CultureInfo.CurrentUICulture.CompareInfo;
+      for (int index = 0; index < count; ++index)
+      {
+        GrapeCity.Documents.Text.Font font = items[index];
+        if (font.EqualFileName(fileName, compareInfo))
+          return font;
+      }
+    }
+    return (GrapeCity.Documents.Text.Font) null;
+  }
+
+  public GrapeCity.Documents.Text.Font FindFontPath(string fontPath)
+  {
+    if (!string.IsNullOrEmpty(fontPath))
+    {
+      List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
+      int count = items.Count;
+      CompareInfo compareInfo = CultureInfo.CurrentUICulture.CompareInfo;
+      for (int index = 0; index < count; ++index)
+      {
+        GrapeCity.Documents.Text.Font font = items[index];
+        if (compareInfo.Compare(font.FontPath, fontPath, CompareOptions.IgnoreCase) == 0)
+          return font;
+      }
+    }
+    return (GrapeCity.Documents.Text.Font) null;
+  }
+
+  [EditorBrowsable(EditorBrowsableState.Never)]
+  public GrapeCity.Documents.Text.Font FindEudcByFontPath(string fontPath)
+  {
+    if (!string.IsNullOrEmpty(fontPath))
+    {
+      CompareInfo compareInfo = CultureInfo.CurrentUICulture.CompareInfo;
+      this.rwLock.EnterReadLock();
+      try
+      {
+        List<GrapeCity.Documents.Text.Font> eudcFonts = this.eudcFontList;
+        if (eudcFonts != null)
+        {
+          int count = eudcFonts.Count;
+          for (int index = 0; index < count; ++index)
+          {
+            GrapeCity.Documents.Text.Font font = eudcFonts[index];
+            if (compareInfo.Compare(font.FontPath, fontPath, CompareOptions.IgnoreCase) == 0)
+              return font;
+          }
+        }
+      }
+      finally
+      {
+        this.rwLock.ExitReadLock();
+      }
+    }
+    return (GrapeCity.Documents.Text.Font) null;
+  }
+
+  public List<GrapeCity.Documents.Text.Font> SelectByFullName(string fullName)
+  {
+    List<GrapeCity.Documents.Text.Font> byFullName = new List<GrapeCity.Documents.Text.Font>();
+    this.SelectByFullName(fullName, byFullName);
+    return byFullName;
+  }
+
+  /// <summary>
+  /// The result list is cleared first, so on empty input the caller gets an empty list, not stale
+  /// entries.
+  /// </summary>
+  public void SelectByFullName(string fullName, List<GrapeCity.Documents.Text.Font> result)
+  {
+    result.Clear();
+    if (string.IsNullOrEmpty(fullName))
+      return;
+    List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
+    int count = items.Count;
+    for (int index = 0; index < count; ++index)
+    {
+      GrapeCity.Documents.Text.Font font = items[index];
+      if (string.Compare(font.FullFontName, fullName, StringComparison.OrdinalIgnoreCase) == 0)
+        result.Add(font);
+    }
+  }
+
+  public List<GrapeCity.Documents.Text.Font> SelectByFamilyName(string familyName)
+  {
+    List<GrapeCity.Documents.Text.Font> byFamilyName = new List<GrapeCity.Documents.Text.Font>();
+    this.SelectByFamilyName(familyName, byFamilyName);
+    return byFamilyName;
+  }
+
+  public void SelectByFamilyName(string familyName, List<GrapeCity.Documents.Text.Font> result)
+  {
+    result.Clear();
+    if (string.IsNullOrEmpty(familyName))
+      return;
+    lock (this.rwLock)
+    {
+      GrapeCity.Documents.Text.Font[] collection;
+      // On a cache miss the scan fills both the cache and the result. On a hit the cached array is
+      // copied into the result.
+      if (!this.familyCache.TryGetValue(familyName, out collection))
+      {
+        List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
+        List<GrapeCity.Documents.Text.Font> selectedList = (List<GrapeCity.Documents.Text.Font>) null;
+        for (int index = 0; index < items.Count; ++index)
+        {
+          GrapeCity.Documents.Text.Font font = items[index];
+          if (font.MatchFontFamilyName(familyName))
+          {
+            if (selectedList == null)
+              selectedList = new List<GrapeCity.Documents.Text.Font>();
+            selectedList.Add(font);
+            result.Add(font);
+          }
+        }
+        collection = selectedList != null ? selectedList.ToArray() : FontCollection.EmptyFontArr;
+        this.familyCache.Add(familyName, collection);
+        return;
+      }
+      for (int index = 0; index < collection.Length; ++index)
+        result.Add(collection[index]);
+    }
+  }
+
+  public List<GrapeCity.Documents.Text.Font> SelectByTypographicFamilyName(string familyName)
+  {
+    List<GrapeCity.Documents.Text.Font> familyNameFonts = new List<GrapeCity.Documents.Text.Font>();
+    this.SelectByTypographicFamilyName(familyName, familyNameFonts);
+    return familyNameFonts;
+  }
+
+  public void SelectByTypographicFamilyName(string familyName, List<GrapeCity.Documents.Text.Font> result)
+  {
+    result.Clear();
+    if (string.IsNullOrEmpty(familyName))
+      return;
+    List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
+    int count = items.Count;
+    for (int index = 0; index < count; ++index)
+    {
+      GrapeCity.Documents.Text.Font font = items[index];
+      if (string.Compare(font.TypographicFamilyName, familyName, StringComparison.OrdinalIgnoreCase) == 0)
+        result.Add(font);
+    }
+  }
+
+  public List<GrapeCity.Documents.Text.Font> SelectByFileName(string fileName)
+  {
+    List<GrapeCity.Documents.Text.Font> byFileName = new List<GrapeCity.Documents.Text.Font>();
+    this.SelectByFileName(fileName, byFileName);
+    return byFileName;
+  }
+
+  public void SelectByFileName(string fileName, List<GrapeCity.Documents.Text.Font> result)
+  {
+    result.Clear();
+    if (string.IsNullOrEmpty(fileName))
+      return;
+    List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
+    int count = items.Count;
+    CompareInfo compareInfo = CultureInfo.CurrentUICulture.CompareInfo;
+    for (int index = 0; index < count; ++index)
+    {
+      GrapeCity.Documents.Text.Font font = items[index];
+      if (font.EqualFileName(fileName, compareInfo))
+        result.Add(font);
+    }
+  }
+
+  public List<GrapeCity.Documents.Text.Font> SelectByFontPath(string fontPath)
+  {
+    List<GrapeCity.Documents.Text.Font> byFontPath = new List<GrapeCity.Documents.Text.Font>();
+    this.SelectByFontPath(fontPath, byFontPath);
+    return byFontPath;
+  }
+
+  public void SelectByFontPath(string fontPath, List<GrapeCity.Documents.Text.Font> result)
+  {
+    result.Clear();
+    if (string.IsNullOrEmpty(fontPath))
+      return;
+    List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
+    int count = items.Count;
+    CompareInfo compareInfo = CultureInfo.CurrentUICulture.CompareInfo;
+    for (int index = 0; index < count; ++index)
+    {
+      GrapeCity.Documents.Text.Font font = items[index];
+      if (compareInfo.Compare(font.FontPath, fontPath, CompareOptions.IgnoreCase) == 0)
+        result.Add(font);
+    }
+  }
+
+  [EditorBrowsable(EditorBrowsableState.Never)]
+  public List<GrapeCity.Documents.Text.Font> SelectEudcByFontPath(string fontPath)
+  {
+    List<GrapeCity.Documents.Text.Font> eudcByFontPath = new List<GrapeCity.Documents.Text.Font>();
+    this.SelectEudcByFontPath(fontPath, eudcByFontPath);
+    return eudcByFontPath;
+  }
+
+  [EditorBrowsable(EditorBrowsableState.Never)]
+  public void SelectEudcByFontPath(string fontPath, List<GrapeCity.Documents.Text.Font> result)
+  {
+    result.Clear();
+    if (string.IsNullOrEmpty(fontPath))
+      return;
+    CompareInfo compareInfo = CultureInfo.CurrentUICulture.CompareInfo;
+    this.rwLock.EnterReadLock();
+    try
+    {
+      List<GrapeCity.Documents.Text.Font> eudcFonts = this.eudcFontList;
+      if (eudcFonts == null)
+        return;
+      int count = eudcFonts.Count;
+      for (int index = 0; index < count; ++index)
+      {
+        GrapeCity.Documents.Text.Font font = eudcFonts[index];
+        if (compareInfo.Compare(font.FontPath, fontPath, CompareOptions.IgnoreCase) == 0)
+          result.Add(font);
+      }
+    }
+    finally
+    {
+      this.rwLock.ExitReadLock();
+    }
+  }
+
+  /// <summary>
+  /// Returns the candidate with the lowest score from FontDataHelper.o, or null if no candidate
+  /// covers the code point. A fixed font is listed before the fallback families, and on a tie the
+  /// earlier candidate wins.
+  /// </summary>
+  public GrapeCity.Documents.Text.Font ChooseFallbackFont(
+    int codePoint,
+    GrapeCity.Documents.Text.Font targetFont,
+    bool matchPitchAndFamily,
+    bool matchQuality,
+    bool avoidNotdef = false,
+    bool onlyFontProgramNotUsed = false,
+    bool selectBySystemFont = false)
+  {
+    GrapeCity.Documents.Text.Font font1 = (GrapeCity.Documents.Text.Font) null;
+    this.rwLock.EnterReadLock();
+    try
+    {
+      List<GrapeCity.Documents.Text.Font> fallbackFonts = this.fallbackFontList;
+      int num1 = int.MaxValue;
+      if (fallbackFonts != null)
+      {
+        for (int index = 0; index < fallbackFonts.Count; ++index)
+        {
+          GrapeCity.Documents.Text.Font font2 = fallbackFonts[index];
+          GrapeCity.Documents.Text.Font font3 = (GrapeCity.Documents.Text.Font) null;
+          // When onlyFontProgramNotUsed is set, non-embeddable fonts are rejected unless a linked
+          // font supplies the glyph.
+          if ((font2.CanEmbed || !onlyFontProgramNotUsed) && font2.ContainsCodePoint(codePoint))
+            font3 = font2;
+          else if (selectBySystemFont)
+          {
+            EudcLink link = font2.ChooseEudcFontLink(codePoint, onlyFontProgramNotUsed);
+            if (link != null)
+              font3 = link.c;
+          }
+          if (font3 != null)
+          {
+            int num2 = FontDataHelper.o(targetFont, font3, matchPitchAndFamily, matchQuality, avoidNotdef, false);
+            if (num2 < num1)
+            {
+              font1 = font3;
+              num1 = num2;
+            }
+          }
+        }
+      }
+      List<string> fallbackFontFamilies = this.fallbackFamilyList;
+      for (int index = 0; index < fallbackFontFamilies.Count; ++index)
+      {
+        // The match flags are passed as the italic and bold arguments of FindFamilyName.
+        GrapeCity.Documents.Text.Font font4 = this.FindFamilyName(fallbackFontFamilies[index], matchPitchAndFamily, matchQuality);
+        if (font4 != null)
+        {
+          GrapeCity.Documents.Text.Font font5 = (GrapeCity.Documents.Text.Font) null;
+          if ((font4.CanEmbed || !onlyFontProgramNotUsed) && font4.ContainsCodePoint(codePoint))
+            font5 = font4;
+          else if (selectBySystemFont)
+          {
+            EudcLink link = font4.ChooseEudcFontLink(codePoint, onlyFontProgramNotUsed);
+            if (link != null)
+              font5 = link.c;
+          }
+          if (font5 != null)
+          {
+            int num3 = FontDataHelper.o(targetFont, font5, matchPitchAndFamily, matchQuality, avoidNotdef, false);
+            if (num3 < num1)
+            {
+              font1 = font5;
+              num1 = num3;
+            }
+          }
+        }
+      }
+    }
+    finally
+    {
+      this.rwLock.ExitReadLock();
+    }
+    return font1;
+  }
+
+  /// <summary>
+  /// Like ChooseFallbackFont, but a candidate must contain every code point in codePoints[cp0..cp1]
+  /// inclusive. No linked-font substitution is tried.
+  /// </summary>
+  internal GrapeCity.Documents.Text.Font ChooseFallbackFontForRange(
+    int[] codePoints,
+    int cp0,
+    int cp1,
+    GrapeCity.Documents.Text.Font targetFont,
+    bool matchPitchAndFamily,
+    bool matchQuality,
+    bool avoidNotdef = false,
+    bool onlyFontProgramNotUsed = false)
+  {
+    GrapeCity.Documents.Text.Font font1 = (GrapeCity.Documents.Text.Font) null;
+    this.rwLock.EnterReadLock();
+    try
+    {
+      List<GrapeCity.Documents.Text.Font> fallbackFonts = this.fallbackFontList;
+      int num1 = int.MaxValue;
+      if (fallbackFonts != null)
+      {
+        for (int index = 0; index < fallbackFonts.Count; ++index)
+        {
+          GrapeCity.Documents.Text.Font fallback = fallbackFonts[index];
+          GrapeCity.Documents.Text.Font font3 = (GrapeCity.Documents.Text.Font) null;
+          if (fallback.CanEmbed || !onlyFontProgramNotUsed)
+          {
+            // Scans from cp1 down to cp0. The candidate is nulled on the first missing code point.
+            for (int index1 = cp1; index1 >= cp0; --index1)
+            {
+              if (!fallback.ContainsCodePoint(codePoints[index1]))
+              {
+                fallback = (GrapeCity.Documents.Text.Font) null;
+                break;
+              }
+            }
+            font3 = fallback;
+          }
+          if (font3 != null)
+          {
+            int num2 = FontDataHelper.o(targetFont, font3, matchPitchAndFamily, matchQuality, avoidNotdef, true);
+            if (num2 < num1)
+            {
+              font1 = font3;
+              num1 = num2;
+            }
+          }
+        }
+      }
+      List<string> fallbackFontFamilies = this.fallbackFamilyList;
+      for (int index = 0; index < fallbackFontFamilies.Count; ++index)
+      {
+        GrapeCity.Documents.Text.Font font4 = this.FindFamilyName(fallbackFontFamilies[index], matchPitchAndFamily, matchQuality);
+        if (font4 != null)
+        {
+          GrapeCity.Documents.Text.Font font6 = (GrapeCity.Documents.Text.Font) null;
+          if (font4.CanEmbed || !onlyFontProgramNotUsed)
+          {
+            for (int index2 = cp1; index2 >= cp0; --index2)
+            {
+              if (!font4.ContainsCodePoint(codePoints[index2]))
+              {
+                font4 = (GrapeCity.Documents.Text.Font) null;
+                break;
+              }
+            }
+            font6 = font4;
+          }
+          if (font6 != null)
+          {
+            int num3 = FontDataHelper.o(targetFont, font6, matchPitchAndFamily, matchQuality, avoidNotdef, true);
+            if (num3 < num1)
+            {
+              font1 = font6;
+              num1 = num3;
+            }
+          }
+        }
+      }
+    }
+    finally
+    {
+      this.rwLock.ExitReadLock();
+    }
+    return font1;
+  }
+}

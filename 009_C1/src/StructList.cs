@@ -1,0 +1,897 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Threading;
+
+/// <summary>
+/// Growable list of value types that returns items by reference, so callers can read and change
+/// them in place without copying. Only the first _size slots of _items hold live items; the slots
+/// after them are kept at default.
+/// </summary>
+internal class StructList<T> where T : struct
+{
+  private T[] _items;
+  private object _syncRoot;
+  private int _size;
+
+  public StructList()
+  {
+    this._items = StructList<T>.s_emptyArray;
+  }
+
+  public StructList(int capacity)
+  {
+    this._items = capacity > 0 ? new T[capacity] : StructList<T>.s_emptyArray;
+  }
+
+  public StructList(T[] array, int index, int count)
+  {
+    if (array == null)
+      throw new ArgumentNullException("array");
+    if (count > 0)
+    {
+      this._items = new T[count];
+      System.Array.Copy((System.Array) array, index, (System.Array) this._items, 0, count);
+      this._size = count;
+    }
+    else
+      this._items = StructList<T>.s_emptyArray;
+  }
+
+  public StructList(IEnumerable<T> collection)
+  {
+    if (collection == null)
+      throw new ArgumentNullException("collection");
+    ICollection<T> objs = collection as ICollection<T>;
+    if (objs != null)
+    {
+      int count = objs.Count;
+      if (count == 0)
+      {
+        this._items = StructList<T>.s_emptyArray;
+      }
+      else
+      {
+        this._items = new T[count];
+        objs.CopyTo(this._items, 0);
+        this._size = count;
+      }
+    }
+    else
+    {
+      this._items = StructList<T>.s_emptyArray;
+      foreach (T obj in collection)
+        this.Add(in obj);
+    }
+  }
+
+  /// <summary>
+  /// Returns a reference into the backing array. It becomes stale once the list grows into a new
+  /// array, and the array bound is the only check, so an index between Count and Capacity is
+  /// accepted.
+  /// </summary>
+  [System.Runtime.CompilerServices.IndexerName("Item")]
+  public ref T this[int index] => ref this._items[index];
+
+  public int Count => this._size;
+
+  public int Capacity
+  {
+    get => this._items.Length;
+    set
+    {
+      // Setting a smaller capacity drops the items past the new length. Zero or a negative value
+      // empties the list.
+      if (value == this._items.Length)
+        return;
+      if (value > 0)
+      {
+        T[] objArray = new T[value];
+        if (this._size > value)
+          this._size = value;
+        if (this._size > 0)
+          System.Array.Copy((System.Array) this._items, 0, (System.Array) objArray, 0, this._size);
+        this._items = objArray;
+      }
+      else
+      {
+        this._items = StructList<T>.s_emptyArray;
+        this._size = 0;
+      }
+    }
+  }
+
+  /// <summary>
+  /// Exposes the backing array itself. It is longer than Count, and it is replaced whenever the
+  /// list grows.
+  /// </summary>
+  public T[] Items => this._items;
+
+  public object SyncRoot
+  {
+    get
+    {
+      // Creates the lock object lazily. CompareExchange makes racing callers agree on one
+      // instance.
+      if (this._syncRoot == null)
+        Interlocked.CompareExchange<object>(ref this._syncRoot, new object(), (object) null);
+      return this._syncRoot;
+    }
+  }
+
+  public void Clear()
+  {
+    if (this._size <= 0)
+      return;
+    System.Array.Clear((System.Array) this._items, 0, this._size);
+    this._size = 0;
+  }
+
+  public void Add(in T item)
+  {
+    // The item is written after any growth, so an item passed by reference from this list is still
+    // read correctly.
+    if (this._size == this._items.Length)
+      this.EnsureCapacity(this._size + 1);
+    T[] items = this._items;
+    int size = this._size;
+    this._size = size + 1;
+    items[size] = item;
+  }
+
+  public void AddRange(T[] array, int index, int count)
+  {
+    if (array == null)
+      throw new ArgumentNullException("array");
+    if (count <= 0)
+      return;
+    this.EnsureCapacity(this._size + count);
+    System.Array.Copy((System.Array) array, index, (System.Array) this._items, this._size, count);
+    this._size += count;
+  }
+
+  public void AddRange(IEnumerable<T> collection) => this.InsertRange(this._size, collection);
+
+  public void Insert(int index, in T item)
+  {
+    // Index may equal Count, meaning append.
+    if (index > this._size)
+      throw new ArgumentOutOfRangeException(nameof (index));
+    if (this._size == this._items.Length)
+      this.EnsureCapacity(this._size + 1);
+    // Shifts the tail up one slot to make room. Inserting at Count simply appends.
+    if (index < this._size)
+      System.Array.Copy((System.Array) this._items, index, (System.Array) this._items, index + 1, this._size - index);
+    this._items[index] = item;
+    ++this._size;
+  }
+
+  public void InsertRange(int index, T[] array, int arrayIndex, int count)
+  {
+    if (array == null)
+      throw new ArgumentNullException("array");
+    if (index > this._size)
+      throw new ArgumentOutOfRangeException(nameof (index));
+    if (count <= 0)
+      return;
+    this.EnsureCapacity(this._size + count);
+    if (index < this._size)
+      System.Array.Copy((System.Array) this._items, index, (System.Array) this._items, index + count, this._size - index);
+    if (this._items != array)
+    {
+      System.Array.Copy((System.Array) array, arrayIndex, (System.Array) this._items, index, count);
+    }
+    else
+    {
+      // Source and destination are the same array, and it has already been shifted to open the
+      // gap. The part of the source before index was not moved and is copied first; the rest of
+      // the source now sits count slots further on.
+      int sourceIndex = index - arrayIndex;
+      if (sourceIndex > 0)
+      {
+        if (sourceIndex > count)
+          sourceIndex = count;
+        // Copies the unmoved front part of the source into the start of the gap, capped at count
+        // items.
+        System.Array.Copy((System.Array) array, arrayIndex, (System.Array) array, index, sourceIndex);
+      }
+      else
+        sourceIndex = 0;
+      // The part of the source at or after index was shifted by count, so it is read from its new
+      // place to fill the end of the gap.
+      int num = count - sourceIndex;
+      if (num > 0)
+        System.Array.Copy((System.Array) array, arrayIndex + count + count - num, (System.Array) array, index + count - num, num);
+    }
+    this._size += count;
+  }
+
+  public void InsertRange(int index, IEnumerable<T> collection)
+  {
+    if (collection == null)
+      throw new ArgumentNullException("collection");
+    if (index > this._size)
+      throw new ArgumentOutOfRangeException(nameof (index));
+    // Items of a plain enumerable are inserted one at a time, each after the previous one. An
+    // ICollection is copied in one step instead.
+    ICollection<T> objs = collection as ICollection<T>;
+    if (objs == null)
+    {
+      foreach (T obj in collection)
+      {
+        int index1 = index;
+        index = index1 + 1;
+        T obj1 = obj;
+        this.Insert(index1, in obj1);
+      }
+    }
+    else
+    {
+      int count = objs.Count;
+      if (count <= 0)
+        return;
+      this.EnsureCapacity(this._size + count);
+      if (index < this._size)
+        System.Array.Copy((System.Array) this._items, index, (System.Array) this._items, index + count, this._size - index);
+      objs.CopyTo(this._items, index);
+      this._size += count;
+    }
+  }
+
+  public int RemoveAll(StructPredicate<T> match)
+  {
+    if (match == null)
+      throw new ArgumentNullException(nameof (match));
+    T[] items = this._items;
+    int size = this._size;
+    int index1 = 0;
+    // Finds the first item to remove. Items before it stay where they are, so nothing is moved
+    // when no item matches.
+    while (index1 < size && !match(in items[index1]))
+      ++index1;
+    if (index1 >= size)
+      return 0;
+    int index2 = index1 + 1;
+    // Compacts in one pass: each kept item is moved down to index1. Order is kept, and the
+    // predicate is called once per item.
+    while (index2 < size)
+    {
+      while (index2 < size && match(in items[index2]))
+        ++index2;
+      if (index2 < size)
+        items[index1++] = items[index2++];
+    }
+    // Clears the freed tail so the slots past the new size stay at default.
+    System.Array.Clear((System.Array) items, index1, size - index1);
+    this._size = index1;
+    return size - index1;
+  }
+
+  public void RemoveAt(int index)
+  {
+    // On an empty list num is -1, so every index is rejected as out of range.
+    int num = this._size - 1;
+    if (index > num)
+      throw new ArgumentOutOfRangeException(nameof (index));
+    this._size = num;
+    if (index < num)
+      System.Array.Copy((System.Array) this._items, index + 1, (System.Array) this._items, index, num - index);
+    // Resets the vacated last slot to default.
+    this._items[num] = default;
+  }
+
+  public void RemoveRange(int index, int count)
+  {
+    if (index < 0 || index > this._size)
+      throw new ArgumentOutOfRangeException(nameof (index));
+    if (count < 0 || this._size - index < count)
+      throw new ArgumentOutOfRangeException(nameof (count));
+    if (count <= 0)
+      return;
+    // New size; the items after the removed range are moved down and the old tail is cleared.
+    int length = this._size - count;
+    this._size = length;
+    if (index < length)
+      System.Array.Copy((System.Array) this._items, index + count, (System.Array) this._items, index, length - index);
+    System.Array.Clear((System.Array) this._items, length, count);
+  }
+
+  public void Reverse() => this.Reverse(0, this._size);
+
+  public void Reverse(int index, int count)
+  {
+    if (index < 0 || index > this._size)
+      throw new ArgumentOutOfRangeException(nameof (index));
+    if (count < 0 || this._size - index < count)
+      throw new ArgumentOutOfRangeException(nameof (count));
+    System.Array.Reverse((System.Array) this._items, index, count);
+  }
+
+  public int BinarySearch(int index, int count, in T item, ComparisonFunc<T> comparison)
+  {
+    if (comparison == null)
+      throw new ArgumentNullException(nameof (comparison));
+    if (index < 0 || index > this._size)
+      throw new ArgumentOutOfRangeException(nameof (index));
+    if (count < 0 || this._size - index < count)
+      throw new ArgumentOutOfRangeException(nameof (count));
+    T[] items = this._items;
+    int num1 = index;
+    int num2 = index + count - 1;
+    while (num1 <= num2)
+    {
+      // Takes the midpoint with a shift of the difference, so low plus high cannot overflow.
+      int num3 = num1 + (num2 - num1 >> 1);
+      int num4 = comparison(in items[num3], in item);
+      if (num4 == 0)
+        return num3;
+      if (num4 < 0)
+        num1 = num3 + 1;
+      else
+        num2 = num3 - 1;
+    }
+    // When no item matches, returns the bitwise complement of the insertion point, which is always
+    // negative. For example, ~3 is -4 and means "insert at 3". The range must already be sorted by
+    // the same comparison.
+    return ~num1;
+  }
+
+  public int BinarySearch(int index, int count, in T item, IStructComparer<T> comparer)
+  {
+    if (comparer == null)
+      throw new ArgumentNullException(nameof (comparer));
+    if (index < 0 || index > this._size)
+      throw new ArgumentOutOfRangeException(nameof (index));
+    if (count < 0 || this._size - index < count)
+      throw new ArgumentOutOfRangeException(nameof (count));
+    T[] items = this._items;
+    int num1 = index;
+    int num2 = index + count - 1;
+    while (num1 <= num2)
+    {
+      int num3 = num1 + (num2 - num1 >> 1);
+      int num4 = comparer.Compare(in items[num3], in item);
+      if (num4 == 0)
+        return num3;
+      if (num4 < 0)
+        num1 = num3 + 1;
+      else
+        num2 = num3 - 1;
+    }
+    return ~num1;
+  }
+
+  public void Sort(ComparisonFunc<T> comparison) => this.Sort(0, this._size, comparison);
+
+  public void Sort(int index, int count, ComparisonFunc<T> comparison)
+  {
+    if (comparison == null)
+      throw new ArgumentNullException(nameof (comparison));
+    if (index < 0 || index > this._size)
+      throw new ArgumentOutOfRangeException(nameof (index));
+    if (count < 0 || this._size - index < count)
+      throw new ArgumentOutOfRangeException(nameof (count));
+    if (count <= 1)
+      return;
+    // Ranges of up to 32 items are sorted in place by insertion, which avoids the key array and
+    // the copy.
+    if (count <= 32 /*0x20*/)
+    {
+      StructList<T>.ComparisonSort(this._items, index, count, comparison);
+    }
+    else
+    {
+      // Sorts an array of indices rather than the items themselves, so each comparison reads items
+      // by reference. The items are then placed in the new order from a copy of the range.
+      int[] keys = new int[count];
+      // Rounds count down to a multiple of 8 so the unrolled loop fills the keys eight at a time.
+      // For example, 37 gives 32, and the tail loop fills the last five.
+      int num1 = count & ~7;
+      for (int index1 = 0; index1 < num1; index1 += 8)
+      {
+        int num2 = index1 + index;
+        keys[index1] = num2;
+        keys[index1 + 1] = num2 + 1;
+        keys[index1 + 2] = num2 + 2;
+        keys[index1 + 3] = num2 + 3;
+        keys[index1 + 4] = num2 + 4;
+        keys[index1 + 5] = num2 + 5;
+        keys[index1 + 6] = num2 + 6;
+        keys[index1 + 7] = num2 + 7;
+      }
+      for (int index2 = num1; index2 < count; ++index2)
+        keys[index2] = index2 + index;
+      T[] items1 = this._items;
+      System.Array.Sort<int>(keys, 0, count, (IComparer<int>) new StructList<T>.ComparisonSorter(items1, comparison));
+      T[] items2 = new T[count];
+      // Needs a copy because the write loop overwrites items that later keys still point to. Keys
+      // are absolute indices, so index is taken off to read the copy.
+      System.Array.Copy((System.Array) items1, index, (System.Array) items2, 0, count);
+      for (int index3 = 0; index3 < count; ++index3)
+        items1[index3 + index] = items2[keys[index3] - index];
+    }
+  }
+
+  public void Sort(IStructComparer<T> comparer) => this.Sort(0, this._size, comparer);
+
+  public void Sort(int index, int count, IStructComparer<T> comparer)
+  {
+    if (comparer == null)
+      throw new ArgumentNullException(nameof (comparer));
+    if (index < 0 || index > this._size)
+      throw new ArgumentOutOfRangeException(nameof (index));
+    if (count < 0 || this._size - index < count)
+      throw new ArgumentOutOfRangeException(nameof (count));
+    if (count <= 1)
+      return;
+    if (count <= 32 /*0x20*/)
+    {
+      StructList<T>.ComparerSort(this._items, index, count, comparer);
+    }
+    else
+    {
+      int[] keys = new int[count];
+      int num1 = count & ~7;
+      for (int index1 = 0; index1 < num1; index1 += 8)
+      {
+        int num2 = index1 + index;
+        keys[index1] = num2;
+        keys[index1 + 1] = num2 + 1;
+        keys[index1 + 2] = num2 + 2;
+        keys[index1 + 3] = num2 + 3;
+        keys[index1 + 4] = num2 + 4;
+        keys[index1 + 5] = num2 + 5;
+        keys[index1 + 6] = num2 + 6;
+        keys[index1 + 7] = num2 + 7;
+      }
+      for (int index2 = num1; index2 < count; ++index2)
+        keys[index2] = index2 + index;
+      T[] items1 = this._items;
+      System.Array.Sort<int>(keys, 0, count, (IComparer<int>) new StructList<T>.ComparerSorter(items1, comparer));
+      T[] items2 = new T[count];
+      System.Array.Copy((System.Array) items1, index, (System.Array) items2, 0, count);
+      for (int index3 = 0; index3 < count; ++index3)
+        items1[index3 + index] = items2[keys[index3] - index];
+    }
+  }
+
+  private static void ComparisonSort(T[] array, int index, int count, ComparisonFunc<T> comparison)
+  {
+    // Insertion sort for more than three items. Count is reduced by one because each pass places
+    // the item after position index1 into the sorted prefix.
+    if (count > 3)
+    {
+      --count;
+      for (int index1 = 0; index1 < count; ++index1)
+      {
+        int index2 = index1 + index;
+        T obj = array[index2 + 1];
+        // Stops on a strict "less than", so equal items keep their order in this path. The
+        // index-sort path for more than 32 items gives no such guarantee.
+        for (; index2 >= index && comparison(in obj, in array[index2]) < 0; --index2)
+          array[index2 + 1] = array[index2];
+        array[index2 + 1] = obj;
+      }
+    }
+    else if (count == 2)
+    {
+      StructList<T>.ComparisonSwap(array, index, index + 1, comparison);
+    }
+    else
+    {
+      // Three compare-and-swap steps sort exactly three items: after the first two the smallest is
+      // at index, and the last orders the other two.
+      StructList<T>.ComparisonSwap(array, index, index + 1, comparison);
+      StructList<T>.ComparisonSwap(array, index, index + 2, comparison);
+      StructList<T>.ComparisonSwap(array, index + 1, index + 2, comparison);
+    }
+  }
+
+  private static void ComparisonSwap(
+    T[] array,
+    int firstIndex,
+    int secondIndex,
+    ComparisonFunc<T> comparison)
+  {
+    if (comparison(in array[firstIndex], in array[secondIndex]) <= 0)
+      return;
+    T obj = array[firstIndex];
+    array[firstIndex] = array[secondIndex];
+    array[secondIndex] = obj;
+  }
+
+  private static void ComparerSort(T[] array, int index, int count, IStructComparer<T> comparer)
+  {
+    if (count > 3)
+    {
+      --count;
+      for (int index1 = 0; index1 < count; ++index1)
+      {
+        int index2 = index1 + index;
+        T obj = array[index2 + 1];
+        for (; index2 >= index && comparer.Compare(in obj, in array[index2]) < 0; --index2)
+          array[index2 + 1] = array[index2];
+        array[index2 + 1] = obj;
+      }
+    }
+    else if (count == 2)
+    {
+      StructList<T>.ComparerSwap(array, index, index + 1, comparer);
+    }
+    else
+    {
+      StructList<T>.ComparerSwap(array, index, index + 1, comparer);
+      StructList<T>.ComparerSwap(array, index, index + 2, comparer);
+      StructList<T>.ComparerSwap(array, index + 1, index + 2, comparer);
+    }
+  }
+
+  private static void ComparerSwap(
+    T[] array,
+    int firstIndex,
+    int secondIndex,
+    IStructComparer<T> comparer)
+  {
+    if (comparer.Compare(in array[firstIndex], in array[secondIndex]) <= 0)
+      return;
+    T obj = array[firstIndex];
+    array[firstIndex] = array[secondIndex];
+    array[secondIndex] = obj;
+  }
+
+  public void ForEach(RefAction<T> action)
+  {
+    if (action == null)
+      throw new ArgumentNullException(nameof (action));
+    T[] items = this._items;
+    // Calls the action four times per loop pass and then handles the remaining zero to three
+    // items. The action gets a reference and may change items in place.
+    int num = this._size & ~3;
+    int index = 0;
+    while (index < num)
+    {
+      action(ref items[index]);
+      action(ref items[index + 1]);
+      action(ref items[index + 2]);
+      action(ref items[index + 3]);
+      index += 4;
+    }
+    while (index < this._size)
+    {
+      action(ref items[index]);
+      ++index;
+    }
+  }
+
+  public StructList<TOutput> ConvertAll<TOutput>(Transformer<T, TOutput> converter) where TOutput : struct
+  {
+    if (converter == null)
+      throw new ArgumentNullException(nameof (converter));
+    int size = this._size;
+    // The new list is created with exactly size slots, so the converter writes straight into its
+    // array before the size is set.
+    StructList<TOutput> structList = new StructList<TOutput>(size);
+    T[] items = this._items;
+    TOutput[] arrayItems = structList._items;
+    for (int index = 0; index < size; ++index)
+      converter(in items[index], out arrayItems[index]);
+    structList._size = size;
+    return structList;
+  }
+
+  public StructList<T> GetRange(int index, int count)
+  {
+    if (index < 0 || index > this._size)
+      throw new ArgumentOutOfRangeException(nameof (index));
+    if (count < 0 || this._size - index < count)
+      throw new ArgumentOutOfRangeException(nameof (count));
+    // An empty range returns a list backed by the shared empty array.
+    if (count == 0)
+      return new StructList<T>();
+    StructList<T> structList = new StructList<T>(count);
+    System.Array.Copy((System.Array) this._items, index, (System.Array) structList._items, 0, count);
+    structList._size = count;
+    return structList;
+  }
+
+  public bool Exists(StructPredicate<T> match) => this.FindIndex(match) != -1;
+
+  public int CountWhere(StructPredicate<T> match)
+  {
+    if (match == null)
+      throw new ArgumentNullException(nameof (match));
+    T[] items = this._items;
+    int index1 = 0;
+    int num1 = this._size & ~3;
+    int num2 = 0;
+    for (; index1 < num1; index1 += 4)
+    {
+      if (match(in items[index1]))
+        ++num2;
+      if (match(in items[index1 + 1]))
+        ++num2;
+      if (match(in items[index1 + 2]))
+        ++num2;
+      if (match(in items[index1 + 3]))
+        ++num2;
+    }
+    while (index1 < this._size)
+    {
+      if (match(in items[index1]))
+        ++num2;
+      ++index1;
+    }
+    return num2;
+  }
+
+  public StructList<T> FindAll(StructPredicate<T> match)
+  {
+    if (match == null)
+      throw new ArgumentNullException(nameof (match));
+    StructList<T> structList = new StructList<T>();
+    T[] items = this._items;
+    int size = this._size;
+    for (int index = 0; index < size; ++index)
+    {
+      if (match(in items[index]))
+        structList.Add(in items[index]);
+    }
+    return structList;
+  }
+
+  public int FindIndex(StructPredicate<T> match)
+  {
+    if (match == null)
+      throw new ArgumentNullException(nameof (match));
+    T[] items = this._items;
+    int index = 0;
+    int num = this._size & ~3;
+    while (index < num)
+    {
+      if (match(in items[index]))
+        return index;
+      if (match(in items[index + 1]))
+        return index + 1;
+      if (match(in items[index + 2]))
+        return index + 2;
+      if (match(in items[index + 3]))
+        return index + 3;
+      index += 4;
+    }
+    while (index < this._size)
+    {
+      if (match(in items[index]))
+        return index;
+      ++index;
+    }
+    return -1;
+  }
+
+  /// <summary>
+  /// Searches from startIndex to the end of the list.
+  /// </summary>
+  public int FindIndex(int startIndex, StructPredicate<T> match) => this.FindIndex(startIndex, this._size - startIndex, match);
+
+  public int FindIndex(int startIndex, int count, StructPredicate<T> match)
+  {
+    if (startIndex > this._size)
+      throw new ArgumentOutOfRangeException(nameof (startIndex));
+    if (count < 0 || startIndex > this._size - count)
+      throw new ArgumentOutOfRangeException(nameof (count));
+    if (match == null)
+      throw new ArgumentNullException(nameof (match));
+    T[] items = this._items;
+    int num1 = startIndex + count;
+    int index = startIndex;
+    // Checks single items until the index is a multiple of 4, then checks blocks of four up to the
+    // last multiple of 4 before the end, then the rest.
+    for (; index < num1 && (index & 3) != 0; ++index)
+    {
+      if (match(in items[index]))
+        return index;
+    }
+    int num2 = num1 & ~3;
+    for (; index < num2; index += 4)
+    {
+      if (match(in items[index]))
+        return index;
+      if (match(in items[index + 1]))
+        return index + 1;
+      if (match(in items[index + 2]))
+        return index + 2;
+      if (match(in items[index + 3]))
+        return index + 3;
+    }
+    for (; index < num1; ++index)
+    {
+      if (match(in items[index]))
+        return index;
+    }
+    return -1;
+  }
+
+  public int FindLastIndex(StructPredicate<T> match)
+  {
+    if (match == null)
+      throw new ArgumentNullException(nameof (match));
+    T[] items = this._items;
+    int index = this._size - 1;
+    // Walks back until the index is 3 modulo 4, so each step of the block loop checks four items
+    // that end on that boundary.
+    for (; index >= 0 && (index & 3) != 3; --index)
+    {
+      if (match(in items[index]))
+        return index;
+    }
+    while (index >= 0)
+    {
+      index -= 4;
+      if (match(in items[index + 4]))
+        return index + 4;
+      if (match(in items[index + 3]))
+        return index + 3;
+      if (match(in items[index + 2]))
+        return index + 2;
+      if (match(in items[index + 1]))
+        return index + 1;
+    }
+    return -1;
+  }
+
+  /// <summary>
+  /// Searches from startIndex back to the start of the list.
+  /// </summary>
+  public int FindLastIndex(int startIndex, StructPredicate<T> match) => this.FindLastIndex(startIndex, startIndex + 1, match);
+
+  public int FindLastIndex(int startIndex, int count, StructPredicate<T> match)
+  {
+    if (match == null)
+      throw new ArgumentNullException(nameof (match));
+    // On an empty list only startIndex -1 is accepted.
+    if (this._size == 0)
+    {
+      if (startIndex != -1)
+        throw new ArgumentOutOfRangeException(nameof (startIndex));
+    }
+    else if (startIndex >= this._size)
+      throw new ArgumentOutOfRangeException(nameof (startIndex));
+    if (count < 0 || startIndex - count + 1 < 0)
+      throw new ArgumentOutOfRangeException(nameof (count));
+    T[] items = this._items;
+    int num1 = startIndex - count;
+    int index = startIndex;
+    for (; index > num1 && (index & 3) != 3; --index)
+    {
+      if (match(in items[index]))
+        return index;
+    }
+    // Rounds the lower bound up to a multiple of 4. The block loop checks four items at a time
+    // down to it, and the last loop checks what remains.
+    int num2 = num1 + 3 & ~3;
+    while (index > num2)
+    {
+      index -= 4;
+      if (match(in items[index + 4]))
+        return index + 4;
+      if (match(in items[index + 3]))
+        return index + 3;
+      if (match(in items[index + 2]))
+        return index + 2;
+      if (match(in items[index + 1]))
+        return index + 1;
+    }
+    for (; index > num1; --index)
+    {
+      if (match(in items[index]))
+        return index;
+    }
+    return -1;
+  }
+
+  public bool TrueForAll(StructPredicate<T> match)
+  {
+    if (match == null)
+      throw new ArgumentNullException(nameof (match));
+    T[] items = this._items;
+    int num = this._size & ~3;
+    int index = 0;
+    while (index < num)
+    {
+      if (!match(in items[index]) || !match(in items[index + 1]) || !match(in items[index + 2]) || !match(in items[index + 3]))
+        return false;
+      index += 4;
+    }
+    for (; index < this._size; ++index)
+    {
+      if (!match(in items[index]))
+        return false;
+    }
+    return true;
+  }
+
+  public void TrimExcess()
+  {
+    // Shrinks only when under about 90% of capacity is used. For example, 100 slots holding 95
+    // items are left alone; holding 50, the array is cut to 50.
+    int num = (int) ((double) this._items.Length * 0.899999976158142);
+    if (this._size >= num)
+      return;
+    this.Capacity = this._size;
+  }
+
+  public StructListView<T> AsReadOnly() => new StructListView<T>(this);
+
+  public void CopyTo(T[] array, int arrayIndex) => System.Array.Copy((System.Array) this._items, 0, (System.Array) array, arrayIndex, this._size);
+
+  public void CopyTo(int index, T[] array, int arrayIndex, int count)
+  {
+    // Checks only that the source range fits. The array copy checks the other arguments.
+    if (this._size - index < count)
+      throw new ArgumentOutOfRangeException(nameof (count));
+    System.Array.Copy((System.Array) this._items, index, (System.Array) array, arrayIndex, count);
+  }
+
+  public T[] ToArray()
+  {
+    T[] destinationArray = new T[this._size];
+    System.Array.Copy((System.Array) this._items, 0, (System.Array) destinationArray, 0, this._size);
+    return destinationArray;
+  }
+
+  private void EnsureCapacity(int min)
+  {
+    int num = this._items.Length;
+    if (num >= min)
+      return;
+    uint num1 = (uint) num;
+    // Doubles the capacity, starting at 4 from empty, and caps it at 2146435071. A larger request
+    // is still met exactly, because min wins below.
+    uint num2 = num1 == 0U ? 4U : num1 << 1;
+    if (num2 > 2146435071U)
+      num2 = 2146435071U;
+    int capacity = (int) num2;
+    if (capacity < min)
+      capacity = min;
+    T[] objArray = new T[capacity];
+    if (this._size > 0)
+      System.Array.Copy((System.Array) this._items, 0, (System.Array) objArray, 0, this._size);
+    this._items = objArray;
+  }
+
+  /// <summary>
+  /// One shared empty array for all lists of this T, so an empty list allocates nothing.
+  /// </summary>
+  private static readonly T[] s_emptyArray = new T[0];
+
+  /// <summary>
+  /// Compares two indices by the items they point to, so an index array can be sorted in item
+  /// order.
+  /// </summary>
+  private class ComparisonSorter : IComparer<int>
+  {
+    private readonly T[] Array;
+    private readonly ComparisonFunc<T> Comparison;
+
+    internal ComparisonSorter(T[] array, ComparisonFunc<T> comparison)
+    {
+      this.Array = array;
+      this.Comparison = comparison;
+    }
+
+    public int Compare(int x, int y) => this.Comparison(in this.Array[x], in this.Array[y]);
+  }
+
+  private class ComparerSorter : IComparer<int>
+  {
+    private readonly T[] Array;
+    private readonly IStructComparer<T> Comparer;
+
+    internal ComparerSorter(T[] array, IStructComparer<T> comparer)
+    {
+      this.Array = array;
+      this.Comparer = comparer;
+    }
+
+    public int Compare(int x, int y) => this.Comparer.Compare(in this.Array[x], in this.Array[y]);
+  }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using C1.WPF.Excel;
+
+/// <summary>
+/// Represents a collection of entries that belong to a sheet, used for save/load.
+/// </summary>
+internal class XLSheetReferenceSearch : Collection<XLFormattingEntry>
+{
+    internal XLSheet sheet;
+
+    internal XLSheetReferenceSearch(XLSheet sheet)
+    {
+        this.sheet = sheet;
+    }
+
+    public XLSheet Sheet
+    {
+        get
+        {
+            return sheet;
+        }
+    }
+
+    public C1XLBook Book
+    {
+        get
+        {
+            if (sheet == null)
+            {
+                return null;
+            }
+            return sheet.Book;
+        }
+    }
+
+    /// <summary>
+    /// Returns the index of the covering entry with the lowest priority number, or -1 when none
+    /// covers the cell.
+    /// </summary>
+    public int FindMinimumMatch(int row, int col)
+    {
+        Dictionary<int, int> priorities = new Dictionary<int, int>();
+        int retValue;
+
+        for (int i = 0; i < Count; i++)
+        {
+            int priority;
+            if (this[i].Ranges.IsCellInRanges(row, col, out priority))
+            {
+                // Dictionary.Add throws ArgumentException if two covering entries share a
+                // priority, so priorities here must be distinct.
+                priorities.Add(priority, i);
+            }
+        }
+
+        // int.MaxValue marks "no match"; a priority equal to it cannot be returned.
+        retValue = int.MaxValue;
+        foreach (var key in priorities.Keys)
+        {
+            retValue = Math.Min(retValue, key);
+        }
+
+        if (retValue != int.MaxValue)
+        {
+            return priorities[retValue];
+        }
+
+        return -1;
+    }
+}

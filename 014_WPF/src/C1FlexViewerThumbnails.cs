@@ -1,0 +1,1002 @@
+using C1.Util.DX;
+using C1.Util.DX.Direct2D;
+using C1.Util.DX.DirectWrite;
+using C1.WPF.Bitmap;
+using C1.WPF.FlexViewer;
+using System;
+using System.Globalization;
+
+internal class ThumbnailItem : ItemBase
+{
+	private PageModel model;
+
+	public ThumbnailItem(C1FlexViewerPane pane, PageModel model)
+	{
+		this.model = model;
+		System.Windows.Thickness padding = pane.cde;
+		base.Padding.qe((float)padding.Left, (float)padding.Top, (float)padding.Right, (float)padding.Bottom);
+		this.aci = (float)pane.cdh;
+		ThumbnailLabel label = new ThumbnailLabel(this);
+		label.afb = (float)pane.cdf.Width;
+		label.afc = (float)pane.cdf.Height;
+		// The label must be added before the image. The Label and Image properties read children 0
+		// and 1 by position.
+		this.ach.Add(label);
+		this.ach.Add(new ThumbnailImage(this));
+		System.Windows.Size size = pane.cdc;
+		this.UpdateImageSize((float)size.Width, (float)size.Height);
+	}
+
+	internal PageModel Model
+	{
+		get
+		{
+			return this.model;
+		}
+	}
+
+	internal ThumbnailLabel Label
+	{
+		get
+		{
+			return (ThumbnailLabel)this.ach[0];
+		}
+	}
+
+	internal ThumbnailImage Image
+	{
+		get
+		{
+			return (ThumbnailImage)this.ach[1];
+		}
+	}
+
+	internal bool Selected
+	{
+		get
+		{
+			ThumbnailList list = this.aer as ThumbnailList;
+			return list != null && list.SelectedIndex == this.model.bbf;
+		}
+
+		// Setting false does nothing. The selection changes only when another item is selected.
+		set
+		{
+			ThumbnailList list = this.aer as ThumbnailList;
+			if (value && list != null)
+			{
+				list.SelectedIndex = this.model.bbf;
+			}
+		}
+	}
+
+	internal override bool CanPress
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	internal override bool CanFocus
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	internal override bool CanSelect
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	internal override bool CanDrag
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	internal override void HandleInput(InputEventArgs e)
+	{
+		if (e.jl)
+		{
+			switch (e.jh)
+			{
+			case InputEventKind.Pressed:
+				this.aed();
+				if (e.jt)
+				{
+					this.Pressed = true;
+					e.@is = true;
+				}
+				break;
+			case InputEventKind.hk:
+				if (e.jt)
+				{
+					this.Pressed = false;
+					e.@is = true;
+				}
+				break;
+			case InputEventKind.hg:
+				if (e.jt)
+				{
+					C1FlexViewerPane pane = (C1FlexViewerPane)this.rd;
+					// Leaves thumbnail view before navigating to the page.
+					pane.ThumbViewMode = false;
+					pane.bxp(this.model.bbf);
+					e.@is = true;
+				}
+				break;
+			case InputEventKind.hi:
+				e.@is = true;
+				break;
+			}
+		}
+		else if (e.jh == InputEventKind.Pressed && e.jt)
+		{
+			// This path clears any keyboard selection first, so only the pressed highlight is
+			// drawn during the wait.
+			ThumbnailList list = this.aer as ThumbnailList;
+			if (list != null)
+			{
+				list.SelectedIndex = -1;
+			}
+			this.Pressed = true;
+			long start = e.jo;
+			// After a press that is not a mouse press, the item stays drawn as pressed while
+			// messages are pumped, until the clock has advanced 3000000 units from the event's
+			// timestamp. Only then does it leave thumbnail view and go to the page, so the pressed
+			// state is visible first.
+			do
+			{
+				MessagePump.si();
+			}
+			while (Clock.avq() - start < 3000000L);
+			this.Pressed = false;
+			C1FlexViewerPane pane = (C1FlexViewerPane)this.rd;
+			pane.ThumbViewMode = false;
+			pane.bxp(this.model.bbf);
+			e.@is = true;
+		}
+		base.HandleInput(e);
+	}
+
+	internal void SetLabelSize(float width, float height)
+	{
+		ThumbnailLabel label = this.Label;
+		label.afb = width;
+		label.afc = height;
+	}
+
+	internal void ReleaseLabel()
+	{
+		this.Label.DisposeTextLayout();
+	}
+
+	internal void UpdateImageSize(float width, float height)
+	{
+		ThumbnailImage image = this.Image;
+		switch (this.model.bbj.caz)
+		{
+		// Quarter-turn rotations swap the image box's width and height, so the thumbnail keeps the
+		// page's orientation.
+		case FlexViewerRotateView.NoRotation:
+		case FlexViewerRotateView.Rotation180:
+			image.afb = width;
+			image.afc = height;
+			break;
+		case FlexViewerRotateView.Rotation90Clockwise:
+		case FlexViewerRotateView.Rotation90CounterClockwise:
+			image.afb = height;
+			image.afc = width;
+			break;
+		}
+		image.hp();
+	}
+
+	internal override void DrawSelection(float x, float y, RectF clip)
+	{
+		// The highlight, if shown, wins over the selection colour.
+		bool highlighted = this.aeo(2621440u);
+		if (!highlighted && !this.Selected)
+		{
+			return;
+		}
+		RectF bounds = this.afr;
+		bounds.Offset(x, y);
+		clip.IntersectFast(ref bounds);
+		if (!clip.HasSpace)
+		{
+			return;
+		}
+		PaneBase paneBase = this.rd;
+		DeviceContext context = paneBase.coe;
+		C1FlexViewerPane pane = (C1FlexViewerPane)paneBase;
+		SolidColorBrush brush = paneBase.coq;
+		if (highlighted)
+		{
+			System.Windows.Media.Color color = pane.cce;
+			// A fully transparent colour means that state is not painted.
+			if (color.A == 0)
+			{
+				return;
+			}
+			brush.SetColor(new ColorF(color));
+			context.FillRectangle(clip, brush);
+			// While pressed, only the outer fill is drawn. Otherwise a second colour fills the
+			// inner area.
+			if (this.Pressed)
+			{
+				return;
+			}
+			if (pane.ccc.A == 0)
+			{
+				return;
+			}
+			// A negative inflate shrinks the rectangle by 5 times the factor on every side,
+			// leaving a frame of the first colour.
+			float inset = global::b.n * -5f;
+			bounds.Inflate(inset, inset);
+			clip.IntersectFast(ref bounds);
+			if (!clip.HasSpace)
+			{
+				return;
+			}
+			brush.SetColor(new ColorF(pane.ccc));
+		}
+		else
+		{
+			System.Windows.Media.Color color = pane.ccd;
+			if (color.A == 0)
+			{
+				return;
+			}
+			brush.SetColor(new ColorF(color));
+		}
+		context.FillRectangle(clip, brush);
+	}
+
+	internal class ThumbnailLabel : ContentItem
+	{
+		private ThumbnailItem owner;
+
+		private TextLayout1 textLayout;
+
+		internal ThumbnailLabel(ThumbnailItem owner)
+		{
+			this.owner = owner;
+		}
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			this.DisposeTextLayout();
+		}
+
+		internal override void DiscardDeviceIndependentResources()
+		{
+			base.DiscardDeviceIndependentResources();
+			this.DisposeTextLayout();
+		}
+
+		internal void DisposeTextLayout()
+		{
+			if (this.textLayout != null)
+			{
+				// The field is cleared before Dispose so that a repeated call finds null and does
+				// not dispose the layout twice.
+				TextLayout1 layout = this.textLayout;
+				this.textLayout = null;
+				layout.Dispose();
+			}
+		}
+
+		internal override void DrawContent(float x, float y, RectF clip)
+		{
+			RectF bounds = this.afr;
+			bounds.Offset(x, y);
+			clip.IntersectFast(ref bounds);
+			if (!clip.HasSpace)
+			{
+				return;
+			}
+			PaneBase paneBase = this.rd;
+			DeviceContext context = paneBase.coe;
+			C1FlexViewerPane pane = (C1FlexViewerPane)paneBase;
+			if (this.textLayout == null)
+			{
+				C1.Util.DX.DirectWrite.Factory1 factory = paneBase.cny;
+				CultureInfo culture = CultureInfo.CurrentUICulture;
+				// Converts points to DIPs at 96 per 72. For example, 10 pt becomes 13.33.
+				TextFormat textFormat = factory.CreateTextFormat("Segoe UI", (FontCollection)null, FontWeight.Bold, FontStyle.Normal, FontStretch.Normal, (float)pane.cdg * 96f / 72f, culture.Name);
+				// Page numbers are shown 1-based. The layout is built once and cached until
+				// DisposeTextLayout runs.
+				this.textLayout = TextLayout1.Create(factory, (this.owner.Model.bbf + 1).ToString(culture), textFormat, this.afh, this.afi);
+				this.textLayout.SetTextAlignment(TextAlignment.Center);
+				this.textLayout.SetParagraphAlignment(ParagraphAlignment.Center);
+				textFormat.Dispose();
+			}
+			SolidColorBrush brush = paneBase.coq;
+			context.PushAxisAlignedClip(clip, AntialiasMode.Aliased);
+			if (pane.ccg.A != 0)
+			{
+				brush.SetColor(new ColorF(pane.ccg));
+				context.FillRectangle(clip, brush);
+			}
+			if (pane.cch.A != 0)
+			{
+				float scale = this.aex;
+				// The context is scaled, so the bounds are divided by the same factor to keep the
+				// text origin in place.
+				context.Transform = Matrix3x2.Scale(scale);
+				bounds.Scale(1f / scale);
+				brush.SetColor(new ColorF(pane.cch));
+				this.textLayout.SetReadingDirection((!this.ah) ? ReadingDirection.LeftToRight : ReadingDirection.RightToLeft);
+				context.DrawTextLayout(new Point2F(bounds.X, bounds.Y), this.textLayout, brush, DrawTextOptions.None);
+				context.Transform = Matrix3x2.Identity;
+			}
+			context.PopAxisAlignedClip();
+		}
+	}
+
+	internal class ThumbnailImage : ContentItem
+	{
+		private ThumbnailItem owner;
+
+		internal ThumbnailImage(ThumbnailItem owner)
+		{
+			this.owner = owner;
+		}
+
+		internal void RenderThumbnail()
+		{
+			PageModel page = this.owner.Model;
+			float pageHeight = page.bbh;
+			float pageWidth = page.bbg;
+			RectF bounds = this.afr;
+			// Adding 0.5 before truncating rounds to the nearest pixel: 99.6 becomes 100. A zero
+			// size or an empty page leaves no thumbnail.
+			int width = (int)(bounds.Width + 0.5f);
+			int height = (int)(bounds.Height + 0.5f);
+			if (width == 0 || height == 0 || pageHeight == 0f || pageWidth == 0f)
+			{
+				return;
+			}
+			PaneBase paneBase = this.rd;
+			C1FlexViewerPane pane = (C1FlexViewerPane)paneBase;
+			float scale = 0f;
+			switch (pane.caz)
+			{
+			case FlexViewerRotateView.NoRotation:
+			case FlexViewerRotateView.Rotation180:
+				// Fit-inside scale. For a 100×150 box and a 612×792 page, min(0.163, 0.189) =
+				// 0.163, so the width governs.
+				scale = Math.Min(bounds.Width / pageWidth, bounds.Height / pageHeight);
+				break;
+			case FlexViewerRotateView.Rotation90Clockwise:
+			case FlexViewerRotateView.Rotation90CounterClockwise:
+				// With a quarter turn the page is rendered unrotated. Its width is fitted to the
+				// box height and its height to the box width. The bitmap size is swapped to match,
+				// and rotation is applied when drawing.
+				scale = Math.Min(bounds.Height / pageWidth, bounds.Width / pageHeight);
+				int swap = width;
+				width = height;
+				height = swap;
+				break;
+			}
+			DeviceContext context = paneBase.coi;
+			BitmapProperties1 properties = new BitmapProperties1(new PixelFormat(C1.Util.DX.DXGI.Format.B8G8R8A8_UNorm, AlphaMode.Premultiplied), 96f, 96f, BitmapOptions.Target);
+			Bitmap1 bitmap = Bitmap1.Create(context, new Size2L(width, height), null, 0, properties);
+			context.SetTarget(bitmap);
+			context.BeginDraw();
+			context.Clear(new ColorF(pane.cbu));
+			context.Transform = Matrix3x2.Scale(scale);
+			page.aic(context);
+			context.Transform = Matrix3x2.Identity;
+			// If EndDraw fails, the bitmap is dropped and no thumbnail is stored. The target is
+			// still reset below in either case.
+			if (!context.EndDraw(true))
+			{
+				bitmap.Dispose();
+				bitmap = null;
+			}
+			context.SetTarget(null);
+			if (bitmap != null)
+			{
+				C1Bitmap thumbnail = new C1Bitmap(paneBase.cnw);
+				thumbnail.Import(bitmap, context, new RectL(width, height));
+				// The imported copy keeps the pixels, so the device bitmap can be disposed here.
+				bitmap.Dispose();
+				this.owner.Model.bau(thumbnail);
+			}
+		}
+
+		internal override void DrawContent(float x, float y, RectF clip)
+		{
+			RectF bounds = this.afr;
+			bounds.Offset(x, y);
+			clip.IntersectFast(ref bounds);
+			if (!clip.HasSpace)
+			{
+				return;
+			}
+			PaneBase paneBase = this.rd;
+			C1FlexViewerPane pane = (C1FlexViewerPane)paneBase;
+			DeviceContext context = paneBase.coe;
+			SolidColorBrush brush = paneBase.coq;
+			context.PushAxisAlignedClip(clip, AntialiasMode.Aliased);
+			if (pane.ccf.A != 0)
+			{
+				brush.SetColor(new ColorF(pane.ccf));
+				context.FillRectangle(clip, brush);
+			}
+			PageModel page = this.owner.Model;
+			Bitmap1 bitmap = this.owner.Model.bav(context);
+			// The clip must be popped before the early return, to keep the push/pop pair on the
+			// context balanced. A missing bitmap makes the pane render this item.
+			if (bitmap == null)
+			{
+				context.PopAxisAlignedClip();
+				if (page.bbe != null)
+				{
+					pane.bxz(this.owner);
+				}
+				return;
+			}
+			Matrix3x2 translation = Matrix3x2.Identity;
+			Matrix3x2 rotation = Matrix3x2.Identity;
+			float imageWidth = page.bbg;
+			float width = bounds.Width;
+			float height = bounds.Height;
+			clip.Offset(-bounds.Left, -bounds.Top);
+			switch (pane.caz)
+			{
+			case FlexViewerRotateView.NoRotation:
+				// imageWidth becomes the page width at the fit scale. It is used only for the
+				// centring above.
+				imageWidth *= Math.Min(bounds.Width / imageWidth, bounds.Height / page.bbh);
+				translation = Matrix3x2.Translation(bounds.Left, bounds.Top);
+				bounds = new RectF(0f, 0f, width, height);
+				break;
+			case FlexViewerRotateView.Rotation90Clockwise:
+				imageWidth *= Math.Min(bounds.Height / imageWidth, bounds.Width / page.bbh);
+				translation = Matrix3x2.Translation(bounds.Right, bounds.Top);
+				rotation = Matrix3x2.Rotation(90f);
+				// Maps the clip, which is relative to the item, into the rotated drawing space. A
+				// 90° turn swaps width and height and mirrors one axis, so the clip must follow or
+				// the wrong region is drawn.
+				clip = new RectF(clip.Top, width - clip.Right, clip.Height, clip.Width);
+				bounds = new RectF(0f, 0f, height, width);
+				break;
+			case FlexViewerRotateView.Rotation90CounterClockwise:
+				imageWidth *= Math.Min(bounds.Height / imageWidth, bounds.Width / page.bbh);
+				translation = Matrix3x2.Translation(bounds.Left, bounds.Bottom);
+				rotation = Matrix3x2.Rotation(-90f);
+				clip = new RectF(height - clip.Bottom, clip.Left, clip.Height, clip.Width);
+				bounds = new RectF(0f, 0f, height, width);
+				break;
+			case FlexViewerRotateView.Rotation180:
+				imageWidth *= Math.Min(bounds.Width / imageWidth, bounds.Height / page.bbh);
+				translation = Matrix3x2.Translation(bounds.Right, bounds.Bottom);
+				rotation = Matrix3x2.Rotation(180f);
+				clip = new RectF(width - clip.Right, height - clip.Bottom, width, height);
+				bounds = new RectF(0f, 0f, width, height);
+				break;
+			}
+			// Rotation is applied first, then translation. The rotated image is pivoted about the
+			// origin and then moved to the corner of the item that becomes its top-left after the
+			// turn.
+			context.Transform = Matrix3x2.Multiply(ref rotation, ref translation);
+			float left = bounds.Left;
+			if (bounds.Width > imageWidth)
+			{
+				// Centres the image across the free width. With bounds 100 wide and a scaled image
+				// 80 wide, left moves by 10.
+				left += (bounds.Width - imageWidth) * 0.5f;
+			}
+			context.DrawBitmap(bitmap, new RectF(left, bounds.Top, bounds.Width, bounds.Height), 1f, BitmapInterpolationMode.Linear);
+			bitmap.Dispose();
+			context.Transform = Matrix3x2.Identity;
+			context.PopAxisAlignedClip();
+		}
+	}
+}
+
+internal class ThumbnailList : ItemsControlBase
+{
+	private C1FlexViewerPane pane;
+
+	private int selectedIndex = -1;
+
+	public ThumbnailList(C1FlexViewerPane fvp)
+	{
+		this.pane = fvp;
+	}
+
+	internal int SelectedIndex
+	{
+		get
+		{
+			return this.selectedIndex;
+		}
+
+		set
+		{
+			// Only the upper end is clamped. With 10 items, 12 becomes 9. This lets the paging
+			// keys pass items.Count and land on the last item. Negative values are kept, and -1
+			// means no selection.
+			value = Math.Min(value, this.ach.Count - 1);
+			if (this.selectedIndex == value)
+			{
+				return;
+			}
+			this.selectedIndex = value;
+			// Only a real selection is passed to the scroller. A cleared selection still
+			// invalidates below.
+			if (value >= 0)
+			{
+				this.pane.ccw.alz(this.ach[value], (float)this.pane.cbo.Width, (float)this.pane.cbo.Height, -1f, -1f);
+			}
+			if (this.pane.ps != null)
+			{
+				this.pane.ps.aeu = false;
+			}
+			this.aec();
+		}
+	}
+
+	internal override bool IsSelectable
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	internal override bool Focusable
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	internal override bool CanPress
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	internal override bool CanFocus
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	internal override bool CanNavigate
+	{
+		get
+		{
+			return true;
+		}
+	}
+
+	internal override void OnKeyDown(KeyEventArgs2 e)
+	{
+		int index = this.SelectedIndex;
+		bool vertical = this.pane.cdb == FlexViewerThumbScrollDirection.Vertical;
+		KeyCode key = e.ip;
+		switch (key)
+		{
+		// Apart from the listed keys, only this key combination is handled. It leaves thumbnail
+		// view.
+		default:
+			if (key != (KeyCode.cx | KeyCode.gl))
+			{
+				return;
+			}
+			this.pane.ThumbViewMode = false;
+			e.@is = true;
+			return;
+		case KeyCode.bb:
+			this.pane.ThumbViewMode = false;
+			e.@is = true;
+			return;
+		case KeyCode.ap:
+			// Enter does nothing without a selection, but the key is still marked handled.
+			if (index >= 0)
+			{
+				this.pane.ThumbViewMode = false;
+				this.pane.bxp(index);
+			}
+			e.@is = true;
+			return;
+		case KeyCode.bk:
+			this.SelectedIndex = 0;
+			e.@is = true;
+			return;
+		case KeyCode.bj:
+			this.SelectedIndex = this.ach.Count - 1;
+			e.@is = true;
+			return;
+		case KeyCode.bl:
+			// At or before the first item, Up selects the first item.
+			if (index <= 0)
+			{
+				this.SelectedIndex = 0;
+			}
+			else if (!vertical)
+			{
+				this.SelectedIndex = index - 1;
+			}
+			else
+			{
+				this.SelectNearestInPreviousRow(index);
+			}
+			e.@is = true;
+			return;
+		case KeyCode.bm:
+			// With no selection, navigation keys select the first item.
+			if (index < 0)
+			{
+				this.SelectedIndex = 0;
+			}
+			else if (!vertical)
+			{
+				this.SelectedIndex = index + 1;
+			}
+			else
+			{
+				this.SelectNearestInNextRow(index);
+			}
+			e.@is = true;
+			return;
+		case KeyCode.ad:
+			if (index < 0)
+			{
+				this.SelectedIndex = 0;
+			}
+			else if (!this.ah)
+			{
+				if (!vertical)
+				{
+					this.SelectNearestInPreviousColumn(index);
+				}
+				else if (index > 0)
+				{
+					this.SelectedIndex = index - 1;
+				}
+			}
+			else if (!vertical)
+			{
+				this.SelectNearestInNextColumn(index);
+			}
+			else
+			{
+				this.SelectedIndex = index + 1;
+			}
+			e.@is = true;
+			return;
+		case KeyCode.Right:
+			if (index < 0)
+			{
+				this.SelectedIndex = 0;
+			}
+			else if (!this.ah)
+			{
+				if (!vertical)
+				{
+					this.SelectNearestInNextColumn(index);
+				}
+				else
+				{
+					this.SelectedIndex = index + 1;
+				}
+			}
+			else if (!vertical)
+			{
+				this.SelectNearestInPreviousColumn(index);
+			}
+			else if (index > 0)
+			{
+				this.SelectedIndex = index - 1;
+			}
+			e.@is = true;
+			return;
+		case KeyCode.bh:
+			if (index < 0)
+			{
+				this.SelectedIndex = 0;
+			}
+			else if (!vertical)
+			{
+				this.PageUpHorizontal(index);
+			}
+			else
+			{
+				this.PageUpVertical(index);
+			}
+			e.@is = true;
+			return;
+		case KeyCode.bi:
+			if (index < 0)
+			{
+				this.SelectedIndex = 0;
+			}
+			else if (!vertical)
+			{
+				this.PageDownHorizontal(index);
+			}
+			else
+			{
+				this.PageDownVertical(index);
+			}
+			e.@is = true;
+			break;
+		// These keys fall through unhandled.
+		case KeyCode.bc:
+		case KeyCode.bd:
+		case KeyCode.be:
+		case KeyCode.bf:
+		case KeyCode.bg:
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Skips every item whose left edge equals the current one, which is the same column. It then
+	/// picks, in the column before that, the item whose centre is nearest in squared distance. If
+	/// there is no earlier column, the selection is unchanged.
+	/// </summary>
+	private void SelectNearestInPreviousColumn(int index)
+	{
+		ItemList items = this.ach;
+		float left = items[index].afk;
+		Point2F center = items[index].afr.Center;
+		index--;
+		while (index >= 0 && items[index].afk == left)
+		{
+			index--;
+		}
+		if (index < 0)
+		{
+			return;
+		}
+		float distance = center.DistanceSquared(items[index].afr.Center);
+		left = items[index].afk;
+		for (int i = index - 1; i >= 0 && items[i].afk == left; i--)
+		{
+			float candidate = center.DistanceSquared(items[i].afr.Center);
+			if (distance > candidate)
+			{
+				distance = candidate;
+				index = i;
+			}
+		}
+		this.SelectedIndex = index;
+	}
+
+	/// <summary>
+	/// Same as above, toward later items. At the last column nothing changes.
+	/// </summary>
+	private void SelectNearestInNextColumn(int index)
+	{
+		ItemList items = this.ach;
+		float left = items[index].afk;
+		Point2F center = items[index].afr.Center;
+		index++;
+		while (index < items.Count && items[index].afk == left)
+		{
+			index++;
+		}
+		if (index >= items.Count)
+		{
+			return;
+		}
+		float distance = center.DistanceSquared(items[index].afr.Center);
+		left = items[index].afk;
+		for (int i = index + 1; i < items.Count && items[i].afk == left; i++)
+		{
+			float candidate = center.DistanceSquared(items[i].afr.Center);
+			if (distance > candidate)
+			{
+				distance = candidate;
+				index = i;
+			}
+		}
+		this.SelectedIndex = index;
+	}
+
+	/// <summary>
+	/// Works like the column search but uses top edges, so it moves to the nearest item in the row
+	/// above.
+	/// </summary>
+	private void SelectNearestInPreviousRow(int index)
+	{
+		ItemList items = this.ach;
+		float top = items[index].afl;
+		Point2F center = items[index].afr.Center;
+		index--;
+		while (index >= 0 && items[index].afl == top)
+		{
+			index--;
+		}
+		if (index < 0)
+		{
+			return;
+		}
+		float distance = center.DistanceSquared(items[index].afr.Center);
+		top = items[index].afl;
+		for (int i = index - 1; i >= 0 && items[i].afl == top; i--)
+		{
+			float candidate = center.DistanceSquared(items[i].afr.Center);
+			if (distance > candidate)
+			{
+				distance = candidate;
+				index = i;
+			}
+		}
+		this.SelectedIndex = index;
+	}
+
+	/// <summary>
+	/// Nearest item in the next row. At the last row nothing changes.
+	/// </summary>
+	private void SelectNearestInNextRow(int index)
+	{
+		ItemList items = this.ach;
+		float top = items[index].afl;
+		Point2F center = items[index].afr.Center;
+		index++;
+		while (index < items.Count && items[index].afl == top)
+		{
+			index++;
+		}
+		if (index >= items.Count)
+		{
+			return;
+		}
+		float distance = center.DistanceSquared(items[index].afr.Center);
+		top = items[index].afl;
+		for (int i = index + 1; i < items.Count && items[i].afl == top; i++)
+		{
+			float candidate = center.DistanceSquared(items[i].afr.Center);
+			if (distance > candidate)
+			{
+				distance = candidate;
+				index = i;
+			}
+		}
+		this.SelectedIndex = index;
+	}
+
+	private void PageUpHorizontal(int index)
+	{
+		ItemList items = this.ach;
+		// The step is this difference, compared against the distance between item edges.
+		float pageSize = this.pane.ccw.afo - (float)this.pane.cbo.Width * this.pane.ccw.aex;
+		if (!this.ah)
+		{
+			float right = items[index].afm;
+			index--;
+			// Walks back over items that still fit within one page step of the current item's far
+			// edge.
+			while (index >= 0 && right - items[index].afk <= pageSize)
+			{
+				index--;
+			}
+		}
+		else
+		{
+			float left = items[index].afk;
+			index--;
+			while (index >= 0 && items[index].afm - left <= pageSize)
+			{
+				index--;
+			}
+		}
+		if (index < 0)
+		{
+			index = 0;
+		}
+		else
+		{
+			// Snaps to the first item of the column that was reached, so a page step always lands
+			// on a column start.
+			float columnLeft = items[index].afk;
+			index--;
+			while (index >= 0 && items[index].afk == columnLeft)
+			{
+				index--;
+			}
+			index++;
+		}
+		this.SelectedIndex = index;
+	}
+
+	private void PageDownHorizontal(int index)
+	{
+		ItemList items = this.ach;
+		float pageSize = this.pane.ccw.afo - (float)this.pane.cbo.Width * this.pane.ccw.aex;
+		if (!this.ah)
+		{
+			float left = items[index].afk;
+			index++;
+			while (index < items.Count && items[index].afm - left <= pageSize)
+			{
+				index++;
+			}
+		}
+		else
+		{
+			float right = items[index].afm;
+			index++;
+			while (index < items.Count && right - items[index].afk <= pageSize)
+			{
+				index++;
+			}
+		}
+		this.SelectedIndex = index;
+	}
+
+	private void PageUpVertical(int index)
+	{
+		ItemList items = this.ach;
+		float pageSize = this.pane.ccw.afp - (float)this.pane.cbo.Height * this.pane.ccw.aex;
+		float bottom = items[index].afn;
+		index--;
+		while (index >= 0 && bottom - items[index].afl <= pageSize)
+		{
+			index--;
+		}
+		if (index < 0)
+		{
+			index = 0;
+		}
+		else
+		{
+			// Snaps to the first item of the row that was reached.
+			float rowTop = items[index].afl;
+			index--;
+			while (index >= 0 && items[index].afl == rowTop)
+			{
+				index--;
+			}
+			index++;
+		}
+		this.SelectedIndex = index;
+	}
+
+	private void PageDownVertical(int index)
+	{
+		ItemList items = this.ach;
+		float pageSize = this.pane.ccw.afp - (float)this.pane.cbo.Height * this.pane.ccw.aex;
+		float top = items[index].afl;
+		index++;
+		// This can stop at items.Count, which the SelectedIndex setter clamps to the last item.
+		while (index < items.Count && items[index].afn - top <= pageSize)
+		{
+			index++;
+		}
+		this.SelectedIndex = index;
+	}
+
+	internal override void HandleInput(InputEventArgs e)
+	{
+		if (e.jh == InputEventKind.Pressed)
+		{
+			this.aed();
+		}
+		base.HandleInput(e);
+	}
+}

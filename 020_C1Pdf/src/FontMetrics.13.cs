@@ -1,0 +1,9 @@
+internal partial class FontMetrics
+{
+	public class GlyphMetric
+	{
+		public string Label;
+
+		public int Count;
+	}
+}

@@ -1,0 +1,27 @@
+using System.Drawing;
+
+/// <summary>
+/// Arc shape. Without arguments its end point is (-1,-1), which gives a 1x1 extent from the origin.
+/// </summary>
+internal class ArcShape : GroupShape2
+{
+	public ArcShape() : this(null, 0, 0, -1, -1) { }
+	public ArcShape(Point from, Point to) : this(null, from.X, from.Y, to.X, to.Y) { }
+	public ArcShape(int x1, int y1, int x2, int y2) : this(null, x1, y1, x2, y2) { }
+	/// <summary>
+	/// The points go through the setters, so a grouped owner grows to fit them.
+	/// </summary>
+	public ArcShape(Canvas2 owner, int x1, int y1, int x2, int y2) : base(owner)
+	{
+		StartPoint = new Point(x1, y1);
+		EndPoint = new Point(x2, y2);
+	}
+	internal override ShapeKind Kind
+	{
+		get { return ShapeKind.Arc; }
+	}
+	internal override ShapeCategory Category
+	{
+		get { return ShapeCategory.Shape; }
+	}
+}

@@ -1,0 +1,34 @@
+/// <summary>
+/// Shape of kind jyp. Overloads without a canvas pass null to the base.
+/// </summary>
+internal class PairShape14 : GroupShape2
+{
+	/// <summary>
+	/// The default end (-1,-1) lies one step before the start (0,0).
+	/// </summary>
+	public PairShape14()
+		: this(null, 0, 0, -1, -1)
+	{
+	}
+
+	public PairShape14(System.Drawing.Point start, System.Drawing.Point end)
+		: this(null, start.X, start.Y, end.X, end.Y)
+	{
+	}
+
+	public PairShape14(int startX, int startY, int endX, int endY)
+		: this(null, startX, startY, endX, endY)
+	{
+	}
+
+	public PairShape14(Canvas2 canvas, int startX, int startY, int endX, int endY)
+		: base(canvas)
+	{
+		jwj = new System.Drawing.Point(startX, startY);
+		gew = new System.Drawing.Point(endX, endY);
+	}
+
+	internal override ShapeKind Kind => ShapeKind.jyp;
+
+	internal override ShapeCategory Category => ShapeCategory.fp;
+}

@@ -1,0 +1,34 @@
+/// <summary>
+/// Shape of kind jzb in category fp.
+/// </summary>
+internal class PairShape25 : GroupShape2
+{
+	/// <summary>
+	/// The default endpoints are (0,0) and (-1,-1), so the end precedes the start on both axes.
+	/// </summary>
+	public PairShape25()
+		: this(null, 0, 0, -1, -1)
+	{
+	}
+
+	public PairShape25(System.Drawing.Point start, System.Drawing.Point end)
+		: this(null, start.X, start.Y, end.X, end.Y)
+	{
+	}
+
+	public PairShape25(int startX, int startY, int endX, int endY)
+		: this(null, startX, startY, endX, endY)
+	{
+	}
+
+	public PairShape25(Canvas2 canvas, int startX, int startY, int endX, int endY)
+		: base(canvas)
+	{
+		jwj = new System.Drawing.Point(startX, startY);
+		gew = new System.Drawing.Point(endX, endY);
+	}
+
+	internal override ShapeKind Kind => ShapeKind.jzb;
+
+	internal override ShapeCategory Category => ShapeCategory.fp;
+}

@@ -1,0 +1,34 @@
+/// <summary>
+/// Shape of kind kbe. Overloads without a canvas pass null to the base.
+/// </summary>
+internal class PairShape41 : GroupShape2
+{
+	/// <summary>
+	/// The default end (-1,-1) lies one step before the start (0,0).
+	/// </summary>
+	public PairShape41()
+		: this(null, 0, 0, -1, -1)
+	{
+	}
+
+	public PairShape41(System.Drawing.Point start, System.Drawing.Point end)
+		: this(null, start.X, start.Y, end.X, end.Y)
+	{
+	}
+
+	public PairShape41(int startX, int startY, int endX, int endY)
+		: this(null, startX, startY, endX, endY)
+	{
+	}
+
+	public PairShape41(Canvas2 canvas, int startX, int startY, int endX, int endY)
+		: base(canvas)
+	{
+		jwj = new System.Drawing.Point(startX, startY);
+		gew = new System.Drawing.Point(endX, endY);
+	}
+
+	internal override ShapeKind Kind => ShapeKind.kbe;
+
+	internal override ShapeCategory Category => ShapeCategory.fp;
+}

@@ -1,0 +1,42 @@
+using System.Drawing;
+
+/// <summary>
+/// A rectangle.
+/// </summary>
+internal class RectangleShape : GroupShape2
+{
+    /// <summary>
+    /// Construct a <see cref="RectangleShape"/>.
+    /// </summary>
+    public RectangleShape()
+        : this(null, 0, 0, -1, -1)
+    {
+    }
+
+    public RectangleShape(Point start, Point end)
+        : this(null, start.X, start.Y, end.X, end.Y)
+    {
+    }
+
+    public RectangleShape(int x1, int y1, int x2, int y2)
+        : this(null, x1, y1, x2, y2)
+    {
+    }
+
+    public RectangleShape(Canvas2 canvas, int x1, int y1, int x2, int y2)
+        : base(canvas)
+    {
+        StartPoint = new Point(x1, y1);
+        EndPoint = new Point(x2, y2);
+    }
+
+    internal override ShapeKind Kind
+    {
+        get { return ShapeKind.Rectangle; }
+    }
+
+    internal override ShapeCategory Category
+    {
+        get { return ShapeCategory.Basic; }
+    }
+}

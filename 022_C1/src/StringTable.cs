@@ -1,0 +1,84 @@
+internal class StringTable
+{
+    internal int Revision;
+
+    private System.Collections.Generic.Dictionary<string, int> indexByString;
+
+    private System.Collections.Generic.List<string> strings;
+
+    private ColorPalette palette;
+    private StringTable()
+    {
+        indexByString = new System.Collections.Generic.Dictionary<string, int>();
+        strings = new System.Collections.Generic.List<string>();
+        Revision = 0;
+    }
+
+    public StringTable(ColorPalette a) : this()
+    {
+        palette = a;
+    }
+
+    public int Count => strings.Count;
+
+    public int Version => Revision;
+
+	public string this[int index] => strings[index];
+
+	public void Clear()
+    {
+        Revision = 0;
+        strings.Clear();
+        indexByString.Clear();
+    }
+
+    /// <summary>
+    /// Revision goes up on every call, duplicates included, so it counts additions rather than
+    /// distinct strings.
+    /// </summary>
+    public void Add(string a)
+    {
+        Revision++;
+        if (!indexByString.ContainsKey(a))
+        {
+            // A new string's index is the Count before the append, so map values match list
+            // positions: the first string is 0 and the second is 1.
+            indexByString.Add(a, Count);
+            strings.Add(a);
+        }
+    }
+
+    public int IndexOf(string a)
+    {
+        // Throws KeyNotFoundException for a string that was never added.
+        return indexByString[a];
+    }
+
+    internal void Read(RecordReader a)
+    {
+        Clear();
+        // The stored revision is taken as read, not recounted from the strings.
+        Revision = a.leo();
+        for (int i = a.leo(), j = 0; j < i; j++)
+        {
+            string text = a.hle(palette);
+            // The indexer assignment lets a repeated string in the stream take its later index
+            // instead of throwing.
+            indexByString[text] = Count;
+            strings.Add(text);
+        }
+    }
+
+    internal void Write(RecordWriter a)
+    {
+        a.gqw(RecordKind.lji);
+        a.hjk(Revision);
+        a.hjk(Count);
+        for (int i = 0; i < Count; i++)
+        {
+            a.hjk(palette, this[i]);
+        }
+
+        a.fty();
+    }
+}

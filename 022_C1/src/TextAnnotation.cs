@@ -1,0 +1,40 @@
+using System;
+using System.Drawing;
+
+internal class TextAnnotation : Annotation
+{
+  internal AnnotationStyle Style;
+  internal System.DateTime CreatedDate;
+  internal System.DateTime ModifiedDate;
+  internal System.Drawing.Color Color;
+  internal string Text;
+  internal AnnotationData Data;
+
+  internal TextAnnotation(System.String text, AnnotationStyle style, AnnotationData data, PdfPage page, System.Drawing.RectangleF bounds)
+    : base(page, bounds)
+  {
+    this.CreatedDate = this.ModifiedDate = System.DateTime.Now;
+    // Alpha 255, red 255, green 255, blue 0 gives opaque yellow as the default colour.
+    this.Color = System.Drawing.Color.FromArgb((int) byte.MaxValue, (int) byte.MaxValue, (int) byte.MaxValue, 0);
+    this.Text = text;
+    this.Style = style;
+    this.Data = data;
+  }
+
+  internal override void WriteBody(PdfWriter writer)
+  {
+  }
+
+  internal void WriteTextAnnotation(PdfWriter writer)
+  {
+    this.ObjectNumber = writer.BeginObject("Comment annotation");
+    writer.BeginDictionary();
+    writer.WriteEntry("Type", "/Annot");
+    writer.WriteEntry("Subtype", "/Text");
+    // Rect is written as left, top, right, bottom. PDF accepts any two opposite corners as a
+    // rectangle.
+    writer.Write("/Rect [{0} {1} {2} {3}]\r\n", (object) writer.FormatNumber((double) this.Bounds.Left), (object) writer.FormatNumber((double) this.Bounds.Top), (object) writer.FormatNumber((double) this.Bounds.Right), (object) writer.FormatNumber((double) this.Bounds.Bottom));
+    writer.EndDictionary();
+    writer.EndObject();
+  }
+}

@@ -1,0 +1,34 @@
+using C1.WPF.FlexReport;
+using C1.WPF.Document;
+
+internal class ReportScopeResolver : ReportScriptContext
+{
+	private ExpressionCompiler baseContext;
+	private IReportScriptContext sc;
+
+	public ReportScopeResolver(ExpressionCompiler baseContext, IReportScriptContext reportScriptContext)
+	{
+		this.baseContext = baseContext;
+		sc = reportScriptContext;
+	}
+
+	/// <summary>
+	/// Names from the script context take priority. A null result falls through to baseContext, so
+	/// null cannot hide a base name.
+	/// </summary>
+	public override object LookupValue(string variableName)
+	{
+		if (sc != null && sc.IsNameDefined(variableName))
+		{
+			object o = sc.GetObjectByName(variableName);
+			if (o != null)
+				return o;
+		}
+		return baseContext.LookupValue(variableName);
+	}
+
+	public override C1FlexReport Report
+	{
+		get { return baseContext.Report; }
+	}
+}

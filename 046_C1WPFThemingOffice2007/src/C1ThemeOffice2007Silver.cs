@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Reflection;
+using System.Windows.Resources;
+
+namespace C1.WPF.Theming.Office2007
+{
+    public class C1ThemeOffice2007Silver : C1ThemeOffice2007Base
+    {
+        /// <summary>
+        /// The overrides name must match this assembly's embedded resource name exactly, namespace
+        /// included, for the silver styles to load.
+        /// </summary>
+        public C1ThemeOffice2007Silver()
+            : base(typeof(C1ThemeOffice2007Silver).Assembly, "C1.WPF.Theming.Office2007.Office2007Silver.xaml")
+        {
+        }
+    }
+}
