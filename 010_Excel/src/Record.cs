@@ -589,7 +589,8 @@ internal class BiffWriter
 			Writer.Write((short)str.Length);
 		int maxLen = 8214;
 		int idx = 0;
-		while (idx < buffer.Length)
+		// An empty string still gets its option byte, as the reader expects one.
+		do
 		{
 			if (idx > 0)
 			{
@@ -605,7 +606,7 @@ internal class BiffWriter
 				Writer.Write((ushort)formattingRuns.Count);
 			Writer.Write(buffer, idx, len);
 			idx += maxLen;
-		}
+		} while (idx < buffer.Length);
 		if (formattingRuns.Count > 0)
 		{
 			foreach (int ch in formattingRuns.Keys)

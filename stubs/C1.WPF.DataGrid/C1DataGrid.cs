@@ -1,0 +1,18 @@
+// Stand-in for the data grid control (outside code): a control showing the items of its
+// ItemsSource, one row per item and one column per public property.
+using System.Collections;
+using System.Windows.Controls;
+
+namespace C1.WPF.DataGrid
+{
+    /// <summary>
+    /// A grid of the items of <see cref="ItemsSource"/>.
+    /// </summary>
+    public class C1DataGrid : Control
+    {
+        /// <summary>
+        /// Gets or sets the items shown, one row each.
+        /// </summary>
+        public IEnumerable ItemsSource { get; set; }
+    }
+}
