@@ -153,12 +153,12 @@ internal enum CompressionKind : int
 internal enum Orientation : int
 {
     Horizontal = 0,
-    Vertical = 1,
+    Large = 1,
 }
 internal enum Visibility : int
 {
     Visible = 0,
-    Hidden = 1,
+    Clockwise = 1,
 }
 internal enum Direction : int
 {
@@ -175,7 +175,7 @@ internal struct LayoutBox
 }
 internal enum ToggleKind : int
 {
-    Off = 0,
+    Alternate = 0,
     On = 1,
 }
 internal enum CursorKind : int
@@ -247,9 +247,9 @@ internal interface IDeferredList : System.Collections.IList, System.Collections.
 }
 internal enum PaintMode : int
 {
-    Normal = 0,
-    Fill = 1,
-    Stroke = 2,
+    a = 0,
+    b = 1,
+    c = 2,
 }
 internal enum FillRule : int
 {
@@ -583,8 +583,8 @@ internal interface IPointCollector
     {
         get;
     }
-    void Collect(global::System.Collections.Generic.List<global::System.Drawing.PointF> points, Matrix transform);
-    void Collect(global::System.Collections.Generic.List<global::System.Drawing.PointF> points);
+    void AddPoints(global::System.Collections.Generic.List<global::System.Drawing.PointF> points, Matrix transform);
+    void AddPoints(global::System.Collections.Generic.List<global::System.Drawing.PointF> points);
 }
 internal interface IBoundedPath
 {
@@ -603,9 +603,9 @@ internal interface IBoundedPath
     }
     IBoundedPath Clone();
     void Flatten();
-    bool IsRectangle(Matrix transform);
+    bool Prepare(Matrix transform);
     [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-    bool IsRectangle();
+    bool Prepare();
     global::System.Drawing.PointF[] Points
     {
         get;

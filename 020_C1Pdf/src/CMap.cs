@@ -638,9 +638,9 @@ internal class CMap
 		}
 		foreach (CMap.CidRange item in this.cidRanges)
 		{
-			if (code >= item.FirstCid && code <= item.FirstCid - item.Start + item.End)
+			if (code >= item.Start && code <= item.End)
 			{
-				cid = item.Start + code - item.FirstCid;
+				cid = item.FirstCid + code - item.Start;
 				return true;
 			}
 		}

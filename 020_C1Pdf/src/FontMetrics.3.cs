@@ -2,8 +2,6 @@ using System.Collections.Generic;
 
 internal partial class FontMetrics
 {
-    private static Dictionary<string, FontMetrics> fontsByName;
-    private string name;
     private Dictionary<string, GlyphMetric> entries = new Dictionary<string, GlyphMetric>();
 
     /// <summary>

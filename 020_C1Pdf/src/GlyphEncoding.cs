@@ -4,9 +4,9 @@ using System.Collections.Generic;
 /// Abstract encoding which can be inherited by encoding used in PDF file.
 /// @cond hidden
 /// </summary>
-internal abstract class GlyphEncoding
+internal abstract partial class GlyphEncoding
 {
-    private static readonly Dictionary<string, char> CharsByName = new Dictionary<string, char>();
+    private static readonly Dictionary<string, char> glyphChars;
 
     /// <summary>
     /// The code is equal to the position where name string, such as
@@ -51,7 +51,7 @@ internal abstract class GlyphEncoding
         this.CodeByName[name] = code;
 
         char ch;
-        if (CharsByName.TryGetValue(name, out ch))
+        if (glyphChars.TryGetValue(name, out ch))
         {
             this.NamesByCode[code] = char.ToString(ch);
         }

@@ -1,5 +1,3 @@
-namespace C1.C1Pdf
-{
 	internal partial class FontMetrics
 	{
 		/// <summary>
@@ -1643,4 +1641,3 @@ namespace C1.C1Pdf
 			return metrics;
 		}
 	}
-}

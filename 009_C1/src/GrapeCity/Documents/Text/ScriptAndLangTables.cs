@@ -7,7 +7,7 @@ namespace GrapeCity.Documents.Text
     /// Holds a code set as an ordered list of include and exclude intervals; the actual set of
     /// codes is only resolved by ToHashSet, where later intervals override earlier ones.
     /// </summary>
-    internal class Utf32CodeSet
+    public class Utf32CodeSet
     {
         /// <summary>
         /// Unicode blocks data.
@@ -550,7 +550,7 @@ _unicodeBlocks[(int)UnicodeBlock.Supplementary_Private_Use_Area_B] = new Utf32In
     /// <summary>
     /// Unicode interval information.
     /// </summary>
-    internal struct Utf32Interval
+    public struct Utf32Interval
     {
         /// <summary>
         /// The low 16 bits of _blockEx carry the block value and bit 16 carries the exclude flag,

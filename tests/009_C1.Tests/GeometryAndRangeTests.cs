@@ -1,0 +1,102 @@
+using System.Drawing;
+using System.Linq;
+using GrapeCity.Documents.Text;
+using Xunit;
+
+/// <summary>
+/// 009: lengths, paths, integer ranges, the number tree and Unicode code sets.
+/// </summary>
+public class GeometryAndRangeTests
+{
+    [Fact]
+    public void LengthsConvertThroughInches()
+    {
+        Assert.Equal(72f, new LengthValue(1f, LengthUnit.Inch).ConvertTo(LengthUnit.TypographicPoint), 3);
+        Assert.Equal(36f, new LengthValue(150f, LengthUnit.Doc).ConvertTo(LengthUnit.TypographicPoint), 3);
+        LengthValue parsed = LengthValue.Parse("2.54CM");
+        Assert.Equal(LengthUnit.Centimeter, parsed.Unit);
+        Assert.Equal(1440f, parsed.ConvertTo(LengthUnit.Twip), 1);
+        Assert.Equal("dip", LengthValue.GetSuffix(LengthUnit.DependencyPixel));
+        LengthValue failed;
+        Assert.False(LengthValue.TryParse("12furlongs", out failed));
+    }
+
+    [Fact]
+    public void BuiltPathFlattensItsFiguresWithTheirTransform()
+    {
+        var builder = new PathBuilder();
+        builder.StartFigure(0f, 0f);
+        builder.AddLine(10f, 0f);
+        builder.AddLine(10f, 10f);
+        builder.AddLine(10f, 10f);
+        builder.EndFigure(true);
+        builder.StartFigure(0f, 0f);
+        builder.AddBezier(new PointF(0f, 10f), new PointF(10f, 10f), new PointF(10f, 0f));
+        builder.EndFigure(false);
+
+        PathGeometry geometry = builder.Build();
+        Assert.Equal(ToggleKind.Alternate, geometry.Kind);
+        IBoundedPath triangle = geometry.Figures[0];
+        Assert.True(triangle.Prepare());
+        // The repeated corner is dropped.
+        Assert.Equal(new[] { new PointF(0f, 0f), new PointF(10f, 0f), new PointF(10f, 10f) }, triangle.Points);
+        Assert.True(triangle.IsClosed);
+
+        IBoundedPath curve = geometry.Figures[1];
+        Assert.True(curve.Prepare(new Matrix(2f, 0f, 0f, 2f, 5f, 0f)));
+        Assert.Equal(17, curve.Points.Length);
+        Assert.Equal(new PointF(25f, 0f), curve.Points[16]);
+        // The cubic peaks at three quarters of its control height, at its middle.
+        Assert.Equal(15f, curve.Points[8].X, 3);
+        Assert.Equal(15f, curve.Points[8].Y, 3);
+        Assert.Equal(15f, curve.Bottom, 3);
+    }
+
+    [Fact]
+    public void RangeSetsParseContainAndPrint()
+    {
+        var set = new IntRangeSet("7, 1-3, 9-");
+        Assert.True(set.Contains(2));
+        Assert.False(set.Contains(5));
+        Assert.True(set.Contains(1000));
+        Assert.Equal("7,1-3,9-", set.ToString());
+        Assert.Equal(new[] { 2, 3, 4, 5 }, Enumerate(new IntRangeSet("5-2")));
+        Assert.ThrowsAny<System.Exception>(() => new IntRangeSet("-"));
+    }
+
+    private static int[] Enumerate(IntRangeSet set)
+    {
+        return set.Cast<int>().ToArray();
+    }
+
+    [Fact]
+    public void NumberTreeLoadsItsKidsAndFindsTheNearestLowerEntry()
+    {
+        var leafA = new PageContent();
+        leafA.Entries["Nums"] = new PageLayout(1, new PageContent(), 5, new PageContent());
+        var leafB = new PageContent();
+        leafB.Entries["Nums"] = new PageLayout(9, new PdfIndirectRef { Target = new PageContent() }, 12);
+        var root = new PageContent();
+        root.Entries["Kids"] = new PageLayout(new PdfIndirectRef { Target = leafA }, new PdfIndirectRef { Target = leafB });
+
+        var tree = new NumberTreeIndex();
+        tree.LoadFromDictionary(new DocumentContext(), root);
+        Assert.Equal(new[] { 1, 5, 9 }, tree.Entries.Keys.ToArray());
+        Assert.Same(tree.Entries[5], tree.FindNearestEntry(7));
+        Assert.Same(tree.Entries[9], tree.FindNearestEntry(9));
+        Assert.Same(tree.Entries[9], tree.FindNearestEntry(100));
+        Assert.Null(tree.FindNearestEntry(0));
+    }
+
+    [Fact]
+    public void CodeSetsApplyBlocksAndExclusionsInOrder()
+    {
+        var set = new Utf32CodeSet(UnicodeBlock.BasicLatin).Exclude(65, 90).Append(UnicodeBlock.Cyrillic);
+        var codes = set.ToHashSet();
+        Assert.Equal(128 - 26 + 256, codes.Count);
+        Assert.Contains(0x416, codes);
+        Assert.DoesNotContain(66, codes);
+        Assert.Equal(UnicodeBlock.Cyrillic, set.Intervals[2].UnicodeBlock);
+        Assert.Equal(UnicodeBlock.Latin1_Supplement, UnicodeBlock.Latin1Supplement);
+    }
+}
