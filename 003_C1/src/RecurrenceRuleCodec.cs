@@ -326,7 +326,7 @@ internal class RecurrenceRuleCodec
 		{
 			if (parser.until != DateTime.MaxValue)
 			{
-				rule.x = parser.until;
+				rule.dateEnd = parser.until;
 			}
 		}
 		else
@@ -335,30 +335,30 @@ internal class RecurrenceRuleCodec
 		}
 		rule.s = parser.interval;
 		rule.q = parser.weekStart;
-		rule.r = parser.frequency;
+		rule.type = parser.frequency;
 		switch (parser.frequency)
 		{
 			case RecurrenceTypeEnum.Weekly:
-				rule.aa = WeekdayOccurrence.ToWeekDays(parser.weekDays);
+				rule.weekNumber = WeekdayOccurrence.ToWeekDays(parser.weekDays);
 				break;
 			case RecurrenceTypeEnum.Monthly:
 				if (parser.setPositions.Count > 0)
 				{
-					rule.r = RecurrenceTypeEnum.MonthlyNth;
+					rule.type = RecurrenceTypeEnum.MonthlyNth;
 					rule.z = (WeekOfMonthEnum)parser.setPositions[0];
-					rule.aa = WeekdayOccurrence.ToWeekDays(parser.weekDays);
+					rule.weekNumber = WeekdayOccurrence.ToWeekDays(parser.weekDays);
 				}
 				else
 				{
 					if (parser.weekDays.Count > 0)
 					{
-						rule.aa = ToWeekDaysEnum(parser.weekDays[0].Day);
+						rule.weekNumber = ToWeekDaysEnum(parser.weekDays[0].Day);
 						// Ordinal 1 stays plain Monthly; any other ordinal, including 5 for -1,
 						// switches the record to MonthlyNth.
 						rule.z = (WeekOfMonthEnum)parser.weekDays[0].Ordinal;
 						if (rule.z != WeekOfMonthEnum.First)
 						{
-							rule.r = RecurrenceTypeEnum.MonthlyNth;
+							rule.type = RecurrenceTypeEnum.MonthlyNth;
 						}
 						// Items are consumed from the front, so the parser lists are emptied by
 						// this step.
@@ -366,11 +366,11 @@ internal class RecurrenceRuleCodec
 						while (parser.weekDays.Count > 0)
 						{
 							var copy = new RecurrenceRule(rule);
-							copy.aa = ToWeekDaysEnum(parser.weekDays[0].Day);
+							copy.weekNumber = ToWeekDaysEnum(parser.weekDays[0].Day);
 							copy.z = (WeekOfMonthEnum)parser.weekDays[0].Ordinal;
 							if (copy.z != WeekOfMonthEnum.First)
 							{
-								copy.r = RecurrenceTypeEnum.MonthlyNth;
+								copy.type = RecurrenceTypeEnum.MonthlyNth;
 							}
 							recs2add.Add(copy);
 							parser.weekDays.RemoveAt(0);
@@ -380,12 +380,12 @@ internal class RecurrenceRuleCodec
 					{
 						if (parser.monthDays.Count > 0)
 						{
-							rule.ab = parser.monthDays[0];
+							rule.dayOfMonth = parser.monthDays[0];
 							parser.monthDays.RemoveAt(0);
 							while (parser.monthDays.Count > 0)
 							{
 								var copy = new RecurrenceRule(rule);
-								copy.ab = parser.monthDays[0];
+								copy.dayOfMonth = parser.monthDays[0];
 								recs2add.Add(copy);
 								parser.monthDays.RemoveAt(0);
 							}
@@ -396,29 +396,29 @@ internal class RecurrenceRuleCodec
 			case RecurrenceTypeEnum.Yearly:
 				if (parser.setPositions.Count > 0)
 				{
-					rule.r = RecurrenceTypeEnum.YearlyNth;
+					rule.type = RecurrenceTypeEnum.YearlyNth;
 					rule.z = (WeekOfMonthEnum)parser.setPositions[0];
-					rule.aa = WeekdayOccurrence.ToWeekDays(parser.weekDays);
+					rule.weekNumber = WeekdayOccurrence.ToWeekDays(parser.weekDays);
 				}
 				else
 				{
 					if (parser.weekDays.Count > 0)
 					{
-						rule.aa = ToWeekDaysEnum(parser.weekDays[0].Day);
+						rule.weekNumber = ToWeekDaysEnum(parser.weekDays[0].Day);
 						rule.z = (WeekOfMonthEnum)parser.weekDays[0].Ordinal;
 						if (rule.z != WeekOfMonthEnum.First)
 						{
-							rule.r = RecurrenceTypeEnum.YearlyNth;
+							rule.type = RecurrenceTypeEnum.YearlyNth;
 						}
 						parser.weekDays.RemoveAt(0);
 						while (parser.weekDays.Count > 0)
 						{
 							var copy = new RecurrenceRule(rule);
-							copy.aa = ToWeekDaysEnum(parser.weekDays[0].Day);
+							copy.weekNumber = ToWeekDaysEnum(parser.weekDays[0].Day);
 							copy.z = (WeekOfMonthEnum)parser.weekDays[0].Ordinal;
 							if (copy.z != WeekOfMonthEnum.First)
 							{
-								copy.r = RecurrenceTypeEnum.YearlyNth;
+								copy.type = RecurrenceTypeEnum.YearlyNth;
 							}
 							recs2add.Add(copy);
 							parser.weekDays.RemoveAt(0);
@@ -429,24 +429,24 @@ internal class RecurrenceRuleCodec
 				// fields are set, so they inherit them.
 				if (parser.monthDays.Count > 0)
 				{
-					rule.ab = parser.monthDays[0];
+					rule.dayOfMonth = parser.monthDays[0];
 					parser.monthDays.RemoveAt(0);
 					while (parser.monthDays.Count > 0)
 					{
 						var copy = new RecurrenceRule(rule);
-						copy.ab = parser.monthDays[0];
+						copy.dayOfMonth = parser.monthDays[0];
 						recs2add.Add(copy);
 						parser.monthDays.RemoveAt(0);
 					}
 				}
 				if (parser.months.Count > 0)
 				{
-					rule.ac = parser.months[0];
+					rule.month = parser.months[0];
 					parser.months.RemoveAt(0);
 					while (parser.months.Count > 0)
 					{
 						var copy = new RecurrenceRule(rule);
-						copy.ac = parser.months[0];
+						copy.month = parser.months[0];
 						recs2add.Add(copy);
 						parser.months.RemoveAt(0);
 					}
