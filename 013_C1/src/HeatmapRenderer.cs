@@ -116,8 +116,8 @@ internal class HeatmapRenderer
                 {
                     // On a rotated chart the row and column roles swap, so the grid is still laid
                     // out along the axes the chart actually shows.
-                    double x = (isRotated ? j : i) * stepX + startX;
-                    double y = (isRotated ? i : j) * stepY + startY;
+                    double x = (isRotated ? i : j) * stepX + startX;
+                    double y = (isRotated ? j : i) * stepY + startY;
 
                     var left = Chart.AxisX.Convert(x);
                     var top = Chart.AxisY.Convert(y);
