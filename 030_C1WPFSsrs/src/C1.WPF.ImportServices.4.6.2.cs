@@ -21,13 +21,13 @@ namespace C1.WPF.Ssrs
     {
       lock(this)
       {
-        ShutdownChannel(ref m_ReportingServiceFactory);
+        CloseChannelFactory(ref m_ReportingServiceFactory);
       }
     }
 
     #endregion
 
-    ConnectionBase.ChannelHolder<ReportingService2005SoapChannel> GetReportingServiceChannel()
+    ConnectionBase.WCFApply<ReportingService2005SoapChannel> GetReportingServiceChannel()
     {
       // This lock serialises channel creation with Dispose and SetConnectionOptions, so a factory
       // cannot be shut down in the middle of CreateChannel.
@@ -36,8 +36,8 @@ namespace C1.WPF.Ssrs
         // After Dispose, or before SetConnectionOptions has run, the factory is null. The holder
         // then carries a null channel, and callers must check it.
         if (m_ReportingServiceFactory == null)
-          return new ConnectionBase.ChannelHolder<ReportingService2005SoapChannel>(null);
-        return new ConnectionBase.ChannelHolder<ReportingService2005SoapChannel>(m_ReportingServiceFactory.CreateChannel());
+          return new ConnectionBase.WCFApply<ReportingService2005SoapChannel>(null);
+        return new ConnectionBase.WCFApply<ReportingService2005SoapChannel>(m_ReportingServiceFactory.CreateChannel());
       }
     }
 
@@ -49,15 +49,15 @@ namespace C1.WPF.Ssrs
       {
         // Any previous factory is shut down before the new one is built, so changing the server or
         // options never leaves two factories open.
-        ShutdownChannel(ref m_ReportingServiceFactory);
+        CloseChannelFactory(ref m_ReportingServiceFactory);
 
-        Binding binding = GetBinding(reportServer);
+        Binding binding = CreateBinding(reportServer);
         m_ReportingServiceFactory = new ChannelFactory<ReportingService2005SoapChannel>(
           binding,
           new EndpointAddress(Combine(reportServer, "ReportService2005.asmx")));
         // Credentials must be applied before the first CreateChannel. Channels created afterwards
         // would not pick up the change.
-        SetCredentials(m_ReportingServiceFactory.Credentials);
+        OnProcessClientCredentials(m_ReportingServiceFactory.Credentials);
       }
     }
 
@@ -71,22 +71,22 @@ namespace C1.WPF.Ssrs
     }
     public CatalogItem[] ListChildren(string path, bool recursive, CancellationToken cancellationToken)
     {
-      using (ConnectionBase.ChannelHolder<ReportingService2005SoapChannel> channel = GetReportingServiceChannel())
+      using (ConnectionBase.WCFApply<ReportingService2005SoapChannel> channel = GetReportingServiceChannel())
       {
         // A null channel means the factory is not configured or has already been disposed. That
         // state is reported as a cancellation rather than a null dereference.
-        if (channel.Channel == null)
+        if (channel.proxy == null)
           throw new OperationCanceledException();
         try
         {
-          using (CreateOperationContextScope(channel.Channel))
+          using (OnOperationContextChanged(channel.proxy))
           {
             ListChildrenRequest request = new ListChildrenRequest();
             request.Item = path;
             request.Recursive = recursive;
             // The request starts asynchronously so that the wait below can watch the cancellation
             // token as well. A completed synchronous call skips the wait.
-            IAsyncResult ar = channel.Channel.BeginListChildren(request, null, null);
+            IAsyncResult ar = channel.proxy.BeginListChildren(request, null, null);
             if (!ar.CompletedSynchronously)
               if (WaitHandle.WaitAny(new WaitHandle[] { ar.AsyncWaitHandle, cancellationToken.WaitHandle }) == 1)
               {
@@ -97,7 +97,7 @@ namespace C1.WPF.Ssrs
               }
             // EndListChildren rethrows any fault from the service call, so server errors surface
             // here and reach the access-denied check below.
-            return channel.Channel.EndListChildren(ar).CatalogItems;
+            return channel.proxy.EndListChildren(ar).CatalogItems;
           }
         }
         catch (Exception exp)
@@ -105,7 +105,7 @@ namespace C1.WPF.Ssrs
           // Only access-denied failures are wrapped, and the full server path goes into the
           // exception. Every other exception is rethrown unchanged, so cancellation stays an
           // OperationCanceledException.
-          if (IsAccessDenied(exp))
+          if (IsSecurityException(exp))
             throw new SecurityException(Combine(this.ReportServer, path), exp);
           throw;
         }
@@ -114,31 +114,31 @@ namespace C1.WPF.Ssrs
 
     public ItemTypeEnum GetItemType(string path, CancellationToken cancellationToken)
     {
-      using (ConnectionBase.ChannelHolder<ReportingService2005SoapChannel> channel = GetReportingServiceChannel())
+      using (ConnectionBase.WCFApply<ReportingService2005SoapChannel> channel = GetReportingServiceChannel())
       {
-        if (channel.Channel == null)
+        if (channel.proxy == null)
           throw new OperationCanceledException();
         try
         {
           // Opening a scope on this channel makes the headers and credentials prepared by the base
           // class apply to the request sent inside it.
-          using (CreateOperationContextScope(channel.Channel))
+          using (OnOperationContextChanged(channel.proxy))
           {
             GetItemTypeRequest request = new GetItemTypeRequest();
             request.Item = path;
-            IAsyncResult ar = channel.Channel.BeginGetItemType(request, null, null);
+            IAsyncResult ar = channel.proxy.BeginGetItemType(request, null, null);
             if (!ar.CompletedSynchronously)
               if (WaitHandle.WaitAny(new WaitHandle[] { ar.AsyncWaitHandle, cancellationToken.WaitHandle }) == 1)
               {
                 channel.Abort();
                 throw new OperationCanceledException();
               }
-            return channel.Channel.EndGetItemType(ar).Type;
+            return channel.proxy.EndGetItemType(ar).Type;
           }
         }
         catch (Exception exp)
         {
-          if (IsAccessDenied(exp))
+          if (IsSecurityException(exp))
             throw new SecurityException(Combine(this.ReportServer, path), exp);
           throw;
         }
@@ -172,6 +172,7 @@ internal static class RplStrings
   public static string KeyNotValidRplFile { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_NotValidRplFile;} }
   public static string KeyNotValidRplVersion { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_NotValidRplVersion;} }
   public static string KeyNotValue { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_NotValue;} }
+  public static string KeyUnexpectedRec { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_UnexpectedRec;} }
 }
 
 
@@ -250,7 +251,7 @@ namespace C1.WPF.Ssrs.RplReader
       m_PageContentOffsets = new List<long>();
       // The stream must start with the signature string. Then come a six-byte version, the file
       // marker 0 and the version marker 2, and only after them the report properties record.
-      if (ReadString() != "RPLIF")
+      if (ReadStringUTF8() != "RPLIF")
       {
         throw new RplParsingException(RplStrings.KeyNotValidRpl, new object[] { "RPLIF" });
       }
@@ -470,6 +471,11 @@ namespace C1.WPF.Ssrs.RplReader
 namespace C1.WPF.Ssrs.RplReader.Recs
 {
   /// <summary>
+  /// Creates an empty record for a record type of a <see cref="RecTable"/>.
+  /// </summary>
+  public delegate RplRec CreateRplRec();
+
+  /// <summary>
   /// Table item of the RPL recs.
   /// </summary>
   public class RecTableItem
@@ -507,6 +513,11 @@ namespace C1.WPF.Ssrs.RplReader.Recs
     /// <param name="recType">Rec type of the adding rec to the table.</param>
     /// <param name="createMethod">Creating element of the rec.</param>
     /// <param name="defaultValue">Default value of the rec.</param>
+    public RecTableItem Add(byte recType, CreateRplRec createMethod)
+    {
+      return Add(recType, createMethod, null);
+    }
+
     public RecTableItem Add(byte recType, CreateRplRec createMethod, object defaultValue)
     {
       RecTableItem item = new RecTableItem() { CreateMethod = createMethod, DefaultValue = defaultValue };
@@ -551,6 +562,11 @@ namespace C1.WPF.Ssrs.RplReader.Recs
     public const byte c_RichTextBox = 7;
     public const byte c_Tablix = 13;
     public const byte c_Measurements = 16;
+    /// <summary>
+    /// Closes a run of child records, and stands before a record whose type byte follows it.
+    /// </summary>
+    public const byte c_RecType_Terminator = 0xFF;
+    public const byte c_RetypeFlag = 0xFF;
 
     /// <summary>
     /// This list is not used for lookups in the code shown. c_SubReport appears twice in it.
@@ -559,6 +575,14 @@ namespace C1.WPF.Ssrs.RplReader.Recs
       c_SubReport, c_SubReport, c_RichTextBox, c_Tablix };
 
    public byte RecType;
+
+    /// <summary>
+    /// Creates a record of the given type; a table entry's <see cref="CreateRplRec"/>.
+    /// </summary>
+    public static RplRec Create<T>() where T : RplRec, new()
+    {
+      return new T();
+    }
 
     /// <summary>
     /// <see cref="ReadRec"/>
@@ -742,7 +766,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
   {
     protected override void Read(RplReader rr)
     {
-      Value = rr.ReadString();
+      Value = rr.ReadStringUTF8();
     }
   }
 
@@ -802,7 +826,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
     /// </summary>
     protected override void Read(RplReader rr)
     {
-      Value = rr.ReadSingle();
+      Value = rr.ReadFloat();
     }
   }
 
@@ -813,7 +837,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
   {
     protected override void Read(RplReader rr)
     {
-      string strColor = rr.ReadString();
+      string strColor = rr.ReadStringUTF8();
       // Null, empty, unparsable or unknown colour strings all become transparent, and color
       // parsing never throws.
       if (string.IsNullOrEmpty(strColor))
@@ -1063,7 +1087,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
   {
     protected override void Read(RplReader rr)
     {
-      string strSize = rr.ReadString();
+      string strSize = rr.ReadStringUTF8();
       if (!RplSize.TryParse(strSize, out Value))
       {
         throw new RplParsingException(RplStrings.KeyWrongSize, new object[] { strSize });

@@ -265,6 +265,37 @@ namespace C1.WPF.Ssrs
         }
 
         /// <summary>
+        /// Determines whether the server answered that the asked data does not exist, as it does
+        /// for the document map of a report that has none.
+        /// </summary>
+        internal static bool IsDataNotFoundException(Exception ex)
+        {
+            // The server's error code stands in the fault's detail: <ErrorCode>rsDataNotFound</ErrorCode>.
+            FaultException fault = ex as FaultException;
+            if (fault == null)
+            {
+                return false;
+            }
+            MessageFault messageFault = fault.CreateMessageFault();
+            if (!messageFault.HasDetail)
+            {
+                return false;
+            }
+            using (System.Xml.XmlDictionaryReader reader = messageFault.GetReaderAtDetailContents())
+            {
+                while (!reader.EOF)
+                {
+                    if (reader.NodeType == System.Xml.XmlNodeType.Element && reader.LocalName == "ErrorCode")
+                    {
+                        return reader.ReadElementContentAsString() == "rsDataNotFound";
+                    }
+                    reader.Read();
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Aborts instead of closing so that a faulted factory cannot throw, and sets the caller's
         /// reference to null so a repeat call does nothing.
         /// </summary>

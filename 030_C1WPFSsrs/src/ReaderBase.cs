@@ -178,6 +178,11 @@ namespace C1.WPF.Ssrs
         public Stream Stream { get { return this.m_Stream; } }
 
         /// <summary>
+        /// Gets the inner reader, for values of the types that the Read methods do not cover.
+        /// </summary>
+        internal BinaryReader BinaryReader { get { return m_Br; } }
+
+        /// <summary>
         /// Gets the logger of this instance.
         /// </summary>
         public IReaderLog Log { get { return m_Log; } }

@@ -42,7 +42,7 @@ namespace C1.WPF.Ssrs
         /// Hands out a fresh channel per call from the shared factory. The lock keeps Dispose or
         /// SetConnectionOptions from replacing the factory while a channel is being created.
         /// </summary>
-        private DisposableChannel<ReportExecutionServiceSoapChannel> GetChannel_ReportExecution()
+        private WCFApply<ReportExecutionServiceSoapChannel> GetChannel_ReportExecution()
         {
             lock (this)
             {
@@ -50,9 +50,9 @@ namespace C1.WPF.Ssrs
 				// Callers get a wrapper whose Value is null and treat that as a cancellation.
 				if (this._reportExecutionService == null)
 				{
-					return new DisposableChannel<ReportExecutionServiceSoapChannel>(null);
+					return new WCFApply<ReportExecutionServiceSoapChannel>(null);
 				}
-                return new DisposableChannel<ReportExecutionServiceSoapChannel>(
+                return new WCFApply<ReportExecutionServiceSoapChannel>(
                     this._reportExecutionService.CreateChannel());
             }
         }
@@ -60,15 +60,15 @@ namespace C1.WPF.Ssrs
         /// Same rules as GetChannel_ReportExecution, but for the catalog service endpoint used to
         /// query parameter metadata.
         /// </summary>
-        private DisposableChannel<ReportingService2005.ReportingService2005SoapChannel> GetChannel_ReportingService()
+        private WCFApply<ReportingService2005.ReportingService2005SoapChannel> GetChannel_ReportingService()
         {
             lock (this)
             {
 				if (this._reportingService == null)
 				{
-					return new DisposableChannel<ReportingService2005.ReportingService2005SoapChannel>(null);
+					return new WCFApply<ReportingService2005.ReportingService2005SoapChannel>(null);
 				}
-                return new DisposableChannel<ReportingService2005.ReportingService2005SoapChannel>(
+                return new WCFApply<ReportingService2005.ReportingService2005SoapChannel>(
                     this._reportingService.CreateChannel());
             }
         }
@@ -222,8 +222,8 @@ namespace C1.WPF.Ssrs
             // is being disposed. Later calls see null factories and report cancellation.
             lock (this)
             {
-                DisposeMember(ref this._reportingService);
-                DisposeMember(ref this._reportExecutionService);
+                CloseChannelFactory(ref this._reportingService);
+                CloseChannelFactory(ref this._reportExecutionService);
             }
         }
         /// <summary>Sets the server connection.</summary>
@@ -238,16 +238,16 @@ namespace C1.WPF.Ssrs
             {
                 // The old factories are disposed before being replaced, so channels already open
                 // on them are not reused with stale settings.
-                DisposeMember(ref this._reportingService);
-                DisposeMember(ref this._reportExecutionService);
+                CloseChannelFactory(ref this._reportingService);
+                CloseChannelFactory(ref this._reportExecutionService);
                 // setup report web service
-                Binding binding = GetBinding(reportServer);
+                Binding binding = CreateBinding(reportServer);
                 this._reportingService = new ChannelFactory<ReportingService2005.ReportingService2005SoapChannel>(
                     binding, new EndpointAddress(Combine(reportServer, "ReportService2005.asmx")));
-                SetChannelFactoryCredentials(this._reportingService.Credentials);
+                OnProcessClientCredentials(this._reportingService.Credentials);
                 this._reportExecutionService = new ChannelFactory<ReportExecutionServiceSoapChannel>(
                     binding, new EndpointAddress(Combine(reportServer, "ReportExecution2005.asmx")));
-                SetChannelFactoryCredentials(this._reportExecutionService.Credentials);
+                OnProcessClientCredentials(this._reportExecutionService.Credentials);
             }
         }
 
@@ -268,12 +268,12 @@ namespace C1.WPF.Ssrs
 
 
             // Open report client.
-            using (DisposableChannel<ReportExecutionServiceSoapChannel> reportExecution =
+            using (WCFApply<ReportExecutionServiceSoapChannel> reportExecution =
                 GetChannel_ReportExecution())
             {
                 // A null channel means the session has no factory, so the call is reported as
                 // cancelled rather than as a null dereference.
-                if (reportExecution.Value == null)
+                if (reportExecution.proxy == null)
                     throw new OperationCanceledException();
                 try
                 {
@@ -281,11 +281,11 @@ namespace C1.WPF.Ssrs
                     
                     if (reportAddress is ReportAddress ra1)
                     {
-                        using (var scope = base.CreateOperationContextScope(reportExecution.Value))
+                        using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                         {
                             var request = new LoadReportRequest();
                             request.Report = CheckReportPath(ra1.ReportPath);
-                            var response = reportExecution.Value.BeginLoadReport(request, null, null);
+                            var response = reportExecution.proxy.BeginLoadReport(request, null, null);
                             // Blocks until the call finishes or the token fires. An index of 1
                             // means cancellation won, and the channel is aborted so the pending
                             // request is torn down rather than left running.
@@ -296,12 +296,12 @@ namespace C1.WPF.Ssrs
                                 reportExecution.Abort();
                                 throw new OperationCanceledException();
                             }
-                            reportExecutionInfo = reportExecution.Value.EndLoadReport(response).executionInfo;
+                            reportExecutionInfo = reportExecution.proxy.EndLoadReport(response).executionInfo;
                         }
                     }
                     else if (reportAddress is DrillthroughReportAddress ra2)
                     {
-                        using (var scope = base.CreateOperationContextScope(reportExecution.Value))
+                        using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                         {
                             var request = new LoadDrillthroughTargetRequest();
                             request.ExecutionHeader = new ExecutionHeader
@@ -309,7 +309,7 @@ namespace C1.WPF.Ssrs
                                 ExecutionID = ra2.ExecutionID
                             };
                             request.DrillthroughID = ra2.DrillthroughID;
-                            var response = reportExecution.Value.BeginLoadDrillthroughTarget(request, null, null);
+                            var response = reportExecution.proxy.BeginLoadDrillthroughTarget(request, null, null);
                             if (!response.CompletedSynchronously &&
                                 WaitHandle.WaitAny(new WaitHandle[] { response.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
                                 1)
@@ -317,12 +317,12 @@ namespace C1.WPF.Ssrs
                                 reportExecution.Abort();
                                 throw new OperationCanceledException();
                             }
-                            reportExecutionInfo = reportExecution.Value.EndLoadDrillthroughTarget(response).ExecutionInfo;
+                            reportExecutionInfo = reportExecution.proxy.EndLoadDrillthroughTarget(response).ExecutionInfo;
                         }
                     }
                     else if (reportAddress is SessionReportAddress ra3)
                     {
-                        using (var scope = base.CreateOperationContextScope(reportExecution.Value))
+                        using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                         {
                             var request = new GetExecutionInfoRequest();
                             request.ExecutionHeader = new ExecutionHeader
@@ -330,7 +330,7 @@ namespace C1.WPF.Ssrs
                                 ExecutionID = ra3.SessionID
                             };
                             request.TrustedUserHeader = new TrustedUserHeader();
-                            var response = reportExecution.Value.BeginGetExecutionInfo(request, null, null);
+                            var response = reportExecution.proxy.BeginGetExecutionInfo(request, null, null);
                             if (!response.CompletedSynchronously &&
                                 WaitHandle.WaitAny(new WaitHandle[] { response.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
                                 1)
@@ -338,7 +338,7 @@ namespace C1.WPF.Ssrs
                                 reportExecution.Abort();
                                 throw new OperationCanceledException();
                             }
-                            reportExecutionInfo = reportExecution.Value.EndGetExecutionInfo(response).executionInfo;
+                            reportExecutionInfo = reportExecution.proxy.EndGetExecutionInfo(response).executionInfo;
                         }
                     }
 
@@ -370,14 +370,14 @@ namespace C1.WPF.Ssrs
             // Asks the catalog service for parameter metadata given the candidate values, so
             // dependent parameters can get updated valid values and defaults.
             ReportingService2005.ReportParameter[] reportingParameters;
-            using (DisposableChannel<ReportingService2005.ReportingService2005SoapChannel> 
+            using (WCFApply<ReportingService2005.ReportingService2005SoapChannel> 
                 reportingService = GetChannel_ReportingService())
             {
-                if (reportingService.Value == null)
+                if (reportingService.proxy == null)
                     throw new OperationCanceledException();
                 try
                 {
-                    using (var scope = base.CreateOperationContextScope(reportingService.Value))
+                    using (var scope = base.OnOperationContextChanged(reportingService.proxy))
                     {
                         var request = new ReportingService2005.GetReportParametersRequest();
                         request.Report = CheckReportPath(this._reportPath);
@@ -385,7 +385,7 @@ namespace C1.WPF.Ssrs
                         // values against the supplied values.
                         request.ForRendering = true;
                         request.Values = FromExecutionParameters(values);
-                        var response = reportingService.Value.BeginGetReportParameters(request, null, null);
+                        var response = reportingService.proxy.BeginGetReportParameters(request, null, null);
                         if (!response.CompletedSynchronously &&
                             WaitHandle.WaitAny(new WaitHandle[] { response.AsyncWaitHandle, cancellationToken.WaitHandle }) == 
                             1)
@@ -393,7 +393,7 @@ namespace C1.WPF.Ssrs
                             reportingService.Abort();
                             throw new OperationCanceledException();
                         }
-                        reportingParameters = reportingService.Value.EndGetReportParameters(response).Parameters;
+                        reportingParameters = reportingService.proxy.EndGetReportParameters(response).Parameters;
                     }
                 }
                 catch (Exception ex)
@@ -459,14 +459,14 @@ namespace C1.WPF.Ssrs
             // Pushes values into the server-side execution. The server's returned parameter list
             // replaces the local one, states included.
             ReportParameter[] result;
-            using (DisposableChannel<ReportExecutionServiceSoapChannel> 
+            using (WCFApply<ReportExecutionServiceSoapChannel> 
                 reportExecution = GetChannel_ReportExecution())
             {
-                if (reportExecution.Value == null)
+                if (reportExecution.proxy == null)
                     throw new OperationCanceledException();
                 try
                 {
-                    using (var scope = base.CreateOperationContextScope(reportExecution.Value))
+                    using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                     {
                         var request = new SetExecutionParametersRequest();
                         request.ExecutionHeader = new ExecutionHeader
@@ -475,9 +475,9 @@ namespace C1.WPF.Ssrs
                         };
                         // Values are parsed on the server using the session culture, so dates and
                         // numbers must be formatted for that culture.
-                        request.ParameterLanguage = this.Culture.Name;
+                        request.ParameterLanguage = EffectiveLanguage.Name;
                         request.Parameters = values;
-                        var response = reportExecution.Value.BeginSetExecutionParameters(request, null, null);
+                        var response = reportExecution.proxy.BeginSetExecutionParameters(request, null, null);
                         if (!response.CompletedSynchronously &&
                             WaitHandle.WaitAny(new WaitHandle[] { response.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
                             1)
@@ -485,7 +485,7 @@ namespace C1.WPF.Ssrs
                             reportExecution.Abort();
                             throw new OperationCanceledException();
                         }
-                        result = reportExecution.Value.EndSetExecutionParameters(response).executionInfo.Parameters;
+                        result = reportExecution.proxy.EndSetExecutionParameters(response).executionInfo.Parameters;
                     }
                 }
                 catch (Exception ex)
@@ -522,10 +522,10 @@ namespace C1.WPF.Ssrs
                 throw new ArgumentException();
             }
 
-			using (DisposableChannel<ReportExecutionServiceSoapChannel> 
+			using (WCFApply<ReportExecutionServiceSoapChannel> 
                 reportExecution = GetChannel_ReportExecution())
             {
-                if (reportExecution.Value == null)
+                if (reportExecution.proxy == null)
                     throw new OperationCanceledException();
                 try
                 {
@@ -544,7 +544,7 @@ namespace C1.WPF.Ssrs
 						deviceInfo = format.BuildDeviceInfo(startPageIndex + 1,
 							startPageIndex + pageCount, pageLayout, dpiX, dpiY);
 					}
-                    using (var scope = base.CreateOperationContextScope(reportExecution.Value))
+                    using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                     {
                         var request = new RenderRequest();
                         request.ExecutionHeader = new ExecutionHeader
@@ -553,7 +553,7 @@ namespace C1.WPF.Ssrs
                         };
                         request.Format = format.DeviceType;
                         request.DeviceInfo = deviceInfo;
-                        var response = reportExecution.Value.BeginRender(request, null, null);
+                        var response = reportExecution.proxy.BeginRender(request, null, null);
                         if (!response.CompletedSynchronously &&
                             WaitHandle.WaitAny(new WaitHandle[] { response.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
                             1)
@@ -561,7 +561,7 @@ namespace C1.WPF.Ssrs
                             reportExecution.Abort();
                             throw new OperationCanceledException();
                         }
-                        return reportExecution.Value.EndRender(response).Result;
+                        return reportExecution.proxy.EndRender(response).Result;
                     }
                 }
                 catch (Exception ex)
@@ -581,14 +581,14 @@ namespace C1.WPF.Ssrs
         {
             // Raw render with a caller-built format name and device-info string. No layout
             // defaults are applied.
-            using (DisposableChannel<ReportExecutionServiceSoapChannel> 
+            using (WCFApply<ReportExecutionServiceSoapChannel> 
                 reportExecution = GetChannel_ReportExecution())
             {
-                if (reportExecution.Value == null)
+                if (reportExecution.proxy == null)
                     throw new OperationCanceledException();
                 try
                 {
-                    using (var scope = base.CreateOperationContextScope(reportExecution.Value))
+                    using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                     {
                         var request = new RenderRequest();
                         request.ExecutionHeader = new ExecutionHeader
@@ -597,7 +597,7 @@ namespace C1.WPF.Ssrs
                         };
                         request.Format = format;
                         request.DeviceInfo = deviceInfo;
-                        var response = reportExecution.Value.BeginRender(request, null, null);
+                        var response = reportExecution.proxy.BeginRender(request, null, null);
                         if (!response.CompletedSynchronously &&
                             WaitHandle.WaitAny(new WaitHandle[] { response.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
                             1)
@@ -605,7 +605,7 @@ namespace C1.WPF.Ssrs
                             reportExecution.Abort();
                             throw new OperationCanceledException();
                         }
-                        return reportExecution.Value.EndRender(response).Result;
+                        return reportExecution.proxy.EndRender(response).Result;
                     }
                 }
                 catch (Exception ex)
@@ -638,14 +638,14 @@ namespace C1.WPF.Ssrs
             {
                 throw new ArgumentException();
             }
-            using (DisposableChannel<ReportExecutionServiceSoapChannel> 
+            using (WCFApply<ReportExecutionServiceSoapChannel> 
                 reportExecution = GetChannel_ReportExecution())
             {
-                if (reportExecution.Value == null)
+                if (reportExecution.proxy == null)
                     throw new OperationCanceledException();
                 try
                 {
-                    using (var scope = base.CreateOperationContextScope(reportExecution.Value))
+                    using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                     {
                         // A full render has to run first so the server knows the page count. Its
                         // output is thrown away and only the execution info read afterwards is
@@ -657,7 +657,7 @@ namespace C1.WPF.Ssrs
                         };
                         request1.Format = format.DeviceType;
                         request1.DeviceInfo = format.BuildDeviceInfo(pageLayout);
-                        var response1 = reportExecution.Value.BeginRender(request1, null, null);
+                        var response1 = reportExecution.proxy.BeginRender(request1, null, null);
                         if (!response1.CompletedSynchronously &&
                             WaitHandle.WaitAny(new WaitHandle[] { response1.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
                             1)
@@ -667,14 +667,14 @@ namespace C1.WPF.Ssrs
                         }
                         // EndRender is still called to finish the async operation and surface
                         // server errors, even though the content is discarded.
-                        reportExecution.Value.EndRender(response1);
+                        reportExecution.proxy.EndRender(response1);
 
                         var request2 = new GetExecutionInfoRequest();
                         request2.ExecutionHeader = new ExecutionHeader
                         {
                             ExecutionID = this._executionID
                         };
-                        var response2 = reportExecution.Value.BeginGetExecutionInfo(request2, null, null);
+                        var response2 = reportExecution.proxy.BeginGetExecutionInfo(request2, null, null);
                         if (!response2.CompletedSynchronously &&
                             WaitHandle.WaitAny(new WaitHandle[] { response2.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
                             1)
@@ -683,7 +683,7 @@ namespace C1.WPF.Ssrs
                             throw new OperationCanceledException();
                         }
                         // NumPages is read after the render, within the same scope and execution.
-                        return reportExecution.Value.EndGetExecutionInfo(response2).executionInfo.NumPages;
+                        return reportExecution.proxy.EndGetExecutionInfo(response2).executionInfo.NumPages;
                     }
                 }
                 catch (Exception ex)
@@ -699,23 +699,23 @@ namespace C1.WPF.Ssrs
         /// <param name="cancellationToken">The cancellation token.</param>
         public DocumentMapNode GetDocumentMap(CancellationToken cancellationToken)
         {
-            using (DisposableChannel<ReportExecutionServiceSoapChannel> 
+            using (WCFApply<ReportExecutionServiceSoapChannel> 
                 reportExecution = GetChannel_ReportExecution())
             {
                 // Unlike the other calls, a missing channel, a cancellation or a report without a
                 // document map all give null rather than an exception.
-                if (reportExecution.Value == null)
+                if (reportExecution.proxy == null)
                     return null;
                 try
                 {
-                    using (var scope = base.CreateOperationContextScope(reportExecution.Value))
+                    using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                     {
                         var request = new GetDocumentMapRequest();
                         request.ExecutionHeader = new ExecutionHeader
                         {
                             ExecutionID = this._executionID
                         };
-                        var response = reportExecution.Value.BeginGetDocumentMap(request, null, null);
+                        var response = reportExecution.proxy.BeginGetDocumentMap(request, null, null);
                         if (!response.CompletedSynchronously &&
                             WaitHandle.WaitAny(new WaitHandle[] { response.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
                             1)
@@ -723,7 +723,7 @@ namespace C1.WPF.Ssrs
                             reportExecution.Abort();
                             return null;
                         }
-                        return reportExecution.Value.EndGetDocumentMap(response).result;
+                        return reportExecution.proxy.EndGetDocumentMap(response).result;
                     }
                 }
                 catch (Exception ex)
@@ -743,14 +743,14 @@ namespace C1.WPF.Ssrs
         /// <param name="cancellationToken">The cancellation token.</param>
         public bool ToggleItem(string toggleID, CancellationToken cancellationToken)
         {
-            using (DisposableChannel<ReportExecutionServiceSoapChannel> 
+            using (WCFApply<ReportExecutionServiceSoapChannel> 
                 reportExecution = GetChannel_ReportExecution())
             {
-                if (reportExecution.Value == null)
+                if (reportExecution.proxy == null)
                     throw new OperationCanceledException();
                 try
                 {
-                    using (var scope = base.CreateOperationContextScope(reportExecution.Value))
+                    using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                     {
                         var request = new ToggleItemRequest();
                         request.ExecutionHeader = new ExecutionHeader
@@ -758,7 +758,7 @@ namespace C1.WPF.Ssrs
                             ExecutionID = this._executionID
                         };
                         request.ToggleID = toggleID;
-                        var response = reportExecution.Value.BeginToggleItem(request, null, null);
+                        var response = reportExecution.proxy.BeginToggleItem(request, null, null);
                         if (!response.CompletedSynchronously &&
                             WaitHandle.WaitAny(new WaitHandle[] { response.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
                             1)
@@ -768,7 +768,7 @@ namespace C1.WPF.Ssrs
                         }
                         // Found tells the caller whether the server had a toggle item with that
                         // ID.
-                        return reportExecution.Value.EndToggleItem(response).Found;
+                        return reportExecution.proxy.EndToggleItem(response).Found;
                     }
                 }
                 catch (Exception ex)
@@ -789,14 +789,14 @@ namespace C1.WPF.Ssrs
         public ReportPosition Sort(string sortID,
             SortDirectionEnum direction, bool clear, CancellationToken cancellationToken)
         {
-            using (DisposableChannel<ReportExecutionServiceSoapChannel> 
+            using (WCFApply<ReportExecutionServiceSoapChannel> 
                 reportExecution = GetChannel_ReportExecution())
             {
-                if (reportExecution.Value == null)
+                if (reportExecution.proxy == null)
                     throw new OperationCanceledException();
                 try
                 {
-                    using (var scope = base.CreateOperationContextScope(reportExecution.Value))
+                    using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                     {
                         // Set the sort direction and sort.
                         var request = new SortRequest();
@@ -807,7 +807,7 @@ namespace C1.WPF.Ssrs
                         request.Clear = false;
                         request.Direction = direction;
                         request.SortItem = sortID;
-                        var response = reportExecution.Value.BeginSort(request, null, null);
+                        var response = reportExecution.proxy.BeginSort(request, null, null);
                         if (!response.CompletedSynchronously &&
                             WaitHandle.WaitAny(new WaitHandle[] { response.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
                             1)
@@ -815,7 +815,7 @@ namespace C1.WPF.Ssrs
                             reportExecution.Abort();
                             throw new OperationCanceledException();
                         }
-                        SortResponse srcResult = reportExecution.Value.EndSort(response);
+                        SortResponse srcResult = reportExecution.proxy.EndSort(response);
                         // Server page numbers are one-based. Subtracting 1 gives the zero-based
                         // index used by GetContent, so server page 1 becomes index 0.
                         var dstResult = new ReportPosition(
@@ -838,14 +838,14 @@ namespace C1.WPF.Ssrs
         /// <param name="cancellationToken">The cancellation token.</param>
         public ReportPosition NavigateDocumentMap(string docMapID, CancellationToken cancellationToken)
         {
-            using (DisposableChannel<ReportExecutionServiceSoapChannel> 
+            using (WCFApply<ReportExecutionServiceSoapChannel> 
                 reportExecution = GetChannel_ReportExecution())
             {
-                if (reportExecution.Value == null)
+                if (reportExecution.proxy == null)
                     throw new OperationCanceledException();
                 try
                 {
-                    using (var scope = base.CreateOperationContextScope(reportExecution.Value))
+                    using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                     {
                         var request = new NavigateDocumentMapRequest();
                         request.ExecutionHeader = new ExecutionHeader
@@ -853,7 +853,7 @@ namespace C1.WPF.Ssrs
                             ExecutionID = this._executionID
                         };
                         request.DocMapID = docMapID;
-                        var response = reportExecution.Value.BeginNavigateDocumentMap(request, null, null);
+                        var response = reportExecution.proxy.BeginNavigateDocumentMap(request, null, null);
                         if (!response.CompletedSynchronously &&
                             WaitHandle.WaitAny(new WaitHandle[] { response.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
                             1)
@@ -861,7 +861,7 @@ namespace C1.WPF.Ssrs
                             reportExecution.Abort();
                             throw new OperationCanceledException();
                         }
-                        NavigateDocumentMapResponse srcResult = reportExecution.Value.EndNavigateDocumentMap(response);
+                        NavigateDocumentMapResponse srcResult = reportExecution.proxy.EndNavigateDocumentMap(response);
                         // Echoes the requested ID back as the position's item and converts the
                         // page to zero-based.
                         var dstResult = new ReportPosition(docMapID, srcResult.PageNumber - 1);
@@ -881,14 +881,14 @@ namespace C1.WPF.Ssrs
         /// <param name="cancellationToken">The cancellation token.</param>
         public ReportPosition NavigateBookmark(string bookmarkID, CancellationToken cancellationToken)
         {
-            using (DisposableChannel<ReportExecutionServiceSoapChannel> 
+            using (WCFApply<ReportExecutionServiceSoapChannel> 
                 reportExecution = GetChannel_ReportExecution())
             {
-                if (reportExecution.Value == null)
+                if (reportExecution.proxy == null)
                     throw new OperationCanceledException();
                 try
                 {
-                    using (var scope = base.CreateOperationContextScope(reportExecution.Value))
+                    using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                     {
                         var request = new NavigateBookmarkRequest();
                         request.ExecutionHeader = new ExecutionHeader
@@ -896,7 +896,7 @@ namespace C1.WPF.Ssrs
                             ExecutionID = this._executionID
                         };
                         request.BookmarkID = bookmarkID;
-                        var response = reportExecution.Value.BeginNavigateBookmark(request, null, null);
+                        var response = reportExecution.proxy.BeginNavigateBookmark(request, null, null);
                         if (!response.CompletedSynchronously &&
                             WaitHandle.WaitAny(new WaitHandle[] { response.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
                             1)
@@ -904,7 +904,7 @@ namespace C1.WPF.Ssrs
                             reportExecution.Abort();
                             throw new OperationCanceledException();
                         }
-                        NavigateBookmarkResponse srcResult = reportExecution.Value.EndNavigateBookmark(response);
+                        NavigateBookmarkResponse srcResult = reportExecution.proxy.EndNavigateBookmark(response);
                         // Uses the server's unique name for the target item. The page number is
                         // made zero-based as in the other navigation calls.
                         var dstResult = new ReportPosition(srcResult.UniqueName, srcResult.PageNumber-1);

@@ -14,7 +14,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		/// </summary>
 		override protected void Read(RplReader rr)
 		{
-			int cnt = rr.c();
+			int cnt = rr.ReadInt32();
 			if (cnt < 0)
 				throw new RplParsingException();
 
@@ -25,9 +25,9 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				if (rr.Eof)
 					throw new RplParsingException();
 
-				type = rr.b();
+				type = rr.ReadByte();
 				if (type != c_ActionInfoWithMaps)
-					throw new RplParsingException(Res.Err_UnexpectedRec, GetType().Name);
+					throw new RplParsingException(RplStrings.KeyUnexpectedRec, GetType().Name);
 
 				ActionInfoWithMaps item = new ActionInfoWithMaps();
 				item.ReadRec(rr);

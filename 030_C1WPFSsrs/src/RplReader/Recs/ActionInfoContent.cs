@@ -15,7 +15,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		/// </summary>
 		protected override void Read(RplReader rr)
 		{
-			int cnt = rr.c();
+			int cnt = rr.ReadInt32();
 			if (cnt < 0)
 				throw new RplParsingException();
 		
@@ -26,9 +26,9 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				if (rr.Eof)
 					throw new RplParsingException();
 
-				type = rr.b();
+				type = rr.ReadByte();
 				if (type != c_Action)
-					throw new RplParsingException(Res.Err_UnexpectedRec, GetType().Name);
+					throw new RplParsingException(RplStrings.KeyUnexpectedRec, GetType().Name);
 
 				Action action = new Action();
 				action.ReadRec(rr);

@@ -9,7 +9,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 
 		override protected void Read(RplReader rr)
 		{
-			int cnt = rr.c();
+			int cnt = rr.ReadInt32();
 			if (cnt < 0)
 				throw new RplParsingException();
 
@@ -18,7 +18,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 			const int chunkSize = 81920;
 			if (cnt <= chunkSize)
 			{
-				Data = rr.g(cnt);
+				Data = rr.ReadBytes(cnt);
 				return;
 			}
 
@@ -31,7 +31,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 						throw new RplParsingException();
 
 					int len = Math.Min(remaining, chunkSize);
-					byte[] chunk = rr.g(len);
+					byte[] chunk = rr.ReadBytes(len);
 					// A null or short chunk means the stream ended inside the image data.
 					if (chunk == null || chunk.Length != len)
 						throw new RplParsingException();

@@ -10,8 +10,8 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 
 		override protected void Read(RplReader rr)
 		{
-			ShapeType = (ShapeType)rr.b();
-			int crdLen = rr.c();
+			ShapeType = (ShapeType)rr.ReadByte();
+			int crdLen = rr.ReadInt32();
 			if (crdLen < 0)
 				throw new RplParsingException();
 			List<float> coordinates = new List<float>();
@@ -21,18 +21,18 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 			{
 				if (rr.Eof)
 					throw new RplParsingException();
-				coordinates.Add(rr.f());
+				coordinates.Add(rr.ReadFloat());
 			}
 			Coordinates = coordinates.ToArray();
 			
 			// After the coordinates comes either a retype flag, meaning no tooltip, or c_ToolTip
 			// followed by the string.
-			byte type = rr.b();
-			if (type == RplReader.c_RetypeFlag)
+			byte type = rr.ReadByte();
+			if (type == c_RetypeFlag)
 				return;
 			if (type != ReportItemProperties.c_ToolTip)
-				throw new RplParsingException(Res.Err_UnexpectedRec, GetType().Name);
-			ToolTip = rr.a();
+				throw new RplParsingException(RplStrings.KeyUnexpectedRec, GetType().Name);
+			ToolTip = rr.ReadStringUTF8();
 		}
 	}
 }

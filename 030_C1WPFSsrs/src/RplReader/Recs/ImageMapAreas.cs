@@ -9,7 +9,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		override protected void Read(RplReader rr)
 		{
 			// A negative count is not rejected here; it just yields no areas.
-			int cnt = rr.c();
+			int cnt = rr.ReadInt32();
 			for (int itm = 0; itm < cnt; itm++)
 			{
 				ImageMapArea ima = new ImageMapArea();

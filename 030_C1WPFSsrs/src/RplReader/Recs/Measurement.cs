@@ -23,13 +23,13 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		/// </summary>
 		override protected void Read(RplReader rr)
 		{
-			Left = rr.f();
-			Top = rr.f();
-			Width = rr.f();
-			Height = rr.f();
-			ZIndex = rr.c();
-			State = (ItemState)rr.b();
-			ReportElemntEndOffset = rr.d();
+			Left = rr.ReadFloat();
+			Top = rr.ReadFloat();
+			Width = rr.ReadFloat();
+			Height = rr.ReadFloat();
+			ZIndex = rr.ReadInt32();
+			State = (ItemState)rr.ReadByte();
+			ReportElemntEndOffset = rr.ReadInt64();
 		}
 
 		public override string ToString()

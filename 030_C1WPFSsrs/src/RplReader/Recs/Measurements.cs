@@ -13,8 +13,8 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		/// </summary>
 		override protected void Read(RplReader rr)
 		{
-			ParentOffset = rr.d();
-			int cnt = rr.c();
+			ParentOffset = rr.ReadInt64();
+			int cnt = rr.ReadInt32();
 			for (int itm = 0; itm < cnt; itm++)
 			{
 				Measurement m = new Measurement();

@@ -18,7 +18,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 
 		protected override void Read(RplReader rr)
 		{
-			byte type = rr.b();
+			byte type = rr.ReadByte();
 
 			// 1) PageLayout StartLayout
 			if (type == c_PageLayout)
@@ -29,31 +29,29 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				// Children is filled alongside the typed fields so that GetChildren and
 				// GetChildInfo can still find Measurements.
 				Children.Add(PageLayoutStart);
+				type = rr.ReadByte();
 			}
 
 			// 2) Sections
-			while (rr.Eof == false)
+			// The first byte that is not a Section ends the loop and stays in type for the
+			// optional steps below.
+			while (type == c_Section)
 			{
-				// The first byte that is not a Section ends the loop and stays in type for the
-				// optional steps below.
-				type = rr.b();
-				if (type != c_Section)
-					break;
-
 				Section section = new Section();
 				section.RecType = type;
 				section.ReadRec(rr);
 				Sections.Add(section);
 				Children.Add(section);
+				type = rr.ReadByte();
 			}
 
 			// 3) Measurement
-			if (type == RplReader.c_RetypeFlag || type == RplReader.c_Measurements)
+			if (type == c_RetypeFlag || type == c_Measurements)
 			{
-				if (type == RplReader.c_RetypeFlag)
+				if (type == c_RetypeFlag)
 				{
-					type = rr.b();
-					if (type != RplReader.c_Measurements)
+					type = rr.ReadByte();
+					if (type != c_Measurements)
 						throw new RplParsingException();
 				}
 				Measurements = new Measurements();
@@ -63,7 +61,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 
 				// Each optional step that matches reads the next type byte, so the later checks
 				// see it.
-				type = rr.b();
+				type = rr.ReadByte();
 			}
 
 			// 4) PageLayout EndLayout
@@ -74,7 +72,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				PageLayoutEnd.ReadRec(rr);
 				Children.Add(PageLayoutEnd);
 
-				type = rr.b();
+				type = rr.ReadByte();
 			}
 
 			// Any other byte here means a record that is out of place or out of order.

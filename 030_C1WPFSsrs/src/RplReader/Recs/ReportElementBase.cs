@@ -23,13 +23,13 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		{
 			while (rr.Eof == false)
 			{
-				byte type = rr.b();
+				byte type = rr.ReadByte();
 				if (type == c_ReportElementEnd)
 					break;
 
 				RecTableItem rti;
 				if (!Table.TryGetValue((byte)type, out rti))
-					throw new RplParsingException(Res.Err_UnknownRec, type);
+					throw new RplParsingException(RplStrings.KeyUnknownRec1, type);
 
 				RplRec r = rti.CreateMethod();
 				r.RecType = type;
@@ -53,7 +53,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 
 		public ChildInfo GetChildInfo(byte recType)
 		{
-			Measurements ms = Children.FindByRecType(RplReader.c_Measurements) as Measurements;
+			Measurements ms = Children.FindByRecType(c_Measurements) as Measurements;
 			if (ms == null)
 				return null;
 
@@ -81,7 +81,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 
 		public IEnumerable<ChildInfo> GetChildren(params byte[] recTypes)
 		{
-			var ms = Children.FindByRecType(RplReader.c_Measurements) as Measurements;
+			var ms = Children.FindByRecType(c_Measurements) as Measurements;
 			if (ms == null)
 				yield break;
 

@@ -9,10 +9,10 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		{
 			// The end marker byte has already been consumed, so one is subtracted to point at it.
 			RecOffset = rr.Offset - 1; // record type is includes RecOffset
-			Offset = rr.d();
+			Offset = rr.ReadInt64();
 
 			// The record must close with a retype flag byte.
-			if (rr.b() != RplReader.c_RetypeFlag)
+			if (rr.ReadByte() != c_RetypeFlag)
 				throw new RplParsingException();
 		}
 	}

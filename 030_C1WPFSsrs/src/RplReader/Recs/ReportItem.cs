@@ -30,9 +30,15 @@ namespace C1.WPF.Ssrs.RplReader.Recs
                 Properties = child as ReportItemProperties;
         }
 
+		/// <summary>
+		/// Registers the item by name with the reader the first time the name is read, so that
+		/// toggles can find the item they show or hide.
+		/// </summary>
 		protected override void Read(RplReader rr)
 		{
 			base.Read(rr);
+			if (Properties != null && Properties.Name != null && !rr.ReportItems.Contains(Properties.Name))
+				rr.ReportItems.Add(this);
 		}
 
 	}

@@ -412,7 +412,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		protected override void Read(RplReader rr)
 		{
 			if (rr.ReadByte() != 15)
-				throw new RplParsingException(RplErrors.UnexpectedRecordType, new object[]{15});
+				throw new RplParsingException(RplStrings.KeyUnexpectedRec, new object[]{15});
 			Properties = new ParagraphProperties();
 			Properties.ReadRec(rr);
 			var c = rr.ReadInt32();
@@ -599,7 +599,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				if (rr.Eof)
 					throw new RplParsingException();
 				var item = new ColumnInfo();
-				item.Width = rr.ReadSingle();
+				item.Width = rr.ReadFloat();
 				item.Fixed = (ByteBool)rr.ReadByte();
 				items.Add(item);
 			}
@@ -632,7 +632,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				if (rr.Eof)
 					throw new RplParsingException();
 				var item = new RowInfo();
-				item.Height = rr.ReadSingle();
+				item.Height = rr.ReadFloat();
 				item.Flags = (RowFlags)rr.ReadByte();
 				items.Add(item);
 			}
@@ -698,7 +698,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 					throw new RplParsingException();
 				var type = rr.ReadByte();
 				if (type != c_TablixMemberDef)
-					throw new RplParsingException(RplErrors.UnexpectedRecordType, new object[]{type});
+					throw new RplParsingException(RplStrings.KeyUnexpectedRec, new object[]{type});
 				var item = new TablixMemberDef() { RecType = type };
 				item.ReadRec(rr);
 				items.Add(item);
@@ -969,10 +969,10 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 					RowHeights.ReadRec(rr);
 					break;
 				case 6:
-					ContentTop = rr.ReadSingle();
+					ContentTop = rr.ReadFloat();
 					break;
 				case 7:
-					ContentLeft = rr.ReadSingle();
+					ContentLeft = rr.ReadFloat();
 					break;
 				case 14:
 					TablixRowMembersDef = new TablixRowColMembersDef();
@@ -994,7 +994,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				// Field sizes differ per tag and are not stored, so an unknown tag cannot be
 				// skipped and aborts the read.
 				default:
-					throw new RplParsingException(RplErrors.UnexpectedRecordType, new object[]{type});
+					throw new RplParsingException(RplStrings.KeyUnexpectedRec, new object[]{type});
 				}
 			}
 		}

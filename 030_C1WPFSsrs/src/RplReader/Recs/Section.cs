@@ -37,7 +37,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		{
 			while (rr.Eof == false)
 			{
-				byte type = rr.b();
+				byte type = rr.ReadByte();
 				if (type == c_ReportElementEnd)
 					break;
 
@@ -45,14 +45,14 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				// rejected as malformed.
 				if (type == c_RetypeFlag)
 				{
-					type = rr.b();
+					type = rr.ReadByte();
 					if (type != c_Measurements)
 						throw new RplParsingException();
 				}
 
 				RecTableItem rti;
 				if (!Table.TryGetValue((byte)type, out rti))
-					throw new RplParsingException(Res.Err_UnknownRec, type);
+					throw new RplParsingException(RplStrings.KeyUnknownRec1, type);
 
 				RplRec r = rti.CreateMethod();
 				r.RecType = type;

@@ -1,4 +1,4 @@
-using C1.C1Report;
+using System.IO;
 using System.Windows;
 
 namespace C1.WPF.Ssrs.RplReader.Recs
@@ -44,7 +44,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 
         protected override void Read(RplReader rr)
         {
-            Offset = rr.ReadInt64Value();
+            Offset = rr.ReadInt64();
         }
     }
 
@@ -80,7 +80,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
         protected override void Read(RplReader rr)
         {
             Offset = rr.Offset - 1;
-            ImagePropertiesType = rr.ReadByteValue();
+            ImagePropertiesType = rr.ReadByte();
             switch (ImagePropertiesType)
             {
                 // Refers to an image data record stored earlier. The referenced record is read at
@@ -89,7 +89,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
                 case c_UseSharedImageDataProperties:
                     UseSharedImageDataProperties = new UseSharedImageDataProperties();
                     UseSharedImageDataProperties.ReadRec(rr);
-                    SharedImageDataProperties = rr.ReadValueAt<ImageDataProperties>(UseSharedImageDataProperties.Offset);
+                    SharedImageDataProperties = rr.GetImageData(UseSharedImageDataProperties.Offset);
                     break;
                 // Inline shared data is read here and registered under Offset, so later records
                 // with type 0x02 can refer to it.
@@ -129,7 +129,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
         {
             // A background image must start with the image data properties marker. Any other byte
             // ends parsing with an exception.
-            if (rr.ReadByteValue() != c_ImageDataProperties)
+            if (rr.ReadByte() != c_ImageDataProperties)
                 throw new RplParsingException();
             ImageDataProperties = new ImageDataProperties();
             ImageDataProperties.ReadRec(rr);
@@ -310,9 +310,9 @@ namespace C1.WPF.Ssrs.RplReader.Recs
         /// </summary>
         protected override void Read(RplReader rr)
         {
-            byte toc = rr.ReadByteValue();
+            byte toc = rr.ReadByte();
             if (toc != c_SharedStyleProperties && toc != c_NonSharedStyleProperties)
-                throw RplReader.CreateBadRecByteException(RecType, c_SharedStyleProperties, c_NonSharedStyleProperties);
+                throw RplReader.UnknownRecType(RecType, c_SharedStyleProperties, c_NonSharedStyleProperties);
 
             Props = new StyleProps();
             Props.ReadRec(rr);
@@ -425,7 +425,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 
         protected override void Read(RplReader rr)
         {
-            Offset = rr.ReadInt64Value();
+            Offset = rr.ReadInt64();
         }
 
         #endregion
@@ -436,6 +436,36 @@ namespace C1.WPF.Ssrs.RplReader.Recs
     /// </summary>
     public class ValueRec:RplRec
     {
+        public TypeCode TypeCode;
+        public object Value;
+
+        /// <summary>
+        /// A type code byte, then the value in that type's binary form; a date is its ticks.
+        /// </summary>
+        protected override void Read(RplReader rr)
+        {
+            TypeCode = (TypeCode)rr.ReadByte();
+            BinaryReader br = rr.BinaryReader;
+            switch (TypeCode)
+            {
+                case TypeCode.Boolean: Value = br.ReadBoolean(); break;
+                case TypeCode.Char: Value = br.ReadChar(); break;
+                case TypeCode.SByte: Value = br.ReadSByte(); break;
+                case TypeCode.Byte: Value = br.ReadByte(); break;
+                case TypeCode.Int16: Value = br.ReadInt16(); break;
+                case TypeCode.UInt16: Value = br.ReadUInt16(); break;
+                case TypeCode.Int32: Value = br.ReadInt32(); break;
+                case TypeCode.UInt32: Value = br.ReadUInt32(); break;
+                case TypeCode.Int64: Value = br.ReadInt64(); break;
+                case TypeCode.UInt64: Value = br.ReadUInt64(); break;
+                case TypeCode.Single: Value = br.ReadSingle(); break;
+                case TypeCode.Double: Value = br.ReadDouble(); break;
+                case TypeCode.Decimal: Value = br.ReadDecimal(); break;
+                case TypeCode.DateTime: Value = rr.ReadDateTime(); break;
+                case TypeCode.String: Value = rr.ReadStringUTF8(); break;
+                default: throw new RplParsingException();
+            }
+        }
     }
 
     /// <summary>
@@ -481,7 +511,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
             var start = rr.Offset;
             while (true)
             {
-                byte childToc = rr.ReadByteValue();
+                byte childToc = rr.ReadByte();
                 if (childToc == c_RecType_Terminator)
                     break;
 
@@ -496,7 +526,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
                         // at that offset with a fresh instance of the same concrete type. Only its
                         // shared group is kept, and this record's own non-shared group stays
                         // separate.
-                        ElementProperties sharedData = rr.ReadValueAt(_offset, CreateSame());
+                        ElementProperties sharedData = rr.GetSharedProperties(_offset, CreateSame());
                         _shared = sharedData._shared;
 
                         break;
@@ -509,7 +539,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
                         ReadChildren(rr, _shared, SharedTable, c_RecType_Terminator);
                         // Registers this record under the position of its introducing byte, so a
                         // later reference with that offset can find the already-read properties.
-                        rr.RememberReadRecAt(start - 1, this);
+                        rr.SetSharedProperties(start - 1, this);
                         break;
 
                     case c_NonSharedElementProperties:
@@ -520,7 +550,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
                     // Any byte other than the three group kinds or the terminator makes the stream
                     // unreadable here, and parsing stops with an exception.
                     default:
-                        throw RplReader.CreateBadRecByteException(RecType,
+                        throw RplReader.UnknownRecType(RecType,
                         c_UseSharedElementProperties, c_SharedElementProperties, c_NonSharedElementProperties);
                 }
             }
@@ -597,7 +627,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
                 {
                     var val = rec as RplValueRec<T>;
                     if (val == null)
-                        throw new RplParsingException(Strings.Reader_ValueRecExpected, GetType().Name, childRecType);
+                        throw new RplParsingException(RplStrings.KeyNotValue, GetType().Name, childRecType);
                     return val.Value;
                 }
             }
@@ -609,7 +639,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
                 {
                     var val = rec as RplValueRec<T>;
                     if (val == null)
-                        throw new RplParsingException(Strings.Reader_ValueRecExpected, GetType().Name, childRecType);
+                        throw new RplParsingException(RplStrings.KeyNotValue, GetType().Name, childRecType);
                     return val.Value;
                 }
             }
@@ -682,11 +712,11 @@ namespace C1.WPF.Ssrs.RplReader.Recs
             m_Table.Add(c_Line, Line.Create<Line>, null);
             m_Table.Add(c_Image, Image.Create<Image>, null);
             m_Table.Add(c_Rectangle, Rectangle.Create<Rectangle>, null);
-            m_Table.Add(c_RichText, RichTextBox.Create<RichTextBox>, null);
-            m_Table.Add(c_Subreport, NotSupportedRec.Create<NotSupportedRec>, null);
-            m_Table.Add(c_List, NotSupportedRec.Create<NotSupportedRec>, null);
-            m_Table.Add(c_Table, NotSupportedRec.Create<NotSupportedRec>, null);
-            m_Table.Add(c_Matrix, NotSupportedRec.Create<NotSupportedRec>, null);
+            m_Table.Add(c_RichTextBox, RichTextBox.Create<RichTextBox>, null);
+            m_Table.Add(c_SubReport, NotSupportedRec.Create<NotSupportedRec>, null);
+            m_Table.Add(c_GaugePanel, NotSupportedRec.Create<NotSupportedRec>, null);
+            m_Table.Add(c_Tablix, NotSupportedRec.Create<NotSupportedRec>, null);
+            m_Table.Add(c_Map, NotSupportedRec.Create<NotSupportedRec>, null);
             m_Table.Add(c_Chart, NotSupportedRec.Create<NotSupportedRec>, null);
             m_Table.Add(c_Measurements, Measurements.Create<Measurements>, null);
         }
