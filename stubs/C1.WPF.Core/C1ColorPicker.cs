@@ -9,7 +9,7 @@ namespace C1.WPF.Extended
     /// <summary>
     /// Picks a colour from a drop-down.
     /// </summary>
-    public class C1ColorPicker : Control
+    public partial class C1ColorPicker : Control
     {
         public static readonly DependencyProperty SelectedColorProperty =
             DependencyProperty.Register("SelectedColor", typeof(Color), typeof(C1ColorPicker), new PropertyMetadata(Colors.Black));

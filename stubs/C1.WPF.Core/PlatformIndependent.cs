@@ -13,6 +13,14 @@ namespace C1.WPF
     /// </summary>
     public static class PlatformIndependent
     {
+        /// <summary>
+        /// Parses XAML text into an object of type <typeparamref name="T"/> (019's panel builds its value template so).
+        /// </summary>
+        public static T C1LoadXaml<T>(string xaml)
+        {
+            return (T)System.Windows.Markup.XamlReader.Parse(xaml);
+        }
+
         public static bool IsInDesignMode(DependencyObject element)
         {
             return DesignerProperties.GetIsInDesignMode(element);
@@ -22,7 +30,7 @@ namespace C1.WPF
     /// <summary>
     /// Extension methods over the visual tree.
     /// </summary>
-    public static class Extensions
+    public static partial class Extensions
     {
         /// <summary>
         /// Returns every descendant of <paramref name="element"/> of type <typeparamref name="T"/>.

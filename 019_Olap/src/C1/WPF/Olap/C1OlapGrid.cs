@@ -398,7 +398,7 @@ namespace C1.WPF.Olap
             C1FlexGrid flex = new C1FlexGrid();
             flex.ItemsSource = details;
             flex.IsReadOnly = true;
-            flex.SelectionMode = SelectionMode.CellRange;
+            flex.SelectionMode = C1.WPF.FlexGrid.SelectionMode.CellRange;
 
             // rename columns to match field captions in the original grid
             foreach (var column in flex.Columns)

@@ -237,12 +237,12 @@ namespace C1.WPF.Olap
     /// </summary>
     private void WriteHeader(XmlWriter xw, String name, String left, String center, String right, bool separator)
     {
-      // Null parts format as empty. Trim also strips leading and trailing tabs, so when all three
-      // parts are empty nothing remains.
-      String txt = string.Format("{0}\t{1}\t{2}", left, center, right).Trim();
+      // Null parts format as empty. The tabs stay, so an empty left or centre part keeps the
+      // others in their places; only when all three parts are empty is the text left out.
+      String txt = string.Format("{0}\t{1}\t{2}", left, center, right);
       xw.WriteStartElement(name);
       // An absent Text attribute reads back as three empty strings.
-      if (!string.IsNullOrEmpty(txt))
+      if (!string.IsNullOrEmpty(txt.Trim()))
       {
         xw.WriteAttributeString("Text", txt);
       }
