@@ -158,9 +158,10 @@ namespace C1.WPF.DataGrid.Summaries
                     if (constant.Length > 0)
                     {
                         constant = constant.Replace("{{", "{").Replace("}}", "}");
-                        // XText escapes the literal, so characters such as "<" or "&" in the
-                        // format do not break the generated XAML.
-                        xaml += string.Format("<TextBlock Text=\"{0}\"/>", new XText(constant).ToString());
+                        // XAttribute escapes the literal, so characters such as "<", "&" or a
+                        // quote in the format do not break the generated XAML; the leading "{}"
+                        // keeps a literal starting with "{" from being read as a markup extension.
+                        xaml += string.Format("<TextBlock {0}/>", new XAttribute("Text", "{}" + constant));
                     }
                     if (index >= 0)
                     {

@@ -4,7 +4,7 @@ using Drawing = System.Drawing;
 
 using C1.Util.Win;
 using C1.C1Preview;
-using C1.C1Preview.GraphicsUtils;
+using static C1.C1Preview.GraphicsUtils;
 
 internal class ClassicCellRenderer : CellRendererBase
 {

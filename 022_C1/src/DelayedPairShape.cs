@@ -23,8 +23,8 @@ internal class DelayedPairShape : GroupShape2
 	public DelayedPairShape(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 		// Set on the field directly, which skips the setter's clamp. Any default stays valid only
 		// while it is non-negative.
 		delay = 10923;

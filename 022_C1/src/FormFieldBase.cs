@@ -238,6 +238,11 @@ abstract class FormFieldBase
 		}
 	}
 
+	/// <summary>
+	/// The name of the group of fields this field belongs to, as the page recorded it.
+	/// </summary>
+	public String GroupName { get; set; }
+
 	public String ToolTip
 	{
 		get

@@ -1,5 +1,5 @@
 using C1.C1Preview;
-using C1.C1Preview.Utils;
+using static C1.C1Preview.Utils;
 using System;
 using System.Collections.Generic;
 

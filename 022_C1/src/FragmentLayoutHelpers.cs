@@ -1,5 +1,5 @@
 using C1.C1Preview;
-using C1.C1Preview.GraphicsUtils;
+using static C1.C1Preview.GraphicsUtils;
 using System;
 using System.Collections.Generic;
 

@@ -25,8 +25,8 @@ internal class GridOpacityPairShape : GroupShape2
 	public GridOpacityPairShape(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 		// The constructor never assigns the grid, so it stays null until Grid is set.
 		opacity = 0.5f;
 	}

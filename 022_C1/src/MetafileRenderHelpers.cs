@@ -375,8 +375,8 @@ internal static class MetafileRenderHelpers
 					// A non-zero flag selects a beveled or inset solid border.
 					if (num6 != 0)
 					{
-						c1UIButton.BorderStyle = FieldBorderStyle.Beveled;
-						c1UIButton.FillMode = FieldFillMode.Solid;
+						c1UIButton.State = FieldBorderStyle.Beveled;
+						c1UIButton.BorderValue = FieldFillMode.Solid;
 						c1UIButton.BorderColor = SystemColors.ControlDarkDark;
 					}
 					c1UIButton.Font = new System.Drawing.Font(@string, single, fontStyle);
@@ -385,7 +385,7 @@ internal static class MetafileRenderHelpers
 					{
 						c1UIButton.GroupName = string5;
 					}
-					c1UIButton.DefaultValue = string2;
+					c1UIButton.RawValue = string2;
 					r.RenderUI(c1UIButton, rectangleF);
 					doc.MetafileRect = res4;
 					return;
@@ -395,8 +395,8 @@ internal static class MetafileRenderHelpers
 					CheckBoxField c1UICheckBox = new CheckBoxField();
 					if (num6 != 0)
 					{
-						c1UICheckBox.BorderStyle = FieldBorderStyle.Beveled;
-						c1UICheckBox.FillMode = FieldFillMode.Solid;
+						c1UICheckBox.State = FieldBorderStyle.Beveled;
+						c1UICheckBox.BorderValue = FieldFillMode.Solid;
 						c1UICheckBox.BorderColor = SystemColors.ControlDarkDark;
 					}
 					c1UICheckBox.Name = string3;
@@ -406,13 +406,13 @@ internal static class MetafileRenderHelpers
 					}
 					if (string2.ToLower().Equals("true"))
 					{
-						c1UICheckBox.Value = true;
-						c1UICheckBox.DefaultValue = true;
+						c1UICheckBox.EffectiveValue = true;
+						c1UICheckBox.RawValue = true;
 					}
 					else
 					{
-						c1UICheckBox.Value = false;
-						c1UICheckBox.DefaultValue = false;
+						c1UICheckBox.EffectiveValue = false;
+						c1UICheckBox.RawValue = false;
 					}
 					float num20 = single;
 					// The box is a square with the font size as its side, centred vertically; the
@@ -449,13 +449,13 @@ internal static class MetafileRenderHelpers
 					}
 					if (string2.ToLower().Equals("true"))
 					{
-						c1UIRadioButton.Value = true;
-						c1UIRadioButton.DefaultValue = true;
+						c1UIRadioButton.EffectiveValue = true;
+						c1UIRadioButton.RawValue = true;
 					}
 					else
 					{
-						c1UIRadioButton.Value = false;
-						c1UIRadioButton.DefaultValue = false;
+						c1UIRadioButton.EffectiveValue = false;
+						c1UIRadioButton.RawValue = false;
 					}
 					float num14 = single;
 					float num15 = rectangleF.Top + (rectangleF.Height - num14) / 2f;
@@ -483,8 +483,8 @@ internal static class MetafileRenderHelpers
 					TextFormField c1UITextField = new TextFormField();
 					if (num6 != 0)
 					{
-						c1UITextField.BorderStyle = FieldBorderStyle.Inset;
-						c1UITextField.FillMode = FieldFillMode.Solid;
+						c1UITextField.State = FieldBorderStyle.Inset;
+						c1UITextField.BorderValue = FieldFillMode.Solid;
 						c1UITextField.BorderColor = SystemColors.ControlDarkDark;
 					}
 					c1UITextField.Font = new System.Drawing.Font(@string, single, fontStyle);
@@ -494,7 +494,7 @@ internal static class MetafileRenderHelpers
 						c1UITextField.GroupName = string5;
 					}
 					c1UITextField.Text = string2;
-					c1UITextField.DefaultText = string2;
+					c1UITextField.RawText = string2;
 					r.RenderUI(c1UITextField, rectangleF);
 					doc.MetafileRect = res4;
 					return;
@@ -504,12 +504,12 @@ internal static class MetafileRenderHelpers
 					ListBoxField c1UIListBox = new ListBoxField();
 					if (num6 != 0)
 					{
-						c1UIListBox.BorderStyle = FieldBorderStyle.Inset;
-						c1UIListBox.FillMode = FieldFillMode.Solid;
+						c1UIListBox.State = FieldBorderStyle.Inset;
+						c1UIListBox.BorderValue = FieldFillMode.Solid;
 						c1UIListBox.BorderColor = SystemColors.ControlDarkDark;
 					}
 					c1UIListBox.Font = new System.Drawing.Font(@string, single, fontStyle);
-					c1UIListBox.Value = string.Empty;
+					c1UIListBox.EffectiveValue = string.Empty;
 					List<string> list = new List<string>();
 					string[] array = string4.Split('\u0001');
 					foreach (string text2 in array)
@@ -519,8 +519,8 @@ internal static class MetafileRenderHelpers
 							int num17 = 1 + list.Count;
 							if (text2.Equals(string2))
 							{
-								c1UIListBox.Value = num17;
-								c1UIListBox.DefaultValue = num17;
+								c1UIListBox.EffectiveValue = num17;
+								c1UIListBox.RawValue = num17;
 							}
 							list.Add(text2);
 						}
@@ -529,8 +529,8 @@ internal static class MetafileRenderHelpers
 					if (string2 != string.Empty && list.Count == 0)
 					{
 						list.Add(string2);
-						c1UIListBox.Value = 1;
-						c1UIListBox.DefaultValue = 1;
+						c1UIListBox.EffectiveValue = 1;
+						c1UIListBox.RawValue = 1;
 					}
 					c1UIListBox.Items.AddRange(list);
 					c1UIListBox.Name = string3;
@@ -538,7 +538,7 @@ internal static class MetafileRenderHelpers
 					{
 						c1UIListBox.GroupName = string5;
 					}
-					c1UIListBox.DefaultText = string2;
+					c1UIListBox.RawText = string2;
 					r.RenderUI(c1UIListBox, rectangleF);
 					doc.MetafileRect = res4;
 					return;

@@ -23,8 +23,8 @@ internal class OpacityPairShape : GroupShape2
 	public OpacityPairShape(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 		// Assigned directly and not through the setter, so this default must itself lie within 0
 		// to 1.
 		opacity = 0.5f;

@@ -1116,40 +1116,40 @@ internal class PageSetup : ICloneable
     {
         switch (r.jcx)
         {
-            case act.lko:
+            case RecordKind.lko:
                 _header = r.hle();
                 break;
-            case act.lkp:
+            case RecordKind.lkp:
                 _footer = r.hle();
                 break;
-            case act.lkq:
+            case RecordKind.lkq:
                 _blackAndWhite = (r.len() != 0);
                 break;
-            case act.lkr:
+            case RecordKind.lkr:
                 _draftQuality = (r.len() != 0);
                 break;
-            case act.lkt:
+            case RecordKind.lkt:
                 dMarginLeft = r.ler();
                 break;
-            case act.lku:
+            case RecordKind.lku:
                 dMarginRight = r.ler();
                 break;
-            case act.lkv:
+            case RecordKind.lkv:
                 dMarginTop = r.ler();
                 break;
-            case act.lkw:
+            case RecordKind.lkw:
                 dMarginBottom = r.ler();
                 break;
-            case act.lkl:
+            case RecordKind.lkl:
                 _differentOddEven = (r.len() != 0);
                 break;
-            case act.lkm:
+            case RecordKind.lkm:
                 _differentFirstPage = (r.len() != 0);
                 break;
-            case act.lks:
+            case RecordKind.lks:
                 _printOptions = r.len();
                 break;
-            case act.lky:
+            case RecordKind.lky:
                 {
                     // The fields must be read in this exact order and with these widths, because
                     // WriteRecord emits the same record in the same sequence at 1261-1271.
@@ -1174,7 +1174,7 @@ internal class PageSetup : ICloneable
                     }
                 }
                 break;
-            case act.lkx:
+            case RecordKind.lkx:
                 {
                     //ignore bounding rect
                     r.len();
@@ -1229,32 +1229,32 @@ internal class PageSetup : ICloneable
     {
         RefreshHeaderFooter();
 
-        w.gqw(act.lks);
+        w.gqw(RecordKind.lks);
         w.hjk(_printOptions);
         w.fty();
 
         // only write out header/footer if necessary
         if (Header != null && Header.Length > 0)
         {
-            w.gqw(act.lko);
+            w.gqw(RecordKind.lko);
             w.hjk(Header);
             w.fty();
         }
         if (Footer != null && Footer.Length > 0)
         {
-            w.gqw(act.lkp);
+            w.gqw(RecordKind.lkp);
             w.hjk(Footer);
             w.fty();
         }
         if (BlackAndWhite)
         {
-            w.gqw(act.lkq);
+            w.gqw(RecordKind.lkq);
             w.hjk((short)0x0001);
             w.fty();
         }
         if (DraftQuality)
         {
-            w.gqw(act.lkr);
+            w.gqw(RecordKind.lkr);
             w.hjk((short)0x0001);
             w.fty();
         }
@@ -1263,28 +1263,28 @@ internal class PageSetup : ICloneable
         // rather than written.
         if (LeftMargin >= 0)
         {
-            w.gqw(act.lkt);
+            w.gqw(RecordKind.lkt);
             w.hjk(LeftMargin);
             w.fty();
         }
 
         if (RightMargin >= 0)
         {
-            w.gqw(act.lku);
+            w.gqw(RecordKind.lku);
             w.hjk(RightMargin);
             w.fty();
         }
 
         if (TopMargin >= 0)
         {
-            w.gqw(act.lkv);
+            w.gqw(RecordKind.lkv);
             w.hjk(TopMargin);
             w.fty();
         }
 
         if (BottomMargin >= 0)
         {
-            w.gqw(act.lkw);
+            w.gqw(RecordKind.lkw);
             w.hjk(BottomMargin);
             w.fty();
         }
@@ -1316,7 +1316,7 @@ internal class PageSetup : ICloneable
 
         SetFlag(PageFlags.SettingsChanged, false);
 
-        w.gqw(act.lky);
+        w.gqw(RecordKind.lky);
         // Uses the clamped property getters rather than the raw fields. An unset paper kind is
         // written as A4, zoom below 10 as 10, scale below 1 as 1, negative page counts as 0, and
         // copies of 0 or less as 1.
@@ -1339,7 +1339,7 @@ internal class PageSetup : ICloneable
         if (_headerFooterFlags != 4)
         {
             Guid none = Guid.Empty;
-            w.gqw(act.lkx);
+            w.gqw(RecordKind.lkx);
             w.hjk((short)0x0898);
             w.hjk((short)0);
             w.hjk(0);

@@ -21,9 +21,9 @@ internal class PairShape02 : GroupShape2
 	public PairShape02(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		// Start is stored in jwj and end in gew. No ordering between them is enforced.
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		// Start is stored in StartPoint and end in EndPoint. No ordering between them is enforced.
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 	}
 
 	internal override ShapeKind Kind => ShapeKind.kdg;

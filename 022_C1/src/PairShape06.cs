@@ -24,8 +24,8 @@ internal class PairShape06 : GroupShape2
 	public PairShape06(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 	}
 
 	internal override ShapeKind Kind => ShapeKind.kdk;

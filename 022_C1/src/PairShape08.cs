@@ -21,10 +21,10 @@ internal class PairShape08 : GroupShape2
 	public PairShape08(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		// jwj holds the start and gew the end. Coordinates are stored exactly as given, without
+		// StartPoint holds the start and EndPoint the end. Coordinates are stored exactly as given, without
 		// checks.
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 	}
 
 	internal override ShapeKind Kind => ShapeKind.kdm;

@@ -21,9 +21,9 @@ internal class PairShape10 : GroupShape2
 	public PairShape10(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		// Start goes to jwj and end to gew. No swap is made when the end precedes the start.
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		// Start goes to StartPoint and end to EndPoint. No swap is made when the end precedes the start.
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 	}
 
 	internal override ShapeKind Kind => ShapeKind.kdo;

@@ -21,9 +21,9 @@ internal class PairShape13 : GroupShape2
 	public PairShape13(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		// Start goes to jwj and end to gew. Reversed or equal points are stored without change.
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		// Start goes to StartPoint and end to EndPoint. Reversed or equal points are stored without change.
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 	}
 
 	internal override ShapeKind Kind => ShapeKind.cij;

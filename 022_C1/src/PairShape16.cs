@@ -21,9 +21,9 @@ internal class PairShape16 : GroupShape2
 	public PairShape16(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		// jwj receives the start and gew the end. No bounds or ordering checks are made.
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		// StartPoint receives the start and EndPoint the end. No bounds or ordering checks are made.
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 	}
 
 	internal override ShapeKind Kind => ShapeKind.jyr;

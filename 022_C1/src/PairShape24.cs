@@ -21,9 +21,9 @@ internal class PairShape24 : GroupShape2
 	public PairShape24(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		// jwj holds the start and gew the end. Coordinates are kept without validation.
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		// StartPoint holds the start and EndPoint the end. Coordinates are kept without validation.
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 	}
 
 	internal override ShapeKind Kind => ShapeKind.jza;

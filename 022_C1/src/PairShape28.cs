@@ -21,9 +21,9 @@ internal class PairShape28 : GroupShape2
 	public PairShape28(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		// Start goes to jwj and end to gew. No ordering checks are made.
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		// Start goes to StartPoint and end to EndPoint. No ordering checks are made.
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 	}
 
 	internal override ShapeKind Kind => ShapeKind.jzf;

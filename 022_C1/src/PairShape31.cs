@@ -21,9 +21,9 @@ internal class PairShape31 : GroupShape2
 	public PairShape31(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		// jwj receives the start and gew the end. Equal points are accepted.
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		// StartPoint receives the start and EndPoint the end. Equal points are accepted.
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 	}
 
 	internal override ShapeKind Kind => ShapeKind.kan;

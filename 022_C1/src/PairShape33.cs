@@ -21,9 +21,9 @@ internal class PairShape33 : GroupShape2
 	public PairShape33(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		// Start goes to jwj and end to gew. Reversed points are stored as given.
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		// Start goes to StartPoint and end to EndPoint. Reversed points are stored as given.
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 	}
 
 	internal override ShapeKind Kind => ShapeKind.kap;

@@ -21,9 +21,9 @@ internal class PairShape39 : GroupShape2
 	public PairShape39(Canvas2 canvas, int startX, int startY, int endX, int endY)
 		: base(canvas)
 	{
-		// Start goes to jwj and end to gew. Equal or reversed points are accepted.
-		jwj = new System.Drawing.Point(startX, startY);
-		gew = new System.Drawing.Point(endX, endY);
+		// Start goes to StartPoint and end to EndPoint. Equal or reversed points are accepted.
+		StartPoint = new System.Drawing.Point(startX, startY);
+		EndPoint = new System.Drawing.Point(endX, endY);
 	}
 
 	internal override ShapeKind Kind => ShapeKind.kbc;

@@ -3,8 +3,6 @@ using System.Drawing.Imaging;
 using System.Windows;
 using System.Windows.Controls;
 using IOPath = System.IO.Path;
-using C1.Framework;
-using C1.WPF.Documents;
 
 /// <summary>
 /// Struct copies share the same Graphics and Bitmap references; disposing through one copy affects

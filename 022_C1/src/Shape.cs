@@ -51,7 +51,7 @@ internal class Shape : RtfNode2, Canvas2
       throw new ArgumentNullException(nameof (shape));
     this.shapeData = shape;
     this.Initialize();
-    this.shapeData.Owner = (RtfNode2) this;
+    this.shapeData.Owner = this;
   }
 
   internal Shape(RtfNode2 parent, ShapeKind kind)
@@ -704,13 +704,13 @@ internal class Shape : RtfNode2, Canvas2
         shape.Tag = this.shapeData.Tag;
         shape.IsLocked = this.shapeData.IsLocked;
         if (this.shapeData.HasReflection)
-          shape.Reflection = this.shapeData.Reflection.Clone(shape);
+          shape.Reflection = this.shapeData.Reflection.CloneFor(shape);
         if (this.shapeData.HasShadow)
-          shape.Shadow = this.shapeData.Shadow.Clone(shape);
+          shape.Shadow = this.shapeData.Shadow.CloneFor(shape);
         if (shape is GroupShape2 && this.shapeData is GroupShape2)
         {
           if (((GroupShape2) this.shapeData).HasFill)
-            ((GroupShape2) shape).Fill = ((GroupShape2) this.shapeData).Fill.Clone(shape);
+            ((GroupShape2) shape).Fill = ((GroupShape2) this.shapeData).Fill.CloneFor(shape);
           ((GroupShape2) shape).IsSelectable = ((GroupShape2) this.shapeData).IsSelectable;
           ((GroupShape2) shape).IsMovable = ((GroupShape2) this.shapeData).IsMovable;
           ((GroupShape2) shape).IsResizable = ((GroupShape2) this.shapeData).IsResizable;
@@ -722,7 +722,7 @@ internal class Shape : RtfNode2, Canvas2
           ((TableShape) shape).Cells = ((TableShape) this.shapeData).Cells;
         }
       }
-      shape.Owner = (RtfNode2) this;
+      shape.Owner = this;
       this.shapeData = shape;
     }
   }
@@ -1312,7 +1312,7 @@ internal class Shape : RtfNode2, Canvas2
     {
       if (!(this.shapeData is GroupShape2))
         return;
-      ((GroupShape2) this.shapeData).Fill.FillType = value != null ? C1.WPF.Word.Canvas.FillType.Picture : C1.WPF.Word.Canvas.FillType.Solid;
+      ((GroupShape2) this.shapeData).Fill.Pattern = value != null ? C1.WPF.Word.Canvas.FillType.Picture : C1.WPF.Word.Canvas.FillType.Solid;
       ((GroupShape2) this.shapeData).Fill.Picture = value;
     }
   }
@@ -1545,7 +1545,7 @@ internal class Shape : RtfNode2, Canvas2
         properties["fFillOK"] = (object) this.FillOk;
       properties["fFilled"] = (object) this.Filled;
       if (this.Filled && ((GroupShape2) this.shapeData).Fill != null)
-        properties["fillType"] = (object) ((int) (byte) ((GroupShape2) this.shapeData).Fill.FillType).ToString();
+        properties["fillType"] = (object) ((int) (byte) ((GroupShape2) this.shapeData).Fill.Pattern).ToString();
       bool hasLine = this.Line && !ColorHelper.IsTransparent(this.LineColor);
       if (hasLine)
       {

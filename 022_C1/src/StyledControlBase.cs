@@ -4,7 +4,7 @@ using C1.C1Preview;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
-using C1.C1Preview.Utils;
+using static C1.C1Preview.Utils;
 
 #region Internal base control classes.
 // Internal base control class.

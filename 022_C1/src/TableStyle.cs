@@ -138,7 +138,7 @@ internal class TableStyle : ParagraphStyle
                         case "tsbrdrb":
                         case "tsbrdrh":
                         case "tsbrdrv":
-                            this.TableFormat.ReadBorder(reader, reader.Name);
+                            this.TableFormat.ReadSideBorder(reader, reader.Name);
                             continue;
 
                         default:
@@ -227,14 +227,14 @@ internal class TableStyle : ParagraphStyle
         writer.WriteControl("", 0);
         writer.WriteControl("tsvertalt");
 
-        this.TableFormat.WriteBorder(writer, "tsbrdrdgl");
-        this.TableFormat.WriteBorder(writer, "tsbrdrdgr");
-        this.TableFormat.WriteBorder(writer, "tsbrdrt");
-        this.TableFormat.WriteBorder(writer, "tsbrdrl");
-        this.TableFormat.WriteBorder(writer, "tsbrdrr");
-        this.TableFormat.WriteBorder(writer, "tsbrdrb");
-        this.TableFormat.WriteBorder(writer, "tsbrdrh");
-        this.TableFormat.WriteBorder(writer, "tsbrdrv");
+        this.TableFormat.WriteBorderSide(writer, "tsbrdrdgl");
+        this.TableFormat.WriteBorderSide(writer, "tsbrdrdgr");
+        this.TableFormat.WriteBorderSide(writer, "tsbrdrt");
+        this.TableFormat.WriteBorderSide(writer, "tsbrdrl");
+        this.TableFormat.WriteBorderSide(writer, "tsbrdrr");
+        this.TableFormat.WriteBorderSide(writer, "tsbrdrb");
+        this.TableFormat.WriteBorderSide(writer, "tsbrdrh");
+        this.TableFormat.WriteBorderSide(writer, "tsbrdrv");
         writer.WriteSeparator();
 
         this.WriteProperties(writer);

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using C1.Util.Win;
-using C1.C1Preview.GraphicsUtils;
+using static C1.C1Preview.GraphicsUtils;
 
 
 [ToolboxItem(false)]

@@ -6,8 +6,8 @@ internal class PointPairShape01 : GroupShape2 {
     public PointPairShape01(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape01(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -28,8 +28,8 @@ internal class PointPairShape02 : GroupShape2 {
     public PointPairShape02(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape02(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -50,8 +50,8 @@ internal class PointPairShape03 : GroupShape2 {
     public PointPairShape03(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape03(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -72,8 +72,8 @@ internal class PointPairShape04 : GroupShape2 {
     public PointPairShape04(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape04(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -94,8 +94,8 @@ internal class PointPairShape05 : GroupShape2 {
     public PointPairShape05(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape05(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -116,8 +116,8 @@ internal class PointPairShape06 : GroupShape2 {
     public PointPairShape06(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape06(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -138,8 +138,8 @@ internal class PointPairShape07 : GroupShape2 {
     public PointPairShape07(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape07(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -160,8 +160,8 @@ internal class PointPairShape08 : GroupShape2 {
     public PointPairShape08(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape08(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -182,8 +182,8 @@ internal class PointPairShape09 : GroupShape2 {
     public PointPairShape09(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape09(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -204,8 +204,8 @@ internal class PointPairShape10 : GroupShape2 {
     public PointPairShape10(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape10(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -226,8 +226,8 @@ internal class PointPairShape11 : GroupShape2 {
     public PointPairShape11(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape11(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -248,8 +248,8 @@ internal class PointPairShape12 : GroupShape2 {
     public PointPairShape12(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape12(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -270,8 +270,8 @@ internal class PointPairShape13 : GroupShape2 {
     public PointPairShape13(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape13(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -292,8 +292,8 @@ internal class PointPairShape14 : GroupShape2 {
     public PointPairShape14(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape14(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -314,8 +314,8 @@ internal class PointPairShape15 : GroupShape2 {
     public PointPairShape15(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape15(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -336,8 +336,8 @@ internal class PointPairShape16 : GroupShape2 {
     public PointPairShape16(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape16(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -358,8 +358,8 @@ internal class PointPairShape17 : GroupShape2 {
     public PointPairShape17(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape17(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -380,8 +380,8 @@ internal class PointPairShape18 : GroupShape2 {
     public PointPairShape18(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape18(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -402,8 +402,8 @@ internal class PointPairShape19 : GroupShape2 {
     public PointPairShape19(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape19(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -424,8 +424,8 @@ internal class PointPairShape20 : GroupShape2 {
     public PointPairShape20(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape20(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -446,8 +446,8 @@ internal class PointPairShape21 : GroupShape2 {
     public PointPairShape21(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape21(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -468,8 +468,8 @@ internal class PointPairShape22 : GroupShape2 {
     public PointPairShape22(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape22(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -490,8 +490,8 @@ internal class PointPairShape23 : GroupShape2 {
     public PointPairShape23(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape23(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -512,8 +512,8 @@ internal class PointPairShape24 : GroupShape2 {
     public PointPairShape24(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape24(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -534,8 +534,8 @@ internal class PointPairShape25 : GroupShape2 {
     public PointPairShape25(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape25(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -556,8 +556,8 @@ internal class PointPairShape26 : GroupShape2 {
     public PointPairShape26(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape26(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -578,8 +578,8 @@ internal class PointPairShape27 : GroupShape2 {
     public PointPairShape27(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape27(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -600,8 +600,8 @@ internal class PointPairShape28 : GroupShape2 {
     public PointPairShape28(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape28(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -622,8 +622,8 @@ internal class PointPairShape29 : GroupShape2 {
     public PointPairShape29(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape29(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -644,8 +644,8 @@ internal class PointPairShape30 : GroupShape2 {
     public PointPairShape30(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape30(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -666,8 +666,8 @@ internal class PointPairShape31 : GroupShape2 {
     public PointPairShape31(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape31(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -688,8 +688,8 @@ internal class PointPairShape32 : GroupShape2 {
     public PointPairShape32(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape32(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -710,8 +710,8 @@ internal class PointPairShape33 : GroupShape2 {
     public PointPairShape33(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape33(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -732,8 +732,8 @@ internal class PointPairShape34 : GroupShape2 {
     public PointPairShape34(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape34(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -754,8 +754,8 @@ internal class PointPairShape35 : GroupShape2 {
     public PointPairShape35(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape35(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -776,8 +776,8 @@ internal class PointPairShape36 : GroupShape2 {
     public PointPairShape36(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape36(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -798,8 +798,8 @@ internal class PointPairShape37 : GroupShape2 {
     public PointPairShape37(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape37(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -820,8 +820,8 @@ internal class PointPairShape38 : GroupShape2 {
     public PointPairShape38(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape38(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -842,8 +842,8 @@ internal class PointPairShape39 : GroupShape2 {
     public PointPairShape39(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape39(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -864,8 +864,8 @@ internal class PointPairShape40 : GroupShape2 {
     public PointPairShape40(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape40(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -886,8 +886,8 @@ internal class PointPairShape41 : GroupShape2 {
     public PointPairShape41(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape41(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -908,8 +908,8 @@ internal class PointPairShape42 : GroupShape2 {
     public PointPairShape42(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape42(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -930,8 +930,8 @@ internal class PointPairShape43 : GroupShape2 {
     public PointPairShape43(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape43(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -952,8 +952,8 @@ internal class PointPairShape44 : GroupShape2 {
     public PointPairShape44(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape44(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -974,8 +974,8 @@ internal class PointPairShape45 : GroupShape2 {
     public PointPairShape45(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape45(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -996,8 +996,8 @@ internal class PointPairShape46 : GroupShape2 {
     public PointPairShape46(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape46(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -1018,8 +1018,8 @@ internal class PointPairShape47 : GroupShape2 {
     public PointPairShape47(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape47(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -1040,8 +1040,8 @@ internal class PointPairShape48 : GroupShape2 {
     public PointPairShape48(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape48(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {
@@ -1062,8 +1062,8 @@ internal class PointPairShape49 : GroupShape2 {
     public PointPairShape49(int X1, int Y1, int X2, int Y2) : this((Canvas2)null, X1, Y1, X2, Y2) {
     }
     public PointPairShape49(Canvas2 drawingLayer, int X1, int Y1, int X2, int Y2) : base(drawingLayer) {
-        this.m_P1 = new System.Drawing.Point(X1, Y1);
-        this.m_P2 = new System.Drawing.Point(X2, Y2);
+        this.StartPoint = new System.Drawing.Point(X1, Y1);
+        this.EndPoint = new System.Drawing.Point(X2, Y2);
     }
     internal override ShapeKind Kind {
         get {

@@ -829,7 +829,7 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 		for (int i = 0; i < this.shapes.Length; i++)
 		{
 			if (this.shapes[i].ShapeType == ShapeKind.Freeform &&
-				this.shapes[i].MatchesBounds(left, top, right, bottom))
+				this.shapes[i].HasBounds(left, top, right, bottom))
 			{
 				if (shape != null)
 				{
@@ -1081,7 +1081,7 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 		{
 			Shape simage = this.shapes[i];
 			if (simage.ShapeType == ShapeKind.Arc &&
-				simage.MatchesBounds(left, top, right, bottom)
+				simage.HasBounds(left, top, right, bottom)
 				&& simage.FlipH == flipV &&
 				simage.FlipV == flipH)
 			{
@@ -1116,7 +1116,7 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 		{
 			shape = this.shapes[i];
 			if (shape.ShapeType == ShapeKind.Line &&
-				shape.MatchesBounds(rect)
+				shape.HasBounds(rect)
 				&& shape.FlipH == flipV &&
 				shape.FlipV == flipH)
 			{
@@ -1143,7 +1143,7 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 		{
 			shape = this.shapes[i];
 			if (shape.ShapeType == ShapeKind.Rectangle &&
-				shape.MatchesBounds(rect))
+				shape.HasBounds(rect))
 			{
 				return shape;
 			}
@@ -1167,7 +1167,7 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 		{
 			shape = this.shapes[i];
 			if (shape.ShapeType == ShapeKind.RoundRectangle &&
-				shape.MatchesBounds(rect))
+				shape.HasBounds(rect))
 			{
 				return shape;
 			}
@@ -1191,7 +1191,7 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 		{
 			shape = this.shapes[i];
 			if (shape.ShapeType == ShapeKind.Ellipse &&
-				shape.MatchesBounds(rect))
+				shape.HasBounds(rect))
 			{
 				return shape;
 			}
@@ -1214,11 +1214,11 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 		for (int i = 0; i < this.shapes.Length; i++)
 		{
 			shape = this.shapes[i];
-			if (shape.ShapeType == ShapeKind.Picture && shape.MatchesBounds(rect))
+			if (shape.ShapeType == ShapeKind.Picture && shape.HasBounds(rect))
 			{
 				if (disposeAfterDrawing)
 				{
-					((TextShape2)(object)shape.ShapeData).Content.Clear();
+					((TextShape2)(object)shape.ShapeData).Children.Clear();
 				}
 				return shape;
 			}
@@ -1236,7 +1236,7 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 		{
 			shape = this.shapes[i];
 			if (shape.ShapeType == ShapeKind.Frame &&
-				shape.Picture != null && shape.MatchesBounds(rect))
+				shape.Picture != null && shape.HasBounds(rect))
 			{
 				return shape;
 			}
@@ -1658,6 +1658,9 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 
 	// the shapes contained in this group
 	private ShapeCollection2 shapes;
+
+	/// <summary>Whether the field code written for the group keeps its format (\\* MERGEFORMAT).</summary>
+	internal bool HasMergeFormat { get; set; }
 
 	// the RTF object id for this shape group
 	private int shapeId;

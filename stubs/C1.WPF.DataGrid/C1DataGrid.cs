@@ -8,11 +8,22 @@ namespace C1.WPF.DataGrid
     /// <summary>
     /// A grid of the items of <see cref="ItemsSource"/>.
     /// </summary>
-    public class C1DataGrid : Control
+    public partial class C1DataGrid : Control
     {
         /// <summary>
         /// Gets or sets the items shown, one row each.
         /// </summary>
-        public IEnumerable ItemsSource { get; set; }
+        public IEnumerable ItemsSource
+        {
+            get { return _itemsSource; }
+            set
+            {
+                _itemsSource = value;
+                // The rows are built again from the new items on the next layout.
+                InvalidateMeasure();
+            }
+        }
+
+        private IEnumerable _itemsSource;
     }
 }

@@ -209,6 +209,8 @@ namespace C1.C1Excel
 					if (int.TryParse(p[i], out cnt)) list.Add(cnt);
 				}
 				Offsets = list.ToArray();
+				// The address is the first comma part.
+				cell = p[0];
 			}
 
 			string[] nodes = cell.Split(new char[] { '!' });

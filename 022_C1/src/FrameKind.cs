@@ -1,0 +1,7 @@
+/// <summary>
+/// The frame drawn around a canvas shape (Shape2.FrameType).
+/// </summary>
+internal enum FrameKind
+{
+  None
+}

@@ -1,0 +1,25 @@
+using Xunit;
+
+namespace C1_022.Tests
+{
+    public class CanvasTests
+    {
+        [Fact]
+        public void ALineIsAddedOnceAndKeepsItsDirection()
+        {
+            ShapeGroup group = new ShapeGroup(new DocumentRoot());
+
+            Shape line = group.AddLine(30, 10, 10, 40);
+            Shape again = group.AddLine(30, 10, 10, 40);
+            Shape other = group.AddLine(10, 10, 30, 40);
+
+            Assert.Same(line, again);
+            Assert.NotSame(line, other);
+            Assert.Equal(ShapeKind.Line, line.ShapeType);
+            // Drawn right to left: flipped horizontally; top to bottom: not flipped vertically.
+            Assert.True(line.FlipH);
+            Assert.False(line.FlipV);
+            Assert.True(line.HasBounds(10, 10, 30, 40));
+        }
+    }
+}

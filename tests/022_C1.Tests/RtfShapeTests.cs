@@ -1,0 +1,92 @@
+using System.Drawing;
+using System.IO;
+using System.Text;
+using Xunit;
+
+namespace C1_022.Tests
+{
+    public class RtfShapeTests
+    {
+        private static string WriteRtf(RtfNode2 node)
+        {
+            MemoryStream stream = new MemoryStream();
+            using (RtfWriter writer = new RtfWriter(DocumentSettings.Default, stream))
+            {
+                node.WriteRtf(writer);
+            }
+            return Encoding.UTF8.GetString(stream.ToArray());
+        }
+
+        private static RtfReader ReaderOn(string rtf, string controlWord)
+        {
+            RtfReader reader = new RtfReader(DocumentSettings.Default, new MemoryStream(Encoding.UTF8.GetBytes(rtf)));
+            while (reader.Read(false, false))
+            {
+                if (reader.Name == controlWord)
+                    return reader;
+            }
+            return null;
+        }
+
+        [Fact]
+        public void AShapeIsWrittenAsRtfAndReadBack()
+        {
+            Shape written = new Shape(null, ShapeKind.Rectangle);
+            written.FlipH = true;
+            written.Filled = true;
+            written.FillColor = Color.FromArgb(255, 10, 20, 30);
+            written.LineColor = Color.FromArgb(255, 200, 0, 0);
+
+            string rtf = WriteRtf(written);
+
+            Assert.StartsWith("{\\shp{\\*\\shplid", rtf);
+            Assert.Contains("{\\sp{\\sn shapeType}{\\sv " + (int)ShapeKind.Rectangle + "}}", rtf);
+
+            Shape read = new Shape(null, ShapeKind.Table);
+            read.ReadRtf(ReaderOn(rtf, "shp"));
+
+            Assert.Equal(ShapeKind.Rectangle, read.ShapeType);
+            Assert.True(read.FlipH);
+            Assert.True(read.Filled);
+            Assert.Equal(written.FillColor.ToArgb(), read.FillColor.ToArgb());
+            Assert.Equal(written.LineColor.ToArgb(), read.LineColor.ToArgb());
+        }
+
+        [Fact]
+        public void ReadingStopsAtTheEndOfTheShapeGroup()
+        {
+            string rtf = WriteRtf(new Shape(null, ShapeKind.Oval)) + "{\\par after}";
+            RtfReader reader = ReaderOn(rtf, "shp");
+
+            Shape read = new Shape(null, ShapeKind.Table);
+            read.ReadRtf(reader);
+
+            Assert.Equal(ShapeKind.Oval, read.ShapeType);
+            Assert.True(reader.Read(false, false));
+            Assert.Equal(TokenKind.GroupStart, reader.Kind);
+            Assert.True(reader.Read(false, false));
+            Assert.Equal("par", reader.Name);
+        }
+
+        [Fact]
+        public void AStyleSheetIsReadIntoStyles()
+        {
+            DocumentRoot document = new DocumentRoot();
+            RtfReader reader = ReaderOn("{\\stylesheet{\\s0 Normal;}{\\s1\\sbasedon0 heading 1;}}", "stylesheet");
+
+            document.Styles.Read(reader);
+
+            Assert.Equal(2, document.Styles.Length);
+            Assert.Equal("heading 1", document.Styles[1].Name);
+            Assert.Equal(1, document.Styles[1].StyleId);
+        }
+
+        [Fact]
+        public void CharacterSetsMapToTheirCodePages()
+        {
+            Assert.Equal(932, RtfReaderBase.GetEncoding(128, null).CodePage);
+            Assert.Equal(1251, RtfReaderBase.GetEncoding(204, null).CodePage);
+            Assert.Equal(Encoding.Default.CodePage, RtfReaderBase.GetEncoding(0, null).CodePage);
+        }
+    }
+}

@@ -1,0 +1,114 @@
+using System.Drawing;
+using System.IO;
+using C1.C1Excel;
+using Xunit;
+
+namespace C1_022.Tests
+{
+    public class WorkbookTests
+    {
+        private static Worksheet NewSheet()
+        {
+            ColorPalette book = new ColorPalette();
+            return book.lif.Add("Sheet1");
+        }
+
+        [Fact]
+        public void ACellAddressIsParsedAndWrittenWithItsSheet()
+        {
+            Worksheet sheet = NewSheet();
+
+            CellRange range = new CellRange(sheet, "B3");
+
+            Assert.Equal(2, range.FirstRow);
+            Assert.Equal(1, range.FirstCol);
+            Assert.Equal(XLReferenceType.Relative, range.FirstRowRefType);
+            Assert.Equal("Sheet1!B3", range.ToString());
+        }
+
+        [Fact]
+        public void AbsoluteAndWrappedAddressesKeepTheirForm()
+        {
+            Worksheet sheet = NewSheet();
+
+            CellRange absolute = new CellRange(sheet, "$C$5");
+            CellRange offset = new CellRange(sheet.ghd, "OFFSET(Sheet1!A1,2,x,3)");
+
+            Assert.Equal(XLReferenceType.Absolute, absolute.FirstRowRefType);
+            Assert.Equal("Sheet1!$C$5", absolute.ToString());
+            Assert.Equal(new[] { 2, 3 }, offset.Offsets);
+            Assert.Equal("OFFSET(Sheet1!A1,2,3)", offset.ToString());
+        }
+
+        [Fact]
+        public void PageSetupRecordsAreWrittenAndReadBack()
+        {
+            PageSetup written = new PageSetup();
+            written.Header = "&LLeft&RRight";
+            written.LeftMargin = 0.75;
+            written.BlackAndWhite = true;
+            written.Copies = 3;
+            written.ZoomPercent = 80;
+
+            MemoryStream stream = new MemoryStream();
+            written.WriteRecord(new RecordWriter(stream, 8));
+
+            stream.Position = 0;
+            PageSetup read = new PageSetup();
+            RecordReader reader = new RecordReader(stream);
+            int records = 0;
+            while (reader.Next())
+            {
+                read.ReadRecord(reader);
+                records++;
+            }
+
+            Assert.True(records >= 4);
+            Assert.Equal("&LLeft&RRight", read.Header);
+            Assert.Equal(0.75, read.LeftMargin);
+            Assert.True(read.BlackAndWhite);
+            Assert.Equal(3, read.Copies);
+            Assert.Equal(80, read.ZoomPercent);
+            Assert.Equal(-1.0, read.RightMargin);
+        }
+
+        [Fact]
+        public void AFontRecordKeepsItsStyleAndColour()
+        {
+            ColorPalette book = new ColorPalette();
+            FontSpec written = new FontSpec("Arial", 10.5f, Color.Red);
+            written.IsBold = true;
+            written.Underline = UnderlineKind.DoubleAccounting;
+
+            MemoryStream stream = new MemoryStream();
+            written.WriteFontRecord(new RecordWriter(stream, 8), book);
+
+            stream.Position = 0;
+            RecordReader reader = new RecordReader(stream);
+            Assert.True(reader.Next());
+            Assert.Equal(RecordKind.FONT, reader.jcx);
+            FontSpec read = new FontSpec(reader);
+
+            Assert.Equal("Arial", read.FontName);
+            Assert.Equal(10.5f, read.FontSize);
+            Assert.True(read.IsBold);
+            Assert.Equal(UnderlineKind.DoubleAccounting, read.Underline);
+            Assert.Equal(Color.Red.ToArgb(), read.TextColor.ToArgb());
+        }
+
+        [Fact]
+        public void AHyperlinkRecordKeepsItsAddressAndCells()
+        {
+            HyperlinkRecord written = new HyperlinkRecord(4, 2, "http://example.com/page");
+            RecordWriter writer = new RecordWriter(null, 8);
+            written.WriteTo(writer);
+            byte[] bytes = ((MemoryStream)writer.Writer.BaseStream).ToArray();
+
+            HyperlinkRecord read = new HyperlinkRecord(new RecordReader(new MemoryStream(bytes)));
+
+            Assert.Equal("http://example.com/page", read.Location);
+            Assert.Equal(4, read.FirstRow);
+            Assert.Equal(2, read.FirstColumn);
+        }
+    }
+}
