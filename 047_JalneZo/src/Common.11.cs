@@ -20,12 +20,6 @@ namespace JalneZo
         public partial class ConnectionStatusClass : INotifyPropertyChanged
         {
             /// <summary>
-            /// This is shared static state, so every connection and thread that uses this class
-            /// sees the same value.
-            /// </summary>
-            public static int n;
-
-            /// <summary>
             /// 設定画面で制御装置をサーチするときに使用する[R19]コマンドの動作確認
             /// </summary>
             /// <param name="ns">接続したネットワーク</param>

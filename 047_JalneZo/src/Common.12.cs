@@ -322,8 +322,8 @@ namespace JalneZo
                                 for (int k = 0; k <= Data5.Contents.Attachments.Count - 1; k++)
                                 {
                                     //通常ファイル、テンプレートファイル
-                                    if ((Data5.Contents.Attachments[k].Type == (int)Common.FuncClass_Mail.Contents.Attach.Normal) ||
-                                        (Data5.Contents.Attachments[k].Type == (int)Common.FuncClass_Mail.Contents.Attach.TemplateNomal))
+                                    if ((Data5.Contents.Attachments[k].Type == (int)Common.SendContentClass.Attach.Normal) ||
+                                        (Data5.Contents.Attachments[k].Type == (int)Common.SendContentClass.Attach.TemplateNomal))
                                     {
                                         //未設定
                                         if (Data5.Contents.Attachments[k].FilePath == "")
@@ -333,7 +333,7 @@ namespace JalneZo
                                         }
                                     }
                                     //固定ファイル
-                                    else if (Data5.Contents.Attachments[k].Type == (int)Common.FuncClass_Mail.Contents.Attach.Fix)
+                                    else if (Data5.Contents.Attachments[k].Type == (int)Common.SendContentClass.Attach.Fix)
                                     {
                                         //ファイルインデックスチェック
                                         if ((0 <= Data5.Contents.Attachments[k].Index) && (Data5.Contents.Attachments[k].Index < MotoData.m_CommonData.FileGenerateData.Count))

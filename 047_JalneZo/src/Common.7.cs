@@ -1,7 +1,5 @@
-using BenchmarksApp.Utils;
 using MimeKit;
 using MimeKit.Text;
-using Monitor;
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -61,7 +59,6 @@ namespace JalneZo
             Stopwatch FiVeClock = new Stopwatch();
             int _SD_Connect_Flg;
 
-            public static System.Net.NetworkInformation.Ping[] ping;
             public ConnectionStatusClass()
             {
                 // The static array must already be sized before any instance is built; every new

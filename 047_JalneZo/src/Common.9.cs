@@ -60,6 +60,18 @@ namespace JalneZo
                     {
                         sw.Restart();
 
+                        // An SD card read asks for the link with SD_Connect_Flg 1; polling hands it
+                        // over with 2 and pauses until the reader sets 0 again.
+                        if (MotoData.m_CommonData.ConnectionStatusData.SD_Connect_Flg != 0)
+                        {
+                            if (MotoData.m_CommonData.ConnectionStatusData.SD_Connect_Flg == 1)
+                            {
+                                MotoData.m_CommonData.ConnectionStatusData.SD_Connect_Flg = 2;
+                            }
+                            await Task.Delay(100, token);
+                            continue;
+                        }
+
                         // The command is read once per pass so a change made elsewhere during the
                         // pass does not mix two commands in one send and parse. A null command
                         // skips sending, parsing and all output writing for this pass.

@@ -568,6 +568,8 @@ public partial class Common : INotifyPropertyChanged
             MiO = 1,
             EldaRa = 2,
             MiOX = 3,
+            EldaRa_UNIT = 4,
+            S1000 = 5,
         }
         #endregion
     }

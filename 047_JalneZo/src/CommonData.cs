@@ -23,6 +23,7 @@ using AForge.Video.DirectShow;
 using AForge.Video;
 using NAudio.Wave;
 using static JalneZo.Common;
+using RalleTia = JalneZo.MotoData;
 
 /// <summary>
 /// 本ツールの中心となるクラスです

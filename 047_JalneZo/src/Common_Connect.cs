@@ -12,9 +12,6 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Windows.Documents;
 using System.Windows.Controls;
-using JalneZo.Device_info;
-using JalneZo.UserControls;
-using JalneZo.UserControls.SubControl;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 

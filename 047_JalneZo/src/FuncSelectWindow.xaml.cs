@@ -8,10 +8,9 @@ namespace JalneZo
     public partial class FuncSelectWindow : Window
     {
         /// <summary>
-        /// Default metadata is null although the type is int, and the getter's cast depends on the
-        /// value having been set.
+        /// The default is 0, since WPF rejects a null default for an int property.
         /// </summary>
-        public static readonly DependencyProperty FuncNoProperty = DependencyProperty.Register("FuncNo", typeof(int), typeof(FuncSelectWindow), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty FuncNoProperty = DependencyProperty.Register("FuncNo", typeof(int), typeof(FuncSelectWindow), new UIPropertyMetadata(0));
         public int FuncNo
         {
             get { return (int)GetValue(FuncNoProperty); }

@@ -1,7 +1,7 @@
-using Common;
+using static JalneZo.Common;
 using System.Windows;
 using System.Windows.Controls;
-using static Common.FunctionClass.FuncType;
+using static JalneZo.Common.FunctionClass.FuncType;
 
 namespace JalneZo
 {

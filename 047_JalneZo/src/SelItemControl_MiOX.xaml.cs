@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using static Common.SelectItem_Common;
+using static JalneZo.Common.SelItemSelectedClass;
 
 namespace JalneZo
 {

@@ -1,4 +1,4 @@
-using MotoData;
+using static JalneZo.MotoData;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,4 +1,4 @@
-using Common;
+using static JalneZo.Common;
 using System;
 using System.Globalization;
 using System.Windows;

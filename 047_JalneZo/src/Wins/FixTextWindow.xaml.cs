@@ -1,4 +1,4 @@
-using Common;
+using static JalneZo.Common;
 using JalneZo.Themes.CustomControls.Item;
 using System;
 using System.Linq;

@@ -1,7 +1,7 @@
 using JalneZo.Themes.UserControls;
 using System.Windows;
 using System.Windows.Controls;
-using static Common.ControllerDataClass;
+using static JalneZo.Common.ControllerDataClass;
 
 namespace JalneZo.Wins
 {

@@ -1,8 +1,7 @@
-using Accord.Video;
 using MimeKit;
 using JalneZo.Themes.UserControls;
 using System.Windows;
-using static Common.ControllerDataClass;
+using static JalneZo.Common.ControllerDataClass;
 
 namespace JalneZo.Wins
 {

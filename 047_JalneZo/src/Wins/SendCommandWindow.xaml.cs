@@ -3,7 +3,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Common;
+using static JalneZo.Common;
 using JalneZo.Themes.CustomControls.Item;
 
 namespace JalneZo.Wins

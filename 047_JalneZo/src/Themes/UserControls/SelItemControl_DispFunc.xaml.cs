@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using MotoData;
+using static JalneZo.MotoData;
 using static JalneZo.Common.FuncClass_Display;
 
 namespace JalneZo.Themes.UserControls

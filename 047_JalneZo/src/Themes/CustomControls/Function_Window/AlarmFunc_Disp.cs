@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using JalneZo.Themes.UserControls;
-using Common;
+using static JalneZo.Common;
 namespace JalneZo.Themes.CustomControls.Function_Window
 {
     public class AlarmFunc_Disp : System.Windows.Controls.Control

@@ -21,7 +21,7 @@ namespace JalneZo.Themes.CustomControls.Function_Window
         #region EventCodes
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            Common.CommonData.WindowLocationSave(((Common.FuncClass_Alarm)DataContext).WinLocation, this);
+            CommonData.WindowLocationSave(((Common.FuncClass_Alarm)DataContext).WinLocation, this);
             
             if (Common.CloseFlag == false)
             {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Common;
+using static JalneZo.Common;
 
 namespace JalneZo.Themes.CustomControls.Function_Window
 {

@@ -25,7 +25,7 @@ namespace JalneZo.Themes.CustomControls.Function_Window
 
         private void Window_Closed(object sender, EventArgs e)
         {
-            Common.CommonData.WindowLocationSave(((Common.FuncClass_Button)DataContext).WinLocation, this);
+            CommonData.WindowLocationSave(((Common.FuncClass_Button)DataContext).WinLocation, this);
             ((Common.FuncClass_Button)DataContext).ButtonWin = null;
         }
         #endregion

@@ -1,4 +1,4 @@
-using Common;
+using static JalneZo.Common;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

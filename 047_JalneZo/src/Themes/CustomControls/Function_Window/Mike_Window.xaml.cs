@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Common;
+using static JalneZo.Common;
 
 namespace JalneZo.Themes.CustomControls.Function_Window
 {

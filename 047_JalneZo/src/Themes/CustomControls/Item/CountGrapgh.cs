@@ -75,11 +75,11 @@ namespace JalneZo.Themes.CustomControls.Item
         }
 
         /// <summary>
-        /// The default is null for a bool property, which WPF rejects when registering; a false
-        /// default keeps the getter's cast valid.
+        /// A false default keeps the getter's cast valid; WPF rejects a null default for a bool
+        /// property.
         /// </summary>
         public static readonly DependencyProperty ErrFlgProperty
-            = DependencyProperty.Register("ErrFlg", typeof(bool), typeof(CountGrapgh), new PropertyMetadata(null));
+            = DependencyProperty.Register("ErrFlg", typeof(bool), typeof(CountGrapgh), new PropertyMetadata(false));
 
         public bool ErrFlg
         {

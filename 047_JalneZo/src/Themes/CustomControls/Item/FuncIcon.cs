@@ -9,7 +9,7 @@ namespace JalneZo.Themes.CustomControls.Item
     /// </summary>
     public class FuncIcon : Image
     {
-        public static readonly DependencyProperty FuncNoProperty = DependencyProperty.Register("FuncNo", typeof(int), typeof(FuncIcon), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty FuncNoProperty = DependencyProperty.Register("FuncNo", typeof(int), typeof(FuncIcon), new UIPropertyMetadata(0));
 
         public int FuncNo
         {

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Input;
 using System.Windows.Shapes;
 
-using Common;
+using static JalneZo.Common;
 using System.Windows.Documents;
 using System.Windows.Interop;
 

@@ -9,7 +9,7 @@ namespace JalneZo.Themes.CustomControls.Item
     /// </summary>
     public class LumpEllipse : Label
     {
-        public static readonly DependencyProperty ColorNoProperty = DependencyProperty.Register("ColorNo", typeof(int), typeof(LumpEllipse), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty ColorNoProperty = DependencyProperty.Register("ColorNo", typeof(int), typeof(LumpEllipse), new UIPropertyMetadata(0));
 
         public int ColorNo
         {

@@ -1,0 +1,30 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace JalneZo.Themes.UserControls
+{
+    /// <summary>
+    /// MiO output choice (SelItemMoveClass_OUTPUT): a MiO output or an ID output.
+    /// </summary>
+    public partial class MiOOutputItemControl : UserControl
+    {
+        public MiOOutputItemControl()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The control closes its host window, so it must be placed inside a Window.
+        /// </summary>
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            Window.GetWindow(this).DialogResult = true;
+            Window.GetWindow(this).Close();
+        }
+
+        private void Button_Click_1(object sender, RoutedEventArgs e)
+        {
+            Window.GetWindow(this).Close();
+        }
+    }
+}

@@ -1,0 +1,208 @@
+// Stand-in for the I/O controller (a device): a SiO-X answering the program's ASCII commands from its own state.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace ControllerStandIn
+{
+    /// <summary>
+    /// The controller's state and its replies. A reply starts with the command's first four
+    /// characters and ends with CRLF; outputs, Ether bits, texts and numbers written by @W commands
+    /// are what later polls return.
+    /// </summary>
+    public class StandInController
+    {
+        public string Mac = "00005E0053AF";
+        public string Version = "1.30.00";
+        public bool[] Inputs = new bool[16];
+        public bool[] Outputs = new bool[16];
+        public bool[] Flags = new bool[256];
+        public bool[] Ether = new bool[64];
+        public int[] Timers = new int[64];
+        public int[] Counters = new int[64];
+        public string[] Texts = new string[16];
+        public Dictionary<int, string> Numbers = new Dictionary<int, string>();
+        public bool Run;
+        public string Barcode1 = "";
+        public string Barcode2 = "";
+        public string ConditionMemo = "";
+        /// <summary>
+        /// Memos by group (1 IN, 2 OUT, 3 FLAG, 4 Ether, 5 TMR, 6 CNT, 7 SER), 16 characters each.
+        /// </summary>
+        public Dictionary<int, string[]> Memos = new Dictionary<int, string[]>();
+        /// <summary>
+        /// The SD card's records (CSV lines); null means no card.
+        /// </summary>
+        public List<string> SdRecords = new List<string> { "2026/01/01 00:00:00,IN1,ON", "2026/01/01 00:00:05,IN1,OFF", "2026/01/01 00:00:10,OUT2,ON" };
+        public Func<DateTime> Clock = () => DateTime.Now;
+
+        public StandInController()
+        {
+            for (int i = 1; i <= 7; i++)
+            {
+                Memos[i] = new string[i == 3 ? 256 : 64];
+            }
+            Memos[1][0] = "Start";
+            Memos[2][0] = "Lamp";
+        }
+
+        /// <summary>
+        /// Bits as hex characters, four to a character, lowest bit first.
+        /// </summary>
+        public static string BitsToHex(bool[] bits, int from, int count)
+        {
+            var sb = new StringBuilder();
+            for (int c = 0; c < count / 4; c++)
+            {
+                int value = 0;
+                for (int b = 0; b < 4; b++)
+                {
+                    if (bits[from + c * 4 + b])
+                    {
+                        value |= 1 << b;
+                    }
+                }
+                sb.Append(value.ToString("X1"));
+            }
+            return sb.ToString();
+        }
+
+        public static void HexToBits(string hex, bool[] bits)
+        {
+            for (int c = 0; c < hex.Length && c * 4 < bits.Length; c++)
+            {
+                int value = Convert.ToInt32(hex.Substring(c, 1), 16);
+                for (int b = 0; b < 4 && c * 4 + b < bits.Length; b++)
+                {
+                    bits[c * 4 + b] = (value & (1 << b)) != 0;
+                }
+            }
+        }
+
+        private static void Put(byte[] data, int at, string text)
+        {
+            Encoding.ASCII.GetBytes(text, 0, text.Length, data, at);
+        }
+
+        /// <summary>
+        /// One command (without CRLF) to its reply bytes.
+        /// </summary>
+        public byte[] Reply(string command)
+        {
+            string head = command.Length >= 4 ? command.Substring(0, 4) : command;
+            switch (head)
+            {
+                case "@R16": return Ascii("@R16" + Mac);
+                case "@R19": return Ascii("@R19" + "STANDIN-01" + "V" + Version.PadRight(9, '\0') + "S" + "iO-X stand-in".PadRight(29));
+                case "@R99":
+                    return command == "@R9912" || command == "@R9900" ? Poll(command) : Serial(command);
+                case "@R39": return Ascii("@R39" + new string('\0', 1002));
+                case "@R64": return Memo(command);
+                case "@R10": return Ascii("@R1000");
+                case "@R32": return Ascii(SdRecords == null ? "@R320" : "@R321");
+                case "@R34": return Ascii("@R340");
+                case "@R33": return Ascii("@R33" + (SdRecords == null ? 0 : SdRecords.Sum(r => r.Length + 2)).ToString("X11"));
+                case "@R31": return Ascii("@R3100" + (SdRecords == null ? 0 : SdRecords.Count).ToString("X16"));
+                case "@R30": return Sd(command);
+                case "@W03": HexToBits(command.Substring(4, Math.Min(4, command.Length - 4)), Outputs); return Ascii(head);
+                case "@W02":
+                case "@W04": HexToBits(command.Substring(4), Ether); return Ascii(head);
+                case "@W09": Texts[Convert.ToInt32(command.Substring(4, 1), 16)] = command.Substring(5).TrimEnd('\0'); return Ascii(head);
+                case "@W19":
+                case "@W20": Numbers[Convert.ToInt32(command.Substring(4, 3), 16)] = command.Substring(7); return Ascii(head);
+                case "@W10":
+                    if (command == "@W101" && SdRecords != null)
+                    {
+                        SdRecords.Clear();
+                    }
+                    return Ascii(head);
+                default: return Ascii(head);
+            }
+        }
+
+        private static byte[] Ascii(string text)
+        {
+            return Encoding.ASCII.GetBytes(text + "\r\n");
+        }
+
+        /// <summary>
+        /// @R9912 (and @R9900, which has no second barcode): inputs at 6, outputs at 10, flags at
+        /// 14, clock at 82, RUN at 96, emergency stop at 102, barcode 1 at 122, timers, timer units,
+        /// counters and, for @R9912, barcode 2 at 372 and the condition memo (UTF-16LE) at 1326.
+        /// </summary>
+        private byte[] Poll(string command)
+        {
+            bool full = command == "@R9912";
+            byte[] data = Enumerable.Repeat((byte)'0', full ? 1358 : 1076).Concat(Encoding.ASCII.GetBytes("\r\n")).ToArray();
+            Put(data, 0, command);
+            Put(data, 6, BitsToHex(Inputs, 0, 16));
+            Put(data, 10, BitsToHex(Outputs, 0, 16));
+            Put(data, 14, BitsToHex(Flags, 0, 256));
+            DateTime now = Clock();
+            Put(data, 82, now.ToString("yyMMdd") + ((int)now.DayOfWeek).ToString("D2") + now.ToString("HHmmss"));
+            Put(data, 96, Run ? "1" : "0");
+            Put(data, 102, "0");
+            Put(data, 122, Barcode1.PadRight(50, '\0'));
+            int timers = full ? 622 : 372;
+            if (full)
+            {
+                Put(data, 372, Barcode2.PadRight(50, '\0'));
+            }
+            Put(data, timers, string.Concat(Timers.Select(t => t.ToString("X5"))));
+            Put(data, timers + 320, new string('0', 64));
+            Put(data, timers + 384, string.Concat(Counters.Select(c => c.ToString("X5"))));
+            if (full)
+            {
+                byte[] memo = Encoding.Unicode.GetBytes(ConditionMemo.PadRight(16, '\0').Substring(0, 16));
+                Array.Copy(memo, 0, data, 1326, 32);
+            }
+            return data;
+        }
+
+        /// <summary>
+        /// Other @R99xx reads (registers, Ether values): the command and zero-filled fields.
+        /// </summary>
+        private static byte[] Serial(string command)
+        {
+            return Ascii(command.PadRight(6, '0') + new string('0', 1254));
+        }
+
+        /// <summary>
+        /// @R64 + group + page: 32 memos of 16 UTF-16LE characters.
+        /// </summary>
+        private byte[] Memo(string command)
+        {
+            int group = Convert.ToInt32(command.Substring(4, 2), 16);
+            int page = Convert.ToInt32(command.Substring(6, 2), 16);
+            var reply = new List<byte>(Encoding.ASCII.GetBytes(command.Substring(0, 8)));
+            string[] memos = Memos.ContainsKey(group) ? Memos[group] : new string[0];
+            for (int i = 0; i < 32; i++)
+            {
+                int no = (page - 1) * 32 + i;
+                string memo = no < memos.Length ? memos[no] ?? "" : "";
+                reply.AddRange(Encoding.Unicode.GetBytes(memo.PadRight(16, '\0').Substring(0, 16)));
+            }
+            reply.AddRange(Encoding.ASCII.GetBytes("\r\n"));
+            return reply.ToArray();
+        }
+
+        /// <summary>
+        /// @R3000 + part + record number (hex, from 1): part 0 selects the record, part 1 returns it
+        /// as "@R30" + text + NUL + "0" (no further part).
+        /// </summary>
+        private byte[] Sd(string command)
+        {
+            int part = Convert.ToInt32(command.Substring(6, 1), 16);
+            if (part == 0)
+            {
+                _SdRecord = Convert.ToInt32(command.Substring(7), 16) - 1;
+                return Ascii("@R3000");
+            }
+            string record = SdRecords != null && _SdRecord >= 0 && _SdRecord < SdRecords.Count ? SdRecords[_SdRecord] : "";
+            return Encoding.UTF8.GetBytes("@R30" + record + "\0" + "0" + "\r\n");
+        }
+
+        private int _SdRecord = -1;
+    }
+}

@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using ControllerStandIn;
+using JalneZo;
+using Xunit;
+
+namespace JalneZo.Tests
+{
+    /// <summary>
+    /// The parts of the program's jobs that run without PresentationFramework: the exchange with a
+    /// controller, the settings file, the saved form of the Enter command, the mail message, the
+    /// calendar and the display selection.
+    /// </summary>
+    public class JalneZoTests
+    {
+        /// <summary>
+        /// Job 1/3: the search and the connection read the controller's MAC with @R16 over TCP on
+        /// 127.0.0.1 (the model check, RV, reaches MotoData and is followed through the code).
+        /// </summary>
+        [Fact]
+        public void MacIsReadFromTheController()
+        {
+            var controller = new StandInController();
+            var server = new StandInServer(controller, 0);
+            server.Start();
+            try
+            {
+                using (var client = new TcpClient())
+                {
+                    client.Connect("127.0.0.1", server.Port);
+                    Assert.Equal(controller.Mac, Common.CTSearchClass.MacGet(client, -1, 3000));
+                    Assert.Equal(Common.ControllerSearchClass.MACMake("00-00-5e-00-53-af"), Common.CTSearchClass.MacGet(client, -1, 3000));
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        /// <summary>
+        /// Job 6: the settings file's sections and keys; a missing file gives nothing.
+        /// </summary>
+        [Fact]
+        public void IniFileIsReadBySectionAndKey()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllLines(path, new[] { "[Timeout]", "Timeout=2500", "; note", "[AutoStart]", "FilePath=C:\\a=b.ioxm" });
+                var ini = Common.ConfigClass.ReadIniFile(path);
+                Assert.Equal("2500", ini["Timeout.Timeout"]);
+                Assert.Equal("C:\\a=b.ioxm", ini["AutoStart.FilePath"]);
+                Assert.Equal(2, ini.Count);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+            Assert.Empty(Common.ConfigClass.ReadIniFile(path));
+        }
+
+        /// <summary>
+        /// Job 6/7: the Enter command's control characters are saved as tags and read back.
+        /// </summary>
+        [Fact]
+        public void EnterCommandSurvivesSaveAndLoad()
+        {
+            string command = "AB\r\t<C>\u001b";
+            string saved = Common.FuncClass_Enter.ReplaceAllLeftToRight_string(command,
+                Common.FuncClass_Enter.D_ASCII_CONTROL_CHARACTOR_SEND_Com, Common.FuncClass_Enter.D_ASCII_CONTROL_CHARACTOR_CONV);
+            Assert.Equal("AB<CR><HT><C><ESC>", saved);
+            Assert.DoesNotContain(saved, c => c < 0x20);
+            string loaded = Common.FuncClass_Enter.ReplaceAllLeftToRight_string(saved,
+                Common.FuncClass_Enter.D_ASCII_CONTROL_CHARACTOR_CONV, Common.FuncClass_Enter.D_ASCII_CONTROL_CHARACTOR_SEND_Com);
+            Assert.Equal(command, loaded);
+            Assert.Equal("AB{ENTER}{TAB}<C>{ESC}", Common.FuncClass_Enter.ToSendKeys(loaded));
+        }
+
+        /// <summary>
+        /// Job 7 (mail): the message carries every address, the subject, the body and the attached file.
+        /// </summary>
+        [Fact]
+        public void MailMessageIsBuiltFromTheFunction()
+        {
+            string attachment = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(attachment, "log");
+                var mail = new Common.FuncClass_Mail();
+                mail.SMTPData.From = "io@example.com";
+                mail.To = "a@example.com; b@example.com";
+                mail.Contents.Subect = "Alarm";
+                mail.Contents.Body = "IN1 ON";
+                mail.Contents.Attachments.Add(new Common.AttachmentClass() { FilePath = attachment });
+                mail.Contents.Attachments.Add(new Common.AttachmentClass() { FilePath = attachment + ".missing" });
+                var item = new Common.QueueItemClass() { Func = mail, Time = new DateTime(2026, 1, 2, 3, 4, 5), Data = 1 };
+
+                var message = Common.QueueClass.MailMake(mail, item);
+                Assert.Equal(new[] { "a@example.com", "b@example.com" }, message.To.Mailboxes.Select(m => m.Address));
+                Assert.Equal("Alarm", message.Subject);
+                Assert.Equal("IN1 ON", message.TextBody);
+                Assert.Single(message.Attachments);
+            }
+            finally
+            {
+                File.Delete(attachment);
+            }
+        }
+
+        /// <summary>
+        /// Job 7 (calendar): a date fires in its minute, every month on its day, and a weekday when checked.
+        /// </summary>
+        [Fact]
+        public void CalendarFiresAtItsTime()
+        {
+            var date = new Common.CalendarDataClass() { CalendarType = Common.CalendarDataClass.CalendarTypeEnum.Date, SelectDate = new DateTime(2026, 3, 10), Hour = 8, Min = 30 };
+            Assert.True(date.IsDue(new DateTime(2026, 3, 10, 8, 30, 15)));
+            Assert.False(date.IsDue(new DateTime(2026, 4, 10, 8, 30, 15)));
+            date.EveryMonth = true;
+            Assert.True(date.IsDue(new DateTime(2026, 4, 10, 8, 30, 15)));
+            Assert.False(date.IsDue(new DateTime(2026, 4, 10, 8, 31, 0)));
+
+            var week = new Common.CalendarDataClass() { CalendarType = Common.CalendarDataClass.CalendarTypeEnum.DayOfWeek, Hour = 7, Min = 0 };
+            week.DayOfWeek_List[(int)DayOfWeek.Monday].CheckStatus = true;
+            Assert.True(week.IsDue(new DateTime(2026, 12, 14, 7, 0, 0)));
+            Assert.False(week.IsDue(new DateTime(2026, 12, 15, 7, 0, 0)));
+        }
+
+        /// <summary>
+        /// The display choice written back to the condition gives the same category and number it
+        /// was opened with.
+        /// </summary>
+        [Theory]
+        [InlineData(3, 5)]
+        [InlineData(12, 1)]
+        [InlineData(26, 0)]
+        [InlineData(24, 9)]
+        public void DisplayChoiceRoundTrips(int category, int signal)
+        {
+            var param = new Common.DropDownItemParam() { Category = category, SignalId = signal };
+            var disp = new Common.SelItemMoveClass_Disp();
+            disp.DataIn(param);
+            var back = new Common.DropDownItemParam();
+            back.DataIn_Disp(disp);
+            Assert.Equal(category, back.Category);
+            Assert.Equal(signal, back.SignalId);
+        }
+    }
+}
