@@ -104,41 +104,41 @@ internal class ThumbnailItem : ItemBase
 
 	internal override void HandleInput(InputEventArgs e)
 	{
-		if (e.jl)
+		if (e.IsFlagged)
 		{
-			switch (e.jh)
+			switch (e.Target)
 			{
 			case InputEventKind.Pressed:
 				this.aed();
-				if (e.jt)
+				if (e.IsLeftButton)
 				{
 					this.Pressed = true;
-					e.@is = true;
+					e.IsHandled = true;
 				}
 				break;
 			case InputEventKind.hk:
-				if (e.jt)
+				if (e.IsLeftButton)
 				{
 					this.Pressed = false;
-					e.@is = true;
+					e.IsHandled = true;
 				}
 				break;
 			case InputEventKind.hg:
-				if (e.jt)
+				if (e.IsLeftButton)
 				{
 					C1FlexViewerPane pane = (C1FlexViewerPane)this.rd;
 					// Leaves thumbnail view before navigating to the page.
 					pane.ThumbViewMode = false;
 					pane.bxp(this.model.bbf);
-					e.@is = true;
+					e.IsHandled = true;
 				}
 				break;
 			case InputEventKind.hi:
-				e.@is = true;
+				e.IsHandled = true;
 				break;
 			}
 		}
-		else if (e.jh == InputEventKind.Pressed && e.jt)
+		else if (e.Target == InputEventKind.Pressed && e.IsLeftButton)
 		{
 			// This path clears any keyboard selection first, so only the pressed highlight is
 			// drawn during the wait.
@@ -148,7 +148,7 @@ internal class ThumbnailItem : ItemBase
 				list.SelectedIndex = -1;
 			}
 			this.Pressed = true;
-			long start = e.jo;
+			long start = e.Timestamp;
 			// After a press that is not a mouse press, the item stays drawn as pressed while
 			// messages are pumped, until the clock has advanced 3000000 units from the event's
 			// timestamp. Only then does it leave thumbnail view and go to the page, so the pressed
@@ -162,7 +162,7 @@ internal class ThumbnailItem : ItemBase
 			C1FlexViewerPane pane = (C1FlexViewerPane)this.rd;
 			pane.ThumbViewMode = false;
 			pane.bxp(this.model.bbf);
-			e.@is = true;
+			e.IsHandled = true;
 		}
 		base.HandleInput(e);
 	}
@@ -241,7 +241,7 @@ internal class ThumbnailItem : ItemBase
 			}
 			// A negative inflate shrinks the rectangle by 5 times the factor on every side,
 			// leaving a frame of the first colour.
-			float inset = global::b.n * -5f;
+			float inset = DpiScale.ScaleAverage * -5f;
 			bounds.Inflate(inset, inset);
 			clip.IntersectFast(ref bounds);
 			if (!clip.HasSpace)
@@ -391,7 +391,7 @@ internal class ThumbnailItem : ItemBase
 				break;
 			}
 			DeviceContext context = paneBase.coi;
-			BitmapProperties1 properties = new BitmapProperties1(new PixelFormat(C1.Util.DX.DXGI.Format.B8G8R8A8_UNorm, AlphaMode.Premultiplied), 96f, 96f, BitmapOptions.Target);
+			BitmapProperties1 properties = new BitmapProperties1(new C1.Util.DX.Direct2D.PixelFormat(C1.Util.DX.DXGI.Format.B8G8R8A8_UNorm, AlphaMode.Premultiplied), 96f, 96f, BitmapOptions.Target);
 			Bitmap1 bitmap = Bitmap1.Create(context, new Size2L(width, height), null, 0, properties);
 			context.SetTarget(bitmap);
 			context.BeginDraw();
@@ -595,7 +595,7 @@ internal class ThumbnailList : ItemsControlBase
 	{
 		int index = this.SelectedIndex;
 		bool vertical = this.pane.cdb == FlexViewerThumbScrollDirection.Vertical;
-		KeyCode key = e.ip;
+		KeyCode key = e.ModifiedKey;
 		switch (key)
 		{
 		// Apart from the listed keys, only this key combination is handled. It leaves thumbnail
@@ -606,30 +606,30 @@ internal class ThumbnailList : ItemsControlBase
 				return;
 			}
 			this.pane.ThumbViewMode = false;
-			e.@is = true;
+			e.IsHandled = true;
 			return;
-		case KeyCode.bb:
+		case KeyCode.Escape:
 			this.pane.ThumbViewMode = false;
-			e.@is = true;
+			e.IsHandled = true;
 			return;
-		case KeyCode.ap:
+		case KeyCode.Return:
 			// Enter does nothing without a selection, but the key is still marked handled.
 			if (index >= 0)
 			{
 				this.pane.ThumbViewMode = false;
 				this.pane.bxp(index);
 			}
-			e.@is = true;
+			e.IsHandled = true;
 			return;
-		case KeyCode.bk:
+		case KeyCode.Home:
 			this.SelectedIndex = 0;
-			e.@is = true;
+			e.IsHandled = true;
 			return;
-		case KeyCode.bj:
+		case KeyCode.End:
 			this.SelectedIndex = this.ach.Count - 1;
-			e.@is = true;
+			e.IsHandled = true;
 			return;
-		case KeyCode.bl:
+		case KeyCode.Up:
 			// At or before the first item, Up selects the first item.
 			if (index <= 0)
 			{
@@ -643,9 +643,9 @@ internal class ThumbnailList : ItemsControlBase
 			{
 				this.SelectNearestInPreviousRow(index);
 			}
-			e.@is = true;
+			e.IsHandled = true;
 			return;
-		case KeyCode.bm:
+		case KeyCode.Down:
 			// With no selection, navigation keys select the first item.
 			if (index < 0)
 			{
@@ -659,9 +659,9 @@ internal class ThumbnailList : ItemsControlBase
 			{
 				this.SelectNearestInNextRow(index);
 			}
-			e.@is = true;
+			e.IsHandled = true;
 			return;
-		case KeyCode.ad:
+		case KeyCode.Left:
 			if (index < 0)
 			{
 				this.SelectedIndex = 0;
@@ -685,7 +685,7 @@ internal class ThumbnailList : ItemsControlBase
 			{
 				this.SelectedIndex = index + 1;
 			}
-			e.@is = true;
+			e.IsHandled = true;
 			return;
 		case KeyCode.Right:
 			if (index < 0)
@@ -711,9 +711,9 @@ internal class ThumbnailList : ItemsControlBase
 			{
 				this.SelectedIndex = index - 1;
 			}
-			e.@is = true;
+			e.IsHandled = true;
 			return;
-		case KeyCode.bh:
+		case KeyCode.Prior:
 			if (index < 0)
 			{
 				this.SelectedIndex = 0;
@@ -726,9 +726,9 @@ internal class ThumbnailList : ItemsControlBase
 			{
 				this.PageUpVertical(index);
 			}
-			e.@is = true;
+			e.IsHandled = true;
 			return;
-		case KeyCode.bi:
+		case KeyCode.Next:
 			if (index < 0)
 			{
 				this.SelectedIndex = 0;
@@ -741,14 +741,14 @@ internal class ThumbnailList : ItemsControlBase
 			{
 				this.PageDownVertical(index);
 			}
-			e.@is = true;
+			e.IsHandled = true;
 			break;
 		// These keys fall through unhandled.
-		case KeyCode.bc:
-		case KeyCode.bd:
-		case KeyCode.be:
-		case KeyCode.bf:
-		case KeyCode.bg:
+		case KeyCode.Convert:
+		case KeyCode.NonConvert:
+		case KeyCode.Accept:
+		case KeyCode.ModeChange:
+		case KeyCode.Space:
 			break;
 		}
 	}
@@ -993,7 +993,7 @@ internal class ThumbnailList : ItemsControlBase
 
 	internal override void HandleInput(InputEventArgs e)
 	{
-		if (e.jh == InputEventKind.Pressed)
+		if (e.Target == InputEventKind.Pressed)
 		{
 			this.aed();
 		}

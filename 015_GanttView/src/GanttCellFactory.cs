@@ -6,12 +6,10 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Markup;
 using System.Windows.Threading;
-using C1.Schedule;
 using C1.WPF;
 using C1.WPF.FlexGrid;
 using C1.WPF.Localization;
 using C1.WPF.Schedule;
-using C1.Collections.ObjectModel;
 using C1.GanttView;
 using C1.WPF.DateTimeEditors;
 using C1.WPF.GanttView;
@@ -21,7 +19,7 @@ using FieldStyleCollection = C1.WPF.GanttView.FieldStyleCollection;
 using Column = C1.WPF.FlexGrid.Column;
 using Task = C1.GanttView.Task;
 
-internal class GanttCellFactory : CellFactory
+internal partial class GanttCellFactory : CellFactory
 {
     public override void CreateColumnHeaderContent(C1FlexGrid grid, Border cell, CellRange range)
     {

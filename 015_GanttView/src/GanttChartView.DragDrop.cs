@@ -11,6 +11,7 @@ using C1.WPF.Localization;
 using BaseTask = C1.GanttView.BaseTask;
 using CalendarException = C1.GanttView.CalendarException;
 using SplitTaskCommand = C1.GanttView.SplitTaskCommand;
+using ScheduleFrom = C1.GanttView.ScheduleFrom;
 
 /// <summary>
 /// Mouse surface of the chart. It reads a press on a bar or empty row, then drives a marquee drag

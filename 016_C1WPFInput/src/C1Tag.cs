@@ -527,7 +527,7 @@ namespace C1.WPF.Input
             // only asked to veto a real change. Equals is called on the editor text, which is
             // never null for a text box, while a null or non-string Content makes this comparison
             // false and goes on to ask listeners.
-            if (this.EditorString.Equals((string)this.Content))
+            if (this.EditorString.Equals(this.Content as string))
             {
                 IsInEditMode = false;
 

@@ -1,4 +1,4 @@
-// Stand-in for AForge.Video.DirectShow's device enumeration (a camera is a device): holding only the members the program calls, it finds no camera.
+// Stand-in for AForge.Video.DirectShow's device enumeration (a camera is a device): holding only the members the program calls, it lists one stand-in camera.
 using System;
 using System.Collections.Generic;
 
@@ -28,12 +28,16 @@ namespace AForge.Video.DirectShow
     }
 
     /// <summary>
-    /// The devices of a category; with no DirectShow here the list is empty.
+    /// The devices of a category; with no DirectShow here the video inputs are one stand-in camera.
     /// </summary>
     public class FilterInfoCollection : List<FilterInfo>
     {
         public FilterInfoCollection(Guid category)
         {
+            if (category == FilterCategory.VideoInputDevice)
+            {
+                Add(new FilterInfo("Stand-in camera", "@device:standin:camera0"));
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
-// Stand-in for AForge.Video.DirectShow's VideoCaptureDevice (a camera is a device), holding only the members the program calls: with no DirectShow here it starts and stops but delivers no frame.
+// Stand-in for AForge.Video.DirectShow's VideoCaptureDevice (a camera is a device), holding only the members the program calls: with no DirectShow here it delivers a blank 320x240 frame ten times a second while running.
 using System;
 using System.Drawing;
+using System.Threading;
 
 namespace AForge.Video
 {
@@ -34,9 +35,23 @@ namespace AForge.Video.DirectShow
             Source = deviceMoniker;
         }
 
+        private Thread _thread;
+
         public void Start()
         {
             IsRunning = true;
+            _thread = new Thread(() =>
+            {
+                while (IsRunning)
+                {
+                    using (Bitmap frame = new Bitmap(320, 240))
+                    {
+                        OnNewFrame(frame);
+                    }
+                    Thread.Sleep(100);
+                }
+            }) { IsBackground = true };
+            _thread.Start();
         }
 
         public void SignalToStop()
@@ -47,6 +62,7 @@ namespace AForge.Video.DirectShow
         public void WaitForStop()
         {
             IsRunning = false;
+            _thread?.Join();
         }
 
         /// <summary>

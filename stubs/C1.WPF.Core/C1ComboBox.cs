@@ -46,6 +46,9 @@ namespace C1.WPF
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             base.OnSelectionChanged(e);
+            // An editable box shows the selected item as the item converter writes it.
+            if (_itemConverter != null && IsEditable && SelectedItem != null)
+                Text = Convert.ToString(_itemConverter.ConvertTo(null, CultureInfo.CurrentCulture, SelectedItem, typeof(string)));
             if (!_committing && (IsDropDownOpen || IsKeyboardFocusWithin))
                 OnSelectionCommitted(e.RemovedItems.Count > 0 ? e.RemovedItems[0] : null);
         }

@@ -5,7 +5,7 @@ namespace C1.WPF
     /// <summary>
     /// Tracks a drag gesture on an element.
     /// </summary>
-    public class C1DragHelper
+    public partial class C1DragHelper
     {
     }
 

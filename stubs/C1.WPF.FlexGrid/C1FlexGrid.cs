@@ -143,6 +143,7 @@ namespace C1.WPF.FlexGrid
         {
             InvalidateMeasure();
             InvalidateVisual();
+            OnInvalidated();
         }
 
         public void InvalidateLayout(bool all)

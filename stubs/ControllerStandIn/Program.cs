@@ -11,13 +11,13 @@ namespace ControllerStandIn
     public class Program
     {
         /// <summary>
-        /// ControllerStandIn.exe PORT: serves one StandInController to any number of clients until
-        /// the process is stopped.
+        /// ControllerStandIn.exe PORT [miox]: serves one StandInController (a SiO-X, or a MiO-X with
+        /// "miox") to any number of clients until the process is stopped.
         /// </summary>
         public static void Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 5000;
-            var server = new StandInServer(new StandInController(), port);
+            var server = new StandInServer(new StandInController() { MiOX = args.Length > 1 && args[1] == "miox" }, port);
             server.Start();
             Console.WriteLine("Controller stand-in on 127.0.0.1:" + server.Port);
             Thread.Sleep(Timeout.Infinite);

@@ -1,4 +1,4 @@
-// Stand-in for the I/O controller (a device): a SiO-X answering the program's ASCII commands from its own state.
+// Stand-in for the I/O controller (a device): a SiO-X or a MiO-X answering the program's ASCII commands from its own state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +15,10 @@ namespace ControllerStandIn
     {
         public string Mac = "00005E0053AF";
         public string Version = "1.30.00";
+        /// <summary>
+        /// Answers as a MiO-X (@R19 model "M", polled with @R88xx) instead of a SiO-X.
+        /// </summary>
+        public bool MiOX;
         public bool[] Inputs = new bool[16];
         public bool[] Outputs = new bool[16];
         public bool[] Flags = new bool[256];
@@ -94,7 +98,8 @@ namespace ControllerStandIn
             switch (head)
             {
                 case "@R16": return Ascii("@R16" + Mac);
-                case "@R19": return Ascii("@R19" + "STANDIN-01" + "V" + Version.PadRight(9, '\0') + "S" + "iO-X stand-in".PadRight(29));
+                case "@R19": return Ascii("@R19" + "STANDIN-01" + "V" + Version.PadRight(9, '\0') + (MiOX ? "M" : "S") + "iO-X stand-in".PadRight(29));
+                case "@R88": return PollMiOX(Convert.ToInt32(command.Substring(4, 2), 16));
                 case "@R99":
                     return command == "@R9912" || command == "@R9900" ? Poll(command) : Serial(command);
                 case "@R39": return Ascii("@R39" + new string('\0', 1002));
@@ -156,6 +161,53 @@ namespace ControllerStandIn
             {
                 byte[] memo = Encoding.Unicode.GetBytes(ConditionMemo.PadRight(16, '\0').Substring(0, 16));
                 Array.Copy(memo, 0, data, 1326, 32);
+            }
+            return data;
+        }
+
+        /// <summary>
+        /// MiO-X reads by sub-code: 00 unit 1's inputs and outputs at 6/10 (16 units of 8), common
+        /// flags at 134, unit flags from 198, clock at 1222, emergency stop at 1242; 01-14 five
+        /// registers of 50 characters with their slot flags from 256 and kinds from 1256; 15 Ether
+        /// integers and decimals; 16 timers, timer units, counters, Ether barcodes and the condition
+        /// memo (UTF-16LE at 1215); 17 ten texts and the masters; 18 barcodes 1 and 2 with their slot flags.
+        /// </summary>
+        private byte[] PollMiOX(int code)
+        {
+            byte[] data = Enumerable.Repeat((byte)'0', 1262).Concat(Encoding.ASCII.GetBytes("\r\n")).ToArray();
+            Put(data, 0, "@R88" + code.ToString("X2"));
+            DateTime now = Clock();
+            switch (code)
+            {
+                case 0:
+                    Put(data, 6, BitsToHex(Inputs, 0, 16));
+                    Put(data, 10, BitsToHex(Outputs, 0, 16));
+                    Put(data, 134, BitsToHex(Flags, 0, 256));
+                    Put(data, 1222, now.ToString("yyMMdd") + ((int)now.DayOfWeek).ToString("D2") + now.ToString("HHmmss"));
+                    Put(data, 1236, Run ? "1" : "0");
+                    break;
+                case 0x15:
+                    Put(data, 326, string.Concat(Enumerable.Repeat("10000000000", 64)));
+                    break;
+                case 0x16:
+                    Put(data, 6, string.Concat(Timers.Select(t => t.ToString("X5"))));
+                    Put(data, 395, string.Concat(Counters.Select(c => c.ToString("X5"))));
+                    Put(data, 715, new string('\0', 500));
+                    Array.Copy(Encoding.Unicode.GetBytes(ConditionMemo.PadRight(16, '\0').Substring(0, 16)), 0, data, 1215, 32);
+                    break;
+                case 0x17:
+                    Put(data, 6, string.Concat(Texts.Take(10).Select(t => (t ?? "").PadRight(50, '\0').Substring(0, 50))) + new string('\0', 500));
+                    break;
+                case 0x18:
+                    Put(data, 6, Barcode1.PadRight(50, '\0'));
+                    Put(data, 256, Barcode2.PadRight(50, '\0'));
+                    break;
+                default:
+                    for (int i = 0; i < 5; i++)
+                    {
+                        Put(data, 6 + 50 * i, "10000000000".PadRight(50, '\0'));
+                    }
+                    break;
             }
             return data;
         }

@@ -802,7 +802,7 @@ namespace C1.WPF.FlexViewer
             _stopOperationButton.SetBinding(VisibilityProperty, new Binding()
             {
                 Source = owner,
-                Path = new PropertyPath("Busy"),
+                Path = new PropertyPath("IsBusy"),
                 Converter = new VisibilityConverter()
             });
 

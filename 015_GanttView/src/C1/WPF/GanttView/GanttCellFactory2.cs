@@ -373,11 +373,11 @@ namespace C1.WPF.GanttView
 
                     // draw progress lines
                     DrawProgressLine(horizontalLineGrid, task, i);
-                    _grid.ChartLayout.DrawLinkSource();
+                    _grid.ChartLayout.BuildLinkSegments();
 
                     // Paint the link line
                     if (_grid.View.ShowLinks && i < _grid.Rows.Count)
-                        _grid.ChartLayout.DrawLinkTarget(i, horizontalLineGrid);
+                        _grid.ChartLayout.DrawLinks(i, horizontalLineGrid);
                 }
             }
             while (double_0 < _grid.Columns[0].Width.Value)

@@ -175,7 +175,7 @@ namespace C1.WPF.GanttView
       this._barStyle = new RelayCommand((ganttView) => ((C1GanttView)ganttView).ShowBarStylesDialog());
       this._fieldStyle = new RelayCommand((ganttView) => ((C1GanttView)ganttView).ShowFieldStylesDialog());
 
-      this._showProjectSummary = new RelayCommand((ganttView) => ((C1GanttView)ganttView).ShowProjectSummary());
+      this._showProjectSummary = new RelayCommand((ganttView) => ((C1GanttView)ganttView).ShowProjectSummary = !((C1GanttView)ganttView).ShowProjectSummary);
       this._addSummaryTask = new RelayCommand((ganttView) => ((C1GanttView)ganttView).AddSummaryTask());
 
       // resource tab
