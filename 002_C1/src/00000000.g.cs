@@ -1,3 +1,4 @@
+using C1;
 using C1.LiveLinq;
 using C1.LiveLinq.Expressions;
 using C1.LiveLinq.Indexing;
@@ -8,11 +9,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 
-partial class IndexFactory<t>
+partial class IndexFactory<T>
 {
-    private abstract partial class IndexScanBase<v>
+    private abstract partial class IndexScanBase<TKey>
     {
-        private sealed partial class ConstantScan<ac, y> : IndexFactory<t>.IndexScanBase<v>.JoinEnumerableBase<t, IEnumerable<ac>, y>
+        private sealed partial class ConstantScan<ac, y> : IndexFactory<T>.IndexScanBase<TKey>.JoinEnumerableBase<T, IEnumerable<ac>, y>
         {
             private sealed partial class ConstantIterator : IEnumerable<y>, IEnumerable, IEnumerator<y>, IDisposable, IEnumerator
             {
@@ -21,17 +22,17 @@ partial class IndexFactory<t>
                     bool finished = false;
                     try
                     {
-                        IndexFactory<t>.IndexScanBase<v>.ConstantScan<ac, y> scan = this.owner;
+                        IndexFactory<T>.IndexScanBase<TKey>.ConstantScan<ac, y> scan = this.owner;
                         switch (state)
                         {
                             case 0:
                             {
                                 state = -1;
-                                TreeDictionary<v, List<ac>> groups = new TreeDictionary<v, List<ac>>();
-                                Func<ac, v> func = scan.keyFunction.AsDelegate();
+                                TreeDictionary<TKey, List<ac>> groups = new TreeDictionary<TKey, List<ac>>();
+                                Func<ac, TKey> func = scan.keyFunction.AsDelegate();
                                 foreach (ac value in scan.source)
                                 {
-                                    EntryNode<v, List<ac>> entry = groups.Find3(func(value)) as EntryNode<v, List<ac>>;
+                                    EntryNode<TKey, List<ac>> entry = groups.Find3(func(value)) as EntryNode<TKey, List<ac>>;
                                     if (entry.Value == null)
                                     {
                                         entry.Value = new List<ac>();
@@ -40,7 +41,7 @@ partial class IndexFactory<t>
                                     entry.Value.Add(value);
                                 }
 
-                                JoinSpec<t, IEnumerable<ac>, y> spec = scan.definition;
+                                JoinSpec<T, IEnumerable<ac>, y> spec = scan.definition;
                                 this.outerEnumerator = scan.indexScan.OuterJoin(groups, spec.g == C1.LiveLinq.Order.Ascending).GetEnumerator();
                                 state = -3;
                                 break;
@@ -66,7 +67,7 @@ partial class IndexFactory<t>
                             {
                                 if (this.innerEnumerator.MoveNext())
                                 {
-                                    t item = this.innerEnumerator.Current;
+                                    T item = this.innerEnumerator.Current;
                                     current = scan.Project(item, this.innerSeq);
                                     state = 2;
                                     finished = true;
@@ -83,12 +84,12 @@ partial class IndexFactory<t>
                                 break;
                             }
 
-                            RedBlackTree2<v>.NodePair pair = this.outerEnumerator.Current;
+                            RedBlackTree2<TKey>.NodePair pair = this.outerEnumerator.Current;
                             IndexBucket bucket = pair.a as IndexBucket;
                             this.innerSeq = null;
                             if (pair.b != null)
                             {
-                                EntryNode<v, List<ac>> matched = pair.b as EntryNode<v, List<ac>>;
+                                EntryNode<TKey, List<ac>> matched = pair.b as EntryNode<TKey, List<ac>>;
                                 this.innerSeq = matched.Value;
                             }
 
@@ -185,15 +186,15 @@ partial class IndexFactory<t>
 
                 private int threadId;
 
-                public IndexFactory<t>.IndexScanBase<v>.ConstantScan<ac, y> owner;
+                public IndexFactory<T>.IndexScanBase<TKey>.ConstantScan<ac, y> owner;
 
-                private ILookup<v, ac> keyLookup;
+                private ILookup<TKey, ac> keyLookup;
 
-                private IEnumerator<TreeNode<v>> groupEnumerator;
+                private IEnumerator<TreeNode<TKey>> groupEnumerator;
 
                 private IEnumerable<ac> matchedItems;
 
-                private IEnumerator<t> innerEnumerator;
+                private IEnumerator<T> innerEnumerator;
 
                 [DebuggerHidden]
                 public LookupJoinEnumerator(int initialState)
@@ -227,7 +228,7 @@ partial class IndexFactory<t>
                     bool finished = false;
                     try
                     {
-                        IndexFactory<t>.IndexScanBase<v>.ConstantScan<ac, y> scan = this.owner;
+                        IndexFactory<T>.IndexScanBase<TKey>.ConstantScan<ac, y> scan = this.owner;
                         switch (state)
                         {
                             case 0:
@@ -257,7 +258,7 @@ partial class IndexFactory<t>
                             {
                                 if (this.innerEnumerator.MoveNext())
                                 {
-                                    t item = this.innerEnumerator.Current;
+                                    T item = this.innerEnumerator.Current;
                                     current = scan.Project(item, this.matchedItems);
                                     state = 2;
                                     finished = true;
@@ -366,18 +367,18 @@ partial class IndexFactory<t>
         {
             private readonly IEnumerable<TOuter> outerItems;
 
-            private readonly IndexFactory<t>.IndexScanBase<v> indexScan;
+            private readonly IndexFactory<T>.IndexScanBase<TKey> indexScan;
 
-            private readonly Func<TOuter, v> keySelector;
+            private readonly Func<TOuter, TKey> keySelector;
 
-            private readonly JoinSpec<t, TOuter, TResult> joinDescriptor;
+            private readonly JoinSpec<T, TOuter, TResult> joinDescriptor;
 
             public OrderSpec<TResult> Order
             {
                 get { return null; }
             }
 
-            public ExpressionJoin(IndexFactory<t>.IndexScanBase<v> scan, IEnumerable<TOuter> items, Func<TOuter, v> selector, JoinSpec<t, TOuter, TResult> descriptor)
+            public ExpressionJoin(IndexFactory<T>.IndexScanBase<TKey> scan, IEnumerable<TOuter> items, Func<TOuter, TKey> selector, JoinSpec<T, TOuter, TResult> descriptor)
             {
                 if (descriptor.g != default(C1.LiveLinq.Order))
                 {
@@ -393,7 +394,7 @@ partial class IndexFactory<t>
             public IEnumerator<TResult> GetEnumerator()
             {
                 IndexBucket[] x = indexScan.FlattenNodes();
-                JoinSpec<t, TOuter, TResult> md = this.joinDescriptor;
+                JoinSpec<T, TOuter, TResult> md = this.joinDescriptor;
                 switch (md.f)
                 {
                     case JoinOperator.Less:
@@ -418,10 +419,10 @@ partial class IndexFactory<t>
             private IEnumerator<TResult> CreateLessIterator(IndexBucket[] buckets, bool inclusive)
             {
                 int bound = inclusive ? 1 : 0;
-                Func<t, TOuter, TResult> projector = joinDescriptor.d.AsDelegate();
+                Func<T, TOuter, TResult> projector = joinDescriptor.d.AsDelegate();
                 foreach (TOuter outer in outerItems)
                 {
-                    v key = keySelector(outer);
+                    TKey key = keySelector(outer);
                     for (int index = 0; index < buckets.Length; index++)
                     {
                         if (indexScan.KeyComparer.Compare(buckets[index].Key4, key) >= bound)
@@ -429,7 +430,7 @@ partial class IndexFactory<t>
                             break;
                         }
 
-                        foreach (t item in buckets[index])
+                        foreach (T item in buckets[index])
                         {
                             yield return projector(item, outer);
                         }
@@ -440,10 +441,10 @@ partial class IndexFactory<t>
             private IEnumerator<TResult> CreateGreaterIterator(IndexBucket[] buckets, bool inclusive)
             {
                 int bound = inclusive ? -1 : 0;
-                Func<t, TOuter, TResult> projector = joinDescriptor.d.AsDelegate();
+                Func<T, TOuter, TResult> projector = joinDescriptor.d.AsDelegate();
                 foreach (TOuter outer in outerItems)
                 {
-                    v key = keySelector(outer);
+                    TKey key = keySelector(outer);
                     for (int index = buckets.Length - 1; index >= 0; index--)
                     {
                         if (indexScan.KeyComparer.Compare(buckets[index].Key4, key) <= bound)
@@ -451,7 +452,7 @@ partial class IndexFactory<t>
                             break;
                         }
 
-                        foreach (t item in buckets[index])
+                        foreach (T item in buckets[index])
                         {
                             yield return projector(item, outer);
                         }
@@ -460,30 +461,30 @@ partial class IndexFactory<t>
             }
         }
 
-        private sealed class EnumerableJoin<TOuter, TResult> : IndexFactory<t>.IndexScanBase<v>.JoinEnumerableBase<t, TOuter, TResult>
+        private sealed class EnumerableJoin<TOuter, TResult> : IndexFactory<T>.IndexScanBase<TKey>.JoinEnumerableBase<T, TOuter, TResult>
         {
             private readonly IEnumerable<TOuter> sourceItems;
 
-            private readonly Function<TOuter, v> keyFunction;
+            private readonly Function<TOuter, TKey> keyFunction;
 
             private readonly IEnumerable<TResult> results;
 
-            public override Function<t, v> LeftKeyFunction
+            public override Function<T, TKey> LeftKeyFunction
             {
                 get { return indexScan.ParentRoot.KeySelector2; }
             }
 
-            public override Function<TOuter, v> RightKeyFunction
+            public override Function<TOuter, TKey> RightKeyFunction
             {
                 get { return keyFunction; }
             }
 
-            public EnumerableJoin(IEnumerable<TOuter> items, Function<TOuter, v> keys, IndexFactory<t>.IndexScanBase<v> scan, JoinSpec<t, TOuter, TResult> spec)
+            public EnumerableJoin(IEnumerable<TOuter> items, Function<TOuter, TKey> keys, IndexFactory<T>.IndexScanBase<TKey> scan, JoinSpec<T, TOuter, TResult> spec)
                 : base(scan, spec)
             {
                 sourceItems = items;
                 keyFunction = keys;
-                JoinSpec<t, TOuter, TResult> md = definition;
+                JoinSpec<T, TOuter, TResult> md = definition;
                 if (md.g == default(C1.LiveLinq.Order))
                 {
                     results = EnumerateUnordered();
@@ -506,18 +507,18 @@ partial class IndexFactory<t>
 
             private IEnumerable<TResult> BuildOrderedResults()
             {
-                IndexFactory<t>.IndexScanBase<v> scan = this.indexScan;
+                IndexFactory<T>.IndexScanBase<TKey> scan = this.indexScan;
                 IEnumerable<TOuter> items = sourceItems;
-                Function<TOuter, v> keys = keyFunction;
-                JoinSpec<t, TOuter, TResult> md = definition;
+                Function<TOuter, TKey> keys = keyFunction;
+                JoinSpec<T, TOuter, TResult> md = definition;
                 return EnumerateOrderedGroups(scan.MatchKeys(items, keys, md.g == C1.LiveLinq.Order.Ascending));
             }
 
-            private IEnumerable<TResult> EnumerateOrderedGroups(IEnumerable<RedBlackTree2<v>.ElementNodePair<TOuter>> sourceGroups)
+            private IEnumerable<TResult> EnumerateOrderedGroups(IEnumerable<RedBlackTree2<TKey>.ElementNodePair<TOuter>> sourceGroups)
             {
-                JoinSpec<t, TOuter, TResult> md = definition;
-                Func<t, TOuter, TResult> projector = md.d.AsDelegate();
-                foreach (RedBlackTree2<v>.ElementNodePair<TOuter> group in sourceGroups)
+                JoinSpec<T, TOuter, TResult> md = definition;
+                Func<T, TOuter, TResult> projector = md.d.AsDelegate();
+                foreach (RedBlackTree2<TKey>.ElementNodePair<TOuter> group in sourceGroups)
                 {
                     IndexBucket bucket = group.a as IndexBucket;
                     if (bucket.ItemCount == 1)
@@ -526,7 +527,7 @@ partial class IndexFactory<t>
                     }
                     else
                     {
-                        foreach (t item in bucket)
+                        foreach (T item in bucket)
                         {
                             yield return projector(item, group.b);
                         }
@@ -536,10 +537,10 @@ partial class IndexFactory<t>
 
             public IEnumerable<TResult> EnumerateUnordered()
             {
-                Func<TOuter, v> keySelector = keyFunction.AsDelegate();
+                Func<TOuter, TKey> keySelector = keyFunction.AsDelegate();
                 foreach (TOuter outer in sourceItems)
                 {
-                    v key = keySelector(outer);
+                    TKey key = keySelector(outer);
                     if (key == null)
                     {
                         continue;
@@ -551,7 +552,7 @@ partial class IndexFactory<t>
                         continue;
                     }
 
-                    foreach (t item in bucket)
+                    foreach (T item in bucket)
                     {
                         yield return Project(item, outer);
                     }
@@ -559,30 +560,30 @@ partial class IndexFactory<t>
             }
         }
 
-        private sealed partial class EnumerableSelfGroupJoin<ac, y> : IndexFactory<t>.IndexScanBase<v>.JoinEnumerableBase<IEnumerable<t>, ac, y>
+        private sealed partial class EnumerableSelfGroupJoin<TOuter, TResult> : IndexFactory<T>.IndexScanBase<TKey>.JoinEnumerableBase<IEnumerable<T>, TOuter, TResult>
         {
-            private readonly IEnumerable<ac> source;
+            private readonly IEnumerable<TOuter> source;
 
-            private readonly Function<ac, v> keyFunction;
+            private readonly Function<TOuter, TKey> keyFunction;
 
-            private readonly IEnumerable<y> results;
+            private readonly IEnumerable<TResult> results;
 
-            public override Function<IEnumerable<t>, v> LeftKeyFunction
+            public override Function<IEnumerable<T>, TKey> LeftKeyFunction
             {
                 get { return null; }
             }
 
-            public override Function<ac, v> RightKeyFunction
+            public override Function<TOuter, TKey> RightKeyFunction
             {
                 get { return keyFunction; }
             }
 
-            public EnumerableSelfGroupJoin(IEnumerable<ac> items, Function<ac, v> keys, IndexFactory<t>.IndexScanBase<v> scan, JoinSpec<IEnumerable<t>, ac, y> spec)
+            public EnumerableSelfGroupJoin(IEnumerable<TOuter> items, Function<TOuter, TKey> keys, IndexFactory<T>.IndexScanBase<TKey> scan, JoinSpec<IEnumerable<T>, TOuter, TResult> spec)
                 : base(scan, spec)
             {
                 source = items;
                 keyFunction = keys;
-                JoinSpec<IEnumerable<t>, ac, y> md = definition;
+                JoinSpec<IEnumerable<T>, TOuter, TResult> md = definition;
                 if (md.g == default(C1.LiveLinq.Order))
                 {
                     results = ScanSelected();
@@ -593,7 +594,7 @@ partial class IndexFactory<t>
                 }
             }
 
-            public override IEnumerator<y> GetEnumerator()
+            public override IEnumerator<TResult> GetEnumerator()
             {
                 return results.GetEnumerator();
             }

@@ -439,6 +439,11 @@ internal abstract class IndexScanner<T, TKey> : IJoinableIndex<T, TKey>, IIndexS
 
         public abstract IEnumerator<TResult> GetEnumerator();
 
+        protected IndexScanner<T, TKey> scanner
+        {
+            get { return this.owner; }
+        }
+
         protected ScanSequence(IndexScanner<T, TKey> owner)
         {
             this.owner = owner;
@@ -537,7 +542,7 @@ internal abstract class IndexScanner<T, TKey> : IJoinableIndex<T, TKey>, IIndexS
                 }
             }
 
-            internal override IndexQuery<T, TKey> OwnerQuery
+            internal override IndexQuery<T, TKey> Query
             {
                 get { return parent; }
             }

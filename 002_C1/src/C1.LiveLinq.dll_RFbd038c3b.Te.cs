@@ -9,17 +9,17 @@ using C1.LiveLinq;
 using C1.LiveLinq.Expressions;
 using C1.LiveLinq.Indexing;
 using C1.LiveLinq.Indexing.Search;
-internal partial class IndexFactory<t> {
-    private abstract partial class IndexScanBase<v> : RedBlackTreeBase<v, t>, IJoinableIndex<t, v>, IIndexScanner<t, v>, IIndexScanner<t>, IIndexListener, IEnumerable<t>, IEnumerable, IValidatable {
-        private sealed partial class MultiKeyIndex : SubindexBase<v> {
-            private sealed class SubindexScanEnumerator<TSub> : IEnumerable<IIndexScanner<t, TSub>>, IEnumerable, IEnumerator<IIndexScanner<t, TSub>>, IDisposable, IEnumerator {
+internal partial class IndexFactory<T> {
+    private abstract partial class IndexScanBase<TKey> : RedBlackTreeBase<TKey, T>, IJoinableIndex<T, TKey>, IIndexScanner<T, TKey>, IIndexScanner<T>, IIndexListener, IEnumerable<T>, IEnumerable, IValidatable {
+        private sealed partial class MultiKeyIndex : SubindexBase<TKey> {
+            private sealed class SubindexScanEnumerator<TSub> : IEnumerable<IIndexScanner<T, TSub>>, IEnumerable, IEnumerator<IIndexScanner<T, TSub>>, IDisposable, IEnumerator {
                 private int state;
-                private IIndexScanner<t, TSub> current;
+                private IIndexScanner<T, TSub> current;
                 private int threadId;
-                public IndexScanBase<v>.MultiKeyIndex Owner;
-                private Subindex<t, TSub> pendingSubindex;
-                public Subindex<t, TSub> SubindexTarget;
-                private IEnumerator<TreeNode<v>> nodes;
+                public IndexScanBase<TKey>.MultiKeyIndex Owner;
+                private Subindex<T, TSub> pendingSubindex;
+                public Subindex<T, TSub> SubindexTarget;
+                private IEnumerator<TreeNode<TKey>> nodes;
                 [DebuggerHidden]
                 public SubindexScanEnumerator(int state) {
                     this.state = state;
@@ -55,7 +55,7 @@ internal partial class IndexFactory<t> {
                         if (this.nodes.MoveNext()) {
                             // Each bucket's subindex is picked by the target subindex's slot; a
                             // subindex of another key type throws rather than yielding null.
-                            var scanner = ((IndexScanBase<v>.IndexBucket)this.nodes.Current).Subindexes[this.pendingSubindex.d] as IIndexScanner<t, TSub>;
+                            var scanner = ((IndexScanBase<TKey>.IndexBucket)this.nodes.Current).Subindexes[this.pendingSubindex.d] as IIndexScanner<T, TSub>;
                             if (scanner == null) {
                                 throw new InvalidCastException(EMIndexing.q);
                             }
@@ -85,7 +85,7 @@ internal partial class IndexFactory<t> {
                     }
                 }
 
-                IIndexScanner<t, TSub> IEnumerator<IIndexScanner<t, TSub>>.Current {
+                IIndexScanner<T, TSub> IEnumerator<IIndexScanner<T, TSub>>.Current {
                     [DebuggerHidden]
                     get {
                         return this.current;
@@ -105,8 +105,8 @@ internal partial class IndexFactory<t> {
                 }
 
                 [DebuggerHidden]
-                IEnumerator<IIndexScanner<t, TSub>> IEnumerable<IIndexScanner<t, TSub>>.GetEnumerator() {
-                    IndexScanBase<v>.MultiKeyIndex.SubindexScanEnumerator<TSub> enumerator;
+                IEnumerator<IIndexScanner<T, TSub>> IEnumerable<IIndexScanner<T, TSub>>.GetEnumerator() {
+                    IndexScanBase<TKey>.MultiKeyIndex.SubindexScanEnumerator<TSub> enumerator;
                     // The instance is reused as its own enumerator only for the first call on the
                     // creating thread; any other call gets a fresh copy, so concurrent
                     // enumerations never share state.
@@ -115,7 +115,7 @@ internal partial class IndexFactory<t> {
                         enumerator = this;
                     }
                     else {
-                        enumerator = new IndexScanBase<v>.MultiKeyIndex.SubindexScanEnumerator<TSub>(0);
+                        enumerator = new IndexScanBase<TKey>.MultiKeyIndex.SubindexScanEnumerator<TSub>(0);
                         enumerator.Owner = this.Owner;
                     }
 
@@ -127,16 +127,16 @@ internal partial class IndexFactory<t> {
 
                 [DebuggerHidden]
                 IEnumerator IEnumerable.GetEnumerator() {
-                    return ((IEnumerable<IIndexScanner<t, TSub>>)this).GetEnumerator();
+                    return ((IEnumerable<IIndexScanner<T, TSub>>)this).GetEnumerator();
                 }
             }
 
-            private sealed class ScanResultEnumerator : IEnumerator<t>, IDisposable, IEnumerator {
+            private sealed class ScanResultEnumerator : IEnumerator<T>, IDisposable, IEnumerator {
                 private int state;
-                private t current;
-                public IndexScanBase<v>.MultiKeyIndex Owner;
-                private IEnumerator<TreeNode<v>> outerEnumerator;
-                private IEnumerator<t> innerEnumerator;
+                private T current;
+                public IndexScanBase<TKey>.MultiKeyIndex Owner;
+                private IEnumerator<TreeNode<TKey>> outerEnumerator;
+                private IEnumerator<T> innerEnumerator;
                 [DebuggerHidden]
                 public ScanResultEnumerator(int state) {
                     this.state = state;
@@ -189,7 +189,7 @@ internal partial class IndexFactory<t> {
                                     break;
                                 }
 
-                                var bucket = (IndexScanBase<v>.IndexBucket)this.outerEnumerator.Current;
+                                var bucket = (IndexScanBase<TKey>.IndexBucket)this.outerEnumerator.Current;
                                 // A bucket holding exactly one item yields it directly, with no
                                 // inner enumerator created; state 1 marks that case, so Dispose
                                 // releases only the outer enumerator.
@@ -244,7 +244,7 @@ internal partial class IndexFactory<t> {
                     }
                 }
 
-                t IEnumerator<t>.Current {
+                T IEnumerator<T>.Current {
                     [DebuggerHidden]
                     get {
                         return this.current;
@@ -270,17 +270,18 @@ internal partial class IndexFactory<t> {
             public KeySelectorAdapter() {
             }
 
-            internal v Project(TSource item) {
+            internal TKey Project(TSource item) {
                 // The projection's object result is cast to the key type; a value of another type
                 // throws InvalidCastException here.
-                return (v)this.Projection.Invoke(item);
+                return (TKey)this.Projection.Invoke(item);
             }
         }
 
         private sealed class RemovalContext {
-            public IndexScanBase<v> Owner;
-            public t key;
-            public v keyValue;
+            public IndexScanBase<TKey> Owner;
+            public T key;
+            public TKey keyValue;
+            public TKey indexKey { get { return this.keyValue; } set { this.keyValue = value; } }
             public bool removed;
             public RemovalContext() {
             }
@@ -288,8 +289,8 @@ internal partial class IndexFactory<t> {
             /// <summary>
             /// Returns false, leaving removed unset, when the item was not in this bucket.
             /// </summary>
-            internal bool TryRemove(TreeNode<v> node) {
-                var bucket = node as IndexScanBase<v>.IndexBucket;
+            internal bool TryRemove(TreeNode<TKey> node) {
+                var bucket = node as IndexScanBase<TKey>.IndexBucket;
                 if (!this.Owner.RemoveItem(bucket, this.key, this.keyValue)) {
                     return false;
                 }
@@ -310,12 +311,12 @@ internal partial class IndexFactory<t> {
             }
         }
 
-        private sealed class AllEntriesIterator : IEnumerator<t>, IDisposable, IEnumerator {
+        private sealed class AllEntriesIterator : IEnumerator<T>, IDisposable, IEnumerator {
             private int state;
-            private t current;
-            public IndexScanBase<v> Owner;
-            private IEnumerator<TreeNode<v>> outerEnumerator;
-            private IEnumerator<t> innerEnumerator;
+            private T current;
+            public IndexScanBase<TKey> Owner;
+            private IEnumerator<TreeNode<TKey>> outerEnumerator;
+            private IEnumerator<T> innerEnumerator;
             [DebuggerHidden]
             public AllEntriesIterator(int state) {
                 this.state = state;
@@ -367,7 +368,7 @@ internal partial class IndexFactory<t> {
                                 break;
                             }
 
-                            var bucket = (IndexScanBase<v>.IndexBucket)this.outerEnumerator.Current;
+                            var bucket = (IndexScanBase<TKey>.IndexBucket)this.outerEnumerator.Current;
                             // Single-item buckets are yielded without allocating an inner
                             // enumerator.
                             if (bucket.ItemCount == 1) {
@@ -419,7 +420,7 @@ internal partial class IndexFactory<t> {
                 }
             }
 
-            t IEnumerator<t>.Current {
+            T IEnumerator<T>.Current {
                 [DebuggerHidden]
                 get {
                     return this.current;
@@ -439,14 +440,14 @@ internal partial class IndexFactory<t> {
             }
         }
 
-        private sealed class KeysIterator : IEnumerable<v>, IEnumerable, IEnumerator<v>, IDisposable, IEnumerator {
+        private sealed class KeysIterator : IEnumerable<TKey>, IEnumerable, IEnumerator<TKey>, IDisposable, IEnumerator {
             private int state;
-            private v current;
+            private TKey current;
             private int threadId;
-            public IndexScanBase<v> Owner;
+            public IndexScanBase<TKey> Owner;
             private Order order;
             public Order SortOrder;
-            private IEnumerator<TreeNode<v>> nodes;
+            private IEnumerator<TreeNode<TKey>> nodes;
             [DebuggerHidden]
             public KeysIterator(int state) {
                 this.state = state;
@@ -508,7 +509,7 @@ internal partial class IndexFactory<t> {
                 }
             }
 
-            v IEnumerator<v>.Current {
+            TKey IEnumerator<TKey>.Current {
                 [DebuggerHidden]
                 get {
                     return this.current;
@@ -528,14 +529,14 @@ internal partial class IndexFactory<t> {
             }
 
             [DebuggerHidden]
-            IEnumerator<v> IEnumerable<v>.GetEnumerator() {
-                IndexScanBase<v>.KeysIterator enumerator;
+            IEnumerator<TKey> IEnumerable<TKey>.GetEnumerator() {
+                IndexScanBase<TKey>.KeysIterator enumerator;
                 if (this.state == -2 && this.threadId == Environment.CurrentManagedThreadId) {
                     this.state = 0;
                     enumerator = this;
                 }
                 else {
-                    enumerator = new IndexScanBase<v>.KeysIterator(0);
+                    enumerator = new IndexScanBase<TKey>.KeysIterator(0);
                     enumerator.Owner = this.Owner;
                 }
 
@@ -547,7 +548,7 @@ internal partial class IndexFactory<t> {
 
             [DebuggerHidden]
             IEnumerator IEnumerable.GetEnumerator() {
-                return ((IEnumerable<v>)this).GetEnumerator();
+                return ((IEnumerable<TKey>)this).GetEnumerator();
             }
         }
 
@@ -589,7 +590,7 @@ internal partial class IndexFactory<t> {
                             this.state = -3;
                             int comparison;
                             do {
-                                comparison = IndexScanBase<v>.CompareToPrefix(this.compareInfo, this.cursor.Current, this.prefix);
+                                comparison = IndexScanBase<TKey>.CompareToPrefix(this.compareInfo, this.cursor.Current, this.prefix);
                             } while (comparison >= 0 && this.cursor.MoveLeft());
 
                             break;
@@ -616,7 +617,7 @@ internal partial class IndexFactory<t> {
                         // Past the prefix range the scan can stop: keys are visited in ascending
                         // order, so once the current key sorts after the prefix no later key can
                         // start with it.
-                        if (IndexScanBase<v>.CompareToPrefix(this.compareInfo, this.cursor.Current, this.prefix) > 0 || !this.cursor.MoveNext()) {
+                        if (IndexScanBase<TKey>.CompareToPrefix(this.compareInfo, this.cursor.Current, this.prefix) > 0 || !this.cursor.MoveNext()) {
                             break;
                         }
                     }
@@ -661,13 +662,13 @@ internal partial class IndexFactory<t> {
 
             [DebuggerHidden]
             IEnumerator<TreeNode<string>> IEnumerable<TreeNode<string>>.GetEnumerator() {
-                IndexScanBase<v>.AscendingPrefixIterator enumerator;
+                IndexScanBase<TKey>.AscendingPrefixIterator enumerator;
                 if (this.state == -2 && this.threadId == Environment.CurrentManagedThreadId) {
                     this.state = 0;
                     enumerator = this;
                 }
                 else {
-                    enumerator = new IndexScanBase<v>.AscendingPrefixIterator(0);
+                    enumerator = new IndexScanBase<TKey>.AscendingPrefixIterator(0);
                 }
 
                 // Source, prefix and filter are copied into the enumerator's private fields, so
@@ -722,7 +723,7 @@ internal partial class IndexFactory<t> {
                             this.state = -3;
                             int comparison;
                             do {
-                                comparison = IndexScanBase<v>.CompareToPrefix(this.compareInfo, this.cursor.Current, this.prefix);
+                                comparison = IndexScanBase<TKey>.CompareToPrefix(this.compareInfo, this.cursor.Current, this.prefix);
                             } while (comparison <= 0 && this.cursor.MoveRight());
 
                             break;
@@ -756,7 +757,7 @@ internal partial class IndexFactory<t> {
                         resumed = false;
                         // Descending mirror of the ascending stop rule: once the key sorts before
                         // the prefix, nothing earlier can match, so the scan ends.
-                        if (IndexScanBase<v>.CompareToPrefix(this.compareInfo, this.cursor.Current, this.prefix) < 0 || !this.cursor.MoveLeftThenRight()) {
+                        if (IndexScanBase<TKey>.CompareToPrefix(this.compareInfo, this.cursor.Current, this.prefix) < 0 || !this.cursor.MoveLeftThenRight()) {
                             break;
                         }
                     }
@@ -801,13 +802,13 @@ internal partial class IndexFactory<t> {
 
             [DebuggerHidden]
             IEnumerator<TreeNode<string>> IEnumerable<TreeNode<string>>.GetEnumerator() {
-                IndexScanBase<v>.DescendingPrefixIterator enumerator;
+                IndexScanBase<TKey>.DescendingPrefixIterator enumerator;
                 if (this.state == -2 && this.threadId == Environment.CurrentManagedThreadId) {
                     this.state = 0;
                     enumerator = this;
                 }
                 else {
-                    enumerator = new IndexScanBase<v>.DescendingPrefixIterator(0);
+                    enumerator = new IndexScanBase<TKey>.DescendingPrefixIterator(0);
                 }
 
                 enumerator.source = this.Source;
@@ -885,7 +886,7 @@ internal partial class IndexFactory<t> {
                         // at or before; a node equal to the prefix by comparison gets both sides
                         // queued.
                         if (!this.compareInfo.IsPrefix(this.node.Key4, this.prefix)) {
-                            var comparison = IndexScanBase<v>.CompareToPrefix(this.compareInfo, this.node, this.prefix);
+                            var comparison = IndexScanBase<TKey>.CompareToPrefix(this.compareInfo, this.node, this.prefix);
                             if (comparison >= 0) {
                                 CollectionExtensions.PushLeft<string>(this.stack, this.node);
                             }
@@ -941,13 +942,13 @@ internal partial class IndexFactory<t> {
 
             [DebuggerHidden]
             IEnumerator<TreeNode<string>> IEnumerable<TreeNode<string>>.GetEnumerator() {
-                IndexScanBase<v>.PrefixTreeEnumerator enumerator;
+                IndexScanBase<TKey>.PrefixTreeEnumerator enumerator;
                 if (this.state == -2 && this.threadId == Environment.CurrentManagedThreadId) {
                     this.state = 0;
                     enumerator = this;
                 }
                 else {
-                    enumerator = new IndexScanBase<v>.PrefixTreeEnumerator(0);
+                    enumerator = new IndexScanBase<TKey>.PrefixTreeEnumerator(0);
                 }
 
                 enumerator.source = this.Source;
@@ -962,16 +963,16 @@ internal partial class IndexFactory<t> {
             }
         }
 
-        private sealed class KeyNodesIterator : IEnumerable<TreeNode<v>>, IEnumerable, IEnumerator<TreeNode<v>>, IDisposable, IEnumerator {
+        private sealed class KeyNodesIterator : IEnumerable<TreeNode<TKey>>, IEnumerable, IEnumerator<TreeNode<TKey>>, IDisposable, IEnumerator {
             private int state;
-            private TreeNode<v> current;
+            private TreeNode<TKey> current;
             private int threadId;
-            private IEnumerable<v> source;
-            public IEnumerable<v> Source;
-            public IndexScanBase<v> Owner;
+            private IEnumerable<TKey> source;
+            public IEnumerable<TKey> Source;
+            public IndexScanBase<TKey> Owner;
             private Order order;
             public Order SortOrder;
-            private NodeBuffer<v> buffer;
+            private NodeBuffer<TKey> buffer;
             private int index;
             [DebuggerHidden]
             public KeyNodesIterator(int state) {
@@ -991,7 +992,7 @@ internal partial class IndexFactory<t> {
                         // The requested keys are buffered and sorted with the index's key
                         // comparer, so results come out in tree order whatever order the caller
                         // passed them in.
-                        this.buffer = new NodeBuffer<v>(this.source);
+                        this.buffer = new NodeBuffer<TKey>(this.source);
                         this.buffer.b(owner.KeyComparer);
                         // Descending starts at the last buffered key (count - 1), ascending at 0.
                         // Example: 3 keys give a start index of 2 for descending.
@@ -1037,7 +1038,7 @@ internal partial class IndexFactory<t> {
                 return false;
             }
 
-            TreeNode<v> IEnumerator<TreeNode<v>>.Current {
+            TreeNode<TKey> IEnumerator<TreeNode<TKey>>.Current {
                 [DebuggerHidden]
                 get {
                     return this.current;
@@ -1057,14 +1058,14 @@ internal partial class IndexFactory<t> {
             }
 
             [DebuggerHidden]
-            IEnumerator<TreeNode<v>> IEnumerable<TreeNode<v>>.GetEnumerator() {
-                IndexScanBase<v>.KeyNodesIterator enumerator;
+            IEnumerator<TreeNode<TKey>> IEnumerable<TreeNode<TKey>>.GetEnumerator() {
+                IndexScanBase<TKey>.KeyNodesIterator enumerator;
                 if (this.state == -2 && this.threadId == Environment.CurrentManagedThreadId) {
                     this.state = 0;
                     enumerator = this;
                 }
                 else {
-                    enumerator = new IndexScanBase<v>.KeyNodesIterator(0);
+                    enumerator = new IndexScanBase<TKey>.KeyNodesIterator(0);
                     enumerator.Owner = this.Owner;
                 }
 
@@ -1075,24 +1076,24 @@ internal partial class IndexFactory<t> {
 
             [DebuggerHidden]
             IEnumerator IEnumerable.GetEnumerator() {
-                return ((IEnumerable<TreeNode<v>>)this).GetEnumerator();
+                return ((IEnumerable<TreeNode<TKey>>)this).GetEnumerator();
             }
         }
     }
-    private abstract partial class IndexBase<v> : Index<t, v>, IKeyedIndex<v>, IIndexSource {
+    private abstract partial class IndexBase<TKey> : Index<T, TKey>, IKeyedIndex<TKey>, IIndexSource {
         internal ScannerBase storage;
-        public readonly IEnumerable<t> Items;
-        public readonly IndexScanBase<v> Root;
-        private IComparer<v> comparer;
+        public readonly IEnumerable<T> Items;
+        public readonly IndexScanBase<TKey> Root;
+        private IComparer<TKey> comparer;
         public abstract IndexScanBase<TSub> CreateSubindex<TSub>(IKeyedIndex<TSub> keyedIndex, IIndexQuery query);
         /// <summary>
         /// Joins are delegated to the root tree, which holds all keys of this index.
         /// </summary>
-        internal override IOrderedSequence<TResult> Join<T2, TResult>(IIndexScanner<T2, v> scanner, JoinSpec<t, T2, TResult> joinSpec) {
+        internal override IOrderedSequence<TResult> Join<T2, TResult>(IIndexScanner<T2, TKey> scanner, JoinSpec<T, T2, TResult> joinSpec) {
             return this.Root.Join<T2, TResult>(scanner, joinSpec);
         }
 
-        internal override IOrderedSequence<TResult> Join<T2, TResult>(IEnumerable<T2> items, Function<T2, v> keySelector, JoinSpec<t, T2, TResult> joinSpec) {
+        internal override IOrderedSequence<TResult> Join<T2, TResult>(IEnumerable<T2> items, Function<T2, TKey> keySelector, JoinSpec<T, T2, TResult> joinSpec) {
             return this.Root.Join<T2, TResult>(items, keySelector, joinSpec);
         }
 
@@ -1112,7 +1113,7 @@ internal partial class IndexFactory<t> {
             }
         }
 
-        public IComparer<v> Comparer {
+        public IComparer<TKey> Comparer {
             get {
                 return this.comparer;
             }
@@ -1121,7 +1122,7 @@ internal partial class IndexFactory<t> {
             }
         }
 
-        Function<t, v> IKeyedIndex<v>.KeySelector2 {
+        Function<T, TKey> IKeyedIndex<TKey>.KeySelector2 {
             get {
                 return this.cuk;
             }

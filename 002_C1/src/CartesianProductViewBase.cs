@@ -1,3 +1,4 @@
+using C1.LiveLinq;
 internal abstract class CartesianProductViewBase<TFirst, TSecond, TResult> : BinaryViewImpl<TFirst, TSecond, TResult>, IPredicateNode, IBinaryNode, IOperatorNode, IQueryNode
 {
     protected LiveQuery<TFirst, TSecond, TResult> Transformer;

@@ -317,6 +317,29 @@ internal class SourceCollection2 : IEnumerable<object>
 		AddOrRemoveItems(new object[] { item }, true);
 	}
 
+	/// <summary>
+	/// Counts an object that listens to the collection's owner, until Unsubscribe.
+	/// </summary>
+	internal void Subscribe(object listener)
+	{
+		Add(listener);
+	}
+
+	internal void Unsubscribe(object listener)
+	{
+		Remove(listener);
+	}
+
+	internal void IncreaseListenerCount(object listener)
+	{
+		Add(listener);
+	}
+
+	internal void DecreaseListenerCount(object listener)
+	{
+		Remove(listener);
+	}
+
 	internal void Remove(object item)
 	{
 		AddOrRemoveItems(new object[] { item }, false);

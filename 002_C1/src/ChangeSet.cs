@@ -18,6 +18,25 @@ internal abstract class ChangeSet<T> : IEnumerable<ListChangeRow<T>>
 		return GetEnumerator();
 	}
 
+	/// <summary>
+	/// Whether the change set stands for a reset of the view, under the names that the views
+	/// use.
+	/// </summary>
+	public bool ViewReset
+	{
+		get { return ReferenceEquals(this, Reset); }
+	}
+
+	public bool a
+	{
+		get { return ViewReset; }
+	}
+
+	public int c
+	{
+		get { return Count; }
+	}
+
 	public virtual bool IsEmpty
 	{
 		get { return false; }

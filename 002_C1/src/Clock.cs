@@ -9,6 +9,16 @@ internal class Clock
         get { return _current; }
     }
 
+    internal static long CurrentTicks
+    {
+        get { return Current; }
+    }
+
+    internal static long GetTicks()
+    {
+        return Next();
+    }
+
     internal static long Next()
     {
         // Atomic across threads, so every caller gets a distinct, increasing value; the first call

@@ -20,6 +20,17 @@ internal class CollectionCurrencyManager<T> : INotifyPropertyChanged {
     private int currentPosition = -1;
     public event PropertyChangedEventHandler PropertyChanged;
 
+    /// <summary>
+    /// The list and the move to a position, under the names that derived managers use.
+    /// </summary>
+    protected IList<T> _list {
+        get { return Source; }
+    }
+
+    protected bool MoveCurrentPositionTo(int position) {
+        return TrySetCurrentPosition(position);
+    }
+
     public CollectionCurrencyManager(IList<T> sourceList) {
         Source = sourceList;
     }

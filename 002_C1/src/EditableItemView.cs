@@ -1,3 +1,4 @@
+using C1.LiveLinq;
 using C1;
 using System;
 using System.Collections.Generic;

@@ -77,7 +77,7 @@ internal class EnhancedTypeFactory
 			// Only an anonymous new that is converted to object is replaced; a new used with its
 			// own static type must keep that type.
 			if (e.NodeType == ExpressionType.Convert && e.Type == typeof(object)) {
-				NewExpression newExp = AsPropertyNew(((UnaryExpression)e).Operand);
+				NewExpression newExp = AsPropertyNew(((System.Linq.Expressions.UnaryExpression)e).Operand);
 				if (newExp != null) {
 					return Expression.Convert(CreateColumnTypeInit(newExp), typeof(object));
 				}

@@ -362,7 +362,7 @@ internal abstract class AccumulatingView<TView, TValue, TSum, TResult> : Aggrega
     internal override void ValidateAnyway(bool exclusiveCheck)
     {
         Maintain(false);
-        Ensure.AreEqual<bool>(Sequence.SetEquals(Contributions, Entries.View2.AsRowSequence()));
+        Ensure.That(Sequence.SetEquals<ViewRow>(Contributions.Keys, Entries.View2.AsRowSequence()));
         // An empty source must leave the view in its just-rebuilt state.
         Ensure.Implies(Entries.View2.Count == 0, _justRebuilt);
         if (Entries.View2.Count == 0 && !EmptyIsValid)

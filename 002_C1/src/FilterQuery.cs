@@ -352,7 +352,7 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
         // User-defined conversions are left in place.
         while (key.NodeType == ExpressionType.Convert || key.NodeType == ExpressionType.ConvertChecked)
         {
-            UnaryExpression conversion = (UnaryExpression)key;
+            System.Linq.Expressions.UnaryExpression conversion = (System.Linq.Expressions.UnaryExpression)key;
             if (conversion.Method != null)
                 break;
             key = conversion.Operand;

@@ -55,6 +55,17 @@ internal class FilterState
     /// <summary>
     /// Evaluate filter with specified item.
     /// </summary>
+    public string Filter
+    {
+        get { return FilterText; }
+        set { FilterText = value; }
+    }
+
+    public bool PassesFilter(object item)
+    {
+        return Matches(item);
+    }
+
     public bool Matches(object item)
     {
         if (_filterExpression == null)

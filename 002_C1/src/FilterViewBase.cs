@@ -43,6 +43,14 @@ internal abstract class FilterViewBase<T> : UnaryView<T, T>, IWhereNode, ISingle
 	/// Wraps any predicate failure in InvalidOperationException whose message is built from the
 	/// original predicate, keeping the thrown exception as the inner one.
 	/// </summary>
+	/// <summary>
+	/// Whether the item passes the filter.
+	/// </summary>
+	protected bool Matches(T item)
+	{
+		return EvaluatePredicate(item);
+	}
+
 	protected bool EvaluatePredicate(T item)
 	{
 		try

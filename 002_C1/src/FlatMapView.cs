@@ -1,3 +1,5 @@
+using C1.LiveLinq.Expressions;
+using C1.LiveLinq;
 /// <summary>
 /// Live view that flattens, for each source row, the collection chosen by the selector. The count
 /// is kept incrementally through the group events.
@@ -43,14 +45,14 @@ internal sealed class FlatMapView<TSource, TInner, TResult> : GroupedView<TSourc
         }
     }
 
-    protected override Group CreateGroup(Row<TSource> row, C1.LiveLinq.LiveViews.UnaryViewArguments<TInner> arguments, FunctionView<TInner, TResult> function)
+    protected override Group CreateRowView(Row<TSource> row, C1.LiveLinq.LiveViews.UnaryViewArguments<TInner> arguments, FunctionView<TInner, TResult> function)
     {
         return new Group(this, row, arguments, function);
     }
 
-    protected override void ProcessChanges(ChangeTracker<TSource> changes)
+    protected override void ApplyChanges(ChangeTracker<TSource> changes)
     {
-        base.ProcessChanges(changes);
+        base.ApplyChanges(changes);
         this.MaintainNewItems();
     }
 
@@ -79,12 +81,12 @@ internal sealed class FlatMapView<TSource, TInner, TResult> : GroupedView<TSourc
         }
     }
 
-    protected override void ResetCount()
+    protected override void ResetRows()
     {
         this.count = 0;
     }
 
-    protected override void AddGroupCount(Group group)
+    protected override void InitializeRowView(Group group)
     {
         this.count += group.Count;
     }
@@ -115,7 +117,7 @@ internal sealed class FlatMapView<TSource, TInner, TResult> : GroupedView<TSourc
     /// after the slot holds the new group. For example, an old group of 4 replaced by a group of 6
     /// raises the count by 2.
     /// </summary>
-    protected override void ReplaceGroup(GroupSlot slot, C1.LiveLinq.IObservableSource<TInner> source)
+    protected override void ReplaceSource(GroupSlot slot, C1.LiveLinq.IObservableSource<TInner> source)
     {
         Group oldGroup = slot.Group;
         Row<TSource> row = oldGroup.Outer;
@@ -131,7 +133,7 @@ internal sealed class FlatMapView<TSource, TInner, TResult> : GroupedView<TSourc
         this.RaiseChanges(newGroup, ChangeKind.None, -1);
     }
 
-    protected override void RemoveGroup(Row<TSource> row, int index)
+    protected override void RemoveRow(Row<TSource> row, int index)
     {
         Group group = this.GetSlot(row).Group;
         this.Groups.Remove(row);
@@ -140,7 +142,7 @@ internal sealed class FlatMapView<TSource, TInner, TResult> : GroupedView<TSourc
         this.RaiseChanges(group, ChangeKind.Removed, -1);
     }
 
-    protected override void ApplyChange(object sender, ChangeRecord<TResult> change)
+    protected override void RaiseChange(object sender, ChangeRecord<TResult> change)
     {
         Group group = (Group) sender;
         switch (change.ChangeType)

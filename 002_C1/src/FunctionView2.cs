@@ -52,6 +52,28 @@ internal class FunctionView2<T, V> : ViewArgument<T>
 		return result;
 	}
 
+	// The members under the names that the join views use: the source view, the key function
+	// over rows and over items, and the key of an item.
+	public ViewImpl<T> CachedData
+	{
+		get { return View2; }
+	}
+
+	public Function<Row<T>, V> KeySelector
+	{
+		get { return FunctionWrapper; }
+	}
+
+	public Func<T, V> GetKeySelector()
+	{
+		return CreateDestroyOrder();
+	}
+
+	public V GetKey(T item)
+	{
+		return SetOwner(item);
+	}
+
 	public V EvaluateWrapped(Row<T> row)
 	{
 		return SetOwner(row.Item);

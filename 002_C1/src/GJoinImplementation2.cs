@@ -1,3 +1,4 @@
+using C1.LiveLinq.Expressions;
 using System;
 using System.Linq.Expressions;
 using C1.LiveLinq.LiveViews;
@@ -184,11 +185,11 @@ internal abstract class BinaryViewImpl<TFirst, TSecond, TResult> : ViewImpl<TRes
 		ChangeTracker<TSecond> secondChanges = null;
 		if (firstLog != null)
 		{
-			firstChanges = (firstLog as ChangeSet<TFirst>.vn).bmo;
+			firstChanges = (firstLog as ChangeSet<TFirst>.CoalescingChangeSet).changes;
 		}
 		if (secondLog != null)
 		{
-			secondChanges = (secondLog as ChangeSet<TSecond>.vn).bmo;
+			secondChanges = (secondLog as ChangeSet<TSecond>.CoalescingChangeSet).changes;
 		}
 		// A side with no log passes null, so ApplyDeltas must accept a null tracker for either
 		// argument.

@@ -277,7 +277,7 @@ internal abstract class GroupJoinView<X, I, K, Y> : JoinViewBase<X, I, K, Y>, II
 		if (key == null) return;
 		// Ordinals can only be reported by walking every row in order. Otherwise the key index is
 		// used, and -1 means no ordinal.
-		if (_provideItemOrdinals && Type == StreamType.ChangingValues)
+		if (_provideItemOrdinals && Type == Visibility.Group)
 		{
 			int itemIndex = 0;
 			foreach (var row in Rows)

@@ -290,7 +290,7 @@ internal abstract class GroupedView<TParent, TChild, TOut> : UnaryView<TParent, 
     {
         // The subscription is stored so DetachRow can dispose it. The mode is copied so the child
         // matches this view.
-        childView.subscription = childView.Listeners.Add(Listeners);
+        childView.subscription = childView.Listeners.Subscribe(Listeners);
         childView.MaintenanceMode = MaintenanceMode;
     }
 
@@ -510,7 +510,7 @@ internal abstract class GroupedView<TParent, TChild, TOut> : UnaryView<TParent, 
             return SourceRow;
         }
 
-        internal override IEnumerable<ViewRow> EnumerateRows()
+        internal override IEnumerable<ViewRow> EnumerateParents()
         {
             // The parent row is yielded first, then the child row when one exists.
             yield return SourceRow;
@@ -541,6 +541,11 @@ internal abstract class GroupedView<TParent, TChild, TOut> : UnaryView<TParent, 
         /// </summary>
         internal IDisposable subscription = Disposable.Empty;
 
+        // The members under the names that FlatMapView uses.
+        public Row<TParent> Outer { get { return SourceRow; } }
+        public FunctionView<TChild, TOut> Transform { get { return Transformer; } }
+        internal Row<TOut>[] PreviousItems { get { return snapshot; } set { snapshot = value; } }
+
         public Group(GroupedView<TParent, TChild, TOut> owner, Row<TParent> row, UnaryViewArguments<TChild> args, FunctionView<TChild, TOut> fragmentInfo)
             : base(args, fragmentInfo)
         {
@@ -550,10 +555,10 @@ internal abstract class GroupedView<TParent, TChild, TOut> : UnaryView<TParent, 
 
         protected override UnaryView<TChild, TOut> Clone(UnaryViewArguments<TChild> args)
         {
-            return new Group(owner, SourceRow, args, projection.Clone());
+            return new Group(owner, SourceRow, args, Transformer.Clone());
         }
 
-        protected override ChainedItem<TChild, TOut> CreateRow(Row<TChild> row, TOut value)
+        protected override ChainedItem<TChild, TOut> CreateEntry(Row<TChild> row, TOut value)
         {
             return new GroupRow(SourceRow, row, value, owner);
         }
@@ -571,7 +576,21 @@ internal abstract class GroupedView<TParent, TChild, TOut> : UnaryView<TParent, 
         public IObservableSource<TChild> source;
         public Group view;
         public TParent item;
+
+        // The fields under the names that FlatMapView uses.
+        public IObservableSource<TChild> Source { get { return source; } set { source = value; } }
+        public Group Group { get { return view; } set { view = value; } }
+        public TParent OuterItem { get { return item; } set { item = value; } }
     }
+
+    // The members under the names that FlatMapView uses.
+    protected Function<TParent, IObservableSource<TChild>> CollectionSelector { get { return SourceFunction; } }
+    protected LiveQuery<TParent, TChild, TOut> ResultQuery { get { return transformer; } }
+    protected Dictionary<Row<TParent>, GroupSlot> Groups { get { return innerViews; } }
+    protected GroupSlot GetSlot(Row<TParent> row) { return GetEntry(row); }
+    protected Group BuildGroup(Row<TParent> row, IObservableSource<TChild> source, FunctionView<TChild, TOut> transform) { return BuildInnerView(row, source, transform); }
+    protected void AttachGroup(Group group) { AttachListeners(group); }
+    protected void DetachGroup(Group group) { DetachRow(group); }
 
     /// <summary>
     /// Binds one parent row into the binary lookup. The expression embeds the row as a constant and

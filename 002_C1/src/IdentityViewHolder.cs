@@ -1,3 +1,4 @@
+using C1.LiveLinq;
 /// <summary>
 /// One shared identity function view per element type, created once when the type is first used.
 /// </summary>

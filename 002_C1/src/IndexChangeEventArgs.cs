@@ -18,6 +18,11 @@ internal class IndexChangeEventArgs<T> : EventArgs {
   /// </summary>
   public IndexState Kind { get; private set; }
 
+  // Definition and Kind under the names that the scanner collections read them by.
+  public IndexDefinition<T> Element { get { return Definition; } }
+
+  public IndexState Action { get { return Kind; } }
+
   /// <summary>
   /// Constructor.
   /// </summary>

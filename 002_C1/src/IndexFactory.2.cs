@@ -8,9 +8,9 @@ using System.Diagnostics;
 using System.Linq;
 using C1.LiveLinq.Indexing.Search;
 
-internal partial class IndexFactory<t>
+internal partial class IndexFactory<T>
 {
-    private abstract partial class IndexScanBase<v>
+    private abstract partial class IndexScanBase<TKey>
     {
         /// <summary>
         /// Keeps every bucket's subindexes in step with the node hierarchy. A node directly under
@@ -26,7 +26,7 @@ internal partial class IndexFactory<t>
             }
             else
             {
-                var parent = (IndexFactory<t>.IndexBucket) item.Parent;
+                var parent = (Subindex<T>) item.Parent;
                 foreach (IndexBucket bucket in EnumerateAll())
                     bucket.Subindexes[parent.cj].InsertItem(item);
             }
@@ -36,7 +36,7 @@ internal partial class IndexFactory<t>
         /// Reverses InsertItem. A top-level subindex is dropped from each bucket, and a deeper one
         /// is removed through its parent's subindex.
         /// </summary>
-        public void RemoveSubindex(Subindex<t> subindex)
+        public void RemoveSubindex(Subindex<T> subindex)
         {
             if (ReferenceEquals(subindex.Parent, ParentRoot))
             {
@@ -45,13 +45,13 @@ internal partial class IndexFactory<t>
             }
             else
             {
-                var parent = (IndexFactory<t>.IndexBucket) subindex.Parent;
+                var parent = (Subindex<T>) subindex.Parent;
                 foreach (IndexBucket bucket in EnumerateAll())
                     bucket.Subindexes[parent.cj].RemoveSubindex(subindex);
             }
         }
 
-        private static void RemoveFromLeaf(IndexBucket bucket, Subindex<t> subindex)
+        private static void RemoveFromLeaf(IndexBucket bucket, Subindex<T> subindex)
         {
             // When only one subindex is left, the whole list is cleared instead of removing by
             // position.
@@ -71,9 +71,9 @@ internal partial class IndexFactory<t>
         {
             int checksum = 0;
             int count = 0;
-            ILookup<v, t> lookup = null;
+            ILookup<TKey, T> lookup = null;
             // A lookup of all items by key is built only when the definition can scan its items.
-            var scanner = (object) Definition as IIndexScanner<t>;
+            var scanner = (object) Definition as IIndexScanner<T>;
             if (scanner != null)
                 lookup = scanner.All(Order.Unordered).ToLookup(ParentRoot.bt.AsDelegate());
             foreach (IndexBucket bucket in EnumerateAll())
@@ -93,24 +93,24 @@ internal partial class IndexFactory<t>
         /// </summary>
         private static readonly IndexBucket[] EmptyLeaves = new IndexBucket[0];
 
-        private sealed partial class JoinScan<ac, y> : JoinEnumerableBase<t, ac, y>
+        private sealed partial class JoinScan<ac, y> : JoinEnumerableBase<T, ac, y>
         {
-            private readonly IndexFactory<ac>.IndexScanBase<v> otherScan;
+            private readonly IndexFactory<ac>.IndexScanBase<TKey> otherScan;
             private IEnumerable<y> orderedPairs;
             private IEnumerable<y> forwardPairs;
             private IEnumerable<y> reversePairs;
 
-            public override Function<ac, v> RightKeyFunction
+            public override Function<ac, TKey> RightKeyFunction
             {
                 get { return otherScan.ParentRoot.bt; }
             }
 
-            public override Function<t, v> LeftKeyFunction
+            public override Function<T, TKey> LeftKeyFunction
             {
                 get { return indexScan.ParentRoot.bt; }
             }
 
-            public JoinScan(IndexScanBase<v> scan, IndexFactory<ac>.IndexScanBase<v> other, JoinSpec<t, ac, y> spec)
+            public JoinScan(IndexScanBase<TKey> scan, IndexFactory<ac>.IndexScanBase<TKey> other, JoinSpec<T, ac, y> spec)
                 : base(scan, spec)
             {
                 otherScan = other;
@@ -146,7 +146,7 @@ internal partial class IndexFactory<t>
                 {
                     // storing the result of an index operation is easy if they are matching
                     if (orderedPairs == null)
-                        orderedPairs = BuildOrderedPairs(definition.g != Order.Descending);
+                        orderedPairs = BuildOrderedPairs(definition.g != C1.LiveLinq.Order.Descending);
 
                     return orderedPairs.GetEnumerator();
                 }
@@ -156,7 +156,7 @@ internal partial class IndexFactory<t>
                 if (indexScan.Count <= otherScan.Count)
                 {
                     if (forwardPairs == null)
-                        forwardPairs = BuildPairs(indexScan, otherScan, Project, definition.g != Order.Descending);
+                        forwardPairs = BuildPairs(indexScan, otherScan, Project, definition.g != C1.LiveLinq.Order.Descending);
 
                     return forwardPairs.GetEnumerator();
                 }
@@ -167,27 +167,27 @@ internal partial class IndexFactory<t>
                 if (reversePairs == null)
                 {
                     var foo = definition.d.f().AsDelegate();
-                    Func<ac, t, y> fin = (other, item) =>
+                    Func<ac, T, y> fin = (other, item) =>
                     {
                         // Any failure inside the user's join function comes out as an
                         // InvalidOperationException, with the original as the inner exception.
                         try { return foo(other, item); }
                         catch (Exception execption) { throw new InvalidOperationException(EMCommon.ab, execption); }
                     };
-                    reversePairs = IndexFactory<ac>.IndexScanBase<v>.JoinScan<t, y>.BuildPairs(otherScan, indexScan, fin, definition.g != Order.Descending);
+                    reversePairs = IndexFactory<ac>.IndexScanBase<TKey>.JoinScan<T, y>.BuildPairs(otherScan, indexScan, fin, definition.g != C1.LiveLinq.Order.Descending);
                 }
 
                 return reversePairs.GetEnumerator();
             }
 
-            private IEnumerator<y> ScanForward()
+            private IEnumerator<y> ScanInnerJoin()
             {
                 // Walks matching key pairs in the direction set by the definition; any order other
                 // than Descending counts as ascending.
-                foreach (RedBlackTree2<v>.NodePair pair in indexScan.InnerJoin(otherScan, definition.g != Order.Descending))
+                foreach (RedBlackTree2<TKey>.NodePair pair in indexScan.InnerJoin(otherScan, definition.g != C1.LiveLinq.Order.Descending))
                 {
                     var foo = (IndexBucket) pair.a;
-                    var bar = (IndexFactory<ac>.IndexScanBase<v>.IndexBucket) pair.b;
+                    var bar = (IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket) pair.b;
                     // Single-item buckets skip the inner loop. Only many-to-many buckets need a
                     // nested loop, and there the smaller bucket is the outer loop.
                     if (foo.ItemCount == 1)
@@ -203,7 +203,7 @@ internal partial class IndexFactory<t>
                         if (bar.ItemCount == 1)
                         {
                             ac single = bar.GetSingleItem();
-                            foreach (t item in foo)
+                            foreach (T item in foo)
                                 yield return Project(item, single);
                         }
                         else
@@ -215,15 +215,15 @@ internal partial class IndexFactory<t>
                             if (foo.ItemCount < bar.ItemCount)
                             {
                                 IEnumerable<ac> cached = C1.LiveLinq.Sequence.CacheIfQuery(bar);
-                                foreach (t item in foo)
+                                foreach (T item in foo)
                                     foreach (ac other in cached)
                                         yield return Project(item, other);
                             }
                             else
                             {
-                                IEnumerable<t> cached = C1.LiveLinq.Sequence.CacheIfQuery(foo);
+                                IEnumerable<T> cached = C1.LiveLinq.Sequence.CacheIfQuery(foo);
                                 foreach (ac other in bar)
-                                    foreach (t item in cached)
+                                    foreach (T item in cached)
                                         yield return Project(item, other);
                             }
                         }
@@ -233,7 +233,7 @@ internal partial class IndexFactory<t>
 
             private IEnumerator<y> ScanBackward()
             {
-                var foo = otherScan.Root as IndexFactory<ac>.IndexScanBase<v>.IndexBucket;
+                var foo = otherScan.Root as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
                 // A null key on the single root bucket matches nothing, so no lookup is made.
                 if (foo.Key4 == null)
                     yield break;
@@ -254,7 +254,7 @@ internal partial class IndexFactory<t>
                     if (foo.ItemCount == 1)
                     {
                         ac single = foo.GetSingleItem();
-                        foreach (t item in bar)
+                        foreach (T item in bar)
                             yield return Project(item, single);
                     }
                     else
@@ -262,15 +262,15 @@ internal partial class IndexFactory<t>
                         if (bar.ItemCount < foo.ItemCount)
                         {
                             IEnumerable<ac> cached = C1.LiveLinq.Sequence.CacheIfQuery(foo);
-                            foreach (t item in bar)
+                            foreach (T item in bar)
                                 foreach (ac other in cached)
                                     yield return Project(item, other);
                         }
                         else
                         {
-                            IEnumerable<t> cached = C1.LiveLinq.Sequence.CacheIfQuery(bar);
+                            IEnumerable<T> cached = C1.LiveLinq.Sequence.CacheIfQuery(bar);
                             foreach (ac other in foo)
-                                foreach (t item in cached)
+                                foreach (T item in cached)
                                     yield return Project(item, other);
                         }
                     }
@@ -283,7 +283,7 @@ internal partial class IndexFactory<t>
                 // Same null-key rule as the backward scan, applied to this side's root bucket.
                 if (foo.Key4 == null)
                     yield break;
-                var bar = otherScan.Find2(foo.Key4) as IndexFactory<ac>.IndexScanBase<v>.IndexBucket;
+                var bar = otherScan.Find2(foo.Key4) as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
                 if (bar == null)
                     yield break;
                 if (foo.ItemCount == 1)
@@ -299,7 +299,7 @@ internal partial class IndexFactory<t>
                     if (bar.ItemCount == 1)
                     {
                         ac single = bar.GetSingleItem();
-                        foreach (t item in foo)
+                        foreach (T item in foo)
                             yield return Project(item, single);
                     }
                     else
@@ -307,15 +307,15 @@ internal partial class IndexFactory<t>
                         if (foo.ItemCount < bar.ItemCount)
                         {
                             IEnumerable<ac> cached = C1.LiveLinq.Sequence.CacheIfQuery(bar);
-                            foreach (t item in foo)
+                            foreach (T item in foo)
                                 foreach (ac other in cached)
                                     yield return Project(item, other);
                         }
                         else
                         {
-                            IEnumerable<t> cached = C1.LiveLinq.Sequence.CacheIfQuery(foo);
+                            IEnumerable<T> cached = C1.LiveLinq.Sequence.CacheIfQuery(foo);
                             foreach (ac other in bar)
-                                foreach (t item in cached)
+                                foreach (T item in cached)
                                     yield return Project(item, other);
                         }
                     }
@@ -326,12 +326,12 @@ internal partial class IndexFactory<t>
             /// Shared by the ordered and outer join paths. The bucket pairs must come from this
             /// index and the other index in that order, because the casts assume it.
             /// </summary>
-            private static IEnumerable<y> CreatePairEnumerable(IEnumerable<RedBlackTree2<v>.NodePair> pairs, Func<t, ac, y> selector)
+            private static IEnumerable<y> CreatePairEnumerable(IEnumerable<RedBlackTree2<TKey>.NodePair> pairs, Func<T, ac, y> selector)
             {
-                foreach (RedBlackTree2<v>.NodePair pair in pairs)
+                foreach (RedBlackTree2<TKey>.NodePair pair in pairs)
                 {
                     var foo = pair.a as IndexBucket;
-                    var bar = pair.b as IndexFactory<ac>.IndexScanBase<v>.IndexBucket;
+                    var bar = pair.b as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
                     if (foo.ItemCount == 1)
                     {
                         if (bar.ItemCount == 1)
@@ -345,7 +345,7 @@ internal partial class IndexFactory<t>
                         if (bar.ItemCount == 1)
                         {
                             ac single = bar.GetSingleItem();
-                            foreach (t item in foo)
+                            foreach (T item in foo)
                                 yield return selector(item, single);
                         }
                         else
@@ -355,15 +355,15 @@ internal partial class IndexFactory<t>
                             if (foo.ItemCount < bar.ItemCount)
                             {
                                 IEnumerable<ac> cached = C1.LiveLinq.Sequence.CacheIfQuery(bar);
-                                foreach (t item in foo)
+                                foreach (T item in foo)
                                     foreach (ac other in cached)
                                         yield return selector(item, other);
                             }
                             else
                             {
-                                IEnumerable<t> cached = C1.LiveLinq.Sequence.CacheIfQuery(foo);
+                                IEnumerable<T> cached = C1.LiveLinq.Sequence.CacheIfQuery(foo);
                                 foreach (ac other in bar)
-                                    foreach (t item in cached)
+                                    foreach (T item in cached)
                                         yield return selector(item, other);
                             }
                         }
@@ -376,7 +376,7 @@ internal partial class IndexFactory<t>
                 return CreatePairEnumerable(indexScan.InnerJoin(otherScan, ascending), Project);
             }
 
-            private static IEnumerable<y> BuildPairs(RedBlackTree2<v> left, RedBlackTree2<v> right, Func<t, ac, y> selector, bool ascending)
+            private static IEnumerable<y> BuildPairs(RedBlackTree2<TKey> left, RedBlackTree2<TKey> right, Func<T, ac, y> selector, bool ascending)
             {
                 return CreatePairEnumerable(left.JoinOuter(right, ascending), selector);
             }

@@ -84,7 +84,7 @@ internal partial class IndexFactory<T>
 				if (keyed.HasSubindexes)
 				{
 					Subindexes = new List<IIndexListener>(keyed.Subindexes.Count);
-					foreach (IndexFactory<T>.IndexBucket subindex in keyed.Subindexes)
+					foreach (IIndexItemNode subindex in keyed.Subindexes)
 					{
 						Subindexes.Add(subindex.CreateSubindex(this));
 					}

@@ -7,9 +7,9 @@ using C1.LiveLinq;
 using C1.LiveLinq.Comparers;
 using C1.LiveLinq.Expressions;
 
-internal partial class IndexFactory<t>
+internal partial class IndexFactory<T>
 {
-    private abstract partial class IndexScanBase<v>
+    private abstract partial class IndexScanBase<TKey>
     {
         private sealed partial class JoinScan<ac, y>
         {
@@ -17,13 +17,13 @@ internal partial class IndexFactory<t>
             {
                 // No key match, or a null key on the outer root, produces no pairs; null keys
                 // never join even when both sides are null.
-                if (!ComparerExtensions.Equal<v>(indexScan.KeyComparer, indexScan.Root.Key4, otherScan.Root.Key4) || indexScan.Root.Key4 == null)
+                if (!ComparerExtensions.Equal<TKey>(indexScan.KeyComparer, indexScan.Root.Key4, otherScan.Root.Key4) || indexScan.Root.Key4 == null)
                 {
                     yield break;
                 }
 
                 IndexBucket outerBucket = indexScan.Root as IndexBucket;
-                IndexFactory<ac>.IndexScanBase<v>.IndexBucket innerBucket = otherScan.Root as IndexFactory<ac>.IndexScanBase<v>.IndexBucket;
+                IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket innerBucket = otherScan.Root as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
                 // Single-item buckets are read with GetSingleItem rather than enumerated, so the
                 // common one-to-one case avoids an enumerator.
                 if (outerBucket.ItemCount == 1)
@@ -34,7 +34,7 @@ internal partial class IndexFactory<t>
                         yield break;
                     }
 
-                    t outerKey = outerBucket.GetSingleItem();
+                    T outerKey = outerBucket.GetSingleItem();
                     foreach (ac inner in innerBucket)
                     {
                         yield return Project(outerKey, inner);
@@ -43,7 +43,7 @@ internal partial class IndexFactory<t>
                 else if (innerBucket.ItemCount == 1)
                 {
                     ac innerKey = innerBucket.GetSingleItem();
-                    foreach (t outer in outerBucket)
+                    foreach (T outer in outerBucket)
                     {
                         yield return Project(outer, innerKey);
                     }
@@ -51,7 +51,7 @@ internal partial class IndexFactory<t>
                 else if (outerBucket.ItemCount < innerBucket.ItemCount)
                 {
                     IEnumerable<ac> innerCached = Sequence.CacheIfQuery<ac>(innerBucket);
-                    foreach (t outer in outerBucket)
+                    foreach (T outer in outerBucket)
                     {
                         foreach (ac inner in innerCached)
                         {
@@ -63,10 +63,10 @@ internal partial class IndexFactory<t>
                 {
                     // Equal counts land here, so with 5 and 5 the outer bucket is cached and the
                     // inner one drives.
-                    IEnumerable<t> outerCached = Sequence.CacheIfQuery<t>(outerBucket);
+                    IEnumerable<T> outerCached = Sequence.CacheIfQuery<T>(outerBucket);
                     foreach (ac inner in innerBucket)
                     {
-                        foreach (t outer in outerCached)
+                        foreach (T outer in outerCached)
                         {
                             yield return Project(outer, inner);
                         }
@@ -75,12 +75,12 @@ internal partial class IndexFactory<t>
             }
         }
 
-        private sealed class OrderedJoinScan<ac, y> : JoinEnumerableBase<t, IEnumerable<ac>, y>
+        private sealed class OrderedJoinScan<ac, y> : JoinEnumerableBase<T, IEnumerable<ac>, y>
         {
-            private readonly IndexFactory<ac>.IndexScanBase<v> rightIndex;
+            private readonly IndexFactory<ac>.IndexScanBase<TKey> rightIndex;
             private IEnumerable<y> ascendingCache;
             private IEnumerable<y> descendingCache;
-            public OrderedJoinScan(IndexScanBase<v> left, IndexFactory<ac>.IndexScanBase<v> right, JoinSpec<t, IEnumerable<ac>, y> spec)
+            public OrderedJoinScan(IndexScanBase<TKey> left, IndexFactory<ac>.IndexScanBase<TKey> right, JoinSpec<T, IEnumerable<ac>, y> spec)
                 : base(left, spec)
             {
                 rightIndex = right;
@@ -104,7 +104,7 @@ internal partial class IndexFactory<t>
                     return IterateLeftOnly();
                 }
 
-                JoinSpec<t, IEnumerable<ac>, y> spec;
+                JoinSpec<T, IEnumerable<ac>, y> spec;
                 if (rightIndex.Count == 1)
                 {
                     spec = definition;
@@ -140,13 +140,13 @@ internal partial class IndexFactory<t>
             /// Output order follows the left index key, so only the left key selector is published;
             /// the right side is a grouped sequence with no key of its own.
             /// </summary>
-            public override Function<t, v> LeftKeyFunction => indexScan.ParentRoot.KeySelector2;
-            public override Function<IEnumerable<ac>, v> RightKeyFunction => null;
+            public override Function<T, TKey> LeftKeyFunction => indexScan.ParentRoot.KeySelector2;
+            public override Function<IEnumerable<ac>, TKey> RightKeyFunction => null;
 
             private IEnumerator<y> IterateBothSorted()
             {
                 IndexBucket leftBucket = indexScan.Root as IndexBucket;
-                IndexFactory<ac>.IndexScanBase<v>.IndexBucket rightBucket = rightIndex.Root as IndexFactory<ac>.IndexScanBase<v>.IndexBucket;
+                IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket rightBucket = rightIndex.Root as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
                 IEnumerable<ac> matches = null;
                 // Matching needs both a comparer result of zero and a non-null key; otherwise
                 // every left item is projected with no matches.
@@ -167,7 +167,7 @@ internal partial class IndexFactory<t>
                     yield break;
                 }
 
-                foreach (t item in leftBucket)
+                foreach (T item in leftBucket)
                 {
                     yield return Project(item, matches);
                 }
@@ -181,7 +181,7 @@ internal partial class IndexFactory<t>
                 {
                     // Find2 looks up the left key in the right index; a missing bucket leaves
                     // matches null, which Project turns into an empty sequence.
-                    IndexFactory<ac>.IndexScanBase<v>.IndexBucket rightBucket = rightIndex.Find2(leftBucket.Key4) as IndexFactory<ac>.IndexScanBase<v>.IndexBucket;
+                    IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket rightBucket = rightIndex.Find2(leftBucket.Key4) as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
                     if (rightBucket != null)
                     {
                         matches = rightBucket;
@@ -200,7 +200,7 @@ internal partial class IndexFactory<t>
                     yield break;
                 }
 
-                foreach (t item in leftBucket)
+                foreach (T item in leftBucket)
                 {
                     yield return Project(item, matches);
                 }
@@ -208,11 +208,11 @@ internal partial class IndexFactory<t>
 
             private IEnumerator<y> IterateRightOrdered(C1.LiveLinq.Order order)
             {
-                IndexFactory<ac>.IndexScanBase<v>.IndexBucket rightBucket = rightIndex.Root as IndexFactory<ac>.IndexScanBase<v>.IndexBucket;
+                IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket rightBucket = rightIndex.Root as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
                 // Left buckets are visited in the requested key order, which is what makes the
                 // output ordered; the right index holds one bucket, so each left bucket compares
                 // against that same root.
-                foreach (TreeNode<v> node in indexScan.EnumerateOrdered(order))
+                foreach (TreeNode<TKey> node in indexScan.EnumerateOrdered(order))
                 {
                     IndexBucket leftBucket = (IndexBucket)node;
                     IEnumerable<ac> matches = null;
@@ -231,16 +231,16 @@ internal partial class IndexFactory<t>
                         continue;
                     }
 
-                    foreach (t item in leftBucket)
+                    foreach (T item in leftBucket)
                     {
                         yield return Project(item, matches);
                     }
                 }
             }
 
-            private static IEnumerable<y> CreateOrderedJoin(IEnumerable<RedBlackTree2<v>.NodePair> pairs, Func<t, IEnumerable<ac>, y> projector)
+            private static IEnumerable<y> CreateOrderedJoin(IEnumerable<RedBlackTree2<TKey>.NodePair> pairs, Func<T, IEnumerable<ac>, y> projector)
             {
-                foreach (RedBlackTree2<v>.NodePair pair in pairs)
+                foreach (RedBlackTree2<TKey>.NodePair pair in pairs)
                 {
                     IndexBucket leftBucket = pair.a as IndexBucket;
                     IEnumerable<ac> matches = null;
@@ -248,7 +248,7 @@ internal partial class IndexFactory<t>
                     // still appear with empty matches.
                     if (pair.b != null)
                     {
-                        matches = pair.b as IndexFactory<ac>.IndexScanBase<v>.IndexBucket;
+                        matches = pair.b as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
                         if (leftBucket.ItemCount > 1)
                         {
                             matches = Sequence.CacheIfQuery<ac>(matches);
@@ -261,7 +261,7 @@ internal partial class IndexFactory<t>
                         continue;
                     }
 
-                    foreach (t item in leftBucket)
+                    foreach (T item in leftBucket)
                     {
                         yield return projector(item, matches);
                     }
@@ -282,7 +282,7 @@ internal partial class IndexFactory<t>
             /// A null inner sequence becomes empty so the selector always receives a sequence,
             /// giving group-join semantics where unmatched outer items are kept.
             /// </summary>
-            protected override y Project(t outer, IEnumerable<ac> inner)
+            protected override y Project(T outer, IEnumerable<ac> inner)
             {
                 return base.Project(outer, inner ?? Enumerable.Empty<ac>());
             }
@@ -291,13 +291,13 @@ internal partial class IndexFactory<t>
         private abstract class JoinEnumerableBase<z, aa, y> : IOrderedSequence<y>, IEnumerable<y>, IEnumerable
         {
             protected readonly JoinSpec<z, aa, y> definition;
-            protected readonly IndexScanBase<v> indexScan;
+            protected readonly IndexScanBase<TKey> indexScan;
             private Func<z, aa, y> selector;
             private OrderSpec<y> orderedResult;
             private bool orderBuilt;
             public abstract IEnumerator<y> GetEnumerator();
-            public abstract Function<aa, v> RightKeyFunction { get; }
-            public abstract Function<z, v> LeftKeyFunction { get; }
+            public abstract Function<aa, TKey> RightKeyFunction { get; }
+            public abstract Function<z, TKey> LeftKeyFunction { get; }
             IEnumerator IEnumerable.GetEnumerator()
             {
                 return GetEnumerator();
@@ -313,9 +313,9 @@ internal partial class IndexFactory<t>
                     {
                         JoinSpec<z, aa, y> spec = definition;
                         C1.LiveLinq.Order sortOrder = spec.g;
-                        Function<z, v> leftKey = LeftKeyFunction;
-                        Function<aa, v> rightKey = RightKeyFunction;
-                        orderedResult = OrderSpec<y>.m<aa, z, y, v>(sortOrder, leftKey, rightKey, spec.d);
+                        Function<z, TKey> leftKey = LeftKeyFunction;
+                        Function<aa, TKey> rightKey = RightKeyFunction;
+                        orderedResult = OrderSpec<y>.m<aa, z, y, TKey>(sortOrder, leftKey, rightKey, spec.d);
                         orderBuilt = true;
                     }
 
@@ -323,12 +323,12 @@ internal partial class IndexFactory<t>
                 }
             }
 
-            protected int CompareKeys(v left, v right)
+            protected int CompareKeys(TKey left, TKey right)
             {
                 return indexScan.KeyComparer.Compare(left, right);
             }
 
-            protected JoinEnumerableBase(IndexScanBase<v> index, JoinSpec<z, aa, y> spec)
+            protected JoinEnumerableBase(IndexScanBase<TKey> index, JoinSpec<z, aa, y> spec)
             {
                 indexScan = index;
                 definition = spec;
@@ -352,19 +352,19 @@ internal partial class IndexFactory<t>
             }
         }
 
-        private sealed partial class ConstantScan<ac, y> : JoinEnumerableBase<t, IEnumerable<ac>, y>
+        private sealed partial class ConstantScan<ac, y> : JoinEnumerableBase<T, IEnumerable<ac>, y>
         {
             private readonly IEnumerable<ac> source;
-            private readonly Function<ac, v> keyFunction;
+            private readonly Function<ac, TKey> keyFunction;
             private readonly IEnumerable<y> cachedResult;
-            public override Function<IEnumerable<ac>, v> RightKeyFunction => null;
-            public override Function<t, v> LeftKeyFunction => indexScan.ParentRoot.KeySelector2;
-            public ConstantScan(IEnumerable<ac> source, Function<ac, v> keyFunction, IndexScanBase<v> index, JoinSpec<t, IEnumerable<ac>, y> spec)
+            public override Function<IEnumerable<ac>, TKey> RightKeyFunction => null;
+            public override Function<T, TKey> LeftKeyFunction => indexScan.ParentRoot.KeySelector2;
+            public ConstantScan(IEnumerable<ac> source, Function<ac, TKey> keyFunction, IndexScanBase<TKey> index, JoinSpec<T, IEnumerable<ac>, y> spec)
                 : base(index, spec)
             {
                 this.source = source;
                 this.keyFunction = keyFunction;
-                JoinSpec<t, IEnumerable<ac>, y> current = definition;
+                JoinSpec<T, IEnumerable<ac>, y> current = definition;
                 // With no requested order the constructor builds the cached sequence; any other
                 // order uses BuildSequence instead.
                 if (current.g == C1.LiveLinq.Order.None)
@@ -388,7 +388,7 @@ internal partial class IndexFactory<t>
                 return cachedResult.GetEnumerator();
             }
 
-            protected override y Project(t outer, IEnumerable<ac> inner)
+            protected override y Project(T outer, IEnumerable<ac> inner)
             {
                 return base.Project(outer, inner ?? Enumerable.Empty<ac>());
             }

@@ -75,6 +75,29 @@ internal struct JoinSpec<TOuter, TInner, TResult>
 		: this(Lambda.ToFunc<TOuter, TInner, TResult>(resultSelector))
 	{ }
 
+	/// <summary>
+	/// Order, ResultSelector and Operator under the names that the index scans read.
+	/// </summary>
+	internal JoinOperator JoinOperator
+	{
+		get { return this.joinOperator; }
+	}
+
+	internal Order g
+	{
+		get { return this.order; }
+	}
+
+	internal BinaryFunction<TOuter, TInner, TResult> d
+	{
+		get { return this.resultSelector; }
+	}
+
+	internal JoinOperator f
+	{
+		get { return this.joinOperator; }
+	}
+
 	internal bool IsValid
 	{
 		get

@@ -1,3 +1,4 @@
+using C1.LiveLinq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +13,16 @@ internal abstract class JoinView2<TLeft, TRight, TKey, TResult> : JoinViewBase<T
 {
 	public class JoinRow : JoinViewRow<TLeft, TRight, TResult>
 	{
+		/// <summary>
+		/// True once the row's match has been counted in the join's entries.
+		/// </summary>
+		internal bool isAddedToStandAloneView;
+
+		internal void SetMatchOnEntry()
+		{
+			isAddedToStandAloneView = true;
+		}
+
 		internal TResult Output;
 		public readonly TKey Key;
 

@@ -1,5 +1,6 @@
 using C1;
 using C1.LiveLinq;
+using C1.LiveLinq.LiveViews;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
@@ -66,7 +67,7 @@ internal abstract class JoinViewBase<X, I, K, Y> : BinaryViewImpl<X, I, Y>, IOrd
 	{
 		get
 		{
-			return Order.Unordered;
+			return C1.LiveLinq.Order.Unordered;
 		}
 	}
 

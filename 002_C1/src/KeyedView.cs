@@ -1,3 +1,4 @@
+using C1.LiveLinq.Expressions;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using C1.LiveLinq.LiveViews;

@@ -8,7 +8,7 @@ using C1.LiveLinq.Indexing.Search;
 /// <summary>
 /// Combines several index scanners into a single scanner.
 /// </summary>
-internal sealed class MergedScanner<T, TKey> : IndexScanner<T, TKey>
+internal class MergedScanner<T, TKey> : IndexScanner<T, TKey>
 {
     private readonly IEnumerable<IIndexScanner<T, TKey>> _scanners;
     public MergedScanner(IEnumerable<IIndexScanner<T, TKey>> scanners, Subindex<T> definition, IndexQuery<T> parent)

@@ -116,6 +116,7 @@ internal class NodeView<TParent, TChild> : NodeViewBase<TParent, TChild>
         _count++;
       }
       _rowsByParent.Add(parent, rows);
+      TrackParent(parent);
     }
   }
 

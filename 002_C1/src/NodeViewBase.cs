@@ -1,10 +1,11 @@
+using C1.LiveLinq;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Linq;
 using C1.LiveLinq.LiveViews;
-using C1.LiveLinq.LiveViews.ViewImpl;
+using static C1.LiveLinq.LiveViews.ViewImpl;
 using C1.LiveLinq.LiveViews.Xml;
 using C1.LiveLinq.Optimization;
 using C1.LiveLinq.Optimization.LogicalOperators;
@@ -156,6 +157,18 @@ internal abstract class NodeViewBase<TParent, TChild> : UnaryView<TParent, TChil
     }
     index = -1;
     return null;
+  }
+
+  /// <summary>
+  /// A view that tracks state hears of changes inside a parent's node through that node's
+  /// annotation; a rebuild makes the parent rows afresh, so each is (re)subscribed here.
+  /// </summary>
+  protected void TrackParent(Row<TParent> parent)
+  {
+    if (_subscriptions == null)
+      return;
+    _subscriptions.Unsubscribe(parent);
+    _subscriptions.Subscribe(parent);
   }
 
   protected void FlushStates()

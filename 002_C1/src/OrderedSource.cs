@@ -60,7 +60,7 @@ internal sealed class OrderedSource<t> : QueryBase<t, t>, IOrderByNode, ISingleS
 
   IList<IKeyComponent> IOrderByNode.Keys
   {
-    get { return this.Order.Keys; }
+    get { return this.Order.Keys.Cast<IKeyComponent>().ToList(); }
   }
 
   public override IndexQuery<t> CreateIndexQuery()

@@ -31,6 +31,43 @@ internal class IdentitySelector<T> {
     }
 
     public readonly static Function<T, T> Instance = new Function<T, T>((x => x));
+
+    /// <summary>
+    /// The identity under the names that the views use: as a delegate, a function and a lambda.
+    /// </summary>
+    public static Func<T, T> Instance2 {
+        get { return Identity; }
+    }
+
+    public static Function<T, T> a {
+        get { return Instance; }
+    }
+
+    public static LambdaExpression c {
+        get { return Instance.Expression; }
+    }
+}
+
+/// <summary>
+/// The selectors of the first and of the second argument, as lambdas.
+/// </summary>
+internal static class ce<T, TOther> {
+    public static LambdaExpression d {
+        get { return SelectorFunctions<T, TOther>.FirstFunction.Expression; }
+    }
+
+    public static LambdaExpression f {
+        get { return SelectorFunctions<T, TOther>.SecondFunction.Expression; }
+    }
+}
+
+/// <summary>
+/// Runs the building step of a view's description.
+/// </summary>
+internal static class cj {
+    public static void a(Action build) {
+        build();
+    }
 }
 
 internal class SelectorFunctions<T, TOther> {

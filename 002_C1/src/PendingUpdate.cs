@@ -10,6 +10,11 @@ internal class PendingUpdate
 
 	public bool IsSecondary { get { return !this.IsPrimary; } }
 
+	// IsPrimary under the names that the views read it by.
+	public bool Flag { get { return this.IsPrimary; } }
+
+	public bool IsModified { get { return this.IsPrimary; } }
+
 	public PendingUpdate(bool isModify, object value)
 	{
 		this.IsPrimary = isModify;

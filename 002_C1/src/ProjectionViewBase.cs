@@ -1,3 +1,4 @@
+using C1.LiveLinq;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -25,6 +25,11 @@ internal abstract class PropertyDescriptorBase : PropertyDescriptorBase2, IExpre
         return member.Name;
     }
 
+    /// <summary>
+    /// The member that the descriptor reads.
+    /// </summary>
+    public abstract MemberInfo Member { get; }
+
     protected PropertyDescriptorBase(MemberInfo member)
         : base(GetDisplayName(member), Attribute.GetCustomAttributes(member))
     {

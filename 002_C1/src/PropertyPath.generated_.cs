@@ -666,7 +666,7 @@ internal sealed class PropertyPath : IEnumerable<PropertyDescriptor>
 
             if (e.NodeType == ExpressionType.Convert)
             {
-                UnaryExpression ue = (e as UnaryExpression);
+                System.Linq.Expressions.UnaryExpression ue = (e as System.Linq.Expressions.UnaryExpression);
                 // Only explicit conversions declared on XElement or XAttribute count; other
                 // conversions fall through to the cast descriptor handled later.
                 if (ue.Method == null || ue.Method.Name != OpConvert)
@@ -820,7 +820,7 @@ internal sealed class PropertyPath : IEnumerable<PropertyDescriptor>
                 return null;
             }
 
-            UnaryExpression unaryExpression = (UnaryExpression)e;
+            System.Linq.Expressions.UnaryExpression unaryExpression = (System.Linq.Expressions.UnaryExpression)e;
 
             PropertyDescriptor pd = GetNextDescriptor(unaryExpression.Operand, out operand);
             if (pd == null)

@@ -511,7 +511,7 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 		}
 	}
 
-	TreeNode<TKey> TreeTraversal<TKey>.ITreeRoot.cl
+	TreeNode<TKey> TreeTraversal<TKey>.ITreeRoot.RootNode
 	{
 		get
 		{
@@ -1750,6 +1750,12 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 		public TreeNode<TKey> First;
 		public TreeNode<TKey> Second;
 
+		/// <summary>
+		/// First and Second under the names that the join scans read.
+		/// </summary>
+		public TreeNode<TKey> a { get { return First; } }
+		public TreeNode<TKey> b { get { return Second; } }
+
 		public bool Equals(NodePair obj)
 		{
 			return object.Equals(obj.First, First) && object.Equals(obj.Second, Second);
@@ -1780,6 +1786,12 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 	{
 		public TreeNode<TKey> Node;
 		public TElement Element;
+
+		/// <summary>
+		/// Node and Element under the names that the join scans read.
+		/// </summary>
+		public TreeNode<TKey> a { get { return Node; } }
+		public TElement b { get { return Element; } }
 
 		public bool Equals(ElementNodePair<TElement> obj)
 		{

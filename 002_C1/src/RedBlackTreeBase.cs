@@ -148,6 +148,12 @@ abstract class RedBlackTreeBase<TKey, TValue> : RedBlackTree2<TKey>
 	/// <param name="key">Key of the item.</param>
 	/// <param name="added">Set if a new node was added.</param>
 	/// <returns>The found or newly added node.</returns>
+	public TreeNode<TKey> FindOrAdd(TKey key)
+	{
+		bool added;
+		return FindOrAdd(key, out added);
+	}
+
 	public TreeNode<TKey> FindOrAdd(TKey key, out bool added)
 	{
 		TreeNode<TKey> result;

@@ -49,6 +49,24 @@ internal class ResultCollection<T> : IEnumerable<Row<T>>
             view.OnChanged(row, ChangeKind.Removed2);
     }
 
+    /// <summary>
+    /// Forgets every row without reporting them, as a rebuild does.
+    /// </summary>
+    public void Clear()
+    {
+        foreach (var row in rows)
+            row.Unpinned -= OnRowUnpinned;
+        rows.Clear();
+    }
+
+    /// <summary>
+    /// Checks that every row is still a placeholder for an item being added.
+    /// </summary>
+    public void Verify()
+    {
+        C1.Ensure.That(rows.All(r => r.IsPlaceholderState || r.HasPins), "Invalid new row");
+    }
+
     public void RemoveDetached()
     {
         // The list is copied first because Remove changes the linked list while it is being

@@ -10,7 +10,7 @@ using C1.LiveLinq.Metadata;
 /// Holds an indexed list and the comparer last applied to it. By default it supports no sorting or
 /// filtering.
 /// </summary>
-internal class SortableListBase<t>
+internal class SortableListBase<t> : SortState<t>
 {
     private IIndexedList<t> _collection;
 

@@ -19,9 +19,9 @@ internal class SortableView<t> : SortableListBase<t>
     {
     }
 
-    public ISortableView<t> SourceList
+    public ISortableSource<t> SourceList
     {
-        get { return (ISortableView<t>)base.Source; }
+        get { return (ISortableSource<t>)base.Source; }
     }
 
     public ListSortDescriptionCollection SortDescriptions

@@ -15,6 +15,11 @@ class TreeNode<TKey> : TreeTraversal<TKey>.ITreeRoot
 {
 	public TKey Key4;
 
+	public TKey Key
+	{
+		get { return Key4; }
+	}
+
 	internal TreeNode<TKey> Left;
 	internal TreeNode<TKey> Right;
 

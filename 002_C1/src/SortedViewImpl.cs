@@ -206,7 +206,7 @@ internal sealed class SortedViewImpl<T> : UnaryView<T, T>, IOrderByNode, ISingle
     protected override void ApplyLog(ChangeSet<T> log)
     {
         // The cast assumes the log is always RowChanges. Any other ChangeSet makes `changes` null.
-        var changes = (log as ChangeSet<T>.RowChanges).Changes;
+        var changes = (log as ChangeSet<T>.CoalescingChangeSet).changes;
         // Unchanged must run first. It removes from `changes` every row it has already handled in
         // place, so that Added inserts only new rows or rows whose position moved.
         Unchanged(changes);

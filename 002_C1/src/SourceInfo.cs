@@ -15,6 +15,11 @@ internal class SourceInfo
         get { return Count < 0; }
     }
 
+    internal bool d
+    {
+        get { return HasPins; }
+    }
+
     public SourceInfo Clone()
     {
         return new SourceInfo { Count = Count };

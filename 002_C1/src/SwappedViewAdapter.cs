@@ -1,3 +1,4 @@
+using C1.LiveLinq.Expressions;
 /// <summary>
 /// Presents a source keyed (second, first) as one keyed (first, second), so one product side can
 /// serve the other side's orientation. Every member forwards to the inner source with the two roles

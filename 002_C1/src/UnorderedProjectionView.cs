@@ -1,3 +1,4 @@
+using C1.LiveLinq;
 using System;
 using System.Collections.Generic;
 using C1;
@@ -54,7 +55,7 @@ internal class UnorderedProjectionView<TSource, TProjectedElement> : ProjectionV
 
   protected override void ApplyLog(ChangeSet<TSource> changes)
   {
-    foreach (KeyValuePair<Row<TSource>, ChangeTracker<TSource>.TrackedEntry> change in ((ChangeSet<TSource>.TrackedSet)changes).Entries)
+    foreach (KeyValuePair<Row<TSource>, ChangeTracker<TSource>.TrackedEntry> change in ((ChangeSet<TSource>.CoalescingChangeSet)changes).changes)
     {
       Process(change.Key, change.Value);
     }

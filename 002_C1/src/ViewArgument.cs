@@ -31,6 +31,34 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 		get { return owner; }
 	}
 
+	/// <summary>
+	/// The source view, under the names the operators read it by.
+	/// </summary>
+	public ViewImpl<T> View
+	{
+		get { return _view; }
+	}
+
+	public ViewImpl<T> Source
+	{
+		get { return _view; }
+	}
+
+	public ViewImpl<T> aq_
+	{
+		get { return _view; }
+	}
+
+	public ChangeSet<T> GetChanges(bool ordered)
+	{
+		return GetLog(ordered);
+	}
+
+	public Row<T> CreateItemUnpinned(ViewImpl.ItemAddingOutput output)
+	{
+		return AddNewItem(output);
+	}
+
 	public ViewImpl<T> View2
 	{
 		get { return _view; }

@@ -71,6 +71,32 @@ internal class ItemEnumerableBase<TRow, T> : ScopedChangeTracker<TRow, T> where 
 	{
 	}
 
+	/// <summary>
+	/// Removes the row at the position, reporting the removal of the item it had.
+	/// </summary>
+	internal void RemoveAt(int ordinal, T item)
+	{
+		TrackChange(ordinal, item);
+	}
+
+	internal void Remove(int ordinal, T item)
+	{
+		TrackChange(ordinal, item);
+	}
+
+	internal IEnumerator<Row<T>> EnumerateRows()
+	{
+		return GetItemEnumerator();
+	}
+
+	/// <summary>
+	/// Removes the row at the position, reporting the removal of the item it had.
+	/// </summary>
+	internal void c(int ordinal, T item)
+	{
+		TrackChange(ordinal, item);
+	}
+
 	internal IEnumerator<Row<T>> GetItemEnumerator()
 	{
 		using (var entries = x())

@@ -13,6 +13,14 @@ internal class ViewLog<T>
 		_isFrozen = true;
 	}
 
+	/// <summary>
+	/// Opens the log again after Close.
+	/// </summary>
+	public void a()
+	{
+		_isFrozen = false;
+	}
+
 	private readonly ReaderWriterLockSlim _lock = new ReaderWriterLockSlim();
 
 	public ViewLog()
@@ -36,6 +44,29 @@ internal class ViewLog<T>
 		{
 			_lock.ExitWriteLock();
 		}
+	}
+
+	/// <summary>
+	/// The log's members under the names that the view arguments use.
+	/// </summary>
+	public ChangeSet<T> f(CacheEntry<T> startAfter, bool mergeChanges, out CacheEntry<T> current)
+	{
+		return GetChangeSet(startAfter, mergeChanges, out current);
+	}
+
+	public CacheEntry<T> am_
+	{
+		get { return Head; }
+	}
+
+	public void c(ChangeRecord<T> record)
+	{
+		EnqueueRecord(record);
+	}
+
+	public void Add(ChangeRecord<T> record)
+	{
+		EnqueueRecord(record);
 	}
 
 	public void EnqueueRecord(ChangeRecord<T> record)

@@ -15,7 +15,7 @@ internal class XmlAttributeValueBinding : XmlValueBinding<XElement>
     /// <summary>
     /// A missing attribute reads as null, which differs from an empty attribute.
     /// </summary>
-    protected override string GetValue(XElement element)
+    protected override string ReadText(XElement element)
     {
         var attributeLocator = element.Attribute(ElementName);
         if (attributeLocator != null)
@@ -25,7 +25,7 @@ internal class XmlAttributeValueBinding : XmlValueBinding<XElement>
         return null;
     }
 
-    protected override void SetValue(XElement element, string value)
+    protected override void WriteText(XElement element, string value)
     {
         element.SetAttributeValue(ElementName, value);
     }
@@ -33,7 +33,7 @@ internal class XmlAttributeValueBinding : XmlValueBinding<XElement>
     /// <summary>
     /// Clearing keeps the attribute but empties it. It does not remove the attribute.
     /// </summary>
-    protected override void Clear(XElement element)
+    protected override void ClearValue(XElement element)
     {
         var attributeLocator = element.Attribute(ElementName);
         if (attributeLocator != null)

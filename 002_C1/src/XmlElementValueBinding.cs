@@ -12,7 +12,7 @@ internal class XmlElementValueBinding : XmlValueBinding<XContainer>
     {
     }
 
-    protected override string GetValue(XContainer parentElement)
+    protected override string ReadText(XContainer parentElement)
     {
         var element = parentElement.Element(ElementName);
         if (element != null)
@@ -26,7 +26,7 @@ internal class XmlElementValueBinding : XmlValueBinding<XContainer>
     /// Creates the child element when it is absent. The value is only assigned when it differs, to
     /// avoid raising change events without need.
     /// </summary>
-    protected override void SetValue(XContainer parentElement, string value)
+    protected override void WriteText(XContainer parentElement, string value)
     {
         var element = parentElement.Element(ElementName);
         if (element == null)
@@ -42,7 +42,7 @@ internal class XmlElementValueBinding : XmlValueBinding<XContainer>
     /// <summary>
     /// The element is kept with empty content, not removed.
     /// </summary>
-    protected override void Clear(XContainer parentElement)
+    protected override void ClearValue(XContainer parentElement)
     {
         var element = parentElement.Element(ElementName);
         if (element != null)

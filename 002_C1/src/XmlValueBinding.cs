@@ -72,7 +72,7 @@ internal abstract class XmlValueBinding<TComponent> : PropertyDescriptorBase2 wh
 				switch (e.NodeType)
 				{
 					case ExpressionType.Convert:
-						return Expression.Convert(((UnaryExpression)e).Operand, type);
+						return Expression.Convert(((System.Linq.Expressions.UnaryExpression)e).Operand, type);
 					case ExpressionType.TypeIs:
 						return Expression.TypeIs(((TypeBinaryExpression)e).Expression, type);
 				}
@@ -81,6 +81,14 @@ internal abstract class XmlValueBinding<TComponent> : PropertyDescriptorBase2 wh
 			expr.Parameters.ToArray());
 	}
 
+
+	/// <summary>
+	/// The name of the attribute or element that holds the value.
+	/// </summary>
+	protected XName ElementName
+	{
+		get { return XmlName; }
+	}
 
 	protected XmlValueBinding(XName propertyName, Type propertyType)
 		: base(propertyName.ToString(), EmptyArray<Attribute>.Instance)

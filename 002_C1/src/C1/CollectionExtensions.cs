@@ -200,7 +200,7 @@ namespace C1
 		}
 
 		#region CollectionHelper members
-		internal static void CheckCopyToArgs(Array array, int arrayIndex, int actualCount)
+		internal static void CheckCopyToArgs(this Array array, int arrayIndex, int actualCount)
 		{
 			Argument.NotNull(array, "array");
 
@@ -604,7 +604,7 @@ namespace C1
 		{
 			// Each item gets one subscription per named property, combined into one disposable
 			// with Disposable.Concat. Any collection change also calls changeHandler.
-			SubscribeItems<DependencyObject>(collection, x => dependencyProperties.Select(p => BindingObserver.Subscribe(x, p, changeHandler)).Aggregate(Disposable.Concat), _ => changeHandler());
+			SubscribeItems<DependencyObject>(collection, x => dependencyProperties.Select(p => (IDisposable)BindingObserver.Subscribe(x, p, changeHandler)).Aggregate(Disposable.Concat), _ => changeHandler());
 		}
 		#endregion
 	}

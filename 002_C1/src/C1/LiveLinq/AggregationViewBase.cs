@@ -60,6 +60,14 @@ namespace C1.LiveLinq
     public abstract TResult GetValue(bool allowExceptions = true);
 
     /// <summary>
+    /// The query of an aggregation is its single value, read when the query is enumerated.
+    /// </summary>
+    protected override System.Collections.Generic.IEnumerable<TResult> CreateQuery()
+    {
+      yield return GetValue(false);
+    }
+
+    /// <summary>
     /// Calls GetValue with its default, so exceptions from the aggregation are allowed to
     /// propagate.
     /// </summary>

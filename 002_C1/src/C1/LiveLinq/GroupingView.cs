@@ -487,7 +487,7 @@ namespace C1.LiveLinq
       get
       {
         // A grouping exposes a single unordered key component built from the key selector.
-        IKeyComponent component = new GroupingIndexedSource<TSource, TKey, TElement>.RowKeyComponent<TKey>(this.keySelector, Order.Unordered);
+        IKeyComponent component = new GroupingIndexedSource<TSource, TKey, TElement>.RowKeyComponent<TKey>(this.keySelector, C1.LiveLinq.Order.Unordered);
         return new IKeyComponent[]
         {
           component

@@ -273,7 +273,7 @@ namespace C1.LiveLinq
         {
             // The last argument is passed as null. AsIndexedSequence throws when source is null,
             // before the filter is built.
-            var where = new FilterQuery<T>(source.AsIndexedSequence(), predicate, preserveOriginalOrder, null);
+            var where = new FilterQuery<T>((IEnumerable<T>)source.AsIndexedSequence(), predicate, preserveOriginalOrder, (OrderSpec<T>)null);
             return where.Snapshot();
         }
 

@@ -53,7 +53,7 @@ namespace C1.LiveLinq
 			return new MaterializedList<T, T>(source, IdentitySelector<T>.Instance2, IdentitySelector<T>.Instance2, ViewOrderMode.FromViewOrder(order));
 		}
 
-		internal static bool HasSameSourceAs(object left, object right)
+		internal static bool HasSameSourceAs(this object left, object right)
 		{
 			// Equal objects match first; otherwise only a left side that is an IValueMatcher can
 			// still report a match.

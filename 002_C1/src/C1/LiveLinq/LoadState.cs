@@ -7,6 +7,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using C1;
 using C1.LiveLinq;
+using C1.LiveLinq.Expressions;
 using C1.LiveLinq.Indexing;
 using C1.LiveLinq.Indexing.Search;
 using C1.LiveLinq.Listeners;
@@ -181,6 +182,13 @@ internal interface IIndexedList<T> : IList<T>
 	object GetPropertyValue(T item, string propertyName);
 }
 
+/// <summary>
+/// A list that a sortable view sorts and filters.
+/// </summary>
+internal interface ISortableSource<T> : IIndexedList<T>
+{
+}
+
 internal interface IFactory
 {
 	object Create();
@@ -306,7 +314,14 @@ internal enum ChangeKind
 	Changed = 2,
 	Removed = 3,
 	Moved = 4,
-	Reset = 5
+	Reset = 5,
+	// The same kinds under the names that the views use: an item added, edited in place,
+	// replaced by another, removed, or the whole collection reset.
+	Added2 = None,
+	Edited = Added,
+	Replaced = Changed,
+	Removed2 = Removed,
+	Reset2 = Moved
 }
 
 internal interface IPropertyDescriptorInfo
@@ -343,7 +358,8 @@ internal enum SortDirection2
 internal enum Visibility
 {
 	Hidden = 0,
-	Shown = 1
+	Shown = 1,
+	Group = 2
 }
 
 internal delegate void ChangeHandler<TArgs>(object sender, TArgs e);
@@ -576,7 +592,96 @@ internal enum ExpressionNodeKind
 	Timeout = 84,
 	Expire = 85,
 	Pause = 86,
-	Continue = 87
+	Continue = 87,
+	// The kinds of the aggregate views, each its own key in the view cache.
+	a = 88,
+	b = 89,
+	c = 90,
+	d = 91,
+	e = 92,
+	f = 93,
+	g = 94,
+	h = 95,
+	i = 96,
+	j = 97,
+	k = 98,
+	l = 99,
+	m = 100,
+	n = 101,
+	o = 102,
+	p = 103,
+	q = 104,
+	r = 105,
+	s = 106,
+	t = 107,
+	u = 108,
+	v = 109,
+	w = 110,
+	x = 111,
+	y = 112,
+	z = 113,
+	aa = 114,
+	ab = 115,
+	ac = 116,
+	ad = 117,
+	ae = 118,
+	af = 119,
+	ag = 120,
+	ah = 121,
+	ai = 122,
+	aj = 123,
+	ak = 124,
+	al = 125,
+	am = 126,
+	an = 127,
+	ao = 128,
+	ap = 129,
+	aq = 130,
+	ar = 131,
+	@as = 132,
+	at = 133,
+	au = 134,
+	av = 135,
+	aw = 136,
+	ax = 137,
+	ay = 138,
+	az = 139,
+	ba = 140,
+	bb = 141,
+	bc = 142,
+	bd = 143,
+	be = 144,
+	bf = 145,
+	bg = 146,
+	bh = 147,
+	bi = 148,
+	bj = 149,
+	bk = 150,
+	bl = 151,
+	bm = 152,
+	bn = 153,
+	bo = 154,
+	bp = 155,
+	bq = 156,
+	br = 157,
+	bs = 158,
+	bt = 159,
+	bu = 160,
+	bv = 161,
+	bw = 162,
+	bx = 163,
+	by = 164,
+	bz = 165,
+	ca = 166,
+	cb = 167,
+	cc = 168,
+	cd = 169,
+	ce = 170,
+	cf = 171,
+	cg = 172,
+	ch = 173,
+	ci = 174,
+	cj = 175
 }
 
 internal interface IListenerLifecycle
@@ -690,7 +795,12 @@ namespace C1.LiveLinq
 	{
 		Unordered,
 		Ascending,
-		Descending
+		Descending,
+		/// <summary>
+		/// No order, under the names that the index scans use.
+		/// </summary>
+		None = Unordered,
+		Default = Unordered
 	}
 
 	/// <summary>
@@ -829,7 +939,12 @@ namespace C1.LiveLinq.Indexing.Search
 		Less,
 		LessOrEqual,
 		Greater,
-		GreaterOrEqual
+		GreaterOrEqual,
+		/// <summary>
+		/// The equality join, under the names that the index joins use.
+		/// </summary>
+		Inner = Equal,
+		InnerJoin = Equal
 	}
 }
 
@@ -904,7 +1019,11 @@ namespace C1.LiveLinq.LiveViews
 		/// <summary>
 		/// Ensure that the resulting sequence preserves the order of its input.
 		/// </summary>
-		Preserved = 2
+		Preserved = 2,
+		/// <summary>
+		/// Not preserved, under the name that the projection views use.
+		/// </summary>
+		Unordered = NotPreserved
 	}
 
 	public enum ViewRowState

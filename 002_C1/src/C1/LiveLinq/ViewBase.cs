@@ -27,6 +27,11 @@ namespace C1.LiveLinq
 
 			internal readonly PropertyPath Path;
 
+			// Position and Path under the names that ViewImpl reads them by.
+			internal int SourceOrdinal { get { return Position; } }
+
+			internal PropertyPath Remainder { get { return Path; } }
+
 			public JoinKey(int position, PropertyPath path)
 			{
 				Position = position;
@@ -197,6 +202,18 @@ namespace C1.LiveLinq
 			protected static LambdaExpression AdjustReturnType(LambdaExpression selector, LambdaExpression source)
 			{
 				return C1.LiveLinq.Expressions.Lambda.MakeReturnType(source, selector.Body.Type);
+			}
+
+			/// <summary>Called form of <see cref="AdjustReturnType"/>: the second lambda is given the first one's result type.</summary>
+			internal static LambdaExpression d(LambdaExpression selector, LambdaExpression source)
+			{
+				return AdjustReturnType(selector, source);
+			}
+
+			/// <summary>Called form of <see cref="Analyze"/>.</summary>
+			internal ColumnMap a(LambdaExpression lambda)
+			{
+				return Analyze(lambda);
 			}
 
 			private bool TryParseKey(LambdaExpression lambda)

@@ -20,18 +20,18 @@ namespace C1.LiveLinq.Collections
 	/// <summary>
 	/// Represents a collection of items ("source") that can be observed for changes.
 	/// </summary>
-	public class IndexedCollection<T> : Collection<T>, IBindingList, IBindingListView, ISortableSource<T>, IViewSource<T>, IObservableSource<T>, IOrdinalIndexed<T>, IIndexedSource<T>, IValidatable
+	public class IndexedCollection<T> : Collection<T>, IBindingList, IBindingListView, ISortableSource<T>, IIndexedList<T>, IObservableSource<T>, IOrdinalIndexed<T>, IIndexedSource<T>, IValidatable
 	{
 		/// <summary>
 		/// Created on first use by BindingListImpl, so IsSorted can report unsorted without
 		/// allocating it.
 		/// </summary>
-		private BindingListView<T> _bindingListImpl;
+		private SortableView<T> _bindingListImpl;
 		private ListChangedEventHandler _listChanged;
 
-		private BindingListView<T> BindingListImpl
+		private SortableView<T> BindingListImpl
 		{
-			get { return _bindingListImpl ?? (_bindingListImpl = new BindingListView<T>(this)); }
+			get { return _bindingListImpl ?? (_bindingListImpl = new SortableView<T>(this)); }
 		}
 
 		#region IBindingList, IBindingListView
@@ -138,11 +138,11 @@ namespace C1.LiveLinq.Collections
 		}
 		#endregion
 
-		void IViewSource<T>.Reindex()
+		void IIndexedList<T>.Reindex()
 		{
 		}
 
-		void IViewSource<T>.Rebuild()
+		void IIndexedList<T>.Rebuild()
 		{
 			// Rebuild is reported as a full reset, so every listener re-reads the whole
 			// collection.
@@ -175,12 +175,12 @@ namespace C1.LiveLinq.Collections
 			// auto-indexing not supported
 		}
 
-		IList<T> IViewSource<T>.ItemList
+		IList<T> IIndexedList<T>.Items
 		{
 			get { return Items; }
 		}
 
-		object IViewSource<T>.GetPropertyValue(T item, string property)
+		object IIndexedList<T>.GetPropertyValue(T item, string property)
 		{
 			if (item != null)
 			{

@@ -168,5 +168,82 @@ namespace C1.LiveLinq.Indexing {
                 return Resources.GetString("UnknownIndexingAlgorithm", resourceCulture);
             }
         }
+            internal static string BadIndex {
+            get {
+                return Resources.GetString("BadIndex", resourceCulture);
+            }
+        }
+
+        internal static string CannotFindItem {
+            get {
+                return Resources.GetString("CannotFindItem", resourceCulture);
+            }
+        }
+
+        internal static string DefinitionMustBeInScanner {
+            get {
+                return Resources.GetString("DefinitionMustBeInScanner", resourceCulture);
+            }
+        }
+
+        internal static string DuplicateItem {
+            get {
+                return Resources.GetString("DuplicateItem", resourceCulture);
+            }
+        }
+
+        internal static string GetIndexOfEmptyNotSupported {
+            get {
+                return Resources.GetString("GetIndexOfEmptyNotSupported", resourceCulture);
+            }
+        }
+
+        internal static string HashComputationFailed {
+            get {
+                return Resources.GetString("HashComputationFailed", resourceCulture);
+            }
+        }
+
+        internal static string IndexUnsupported {
+            get {
+                return Resources.GetString("IndexUnsupported", resourceCulture);
+            }
+        }
+
+        internal static string IndexingMustInheritRootIndexOrSpecialIndex {
+            get {
+                return Resources.GetString("IndexingMustInheritRootIndexOrSpecialIndex", resourceCulture);
+            }
+        }
+
+        internal static string QueriesWorkOnOnlyStringIndices {
+            get {
+                return Resources.GetString("QueriesWorkOnOnlyStringIndices", resourceCulture);
+            }
+        }
+
+        internal static string StringKeyExpected {
+            get {
+                return Resources.GetString("StringKeyExpected", resourceCulture);
+            }
+        }
+
+        internal static string UseLookupToGroupCoIndexedIndices {
+            get {
+                return Resources.GetString("UseLookupToGroupCoIndexedIndices", resourceCulture);
+            }
+        }
+
+        internal static string l {
+            get {
+                return Resources.GetString("l", resourceCulture);
+            }
+        }
+
+        internal static string q {
+            get {
+                return Resources.GetString("q", resourceCulture);
+            }
+        }
     }
 }

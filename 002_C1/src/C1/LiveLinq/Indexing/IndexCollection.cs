@@ -111,6 +111,15 @@ namespace C1.LiveLinq.Indexing
 			this.OnCommonChanged(s, IndexState.Clean);
 		}
 
+		/// <summary>
+		/// The index on the key, created if there is none.
+		/// </summary>
+		internal Index<T> b<TKey>(Function<T, TKey> keySelector)
+		{
+			bool wasCreated;
+			return (Index<T>)GetOrCreateScanner(keySelector, false, false, IndexingAlgorithm.RedBlackTree, CultureInfo.CurrentCulture, out wasCreated);
+		}
+
 		public new Index<T, TKey> Add<TKey>(Expression<Func<T, TKey>> keySelector)
 		{
 			return (Index<T, TKey>)base.Add(keySelector);

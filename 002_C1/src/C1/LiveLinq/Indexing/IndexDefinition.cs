@@ -36,6 +36,13 @@ namespace C1.LiveLinq.Indexing {
         internal int Version { get => this._version; set => this._version = value; }
         internal abstract object KeyValue { get; }
 
+        /// <summary>
+        /// The key function, under the names that the scanners use.
+        /// </summary>
+        internal object Key { get { return KeyValue; } }
+
+        internal Function<T, TKey1> Resolve<TKey1>() { return GetKeyFunction<TKey1>(); }
+
         #endregion Version tracking
 
         #region Index properties and methods

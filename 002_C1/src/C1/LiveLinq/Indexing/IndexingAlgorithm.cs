@@ -45,5 +45,56 @@ namespace C1.LiveLinq.Indexing {
         internal virtual bool SubindexErrors { get => false; }
 
         internal virtual bool SupportsRemoval { get => false; }
+
+        /// <summary>
+        /// Whether the index keeps its keys sorted, so that it can be read in key order and grouped
+        /// by key.
+        /// </summary>
+        internal virtual bool SupportsOrder { get => false; }
+
+        internal virtual bool SupportsOtherIndex { get => false; }
+
+        // The capabilities under the names that the queries read them by.
+        internal bool IsSorted { get => SupportsOrder; }
+
+        internal bool IsOrdered { get => SupportsOrder; }
+
+        internal bool GroupingSupported { get => SupportsOrder; }
+
+        internal bool SupportsRange { get => SupportsRangeSearch; }
+
+        internal bool supportsRangedScans { get => SupportsRangeSearch; }
+
+        internal bool SupportsStartsWith { get => SupportsStartingWith; }
+    }
+
+    /// <summary>
+    /// Indexes kept in red-black trees: sorted keys, so every search, join and ordering is
+    /// supported.
+    /// </summary>
+    internal sealed class RedBlackTreeAlgorithm : IndexingAlgorithm {
+        internal override Index<t, v> CreateIndexCore<t, v>(IObservableSource<t> source, Function<t, v> keySelector, bool keyIsUnique, CultureInfo locale) {
+            return IndexFactory<t>.BuildIndex(source, keySelector, keyIsUnique, locale);
+        }
+
+        internal override bool SupportsFind { get => true; }
+
+        internal override bool SupportsRangeSearch { get => true; }
+
+        internal override bool SupportsStartingWith { get => true; }
+
+        internal override bool SupportsJoin { get => true; }
+
+        internal override bool SupportsGroupJoin { get => true; }
+
+        internal override bool SupportsRemoval { get => true; }
+
+        internal override bool SupportsOrder { get => true; }
+
+        internal override bool SupportsOtherIndex { get => true; }
+
+        public override string ToString() {
+            return "RedBlackTree";
+        }
     }
 }

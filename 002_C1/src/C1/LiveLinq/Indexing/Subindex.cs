@@ -48,6 +48,49 @@ namespace C1.LiveLinq.Indexing
 			set { this.ordinal = value; }
 		}
 
+		/// <summary>
+		/// The subindex's position among its parent's subindexes, under the names that the
+		/// indexes and queries use.
+		/// </summary>
+		internal int __siNum
+		{
+			get { return this.ordinal; }
+			set { this.ordinal = value; }
+		}
+
+		internal int Index
+		{
+			get { return this.ordinal; }
+		}
+
+		internal int Position
+		{
+			get { return this.ordinal; }
+		}
+
+		internal int d
+		{
+			get { return this.ordinal; }
+		}
+
+		internal int cj
+		{
+			get { return this.ordinal; }
+		}
+
+		/// <summary>
+		/// Whether the subindex is under another subindex rather than under the root index.
+		/// </summary>
+		internal bool IsCompound
+		{
+			get { return Parent is Subindex<T>; }
+		}
+
+		internal string Name
+		{
+			get { return KeySelector.ToString(); }
+		}
+
 
 
 		internal Subindex(LambdaExpression keySelector, IndexDefinition<T> definingExpression, bool capturedOnce, CultureInfo locale)
@@ -94,6 +137,9 @@ namespace C1.LiveLinq.Indexing
 		/// </summary>
 		public Expression<Func<T, TKey>> KeySelector
 		{ get { return keyFunction.Expression; } }
+
+		internal Function<T, TKey> KeySelectorFunc
+		{ get { return keyFunction; } }
 
 
 		/// <summary>
@@ -190,6 +236,33 @@ namespace C1.LiveLinq.Indexing
 		/// <param name="algorithm">Specifies the indexing algorithm to use.</param>
 		/// <param name="locale">Specifies the culture to use when comparing key values.</param>
 		/// <returns>A newly created subindex of this index.</returns>
+		/// <summary>
+		/// The subindexes, as the parent definition keeps them.
+		/// </summary>
+		internal List<Subindex<T>> __InnerList
+		{
+			get { return items; }
+		}
+
+		/// <summary>
+		/// The subindex on the key, created if there is none.
+		/// </summary>
+		internal Subindex<T, TKey> b<TKey>(Function<T, TKey> keySelector)
+		{
+			bool wasCreated;
+			return AddSubindex(keySelector, false, false, IndexingAlgorithm.RedBlackTree, CultureInfo.CurrentCulture, out wasCreated);
+		}
+
+		/// <summary>
+		/// The subindex on the key selector, if there is one; none is created here, so
+		/// isTemporary stays false.
+		/// </summary>
+		internal Subindex<T> d(LambdaExpression keySelector, ref bool isTemporary)
+		{
+			isTemporary = false;
+			return Find(keySelector);
+		}
+
 		public Subindex<T, TKey> Add<TKey>(Expression<Func<T, TKey>> keySelector, bool keyIsUnique, bool onlyOnce, IndexingAlgorithm algorithm, CultureInfo locale)
 		{
 			bool wasCreated;

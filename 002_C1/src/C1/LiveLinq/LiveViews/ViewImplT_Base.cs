@@ -298,16 +298,17 @@ namespace C1.LiveLinq.LiveViews
 			var self = this;
 			lock (_maintenanceLock)
 			{
+				// A view that only now gets initialized is built from scratch, which already
+				// reflects the sources, so the logs need no replay. This comes first so that a
+				// view read before anything built it (an aggregation's Value, say) is built.
+				if (EnsureInitialized(true))
+					return true;
+
 				// Without force, maintenance only runs for deferred views whose source logs hold
 				// changes.
 				if (!force)
 					if (!self.DeferredMaintenance || !self.SourceLogsHasChanges)
 						return false;
-
-				// A view that only now gets initialized is built from scratch, which already
-				// reflects the sources, so the logs need no replay.
-				if (EnsureInitialized(true))
-					return true;
 
 				var qq = Trampoline.Current;
 				// Log replay runs through the current trampoline so nested maintenance requests
@@ -668,7 +669,7 @@ namespace C1.LiveLinq.LiveViews
 		internal override void CheckAnonymousTypesUsage()
 		{
 			// Nested views and views with enhanced items are not checked.
-			if (View.Nesting > 0 || ItemsAreEnhanced)
+			if (Wrapper.Nesting > 0 || ItemsAreEnhanced)
 				return;
 
 			var transf = Transformation;

@@ -137,7 +137,7 @@ namespace C1.LiveLinq.LiveViews
 				return null;
 			if (Type == Visibility.Group)
 				return this[0];
-			return Sequence.ActualFirstOrDefault(this);
+			return (Row<T>)Sequence.ActualFirstOrDefault(this);
 		}
 
 		internal bool SameRow(Row<T> row, int ordinal)

@@ -26,6 +26,39 @@ namespace C1.LiveLinq.LiveViews
 
         internal abstract ViewRow GetBaseRow();
 
+        /// <summary>
+        /// The values of the two source rows of a joined row (null for other rows), also under
+        /// the names af and ag.
+        /// </summary>
+        internal virtual object FirstValue { get { return null; } }
+
+        internal virtual object SecondValue { get { return null; } }
+
+        internal object af { get { return FirstValue; } }
+
+        internal object ag { get { return SecondValue; } }
+
+        /// <summary>
+        /// The view the row belongs to, its listeners and its row properties, under the names
+        /// that other classes use.
+        /// </summary>
+        internal ViewImpl InnerLog { get { return Owner; } }
+
+        internal SourceCollection2 Listeners { get { return Owner.Listeners; } }
+
+        internal PropertyDescriptorCollection PropertiesByName { get { return Owner.Properties; } }
+
+        internal PropertyDescriptorCollection Descriptors { get { return Owner.Properties; } }
+
+        internal ViewRowState m_ViewRowState { get { return CurrentRowState; } }
+
+        internal ViewRowState ViewRowState { get { return CurrentRowState; } }
+
+        internal void NotifyPropertyChanged(string propertyName)
+        {
+            OnPropertyChanged(propertyName);
+        }
+
         internal bool IsPlaceholderState
         {
             get { return CurrentState is PlaceholderRowState; }
@@ -664,7 +697,12 @@ namespace C1.LiveLinq.LiveViews
             base.OnPropertyChanged(propertyName);
         }
 
-        void Unpin()
+        internal virtual void Pin()
+        {
+            ChangePinCount(true);
+        }
+
+        internal virtual void Unpin()
         {
             ChangePinCount(false);
         }

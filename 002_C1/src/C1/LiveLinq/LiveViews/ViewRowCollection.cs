@@ -78,7 +78,7 @@ namespace C1.LiveLinq.LiveViews
 		{
 			get
 			{
-				return Impl.PublicProperties.Select(p => new ViewRowPropertyInfo(p)).ToArray();
+				return Impl.PublicProperties.Cast<ViewRowPropertyDescriptor>().Select(p => new ViewRowPropertyInfo(p)).ToArray();
 			}
 		}
 
@@ -215,6 +215,11 @@ namespace C1.LiveLinq.LiveViews
 
 		#region NewEvents
 		public event EventHandler<ViewRowAddingEventArgs> ViewRowAdding;
+
+		internal void h(ViewRow row)
+		{
+			RaiseViewRowAdding(row);
+		}
 
 		internal void RaiseViewRowAdding(ViewRow row)
 		{

@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.Collections.Specialized;
 using System.Collections.ObjectModel;
 
-	internal class ViewRowCollection<T> : ViewRowCollection {
+	public class ViewRowCollection<T> : ViewRowCollection {
 
 		internal readonly ViewFrontEnd<T> FrontEnd;
 		private RowCollectionView<T> _collectionView;

@@ -14,7 +14,7 @@ using System.Windows;
 using C1.LiveLinq.Collections;
 using C1.LiveLinq.Comparers;
 using C1.LiveLinq.Listeners;
-using IElementTypeProvider = C1.LiveLinq.IElementTypeProvider;
+using IElementTypeProvider = C1.LiveLinq.Metadata.IElementTypeProvider;
 using Expression = System.Linq.Expressions.Expression;
 
 #endregion
@@ -114,7 +114,7 @@ namespace C1.LiveLinq.Metadata
         /// derived one is kept, so an override or a 'new' member hides the base member. When
         /// declaredOnly is set, only componentType's own members are returned.
         /// </summary>
-        public static IEnumerable<PropertyDescriptorBase> GetClrPropertiesAndFields(Type componentType, bool declaredOnly)
+        public static IEnumerable<PropertyDescriptorBase> GetClrPropertiesAndFields(this Type componentType, bool declaredOnly)
         {
             // The declaredOnly parameter does not change these flags. It only decides whether the
             // loop climbs to base types.
@@ -356,7 +356,7 @@ namespace C1.LiveLinq.Metadata
             return CreateItemComparer<T>(property, ascending, DifferentTypeComparison.Default);
         }
 
-        internal static IComparer<T> CreateItemComparer<T>(PropertyDescriptor property, bool ascending, DifferentTypeComparison options)
+        internal static IComparer<T> CreateItemComparer<T>(this PropertyDescriptor property, bool ascending, DifferentTypeComparison options)
         {
             TypeInfo.IsComparable(property.PropertyType);
             return CreateItemComparer<T>(x => property.GetValue(x), property.PropertyType, ascending, options);
@@ -556,6 +556,15 @@ namespace C1.LiveLinq.Metadata
             }
 
             return property;
+        }
+
+        /// <summary>
+        /// The properties as data binding's item property infos.
+        /// </summary>
+        public static ReadOnlyCollection<ItemPropertyInfo> ToItemPropertyInfos(this PropertyDescriptorCollection properties)
+        {
+            return new ReadOnlyCollection<ItemPropertyInfo>(properties.Cast<PropertyDescriptor>()
+                .Select(p => new ItemPropertyInfo(p.Name, p.PropertyType, p)).ToList());
         }
 
         public static PropertyDescriptorCollection GetExposedProperties(this PropertyDescriptorCollection properties)

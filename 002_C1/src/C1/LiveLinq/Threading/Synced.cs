@@ -9,7 +9,7 @@ namespace C1.LiveLinq.Threading
     /// Captures the synchronization context, trampoline and dispatcher of the thread that
     /// constructs it, and posts all work back to them.
     /// </summary>
-    internal class Synced
+    public class Synced
     {
         internal IDisposable StartTimer(TimeSpan interval, Action action, bool once = false)
         {

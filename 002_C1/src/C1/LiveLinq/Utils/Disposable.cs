@@ -3,7 +3,7 @@ namespace C1.LiveLinq.Utils
 {
     using System;
 
-    internal class Disposable
+    public class Disposable
     {
         private class Anonymous : IDisposable
         {

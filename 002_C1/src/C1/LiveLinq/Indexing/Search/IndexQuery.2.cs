@@ -67,11 +67,11 @@ namespace C1.LiveLinq.Indexing.Search {
         this.source = source;
       }
 
-      internal override IndexQuery<T> SourceQuery
+      internal override IndexQuery<T> Query
       {
         get
         {
-          return this.source.SourceQuery;
+          return this.source.Query;
         }
       }
 

@@ -83,14 +83,14 @@ namespace C1.LiveLinq.Indexing.Search {
       /// the new scanner is taken from the end of the list. The cast gives null if the key type
       /// does not match K.
       /// </summary>
-      internal override IIndexScanner<T, K> AddIndex<K>(Function<T, K> key, bool descending, bool isEqualityComparer, IndexingAlgorithm algorithm, CultureInfo culture, out bool reused)
+      internal override IIndexScanner<T, K> GetOrCreateScanner<K>(Function<T, K> key, bool descending, bool isEqualityComparer, IndexingAlgorithm algorithm, CultureInfo culture, out bool reused)
       {
-        query.Definition2.Subindexes.Add(key, descending, isEqualityComparer, algorithm, culture, out reused);
+        query.Definition2.Subindexes.AddSubindex(key, descending, isEqualityComparer, algorithm, culture, out reused);
 
         return this.subindexes[this.subindexes.Count - 1] as IIndexScanner<T, K>;
       }
 
-      internal override IIndexScanner<T> FindIndex(LambdaExpression definition)
+      internal override IIndexScanner<T> FindScanner(LambdaExpression definition)
       {
         // Positions match Subindexes, so the found subindex's Index picks its scanner; null when
         // no subindex matches.
@@ -106,7 +106,7 @@ namespace C1.LiveLinq.Indexing.Search {
         return this.subindexes.GetEnumerator();
       }
 
-      internal override bool Contains(IIndexScanner<T> scanner)
+      internal override bool ContainsScanner(IIndexScanner<T> scanner)
       {
         return subindexes.Contains(scanner);
       }
