@@ -5,7 +5,7 @@ namespace JalneZo
 {
     /// <summary>
     /// Excelの自動操作(COM, 遅延バインド): ブックのセルの読み書きとマクロの実行。
-    /// Excelの無いPCでは Create が例外を投げ、呼び出し側がログに出す
+    /// Excelの無いPCでは stubs/Excel の代役(Excel.Application)を使う
     /// </summary>
     public class CExcelMacro
     {
@@ -26,12 +26,16 @@ namespace JalneZo
             {
                 return;
             }
-            Type type = Type.GetTypeFromProgID("Excel.Application");
-            if (type == null)
+            try
             {
-                throw new InvalidOperationException("Excel.Application is not registered.");
+                _app = Activator.CreateInstance(Type.GetTypeFromProgID("Excel.Application"));
             }
-            _app = Activator.CreateInstance(type);
+            catch (Exception ex)
+            {
+                // COMでExcelを起動できない(未登録など)時は代役を使う
+                Console.WriteLine(ex.Message);
+                _app = new Excel.Application();
+            }
             _app.DisplayAlerts = false;
         }
 
@@ -107,7 +111,10 @@ namespace JalneZo
             try
             {
                 _app.Quit();
-                Marshal.ReleaseComObject(_app);
+                if (Marshal.IsComObject(_app))
+                {
+                    Marshal.ReleaseComObject(_app);
+                }
             }
             catch (Exception ex)
             {

@@ -75,7 +75,11 @@ namespace JalneZo
             #region メール
             public void MailSendTask()
             {
-                Serve(() => MailQueue, item => MailSend((FuncClass_Mail)item.Func, item));
+                Serve(() => MailQueue, item =>
+                {
+                    MailSend((FuncClass_Mail)item.Func, item);
+                    MotoData.m_CommonData.LogOutDisp.LogOut("Mail: " + ((FuncClass_Mail)item.Func).To, LogoutClass.MessageType.Information);
+                });
             }
 
             /// <summary>
@@ -150,7 +154,6 @@ namespace JalneZo
                     client.Send(message);
                     client.Disconnect(true);
                 }
-                MotoData.m_CommonData.LogOutDisp.LogOut("Mail: " + func.To, LogoutClass.MessageType.Information);
             }
             #endregion
 
@@ -176,20 +179,28 @@ namespace JalneZo
             /// </summary>
             public void VideRecTask()
             {
-                Serve(() => VideoQueue, item =>
+                VideoRecorder.StartBuffering(MotoData.m_CommonData.lstCtrlData.SelectMany(c => c.FunctionData).OfType<FuncClass_Video>().ToList());
+                try
                 {
-                    FuncClass_Video func = (FuncClass_Video)item.Func;
-                    string guid = func.FunctionGuid.ToString();
-                    VideoSaving.Add(guid);
-                    try
+                    Serve(() => VideoQueue, item =>
                     {
-                        VideoRecorder.Record(func, item.Time);
-                    }
-                    finally
-                    {
-                        VideoSaving.Remove(guid);
-                    }
-                });
+                        FuncClass_Video func = (FuncClass_Video)item.Func;
+                        string guid = func.FunctionGuid.ToString();
+                        VideoSaving.Add(guid);
+                        try
+                        {
+                            VideoRecorder.Record(func, item.Time);
+                        }
+                        finally
+                        {
+                            VideoSaving.Remove(guid);
+                        }
+                    });
+                }
+                finally
+                {
+                    VideoRecorder.StopBuffering();
+                }
             }
             #endregion
 
@@ -247,14 +258,23 @@ namespace JalneZo
             /// </summary>
             public static string CsvLogLine(LogItemClass logItem, DateTime time, bool header)
             {
-                List<string> cols = new List<string>() { header ? App.GetWord("時刻") : time.ToString("yyyy/MM/dd HH:mm:ss") };
+                if (header)
+                {
+                    return CsvLogHeader(logItem);
+                }
+                List<string> cols = new List<string>() { time.ToString("yyyy/MM/dd HH:mm:ss") };
                 foreach (LogItemControllerDataClass data in logItem.LogItem_ControllerData)
                 {
                     DropDownItemParam param = data.ItemData.DropDownItemParamData;
-                    cols.Add(header ? ConnectionStatusClass.GetItemTitle(param.Category, data.CtNo, param.SignalId)
-                        : ConnectionStatusClass.GetItemValue(param.Category, data.CtNo, param.SignalId, 0));
+                    cols.Add(ConnectionStatusClass.GetItemValue(param.Category, data.CtNo, param.SignalId, 0));
                 }
                 return string.Join(",", cols);
+            }
+
+            private static string CsvLogHeader(LogItemClass logItem)
+            {
+                return string.Join(",", new[] { App.GetWord("時刻") }.Concat(logItem.LogItem_ControllerData.Select(data =>
+                    ConnectionStatusClass.GetItemTitle(data.ItemData.DropDownItemParamData.Category, data.CtNo, data.ItemData.DropDownItemParamData.SignalId))));
             }
 
             /// <summary>
@@ -264,29 +284,27 @@ namespace JalneZo
             public static void SafieLogWrite(FuncClass_Safie func, DateTime time)
             {
                 FuncClass_LogOut target = new FuncClass_LogOut() { FilePath = func.FilePath, FileNo = func.FileNo, FileIndex = func.FileIndex };
-                target.LogItem.In(func.LogItem);
-                string path = CsvLogPath(target, time);
                 string scene = "," + func.CameraID + "," + time.AddSeconds(-func.BeforeSec).ToString("yyyy/MM/dd HH:mm:ss");
-                StringBuilder sb = new StringBuilder();
-                if (func.LogItem.Header && !File.Exists(path))
-                {
-                    sb.AppendLine(CsvLogLine(func.LogItem, time, true) + ",Safie," + App.GetWord("時刻"));
-                }
-                sb.AppendLine(CsvLogLine(func.LogItem, time, false) + scene);
-                File.AppendAllText(path, sb.ToString(), Encoding.GetEncoding(932));
+                CsvAppend(CsvLogPath(target, time), func.LogItem, time, ",Safie," + App.GetWord("時刻"), scene);
             }
 
             public static void CsvLogWrite(FuncClass_LogOut func, DateTime time)
             {
-                string path = CsvLogPath(func, time);
-                Encoding encoding = Encoding.GetEncoding(932);
+                CsvAppend(CsvLogPath(func, time), func.LogItem, time, "", "");
+            }
+
+            /// <summary>
+            /// CSV(Shift-JIS)に1行追記する。Header で新しいファイルなら先に項目名の行。headerTail/lineTail は行末に足す列
+            /// </summary>
+            public static void CsvAppend(string path, LogItemClass logItem, DateTime time, string headerTail, string lineTail)
+            {
                 StringBuilder sb = new StringBuilder();
-                if (func.LogItem.Header && !File.Exists(path))
+                if (logItem.Header && !File.Exists(path))
                 {
-                    sb.AppendLine(CsvLogLine(func.LogItem, time, true));
+                    sb.AppendLine(CsvLogLine(logItem, time, true) + headerTail);
                 }
-                sb.AppendLine(CsvLogLine(func.LogItem, time, false));
-                File.AppendAllText(path, sb.ToString(), encoding);
+                sb.AppendLine(CsvLogLine(logItem, time, false) + lineTail);
+                File.AppendAllText(path, sb.ToString(), Encoding.GetEncoding(932));
             }
 
             /// <summary>

@@ -10,7 +10,7 @@ namespace JalneZo.Tests
 {
     /// <summary>
     /// The parts of the program's jobs that run without PresentationFramework: the exchange with a
-    /// controller, the settings file, the saved form of the Enter command, the mail message, the
+    /// controller, the settings file, the saved form of the Enter command, the mail sent, the CSV log, the video, the
     /// calendar and the display selection.
     /// </summary>
     public class JalneZoTests
@@ -80,16 +80,22 @@ namespace JalneZo.Tests
         }
 
         /// <summary>
-        /// Job 7 (mail): the message carries every address, the subject, the body and the attached file.
+        /// Job 7 (mail): the message goes through SMTP to the server set in the function (a listener
+        /// on 127.0.0.1) with every address, the subject, the body and the attached file.
         /// </summary>
         [Fact]
-        public void MailMessageIsBuiltFromTheFunction()
+        public void MailIsSentToTheFunctionsServer()
         {
             string attachment = Path.GetTempFileName();
+            var listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
             try
             {
                 File.WriteAllText(attachment, "log");
                 var mail = new Common.FuncClass_Mail();
+                mail.SMTPData.SMTP_Name = "127.0.0.1";
+                mail.SMTPData.Port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port.ToString();
+                mail.SMTPData.Auth = true;
                 mail.SMTPData.From = "io@example.com";
                 mail.To = "a@example.com; b@example.com";
                 mail.Contents.Subect = "Alarm";
@@ -98,15 +104,105 @@ namespace JalneZo.Tests
                 mail.Contents.Attachments.Add(new Common.AttachmentClass() { FilePath = attachment + ".missing" });
                 var item = new Common.QueueItemClass() { Func = mail, Time = new DateTime(2026, 1, 2, 3, 4, 5), Data = 1 };
 
-                var message = Common.QueueClass.MailMake(mail, item);
-                Assert.Equal(new[] { "a@example.com", "b@example.com" }, message.To.Mailboxes.Select(m => m.Address));
-                Assert.Equal("Alarm", message.Subject);
-                Assert.Equal("IN1 ON", message.TextBody);
-                Assert.Single(message.Attachments);
+                var received = System.Threading.Tasks.Task.Run(() => SmtpReceive(listener));
+                Common.QueueClass.MailSend(mail, item);
+                string session = received.Result;
+                Assert.Contains("RCPT TO:<a@example.com>", session);
+                Assert.Contains("RCPT TO:<b@example.com>", session);
+                Assert.Contains("Subject: Alarm", session);
+                Assert.Contains("IN1 ON", session);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(session, "Content-Disposition: attachment"));
             }
             finally
             {
+                listener.Stop();
                 File.Delete(attachment);
+            }
+        }
+
+        /// <summary>
+        /// One SMTP session on the listener; returns what the client sent.
+        /// </summary>
+        private static string SmtpReceive(TcpListener listener)
+        {
+            using (var client = listener.AcceptTcpClient())
+            using (var stream = client.GetStream())
+            using (var reader = new StreamReader(stream))
+            using (var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\r\n" })
+            {
+                var session = new System.Text.StringBuilder();
+                writer.WriteLine("220 localhost");
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    session.AppendLine(line);
+                    if (line.StartsWith("DATA"))
+                    {
+                        writer.WriteLine("354 go on");
+                        while ((line = reader.ReadLine()) != ".")
+                        {
+                            session.AppendLine(line);
+                        }
+                        writer.WriteLine("250 queued");
+                    }
+                    else if (line.StartsWith("QUIT"))
+                    {
+                        writer.WriteLine("221 bye");
+                        break;
+                    }
+                    else
+                    {
+                        writer.WriteLine("250 ok");
+                    }
+                }
+                return session.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Job 7 (CSV log and Safie): each condition appends one Shift-JIS line to the file, starting
+        /// with the time of the condition.
+        /// </summary>
+        [Fact]
+        public void CsvLogAppendsALinePerCondition()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                File.Delete(path);
+                var items = new Common.LogItemClass();
+                Common.QueueClass.CsvAppend(path, items, new DateTime(2026, 1, 2, 3, 4, 5), "", ",カメラ1");
+                Common.QueueClass.CsvAppend(path, items, new DateTime(2026, 1, 2, 3, 4, 6), "", "");
+                Assert.Equal(new[] { "2026/01/02 03:04:05,カメラ1", "2026/01/02 03:04:06" }, File.ReadAllLines(path, System.Text.Encoding.GetEncoding(932)));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        /// <summary>
+        /// Job 7 (video): the camera runs while connected, so the saved video starts Before seconds
+        /// ahead of the condition.
+        /// </summary>
+        [Fact]
+        public void VideoKeepsTheSecondsBeforeTheCondition()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var video = new Common.FuncClass_Video() { Moniker = "@device:standin:camera0", FolderPath = folder, Before = "1", After = "0" };
+            Common.VideoRecorder.StartBuffering(new[] { video });
+            try
+            {
+                System.Threading.Thread.Sleep(1500);
+                DateTime time = DateTime.Now;
+                Common.VideoRecorder.Record(video, time);
+                int frames = Directory.GetFiles(Path.Combine(folder, time.ToString("yyyyMMddHHmmss")), "*.jpg").Length;
+                Assert.InRange(frames, 5, 12);
+            }
+            finally
+            {
+                Common.VideoRecorder.StopBuffering();
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
             }
         }
 
