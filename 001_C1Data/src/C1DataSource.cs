@@ -137,15 +137,20 @@ namespace C1.Data
                 // only filled in once an Application exists. GetType is called with throwOnError
                 // set, so a name that does not resolve throws.
                 if (_ctxtType == null && !string.IsNullOrEmpty(_ctxtTypeName))
-                {
-                    if (System.Windows.Application.Current != null)
-                        _ctxtType = System.Windows.Application.Current.GetType().Assembly.GetType(_ctxtTypeName, true);
-                }
+                    _ctxtType = GetApplicationType(_ctxtTypeName);
                 if (_ctxtType != null)
                 {
                     this.ClientCache = GetGlobalContext(_ctxtType);
                 }
             }
+        }
+
+        // Apart from CreateContextIfNeeded, so only resolving a type by name loads WPF's Application.
+        private static Type GetApplicationType(string typeName)
+        {
+            if (System.Windows.Application.Current != null)
+                return System.Windows.Application.Current.GetType().Assembly.GetType(typeName, true);
+            return null;
         }
 
         internal ClientCacheBase ClientCache

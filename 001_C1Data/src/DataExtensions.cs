@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using C1.Data.ClientViews;
 using C1.Data.DataSource;
-using C1.Data.Server;
 using C1.Data.Util;
 using C1.LiveLinq;
 using C1.LiveLinq.LiveViews;

@@ -50,6 +50,32 @@ namespace C1.WPF.DataGrid
         }
 
         /// <summary>
+        /// Gets the index of the first row in view, or -1.
+        /// </summary>
+        public int FirstVisibleRow
+        {
+            get
+            {
+                int first, last;
+                _grid.GetVisibleRows(out first, out last);
+                return first;
+            }
+        }
+
+        /// <summary>
+        /// Gets the index of the last row in view, or -1.
+        /// </summary>
+        public int LastVisibleRow
+        {
+            get
+            {
+                int first, last;
+                _grid.GetVisibleRows(out first, out last);
+                return last;
+            }
+        }
+
+        /// <summary>
         /// Gets the display index of the last column in view, or -1.
         /// </summary>
         public int LastVisibleColumn

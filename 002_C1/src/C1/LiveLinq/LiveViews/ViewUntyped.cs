@@ -122,6 +122,11 @@ namespace C1.LiveLinq.LiveViews
 			RootOp.EnsureInitialized(true);
 		}
 
+		public Type ItemType
+		{
+			get { return RootOp.ItemType; }
+		}
+
 		public int Count
 		{
 			get { return Rows.Count; }

@@ -35,6 +35,33 @@ namespace C1.WPF.Data
         public static readonly DependencyProperty DataSourceProperty;
 
         /// <summary>
+        /// Identifies the Handler attached property, which links a handler to the control it is
+        /// set on.
+        /// </summary>
+        public static readonly DependencyProperty HandlerProperty = DependencyProperty.RegisterAttached("Handler",
+            typeof(ControlHandler), typeof(ControlHandler), new PropertyMetadata(OnHandlerChanged));
+
+        public static ControlHandler GetHandler(DependencyObject control)
+        {
+            return (ControlHandler)control.GetValue(HandlerProperty);
+        }
+
+        public static void SetHandler(DependencyObject control, ControlHandler value)
+        {
+            control.SetValue(HandlerProperty, value);
+        }
+
+        private static void OnHandlerChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var oldHandler = e.OldValue as ControlHandler;
+            if (oldHandler != null)
+                oldHandler.HostControl = null;
+            var newHandler = e.NewValue as ControlHandler;
+            if (newHandler != null)
+                newHandler.HostControl = d as Control;
+        }
+
+        /// <summary>
         /// Gets or sets control bound to data source.
         /// </summary>
         internal Control HostControl

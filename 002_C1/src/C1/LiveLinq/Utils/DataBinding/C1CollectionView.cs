@@ -310,12 +310,12 @@ namespace C1.LiveLinq.Utils.DataBinding
 		#endregion
 
 		#region Filter, sort, group
-		public bool CanFilter
+		public virtual bool CanFilter
 		{
 			get { return true; }
 		}
 
-		public Predicate<object> Filter
+		public virtual Predicate<object> Filter
 		{
 			get { return _filter; }
 			set
