@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using C1.WPF.FlexReport;
+using C1.WPF.Document;
 
 /// <summary>
 /// A break position in layout units, with its kind and whether it is forced.

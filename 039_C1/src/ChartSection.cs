@@ -14,7 +14,7 @@ class ChartSection : FieldElement
 
 	protected internal override FieldElement.FieldLayoutInfo MeasureLayout(double offset, SplitRequest info, RenderTracker mgr)
 	{
-		return new FieldElement.FieldLayoutInfo() { Offset = offset };
+		return new FieldElement.FieldLayoutInfo() { Value = offset };
 	}
 
 	protected internal override FieldElement SplitFragment(FieldElement.FieldLayoutInfo split)
@@ -31,7 +31,7 @@ class ChartSection : FieldElement
 
 	protected internal override FieldElement.FieldLayoutInfo MeasureOverflow(double offset, SplitRequest info, RenderTracker mgr)
 	{
-		return new FieldElement.FieldLayoutInfo() { Offset = offset };
+		return new FieldElement.FieldLayoutInfo() { Value = offset };
 	}
 
 	protected internal override FieldElement SplitOverflow(FieldElement.FieldLayoutInfo split)

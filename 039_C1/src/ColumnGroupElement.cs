@@ -82,6 +82,9 @@ internal class ColumnGroupElement : ReportAreaBase, FlowItem
         {
             return 0;
         }
+        set
+        {
+        }
     }
     int FlowItem.Count
     {

@@ -77,4 +77,37 @@ internal class ExpressionCompiler : ReportScriptContext
 	{
 		get { return thisReport; }
 	}
+
+	/// <summary>
+	/// Prepares the context for a rendering: names resolved while the data was opened are resolved again.
+	/// </summary>
+	internal void Initialize()
+	{
+		Values.Clear();
+	}
+
+	/// <summary>
+	/// Binds a page-dependent expression to the place its value is shown, so that its page values (Page,
+	/// Pages, group pages) are taken from that place once the pages are known. The expression is bound only
+	/// when it depends on the page; <paramref name="pageFormat"/> gets no special page format.
+	/// </summary>
+	internal bool BindDeferred(ScriptNode node, PageBinding binding, ScriptEvaluator evaluator, out string pageFormat)
+	{
+		pageFormat = null;
+		if (node == null)
+		{
+			return false;
+		}
+		ValueConverter previous = evaluator.Host;
+		try
+		{
+			evaluator.Host = this;
+			node.SetContext(binding, evaluator);
+		}
+		finally
+		{
+			evaluator.Host = previous;
+		}
+		return true;
+	}
 }

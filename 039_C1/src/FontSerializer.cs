@@ -150,6 +150,19 @@ internal class FontSerializer : C1Serializer
 		set { position = value; }
 	}
 
+	/// <summary>
+	/// Gets the report being written, whose own font is written in full.
+	/// </summary>
+	internal C1FlexReport _document
+	{
+		get { return RootObject as C1FlexReport; }
+	}
+
+	/// <summary>
+	/// Gets or sets whether pictures given as files or addresses are written with their data.
+	/// </summary>
+	public bool SerializeResourcesData { get; set; }
+
 	public C1FlexReport RootReport
 	{
 		// Throws InvalidCastException if the root object is not a C1FlexReport.

@@ -1,6 +1,7 @@
 using C1.Silverlight.FlexReport.Resources;
 
-internal static class ReportMessages {
+namespace C1.WPF.FlexReport {
+internal static class Strings {
     public static string FailedToCreateCustomField { get { return C1_FlexReport_DevStrings.FailedToCreateCustomField; } }
     public static string FailedToLoadCustomFieldAssembly { get { return C1_FlexReport_DevStrings.FailedToLoadCustomFieldAssembly; } }
     public static string SubreportCanNotRender { get { return C1_FlexReport_DevStrings.SubreportCanNotRender; } }
@@ -70,7 +71,6 @@ internal static class ReportMessages {
     public static string ScriptEngineInvalidConstantDeclaration { get { return C1_FlexReport_DevStrings.ScriptEngineInvalidConstantDeclaration; } }
     public static string ScriptEngineSyntaxError { get { return C1_FlexReport_DevStrings.ScriptEngineSyntaxError; } }
     public static string ScriptEngineVariableNotInitialized { get { return C1_FlexReport_DevStrings.ScriptEngineVariableNotInitialized; } }
-    public static string ScriptEngineCannotAssignNewValueToConstant { get { return C1_FlexReport_DevStrings.ScriptEngineCannotAssignNewValueToConstant; } }
     public static string ScriptEngineCannotAssignValueViaIScriptValue { get { return C1_FlexReport_DevStrings.ScriptEngineCannotAssignValueViaIScriptValue; } }
     public static string ScriptEngineUnexpectedEndOfExpression { get { return C1_FlexReport_DevStrings.ScriptEngineUnexpectedEndOfExpression; } }
     public static string ScriptEngineExceptionParseExpression { get { return C1_FlexReport_DevStrings.ScriptEngineExceptionParseExpression; } }
@@ -110,4 +110,19 @@ internal static class ReportMessages {
     public static string FlexChartFieldInvalidSeriesYExpression { get { return C1_FlexReport_DevStrings.FlexChartFieldInvalidSeriesYExpression; } }
     public static string XmlLinkCanNotOpenFile { get { return C1_FlexReport_DevStrings.XmlLinkCanNotOpenFile; } }
     public static string XmlLinkTableNotFound { get { return C1_FlexReport_DevStrings.XmlLinkTableNotFound; } }
+    public static string ScriptEngineExceptionInvalidHEXNumber { get { return C1_FlexReport_DevStrings.ScriptEngineExceptionInvalidHEXNumber; } }
+    public static string ScriptEnginelvalueExpected { get { return C1_FlexReport_DevStrings.ScriptEnginelvalueExpected; } }
+    public static string ScriptEngineCannotAssignNewValueToConstant { get { return C1_FlexReport_DevStrings.ScriptEngineCannotAssignNewValueToConstant; } }
+    public static string Null { get { return C1_FlexReport_DevStrings.Null; } }
+    public static string InvalidString { get { return C1_FlexReport_DevStrings.InvalidString; } }
+    public static string FlexChartDataSourceNotFound { get { return C1_FlexReport_DevStrings.FlexChartDataSourceNotFound; } }
+    public static string NameAlreadyExists { get { return C1_FlexReport_DevStrings.NameAlreadyExists; } }
+    public static string NameCantBeNullOrEmpty { get { return C1_FlexReport_DevStrings.NameCantBeNullOrEmpty; } }
+    public static string InvalidReportParameters { get { return C1_FlexReport_Strings.InvalidReportParameters; } }
+    public static string None { get { return C1_FlexReport_Strings.None; } }
+    public static string ReportLinkTagetUrlToStringFmt { get { return C1_FlexReport_Strings.ReportLinkTagetUrlToStringFmt; } }
+    public static string UnsupportedFieldType { get { return C1_FlexReport_Strings.UnsupportedFieldType; } }
+    public static string GetNoneInBrackets() { return "(" + None + ")"; }
+    public static string GetPictureInBrackets() { return "(" + C1_FlexReport_Strings.Picture + ")"; }
+}
 }

@@ -264,7 +264,7 @@ using Utils = C1.WPF.Document.Utils;
 			if (!Utils.IsNull(value))
 				return FormatValue(value, culture);
 			else
-				return C1.WPF.Document.Strings.Null;
+				return C1.WPF.FlexReport.Strings.Null;
 		}
 
 		public string FormatValue(object value)
@@ -276,7 +276,7 @@ using Utils = C1.WPF.Document.Utils;
 			if (!Utils.IsNull(value))
 				return this.FormatValue(value);
 			else
-				return C1.WPF.Document.Strings.Null;
+				return C1.WPF.FlexReport.Strings.Null;
 		}
 
 		public static bool TryToBoolean(object value, out bool result)

@@ -107,7 +107,7 @@ internal class ScriptAccessor : FunctionNode
 							{
 								for (int q = 0; q < argreal.Length; q++)
 								{
-									if (!context.Host.Convert(argreal[q], param[q].ParameterType, out argreal[q]))
+									if (!context.Host.TryConvert(argreal[q], param[q].ParameterType, out argreal[q]))
 										argreal[q] = null;
 								}
 							}
@@ -410,7 +410,7 @@ internal class ScriptAccessor : FunctionNode
 		}
 		else if (ArgumentCount <= 0)
 		{
-			result = callable.Call(context, target, null);
+			result = callable.Bind(context, target, null);
 		}
 		else
 		{
@@ -430,7 +430,7 @@ internal class ScriptAccessor : FunctionNode
 				for (int k = 0; k < values.Length; k++)
 					values[k] = GetArgument(k);
 			}
-			result = callable.Call(context, target, values);
+			result = callable.Bind(context, target, values);
 		}
 		token.Value = result;
 		base.SetContext(target, evaluator);
@@ -469,7 +469,7 @@ internal class ScriptAccessor : FunctionNode
 
 		if (context.Explicit && obj is ScriptCallable)
 		{
-			return (obj as ScriptCallable).EvaluateValue();
+			return (obj as ScriptCallable).ToDisplayText();
 		}
 
 		if (obj is ScriptProperty)

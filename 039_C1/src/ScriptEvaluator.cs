@@ -1462,7 +1462,7 @@ internal class ScriptEvaluator
 	public static string DescribeValue(object target)
 	{
 		if (target == null || target == DBNull.Value)
-			return C1.WPF.Document.Strings.Null;
+			return C1.WPF.FlexReport.Strings.Null;
 		else
 			return string.Format("{0}({1})", target, target.GetType().FullName);
 	}
@@ -1478,6 +1478,15 @@ internal class ScriptEvaluator
 
 	// dictionary of script objects
 	private Dictionary<string, ScriptProperty> symbols = new Dictionary<string, ScriptProperty>(StringComparer.OrdinalIgnoreCase);
+
+	/// <summary>
+	/// Forgets the routines and variables of earlier scripts and registers the standard constants again.
+	/// </summary>
+	public void Reset()
+	{
+		routines.Clear();
+		RegisterConstants();
+	}
 
 	/// <summary>
 	/// Clears the object model and recreates the standard constants defined in the core.

@@ -206,6 +206,10 @@ internal class SectionElement : FlowAreaBase, FlowItem
         {
             return Index;
         }
+        set
+        {
+            Index = value;
+        }
     }
     int FlowItem.Count
     {

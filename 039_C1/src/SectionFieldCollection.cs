@@ -14,7 +14,7 @@ internal class SectionFieldCollection : FieldCollectionBase
     {
         base.AddItem(item);
         // Tags the field with this section's type so that IsMatch accepts it.
-        item.SectionType = _section.Type;
+        item.sectionValue = _section.Type;
     }
 
     internal override bool IsMatch(FieldBase item)

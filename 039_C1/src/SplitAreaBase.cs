@@ -13,7 +13,7 @@ abstract class SplitAreaBase : ReportAreaBase
 	abstract public SplitBehavior SplitBehavior { get; }
 
 	/// <summary>
-	/// Returns the rows after index whose AnchorOffset points back to index or to an earlier row;
+	/// Returns the rows after index whose Index offset points back to index or to an earlier row;
 	/// they are moved to the next page together with that row.
 	/// </summary>
 	private List<LayoutElement> GetCarriedRows(IList<LayoutElement> children, int index)
@@ -21,7 +21,7 @@ abstract class SplitAreaBase : ReportAreaBase
 		var splitted = new List<LayoutElement>();
 		for (var i = index + 1; i < children.Count; i++)
 		{
-			if (((FlowItem)children[i]).AnchorOffset + i <= index)
+			if (((FlowItem)children[i]).Index + i <= index)
 			{
 				splitted.Add(children[i]);
 			}
@@ -62,7 +62,7 @@ abstract class SplitAreaBase : ReportAreaBase
 			LayoutElement newChild;
 			// indexOldChildren only advances on a clone, because RemoveAt shifts the next row into
 			// the same slot.
-			if ((indexOldChildren + childItem.AnchorOffset + 1) > (info.LastRowIndex - cntRemovedTopics + 1))
+			if ((indexOldChildren + childItem.Index + 1) > (info.LastRowIndex - cntRemovedTopics + 1))
 			{
 				aboveItems.Add(childItem);
 				newChild = child.Clone();
@@ -76,7 +76,7 @@ abstract class SplitAreaBase : ReportAreaBase
 				{
 					// Each removed row brings the rows kept above it one slot closer to their
 					// anchor.
-					item.AnchorOffset -= 1;
+					item.Index -= 1;
 				}
 				cntRemovedTopics++;
 				newChild = child;
@@ -98,7 +98,7 @@ abstract class SplitAreaBase : ReportAreaBase
 			// well.
 			foreach (var item in aboveItems)
 			{
-				item.AnchorOffset += 1;
+				item.Index += 1;
 			}
 
 			var newChild = oldChildren[indexOldChildren].AppendSplit(info.OverflowArea);
@@ -191,7 +191,7 @@ abstract class SplitAreaBase : ReportAreaBase
 					for (; i >= 0; i--)// get first item which is not above the marker item 
 					{
 						var item = (FlowItem)children[i];
-						if (!mgr.IsVisited(children[i].Render) && ((i + item.SpanCount - 1) >= childIndex))
+						if (!mgr.IsVisited(children[i].Render) && ((i + item.Count - 1) >= childIndex))
 						{
 							topItemsToMove.Add(children[i]);
 							break;
@@ -213,9 +213,9 @@ abstract class SplitAreaBase : ReportAreaBase
 				}
 				if (!carry)
 				{
-					// Rows with a positive AnchorOffset belong with a later row, so the cut also
+					// Rows with a positive Index offset belong with a later row, so the cut also
 					// moves above them.
-					while (childIndex >= 0 && ((FlowItem)children[childIndex]).AnchorOffset > 0)
+					while (childIndex >= 0 && ((FlowItem)children[childIndex]).Index > 0)
 					{
 						heightAccumulator += fragHeight - children[childIndex].Top;
 						fragHeight = children[childIndex].Top;
@@ -363,7 +363,7 @@ abstract class SplitAreaBase : ReportAreaBase
 			var innerSize = InnerWidth;
 			foreach (var child in Children)
 			{
-				((FlowItem)child).SetAvailableWidth(innerSize);
+				((FlowItem)child).SetWidth(innerSize);
 			}
 		}
 	}

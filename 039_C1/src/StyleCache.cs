@@ -16,10 +16,12 @@ internal class StyleCache
     styles = (owner);
   }
 
-  // Set the internal style object to a null reference.
+  // Set the internal style objects to a null reference.
   public void Reset()
   {
     current = (null);
+    chartStyles = null;
+    subSectionStyle = null;
   }
 
   // Determines if there is an existing Style object created by the parameter style
@@ -43,4 +45,27 @@ internal class StyleCache
 
   // Retrieve the current style object.
   public Style CurrentStyle { get { return (current); } }
+
+  private Style chartStyles;
+  private Style subSectionStyle;
+
+  // The style shared by the chart elements, created by RegisterChartStyles.
+  public Style ChartStyles { get { return chartStyles; } }
+
+  // Resolves the chart elements' style and keeps it as ChartStyles.
+  public void RegisterChartStyles(StyleApplier applier)
+  {
+    Resolve(applier);
+    chartStyles = current;
+  }
+
+  // The style of a subsection's area, created by SetSubSectionStyle.
+  public Style SubSectionStyle { get { return subSectionStyle; } }
+
+  // Resolves a subsection's area style and keeps it as SubSectionStyle.
+  public void SetSubSectionStyle(StyleApplier applier)
+  {
+    Resolve(applier);
+    subSectionStyle = current;
+  }
 }

@@ -26,7 +26,7 @@ internal class SubSectionFieldCollection : FieldCollectionBase
     /// </summary>
     /// <param name="item">Field to check.</param>
     /// <returns>True if the specified field is contained in this collection.</returns>
-    internal override bool BelongsToOwner(FieldBase item)
+    internal override bool IsMatch(FieldBase item)
     {
         // Membership follows the field's stored values, so it changes whenever the owner's index
         // changes.

@@ -14,7 +14,7 @@ class ValueSection : FieldElement
 
 	protected internal override FieldElement.FieldLayoutInfo MeasureLayout(double offset, SplitRequest info, RenderTracker mgr)
 	{
-		return new FieldElement.FieldLayoutInfo() { Offset = offset };
+		return new FieldElement.FieldLayoutInfo() { Value = offset };
 	}
 
 	protected internal override FieldElement SplitFragment(FieldElement.FieldLayoutInfo split)

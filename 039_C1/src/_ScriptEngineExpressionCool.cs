@@ -610,17 +610,17 @@ internal class FunctionNode : ScriptNode {
                 break;
             }
             case TKID.RGB: {
-                return C1.WPF.C1Colors.ToOle((byte)GetInteger(0), (byte)GetInteger(1), (byte)GetInteger(2));
+                return C1.WPF.Document.C1Colors.ToOle((byte)GetInteger(0), (byte)GetInteger(1), (byte)GetInteger(2));
             }
             case TKID.ARGB: {
                 if(ArgumentCount == 1) {
                     return GetInteger(0);
                 }
                 if(ArgumentCount == 3) {
-                    return C1.WPF.C1Colors.ToOle((byte)GetInteger(0), (byte)GetInteger(1), (byte)GetInteger(2));
+                    return C1.WPF.Document.C1Colors.ToOle((byte)GetInteger(0), (byte)GetInteger(1), (byte)GetInteger(2));
                 }
                 if(ArgumentCount == 4) {
-                    return C1.WPF.C1Colors.FromArgb((byte)GetInteger(0), (byte)GetInteger(1), (byte)GetInteger(2), (byte)GetInteger(3));
+                    return C1.WPF.Document.C1Colors.FromArgb((byte)GetInteger(0), (byte)GetInteger(1), (byte)GetInteger(2), (byte)GetInteger(3));
                 }
                 break;
             }

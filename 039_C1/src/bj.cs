@@ -89,7 +89,7 @@ internal class GroupValue : GroupFunctionBase
     }
     protected override object ComputeFromItem(DataRecord record)
     {
-        return record.Sum;
+        return record.Value;
     }
 }
 internal class GroupRowNumber : GroupFunctionBase

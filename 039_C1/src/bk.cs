@@ -106,7 +106,7 @@ internal abstract class AggregateCalculator
         }
         foreach (FieldBase field in report.Fields)
         {
-            if (field.Section == ReportSection.Page)
+            if (field.Section == SectionTypeEnum.PageHeader || field.Section == SectionTypeEnum.PageFooter)
             {
                 field.AddToAggregateList(); 
             }

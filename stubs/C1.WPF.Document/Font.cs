@@ -42,6 +42,8 @@ namespace C1.WPF.Document.Util
         }
 
         public string Name { get; }
+        /// <summary>Gets the file the font was found in, or null.</summary>
+        public string FilePath { get; internal set; }
         public float Size { get; }
         public FontStyle Style { get; }
         public byte GdiCharSet { get; }

@@ -311,5 +311,22 @@ namespace C1.WPF.FlexReport
     {
       node.LinkTarget = target;
     }
+
+    /// <summary>
+    /// Adds an outline entry of a sub-report under the current entry.
+    /// </summary>
+    public void AddBookmark(BookmarkInfo info, C1LinkTargetBase target)
+    {
+      BeginTarget(info, target);
+      EndTarget();
+    }
+
+    /// <summary>
+    /// Starts the entries of a new page fragment of the sub-report at the top level.
+    /// </summary>
+    public void NewPage()
+    {
+      CurrentNode = RootNode;
+    }
   }
 }

@@ -367,7 +367,7 @@ namespace C1.WPF.FlexReport
         DataCursor = DataHandlers.Empty;
         DataContext = null;
         RootDataScope = new DataScopeAdapter(this);
-        ScopeManager.SetCurrent(RootDataScope);
+        ScopeManager.ReplaceScope(RootDataScope);
         RunOpenScripts();
       }
       else
@@ -379,7 +379,7 @@ namespace C1.WPF.FlexReport
           DataCursor = DataHandlers.Empty;
           DataContext = null;
           RootDataScope = new DataScopeAdapter(this);
-          ScopeManager.SetCurrent(RootDataScope);
+          ScopeManager.ReplaceScope(RootDataScope);
           RunOpenScripts();
         }
         else
@@ -389,7 +389,7 @@ namespace C1.WPF.FlexReport
             ActiveDataSource.Open(state);
             DataCursor = ActiveDataSource.DataHandler;
             RootDataScope = new DataScopeAdapter(this);
-            ScopeManager.SetCurrent(RootDataScope);
+            ScopeManager.ReplaceScope(RootDataScope);
             RunOpenScripts();
             // Groups are created only after the open scripts have run.
             if (Groups2.Count > 0)
@@ -416,7 +416,7 @@ namespace C1.WPF.FlexReport
             DataCursor = DataHandlers.Empty;
             DataContext = null;
             RootDataScope = new DataScopeAdapter(this);
-            ScopeManager.SetCurrent(RootDataScope);
+            ScopeManager.ReplaceScope(RootDataScope);
           }
         }
       }
@@ -493,7 +493,7 @@ namespace C1.WPF.FlexReport
       PageSerial = 0;
       ResetSubreports();
       Renderer.Reset();
-      ScopeManager.Reset();
+      ScopeManager.ResetState();
       ContentBuilder = new OutlineBookmarkBuilder { Report = this };
       RunStartScripts();
       var errors = new List<ParameterValidationError>();
@@ -523,7 +523,7 @@ namespace C1.WPF.FlexReport
     /// </summary>
     private void ReleaseRenderResources()
     {
-      ScopeManager.Reset();
+      ScopeManager.ResetState();
       Renderer.Reset();
       CloseDataSource();
       ContentBuilder = new OutlineBookmarkBuilder { Report = this };
@@ -741,7 +741,7 @@ namespace C1.WPF.FlexReport
           page.PageIndex = 0;
           page.X = 0;
           page.Y = 0;
-          page.PageNo = pageInfo.PageNumber;
+          page.PageNo = pageInfo.PageNo;
           page.PageCount = pageInfo.PageCount;
           page.Margins = new Thickness(0.0, 0.0, 0.0, 0.0);
           body = new RenderSection();
@@ -800,7 +800,7 @@ namespace C1.WPF.FlexReport
         CurrentPage.ApplyLayout(PageLayout);
         CurrentColumn = new PageInfo();
         CurrentColumn.Index = 0;
-        CurrentColumn.PageNumber = 1;
+        CurrentColumn.PageNo = 1;
         CurrentColumn.PageCount = PageCounter;
         CurrentColumn.ApplyLayout(PageLayout);
         CurrentPage.Pages.Add(CurrentColumn);
@@ -910,10 +910,10 @@ namespace C1.WPF.FlexReport
     /// </summary>
     private void FlushDeferredSections(DeferredSections state)
     {
-      int bookmark1 = ScopeManager.Current.DataHandler.GetBookmark();
+      int bookmark1 = ScopeManager.CurrentScope.DataHandler.GetBookmark();
       foreach (DeferredSections.DeferredSection item in state.Items)
       {
-        ScopeManager.SetCurrent(item.Scope);
+        ScopeManager.ReplaceScope(item.Scope);
         item.DataHandler.SetBookmark(item.Bookmark);
         EvaluationContext = item.Context;
         SectionList.CurrentLevel = Math.Min(item.GroupLevel, SectionList.Count);
@@ -926,7 +926,7 @@ namespace C1.WPF.FlexReport
       }
       state.Items.Clear();
       state.KeepUntil = SectionTypeEnum.Undefined;
-      ScopeManager.Current.DataHandler.SetBookmark(bookmark1);
+      ScopeManager.CurrentScope.DataHandler.SetBookmark(bookmark1);
     }
 
     /// <summary>
@@ -1182,7 +1182,7 @@ namespace C1.WPF.FlexReport
                 break;
               }
               if (this.BehaviorOptions.AllowHorizontalSplitting)
-                RenderSectionAt(Sections2.PageHeader, CurrentColumn.Left, CursorY, CurrentColumn.Width - CurrentColumn.RightMargin, CursorY + height);
+                RenderSectionAt(Sections2.PageHeader, CurrentColumn.Left, CursorY, CurrentColumn.Width - CurrentColumn.MarginRight, CursorY + height);
               else
                 RenderSectionAt(Sections2.PageHeader, CurrentColumn.Left, CursorY, CurrentColumn.Left + CurrentPage.ColumnWidth * CurrentPage.ColumnCount, CursorY + height);
               num = Math.Max(num, height);
@@ -1193,7 +1193,7 @@ namespace C1.WPF.FlexReport
             CursorY += num;
             PreviousCursorY = CursorY;
             MaxCursorY = CursorY;
-            CurrentPage.Top += num;
+            CurrentPage.BodyTop += num;
           }
         }
         context.LongOperationThrowIfCancelled(0.1);
@@ -1231,7 +1231,7 @@ namespace C1.WPF.FlexReport
         }
         RenderPageFooter(CursorY);
         AddPages(CurrentPage);
-        OnEndPage(CurrentPage.Pages[CurrentPage.Pages.Count - 1].PageNumber);
+        OnEndPage(CurrentPage.Pages[CurrentPage.Pages.Count - 1].PageNo);
         foreach (GroupEntry entry in PendingGroups)
           entry.Complete(this);
         Document2.DocumentInfo = Info.ToDocumentInfo();

@@ -9,6 +9,7 @@ namespace C1.WPF.FlexReport
     using C1.WPF.Document;
     using C1.WPF.Document.Serialization;
     using C1.WPF.FlexReport.Legacy;
+    using Utils = C1.WPF.FlexReport.Legacy.Utils;
 
     public partial class C1FlexReport : C1DocumentSource, IC1Serializable, IFlexReportSource
     {
@@ -439,7 +440,7 @@ namespace C1.WPF.FlexReport
                 for (int i = 0; i < nl.Count; i++)
                 {
                     FontData fd = new FontData(new FontHolder(null), FontEmbedType.None);
-                    fd.LoadLegacy(nl[i]);
+                    fd.LoadFromNode(nl[i]);
                     Fonts2.Add(fd);
                 }
             }

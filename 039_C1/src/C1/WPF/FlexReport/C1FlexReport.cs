@@ -55,7 +55,7 @@ namespace C1.WPF.FlexReport
         private FieldCollection2 ReportStore;
         private SectionCollection Sections2;
         private GroupCollection Groups2;
-        private DataSourceCollection DataSources;
+        internal DataSourceCollection DataSources;
         private FontDataCollection Fonts2;
         private Layout PageLayout;
         private BehaviorOptions Behavior;
@@ -155,6 +155,7 @@ namespace C1.WPF.FlexReport
         public C1FlexReport()
         {
             C1.Util.Licensing.ProviderInfo.Validate(typeof(C1FlexReport), this);
+            InitializeReport();
         }
 
         private bool ShouldSerializeRightToLeft()
@@ -326,7 +327,7 @@ namespace C1.WPF.FlexReport
             Size innerSize = Utils.ZeroSize;
             for (int i = 0; i < grid.Rows.Count; i++)
             {
-                SectionRow row = grid.Rows[i];
+                SectionGroup.SectionRow row = grid.Rows[i];
                 double maxHeight = 0.0;
                 double totalWidth = 0.0;
                 for (int j = 0; j < row.Count; j++)
@@ -374,7 +375,7 @@ namespace C1.WPF.FlexReport
             double contentOffsetY = 0.0;
             for (int k = 0; k < grid.Rows.Count; k++)
             {
-                SectionRow row2 = grid.Rows[k];
+                SectionGroup.SectionRow row2 = grid.Rows[k];
                 Thickness backgroundOffset = new Thickness {
                     Top = offsetY
                 };
@@ -427,7 +428,7 @@ namespace C1.WPF.FlexReport
                     renderFragment2.ContentOffset = contentOffset;
                 }
             }
-            foreach (SectionRow row3 in grid.Rows)
+            foreach (SectionGroup.SectionRow row3 in grid.Rows)
             {
                 foreach (LayoutElement cell in row3)
                 {
@@ -530,13 +531,13 @@ namespace C1.WPF.FlexReport
         /// </summary>
         private void RenderSectionAt(Section section, double left, double top, double right, double bottom)
         {
-            DataScope backup = this.ScopeManager.SwapScope(this.RootDataScope);
+            DataScope backup = this.ScopeManager.ReplaceScope(this.RootDataScope);
             this.RunSectionPrintScripts(section);
             SectionElement element = section.CreateRenderInfo();
             section.ApplyStyle(element);
             this.PlaceSection(element, this.CurrentColumn, left, top, right, bottom);
             this.ApplyRenderOffsets(element);
-            this.ScopeManager.SwapScope(backup);
+            this.ScopeManager.ReplaceScope(backup);
         }
 
         /// <summary>
@@ -563,7 +564,7 @@ namespace C1.WPF.FlexReport
                         break;
                     }
                     flag = true;
-                    DataScope backup = this.ScopeManager.SwapScope(data.DataScope);
+                    DataScope backup = this.ScopeManager.ReplaceScope(data.DataScope);
                     if (this.Behavior.FireOnFormatForEachInstanceOfRepeatedGroupSection)
                     {
                         footer.LayoutSection(false, true);
@@ -580,7 +581,7 @@ namespace C1.WPF.FlexReport
                         bottom -= footerHeight;
                         this.ApplyRenderOffsets(element);
                     }
-                    this.ScopeManager.SwapScope(backup);
+                    this.ScopeManager.ReplaceScope(backup);
                 }
             }
             // Remaining footers flow from the cursor down and stop once the cursor reaches the
@@ -591,7 +592,7 @@ namespace C1.WPF.FlexReport
                 if (data2.Placement == PlacementMode.Footer)
                 {
                     Section footer2 = data2.Group.SectionFooter;
-                    DataScope scope2 = this.ScopeManager.SwapScope(data2.DataScope);
+                    DataScope scope2 = this.ScopeManager.ReplaceScope(data2.DataScope);
                     if (this.Behavior.FireOnFormatForEachInstanceOfRepeatedGroupSection)
                     {
                         footer2.LayoutSection(false, true);
@@ -605,7 +606,7 @@ namespace C1.WPF.FlexReport
                         this.CursorY = element2.Bottom;
                         this.ApplyRenderOffsets(element2);
                     }
-                    this.ScopeManager.SwapScope(scope2);
+                    this.ScopeManager.ReplaceScope(scope2);
                 }
             }
             // If any footer is anchored to the page bottom the page content is taken to reach
@@ -640,13 +641,13 @@ namespace C1.WPF.FlexReport
                 double available = (this.CurrentColumn.Width - this.CurrentColumn.MarginLeft) - this.CurrentColumn.MarginRight;
                 // Tries the known cut positions that fit in the available width, in order, and
                 // uses the first one at which the element actually splits.
-                if ((this.SecondaryRows.Count > 0) && DoubleExtensions.IsLessOrEqual(this.SecondaryRows[0].Value, available))
+                if ((this.SecondaryRows.Count > 0) && DoubleExtensions.IsLessOrEqual(this.SecondaryRows[0].Position, available))
                 {
                     int index = 0;
                     split = null;
-                    for (; (index < this.SecondaryRows.Count) && DoubleExtensions.IsLessOrEqual(this.SecondaryRows[index].Value, available); index++)
+                    for (; (index < this.SecondaryRows.Count) && DoubleExtensions.IsLessOrEqual(this.SecondaryRows[index].Position, available); index++)
                     {
-                        split = element.SplitInner(new SplitRequest(this.SecondaryRows[index], available - this.SecondaryRows[index].Value), tracker);
+                        split = element.SplitInner(new SplitRequest(this.SecondaryRows[index], available - this.SecondaryRows[index].Position), tracker);
                         if (split != null)
                         {
                             break;
@@ -666,7 +667,7 @@ namespace C1.WPF.FlexReport
                     }
                     // When the last usable cut lands exactly on the column width, the rest is
                     // placed whole with no further split.
-                    if (DoubleExtensions.AlmostEquals(this.SecondaryRows[index - 1].Value, available))
+                    if (DoubleExtensions.AlmostEquals(this.SecondaryRows[index - 1].Position, available))
                     {
                         this.PlaceSection(element, this.CurrentColumn, this.CurrentColumn.MarginLeft, this.CurrentPage.BodyTop, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, this.CurrentPage.ContentBottom);
                         placed = true;
@@ -718,11 +719,11 @@ namespace C1.WPF.FlexReport
         private void RenderRepeatedGroupFooters(List<IFlexReportSource> sources, double top, double bottom)
         {
             int i = sources.Count - 1;
-            for (; (i >= 0) && sources[i].SectionDefinition.PrintAtPageBottom; i--)
+            for (; (i >= 0) && sources[i].FooterSection.PrintAtPageBottom; i--)
             {
                 IFlexReportSource provider = sources[i];
-                Section section = provider.SectionDefinition;
-                DataScope scope = this.ScopeManager.SwapScope(provider.SectionScope);
+                Section section = provider.FooterSection;
+                DataScope scope = this.ScopeManager.ReplaceScope(provider.DataScopeSource);
                 if (this.Behavior.FireOnFormatForEachInstanceOfRepeatedGroupSection)
                 {
                     section.LayoutSection(false, true);
@@ -740,13 +741,13 @@ namespace C1.WPF.FlexReport
                     bottom -= height;
                     this.ApplyRenderOffsets(element);
                 }
-                this.ScopeManager.SwapScope(scope);
+                this.ScopeManager.ReplaceScope(scope);
             }
             for (int j = 0; (j <= i) && DoubleExtensions.IsLessThan(top, bottom); j++)
             {
                 IFlexReportSource provider2 = sources[j];
-                Section section2 = provider2.SectionDefinition;
-                DataScope scope2 = this.ScopeManager.SwapScope(provider2.SectionScope);
+                Section section2 = provider2.FooterSection;
+                DataScope scope2 = this.ScopeManager.ReplaceScope(provider2.DataScopeSource);
                 if (this.Behavior.FireOnFormatForEachInstanceOfRepeatedGroupSection)
                 {
                     section2.LayoutSection(false, true);
@@ -761,7 +762,7 @@ namespace C1.WPF.FlexReport
                     top = element2.Bottom;
                     this.ApplyRenderOffsets(element2);
                 }
-                this.ScopeManager.SwapScope(scope2);
+                this.ScopeManager.ReplaceScope(scope2);
             }
         }
 
@@ -1011,9 +1012,9 @@ namespace C1.WPF.FlexReport
             reportFooter = this.Sections2.Footer;
             // The page footer is laid out against the root data scope only to learn its visibility
             // and height.
-            scope = this.ScopeManager.SwapScope(this.RootDataScope);
+            scope = this.ScopeManager.ReplaceScope(this.RootDataScope);
             pageFooter.LayoutSection(false, true);
-            this.ScopeManager.SwapScope(scope);
+            this.ScopeManager.ReplaceScope(scope);
             if (pageFooter.Visible)
             {
                 // The footer space is reserved only when suppression settings allow a footer on

@@ -164,7 +164,7 @@ namespace C1.WPF.FlexReport
 
                 alignment = value;
 
-                RefreshLayout();
+                InvalidateLayout();
 
                 OnPropertyChanged();
             }
@@ -232,7 +232,7 @@ namespace C1.WPF.FlexReport
                 // A value that does not evaluate to a number, including null, gives Indeterminate
                 // only when ThreeState is on and Unchecked otherwise. Any nonzero number counts as
                 // checked, so 0.5 and -3 both give Checked, and only 0 gives Unchecked.
-                if (!ParentReport.ParentReportSource.EvaluateDoubleOrNull(Value.Value, false, out val))
+                if (!ParentReport.Painter.TryToNumber(Value.Value, false, out val))
                 {
                     ret = threeState ? IndeterminateValue : UncheckedValue;
                 }
@@ -250,10 +250,10 @@ namespace C1.WPF.FlexReport
             Size picSize = Utils.ZeroSize;
             Size valSize = Utils.ZeroSize;
 
-            var context = ParentReport.TextMeasurementContext;
+            var context = ParentReport.TextMeasurement;
             // Both measurements receive the same width and height limits. When a limit is given,
             // each part reports that limit as its size, rather than its natural size.
-            MeasureCheckMark(context, CheckState, width, height, ParentReport.ReportDefinition.Dictionary, ref picSize);
+            MeasureCheckMark(context, CheckState, width, height, ParentReport.Document2.Dictionary, ref picSize);
             measureText(context, width, height, ref valSize, TextAngle, LineSpacing);
 
             var bounds = Utils.ZeroSize;
@@ -312,7 +312,7 @@ namespace C1.WPF.FlexReport
             layout.TextAngle = angle;
             layout.TextIndent = 0;
             layout.WritingMode = WritingMode;
-            layout.AddText(str, _getTextFormat(font));
+            layout.AddText(str, GetTextFormat(font));
             layout.MeasureAutoSize();
 
             // As with pictures, a given limit takes precedence over the measured extent. The
@@ -360,7 +360,7 @@ namespace C1.WPF.FlexReport
             mRet.SplitRule = SplitBehavior.Never;
             mRet.PageSplitRule = SplitBehavior.Never;
 
-            // The style is built once and reused from the cache. RefreshLayout and ClearStyles
+            // The style is built once and reused from the cache. InvalidateLayout and ClearRenderState
             // reset the cache, which forces a rebuild when the alignment changes.
             if (checkStyle.CurrentStyle == null)
             {
@@ -370,28 +370,28 @@ namespace C1.WPF.FlexReport
             }
             mRet.Image.Style.Parents = checkStyle.CurrentStyle;
 
-            CheckImageInfo img = ResolveImage(CheckState, ParentReport.ReportDefinition.Dictionary);
+            CheckImageInfo img = ResolveImage(CheckState, ParentReport.Document2.Dictionary);
             if (img != null)
             {
                 // The report dictionary must hold the image under its name before the render image
                 // can reference it by ImageName. An existing entry with the same name is kept and
                 // never replaced.
-                if (ParentReport.ReportDefinition.Dictionary[img.Name] == null)
+                if (ParentReport.Document2.Dictionary[img.Name] == null)
                 {
-                    ParentReport.ReportDefinition.Dictionary.Add(new DictionaryImage(img.Name, img.Image));
+                    ParentReport.Document2.Dictionary.Add(new DictionaryImage(img.Name, img.Image));
                 }
                 mRet.Image.ImageName = img.Name;
             }
 
             // The image's bounds are set here to the whole content rectangle. CreateRenderArea
             // later overwrites them with the arranged picture rectangle.
-            mRet.Bounds = ContentRectangle;
+            mRet.Bounds = LayoutBounds;
             return mRet;
         }
 
         /// <summary>
         /// Resolves the picture for a single state and caches it in the ref field, so later calls
-        /// return the cached value without loading again. The cache is cleared by ClearStyles and
+        /// return the cached value without loading again. The cache is cleared by ClearRenderState and
         /// by the Clear*Image methods. With CustomImage and no holder, or with a symbol style, the
         /// result stays null and is not cached, so the lookup runs again next time.
         /// </summary>
@@ -589,19 +589,19 @@ namespace C1.WPF.FlexReport
             return null;
         }
 
-        internal override void InitializeStyles()
+        internal override void ResetRuntimeState()
         {
-            base.InitializeStyles();
+            base.ResetRuntimeState();
             // Both caches hang off the report's root style children. They must exist before
             // CreateChkBoxImg, CreateChkBoxSymbol or CreateText run, because those methods
             // dereference the caches without a null check.
-            checkStyle = new StyleCache(ParentReport.ReportDefinition.Style.Children);
-            textStyle = new StyleCache(ParentReport.ReportDefinition.Style.Children);
+            checkStyle = new StyleCache(ParentReport.Document2.Style.Children);
+            textStyle = new StyleCache(ParentReport.Document2.Style.Children);
         }
 
-        internal override void ClearStyles()
+        internal override void ClearRenderState()
         {
-            base.ClearStyles();
+            base.ClearRenderState();
 
             checkStyle = null;
             textStyle = null;
@@ -620,11 +620,11 @@ namespace C1.WPF.FlexReport
             scriptValue.ResetEvaluation();
         }
 
-        internal override void RefreshLayout()
+        internal override void InvalidateLayout()
         {
-            base.RefreshLayout();
+            base.InvalidateLayout();
             RefreshCheckStyle();
-            // textStyle is null before InitializeStyles runs and again after ClearStyles, so it is
+            // textStyle is null before ResetRuntimeState runs and again after ClearRenderState, so it is
             // checked before the reset.
             if (textStyle != null)
             {
@@ -666,12 +666,12 @@ namespace C1.WPF.FlexReport
             imgChkBoxIndeterminate = createPicture(ChkBoxImg_Indeterminate);
         }
 
-        internal override SplitBehavior GetSplitBehaviorBefore()
+        internal override SplitBehavior GetHorizontalSplit()
         {
             return SplitBehavior.Never;
         }
 
-        internal override SplitBehavior GetSplitBehaviorAfter()
+        internal override SplitBehavior GetVerticalSplit()
         {
             return SplitBehavior.Never;
         }
@@ -692,7 +692,7 @@ namespace C1.WPF.FlexReport
             StyleSheets.Resolve(styleSec);
         }
 
-        internal override FieldElement CreateRenderArea(SubSectionFragment renderReport)
+        internal override FieldElement CreateRenderObject(SubSectionFragment renderReport)
         {
             ContainerElement mRet = new ContainerElement(this);
             mRet.Render = new RenderArea();
@@ -712,22 +712,22 @@ namespace C1.WPF.FlexReport
             // the style sheet the first time.
             mRet.Render.Style.Parents = StyleSheets.CurrentStyle;
 
-            mRet.Bounds = ContentRectangle;
+            mRet.Bounds = LayoutBounds;
 
             Size measureSz = Utils.ZeroSize;
             // The mark is measured at its natural size, with no limits. ArrangeCheckMark then
             // clips it to the content area.
-            MeasureCheckMark(ParentReport.TextMeasurementContext, CheckState, null, null, ParentReport.ReportDefinition.Dictionary, ref measureSz);
+            MeasureCheckMark(ParentReport.TextMeasurement, CheckState, null, null, ParentReport.Document2.Dictionary, ref measureSz);
 
             Rect picRect = new Rect();
             Rect txtRect = new Rect();
-            var content = ContentRectangle;
+            var content = LayoutBounds;
             // Half of each border's width plus the margin is removed from each side. For example,
             // a 20-twip left border with a 50-twip left margin shifts the content 60 twips inward.
             Extensions.Inflate(ref content, -Border.Left.ActualWidth / 2 - MarginLeft, -Border.Top.ActualWidth / 2 - MarginTop,
                 -Border.Right.ActualWidth / 2 - MarginRight, -Border.Bottom.ActualWidth / 2 - MarginBottom);
             // The arrangement rectangle starts at the origin, so the child bounds are relative to
-            // the container, not to ContentRectangle.
+            // the container, not to LayoutBounds.
             ArrangeCheckMark(measureSz, new Rect(0, 0, content.Width, content.Height),
                 checkSpacing, ref picRect, ref txtRect);
 
@@ -743,7 +743,7 @@ namespace C1.WPF.FlexReport
             return mRet;
         }
 
-        internal override void ApplyRenderArea(FieldElement renderSection)
+        internal override void UpdateRenderObject(FieldElement renderSection)
         {
             if (StyleSheets.CurrentStyle == null)
             {
@@ -760,7 +760,7 @@ namespace C1.WPF.FlexReport
             checkMark.UnloadImages();
         }
 
-        internal override double GetHeightForWidth(double width)
+        internal override double MeasureHeight(double width)
         {
             double sz1;
             double sz2;
@@ -768,7 +768,7 @@ namespace C1.WPF.FlexReport
             return sz2;
         }
 
-        internal override double GetWidthForHeight(double height)
+        internal override double MeasureWidth(double height)
         {
             double sz1;
             double sz2;

@@ -82,11 +82,11 @@ namespace C1.WPF.FlexReport
                     (w, obj) =>
                     {
                         if (obj.ShouldSerializeFont())
-                            global::FontSerializer2.Write(w, PropFont, obj._font);
+                            global::FontSerializer2.WriteFont(w, PropFont, obj._font);
                     },
                     (r, obj) =>
                     {
-                        global::FontSerializer2.Read(r, obj._font);
+                        global::FontSerializer2.ReadFont(r, obj._font);
                     });
             }
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using C1.WPF.Document;
-using Strings=C1.WPF.Document.Strings;
+using Strings=C1.WPF.FlexReport.Strings;
 
 namespace C1.WPF.FlexReport
 {

@@ -1202,7 +1202,7 @@ namespace C1.WPF.FlexReport
 			state.pictureAlign = PictureAlign;
 			state.font = Font.EffectiveFont;
 			state.foreColor = ForeColor;
-			StyleSheets.SetStyle(state);
+			StyleSheets.Resolve(state);
 		}
 
 		private BarCodeSection CreateBarCodeElement(SubSectionFragment parent)
@@ -1244,7 +1244,7 @@ namespace C1.WPF.FlexReport
 			var vp = new FieldBaseStyle();
 			SetCoreProperties(vp);
 
-			StyleSheets.SetStyle(vp);
+			StyleSheets.Resolve(vp);
 		}
 
 		/// <summary>
@@ -1322,7 +1322,7 @@ namespace C1.WPF.FlexReport
 				style.textAngle = TextAngle;
 				style.writingMode = WritingMode;
 
-				StyleSheets.SetStyle(style);
+				StyleSheets.Resolve(style);
 
 				((DocumentObject)element.RenderText).Style.Parents = StyleSheets.CurrentStyle;
 				// A fresh style is always assigned to the element, whatever assignStyle says.
@@ -1371,7 +1371,7 @@ namespace C1.WPF.FlexReport
 			var vp = new FieldBaseStyle();
 			SetCoreProperties(vp);
 
-			StyleSheets.SetStyle(vp);
+			StyleSheets.Resolve(vp);
 		}
 
 		private RtfElement CreateRtfElement(SubSectionFragment parent, string text)
@@ -1411,7 +1411,7 @@ namespace C1.WPF.FlexReport
 			state.pictureAlign = PictureAlign;
 			state.pictureScale = PictureScale;
 			SetCoreProperties(state);
-			StyleSheets.SetStyle(state);
+			StyleSheets.Resolve(state);
 		}
 
 		private PictureElement CreateImageElement(SubSectionFragment parent,
@@ -1464,7 +1464,7 @@ namespace C1.WPF.FlexReport
 			var vp = new FieldBaseStyle();
 			SetCoreProperties(vp);
 
-			StyleSheets.SetStyle(vp);
+			StyleSheets.Resolve(vp);
 		}
 
 		private FrameElement AttachSubreportFrame(SubSectionFragment parent)
@@ -1481,7 +1481,7 @@ namespace C1.WPF.FlexReport
 			}
 			((DocumentObject)subreportFrame.Render).Style.Parents = StyleSheets.CurrentStyle;
 
-			subreportFrame.SetWidth(LayoutBounds.Width);
+			subreportFrame.SetContentWidth(LayoutBounds.Width);
 
 			return subreportFrame;
 		}
@@ -1518,7 +1518,7 @@ namespace C1.WPF.FlexReport
 			}
 			style.background = Background;
 
-			StyleSheets.SetStyle(style);
+			StyleSheets.Resolve(style);
 		}
 
 		private ShapeElement CreateShapeElement(SubSectionFragment parent)
@@ -1572,11 +1572,11 @@ namespace C1.WPF.FlexReport
 					// string.
 					return DocumentUtils.FormatValueC1Report(format, ParentReport.ActualCulture, value);
 				}
-				return DocumentUtils.IsNull(value) ? string.Empty : ParentReport.Painter.ToText(value);
+				return DocumentUtils.IsNull(value) ? string.Empty : ParentReport.Painter.FormatValue(value);
 			}
 			// else
 			double number;
-			if (ParentReport.Painter.TryGetDouble(value, false, out number))
+			if (ParentReport.Painter.TryToNumber(value, false, out number))
 			{
 				// Any nonzero number counts as checked, for example 1 or -1. A value that is not
 				// numeric gives null text.
@@ -1923,7 +1923,7 @@ namespace C1.WPF.FlexReport
 			CompiledExpression expression;
 			if (Calculated && !string.IsNullOrEmpty(text))
 			{
-				expression = ParentReport.Painter.Compile(text);
+				expression = ParentReport.Painter.ParseExpression(text);
 				if (expression == null)
 				{
 					// Text that does not compile is shown as it is.
@@ -1931,12 +1931,12 @@ namespace C1.WPF.FlexReport
 				}
 				else
 				{
-					ParentReport.Painter.Evaluate(expression.Node, (object)text, out this.value);
-					if (expression.IsDeferred)
+					ParentReport.Painter.TryEvaluate(expression.Operand, (object)text, out this.value);
+					if (expression.IsFlagged)
 					{
 						// Deferred expressions such as page numbers are bound again after
 						// rendering; see CreateRenderObject.
-						deferredNode = expression.Node;
+						deferredNode = expression.Operand;
 					}
 				}
 			}
@@ -2023,7 +2023,7 @@ namespace C1.WPF.FlexReport
 					if (deferredNode != null
 						&& ParentReport.Painter.BindDeferred(
 							deferredNode,
-							new ValueRenderBinding(retVal.Fragment, ParentReport.CurrentSectionContext),
+							new PageBinding(retVal.Fragment, ParentReport.CurrentSectionContext),
 							ParentReport.RootReport.ExecutionState,
 							out pageFormat))
 					{
@@ -2205,7 +2205,7 @@ namespace C1.WPF.FlexReport
 			ChildListArea area = frame.ChildFrameElement;
 			area.ChildItems.Add(fragment);
 			fragment.Parent = area;
-			frame.Cache.AddElement(fragment);
+			frame.Cache.Process(fragment);
 
 			// Fragments are stacked one under another. Each one starts at the current area height,
 			// which then grows by its height.
@@ -2337,8 +2337,8 @@ namespace C1.WPF.FlexReport
 					},
 					(reader, field) => field.SetShape(reader.ReadObject((object)null, (Type)null) as ShapeBase));
 				RegisterProp(SubreportProp,
-					(writer, field) => FontSerializer2.WriteSubreport(writer, SubreportProp, field.subReport),
-					(reader, field) => field.subReport = FontSerializer2.ReadSubreport(reader));
+					(writer, field) => FontSerializer2.WriteReport(writer, SubreportProp, field.subReport),
+					(reader, field) => field.subReport = FontSerializer2.ReadReport(reader));
 				RegisterProp(PictureProp,
 					(writer, field) =>
 					{
@@ -2394,10 +2394,10 @@ namespace C1.WPF.FlexReport
 			/// <summary>
 			/// When evaluation fails, the placeholder text stays.
 			/// </summary>
-			public void ApplyToReport(C1FlexReport report)
+			public override void Complete(C1FlexReport report)
 			{
 				object value;
-				if (!report.Painter.Evaluate(bindingSource, (object)null, out value))
+				if (!report.Painter.TryEvaluate(bindingSource, (object)null, out value))
 				{
 					return;
 				}
@@ -2421,9 +2421,9 @@ namespace C1.WPF.FlexReport
 			public float textAngle;
 			public WritingMode writingMode;
 
-			public override void ApplyStyle(C1.WPF.Document.Style style)
+			public override void Apply(C1.WPF.Document.Style style)
 			{
-				base.ApplyStyle(style);
+				base.Apply(style);
 				style.TextAlignHorz = horzAlign;
 				style.TextAlignVert = vertAlign;
 				style.ForeColor = foreColor;
@@ -2476,9 +2476,9 @@ namespace C1.WPF.FlexReport
 			public double lineSpacing;
 			public bool wordWrap;
 
-			public override void ApplyStyle(C1.WPF.Document.Style style)
+			public override void Apply(C1.WPF.Document.Style style)
 			{
-				base.ApplyStyle(style);
+				base.Apply(style);
 				style.FontName = fontName;
 				style.LineSpacing = (float)lineSpacing;
 				style.WordWrap = wordWrap;
@@ -2509,7 +2509,7 @@ namespace C1.WPF.FlexReport
 			public Line borderLine;
 			public C1Brush background;
 
-			public override void ApplyStyle(C1.WPF.Document.Style style)
+			public override void Apply(C1.WPF.Document.Style style)
 			{
 				// The line and brush are cloned so the applied style does not share instances with
 				// the field's border and background.

@@ -256,7 +256,7 @@ namespace C1.WPF.FlexReport
 					if (labelbinding.LabelExpression != null)
 					{
 						object value;
-						bindings.TryEvaluate(labelbinding.LabelExpression.Expression, null, out value);
+						bindings.TryEvaluate(labelbinding.LabelExpression.Operand, null, out value);
 						data.XItems.Add(ToChartValue(bindings, value));
 					}
 					for (int si = 0; si < SeriesList.Count; si++)
@@ -266,14 +266,14 @@ namespace C1.WPF.FlexReport
 
 						if (expressions.XExpression != null)
 						{
-							AddValue(bindings, expressions.XExpression.Expression, g.Columns[1]);
+							AddValue(bindings, expressions.XExpression.Operand, g.Columns[1]);
 						}
 
-						AddValue(bindings, expressions.YExpressions[0].Expression, g.Columns[0]);
+						AddValue(bindings, expressions.YExpressions[0].Operand, g.Columns[0]);
 
 						for (int valueIndex = 1; valueIndex < expressions.YExpressions.Length; valueIndex++)
 						{
-							AddValue(bindings, expressions.YExpressions[valueIndex].Expression, g.Columns[valueIndex + 1]);
+							AddValue(bindings, expressions.YExpressions[valueIndex].Operand, g.Columns[valueIndex + 1]);
 						}
 					}
 
@@ -616,7 +616,7 @@ namespace C1.WPF.FlexReport
 					{
 						if (x.SortKeys[i].Sort != SortEnum.None)
 						{
-							int result = Evaluator.Converter.CompareTo(x.SortKeys[i].Value, y.SortKeys[i].Value);
+							int result = Evaluator.Converter.Compare(x.SortKeys[i].Value, y.SortKeys[i].Value);
 							if (result != 0)
 							{
 								if (x.SortKeys[i].Sort == SortEnum.Descending)

@@ -131,7 +131,7 @@ namespace C1.WPF.FlexReport
 		private void CreateChartStyles()
 		{
 			var style = new FieldBaseStyle();
-			FillStyle(style);
+			SetCoreProperties(style);
 			StyleSheets.RegisterChartStyles(style);
 		}
 
@@ -149,7 +149,7 @@ namespace C1.WPF.FlexReport
 			if (StyleSheets.ChartStyles == null)
 				CreateChartStyles();
 			section.ChartRender.Style.Parents = StyleSheets.ChartStyles;
-			section.Bounds = FieldBounds;
+			section.Bounds = LayoutBounds;
 			return section;
 		}
 
@@ -187,7 +187,7 @@ namespace C1.WPF.FlexReport
 			return GetFieldWidth();
 		}
 
-		internal override void GetMeasuredSize(out double width, out double height)
+		internal override void MeasureContent(out double width, out double height)
 		{
 			width = GetFieldWidth();
 			height = GetFieldHeight();
@@ -198,7 +198,7 @@ namespace C1.WPF.FlexReport
 		/// so one broken chart never stops the whole report. Both outcomes are then added to the
 		/// parent and get the same split rules and bounds.
 		/// </summary>
-		internal override FieldElement Render(SubSectionFragment parent)
+		internal override FieldElement CreateRenderObject(SubSectionFragment parent)
 		{
 			FieldElement element;
 			try
@@ -218,7 +218,7 @@ namespace C1.WPF.FlexReport
 			parent.Fragment2.ChildFragments.Add(element.Fragment);
 			element.SplitRule = SplitHorzBehavior;
 			element.PageSplitRule = SplitVertBehavior;
-			element.Bounds = FieldBounds;
+			element.Bounds = LayoutBounds;
 			return element;
 		}
 
@@ -226,7 +226,7 @@ namespace C1.WPF.FlexReport
 		/// ChartStyles may be cleared after rendering; if so, they are rebuilt and reattached.
 		/// Error blocks are left alone.
 		/// </summary>
-		internal override void ApplyRenderResult(FieldElement element)
+		internal override void UpdateRenderObject(FieldElement element)
 		{
 			if (element is ChartSection && StyleSheets.ChartStyles == null)
 			{

@@ -289,7 +289,7 @@ namespace C1.WPF.FlexReport
                 _img = null;
                 _picId = null;
                 object obj;
-                if (!report.Painter.TryGetValue(_value, null, out obj))
+                if (!report.Painter.TryEvaluateText(_value, null, out obj))
                 {
                     return;
                 }

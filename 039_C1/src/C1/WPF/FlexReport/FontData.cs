@@ -105,7 +105,7 @@ namespace C1.WPF.FlexReport
 
             // Embedding runs when this font asks for it or when the serializer's EmbedFonts
             // setting does; either one is enough.
-            if (Embed != FontEmbedType.None || ser != null && ser.EmbedFonts != FontEmbedType.None)
+            if (Embed != FontEmbedType.None || ser != null && ser.FontEmbedType != FontEmbedType.None)
             {
                 // save embedded font
                 if (Data != null && Data.Length != 0)

@@ -6,6 +6,7 @@ using System.Windows;
 using C1.WPF.Document;
 using C1.WPF.Document.Serialization;
 using C1.WPF.FlexReport.Legacy;
+using Utils = C1.WPF.FlexReport.Legacy.Utils;
 
 namespace C1.WPF.FlexReport
 {

@@ -59,7 +59,7 @@ namespace C1.WPF.FlexReport
           }
         }
 
-        void IChartBinding.Invalidate(object value)
+        void IChartBinding.OnObjectChanged(object value)
         {
             NotifyReportChanged();
         }
@@ -515,10 +515,10 @@ namespace C1.WPF.FlexReport
                             object v, l;
                             // The result of TryEvaluate is not checked, so a failed evaluation
                             // passes whatever v holds to the null check.
-                            rt.TryEvaluate(cv.Root, null, out v);
+                            rt.TryEvaluate(cv.Operand, null, out v);
                             if (_checkNull(p, v))
                             {
-                                rt.TryEvaluate(cl.Root, null, out l);
+                                rt.TryEvaluate(cl.Operand, null, out l);
                                 // Labels from the data source are formatted to strings, while
                                 // fixed labels are taken as their evaluated string values.
                                 result.Add(new LabeledValue(v, rt.FormatValue(l)));

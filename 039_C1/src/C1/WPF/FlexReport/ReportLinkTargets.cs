@@ -284,11 +284,11 @@ namespace C1.WPF.FlexReport
                     {
                         // This is written on every save, whether or not a report is set. The
                         // serializer helper decides what a null report turns into.
-                        FontSerializer2.WriteC1ReportDefinition(writer, _PropName_Report, owner._reportDefinition);
+                        FontSerializer2.WriteReport(writer, _PropName_Report, owner._reportDefinition);
                     },
                     delegate(C1ReaderBase reader, ReportLinkTargetBookmark owner)
                     {
-                        owner._reportDefinition = FontSerializer2.ReadC1ReportDefinition(reader);
+                        owner._reportDefinition = FontSerializer2.ReadReport(reader);
                     }
                 );
                 RegisterProp(_PropName_ParameterValues,

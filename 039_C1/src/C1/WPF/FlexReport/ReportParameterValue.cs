@@ -72,7 +72,7 @@ namespace C1.WPF.FlexReport
 
 		ReportScriptContext IChartBinding.ActiveReport => ParentReport?.Painter;
 
-		void IChartBinding.OnScryptObjectChanged(object sender)
+		void IChartBinding.OnObjectChanged(object sender)
 		{
 			OnValueChanged();
 		}

@@ -14,10 +14,10 @@ namespace C1.WPF.FlexReport
     public abstract class ScriptValue<T> : IC1Serializable, IScriptValue, ValueHolder
     {
         /// <summary>
-        /// Receives ReferenceControlChanged whenever Expression, IsExpression or Value changes; it
-        /// also supplies the Document used to compile and evaluate expressions.
+        /// Receives OnObjectChanged whenever Expression, IsExpression or Value changes; its
+        /// ActiveReport also compiles and evaluates the expressions.
         /// </summary>
-        private IChartBinding _referenceControl; //如果不为null，当Expression或Value变化时调用ReferenceControlChanged通知对象
+        private IChartBinding _referenceControl; //如果不为null，当Expression或Value变化时调用OnObjectChanged通知对象
         private bool _isExpression;
         /// <summary>
         /// When false, the next read of Value runs Evaluate; a fixed value always keeps this true.
@@ -58,7 +58,7 @@ namespace C1.WPF.FlexReport
         {
             if (_referenceControl != null)
             {
-                _referenceControl.ReferenceControlChanged(this);
+                _referenceControl.OnObjectChanged(this);
             }
         }
 
@@ -165,9 +165,9 @@ namespace C1.WPF.FlexReport
             {
                 // A compiled expression that is missing or already value-cached is compiled again
                 // from the text.
-                if (_scriptEx == null || _scriptEx.IsValueCached)
+                if (_scriptEx == null || _scriptEx.IsFlagged)
                 {
-                    _scriptEx = _referenceControl.Document.GetValueExpression(_expression);
+                    _scriptEx = _referenceControl.ActiveReport.ParseExpression(_expression);
                     if (_scriptEx == null)
                     {
                         _expressionInvalid = true;   //解析错误以后不再解析
@@ -178,7 +178,7 @@ namespace C1.WPF.FlexReport
                     }
                 }
                 object val;
-                _referenceControl.Document.Evaluate(_scriptEx.Root, default(T), out val);
+                _referenceControl.ActiveReport.TryEvaluate(_scriptEx.Operand, default(T), out val);
                 // ConvertValue may throw when the result does not fit T; in that case
                 // _isValueChanged stays false.
                 currentValue = ConvertValue(val);
@@ -194,12 +194,12 @@ namespace C1.WPF.FlexReport
 
         internal bool IsBound
         {
-            get { return _scriptEx != null && _scriptEx.IsValueCached; }
+            get { return _scriptEx != null && _scriptEx.IsFlagged; }
         }
 
         internal ScriptNode BindingTarget
         {
-            get { return _scriptEx.Root; }
+            get { return _scriptEx.Operand; }
         }
 
         /// <summary>
@@ -574,7 +574,7 @@ namespace C1.WPF.FlexReport
                 }
                 else
                 {
-                    throw new Exception(string.Format(C1.WPF.Document.Strings.InvalidString, value, typeof(T)));
+                    throw new Exception(string.Format(Strings.InvalidString, value, typeof(T)));
                 }
             }
             else
@@ -619,7 +619,7 @@ namespace C1.WPF.FlexReport
             // input throws.
             if (string.IsNullOrEmpty(value))
             {
-                throw new Exception(string.Format(C1.WPF.Document.Strings.InvalidString, value, typeof(T)));
+                throw new Exception(string.Format(Strings.InvalidString, value, typeof(T)));
             }
             else if (value.StartsWith(ExpressionPrefix))
             {
@@ -635,7 +635,7 @@ namespace C1.WPF.FlexReport
                 }
                 else
                 {
-                    throw new Exception(string.Format(C1.WPF.Document.Strings.InvalidString, value, typeof(T)));
+                    throw new Exception(string.Format(Strings.InvalidString, value, typeof(T)));
                 }
             }
         }

@@ -155,8 +155,8 @@ namespace C1.WPF.FlexReport
 
     internal void ClearOutlines()
     {
-      OutlineLabel.ResetIfPresent();
-      Bookmark.ResetIfPresent();
+      OutlineLabel.InvalidateValue();
+      Bookmark.InvalidateValue();
       foreach (SubSection ss in _subSections)
         ss.ResetRenderState();
     }
@@ -286,17 +286,17 @@ namespace C1.WPF.FlexReport
     internal void ApplyStyle(SectionElement rb)
     {
       // Is there any style object to assign at section area? If not create a new one.
-      if (childCollection.ValueInternal == null)
+      if (childCollection.CurrentStyle == null)
       {
         // Create.
         BorderBrushStyle style = new BorderBrushStyle();
         style.Border = Border;
         style.Brush = Background;
-        childCollection.Apply(style);
+        childCollection.Resolve(style);
       }
 
       // Assign section background and border.
-      rb.RenderArea.Style.Parents = childCollection.ValueInternal;
+      rb.RenderArea.Style.Parents = childCollection.CurrentStyle;
 
       foreach (SubSectionFragment ss in rb.Rows)
       {

@@ -152,8 +152,8 @@ namespace C1.WPF.FlexReport
 
         internal void ResetRenderState()
         {
-            this.OutlineLabel.ResetPageInfo();
-            this.Bookmark.ResetPageInfo();
+            this.OutlineLabel.InvalidateValue();
+            this.Bookmark.InvalidateValue();
             // Needs fieldsAutoSize, so this throws if called before InitializeChildren or after
             // Release.
             foreach (FieldBase field in this.fieldsAutoSize)

@@ -14,6 +14,14 @@ namespace C1.WPF.FlexReport
   {
     private ElementList<FieldElement> children = null;
     public SubSection SubSection = null;
+
+    /// <summary>
+    /// Gets whether the row is printed at the bottom of the page, so the rows after it go to the next page.
+    /// </summary>
+    public bool IsPageBreakAfter
+    {
+      get { return IsUnsplittable; }
+    }
     public SplitBehavior splitBehavior;
     public GrowShrinkModeEnum growShrinkMode;
 
@@ -121,7 +129,7 @@ namespace C1.WPF.FlexReport
                     childRequest.Length = splitPos - childStart;
                     childRequest.Source = request.Source;
                     childRequest.Position = request.Position;
-                    if (RenderArea.BordersSplitVertMode != BordersSplitMode.NO)
+                    if (RenderArea.BordersSplitVertMode != BordersSplitMode.None)
                     {
                       childRequest.Position -= endInset;
                     }
@@ -135,11 +143,11 @@ namespace C1.WPF.FlexReport
 
                       if (maxEnd != null)
                       {
-                        maxEnd = Math.Max(maxEnd.Value, childStart + childSplit.FullExtent);
+                        maxEnd = Math.Max(maxEnd.Value, childStart + childSplit.OuterLength);
                       }
                       else
                       {
-                        maxEnd = childStart + childSplit.FullExtent;
+                        maxEnd = childStart + childSplit.OuterLength;
                       }
                     }
                     else
@@ -182,7 +190,7 @@ namespace C1.WPF.FlexReport
                   return null;
                 }
 
-                if (bordersMode != BordersSplitMode.NO &&
+                if (bordersMode != BordersSplitMode.None &&
                   DoubleExtensions.IsLessOrEqual(candidate.Value, endInset))
                 {
                   return null;

@@ -149,7 +149,7 @@ namespace C1.WPF.FlexReport
       // The leading part is given the cut length, starting at zero on this axis.
       bounds.Width = value.Value;
 
-      if (element.Render.BordersSplitHorzMode != BordersSplitMode.NO)
+      if (element.Render.BordersSplitHorzMode != BordersSplitMode.None)
       {
         // When borders are drawn at the cut, the part also gets the end border. For example, a cut
         // of 80 with a right border of 1 gives a width of 81.
@@ -161,7 +161,7 @@ namespace C1.WPF.FlexReport
 
     public override double GetRemainderOffset(LayoutElement element, ValueBase value)
     {
-      if (element.Render.BordersSplitHorzMode != BordersSplitMode.NO)
+      if (element.Render.BordersSplitHorzMode != BordersSplitMode.None)
       {
         // The remainder loses the cut length but gains a start border when borders are drawn at
         // the cut. For example, 200 − 80 + 1 gives 121.
@@ -192,7 +192,7 @@ namespace C1.WPF.FlexReport
 
       // This checks the vertical border mode, while GetRemainderBounds above checks the horizontal
       // one.
-      if (element.Render.BordersSplitVertMode != BordersSplitMode.NO)
+      if (element.Render.BordersSplitVertMode != BordersSplitMode.None)
       {
         part.Bounds = new Rect(bounds.X, bounds.Y, value.Value + element.RightBorderWidth, bounds.Height);
         element.Bounds = new Rect(bounds.X, bounds.Y, bounds.Width - value.Value + element.LeftBorderWidth, bounds.Height);
@@ -334,7 +334,7 @@ namespace C1.WPF.FlexReport
       bounds.Y = 0;
       bounds.Height = value.Value;
 
-      if (element.Render.BordersSplitVertMode != BordersSplitMode.NO)
+      if (element.Render.BordersSplitVertMode != BordersSplitMode.None)
       {
         bounds.Height += element.BottomBorderWidth;
       }
@@ -344,7 +344,7 @@ namespace C1.WPF.FlexReport
 
     public override double GetRemainderOffset(LayoutElement element, ValueBase value)
     {
-      if (element.Render.BordersSplitVertMode != BordersSplitMode.NO)
+      if (element.Render.BordersSplitVertMode != BordersSplitMode.None)
       {
         return element.Height - value.Value + element.TopBorderWidth;
       }
@@ -371,7 +371,7 @@ namespace C1.WPF.FlexReport
     {
       Rect bounds = element.Fragment.Bounds;
 
-      if (element.Render.BordersSplitVertMode != BordersSplitMode.NO)
+      if (element.Render.BordersSplitVertMode != BordersSplitMode.None)
       {
         part.Bounds = new Rect(bounds.X, bounds.Y, bounds.Width, value.Value + element.BottomBorderWidth);
         element.Bounds = new Rect(bounds.X, bounds.Y, bounds.Width, bounds.Height - value.Value + element.TopBorderWidth);

@@ -38,7 +38,7 @@ namespace C1.WPF.FlexReport
           TextSplitInfo whole;
           whole = new TextSplitInfo();
 
-          whole.Extent = extent;
+          whole.ContentLength = extent;
           return whole;
         }
       }
@@ -50,7 +50,7 @@ namespace C1.WPF.FlexReport
         TextSplitInfo empty;
         empty = new TextSplitInfo();
 
-        empty.Extent = extent;
+        empty.ContentLength = extent;
         return empty;
       }
 
@@ -102,17 +102,17 @@ namespace C1.WPF.FlexReport
           // A Before length of -1 means no text goes before the cut, so the whole extent is kept.
           if (position.Before.Length == -1)
           {
-            split.Extent = extent;
+            split.ContentLength = extent;
           }
           else
           {
             if (ReferenceEquals(axis, SplitAxis.VerticalAxis))
             {
-              split.Extent = measurement.FromPixelsY(position.Before.Size, UnitTypeEnum.Document);
+              split.ContentLength = measurement.FromPixelsY(position.Before.Size, UnitTypeEnum.Document);
             }
             else
             {
-              split.Extent = measurement.FromPixelsX(position.Before.Size, UnitTypeEnum.Document);
+              split.ContentLength = measurement.FromPixelsX(position.Before.Size, UnitTypeEnum.Document);
             }
           }
 

@@ -92,7 +92,7 @@ namespace C1.WPF.FlexReport
 
         internal virtual void InitializeChildren()
         {
-            childCollection = new StyleCache(this.ParentReport._Container.Style.Children);
+            childCollection = new StyleCache(this.ParentReport.Document2.Style.Children);
         }
 
         internal virtual void Release()
@@ -271,10 +271,10 @@ namespace C1.WPF.FlexReport
 
         ReportScriptContext IChartBinding.ActiveReport
         {
-            get { return ParentReport._Host; }
+            get { return ParentReport.Painter; }
         }
 
-        void IChartBinding._SetDirty(object sernder)
+        void IChartBinding.OnObjectChanged(object sernder)
         {
             this.OnPropertyChanged();
         }

@@ -99,7 +99,7 @@ namespace C1.WPF.FlexReport
 			// Scales only the alpha channel by Opacity and rounds it; for example, alpha 255 at
 			// Opacity 0.5 gives 127.5, which rounds to 128. RGB stays unchanged. Opacity is kept
 			// within 0..1 by its setter, so the product stays within the byte range.
-			return C1.WPF.Document.Util.C1Colors.FromArgb(
+			return C1.WPF.Document.C1Colors.FromArgb(
 				(byte)Math.Round(c.A * this.Opacity),
 				c.R, c.G, c.B);
 		}
@@ -199,7 +199,7 @@ namespace C1.WPF.FlexReport
 					textStyle.ForeColor3 = GetForeColor(this.ForeColor);
 
 					// resolve font
-					_owner?.ResolveFont(this.Font, this.Text);
+					_owner?.InitializeKinsoku(this.Font, this.Text);
 					textStyle.FontData = this.Font.EmbeddedFont?.Data;
 					textStyle.FontInfo = this.Font.EffectiveFont;
 

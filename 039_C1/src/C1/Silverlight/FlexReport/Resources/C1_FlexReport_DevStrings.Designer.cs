@@ -548,5 +548,32 @@ namespace C1.Silverlight.FlexReport.Resources {
                 return C1.Silverlight.Resources.Common<C1_FlexReport_DevStrings>.ResourceManager.GetString("XmlLinkTableNotFound", resourceCulture);
             }
         }
+    
+        public static string FlexChartDataSourceNotFound {
+            get {
+                return C1.Silverlight.Resources.Common<C1_FlexReport_DevStrings>.ResourceManager.GetString("FlexChartDataSourceNotFound", resourceCulture);
+            }
+        }
+        public static string NameAlreadyExists {
+            get {
+                return C1.Silverlight.Resources.Common<C1_FlexReport_DevStrings>.ResourceManager.GetString("NameAlreadyExists", resourceCulture);
+            }
+        }
+        public static string NameCantBeNullOrEmpty {
+            get {
+                return C1.Silverlight.Resources.Common<C1_FlexReport_DevStrings>.ResourceManager.GetString("NameCantBeNullOrEmpty", resourceCulture);
+            }
+        }
+    
+        public static string Null {
+            get {
+                return C1.Silverlight.Resources.Common<C1_FlexReport_DevStrings>.ResourceManager.GetString("Null", resourceCulture);
+            }
+        }
+        public static string InvalidString {
+            get {
+                return C1.Silverlight.Resources.Common<C1_FlexReport_DevStrings>.ResourceManager.GetString("InvalidString", resourceCulture);
+            }
+        }
     }
 }

@@ -322,7 +322,7 @@ namespace C1.WPF.FlexReport.FlexChart
 	/// <summary>
 	/// Represents a collection of <see cref="DataGroup"/> instances.
 	/// </summary>
-	public class DataGroupCollection : NamedCollection<DataGroup>
+	public class DataGroupCollection : C1.WPF.Document.NamedCollection<DataGroup>
 	{
 	}
 }

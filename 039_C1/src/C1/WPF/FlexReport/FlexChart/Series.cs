@@ -429,7 +429,7 @@ namespace C1.WPF.FlexReport.FlexChart
         /// Any change inside one of the owned styles is surfaced as a property change on the
         /// series.
         /// </summary>
-        void IChartBinding.OnStyleChanged(object style)
+        void IChartBinding.OnObjectChanged(object style)
         {
             OnPropertyChanged();
         }
@@ -467,7 +467,7 @@ namespace C1.WPF.FlexReport.FlexChart
                 RegisterProp(EXPRESSION, (b, o) => { b.WriteIfNotNullOrEmpty(EXPRESSION, o._expression); }, (b, o) => o._expression = b.ReadString());
                 // Label, the three styles and the hyperlink are read into the instances created in
                 // the constructor, so those instances never change identity.
-                RegisterProp(LABEL, (b, o) => { if (o._label.ShouldSerialize()) b.WriteObject(LABEL, o._label); }, (b, o) => b.ReadObject(o._label));
+                RegisterProp(LABEL, (b, o) => { if (o._label.ShouldSerialize(null)) b.WriteObject(LABEL, o._label); }, (b, o) => b.ReadObject(o._label));
                 RegisterProp(CHARTTYPE, (b, o) => { if (o.ShouldSerializeChartType()) b.WriteNullableEnum(CHARTTYPE, o._chartType); }, (b, o) => o._chartType = b.ReadNullableEnum<ChartType>());
                 // Visibility, SymbolSize and SymbolMarker pass their constructor defaults
                 // (Visible, 150, Auto) as the skip value. Changing a field initializer without

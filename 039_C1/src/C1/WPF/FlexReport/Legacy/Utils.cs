@@ -202,7 +202,7 @@ namespace C1.WPF.FlexReport.Legacy
 			catch
 			{ }
 
-			value = C1Colors.Transparent;
+			value = C1.WPF.Document.C1Colors.Transparent;
 			return false;
 		}
 
