@@ -61,7 +61,8 @@ namespace JalneZo
                             int n = ns.Read(buffer, 0, buffer.Length);
                             if (n <= 0)
                             {
-                                break;
+                                // Closed before the CRLF: the same failure mark as a timeout.
+                                return new byte[1];
                             }
                             received.AddRange(buffer.Take(n));
                         }
@@ -76,7 +77,7 @@ namespace JalneZo
             }
 
             /// <summary>
-            /// 接続したコントローラに@R16を送り、12桁のMACを返す(失敗は"")
+            /// 接続したコントローラに@R16を送り、MACを登録と同じ"XX-XX-XX-XX-XX-XX"で返す(失敗は"")
             /// </summary>
             public static string MacGet(TcpClient client, int nIndex, int timeout)
             {
@@ -86,43 +87,52 @@ namespace JalneZo
                 string reply = SendData(ns, nIndex, "@R16\r\n", true);
                 if (reply.StartsWith("@R16") && reply.Length >= 16)
                 {
-                    return reply.Substring(4, 12).ToUpper();
+                    return ControllerSearchClass.MACMake(reply.Substring(4, 12));
                 }
                 return "";
             }
 
             /// <summary>
-            /// 候補のIPとポートに接続してMACを読み、MacListにあるものを返す
+            /// 候補のネットワーク("a.b.c.0")の1～254とポートに接続してMACを読み、MacListにあるものを返す
             /// </summary>
             public List<ControllerSearchClass> Search(List<ControllerSearchClass_PortTest> candidates, string[] MacList)
             {
                 TskFlg = true;
                 var found = new List<ControllerSearchClass>();
+                int timeout = MotoData.m_CommonData.TimeoutData.Timeout;
                 try
                 {
                     foreach (ControllerSearchClass_PortTest candidate in candidates)
                     {
+                        string prefix = candidate.IpAdress.Substring(0, candidate.IpAdress.LastIndexOf('.') + 1);
                         foreach (string port in candidate.Port)
                         {
-                            using (TcpClient client = new TcpClient())
+                            // Hosts are probed 32 at a time, each within the timeout.
+                            Parallel.For(1, 255, new ParallelOptions() { MaxDegreeOfParallelism = 32 }, host =>
                             {
-                                try
+                                using (TcpClient client = new TcpClient())
                                 {
-                                    if (!client.ConnectAsync(candidate.IpAdress, int.Parse(port)).Wait(MotoData.m_CommonData.TimeoutData.Timeout))
+                                    try
                                     {
-                                        continue;
+                                        if (!client.ConnectAsync(prefix + host, int.Parse(port)).Wait(timeout))
+                                        {
+                                            return;
+                                        }
+                                        string mac = MacGet(client, -1, timeout);
+                                        if (mac != "" && MacList.Any(m => m != null && ControllerSearchClass.MACMake(m) == mac))
+                                        {
+                                            lock (found)
+                                            {
+                                                found.Add(new ControllerSearchClass() { IpAdress = prefix + host, Port = port, MacAdress = mac });
+                                            }
+                                        }
                                     }
-                                    string mac = MacGet(client, -1, MotoData.m_CommonData.TimeoutData.Timeout);
-                                    if (mac != "" && MacList.Any(m => m != null && ControllerSearchClass.MACMake(m) == mac))
+                                    catch (Exception ex)
                                     {
-                                        found.Add(new ControllerSearchClass() { IpAdress = candidate.IpAdress, Port = port, MacAdress = mac });
+                                        Console.WriteLine(ex.Message);
                                     }
                                 }
-                                catch (Exception ex)
-                                {
-                                    Console.WriteLine(ex.Message);
-                                }
-                            }
+                            });
                         }
                     }
                 }

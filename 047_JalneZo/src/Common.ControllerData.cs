@@ -68,9 +68,9 @@ namespace JalneZo
             public TcpClient TcpClient_data { get; set; }
             public NetworkStream NetworkStream_data { get; set; }
             /// <summary>
-            /// ポーリングの読出し、書込みコマンドとRUNビットの位置(型式とバージョンで決まる)
+            /// ポーリングの読出し、書込みコマンドとRUNビットの位置(型式とバージョンで決まる。RVの前はnullで送らない)
             /// </summary>
-            public string SendCommand { get; set; } = "";
+            public string SendCommand { get; set; }
             public string WriteCommand { get; set; } = "";
             public int RunPlace { get; set; }
             private bool _Run;
@@ -174,9 +174,9 @@ namespace JalneZo
                         NetworkStream ns = tc.GetStream();
                         ns.ReadTimeout = MotoData.m_CommonData.TimeoutData.Timeout;
                         ns.WriteTimeout = MotoData.m_CommonData.TimeoutData.Timeout;
-                        // A search-style RV call returns true even without a reply; level -1 means no
-                        // model was recognised.
-                        if (!ConnectionStatusClass.RV(ns, -1, true, false, out CtrlTypeNo type, out string version, out int level) || level < 0)
+                        // With no list entry (-1) a checking RV call stores nothing and is true only
+                        // when a model was recognised.
+                        if (!ConnectionStatusClass.RV(ns, -1, true, true, out CtrlTypeNo type, out string version, out int level))
                         {
                             return false;
                         }
@@ -202,7 +202,7 @@ namespace JalneZo
                 {
                     return "";
                 }
-                return CtrlType.ToString() + " " + CtVersion;
+                return (CtrlType.ToString() + " " + CtVersion).Replace("\0", "");
             }
         }
 

@@ -779,11 +779,12 @@ namespace JalneZo
             private string _MacAdress = "";
             public string MacAdress { get { return _MacAdress; } set { _MacAdress = value; RaisePropertyChanged(); } }
             /// <summary>
-            /// MACを区切り無しの大文字12桁にそろえる(@R16の返答と同じ形)
+            /// MACを登録と同じ"XX-XX-XX-XX-XX-XX"(大文字)にそろえる(MacSendのハイフン付きと同じ形)
             /// </summary>
             public static string MACMake(string mac)
             {
-                return (mac ?? "").Replace("-", "").Replace(":", "").ToUpper();
+                string hex = (mac ?? "").Replace("-", "").Replace(":", "").ToUpper();
+                return hex.Length == 12 ? hex.Insert(10, "-").Insert(8, "-").Insert(6, "-").Insert(4, "-").Insert(2, "-") : hex;
             }
         }
 

@@ -105,7 +105,7 @@ namespace JalneZo
                         {
                             return null;
                         }
-                        if (!ConnectionStatusClass.RV(client.GetStream(), -1, true, false, out ControllerDataClass.CtrlTypeNo type, out string version, out int level) || level < 0)
+                        if (!ConnectionStatusClass.RV(client.GetStream(), -1, true, true, out ControllerDataClass.CtrlTypeNo type, out string version, out int level))
                         {
                             return null;
                         }

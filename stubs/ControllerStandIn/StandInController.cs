@@ -26,7 +26,11 @@ namespace ControllerStandIn
         public int[] Timers = new int[64];
         public int[] Counters = new int[64];
         public string[] Texts = new string[16];
-        public Dictionary<int, string> Numbers = new Dictionary<int, string>();
+        /// <summary>
+        /// Ether integers (5 hex, @W19) and decimals (sign + 5 + 5 hex, @W20) as the polls return them.
+        /// </summary>
+        public string[] Integers = Enumerable.Repeat("00000", 64).ToArray();
+        public string[] Decimals = Enumerable.Repeat("10000000000", 64).ToArray();
         public bool Run;
         public string Barcode1 = "";
         public string Barcode2 = "";
@@ -102,7 +106,7 @@ namespace ControllerStandIn
                 case "@R88": return PollMiOX(Convert.ToInt32(command.Substring(4, 2), 16));
                 case "@R99":
                     return command == "@R9912" || command == "@R9900" ? Poll(command) : Serial(command);
-                case "@R39": return Ascii("@R39" + new string('\0', 1002));
+                case "@R39": return Ascii("@R39" + TextsAndMasters() + "\0\0");
                 case "@R64": return Memo(command);
                 case "@R10": return Ascii("@R1000");
                 case "@R32": return Ascii(SdRecords == null ? "@R320" : "@R321");
@@ -114,8 +118,8 @@ namespace ControllerStandIn
                 case "@W02":
                 case "@W04": HexToBits(command.Substring(4), Ether); return Ascii(head);
                 case "@W09": Texts[Convert.ToInt32(command.Substring(4, 1), 16)] = command.Substring(5).TrimEnd('\0'); return Ascii(head);
-                case "@W19":
-                case "@W20": Numbers[Convert.ToInt32(command.Substring(4, 3), 16)] = command.Substring(7); return Ascii(head);
+                case "@W19": Integers[Convert.ToInt32(command.Substring(4, 3), 16)] = command.Substring(7, 5); return Ascii(head);
+                case "@W20": Decimals[Convert.ToInt32(command.Substring(4, 3), 16)] = command.Substring(7, 11); return Ascii(head);
                 case "@W10":
                     if (command == "@W101" && SdRecords != null)
                     {
@@ -187,7 +191,7 @@ namespace ControllerStandIn
                     Put(data, 1236, Run ? "1" : "0");
                     break;
                 case 0x15:
-                    Put(data, 326, string.Concat(Enumerable.Repeat("10000000000", 64)));
+                    Put(data, 6, string.Concat(Integers) + string.Concat(Decimals));
                     break;
                 case 0x16:
                     Put(data, 6, string.Concat(Timers.Select(t => t.ToString("X5"))));
@@ -196,7 +200,7 @@ namespace ControllerStandIn
                     Array.Copy(Encoding.Unicode.GetBytes(ConditionMemo.PadRight(16, '\0').Substring(0, 16)), 0, data, 1215, 32);
                     break;
                 case 0x17:
-                    Put(data, 6, string.Concat(Texts.Take(10).Select(t => (t ?? "").PadRight(50, '\0').Substring(0, 50))) + new string('\0', 500));
+                    Put(data, 6, TextsAndMasters());
                     break;
                 case 0x18:
                     Put(data, 6, Barcode1.PadRight(50, '\0'));
@@ -213,15 +217,23 @@ namespace ControllerStandIn
         }
 
         /// <summary>
-        /// Other @R99xx reads (registers, Ether values): the command and zero-filled fields.
+        /// Other @R99xx reads: @R9910 Ether integers at 6 and decimals at 326, @R9913 (and @R39 at
+        /// 4) ten texts and the masters at 6; registers (@R9901-990A) and the rest zero-filled.
         /// </summary>
-        private static byte[] Serial(string command)
+        private byte[] Serial(string command)
         {
-            return Ascii(command.PadRight(6, '0') + new string('0', 1254));
+            string fields = command == "@R9910" ? string.Concat(Integers) + string.Concat(Decimals)
+                : command == "@R9913" ? TextsAndMasters() : "";
+            return Ascii(command.PadRight(6, '0') + fields.PadRight(1254, '0'));
+        }
+
+        private string TextsAndMasters()
+        {
+            return string.Concat(Texts.Take(10).Select(t => (t ?? "").PadRight(50, '\0').Substring(0, 50))) + new string('\0', 500);
         }
 
         /// <summary>
-        /// @R64 + group + page: 32 memos of 16 UTF-16LE characters.
+        /// @R64 + group + page (or unit): 32 memos of 16 UTF-16LE characters.
         /// </summary>
         private byte[] Memo(string command)
         {
@@ -231,7 +243,8 @@ namespace ControllerStandIn
             string[] memos = Memos.ContainsKey(group) ? Memos[group] : new string[0];
             for (int i = 0; i < 32; i++)
             {
-                int no = (page - 1) * 32 + i;
+                // A MiO-X's inputs and outputs (groups 1, 2) are asked by unit (from 0), the rest by page (from 1).
+                int no = (MiOX && group <= 2 ? page : page - 1) * 32 + i;
                 string memo = no < memos.Length ? memos[no] ?? "" : "";
                 reply.AddRange(Encoding.Unicode.GetBytes(memo.PadRight(16, '\0').Substring(0, 16)));
             }

@@ -30,13 +30,58 @@ namespace JalneZo.Tests
                 using (var client = new TcpClient())
                 {
                     client.Connect("127.0.0.1", server.Port);
-                    Assert.Equal(controller.Mac, Common.CTSearchClass.MacGet(client, -1, 3000));
-                    Assert.Equal(Common.ControllerSearchClass.MACMake("00-00-5e-00-53-af"), Common.CTSearchClass.MacGet(client, -1, 3000));
+                    // In the form the controller list stores (MacSend with hyphens), so the
+                    // search and the polling's reconnect compare like with like.
+                    Assert.Equal("00-00-5E-00-53-AF", Common.CTSearchClass.MacGet(client, -1, 3000));
+                    Assert.Equal(Common.ControllerSearchClass.MACMake("00005e0053af"), Common.CTSearchClass.MacGet(client, -1, 3000));
                 }
             }
             finally
             {
                 server.Stop();
+            }
+        }
+
+        /// <summary>
+        /// Job 1/4/5: a controller that closes the link before its CRLF gives the failure marks
+        /// the memo and SD readers test for ("" and a one-byte array), and no MAC.
+        /// </summary>
+        [Fact]
+        public void ClosedLinkGivesTheFailureMarks()
+        {
+            var listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var closer = System.Threading.Tasks.Task.Run(() =>
+                {
+                    for (int i = 0; i < 3; i++)
+                    {
+                        using (TcpClient peer = listener.AcceptTcpClient())
+                        {
+                            peer.GetStream().Read(new byte[16], 0, 16);
+                            peer.GetStream().Write(new byte[] { (byte)'@', (byte)'R' }, 0, 2);
+                        }
+                    }
+                });
+                int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+                using (var client = new TcpClient("127.0.0.1", port))
+                {
+                    Assert.Equal("", Common.CTSearchClass.SendData(client.GetStream(), 0, "@R3100\r\n", true));
+                }
+                using (var client = new TcpClient("127.0.0.1", port))
+                {
+                    Assert.Single(Common.CTSearchClass.SendData_Byte(client.GetStream(), 0, "@R640101\r\n", true));
+                }
+                using (var client = new TcpClient("127.0.0.1", port))
+                {
+                    Assert.Equal("", Common.CTSearchClass.MacGet(client, -1, 3000));
+                }
+                closer.Wait(5000);
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
 

@@ -394,6 +394,8 @@ namespace JalneZo.Themes.CustomControls.Function_Window
             }
             finally
             {
+                // An early return also gives the link back to the polling.
+                MotoData.m_CommonData.ConnectionStatusData.SD_Connect_Flg = 0;
                 // The buttons are enabled again even after an early return, because finally runs
                 // on every exit path.
                 if (bdisconnect)
@@ -639,6 +641,8 @@ namespace JalneZo.Themes.CustomControls.Function_Window
             }
             finally
             {
+                // An early return also gives the link back to the polling.
+                MotoData.m_CommonData.ConnectionStatusData.SD_Connect_Flg = 0;
                 if (bdisconnect)
                 {
                     if (tc != null)
