@@ -4,5 +4,5 @@ using System.Runtime.CompilerServices;
 // PagingView overrides ViewImpl.CreateRowCollection, which returns ViewRowCollection<T>), and the
 // tests reach internal helpers, so these assemblies see the internals.
 [assembly: InternalsVisibleTo("001_C1Data")]
-[assembly: InternalsVisibleTo("006_C1")]
+[assembly: InternalsVisibleTo("C1.WPF.Data")]
 [assembly: InternalsVisibleTo("002_C1.Tests")]
