@@ -5,6 +5,10 @@ using System.Text;
 using C1.Schedule;
 using Xunit;
 
+// The calendar's time zones are kept in one static table (CalendarTimeZone.KnownZones), as the program uses
+// them from one thread: the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace C1.Schedule.Tests
 {
     public class CalendarImportTests
