@@ -15,7 +15,7 @@ internal static class ErrorFactory {
     }
 
     internal static Exception Create(object value) {
-        return new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, EMCommon.al, value));
+        return CreateInvalidOperation(value);
     }
 
     internal static Exception ItemNotInIndex(object item) {
@@ -27,7 +27,7 @@ internal static class ErrorFactory {
     }
 
     internal static Exception UnknownRow(object row) {
-        return new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, EMCommon.RowNotFound, row));
+        return RowNotFound(row);
     }
 
     internal static Exception InvalidInnerUpdate(object inner) {
@@ -35,7 +35,7 @@ internal static class ErrorFactory {
     }
 
     internal static Exception DuplicateSubindex(LambdaExpression keySelector) {
-        return new ArgumentException(string.Format(CultureInfo.InvariantCulture, EMIndexing.IndexCollectionDuplicateKeySelector, keySelector));
+        return CreateInvalidLambda(keySelector);
     }
 
     internal static ArgumentException CreateInvalidLambda(LambdaExpression keySelector) {

@@ -37,17 +37,7 @@ internal static class ListChangedArgsFactory
 {
 	public static ListChangedEventArgs ToListChangedArgs<T>(SourceChangeEventArgs<T> e)
 	{
-		switch (e.ChangeType)
-		{
-			case SourceChangeType.Add:
-				return new ListChangedEventArgs(ListChangedType.ItemAdded, e.Ordinal);
-			case SourceChangeType.Remove:
-				return new ListChangedEventArgs(ListChangedType.ItemDeleted, e.Ordinal);
-			case SourceChangeType.Modify:
-				return new ListChangedEventArgs(ListChangedType.ItemChanged, e.Ordinal);
-			default:
-				return new ListChangedEventArgs(ListChangedType.Reset, -1);
-		}
+		return ChangeEventArgsExtensions.ToListChangedArgs(e);
 	}
 }
 

@@ -259,12 +259,12 @@ internal sealed class OrderSpec<T>
 		var candidates = new List<Expression>();
 		if (leftKey != null)
 		{
-			candidates.Add(new ParameterReplacer(leftKey.Parameter, left).Visit(leftKey.Body));
+			candidates.Add(leftKey.Body.Replace(leftKey.Parameter, left));
 			candidates.Add(left);
 		}
 		if (rightKey != null)
 		{
-			candidates.Add(new ParameterReplacer(rightKey.Parameter, right).Visit(rightKey.Body));
+			candidates.Add(rightKey.Body.Replace(rightKey.Parameter, right));
 			candidates.Add(right);
 		}
 
@@ -276,9 +276,9 @@ internal sealed class OrderSpec<T>
 			// A whole item found in the result is followed by its key.
 			Expression keyBody = path;
 			if (candidate == left)
-				keyBody = new ParameterReplacer(leftKey.Parameter, path).Visit(leftKey.Body);
+				keyBody = leftKey.Body.Replace(leftKey.Parameter, path);
 			else if (candidate == right)
-				keyBody = new ParameterReplacer(rightKey.Parameter, path).Visit(rightKey.Body);
+				keyBody = rightKey.Body.Replace(rightKey.Parameter, path);
 			if (keyBody.Type != typeof(TKey))
 				keyBody = Expression.Convert(keyBody, typeof(TKey));
 			var selector = Expression.Lambda<Func<T, TKey>>(keyBody, result);
@@ -336,22 +336,5 @@ internal sealed class OrderSpec<T>
 		if (mx != null && my != null)
 			return mx.Member == my.Member && SameExpression(mx.Expression, my.Expression);
 		return false;
-	}
-
-	private sealed class ParameterReplacer : ExpressionVisitor
-	{
-		private readonly ParameterExpression _parameter;
-		private readonly Expression _replacement;
-
-		public ParameterReplacer(ParameterExpression parameter, Expression replacement)
-		{
-			_parameter = parameter;
-			_replacement = replacement;
-		}
-
-		protected override Expression VisitParameter(ParameterExpression node)
-		{
-			return node == _parameter ? _replacement : node;
-		}
 	}
 }

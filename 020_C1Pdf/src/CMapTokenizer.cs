@@ -112,7 +112,7 @@ internal class CMapTokenizer
         }
         StringBuilder text = new StringBuilder();
         text.Append((char)c);
-        while ((c = this.Peek()) >= 0 && !IsWhite(c) && !(IsDelimiter(c) || c == ']'))
+        while ((c = this.Peek()) >= 0 && !IsWhite(c) && !IsDelimiter(c))
         {
             text.Append((char)this.Read());
         }

@@ -206,7 +206,8 @@ internal class DataHandler
         CompiledExpression filter = context.ParseExpression(def.Filter);
 
         DataContextHolder holder = new DataContextHolder();
-        Dictionary<object, DataRecord> byValue = new Dictionary<object, DataRecord>(new KeyComparer());
+        // The index of each group value's record in holder (and of its rows in members).
+        Dictionary<object, int> byValue = new Dictionary<object, int>(new KeyComparer());
         List<List<int>> members = new List<List<int>>();
         foreach (int row in rows)
         {
@@ -220,20 +221,20 @@ internal class DataHandler
             {
                 context.TryEvaluate(key.Operand, null, out value);
             }
-            DataRecord record;
-            if (!byValue.TryGetValue(value ?? DBNull.Value, out record))
+            int index;
+            if (!byValue.TryGetValue(value ?? DBNull.Value, out index))
             {
                 object sortValue = value;
                 if (sortKey != null && sortKey != key)
                 {
                     context.TryEvaluate(sortKey.Operand, null, out sortValue);
                 }
-                record = new DataRecord(holder, value, sortValue);
-                byValue.Add(value ?? DBNull.Value, record);
-                holder.Add(record);
+                index = holder.Count;
+                byValue.Add(value ?? DBNull.Value, index);
+                holder.Add(new DataRecord(holder, value, sortValue));
                 members.Add(new List<int>());
             }
-            members[holder.IndexOf(record)].Add(row);
+            members[index].Add(row);
         }
         for (int i = 0; i < holder.Count; i++)
         {
@@ -257,11 +258,9 @@ internal class DataHandler
     {
         public new bool Equals(object a, object b)
         {
-            double x, y;
-            if (C1.WPF.Document.Utils.IsNumber(a) && C1.WPF.Document.Utils.IsNumber(b)
-                && C1.WPF.Document.Utils.TryAsNumber(a, out x) && C1.WPF.Document.Utils.TryAsNumber(b, out y))
+            if (C1.WPF.Document.Utils.IsNumber(a) && C1.WPF.Document.Utils.IsNumber(b))
             {
-                return x == y;
+                return C1.WPF.Document.Utils.AsNumber(a) == C1.WPF.Document.Utils.AsNumber(b);
             }
             return object.Equals(a, b);
         }

@@ -423,25 +423,15 @@ namespace JalneZo
                 {
                     return;
                 }
-                string[] names = { "InNo", "OutNo", "FlgNo", "MiOGFlgNo", "MiOInNo", "MiOOutNo", "MiOXNo", "EMGNo" };
-                for (int i = 0; i < values.Length; i++)
-                {
-                    if (i != nKind && values[i] != -1)
-                    {
-                        switch (i)
-                        {
-                            case 0: _InNo = -1; break;
-                            case 1: _OutNo = -1; break;
-                            case 2: _FlgNo = -1; break;
-                            case 3: _MiOGFlgNo = -1; break;
-                            case 4: _MiOInNo = -1; break;
-                            case 5: _MiOOutNo = -1; break;
-                            case 6: _MiOXFlgNo = -1; break;
-                            case 7: _EMGNo = -1; break;
-                        }
-                        RaisePropertyChanged(names[i]);
-                    }
-                }
+                // The setters notify only on a change, and their own Update call stops at once on -1.
+                if (nKind != 0) InNo = -1;
+                if (nKind != 1) OutNo = -1;
+                if (nKind != 2) FlgNo = -1;
+                if (nKind != 3) MiOGFlgNo = -1;
+                if (nKind != 4) MiOInNo = -1;
+                if (nKind != 5) MiOOutNo = -1;
+                if (nKind != 6) MiOXNo = -1;
+                if (nKind != 7) EMGNo = -1;
             }
         }
 

@@ -195,22 +195,14 @@ namespace C1.Util.DX.Direct2D
             if (_target == null)
                 return;
             Size2L size = _target.GetPixelSize();
-            int bpp = _target.BytesPerPixel;
-            for (int y = 0; y < size.Height; y++)
-                for (int x = 0; x < size.Width; x++)
-                    SetPixel(y * _target.Pitch + x * bpp, bpp, color);
+            Fill(0, 0, size.Width, size.Height, color);
         }
 
         public void FillRectangle(RectF rect, SolidColorBrush brush)
         {
             int left, top, right, bottom;
             if (Place(rect, out left, out top, out right, out bottom))
-            {
-                int bpp = _target.BytesPerPixel;
-                for (int y = top; y < bottom; y++)
-                    for (int x = left; x < right; x++)
-                        SetPixel(y * _target.Pitch + x * bpp, bpp, brush.Color);
-            }
+                Fill(left, top, right, bottom, brush.Color);
         }
 
         /// <summary>Copies the bitmap, scaled to the destination by nearest pixels.</summary>
@@ -262,19 +254,24 @@ namespace C1.Util.DX.Direct2D
             return right > left && bottom > top;
         }
 
-        /// <summary>Writes a colour as premultiplied BGRA, or as alpha alone for 8-bit targets.</summary>
-        void SetPixel(int i, int bpp, ColorF c)
+        /// <summary>
+        /// Writes a colour over the target pixels from (left, top) to (right, bottom), as premultiplied BGRA, or as
+        /// alpha alone for 8-bit targets. The colour's bytes are worked out once for all the pixels.
+        /// </summary>
+        void Fill(int left, int top, int right, int bottom, ColorF c)
         {
+            int bpp = _target.BytesPerPixel;
             byte a = (byte)(c.A * 255);
-            if (bpp == 1)
+            byte[] pixel = bpp == 1 ? new[] { a }
+                : new[] { (byte)(c.B * c.A * 255), (byte)(c.G * c.A * 255), (byte)(c.R * c.A * 255), a };
+            byte[] pixels = _target.Pixels;
+            for (int y = top; y < bottom; y++)
             {
-                _target.Pixels[i] = a;
-                return;
+                int i = y * _target.Pitch + left * bpp;
+                for (int x = left; x < right; x++)
+                    for (int k = 0; k < bpp; k++)
+                        pixels[i++] = pixel[k];
             }
-            _target.Pixels[i] = (byte)(c.B * c.A * 255);
-            _target.Pixels[i + 1] = (byte)(c.G * c.A * 255);
-            _target.Pixels[i + 2] = (byte)(c.R * c.A * 255);
-            _target.Pixels[i + 3] = a;
         }
 
         /// <summary>Cuts later drawing to the clip, placed by the current transform.</summary>

@@ -483,7 +483,11 @@ namespace C1.Util.DX.WIC
         {
             int* r = (int*)rect;
             Bitmap b = source.CopyRect(r[0], r[1], r[2], r[3]);
-            Allocate(b._width, b._height, b._format);
+            // Takes over the copy's buffer instead of allocating one of its own.
+            _width = b._width;
+            _height = b._height;
+            _format = b._format;
+            _stride = b._stride;
             _dpiX = b._dpiX;
             _dpiY = b._dpiY;
             _palette = b._palette;

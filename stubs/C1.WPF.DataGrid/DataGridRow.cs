@@ -97,11 +97,6 @@ namespace C1.WPF.DataGrid
             get { return DataGridLength.Auto; }
         }
 
-        internal DataGridLength Height
-        {
-            get { return DefaultHeight; }
-        }
-
         /// <summary>
         /// Called when the grid starts showing the row, before its presenter is bound.
         /// </summary>

@@ -113,10 +113,7 @@ namespace C1.WPF.FlexGrid
         {
             if (row < 0 || row >= Rows.Count)
                 return;
-            double top = 0;
-            for (int i = 0; i < row; i++)
-                if (Rows[i].Visible)
-                    top += Rows[i].ActualHeight;
+            double top = Rows[row].Top;
             if (top < -ScrollPosition.Y || top + Rows[row].ActualHeight > -ScrollPosition.Y + ActualHeight)
                 ScrollPosition = new Point(ScrollPosition.X, -top);
         }

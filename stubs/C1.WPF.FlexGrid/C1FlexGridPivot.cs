@@ -182,7 +182,7 @@ namespace C1.WPF.FlexGrid
         /// </summary>
         public HitTestInfo HitTest(Point pt)
         {
-            double headerHeight = ShowsColumnHeaders ? ColumnHeaders.Rows.Where(r => r.Visible).Sum(r => r.ActualHeight) : 0;
+            double headerHeight = ShowsColumnHeaders ? ColumnHeaders.ActualHeight : 0;
             double headerWidth = ShowsRowHeaders ? RowHeaders.Columns.Where(c => c.Visible).Sum(c => WidthOf(c, RowHeaders.Columns)) : 0;
             bool inHeaderRows = pt.Y < headerHeight, inHeaderCols = pt.X < headerWidth;
 

@@ -58,18 +58,19 @@ namespace C1.WPF.FlexGrid
                 double from = -ScrollPosition.Y;
                 double to = from + System.Math.Max(0, ActualHeight - ColumnHeaders.ActualHeight);
                 int first = -1, last = -1;
+                double top = 0;
                 for (int i = 0; i < Rows.Count; i++)
                 {
                     var row = Rows[i];
                     if (!row.Visible)
                         continue;
-                    double top = row.Top;
                     if (top + row.ActualHeight > from && top < to)
                     {
                         if (first < 0)
                             first = i;
                         last = i;
                     }
+                    top += row.ActualHeight;
                 }
                 return new CellRange(first, first < 0 ? -1 : 0, last, first < 0 ? -1 : Columns.Count - 1);
             }

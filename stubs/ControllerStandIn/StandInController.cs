@@ -94,6 +94,22 @@ namespace ControllerStandIn
         }
 
         /// <summary>
+        /// The controller clock as the polls give it: yyMMdd, the weekday as two digits, HHmmss.
+        /// </summary>
+        private static string ClockText(DateTime now)
+        {
+            return now.ToString("yyMMdd") + ((int)now.DayOfWeek).ToString("D2") + now.ToString("HHmmss");
+        }
+
+        /// <summary>
+        /// A memo field: 16 UTF-16LE characters (32 bytes), NUL-padded or cut.
+        /// </summary>
+        private static byte[] Memo16(string text)
+        {
+            return Encoding.Unicode.GetBytes(text.PadRight(16, '\0').Substring(0, 16));
+        }
+
+        /// <summary>
         /// One command (without CRLF) to its reply bytes.
         /// </summary>
         public byte[] Reply(string command)
@@ -149,7 +165,7 @@ namespace ControllerStandIn
             Put(data, 10, BitsToHex(Outputs, 0, 16));
             Put(data, 14, BitsToHex(Flags, 0, 256));
             DateTime now = Clock();
-            Put(data, 82, now.ToString("yyMMdd") + ((int)now.DayOfWeek).ToString("D2") + now.ToString("HHmmss"));
+            Put(data, 82, ClockText(now));
             Put(data, 96, Run ? "1" : "0");
             Put(data, 102, "0");
             Put(data, 122, Barcode1.PadRight(50, '\0'));
@@ -163,8 +179,7 @@ namespace ControllerStandIn
             Put(data, timers + 384, string.Concat(Counters.Select(c => c.ToString("X5"))));
             if (full)
             {
-                byte[] memo = Encoding.Unicode.GetBytes(ConditionMemo.PadRight(16, '\0').Substring(0, 16));
-                Array.Copy(memo, 0, data, 1326, 32);
+                Array.Copy(Memo16(ConditionMemo), 0, data, 1326, 32);
             }
             return data;
         }
@@ -187,7 +202,7 @@ namespace ControllerStandIn
                     Put(data, 6, BitsToHex(Inputs, 0, 16));
                     Put(data, 10, BitsToHex(Outputs, 0, 16));
                     Put(data, 134, BitsToHex(Flags, 0, 256));
-                    Put(data, 1222, now.ToString("yyMMdd") + ((int)now.DayOfWeek).ToString("D2") + now.ToString("HHmmss"));
+                    Put(data, 1222, ClockText(now));
                     Put(data, 1236, Run ? "1" : "0");
                     break;
                 case 0x15:
@@ -197,7 +212,7 @@ namespace ControllerStandIn
                     Put(data, 6, string.Concat(Timers.Select(t => t.ToString("X5"))));
                     Put(data, 395, string.Concat(Counters.Select(c => c.ToString("X5"))));
                     Put(data, 715, new string('\0', 500));
-                    Array.Copy(Encoding.Unicode.GetBytes(ConditionMemo.PadRight(16, '\0').Substring(0, 16)), 0, data, 1215, 32);
+                    Array.Copy(Memo16(ConditionMemo), 0, data, 1215, 32);
                     break;
                 case 0x17:
                     Put(data, 6, TextsAndMasters());
@@ -246,7 +261,7 @@ namespace ControllerStandIn
                 // A MiO-X's inputs and outputs (groups 1, 2) are asked by unit (from 0), the rest by page (from 1).
                 int no = (MiOX && group <= 2 ? page : page - 1) * 32 + i;
                 string memo = no < memos.Length ? memos[no] ?? "" : "";
-                reply.AddRange(Encoding.Unicode.GetBytes(memo.PadRight(16, '\0').Substring(0, 16)));
+                reply.AddRange(Memo16(memo));
             }
             reply.AddRange(Encoding.ASCII.GetBytes("\r\n"));
             return reply.ToArray();

@@ -15,6 +15,7 @@ using C1.WPF.Pdf;
 /// </summary>
 internal class PdfWriter
 {
+    private static readonly Graphics Measurer = Graphics.FromImage(new Bitmap(1, 1));
     private StreamWriter _output;
 
     internal PdfWriter(Stream stream)
@@ -174,16 +175,26 @@ internal class PdfWriter
         return text.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)");
     }
 
+    /// <summary>The size of the text in the font (the current font when null), in points.</summary>
+    internal SizeF MeasureString(string text, Font font)
+    {
+        font = font ?? CurrentFont ?? SystemFonts.DefaultFont;
+        GraphicsUnit unit = Measurer.PageUnit;
+        Measurer.PageUnit = GraphicsUnit.Point;
+        try
+        {
+            return Measurer.MeasureString(text, font, PointF.Empty, StringFormat.GenericTypographic);
+        }
+        finally
+        {
+            Measurer.PageUnit = unit;
+        }
+    }
+
     /// <summary>The size of the text in the current font, in points.</summary>
     internal SizeF fur(string text)
     {
-        using (Bitmap bmp = new Bitmap(1, 1))
-        using (Graphics g = Graphics.FromImage(bmp))
-        {
-            g.PageUnit = GraphicsUnit.Point;
-            Font font = CurrentFont ?? SystemFonts.DefaultFont;
-            return g.MeasureString(text, font, PointF.Empty, StringFormat.GenericTypographic);
-        }
+        return MeasureString(text, null);
     }
 
     internal int koy(string comment) { return BeginObject(comment); }

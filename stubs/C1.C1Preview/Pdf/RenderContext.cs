@@ -13,9 +13,6 @@ using System.Text;
 /// </summary>
 internal class RenderContext : PdfWriter
 {
-    private static readonly Graphics Measurer = Graphics.FromImage(new Bitmap(1, 1));
-    private Font _font;
-
     internal RenderContext(Stream stream) : base(stream)
     {
         Hyperlinks = new List<KeyValuePair<string, RectangleF>>();
@@ -32,14 +29,13 @@ internal class RenderContext : PdfWriter
     {
         get
         {
-            return _font == null ? string.Empty
-                : string.Format("/{0} {1} Tf\r\n", _font.Name.Replace(" ", string.Empty), FormatNumber(_font.SizeInPoints));
+            return CurrentFont == null ? string.Empty
+                : string.Format("/{0} {1} Tf\r\n", CurrentFont.Name.Replace(" ", string.Empty), FormatNumber(CurrentFont.SizeInPoints));
         }
     }
 
     internal void SetFont(Font font)
     {
-        _font = font;
         CurrentFont = font;
     }
 
@@ -60,24 +56,9 @@ internal class RenderContext : PdfWriter
         return new PointF(point.X, PageBounds.Bottom - point.Y);
     }
 
-    internal SizeF MeasureString(string text, Font font)
-    {
-        font = font ?? _font ?? SystemFonts.DefaultFont;
-        GraphicsUnit unit = Measurer.PageUnit;
-        Measurer.PageUnit = GraphicsUnit.Point;
-        try
-        {
-            return Measurer.MeasureString(text, font, PointF.Empty, StringFormat.GenericTypographic);
-        }
-        finally
-        {
-            Measurer.PageUnit = unit;
-        }
-    }
-
     internal float GetLineHeight(Font font)
     {
-        font = font ?? _font ?? SystemFonts.DefaultFont;
+        font = font ?? CurrentFont ?? SystemFonts.DefaultFont;
         return font.SizeInPoints * font.FontFamily.GetLineSpacing(font.Style) / font.FontFamily.GetEmHeight(font.Style);
     }
 

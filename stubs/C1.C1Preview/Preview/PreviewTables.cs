@@ -205,12 +205,13 @@ namespace C1.C1Preview
         /// <summary>Removes count rows or columns at position from the groups.</summary>
         internal void RemoveVectorsAndReorder(int position, int count)
         {
+            int removedEnd = position + (long)count > int.MaxValue ? int.MaxValue : position + count;
             for (int i = Count - 1; i >= 0; i--)
             {
                 TableVectorGroup group = this[i];
                 int end = group.Start + group.Count;
-                int removedBefore = Math.Max(0, Math.Min(group.Start, position + (long)count > int.MaxValue ? int.MaxValue : position + count) - position);
-                int overlap = Math.Max(0, Math.Min(end, position + (long)count > int.MaxValue ? int.MaxValue : position + count) - Math.Max(group.Start, position));
+                int removedBefore = Math.Max(0, Math.Min(group.Start, removedEnd) - position);
+                int overlap = Math.Max(0, Math.Min(end, removedEnd) - Math.Max(group.Start, position));
                 group.Start -= Math.Min(removedBefore, group.Start);
                 group.Count -= overlap;
                 if (group.Count <= 0)

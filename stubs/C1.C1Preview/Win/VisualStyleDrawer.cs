@@ -103,12 +103,6 @@ namespace C1.Util.Win
         [DllImport("uxtheme.dll")]
         private static extern bool IsThemeBackgroundPartiallyTransparent(IntPtr theme, int part, int state);
 
-        [DllImport("gdi32.dll")]
-        private static extern IntPtr CreateSolidBrush(int color);
-
-        [DllImport("user32.dll")]
-        private static extern int FillRect(IntPtr hdc, ref Win32.RECT rect, IntPtr brush);
-
         /// <summary>Whether themes are active (false where there is no uxtheme).</summary>
         internal static bool Enabled
         {
@@ -132,10 +126,8 @@ namespace C1.Util.Win
         /// <summary>Fills the rectangle with the window colour before a transparent theme part is drawn.</summary>
         internal static void FillRect(IntPtr g, IntPtr hdc, Rectangle rect)
         {
-            Win32.RECT r = new Win32.RECT(rect);
-            IntPtr brush = CreateSolidBrush(ColorTranslator.ToWin32(SystemColors.Window));
-            FillRect(hdc, ref r, brush);
-            Win32.DeleteObject(brush);
+            using (C1.C1Preview.GraphicsUtils.GdiDc dc = new C1.C1Preview.GraphicsUtils.GdiDc(hdc))
+                dc.FillRect(rect, SystemColors.Window);
         }
 
         private IntPtr Theme(CLASSES cls)

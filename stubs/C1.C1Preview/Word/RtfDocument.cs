@@ -164,18 +164,24 @@ internal abstract class CollectionBase2 : ContainerBase, IEnumerable
         return copy;
     }
 
+    /// <summary>Runs the action on each item that is an element, in order.</summary>
+    private void ForEachNode(Action<RtfNode2> action)
+    {
+        foreach (object item in _items)
+        {
+            RtfNode2 node = item as RtfNode2;
+            if (node != null)
+                action(node);
+        }
+    }
+
     internal override void Read(RtfReader reader)
     {
     }
 
     internal override void Write(RtfWriter writer)
     {
-        foreach (object item in _items)
-        {
-            RtfNode2 node = item as RtfNode2;
-            if (node != null)
-                node.WriteRtf(writer);
-        }
+        ForEachNode(node => node.WriteRtf(writer));
     }
 
     internal override void Read(XmlReader reader)
@@ -184,12 +190,7 @@ internal abstract class CollectionBase2 : ContainerBase, IEnumerable
 
     internal override void Write(XmlWriter writer)
     {
-        foreach (object item in _items)
-        {
-            RtfNode2 node = item as RtfNode2;
-            if (node != null)
-                node.WriteXml(writer);
-        }
+        ForEachNode(node => node.WriteXml(writer));
     }
 
     internal override void Read(TextReader reader)
@@ -198,22 +199,12 @@ internal abstract class CollectionBase2 : ContainerBase, IEnumerable
 
     internal override void Write(TextWriter writer)
     {
-        foreach (object item in _items)
-        {
-            RtfNode2 node = item as RtfNode2;
-            if (node != null)
-                node.WriteText(writer);
-        }
+        ForEachNode(node => node.WriteText(writer));
     }
 
     internal override void Apply(DocumentSettings settings)
     {
-        foreach (object item in _items)
-        {
-            RtfNode2 node = item as RtfNode2;
-            if (node != null)
-                node.RegisterColors(settings);
-        }
+        ForEachNode(node => node.RegisterColors(settings));
     }
 }
 

@@ -75,14 +75,7 @@ namespace C1.WPF.Document.Serialization
         /// <summary>Sets or clears the <paramref name="mask"/> bits of <paramref name="flags"/>.</summary>
         public void ReadFlag(ref int flags, int mask)
         {
-            if (ReadBool())
-            {
-                flags |= mask;
-            }
-            else
-            {
-                flags &= ~mask;
-            }
+            Utils.SetFlag(ref flags, mask, ReadBool());
         }
 
         public Color ReadColor()

@@ -283,13 +283,6 @@ namespace C1.Schedule
 			Items[index].Owner = null;
 			base.RemoveItem(index);
 		}
-
-		protected override void ClearItems()
-		{
-			foreach (T item in Items)
-				item.Owner = null;
-			base.ClearItems();
-		}
 	}
 
 	/// <summary>

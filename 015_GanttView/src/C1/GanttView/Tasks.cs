@@ -589,17 +589,13 @@ namespace C1.GanttView
         /// </summary>
         public BarStyle GetStyle(BarType barType)
         {
-            if (_styles != null)
-                foreach (BarStyle s in _styles)
-                    if (s.BarType == barType)
-                        return s;
+            var style = _styles != null ? _styles.Search(barType) : null;
             var view = Project != null ? Project.View : null;
-            if (view != null)
-                foreach (BarStyle s in view.BarStyles)
-                    if (s.BarType == barType)
-                        return s;
-            BarStyle style;
-            return GanttBarResources._barStyles.TryGetValue(barType, out style) ? style : GanttBarResources._barStyles[BarType.Undefined];
+            if (style == null && view != null)
+                style = view.BarStyles.Search(barType);
+            if (style == null && !GanttBarResources._barStyles.TryGetValue(barType, out style))
+                style = GanttBarResources._barStyles[BarType.Undefined];
+            return style;
         }
 
         /// <summary>

@@ -237,9 +237,7 @@ internal sealed class NodeBuffer<T>
 	/// </summary>
 	public void Sort(IComparer<T> comparer)
 	{
-		var sorted = _items.Take(_count).Select((item, index) => new KeyValuePair<int, T>(index, item))
-			.OrderBy(p => p.Value, comparer).ThenBy(p => p.Key).Select(p => p.Value).ToArray();
-		_items = sorted;
+		_items = Sequence.OrderBy(_items.Take(_count), comparer).ToArray();
 	}
 
 	public void SetComparer(IComparer<T> comparer)

@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Globalization;
 using System.Resources;
 
@@ -9,10 +10,11 @@ namespace C1.WPF.Localization
     internal static class C1Localizer
     {
         /// <summary>
-        /// Returns the string <paramref name="key"/> of the table <paramref name="tableName"/>, or
-        /// <paramref name="defaultValue"/> when the table or the key is missing. The first argument
-        /// names the product assembly the strings belong to, which is this one.
+        /// One manager per resource name, made on first use and kept: a manager reads its table
+        /// once and keeps it. A name with no table embedded in this assembly is kept as null.
         /// </summary>
+        private static readonly ConcurrentDictionary<string, ResourceManager> _managers = new ConcurrentDictionary<string, ResourceManager>();
+
         /// <summary>
         /// Returns the string <paramref name="key"/> of the table <paramref name="tableName"/>, or
         /// <paramref name="defaultValue"/>.
@@ -22,11 +24,19 @@ namespace C1.WPF.Localization
             return GetString(null, tableName, key, defaultValue);
         }
 
+        /// <summary>
+        /// Returns the string <paramref name="key"/> of the table <paramref name="tableName"/>, or
+        /// <paramref name="defaultValue"/> when the table or the key is missing. The first argument
+        /// names the product assembly the strings belong to, which is this one.
+        /// </summary>
         public static string GetString(string assemblyKey, string tableName, string key, string defaultValue, CultureInfo culture = null)
         {
             foreach (var prefix in new[] { "C1.WPF.GanttView.Resources.", "C1.WPF.GanttView.Localization." })
             {
-                var manager = new ResourceManager(prefix + tableName, typeof(C1Localizer).Assembly);
+                var name = prefix + tableName;
+                var manager = _managers.GetOrAdd(name, n => new ResourceManager(n, typeof(C1Localizer).Assembly));
+                if (manager == null)
+                    continue;
                 try
                 {
                     var value = manager.GetString(key, culture);
@@ -35,6 +45,7 @@ namespace C1.WPF.Localization
                 }
                 catch (MissingManifestResourceException)
                 {
+                    _managers[name] = null;
                 }
             }
             return defaultValue;

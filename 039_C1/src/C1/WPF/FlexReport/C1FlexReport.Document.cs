@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using C1.WPF.Document;
@@ -101,18 +102,10 @@ namespace C1.WPF.FlexReport
         private void SortFields()
         {
             List<FieldBase> items = ReportStore.Items;
-            FieldBase[] sorted = items.ToArray();
-            int[] order = new int[sorted.Length];
-            for (int i = 0; i < order.Length; i++)
-            {
-                order[i] = i;
-            }
-            Array.Sort(order, (a, b) => sorted[a].ZOrder != sorted[b].ZOrder ? sorted[a].ZOrder.CompareTo(sorted[b].ZOrder) : a.CompareTo(b));
+            // OrderBy is a stable sort.
+            List<FieldBase> sorted = items.OrderBy(f => f.ZOrder).ToList();
             items.Clear();
-            foreach (int i in order)
-            {
-                items.Add(sorted[i]);
-            }
+            items.AddRange(sorted);
         }
 
         /// <summary>

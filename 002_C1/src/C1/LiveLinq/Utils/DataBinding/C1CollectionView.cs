@@ -96,8 +96,7 @@ namespace C1.LiveLinq.Utils.DataBinding
 
 		private static void SortStable(List<T> items, IComparer<T> comparer)
 		{
-			var sorted = items.Select((item, index) => new KeyValuePair<int, T>(index, item))
-				.OrderBy(p => p.Value, comparer).ThenBy(p => p.Key).Select(p => p.Value).ToList();
+			var sorted = Sequence.OrderBy(items, comparer).ToList();
 			items.Clear();
 			items.AddRange(sorted);
 		}
