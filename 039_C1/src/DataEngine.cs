@@ -318,12 +318,12 @@ internal class RowSet
         get { return _bookmarks; }
     }
 
-    public int FirstBookmark()
+    public virtual int FirstBookmark()
     {
         return _bookmarks.Length == 0 ? -1 : _bookmarks[0];
     }
 
-    public int LastBookmark()
+    public virtual int LastBookmark()
     {
         return _bookmarks.Length == 0 ? -1 : _bookmarks[_bookmarks.Length - 1];
     }
@@ -395,12 +395,12 @@ internal class DataContextHolder : RowSet, IEnumerable<DataRecord>
         return _records.IndexOf(record);
     }
 
-    public new int FirstBookmark()
+    public override int FirstBookmark()
     {
         return _records.Count == 0 ? -1 : _records[0].SubGroups.FirstBookmark();
     }
 
-    public new int LastBookmark()
+    public override int LastBookmark()
     {
         return _records.Count == 0 ? -1 : _records[_records.Count - 1].SubGroups.LastBookmark();
     }
