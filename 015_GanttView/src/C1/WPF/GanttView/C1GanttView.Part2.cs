@@ -380,6 +380,8 @@ namespace C1.WPF.GanttView
                 {
                     bo = false;
                 }
+                // The rows were not rebuilt task by task while loading: rebuild them once now.
+                ApplyRows(bl.Tasks);
                 ClearUndoRedo();
                 UpdateView();
             }
