@@ -79,6 +79,16 @@ namespace C1_039.Tests
         }
 
         [Fact]
+        public void AndAndOrJoinConditions()
+        {
+            DataHandler orders = new DataHandler(Orders());
+            ScriptEvaluator e = NewEvaluator(orders);
+            orders.MoveLast();
+            Assert.Equal(-1, Convert.ToInt32(e.Evaluate("3 < 2 Or \"abc\" = \"abc\"")));
+            Assert.Equal(-1, Convert.ToInt32(e.Evaluate("Qty >= 3 And Price < 8")));
+        }
+
+        [Fact]
         public void ScriptsKeepVariablesAcrossLoopsAndBranches()
         {
             ScriptEvaluator e = NewEvaluator(null);

@@ -132,6 +132,17 @@ namespace C1.WPF.FlexReport
         #region ** generating
 
         /// <summary>
+        /// Generates the report's pages, then tells listeners their count and that generation is complete.
+        /// </summary>
+        public void Generate()
+        {
+            GenerateReport(null, null, null);
+            PageCount = Pages.Count;
+            FirePageCountChanged();
+            OnGenerateCompleted(null, false);
+        }
+
+        /// <summary>
         /// Generates the report's pages; as a sub-report, <paramref name="filter"/> restricts its records to
         /// those of the master record.
         /// </summary>

@@ -20,7 +20,7 @@ namespace C1.WPF.FlexReport
         private ReportParameterCollection ParameterList;
 
         /// <summary>
-        /// Creates the parts of an empty report: its collections, options and default sections.
+        /// Creates the parts of an empty report: its collections, options, default sections and script engine.
         /// </summary>
         private void InitializeReport()
         {
@@ -40,6 +40,7 @@ namespace C1.WPF.FlexReport
             OutputDocument = new PageBuffer();
             reportFont = new FontHolder(null);
             Sections2.AddDefaultSections(0);
+            Renderer = ExecutionState;
         }
 
         #region ** report definition

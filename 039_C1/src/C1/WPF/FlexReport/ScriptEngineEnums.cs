@@ -156,6 +156,6 @@ namespace C1.WPF.FlexReport.ScriptEngine
     /// </summary>
     internal enum TKTYPE
     {
-        ADDSUB, MULDIV, POWER, COMPARE, LOGICAL, OROP, GROUP, MEMBER, STATEMENT, LIT, BUILTIN, USER
+        ADDSUB, MULDIV, POWER, COMPARE, LOGICAL, OROP = LOGICAL, GROUP, MEMBER, STATEMENT, LIT, BUILTIN, USER
     }
 }
