@@ -151,6 +151,7 @@ namespace JalneZo
             /// </summary>
             public static async Task ConnectStart_One()
             {
+                MotoData.m_CommonData.MessageText.MsgShow(App.GetWord("接続確認中..."));
                 await Task.Run(() => ReadMemoFromCt());
             }
 

@@ -3062,25 +3062,28 @@ namespace JalneZo
                                         break;
                                     case Common.EM_FUNCTION_BUTTON:
                                         // Button has no condition block: 1 title, 2 index, Ether
-                                        // output from 3, 5 window-open flag, 6–9 location. The
-                                        // long Ether layout is assumed with more than 10 fields.
+                                        // output from 3, then the window-open flag and location:
+                                        // 5, 6–9 in the short Ether layout, 30, 31–34 in the long
+                                        // one, which is assumed with more than 10 fields.
                                         FuncClass_Button data_Button = new FuncClass_Button();
 
                                         data_Button.Title = strData[1];
                                         data_Button.Index = Convert.ToInt32(strData[2]);
                                         bool bEtherWrite3 = false;
+                                        int nWin3 = 5;
                                         if (strData.Count<string>() > 10)
                                         {
                                             bEtherWrite3 = true;
+                                            nWin3 = 30;
                                         }
                                         data_Button.EtherOutputData.ReadValue(strData, 3, bEtherWrite3);
 
-                                        data_Button.WinLocation.Left = Convert.ToDouble(strData[6]);
-                                        data_Button.WinLocation.Top = Convert.ToDouble(strData[7]);
-                                        data_Button.WinLocation.Width = Convert.ToDouble(strData[8]);
-                                        data_Button.WinLocation.Height = Convert.ToDouble(strData[9]);
+                                        data_Button.WinLocation.Left = Convert.ToDouble(strData[nWin3 + 1]);
+                                        data_Button.WinLocation.Top = Convert.ToDouble(strData[nWin3 + 2]);
+                                        data_Button.WinLocation.Width = Convert.ToDouble(strData[nWin3 + 3]);
+                                        data_Button.WinLocation.Height = Convert.ToDouble(strData[nWin3 + 4]);
 
-                                        if (Convert.ToInt32(strData[5]) == 1)
+                                        if (Convert.ToInt32(strData[nWin3]) == 1)
                                         {
                                             LampMonitorWinFunctionList.Add(nData);
                                         }
@@ -3088,24 +3091,27 @@ namespace JalneZo
                                         data = data_Button;
                                         break;
                                     case Common.EM_FUNCTION_TOGGLE:
-                                        // Toggle: 1 title, Ether output from 2, 4 window-open
-                                        // flag, 5–8 location. The long Ether layout is assumed
-                                        // with more than 9 fields.
+                                        // Toggle: 1 title, Ether output from 2, then the
+                                        // window-open flag and location: 4, 5–8 in the short Ether
+                                        // layout, 29, 30–33 in the long one, which is assumed with
+                                        // more than 9 fields.
                                         FuncClass_Toggle data_Toggle = new FuncClass_Toggle();
                                         data_Toggle.Title = strData[1];
                                         bool bEtherWrite2 = false;
+                                        int nWin2 = 4;
                                         if (strData.Count<string>() > 9)
                                         {
                                             bEtherWrite2 = true;
+                                            nWin2 = 29;
                                         }
                                         data_Toggle.EtherOutputData.ReadValue(strData, 2, bEtherWrite2);
 
-                                        data_Toggle.WinLocation.Left = Convert.ToDouble(strData[5]);
-                                        data_Toggle.WinLocation.Top = Convert.ToDouble(strData[6]);
-                                        data_Toggle.WinLocation.Width = Convert.ToDouble(strData[7]);
-                                        data_Toggle.WinLocation.Height = Convert.ToDouble(strData[8]);
+                                        data_Toggle.WinLocation.Left = Convert.ToDouble(strData[nWin2 + 1]);
+                                        data_Toggle.WinLocation.Top = Convert.ToDouble(strData[nWin2 + 2]);
+                                        data_Toggle.WinLocation.Width = Convert.ToDouble(strData[nWin2 + 3]);
+                                        data_Toggle.WinLocation.Height = Convert.ToDouble(strData[nWin2 + 4]);
 
-                                        if (Convert.ToInt32(strData[4]) == 1)
+                                        if (Convert.ToInt32(strData[nWin2]) == 1)
                                         {
                                             LampMonitorWinFunctionList.Add(nData);
                                         }
@@ -3966,21 +3972,13 @@ namespace JalneZo
                                     sw.Write(mail.Contents.Attachments[nAttach].No.ToString() + "\t");
                                     sw.Write(mail.Contents.Attachments[nAttach].FilePath);
                                 }
-                                if (mail.Contents.Attachments.Count == 0)
-                                {
-                                    sw.Write("\t");
-                                }
+                                sw.Write("\t");
                                 //LogItemCtrls
-                                sw.Write(mail.Contents.LogItem.LogItem_ControllerData.Count);
+                                sw.Write(mail.Contents.LogItem.LogItem_ControllerData.Count + "\t");
                                 for (int nAttach = 0; nAttach < mail.Contents.LogItem.LogItem_ControllerData.Count; nAttach++)
                                 {
-                                    sw.Write("\t");
                                     sw.Write(mail.Contents.LogItem.LogItem_ControllerData[nAttach].CtNo.ToString() + "\t");
                                     mail.Contents.LogItem.LogItem_ControllerData[nAttach].ItemData.SaveValue(sw);
-                                }
-                                if (mail.Contents.LogItem.LogItem_ControllerData.Count == 0)
-                                {
-                                    sw.Write("\t");
                                 }
                                 sw.Write("\r\n");
                                 break;
@@ -4067,8 +4065,8 @@ namespace JalneZo
                                 FuncClass_Button but = (FuncClass_Button)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 sw.Write(but.Title + "\t");
                                 sw.Write(but.Index.ToString() + "\t");
-                                // false writes the short Ether layout. ReadFile tells the layouts
-                                // apart by field count.
+                                // false ends the Ether fields with a tab, so the window fields
+                                // follow them.
                                 but.EtherOutputData.SaveValue(sw, false);
                                 if (but.ButtonWin != null)
                                 {

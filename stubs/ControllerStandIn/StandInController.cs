@@ -8,8 +8,8 @@ namespace ControllerStandIn
 {
     /// <summary>
     /// The controller's state and its replies. A reply starts with the command's first four
-    /// characters and ends with CRLF; outputs, Ether bits, texts and numbers written by @W commands
-    /// are what later polls return.
+    /// characters and ends with CRLF; outputs, Ether bits, Ether barcodes and numbers written by @W
+    /// commands are what later polls return.
     /// </summary>
     public class StandInController
     {
@@ -26,6 +26,7 @@ namespace ControllerStandIn
         public int[] Timers = new int[64];
         public int[] Counters = new int[64];
         public string[] Texts = new string[16];
+        public string[] EtherBarcodes = new string[16];
         /// <summary>
         /// Ether integers (5 hex, @W19) and decimals (sign + 5 + 5 hex, @W20) as the polls return them.
         /// </summary>
@@ -126,22 +127,21 @@ namespace ControllerStandIn
                 case "@R64": return Memo(command);
                 case "@R10": return Ascii("@R1000");
                 case "@R32": return Ascii(SdRecords == null ? "@R320" : "@R321");
-                case "@R34": return Ascii("@R340");
+                case "@R34":
+                    if (SdRecords != null)
+                    {
+                        SdRecords.Clear();
+                    }
+                    return Ascii("@R340");
                 case "@R33": return Ascii("@R33" + (SdRecords == null ? 0 : SdRecords.Sum(r => r.Length + 2)).ToString("X11"));
                 case "@R31": return Ascii("@R3100" + (SdRecords == null ? 0 : SdRecords.Count).ToString("X16"));
                 case "@R30": return Sd(command);
                 case "@W03": HexToBits(command.Substring(4, Math.Min(4, command.Length - 4)), Outputs); return Ascii(head);
                 case "@W02":
                 case "@W04": HexToBits(command.Substring(4), Ether); return Ascii(head);
-                case "@W09": Texts[Convert.ToInt32(command.Substring(4, 1), 16)] = command.Substring(5).TrimEnd('\0'); return Ascii(head);
+                case "@W09": EtherBarcodes[Convert.ToInt32(command.Substring(4, 1), 16)] = command.Substring(5).TrimEnd('\0'); return Ascii(head);
                 case "@W19": Integers[Convert.ToInt32(command.Substring(4, 3), 16)] = command.Substring(7, 5); return Ascii(head);
                 case "@W20": Decimals[Convert.ToInt32(command.Substring(4, 3), 16)] = command.Substring(7, 11); return Ascii(head);
-                case "@W10":
-                    if (command == "@W101" && SdRecords != null)
-                    {
-                        SdRecords.Clear();
-                    }
-                    return Ascii(head);
                 default: return Ascii(head);
             }
         }
@@ -211,7 +211,7 @@ namespace ControllerStandIn
                 case 0x16:
                     Put(data, 6, string.Concat(Timers.Select(t => t.ToString("X5"))));
                     Put(data, 395, string.Concat(Counters.Select(c => c.ToString("X5"))));
-                    Put(data, 715, new string('\0', 500));
+                    Put(data, 715, Slots(EtherBarcodes));
                     Array.Copy(Memo16(ConditionMemo), 0, data, 1215, 32);
                     break;
                 case 0x17:
@@ -224,7 +224,7 @@ namespace ControllerStandIn
                 default:
                     for (int i = 0; i < 5; i++)
                     {
-                        Put(data, 6 + 50 * i, "10000000000".PadRight(50, '\0'));
+                        Put(data, 6 + 50 * i, Register);
                     }
                     break;
             }
@@ -232,19 +232,35 @@ namespace ControllerStandIn
         }
 
         /// <summary>
-        /// Other @R99xx reads: @R9910 Ether integers at 6 and decimals at 326, @R9913 (and @R39 at
-        /// 4) ten texts and the masters at 6; registers (@R9901-990A) and the rest zero-filled.
+        /// Other @R99xx reads: @R9910 Ether integers at 6 and decimals at 326, @R9911 ten Ether
+        /// barcodes at 6, @R9913 (and @R39 at 4) ten texts and the masters at 6, @R9901-990A five
+        /// registers of 50 characters at 6 (as the MiO-X's); the rest zero-filled.
         /// </summary>
         private byte[] Serial(string command)
         {
             string fields = command == "@R9910" ? string.Concat(Integers) + string.Concat(Decimals)
-                : command == "@R9913" ? TextsAndMasters() : "";
+                : command == "@R9911" ? Slots(EtherBarcodes)
+                : command == "@R9913" ? TextsAndMasters()
+                : command.StartsWith("@R990") ? string.Concat(Enumerable.Repeat(Register, 5)) : "";
             return Ascii(command.PadRight(6, '0') + fields.PadRight(1254, '0'));
         }
 
+        /// <summary>
+        /// A register's value when nothing set it: sign "1", integer and fraction 0 (hex), NUL-padded.
+        /// </summary>
+        private static readonly string Register = "10000000000".PadRight(50, '\0');
+
         private string TextsAndMasters()
         {
-            return string.Concat(Texts.Take(10).Select(t => (t ?? "").PadRight(50, '\0').Substring(0, 50))) + new string('\0', 500);
+            return Slots(Texts) + new string('\0', 500);
+        }
+
+        /// <summary>
+        /// Ten slots of 50 characters, NUL-padded or cut.
+        /// </summary>
+        private static string Slots(string[] values)
+        {
+            return string.Concat(values.Take(10).Select(t => (t ?? "").PadRight(50, '\0').Substring(0, 50)));
         }
 
         /// <summary>
