@@ -497,7 +497,10 @@ namespace JalneZo
             public FunctionClass Func { get { return _Func; } set { _Func = value; RaisePropertyChanged(); } }
             private DateTime _Time;
             public DateTime Time { get { return _Time; } set { _Time = value; RaisePropertyChanged(); } }
-            private int _Data;
+            /// <summary>
+            /// 0: 接続異常のメール, -1: 実行ファイルを閉じる, 1(既定): 条件の成立
+            /// </summary>
+            private int _Data = 1;
             public int Data { get { return _Data; } set { _Data = value; RaisePropertyChanged(); } }
         }
 

@@ -96,7 +96,7 @@ namespace JalneZo
                 message.Subject = func.Contents.Subect;
                 message.Date = item.Time;
                 string body = func.Contents.Body;
-                if (item.Data == 0 && func.Contents.ConnectErrEna && !func.IO_ONOFFClass.MatchFlg)
+                if (item.Data == 0)
                 {
                     body = ConnectErrText(item.CtNo) + "\r\n" + body;
                 }

@@ -55,6 +55,25 @@ namespace JalneZo.Themes.CustomControls.Function_Window
 
         }
 
+        /// <summary>
+        /// The chosen file generation setting (FileGenerateData) is attached as the file it writes.
+        /// </summary>
+        private void fileMenu_Click(object sender, RoutedEventArgs e)
+        {
+            int index = MotoData.m_CommonData.FileGenerateData.IndexOf((Common.FileGenerateClass)((MenuItem)e.OriginalSource).DataContext);
+            ((Common.SendContentClass)this.DataContext).Attachments.Add(new Common.AttachmentClass() { Type = (int)Common.SendContentClass.Attach.Fix, Index = index });
+        }
+
+        /// <summary>
+        /// The chosen photo folder (PhotoGenerateData) is attached as its newest picture; FilePath holds the folder.
+        /// </summary>
+        private void PhotoMenu_Click(object sender, RoutedEventArgs e)
+        {
+            Common.PictureGenerateClass photo = (Common.PictureGenerateClass)((MenuItem)e.OriginalSource).DataContext;
+            int index = MotoData.m_CommonData.PhotoGenerateData.IndexOf(photo);
+            ((Common.SendContentClass)this.DataContext).Attachments.Add(new Common.AttachmentClass() { Type = (int)Common.SendContentClass.Attach.TemplateNomal, Index = index, FilePath = photo.Name });
+        }
+
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
             this.Close();
