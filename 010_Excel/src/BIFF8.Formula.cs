@@ -23,8 +23,7 @@ internal class Ref3dToken : XLPtgToken
     private XLReferenceType _rowType;
     private XLReferenceType _colType = XLReferenceType.Relative;
     /// <summary>
-    /// Index into the external sheet table, written as is; reading does not set it, so it must be
-    /// assigned before writing.
+    /// Index into the external sheet table, kept as read and written as is.
     /// </summary>
     private short _xtiIndex;
     #endregion
@@ -149,6 +148,7 @@ internal class Ref3dToken : XLPtgToken
         base.ReadFrom(reader);
 
         ushort val = reader.ReadUInt16();
+        _xtiIndex = (short)val;
         XLExternSheetEntry entry = XLExternSheetEntry.ParseXti(Book, val);
         _index = entry.Index;
 
@@ -545,7 +545,8 @@ internal class Area3dToken : Ref3dToken
         // and one column.
         SetValueClass(reader.ReadByte());
        
-        XLExternSheetEntry entry = XLExternSheetEntry.ParseXti(Book, reader.ReadUInt16());
+        XtiIndex = reader.ReadInt16();
+        XLExternSheetEntry entry = XLExternSheetEntry.ParseXti(Book, (ushort)XtiIndex);
         SheetIndex = entry.Index;
         // The external sheet entry gives both ends of the sheet span.
         LastSheetIndex = entry.EndIndex;

@@ -578,7 +578,7 @@ internal class BiffWriter
 		bool isMultybyte;
 		byte[] buffer = GetBytes(str, false, out isMultybyte);
 		int minLen = (buffer.Length + 1 + (buffer.Length == 0 ? 0 : usesCompressdCharsLen ? 1: 2));
-		if ((int)Writer.BaseStream.Length + minLen > 8214)
+		if (Writer.BaseStream.Length > 0 && (int)Writer.BaseStream.Length + minLen > 8214)
 		{
 			EndRecord();
 			BeginRecord(RecordType.XLCONTINUE);

@@ -153,7 +153,7 @@ internal class HyperlinkRecord
             moniker = br.ReadBytes(16);		// get moniker type id
             if (LoadMonikerIdsEqual(moniker, HyperlinkRecord._guid3))
             {
-                br.ReadInt16();	// # of upward dir levels
+                string up = new System.Text.StringBuilder().Insert(0, @"..\", br.ReadInt16()).ToString();	// # of upward dir levels
                 int count = br.ReadInt32();	// # bytes in name w/ terminating 0
                 byte[] ansi = LoadMonikerBytes(br, count);
                 // Skips the fixed 24 bytes after the ANSI name: the 4 marker bytes and 20 zero
@@ -165,12 +165,12 @@ internal class HyperlinkRecord
                     int uSize = br.ReadInt32();
                     // Skips the 2-byte value that the writer stores as 3 before the Unicode name.
                     br.ReadInt16();
-                    result = @"file:///" + LoadMonikerString(br, uSize / 2, false);
+                    result = @"file:///" + up + LoadMonikerString(br, uSize / 2, false);
                 }
                 else
                 {
                     // non-unicode; use the name read above
-                    result = @"file:///" + System.Text.Encoding.ASCII.GetString(ansi);
+                    result = @"file:///" + up + System.Text.Encoding.ASCII.GetString(ansi);
                 }
             }
             else if (LoadMonikerIdsEqual(moniker, HyperlinkRecord._guid2))
@@ -229,12 +229,12 @@ internal class HyperlinkRecord
         }
         string lname = link == null ? string.Empty : link;
         string textMark = string.Empty;
-        // Everything from the last "#" onward, including the "#", is written as the location
-        // string.
+        // Everything after the last "#" is written as the location string; the reader puts the
+        // "#" back.
         int j = lname.LastIndexOf('#');
         if (j > -1)
         {
-            textMark = lname.Substring(j);
+            textMark = lname.Substring(j + 1);
             lname = lname.Substring(0, j);
         }
         if ((mfFlags & HyperlinkFlags.IsUnc) == HyperlinkFlags.IsUnc)
@@ -285,7 +285,7 @@ internal class HyperlinkRecord
                 HyperlinkRecord._AddStringToStream(ms, name, false);
             }
         }
-        if (textMark.Length > 0)
+        if ((mfFlags & HyperlinkFlags.HasLocation) == HyperlinkFlags.HasLocation)
         {
             ms.Write((int)(textMark.Length + 1));
             HyperlinkRecord._AddStringToStream(ms, textMark, true);

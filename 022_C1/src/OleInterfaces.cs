@@ -347,7 +347,7 @@ internal class StreamLockBytes : ILockBytes
 	void ILockBytes.Stat(out System.Runtime.InteropServices.ComTypes.STATSTG pstatstg, int grfStatFlag)
 	{
 		pstatstg = new System.Runtime.InteropServices.ComTypes.STATSTG();
-		pstatstg.cbSize = (long)Marshal.SizeOf(pstatstg);
+		pstatstg.cbSize = _stream.Length;
 	}
 }
 #endregion

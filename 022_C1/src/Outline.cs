@@ -66,8 +66,9 @@ internal class Outline : System.Collections.Generic.List<Bookmark>
     this.writer.BeginDictionary();
     this.writer.WriteEntry("Count", (long) this.SortedOutline.Count);
     this.writer.Write("/First {0}", (object) this.writer.FormatReference(this.ObjectNumber + 1));
-    // Last relies on the bookmarks being written right after the root, in sorted order.
-    this.writer.Write("/Last {0}", (object) this.writer.FormatReference(this.ObjectNumber + this.SortedOutline.Count));
+    // Last is the last top-level bookmark; the bookmarks are written right after the root, in
+    // sorted order.
+    this.writer.Write("/Last {0}", (object) this.writer.FormatReference(this.ObjectNumber + 1 + this.SortedOutline.FindLastIndex(b => b.Level == 0)));
     this.writer.EndDictionary();
     this.writer.EndObject();
     foreach (Bookmark bookmark in this.SortedOutline)

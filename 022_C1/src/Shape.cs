@@ -690,6 +690,12 @@ internal class Shape : RtfNode2, Canvas2
         case ShapeKind.Text2:
           shape = (Shape2) new TextShape2();
           break;
+        case ShapeKind.Frame:
+          shape = (Shape2) new PictureFrameShape();
+          break;
+        case ShapeKind.Picture:
+          shape = (Shape2) new TextFrameShape();
+          break;
       }
       if (this.shapeData != null)
       {
@@ -1448,6 +1454,14 @@ internal class Shape : RtfNode2, Canvas2
     ((GroupShape2) this.shapeData).Children.RegisterColors(settings);
   }
 
+  /// <summary>
+  /// The kinds the RTF format numbers and, at the same place in <see cref="RtfShapeTypes" />, their
+  /// numbers: freeform 0, rectangle 1, ellipse 3, line 20, picture frame 75, text box 202, ... Other
+  /// kinds are written as 0 (a freeform), and other numbers leave the kind as it is.
+  /// </summary>
+  private static readonly ShapeKind[] RtfShapeKinds = { ShapeKind.Freehand, ShapeKind.Rectangle, ShapeKind.RoundRect, ShapeKind.Oval, ShapeKind.Diamond, ShapeKind.Triangle, ShapeKind.Parallelogram, ShapeKind.Trapezoid, ShapeKind.Star, ShapeKind.Arc, ShapeKind.Line, ShapeKind.Chevron, ShapeKind.Frame, ShapeKind.Picture };
+  private static readonly int[] RtfShapeTypes = { 0, 1, 2, 3, 4, 5, 7, 8, 12, 19, 20, 55, 75, 202 };
+
   internal virtual PropertyBag ShapeProperties
   {
     get
@@ -1477,7 +1491,8 @@ internal class Shape : RtfNode2, Canvas2
       }
       properties["fRelFlipH"] = (object) this.FlipH;
       properties["fRelFlipV"] = (object) this.FlipV;
-      properties["shapeType"] = (object) this.ShapeType;
+      int kindIndex = Array.IndexOf(RtfShapeKinds, this.ShapeType);
+      properties["shapeType"] = (object) (kindIndex < 0 ? 0 : RtfShapeTypes[kindIndex]);
       if ((double) this.GeoRight > 0.0)
         properties["geoRight"] = (object) this.GeoRight;
       if ((double) this.GeoBottom > 0.0)
@@ -1624,8 +1639,9 @@ internal class Shape : RtfNode2, Canvas2
         this.FlipH = (bool) value["fRelFlipH"];
       if (value.Contains("fRelFlipV"))
         this.FlipV = (bool) value["fRelFlipV"];
-      if (value.Contains("shapeType"))
-        this.ShapeType = (ShapeKind) value["shapeType"];
+      int typeIndex = value.Contains("shapeType") ? Array.IndexOf(RtfShapeTypes, (int) value["shapeType"]) : -1;
+      if (typeIndex >= 0)
+        this.ShapeType = RtfShapeKinds[typeIndex];
       if (value.Contains("geoRight"))
         this.GeoRight = (float) Convert.ToInt32(value["geoRight"]) / 20f;
       if (value.Contains("geoBottom"))

@@ -1,6 +1,6 @@
 /// <summary>
 /// The kinds of canvas shape; Shape.ShapeType creates the shape data class for each one and the RTF
-/// "shapeType" property stores the value.
+/// "shapeType" property stores the RTF format's number of the kind (Shape.RtfShapeTypes).
 /// </summary>
 internal enum ShapeKind
 {
@@ -304,10 +304,11 @@ internal enum ShapeKind
   kdc,
   kdd,
   kde,
-  // The drawing group (pj.cs) names these kinds by what they draw.
+  // The drawing group's (pj.cs) picture frame and text box.
+  Frame,
+  Picture,
+  // The drawing group names these kinds by what they draw.
   Ellipse = Oval,
-  Frame = Rectangle,
   Freeform = Freehand,
-  Picture = Image2,
   RoundRectangle = RoundRect
 }

@@ -569,18 +569,18 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 								if (shape.Filled)
 								{
 									System.Drawing.Color oColorRect = shape.FillColor;
-									byte alpha = (byte)(shape.FillOpacity / 256);
+									byte alpha = (byte)(shape.FillOpacity * 255 / 65536);
 									oColorRect = System.Drawing.Color.FromArgb(alpha, oColorRect.R, oColorRect.G, oColorRect.B);
 									using (System.Drawing.SolidBrush oBrushRect = new System.Drawing.SolidBrush(oColorRect))
 									{
-										oG.FillRectangle(oBrushRect, shape.Left, shape.Top, shape.Right, shape.Bottom);
+										oG.FillRectangle(oBrushRect, shape.Left, shape.Top, shape.Width, shape.Height);
 									}
 								}
 								if (shape.Line)
 								{
 									using (Pen oPenRect = new Pen(shape.LineColor, shape.LineWidth))
 									{
-										oG.DrawRectangle(oPenRect, shape.Left, shape.Top, shape.Right, shape.Bottom);
+										oG.DrawRectangle(oPenRect, shape.Left, shape.Top, shape.Width, shape.Height);
 									}
 								}
 								break;
@@ -590,11 +590,11 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 								if (shape.Filled)
 								{
 									System.Drawing.Color oColorRect = shape.FillColor;
-									byte alpha = (byte)(shape.FillOpacity / 256);
+									byte alpha = (byte)(shape.FillOpacity * 255 / 65536);
 									oColorRect = System.Drawing.Color.FromArgb(alpha, oColorRect.R, oColorRect.G, oColorRect.B);
 									using (System.Drawing.SolidBrush oBrushRect = new System.Drawing.SolidBrush(oColorRect))
 									{
-										oG.FillEllipse(oBrushRect, shape.Left, shape.Top, shape.Right, shape.Bottom);
+										oG.FillEllipse(oBrushRect, shape.Left, shape.Top, shape.Width, shape.Height);
 									}
 								}
 
@@ -602,7 +602,7 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 								{
 									using (Pen oPenRect = new Pen(shape.LineColor, shape.LineWidth))
 									{
-										oG.DrawEllipse(oPenRect, shape.Left, shape.Top, shape.Right, shape.Bottom);
+										oG.DrawEllipse(oPenRect, shape.Left, shape.Top, shape.Width, shape.Height);
 									}
 								}
 								break;
@@ -624,7 +624,7 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 								if (shape.Filled)
 								{
 									var oColorRect = shape.FillColor;
-									byte alpha = (byte)(shape.FillOpacity / 256);
+									byte alpha = (byte)(shape.FillOpacity * 255 / 65536);
 									oColorRect = System.Drawing.Color.FromArgb(alpha, oColorRect.R, oColorRect.G, oColorRect.B);
 									using (System.Drawing.SolidBrush oBrushRect = new System.Drawing.SolidBrush(oColorRect))
 									{

@@ -77,11 +77,11 @@ namespace C1.WPF.DataGrid.Import
                 {
                     object value = columns[c].GetValue(item);
                     ICell cell = row.CreateCell(c);
-                    if (value is IConvertible && !(value is string) && !(value is char) && !(value is bool) && !(value is DateTime))
+                    if (value is IConvertible && !(value is string) && !(value is char) && !(value is bool) && !(value is DateTime) && !(value is DBNull))
                         cell.SetCellValue(Convert.ToDouble(value));
                     else if (value is bool)
                         cell.SetCellValue((bool)value);
-                    else if (value != null)
+                    else if (value != null && !(value is DBNull))
                         cell.SetCellValue(value.ToString());
                 }
             }

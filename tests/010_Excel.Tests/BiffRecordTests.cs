@@ -54,6 +54,21 @@ namespace Excel.Tests
         }
 
         [Fact]
+        public void LongStringFirstInItsRecordIsReadBack()
+        {
+            string longText = new string('x', 9000);
+            var output = new MemoryStream();
+            var writer = new BiffWriter(output);
+            writer.BeginRecord(RecordType.BrtSST);
+            writer.Write(longText);
+            writer.EndRecord();
+
+            var reader = new BiffReader(new MemoryStream(output.ToArray()));
+            reader.ReadRecord();
+            Assert.Equal(longText, reader.ReadString());
+        }
+
+        [Fact]
         public void RecordSequenceIsReadRecordByRecord()
         {
             var output = new MemoryStream();

@@ -72,6 +72,25 @@ namespace Excel.Tests
         }
 
         [Fact]
+        public void ThreeDReferencesKeepTheirExternSheetIndex()
+        {
+            byte[] formula =
+            {
+                0x3A, 0x01, 0x00, 0x02, 0x00, 0x02, 0xC0,   // Ref3d, XTI 1: Sheet1!C3
+                0x3B, 0x01, 0x00, 0x00, 0x00, 0x03, 0x00, 0x00, 0xC0, 0x02, 0xC0, // Area3d, XTI 1: Sheet1!A1:C4
+            };
+            C1XLBook book = NewBook();
+            book.ExternSheets.Add(new XLExternSheetEntry(0, 0, 0));
+            List<FormulaToken> tokens = ReadAll(formula, book);
+            Assert.Equal(new[] { "Sheet1!C3", "Sheet1!A1:C4" }, tokens.ConvertAll(t => t.ToString()));
+
+            var output = new MemoryStream();
+            var writer = new BinaryWriter(output);
+            tokens.ForEach(t => t.WriteTo(writer));
+            Assert.Equal(formula, output.ToArray());
+        }
+
+        [Fact]
         public void UnknownTokenGivesNull()
         {
             var reader = new BinaryReader(new MemoryStream(new byte[] { 0x30, 0x1E, 0x01, 0x00 }));

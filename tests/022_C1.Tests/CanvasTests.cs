@@ -1,3 +1,4 @@
+using System.Drawing;
 using Xunit;
 
 namespace C1_022.Tests
@@ -20,6 +21,19 @@ namespace C1_022.Tests
             Assert.True(line.FlipH);
             Assert.False(line.FlipV);
             Assert.True(line.HasBounds(10, 10, 30, 40));
+        }
+
+        [Fact]
+        public void RectanglesKeepTheirOutlineAndTextBoxesAreFoundAgain()
+        {
+            ShapeGroup group = new ShapeGroup(new DocumentRoot());
+            RectangleF bounds = new RectangleF(10, 10, 20, 20);
+
+            Shape rectangle = group.AddRectangle(bounds);
+            Shape box = group.AddTextBox(bounds);
+
+            Assert.True(rectangle.Line);
+            Assert.Same(box, group.AddTextBox(bounds, true));
         }
     }
 }

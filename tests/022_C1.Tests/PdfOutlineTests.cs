@@ -24,8 +24,10 @@ namespace C1_022.Tests
             Assert.Equal(2, writer.Outline.Count);
             Assert.Contains("1 0 obj", pdf);
             Assert.Contains("/Count 2", pdf);
-            Assert.Contains("/First 2 0 R", pdf);
-            Assert.Contains("/Last 3 0 R", pdf);
+            // The root's first and last top-level bookmark is the chapter (object 2).
+            string root = pdf.Substring(0, pdf.IndexOf("/Title (Chapter)"));
+            Assert.Contains("/First 2 0 R", root);
+            Assert.Contains("/Last 2 0 R", root);
             Assert.Contains("/Title (Chapter)", pdf);
             Assert.Contains("/Dest [ 40 0 R /XYZ null 700 null ]", pdf);
             // The section's parent is the chapter (object 2), whose first child it is (object 3).

@@ -40,7 +40,7 @@ namespace C1_022.Tests
             string rtf = WriteRtf(written);
 
             Assert.StartsWith("{\\shp{\\*\\shplid", rtf);
-            Assert.Contains("{\\sp{\\sn shapeType}{\\sv " + (int)ShapeKind.Rectangle + "}}", rtf);
+            Assert.Contains("{\\sp{\\sn shapeType}{\\sv 1}}", rtf);
 
             Shape read = new Shape(null, ShapeKind.Table);
             read.ReadRtf(ReaderOn(rtf, "shp"));
@@ -50,6 +50,21 @@ namespace C1_022.Tests
             Assert.True(read.Filled);
             Assert.Equal(written.FillColor.ToArgb(), read.FillColor.ToArgb());
             Assert.Equal(written.LineColor.ToArgb(), read.LineColor.ToArgb());
+        }
+
+        private static ShapeKind ReadShapeType(int number)
+        {
+            Shape read = new Shape(null, ShapeKind.Table);
+            read.ReadRtf(ReaderOn("{\\shp{\\*\\shpinst{\\sp{\\sn shapeType}{\\sv " + number + "}}}}", "shp"));
+            return read.ShapeType;
+        }
+
+        [Fact]
+        public void AWordProcessorsShapeTypesAreRead()
+        {
+            Assert.Equal(ShapeKind.Rectangle, ReadShapeType(1));
+            Assert.Equal(ShapeKind.Oval, ReadShapeType(3));
+            Assert.Equal(ShapeKind.Line, ReadShapeType(20));
         }
 
         [Fact]
@@ -79,6 +94,18 @@ namespace C1_022.Tests
             Assert.Equal(2, document.Styles.Length);
             Assert.Equal("heading 1", document.Styles[1].Name);
             Assert.Equal(1, document.Styles[1].StyleId);
+        }
+
+        [Fact]
+        public void StyleNamesWithEscapesAreReadWhole()
+        {
+            DocumentRoot document = new DocumentRoot();
+            RtfReader reader = ReaderOn("{\\stylesheet{\\s0 Normal;}{\\s1 \\u-30325?\\u20986?\\u12375? 1;}{\\s2 Quote \\{x\\};}}", "stylesheet");
+
+            document.Styles.Read(reader);
+
+            Assert.Equal("\u898B\u51FA\u3057 1", document.Styles[1].Name);
+            Assert.Equal("Quote {x}", document.Styles[2].Name);
         }
 
         [Fact]

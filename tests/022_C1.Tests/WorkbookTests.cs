@@ -27,6 +27,15 @@ namespace C1_022.Tests
         }
 
         [Fact]
+        public void ARangeAddressGivesTheRangeFromItsFirstToItsLastCell()
+        {
+            CellRange range = new CellRange(NewSheet(), "A1:B3");
+
+            Assert.Equal(new[] { 0, 2, 0, 1 }, new[] { range.FirstRow, range.LastRow, range.FirstCol, range.LastCol });
+            Assert.Equal("Sheet1!A1:B3", range.ToString());
+        }
+
+        [Fact]
         public void AbsoluteAndWrappedAddressesKeepTheirForm()
         {
             Worksheet sheet = NewSheet();
@@ -96,19 +105,30 @@ namespace C1_022.Tests
             Assert.Equal(Color.Red.ToArgb(), read.TextColor.ToArgb());
         }
 
-        [Fact]
-        public void AHyperlinkRecordKeepsItsAddressAndCells()
+        private static HyperlinkRecord WriteAndRead(HyperlinkRecord written)
         {
-            HyperlinkRecord written = new HyperlinkRecord(4, 2, "http://example.com/page");
             RecordWriter writer = new RecordWriter(null, 8);
             written.WriteTo(writer);
             byte[] bytes = ((MemoryStream)writer.Writer.BaseStream).ToArray();
+            return new HyperlinkRecord(new RecordReader(new MemoryStream(bytes)));
+        }
 
-            HyperlinkRecord read = new HyperlinkRecord(new RecordReader(new MemoryStream(bytes)));
+        [Fact]
+        public void AHyperlinkRecordKeepsItsAddressAndCells()
+        {
+            HyperlinkRecord read = WriteAndRead(new HyperlinkRecord(4, 2, "http://example.com/page"));
 
             Assert.Equal("http://example.com/page", read.Location);
             Assert.Equal(4, read.FirstRow);
             Assert.Equal(2, read.FirstColumn);
+        }
+
+        [Fact]
+        public void AHyperlinkKeepsItsTextMarkAndUpLevels()
+        {
+            Assert.Equal("http://example.com/doc#part2", WriteAndRead(new HyperlinkRecord(0, 0, "http://example.com/doc#part2")).Location);
+            Assert.Equal("#Sheet1!A1", WriteAndRead(new HyperlinkRecord(0, 0, "#Sheet1!A1")).Location);
+            Assert.Equal(@"file:///..\..\docs\a.xls", WriteAndRead(new HyperlinkRecord(0, 0, @"..\..\docs\a.xls")).Location);
         }
     }
 }

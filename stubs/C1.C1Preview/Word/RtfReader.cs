@@ -38,7 +38,7 @@ internal class RtfReader : RtfReaderBase
         while (i < rtf.Length)
         {
             char ch = rtf[i];
-            if (ch == '{' || ch == '}' || ch == '\\' || ch == '\r' || ch == '\n' || ch == ';')
+            if (ch == '{' || ch == '}' || ch == '\r' || ch == '\n' || ch == ';')
             {
                 FlushText(text, groups.Count);
             }
@@ -149,6 +149,8 @@ internal class RtfReader : RtfReaderBase
                 i++;
             return i;
         }
+        // Text runs on through \uN and control symbols; a control word ends it.
+        FlushText(text, depth);
         Add(node, depth);
         return i;
     }

@@ -239,17 +239,23 @@ namespace C1.C1Excel
 		    }
 
 		    string[] cells = sheetRange.Trim().Split(new char[] { ':' });
-		    // Only a single-cell address sets the coordinates here. For any other form, the rows
-		    // and columns keep the empty defaults from this().
-		    if (cells.Length == 1)
+		    // A single-cell address sets both corners; a two-cell address sets the first corner
+		    // from its first cell and the last from its second. For any other form, the rows and
+		    // columns keep the empty defaults from this().
+		    if (cells.Length <= 2)
 		    {
 			    ReferenceAddress toa = new ReferenceAddress(cells[0].Trim(), workbook.lin);
-			    FirstColRefType = LastColRefType = toa.mdq;
+			    ReferenceAddress last = new ReferenceAddress(cells[cells.Length - 1].Trim(), workbook.lin);
+			    FirstColRefType = toa.mdq;
+			    LastColRefType = last.mdq;
 			    // The last row's reference type is set through the field and the others through
 			    // setters. None of these setters calls Normalize.
-			    FirstRowRefType = _lastRowRefType = toa.mdp;
-			    _firstCol = _lastCol = toa.eqn;
-			    _firstRow = _lastRow = toa.epb;
+			    FirstRowRefType = toa.mdp;
+			    _lastRowRefType = last.mdp;
+			    _firstCol = toa.eqn;
+			    _lastCol = last.eqn;
+			    _firstRow = toa.epb;
+			    _lastRow = last.epb;
 		    }
 	    }
 	    #endregion
