@@ -1,8 +1,12 @@
 // Stand-in for the grid control's on-screen presenter (C1.WPF.FlexGrid.C1FlexGrid's template): shows the headers and
 // cells that the grid's CellFactory builds, in a scroll viewer that drives ScrollPosition; rebuilt after each Invalidate.
+// A click on a cell or a row header selects that row.
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
 using System.Windows.Threading;
 
 namespace C1.WPF.FlexGrid
@@ -70,6 +74,24 @@ namespace C1.WPF.FlexGrid
                 viewer.ScrollToVerticalOffset(-ScrollPosition.Y);
             };
             SetValue(DisplayContentProperty, viewer);
+        }
+
+        /// <summary>
+        /// Selects the row of the cell or row header clicked: each shown cell carries its range, and
+        /// the shown page puts the column header rows first.
+        /// </summary>
+        protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseLeftButtonDown(e);
+            var cell = e.OriginalSource as DependencyObject;
+            while (cell is Visual && cell.GetValue(CellRangeProperty) == null)
+                cell = VisualTreeHelper.GetParent(cell);
+            int headerRows = ShowsColumnHeaders ? ColumnHeaders.Rows.Count(r => r.Visible) : 0;
+            if (cell is UIElement && Grid.GetRow((UIElement)cell) >= headerRows)
+            {
+                var range = (CellRange)cell.GetValue(CellRangeProperty);
+                Select(new CellRange(range.Row, range.Column), false);
+            }
         }
     }
 }

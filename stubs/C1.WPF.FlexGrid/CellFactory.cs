@@ -4,6 +4,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Media;
 
 namespace C1.WPF.FlexGrid
 {
@@ -30,9 +31,12 @@ namespace C1.WPF.FlexGrid
             return border;
         }
 
+        /// <summary>
+        /// Builds a cell's border; its transparent background takes a click anywhere in the cell.
+        /// </summary>
         public virtual Border CreateCellBorder(C1FlexGrid grid, CellType cellType, CellRange range)
         {
-            return new Border { BorderBrush = grid.GridLinesBrush, BorderThickness = new Thickness(0, 0, 1, 1), Padding = new Thickness(2) };
+            return new Border { Background = Brushes.Transparent, BorderBrush = grid.GridLinesBrush, BorderThickness = new Thickness(0, 0, 1, 1), Padding = new Thickness(2) };
         }
 
         public virtual void CreateColumnHeaderContent(C1FlexGrid grid, Border cell, CellRange range)

@@ -29,6 +29,32 @@ namespace GanttView.Tests
         }
 
         [Fact]
+        public void DurationsCountTheWorkingDaysOfTheProjectsScheduleSettings()
+        {
+            var project = new Project { Schedule = new ScheduleSettings() };
+            var task = new Task { Name = "Design" };
+            project.Tasks.Add(task);
+
+            // Thursday + 3 working days: Thursday, Friday, (weekend off) Monday -> ends Tuesday 0:00.
+            task.Start = new DateTime(2024, 1, 4);
+            task.Duration = 3;
+            Assert.Equal(new DateTime(2024, 1, 9), task.Finish);
+
+            // A drag sets the start, then the working-day finish: the duration stays 3 days.
+            task.Start = new DateTime(2024, 1, 5);
+            task.Finish = new DateTime(2024, 1, 10);
+            Assert.Equal(3, task.Duration);
+
+            // Loaded into a project with the same settings, the task keeps its working-day duration.
+            var stream = new System.IO.MemoryStream();
+            ProjectXml.Save(project, project.Schedule, stream);
+            stream.Position = 0;
+            var loaded = new Project { Schedule = project.Schedule };
+            ProjectXml.Load(loaded, loaded.Schedule, stream);
+            Assert.Equal(3, loaded.Tasks[0].Duration);
+        }
+
+        [Fact]
         public void AdvancedFilterJoinsConditionsWithAndOr()
         {
             var late = new Task { Name = "Late work", Start = new DateTime(2024, 1, 1), Duration = 5, PercentComplete = 0.2 };

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using C1.GanttView;
 using Xunit;
 
@@ -54,6 +55,64 @@ namespace GanttView.Tests
             Assert.False(history.Redo());
             Assert.True(history.Undo());
             Assert.Equal("T", task.Name);
+        }
+
+        [Fact]
+        public void AutomaticSuccessorsFollowAMovedTaskInTheSameEdit()
+        {
+            var project = new Project();
+            var design = new Task { Name = "Design", Start = new DateTime(2024, 1, 2), Duration = 7 };
+            var build = new Task { Name = "Build", Start = new DateTime(2024, 1, 9), Duration = 3 };
+            var test = new Task { Name = "Test", Start = new DateTime(2024, 1, 12), Duration = 2 };
+            foreach (var t in new[] { design, build, test })
+                project.Tasks.Add(t);
+            build.Predecessors.Add(new Predecessor(design.ID, C1.WPF.GanttView.PredecessorType.FinishToStart, 0));
+            test.Predecessors.Add(new Predecessor(build.ID, C1.WPF.GanttView.PredecessorType.FinishToStart, 0));
+            var history = new UndoHistory();
+
+            history.Push(TaskEdit.Record(new BaseTask[] { design }, () => design.Start = new DateTime(2024, 1, 18)));
+            Assert.Equal(new DateTime(2024, 1, 25), build.Start);
+            Assert.Equal(new DateTime(2024, 1, 28), test.Start);
+
+            Assert.True(history.Undo());
+            Assert.Equal(new DateTime(2024, 1, 9), build.Start);
+            Assert.Equal(new DateTime(2024, 1, 12), test.Start);
+        }
+
+        [Fact]
+        public void UndoAndRedoBringBackTheTasksAddedDeletedMovedIndentedOrSwitchedInactive()
+        {
+            var project = new Project();
+            var a = new Task { Name = "a" };
+            var b = new Task { Name = "b" };
+            var c = new Task { Name = "c" };
+            foreach (var t in new[] { a, b, c })
+                project.Tasks.Add(t);
+            b.Predecessors.Add(new Predecessor(a.ID, C1.WPF.GanttView.PredecessorType.FinishToStart, 0));
+            var history = new UndoHistory();
+
+            // What DeleteTask, MoveTaskUp, AddTask, IndentTask and InactiveTask do to the list.
+            history.Push(TaskEdit.Record(project.Tasks, () =>
+            {
+                b.Predecessors.Clear();
+                project.Tasks.Remove(a);
+                project.Tasks.Move(1, 0);
+                project.Tasks.Add(new Task { Name = "new" });
+                b.OutlineLevel++;
+                c.Inactive = true;
+            }));
+
+            Assert.True(history.Undo());
+            Assert.Equal(new[] { a, b, c }, project.Tasks);
+            Assert.Single(b.Predecessors);
+            Assert.Equal(1, b.OutlineLevel);
+            Assert.False(c.Inactive);
+
+            Assert.True(history.Redo());
+            Assert.Equal("c b new", string.Join(" ", project.Tasks.Select(t => t.Name)));
+            Assert.Empty(b.Predecessors);
+            Assert.Equal(2, b.OutlineLevel);
+            Assert.True(c.Inactive);
         }
     }
 }

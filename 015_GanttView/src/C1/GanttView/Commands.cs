@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using C1.WPF.GanttView;
 
 namespace C1.GanttView
@@ -22,6 +23,8 @@ namespace C1.GanttView
         private readonly List<Predecessor> _predecessors;
         private readonly TaskParts _parts;
         private readonly string _name;
+        private readonly int _outlineLevel;
+        private readonly bool _inactive;
 
         public TaskState(BaseTask task)
         {
@@ -36,6 +39,8 @@ namespace C1.GanttView
             _constraintType = task.ConstraintType;
             _constraintDate = task.ConstraintDate;
             _name = task.Name;
+            _outlineLevel = task.OutlineLevel;
+            _inactive = task.Inactive;
             _predecessors = new List<Predecessor>(task.Predecessors);
             _parts = task.Parts == null ? null : task.Parts.Clone();
         }
@@ -56,6 +61,8 @@ namespace C1.GanttView
         public void RestoreInto(BaseTask _task)
         {
             _task.Name = _name;
+            _task.OutlineLevel = _outlineLevel;
+            _task.Inactive = _inactive;
             _task.DurationUnits = _units;
             _task.Predecessors.Clear();
             foreach (var p in _predecessors)
@@ -83,42 +90,74 @@ namespace C1.GanttView
 
     /// <summary>
     /// The tasks' schedule values before and after a change, so that the change can be undone
-    /// and redone.
+    /// and redone; for a task list, also the tasks it holds and their order.
     /// </summary>
     public class TaskEdit : IUndoableEdit
     {
         private readonly List<TaskState> _before = new List<TaskState>();
         private readonly List<TaskState> _after = new List<TaskState>();
+        private TaskCollection _list;
+        private List<Task> _order, _newOrder;
 
         private TaskEdit()
         {
         }
 
         /// <summary>
-        /// Takes the tasks' values, runs <paramref name="change"/>, and takes them again.
+        /// Takes the tasks' values, runs <paramref name="change"/>, and takes them again. The
+        /// tasks' successors follow their new dates within the edit; a task list also has its
+        /// tasks and order taken, so that tasks added, deleted or moved by the change come back.
         /// </summary>
         public static TaskEdit Record(IEnumerable<BaseTask> tasks, Action change)
         {
-            var edit = new TaskEdit();
+            var edit = new TaskEdit { _list = tasks as TaskCollection };
             var list = new List<BaseTask>(tasks);
+            int named = list.Count;
+            for (int i = 0; i < list.Count; i++)
+                list.AddRange(list[i].Successors.Where(s => !list.Contains(s)).ToList());
             foreach (var t in list)
                 edit._before.Add(new TaskState(t));
+            edit._order = edit._list?.ToList();
             change();
+            for (int i = named; i < list.Count; i++)
+                list[i].OnLinksChanged();
             foreach (var t in list)
                 edit._after.Add(new TaskState(t));
+            edit._newOrder = edit._list?.ToList();
             return edit;
         }
 
         public void Undo()
         {
+            Reorder(_order);
             for (int i = _before.Count - 1; i >= 0; i--)
                 _before[i].Restore();
         }
 
         public void Redo()
         {
+            Reorder(_newOrder);
             foreach (var s in _after)
                 s.Restore();
+        }
+
+        /// <summary>
+        /// Puts the taken tasks back into the list, in their order.
+        /// </summary>
+        private void Reorder(List<Task> order)
+        {
+            if (_list == null)
+                return;
+            foreach (var t in _list.Except(order).ToList())
+                _list.Remove(t);
+            for (int i = 0; i < order.Count; i++)
+            {
+                int at = _list.IndexOf(order[i]);
+                if (at < 0)
+                    _list.Insert(i, order[i]);
+                else if (at != i)
+                    _list.Move(at, i);
+            }
         }
     }
 
@@ -184,11 +223,16 @@ namespace C1.GanttView
         internal List<BaseTask> Tasks { get; } = new List<BaseTask>();
 
         /// <summary>
+        /// Gets what the edit records: the tasks the command names.
+        /// </summary>
+        protected virtual IEnumerable<BaseTask> Recorded { get { return Tasks; } }
+
+        /// <summary>
         /// Applies the edit and records it for undo.
         /// </summary>
         public void Execute()
         {
-            _edit = TaskEdit.Record(Tasks, Do);
+            _edit = TaskEdit.Record(Recorded, Do);
             View.PushUndo(this);
             View.UpdateView();
         }
@@ -335,7 +379,10 @@ namespace C1.WPF.GanttView
         }
     }
 
-    /// <summary>Gives a blank row dates, making it a task; an exception makes its start a working day.</summary>
+    /// <summary>
+    /// Gives a blank row dates, making it a task; the exception the drag added to make its start a
+    /// working day is removed on undo and added again on redo.
+    /// </summary>
     internal class CreateTaskCommand : GanttCommand
     {
         private readonly BaseTask _task;
@@ -349,8 +396,6 @@ namespace C1.WPF.GanttView
 
         protected override void Do()
         {
-            if (_exception != null)
-                View.CalendarExceptions.Add(_exception);
             _task.Initialized = true;
             if (string.IsNullOrEmpty(_task.Name))
                 _task.Name = "Task " + _task.ID;
@@ -367,9 +412,30 @@ namespace C1.WPF.GanttView
 
         public override void Redo()
         {
-            base.Redo();
             if (_exception != null)
                 View.CalendarExceptions.Add(_exception);
+            base.Redo();
+        }
+    }
+
+    /// <summary>
+    /// Adds, deletes, moves, indents or outdents tasks, or switches them inactive; the edit
+    /// records every task and the list's order.
+    /// </summary>
+    internal class TaskListCommand : GanttCommand
+    {
+        private readonly Action _change;
+
+        public TaskListCommand(C1GanttView view, Action change) : base(view)
+        {
+            _change = change;
+        }
+
+        protected override IEnumerable<BaseTask> Recorded { get { return View.Project.Tasks; } }
+
+        protected override void Do()
+        {
+            _change();
         }
     }
 

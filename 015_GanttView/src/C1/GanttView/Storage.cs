@@ -97,6 +97,8 @@ namespace C1.GanttView
             {
                 var task = ReadTask(t, schedule);
                 project.Tasks.Add(task);
+                // In the project, the duration counts its working days.
+                task.Finish = task.Finish;
                 links.Add(new KeyValuePair<Task, XElement>(task, t));
             }
             // Links are added once every task is in, so that a link may name a later task.
@@ -333,6 +335,8 @@ namespace C1.GanttView
                     task.Notes = (string)t.Element(Ns + "Notes");
                     task.Inactive = (string)t.Element(Ns + "Active") == "0";
                     project.Tasks.Add(task);
+                    // In the project, the duration counts its working days.
+                    task.Duration = task.Duration;
                     byUid[(string)t.Element(Ns + "UID")] = task;
                     links.Add(new KeyValuePair<Task, XElement>(task, t));
                 }

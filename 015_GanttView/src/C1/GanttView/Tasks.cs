@@ -350,7 +350,7 @@ namespace C1.GanttView
             {
                 _start = value;
                 if (value.HasValue && _duration > 0)
-                    _finish = value.Value + DurationSpan;
+                    _finish = FinishFrom(value.Value);
                 else if (value.HasValue && _finish.HasValue && _finish < value)
                     _finish = value;
                 OnPropertyChanged("Start");
@@ -368,7 +368,7 @@ namespace C1.GanttView
             {
                 _finish = value;
                 if (value.HasValue && _start.HasValue)
-                    _duration = ToUnits(value.Value - _start.Value, _durationUnits);
+                    _duration = Schedule != null ? TimescaleHelper.GetDuration(Calendar, Schedule, _durationUnits, _start.Value, value.Value) : ToUnits(value.Value - _start.Value, _durationUnits);
                 OnPropertyChanged("Finish");
                 OnPropertyChanged("Duration");
             }
@@ -384,7 +384,7 @@ namespace C1.GanttView
             {
                 _duration = value;
                 if (_start.HasValue)
-                    _finish = _start.Value + DurationSpan;
+                    _finish = FinishFrom(_start.Value);
                 OnPropertyChanged("Duration");
                 OnPropertyChanged("Finish");
             }
@@ -424,6 +424,23 @@ namespace C1.GanttView
         internal TimeSpan DurationSpan
         {
             get { return FromUnits(_duration, _durationUnits); }
+        }
+
+        /// <summary>
+        /// Gets the working days the durations count: the project's schedule settings, once the
+        /// view has given them; without them durations count calendar days.
+        /// </summary>
+        private ScheduleSettings Schedule
+        {
+            get { return Project != null ? Project.Schedule : null; }
+        }
+
+        /// <summary>
+        /// Gets the finish of the duration from <paramref name="start"/>.
+        /// </summary>
+        private DateTime FinishFrom(DateTime start)
+        {
+            return Schedule != null ? TimescaleHelper.GetFinish(Calendar, Schedule, start, _duration, _durationUnits) : start + DurationSpan;
         }
 
         internal static TimeSpan FromUnits(double value, DurationUnits units)
@@ -515,7 +532,16 @@ namespace C1.GanttView
         }
 
         /// <summary>
-        /// Called when the links change: an automatic task starts after its predecessors.
+        /// Gets the tasks that name this task as their predecessor.
+        /// </summary>
+        internal IEnumerable<BaseTask> Successors
+        {
+            get { return Project == null ? Enumerable.Empty<BaseTask>() : Project.Tasks.Where(t => t.Predecessors.Any(p => p.PredecessorTaskID == ID)); }
+        }
+
+        /// <summary>
+        /// Called when the links change, and when an edit changes a predecessor's dates: an
+        /// automatic task starts after its predecessors.
         /// </summary>
         internal void OnLinksChanged()
         {
@@ -654,6 +680,8 @@ namespace C1.GanttView
         public Task ProjectSummary { get; set; }
         public ScheduleFrom ScheduleFrom { get; set; }
         public ProjectSettings ProjectLayout { get; private set; }
+        /// <summary>Gets or sets the working days the tasks' durations count (the view's schedule settings).</summary>
+        public ScheduleSettings Schedule { get; set; }
         // Held as object so that the project model loads where the WPF assemblies are absent.
         private object _view;
 

@@ -58,6 +58,7 @@ namespace C1.WPF.GanttView
         public C1GanttView()
         {
             bl.View = this;
+            bl.Schedule = bt;
             bm = new C1GanttViewStorage(this);
             _barStyles.View = this;
             _elementGridView = new GridView { AutoGenerateColumns = false, CellFactory = new GanttCellFactory() };
@@ -434,23 +435,27 @@ namespace C1.WPF.GanttView
             var selected = SelectedTask;
             int index = selected != null ? bl.Tasks.IndexOf(selected) : bl.Tasks.Count;
             var summary = new Task { Name = "New Summary Task", Summary = true, OutlineLevel = selected != null ? selected.OutlineLevel : 1 };
-            bl.Tasks.Insert(index, summary);
-            if (selected != null)
-                Indent(selected);
-            UpdateView();
+            new TaskListCommand(this, () =>
+            {
+                bl.Tasks.Insert(index, summary);
+                if (selected != null)
+                    Indent(selected);
+            }).Execute();
         }
 
         private void InsertTask(Task task)
         {
             int index = SelectedIndex;
-            if (index < 0)
-                bl.Tasks.Add(task);
-            else
+            new TaskListCommand(this, () =>
             {
-                task.OutlineLevel = bl.Tasks[index].OutlineLevel;
-                bl.Tasks.Insert(index + 1, task);
-            }
-            UpdateView();
+                if (index < 0)
+                    bl.Tasks.Add(task);
+                else
+                {
+                    task.OutlineLevel = bl.Tasks[index].OutlineLevel;
+                    bl.Tasks.Insert(index + 1, task);
+                }
+            }).Execute();
         }
 
         /// <summary>Deletes the selected task.</summary>
@@ -459,12 +464,13 @@ namespace C1.WPF.GanttView
             var task = SelectedTask;
             if (task == null)
                 return;
-            foreach (var t in bl.Tasks)
-                foreach (var p in t.Predecessors.Where(p => p.PredecessorTaskID == task.ID).ToList())
-                    t.Predecessors.Remove(p);
-            bl.Tasks.Remove(task);
-            RebuildOutline();
-            UpdateView();
+            new TaskListCommand(this, () =>
+            {
+                foreach (var t in bl.Tasks)
+                    foreach (var p in t.Predecessors.Where(p => p.PredecessorTaskID == task.ID).ToList())
+                        t.Predecessors.Remove(p);
+                bl.Tasks.Remove(task);
+            }).Execute();
         }
 
         /// <summary>Makes the selected task a subtask of the task above it.</summary>
@@ -472,8 +478,7 @@ namespace C1.WPF.GanttView
         {
             var task = SelectedTask;
             if (task != null)
-                Indent(task);
-            UpdateView();
+                new TaskListCommand(this, () => Indent(task)).Execute();
         }
 
         private void Indent(Task task)
@@ -491,11 +496,7 @@ namespace C1.WPF.GanttView
         {
             var task = SelectedTask;
             if (task != null && task.OutlineLevel > 1)
-            {
-                task.OutlineLevel--;
-                RebuildOutline();
-            }
-            UpdateView();
+                new TaskListCommand(this, () => task.OutlineLevel--).Execute();
         }
 
         /// <summary>
@@ -526,18 +527,14 @@ namespace C1.WPF.GanttView
         {
             int index = SelectedIndex;
             if (index > 0)
-                bl.Tasks.Move(index, index - 1);
-            RebuildOutline();
-            UpdateView();
+                new TaskListCommand(this, () => bl.Tasks.Move(index, index - 1)).Execute();
         }
 
         public void MoveTaskDown()
         {
             int index = SelectedIndex;
             if (index >= 0 && index < bl.Tasks.Count - 1)
-                bl.Tasks.Move(index, index + 1);
-            RebuildOutline();
-            UpdateView();
+                new TaskListCommand(this, () => bl.Tasks.Move(index, index + 1)).Execute();
         }
 
         /// <summary>Switches the selected task between active and inactive.</summary>
@@ -545,8 +542,7 @@ namespace C1.WPF.GanttView
         {
             var task = SelectedTask;
             if (task != null)
-                task.Inactive = !task.Inactive;
-            UpdateView();
+                new TaskListCommand(this, () => task.Inactive = !task.Inactive).Execute();
         }
 
         /// <summary>Makes the next click on a bar split the task there.</summary>
