@@ -114,15 +114,17 @@ internal class HeatmapRenderer
             {
                 for (int j = 0; j < length; j++)
                 {
-                    // On a rotated chart the row and column roles swap, so the grid is still laid
-                    // out along the axes the chart actually shows.
-                    double x = (isRotated ? i : j) * stepX + startX;
-                    double y = (isRotated ? j : i) * stepY + startY;
+                    // Columns run along AxisX and rows along AxisY, as GetValues sizes them. A
+                    // rotated chart draws AxisX vertically, so its pixels give the cell's top and bottom.
+                    double x = j * stepX + startX;
+                    double y = i * stepY + startY;
 
                     var left = Chart.AxisX.Convert(x);
                     var top = Chart.AxisY.Convert(y);
                     var right = Chart.AxisX.Convert(x + stepX);
                     var bottom = Chart.AxisY.Convert(y + stepY);
+                    if (isRotated)
+                        (left, top, right, bottom) = (top, left, bottom, right);
                     if (scale != null)
                     {
                         // Without a colour scale the previous fill stays in effect.

@@ -98,7 +98,7 @@ namespace ReportServerStandIn
 
     /// <summary>
     /// What the stand-in takes from a report definition (RDL): the report parameters, the page
-    /// size and margins in millimetres, and one page for each report section.
+    /// size and margins in millimetres, and one page for each report section, with the items on it.
     /// </summary>
     internal class ReportDefinition
     {
@@ -107,6 +107,7 @@ namespace ReportServerStandIn
         public readonly List<ReportParameter> Parameters = new List<ReportParameter>();
         public readonly Execution.PageSettings PageSettings;
         public readonly int PageCount;
+        private readonly XElement[] _pages;
 
         public ReportDefinition(string path, XElement report)
         {
@@ -150,7 +151,24 @@ namespace ReportServerStandIn
                     Bottom = Millimetres(Value(page, "BottomMargin"), 0),
                 },
             };
-            PageCount = Math.Max(1, report.Descendants().Count(e => e.Name.LocalName == "ReportSection"));
+            _pages = report.Descendants().Where(e => e.Name.LocalName == "ReportSection").DefaultIfEmpty(report).ToArray();
+            PageCount = _pages.Length;
+        }
+
+        /// <summary>
+        /// The first element of the pages that matches, and the page (one-based) holding it; null
+        /// and page 0 when none does.
+        /// </summary>
+        public XElement Find(Func<XElement, bool> match, out int page)
+        {
+            for (page = 1; page <= _pages.Length; page++)
+            {
+                XElement found = _pages[page - 1].Descendants().FirstOrDefault(match);
+                if (found != null)
+                    return found;
+            }
+            page = 0;
+            return null;
         }
 
         private static IEnumerable<XElement> Elements(XElement e, params string[] names)

@@ -1,7 +1,8 @@
 // Stand-in for the report server (a whole server, not rebuilt): answers the SOAP calls of
 // ReportService2005.asmx and ReportExecution2005.asmx that ServerConnection and ReportSession
 // make, over HTTP on 127.0.0.1. It keeps executions in memory and renders RPL pages holding the
-// report's name; it does not run the report's queries or layout.
+// report's name; it does not run the report's queries or layout. Interactivity finds the items
+// named in the report definition, on the page of the section that holds them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,7 +48,6 @@ namespace ReportServerStandIn
             public string ID;
             public ReportDefinition Report;
             public Execution.ParameterValue[] Values = new Execution.ParameterValue[0];
-            public HashSet<string> Toggled = new HashSet<string>();
         }
 
         public ReportServer(int port, string catalogFolder)
@@ -187,6 +187,9 @@ namespace ReportServerStandIn
         private void Dispatch(string operation, XElement header, XElement request, XmlWriter w)
         {
             ExecutionState state;
+            XElement item;
+            string id;
+            int page;
             switch (operation)
             {
                 // ReportService2005.asmx
@@ -232,28 +235,29 @@ namespace ReportServerStandIn
                     GetExecution(header);
                     throw new ServerFault("rsDataNotFound", "The report has no document map.");
                 case "ToggleItem":
-                    state = GetExecution(header);
-                    lock (state.Toggled)
-                    {
-                        string id = Arg(request, "ToggleID");
-                        if (!state.Toggled.Remove(id))
-                            state.Toggled.Add(id);
-                    }
-                    Write(w, "Found", true);
+                    // Found when an item's visibility is toggled by the item of that name.
+                    id = Arg(request, "ToggleID");
+                    Write(w, "Found", GetExecution(header).Report.Find(e => e.Name.LocalName == "ToggleItem" && e.Value == id, out page) != null);
                     break;
                 case "Sort":
-                    GetExecution(header);
-                    Write(w, "PageNumber", 1);
-                    Write(w, "ReportItem", Arg(request, "SortItem"));
+                    // The page of the text box of that name that has a user sort.
+                    id = Arg(request, "SortItem");
+                    item = GetExecution(header).Report.Find(e => (string)e.Attribute("Name") == id && e.Elements().Any(c => c.Name.LocalName == "UserSort"), out page);
+                    Write(w, "PageNumber", page);
+                    Write(w, "ReportItem", item == null ? null : id);
                     break;
                 case "NavigateDocumentMap":
-                    GetExecution(header);
-                    Write(w, "PageNumber", 1);
+                    // The page of the report item of that name.
+                    id = Arg(request, "DocMapID");
+                    GetExecution(header).Report.Find(e => (string)e.Attribute("Name") == id, out page);
+                    Write(w, "PageNumber", page);
                     break;
                 case "NavigateBookmark":
-                    GetExecution(header);
-                    Write(w, "PageNumber", 1);
-                    Write(w, "UniqueName", Arg(request, "BookmarkID"));
+                    // The page of the item whose bookmark has that ID; the item's name is its unique name.
+                    id = Arg(request, "BookmarkID");
+                    item = GetExecution(header).Report.Find(e => e.Name.LocalName == "Bookmark" && e.Value == id, out page);
+                    Write(w, "PageNumber", page);
+                    Write(w, "UniqueName", item == null ? null : (string)item.Parent.Attribute("Name"));
                     break;
                 default:
                     throw new ServerFault("rsOperationNotSupported", "The operation '" + operation + "' is not supported.");

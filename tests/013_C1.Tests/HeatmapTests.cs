@@ -14,9 +14,9 @@ public class HeatmapTests
         public IColorAxis Axis { get { return null; } }
     }
 
-    static RecordingEngine Render(Heatmap map, double width, double height, out C1FlexChart chart)
+    static RecordingEngine Render(Heatmap map, double width, double height, out C1FlexChart chart, bool rotated = false)
     {
-        chart = new C1FlexChart() { Width = width, Height = height };
+        chart = new C1FlexChart() { Width = width, Height = height, Rotated = rotated };
         chart.Series.Add(map);
         var engine = new RecordingEngine();
         chart.Render(engine);
@@ -46,6 +46,20 @@ public class HeatmapTests
         var hits = chart.HitTester.GetAreas(0).Select(a => (DataPoint)a.Tag).ToList();
         Assert.Equal(new[] { 0, 2, 4, 1, 3, 5 }, hits.Select(p => p.PointIndex));
         Assert.Equal(new[] { "0,0", "1,0", "2,0", "0,1", "1,1", "2,1" }, hits.Select(p => p.X + "," + p.Y));
+    }
+
+    [Fact]
+    public void Render_OnARotatedChart_DrawsColumnsUpTheVerticalAxisX_RowsAcross()
+    {
+        var map = new Heatmap() { ColorScale = new ValueScale(), DataSource = new double[,] { { 1, 2, 3 }, { 4, 5, 6 } } };
+        C1FlexChart chart;
+        var engine = Render(map, 200, 300, out chart, true);
+
+        Assert.Equal(new[]
+        {
+            "Fill 1", "Rect 0,200,101,101", "Fill 2", "Rect 0,100,101,101", "Fill 3", "Rect 0,0,101,101",
+            "Fill 4", "Rect 100,200,101,101", "Fill 5", "Rect 100,100,101,101", "Fill 6", "Rect 100,0,101,101",
+        }, engine.Calls.Where(c => c.StartsWith("Fill") || c.StartsWith("Rect")));
     }
 
     [Fact]

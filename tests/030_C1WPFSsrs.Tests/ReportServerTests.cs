@@ -24,7 +24,11 @@ namespace C1WPFSsrs.Tests
         private const string Orders = @"<Report xmlns=""http://schemas.microsoft.com/sqlserver/reporting/2010/01/reportdefinition"">
   <ReportSections>
     <ReportSection><Page><PageHeight>11in</PageHeight><PageWidth>8.5in</PageWidth><LeftMargin>1in</LeftMargin></Page></ReportSection>
-    <ReportSection />
+    <ReportSection><Body><ReportItems>
+      <Textbox Name=""Details"" />
+      <Textbox Name=""Amount""><UserSort /><Visibility><ToggleItem>Details</ToggleItem></Visibility></Textbox>
+      <Textbox Name=""Total""><Bookmark>Totals</Bookmark></Textbox>
+    </ReportItems></Body></ReportSection>
   </ReportSections>
   <ReportParameters>
     <ReportParameter Name=""Year""><DataType>Integer</DataType><DefaultValue><Values><Value>2024</Value></Values></DefaultValue></ReportParameter>
@@ -128,12 +132,15 @@ namespace C1WPFSsrs.Tests
             Assert.Equal(executionID, session.ExecutionID);
             Assert.Equal(new SessionReportAddress(executionID), session.ReportAddress);
             Assert.True(Call(session, () => session.ToggleItem("Details", None)));
+            Assert.False(Call(session, () => session.ToggleItem("Missing", None)));
             var sorted = Call(session, () => session.Sort("Amount", SortDirectionEnum.Descending, false, None));
             Assert.Equal("Amount", sorted.ReportItemID);
-            Assert.Equal(0, sorted.PageIndex);
+            Assert.Equal(1, sorted.PageIndex);
             var bookmark = Call(session, () => session.NavigateBookmark("Totals", None));
-            Assert.Equal("Totals", bookmark.ReportItemID);
-            Assert.Equal(0, bookmark.PageIndex);
+            Assert.Equal("Total", bookmark.ReportItemID);
+            Assert.Equal(1, bookmark.PageIndex);
+            Assert.Equal(1, Call(session, () => session.NavigateDocumentMap("Total", None)).PageIndex);
+            Assert.Equal(-1, Call(session, () => session.NavigateBookmark("Missing", None)).PageIndex);
         }
     }
 }
