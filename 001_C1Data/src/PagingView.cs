@@ -189,7 +189,10 @@ namespace C1.Data
             if (!TryChangePage(pageIndex))
                 return false;
 
-            return this.RootOp.MoveToPage(pageIndex);
+            if (this.RootOp.MoveToPage(pageIndex))
+                return true;
+            this.IsPageChanging = false;
+            return false;
         }
 
         /// <summary>
@@ -261,8 +264,8 @@ namespace C1.Data
                     return false;
             }
 
-            // Set before the op is asked to move; it is cleared only in OnLoaded, so it stays true
-            // until the page finishes loading.
+            // Set before the op is asked to move; it is cleared in OnLoaded, so it stays true
+            // until the page finishes loading, or at once when the op refuses the move.
             this.IsPageChanging = true;
             return true;
         }

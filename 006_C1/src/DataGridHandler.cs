@@ -48,6 +48,8 @@ internal class DataGridHandler : ControlHandler
         // gets a fresh ItemsSource instance.
         NotifyCollectionChangedEventHandler updateItemsSource = (s, e) => column.ItemsSource = table.ItemsSourceView.Cast<object>().ToList();
         ((INotifyCollectionChanged)table.ItemsSource).CollectionChanged += updateItemsSource;
+        // The lookup view comes unloaded; loading it fills the column through the handler above.
+        table.ItemsSource.Load();
         updateItemsSource(null, null);
 
         // The selected entity is written straight back to the original property as soon as the

@@ -105,6 +105,7 @@ namespace C1Data001.Tests
                 Assert.Equal(new[] { "p4" }, Names(view));
                 Assert.Equal(2, changed);
                 Assert.False(paged.MoveToNextPage());
+                Assert.False(paged.IsPageChanging);
                 Assert.False(paged.MoveToPage(2));
 
                 paged.PageChanging += (s, e) => e.Cancel = e.NewPageIndex == 0;

@@ -67,6 +67,19 @@ namespace LiveLinq002.Tests
         }
 
         [Fact]
+        public void IndexedWhereThenOrderByAndGroupBy()
+        {
+            var people = IndexedPeople();
+            people.Add(new Person { Name = "Dan", Age = 20, City = "Oslo" });
+            people.Indexes.Add(p => p.City);
+            var inOslo = people.Where(p => p.City == "Oslo");
+            Assert.Equal(new[] { "Dan", "Ann", "Cid" }, inOslo.OrderBy(p => p.Age).Select(p => p.Name).ToArray());
+            var groups = inOslo.GroupBy(p => p.Age > 25).ToDictionary(g => g.Key, g => g.Count());
+            Assert.Equal(2, groups[true]);
+            Assert.Equal(1, groups[false]);
+        }
+
+        [Fact]
         public void RangeAndCombinedConditionsInWhere()
         {
             var people = IndexedPeople();

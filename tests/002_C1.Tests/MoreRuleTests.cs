@@ -12,6 +12,15 @@ namespace LiveLinq002.Tests
 {
     public class MoreRuleTests
     {
+        static DataTable Table(params int[] qty)
+        {
+            var table = new DataTable("T");
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("Qty", typeof(int));
+            for (int i = 0; i < qty.Length; i++) table.Rows.Add("k" + i, qty[i]);
+            return table;
+        }
+
         [Fact]
         public void RowEditIsBufferedUntilEndEditAndUndoneByCancel()
         {
@@ -106,6 +115,38 @@ namespace LiveLinq002.Tests
 
             table.Rows[1].Delete();
             Assert.Equal(new[] { "a", "c" }, Enumerable.Select(big, r => r.Field<string>("Name")).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void DataTableViewFollowsRollbacks()
+        {
+            var table = Table(1, 2, 3);
+            table.AcceptChanges();
+            var big = table.AsLive().Where(r => r.Field<int>("Qty") > 1);
+            var sum = big.LiveSum(r => r.Field<int>("Qty"));
+
+            table.Rows[0]["Qty"] = 10;
+            table.Rows[1].Delete();
+            table.Rows.Add("k3", 20);
+            Assert.Equal(33, sum.Value);
+            table.RejectChanges();
+            Assert.Equal(new[] { "k1", "k2" }, Enumerable.Select(big, r => r.Field<string>("Name")).OrderBy(n => n));
+            Assert.Equal(5, sum.Value);
+
+            table.Rows[2]["Qty"] = 0;
+            table.Rows[2].RejectChanges();
+            table.Rows[1].BeginEdit();
+            table.Rows[1]["Qty"] = 0;
+            table.Rows[1].CancelEdit();
+            Assert.Equal(new[] { "k1", "k2" }, Enumerable.Select(big, r => r.Field<string>("Name")).OrderBy(n => n));
+            Assert.Equal(5, sum.Value);
+        }
+
+        [Fact]
+        public void IndexedFieldWithoutActionFindsRows()
+        {
+            var five = Table(1, 5).AsIndexed().Where(r => r.IndexedField<int>("Qty") == 5);
+            Assert.Equal(new[] { "k1" }, five.Select(r => r.Field<string>("Name")).ToArray().AsEnumerable());
         }
 
         [Fact]

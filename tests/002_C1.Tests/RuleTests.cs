@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -120,6 +121,18 @@ namespace LiveLinq002.Tests
         }
 
         [Fact]
+        public void AggregatesOfOneKindWithOtherSelectorsKeepTheirOwnValues()
+        {
+            var view = JobTests.People().AsLive();
+            Assert.Equal(92, view.LiveSum(p => p.Age).Value);
+            Assert.Equal(9, view.LiveSum(p => p.Name.Length).Value);
+            Assert.Equal(2, view.LiveCount(p => p.Age >= 18).Value);
+            Assert.Equal(1, view.LiveCount(p => p.City == "Rome").Value);
+            Assert.Equal(45, view.LiveMax(p => p.Age).Value);
+            Assert.Equal(3, view.LiveMax(p => p.Name.Length).Value);
+        }
+
+        [Fact]
         public void IndexIsMaintainedWhenItemsChange()
         {
             var people = new IndexedCollection<Person>();
@@ -136,6 +149,19 @@ namespace LiveLinq002.Tests
             Assert.Equal(new[] { "Ann", "Bob" }, Names(byCity.Find("Rome")).OrderBy(n => n));
             Assert.True(byCity.ContainsKey("Rome"));
             Assert.False(byCity.ContainsKey("Pisa"));
+        }
+
+        [Fact]
+        public void UniqueIndexRefusesDuplicateAndCollectionStaysAsItWas()
+        {
+            var people = new IndexedCollection<Person>();
+            var byAge = people.Indexes.Add(p => p.Age);
+            var byName = people.Indexes.Add(p => p.Name, true);
+            people.Add(new Person { Name = "a" });
+            Assert.Throws<NotSupportedException>(() => people.Add(new Person { Name = "a" }));
+            Assert.Equal(1, people.Count);
+            Assert.Equal(1, byName.Find("a").Count());
+            Assert.Equal(1, byAge.Find(0).Count());
         }
 
         [Fact]

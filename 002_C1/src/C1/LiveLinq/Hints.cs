@@ -152,7 +152,7 @@ namespace C1.LiveLinq
 				var converter = GetConverter(call.Method);
 				if (converter == null)
 					return visited;
-				Expression converted = call;
+				Expression converted = converter.FixVariableSetting(call);
 				var result = converter.Convert(ref converted);
 				if (Result == ConversionResult.Unchanged || result == ConversionResult.Converted)
 					Result = result;

@@ -553,7 +553,7 @@ namespace C1.LiveLinq
         {
             // The predicate is compiled once into a Func, which is handed to ConditionalCountView
             // with the source.
-            return ViewKey.GetOrCreateViewForSource<T, int>(source, ExpressionNodeKind.d, delegate { return new ConditionalCountView<T>(source.GetArgument(), Lambda.ToFunc(predicate)); });
+            return ViewKey.GetOrCreateView<T, int>(source, new ViewKey(ExpressionNodeKind.d, new LambdaExpression[] { predicate }), delegate { return new ConditionalCountView<T>(source.GetArgument(), Lambda.ToFunc(predicate)); });
         }
         #endregion
         #endregion
@@ -587,7 +587,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, int> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, int>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, int>(source, ExpressionNodeKind.z, delegate { return new ExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, int>(source, new ViewKey(ExpressionNodeKind.z, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -597,7 +597,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, int?> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, int?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, int?>(source, ExpressionNodeKind.ab, delegate { return new NullableExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, int?>(source, new ViewKey(ExpressionNodeKind.ab, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<int, int> LiveMax(this View<int> source)
@@ -615,13 +615,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, int> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, int>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, int>(source, ExpressionNodeKind.ad, delegate { return new ExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, int>(source, new ViewKey(ExpressionNodeKind.ad, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, int?> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, int?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, int?>(source, ExpressionNodeKind.af, delegate { return new NullableExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, int?>(source, new ViewKey(ExpressionNodeKind.af, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<decimal, decimal> LiveMin(this View<decimal> source)
@@ -639,13 +639,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, decimal> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, decimal>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, decimal>(source, ExpressionNodeKind.ah, delegate { return new ExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal>(source, new ViewKey(ExpressionNodeKind.ah, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, decimal?> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, decimal?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, decimal?>(source, ExpressionNodeKind.aj, delegate { return new NullableExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal?>(source, new ViewKey(ExpressionNodeKind.aj, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<decimal, decimal> LiveMax(this View<decimal> source)
@@ -663,13 +663,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, decimal> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, decimal>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, decimal>(source, ExpressionNodeKind.al, delegate { return new ExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal>(source, new ViewKey(ExpressionNodeKind.al, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, decimal?> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, decimal?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, decimal?>(source, ExpressionNodeKind.an, delegate { return new NullableExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal?>(source, new ViewKey(ExpressionNodeKind.an, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<long, long> LiveMin(this View<long> source)
@@ -687,13 +687,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, long> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, long>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, long>(source, ExpressionNodeKind.ap, delegate { return new ExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, long>(source, new ViewKey(ExpressionNodeKind.ap, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, long?> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, long?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, long?>(source, ExpressionNodeKind.ar, delegate { return new NullableExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, long?>(source, new ViewKey(ExpressionNodeKind.ar, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<long, long> LiveMax(this View<long> source)
@@ -711,13 +711,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, long> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, long>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, long>(source, ExpressionNodeKind.at, delegate { return new ExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, long>(source, new ViewKey(ExpressionNodeKind.at, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, long?> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, long?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, long?>(source, ExpressionNodeKind.av, delegate { return new NullableExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, long?>(source, new ViewKey(ExpressionNodeKind.av, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<double, double> LiveMin(this View<double> source)
@@ -735,13 +735,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, double> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, double>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, double>(source, ExpressionNodeKind.ax, delegate { return new ExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.ax, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, double?> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, double?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, double?>(source, ExpressionNodeKind.az, delegate { return new NullableExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.az, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<double, double> LiveMax(this View<double> source)
@@ -759,13 +759,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, double> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, double>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, double>(source, ExpressionNodeKind.bb, delegate { return new ExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.bb, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, double?> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, double?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, double?>(source, ExpressionNodeKind.bd, delegate { return new NullableExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.bd, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<float, float> LiveMin(this View<float> source)
@@ -783,13 +783,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, float> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, float>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, float>(source, ExpressionNodeKind.bf, delegate { return new ExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, float>(source, new ViewKey(ExpressionNodeKind.bf, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, float?> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, float?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, float?>(source, ExpressionNodeKind.bh, delegate { return new NullableExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, float?>(source, new ViewKey(ExpressionNodeKind.bh, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<float, float> LiveMax(this View<float> source)
@@ -807,13 +807,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, float> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, float>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, float>(source, ExpressionNodeKind.bj, delegate { return new ExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, float>(source, new ViewKey(ExpressionNodeKind.bj, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, float?> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, float?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, float?>(source, ExpressionNodeKind.bl, delegate { return new NullableExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, float?>(source, new ViewKey(ExpressionNodeKind.bl, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -824,7 +824,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, TResult> LiveMin<TSource, TResult>(this View<TSource> source, Expression<Func<TSource, TResult>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, TResult>(source, ExpressionNodeKind.bn, delegate { return new MinMaxView<TSource, TResult>(source.GetArgument(), Lambda.ToFunc(selector), true); });
+            ViewKey.GetOrCreateView<TSource, TResult>(source, new ViewKey(ExpressionNodeKind.bn, new LambdaExpression[] { selector }), delegate { return new MinMaxView<TSource, TResult>(source.GetArgument(), Lambda.ToFunc(selector), true); });
 		}
         
         /// <summary>
@@ -843,7 +843,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, TResult> LiveMax<TSource, TResult>(this View<TSource> source, Expression<Func<TSource, TResult>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, TResult>(source, ExpressionNodeKind.bp, delegate { return new MinMaxView<TSource, TResult>(source.GetArgument(), Lambda.ToFunc(selector), false); });
+            ViewKey.GetOrCreateView<TSource, TResult>(source, new ViewKey(ExpressionNodeKind.bp, new LambdaExpression[] { selector }), delegate { return new MinMaxView<TSource, TResult>(source.GetArgument(), Lambda.ToFunc(selector), false); });
 		}
         
         public static AggregationView<TSource, TSource> LiveMax<TSource>(this View<TSource> source)
@@ -889,7 +889,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, int> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, int>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, int>(source, ExpressionNodeKind.g, delegate { return new ReduceView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => a + x), new BinaryFunction<int, int, int>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, int>(source, new ViewKey(ExpressionNodeKind.g, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => a + x), new BinaryFunction<int, int, int>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -899,7 +899,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, int?> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, int?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, int?>(source, ExpressionNodeKind.h, delegate { return new NullableReduceView<TSource, int>(source.GetArgument(), new BinaryFunction<int?, int?, int?>((a, x) => a + x), new BinaryFunction<int?, int?, int?>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, int?>(source, new ViewKey(ExpressionNodeKind.h, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, int>(source.GetArgument(), new BinaryFunction<int?, int?, int?>((a, x) => a + x), new BinaryFunction<int?, int?, int?>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<decimal, decimal> LiveSum(this View<decimal> source)
@@ -917,13 +917,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, decimal> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, decimal>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, decimal>(source, ExpressionNodeKind.k, delegate { return new ReduceView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => a + x), new BinaryFunction<decimal, decimal, decimal>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal>(source, new ViewKey(ExpressionNodeKind.k, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => a + x), new BinaryFunction<decimal, decimal, decimal>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, decimal?> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, decimal?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, decimal?>(source, ExpressionNodeKind.l, delegate { return new NullableReduceView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a + x), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal?>(source, new ViewKey(ExpressionNodeKind.l, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a + x), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<long, long> LiveSum(this View<long> source)
@@ -941,13 +941,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, long> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, long>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, long>(source, ExpressionNodeKind.o, delegate { return new ReduceView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => a + x), new BinaryFunction<long, long, long>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, long>(source, new ViewKey(ExpressionNodeKind.o, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => a + x), new BinaryFunction<long, long, long>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, long?> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, long?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, long?>(source, ExpressionNodeKind.p, delegate { return new NullableReduceView<TSource, long>(source.GetArgument(), new BinaryFunction<long?, long?, long?>((a, x) => a + x), new BinaryFunction<long?, long?, long?>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, long?>(source, new ViewKey(ExpressionNodeKind.p, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, long>(source.GetArgument(), new BinaryFunction<long?, long?, long?>((a, x) => a + x), new BinaryFunction<long?, long?, long?>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -969,13 +969,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, double> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, double>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, double>(source, ExpressionNodeKind.s, delegate { return new ReduceView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => a + x), new BinaryFunction<double, double, double>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.s, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => a + x), new BinaryFunction<double, double, double>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, double?> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, double?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, double?>(source, ExpressionNodeKind.t, delegate { return new NullableReduceView<TSource, double>(source.GetArgument(), new BinaryFunction<double?, double?, double?>((a, x) => a + x), new BinaryFunction<double?, double?, double?>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.t, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, double>(source.GetArgument(), new BinaryFunction<double?, double?, double?>((a, x) => a + x), new BinaryFunction<double?, double?, double?>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -996,13 +996,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, float> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, float>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, float>(source, ExpressionNodeKind.w, delegate { return new ReduceView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => a + x), new BinaryFunction<float, float, float>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, float>(source, new ViewKey(ExpressionNodeKind.w, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => a + x), new BinaryFunction<float, float, float>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, float?> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, float?>> selector)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, float?>(source, ExpressionNodeKind.x, delegate { return new NullableReduceView<TSource, float>(source.GetArgument(), new BinaryFunction<float?, float?, float?>((a, x) => a + x), new BinaryFunction<float?, float?, float?>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, float?>(source, new ViewKey(ExpressionNodeKind.x, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, float>(source.GetArgument(), new BinaryFunction<float?, float?, float?>((a, x) => a + x), new BinaryFunction<float?, float?, float?>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         #endregion
         #endregion

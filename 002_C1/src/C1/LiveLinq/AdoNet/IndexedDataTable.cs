@@ -35,6 +35,7 @@ namespace C1.LiveLinq.AdoNet
 
 		private readonly EventWeakListenerManager _eventWeakListenerManager = new EventWeakListenerManager();
 		private static readonly EventWeakListener.Factory<DataTable, DataRowChangeEventArgs> s_rowDeletingListener = Prepare<DataRowChangeEventArgs>("RowDeleting");
+		private static readonly EventWeakListener.Factory<DataTable, DataRowChangeEventArgs> s_rowChangingListener = Prepare<DataRowChangeEventArgs>("RowChanging");
 		private readonly DataRowColumnListener<TRow> _keeperCollection = new DataRowColumnListener<TRow>();
 		internal IndexedDataTable(DataView table)
 		{
@@ -45,6 +46,7 @@ namespace C1.LiveLinq.AdoNet
 			_batchAction = new ChangeDispatcher<TRow>(OnChangedCore);
 			_eventWeakListenerManager.StartListening(table, EventWeakListener.BindingListChanged, OnListChanged);
 			_eventWeakListenerManager.StartListening(Table, s_rowDeletingListener, OnRowDeleting);
+			_eventWeakListenerManager.StartListening(Table, s_rowChangingListener, OnRowDeleting);
 			SynchronizeKeeperCollection();
 			_keeperCollection.PropertyChanged += OnKeeperCollectionPropertyChanged;
 			// A Detached row at the end of the view is one that is still being added, such as an
@@ -149,8 +151,10 @@ namespace C1.LiveLinq.AdoNet
 		private void OnRowDeleting(object sender, DataRowChangeEventArgs e)
 		{
 			// https://msdn.microsoft.com/en-us/library/wt3hbdwa(v=vs.110).aspx
-			// if an item that is in the view is deleted, then the deleting event occurs.
-			_rowBeingAdded = (TRow)e.Row;
+			// if an item that is in the view is deleted, then the deleting event occurs. A rejected
+			// added row leaves the view with no deleting event, only a Rollback change.
+			if (e.Action == DataRowAction.Delete || e.Action == DataRowAction.Rollback && e.Row.RowState == DataRowState.Added)
+				_rowBeingAdded = (TRow)e.Row;
 		}
 
 		private TRow _rowRemovedBeforeSet;
@@ -208,8 +212,12 @@ namespace C1.LiveLinq.AdoNet
 					changeType = SourceChangeType.Reset;
 					SynchronizeKeeperCollection();
 					break;
-				// Moves, item changes and schema changes are ignored. Column edits instead arrive
-				// through the row listeners as Modify.
+				// An ended edit or a rollback changes the row's values; a rollback raises no ColumnChanged.
+				case ListChangedType.ItemChanged:
+					changeType = SourceChangeType.Modify;
+					row = (TRow)View[e.NewIndex].Row;
+					break;
+				// Moves and schema changes are ignored.
 				default:
 					return;
 			}
@@ -479,6 +487,9 @@ namespace C1.LiveLinq.AdoNet
 		private void OnKeeperCollectionPropertyChanged(object sender, PropertyChangedEventArgs args)
 		{
 			var row = (TRow)sender;
+			// A value proposed inside an edit is not the row's yet: ItemChanged brings it when the
+			// edit ends, and CancelEdit drops it.
+			if (row.HasVersion(DataRowVersion.Proposed)) return;
 			// A row that is no longer in the view still raises Modify, but with ordinal -1.
 			OnChanged(row, SourceChangeType.Modify, IndexOfRow(row));
 		}

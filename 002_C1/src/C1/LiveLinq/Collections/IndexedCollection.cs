@@ -441,7 +441,20 @@ namespace C1.LiveLinq.Collections
 			ItemPropertyListener.StartListening(item);
 
 			if (isIndexableItems) indexableObject.QHasId = true;
-			this.NotifyItemChange(item, SourceChangeType.Add, ordinal);
+			try
+			{
+				this.NotifyItemChange(item, SourceChangeType.Add, ordinal);
+			}
+			catch
+			{
+				// An index refused the item (a duplicate key in a unique index): the item is taken
+				// out again and the listeners rebuilt from the items that stay.
+				base.RemoveItem(ordinal);
+				ItemPropertyListener.StopListening(item);
+				if (isIndexableItems) indexableObject.QHasId = false;
+				this.NotifyItemChange(default(T), SourceChangeType.Reset, -1);
+				throw;
+			}
 		}
 
 		/// <inheritdoc/>

@@ -35,7 +35,17 @@ namespace C1.LiveLinq.Listeners.Weak
 			{
 				var listener = (WeakListener<TSource>)self.Target;
 				if (listener != null)
-					listener._handler.DynamicInvoke(sender, args);
+				{
+					// DynamicInvoke wraps what the handler throws; the handler's own exception goes on.
+					try
+					{
+						listener._handler.DynamicInvoke(sender, args);
+					}
+					catch (TargetInvocationException e)
+					{
+						System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+					}
+				}
 				else if (sender is TSource)
 					remove((TSource)sender, forwarder);
 			});

@@ -29,6 +29,8 @@ namespace C1.LiveLinq.Indexing.Search {
       public SwitchScanners(IndexQuery<T> query)
       {
         this.query = query;
+        // No subindex class exists to create, so a query on this result sorts and groups plainly.
+        AutoAdd = false;
 
         // Seeds the list from the subindexes that exist now; later additions and removals arrive
         // through Changed.
