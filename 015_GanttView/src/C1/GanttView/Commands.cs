@@ -113,7 +113,8 @@ namespace C1.GanttView
             var edit = new TaskEdit { _list = tasks as TaskCollection };
             var list = new List<BaseTask>(tasks);
             int named = list.Count;
-            for (int i = 0; i < list.Count; i++)
+            // A whole task list already holds every successor.
+            for (int i = 0; edit._list == null && i < list.Count; i++)
                 list.AddRange(list[i].Successors.Where(s => !list.Contains(s)).ToList());
             foreach (var t in list)
                 edit._before.Add(new TaskState(t));
