@@ -350,6 +350,7 @@ namespace JalneZo.Themes.CustomControls.Item
                 {
                     // カーソルの位置を取得して、dragGhostの位置を再設定
                     Point mosPos = CursorInfo.GetNowPosition(Window.GetWindow(this));
+                    mosPos = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(mosPos);
                     Point listPos = Window.GetWindow(this).PointFromScreen(listBox.PointToScreen(new Point(0, 0)));
                     dragGhost.LeftOffset = mosPos.X - listPos.X;
                     dragGhost.TopOffset = mosPos.Y - listPos.Y;
