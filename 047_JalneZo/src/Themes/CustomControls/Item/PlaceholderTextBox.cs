@@ -11,15 +11,14 @@ namespace JalneZo.Themes.CustomControls.Item
     public class PlaceholderTextBox : TextBox
     {
         /// <summary>
-        /// Registered with a null default although the type is bool, so its metadata carries no
-        /// usable default.
+        /// Registered with a false default, matching the bool property type.
         /// </summary>
         public static readonly DependencyProperty ErrFlgProperty =
             DependencyProperty.Register(
                 "ErrFlg", // プロパティ名
                 typeof(bool), // プロパティの型
                 typeof(PlaceholderTextBox), // このプロパティを持つクラス
-                new PropertyMetadata(null) //  メタデータ
+                new PropertyMetadata(false) //  メタデータ
             );
 
         public bool ErrFlg
@@ -112,15 +111,15 @@ namespace JalneZo.Themes.CustomControls.Item
 
                 if (string.IsNullOrEmpty(tb.Text))
                 {
-                    // While empty, the placeholder reappears only when ErrFlg is set; otherwise
-                    // the background stays transparent.
+                    // While empty, the placeholder reappears; it is tinted pink only when ErrFlg
+                    // is set, otherwise it sits on a transparent background.
                     if (((PlaceholderTextBox)sender).ErrFlg)
                     {
                         tb.Background = CreateVisualBrush(placeHolder, new SolidColorBrush(Colors.Pink));
                     }
                     else
                     {
-                        tb.Background = new SolidColorBrush(Colors.Transparent);
+                        tb.Background = CreateVisualBrush(placeHolder, new SolidColorBrush(Colors.Transparent));
 
                     }
                 }
