@@ -113,15 +113,7 @@ namespace JalneZo.Themes.CustomControls.Item
                 {
                     // While empty, the placeholder reappears; it is tinted pink only when ErrFlg
                     // is set, otherwise it sits on a transparent background.
-                    if (((PlaceholderTextBox)sender).ErrFlg)
-                    {
-                        tb.Background = CreateVisualBrush(placeHolder, new SolidColorBrush(Colors.Pink));
-                    }
-                    else
-                    {
-                        tb.Background = CreateVisualBrush(placeHolder, new SolidColorBrush(Colors.Transparent));
-
-                    }
+                    tb.Background = CreateVisualBrush(placeHolder, new SolidColorBrush(((PlaceholderTextBox)sender).ErrFlg ? Colors.Pink : Colors.Transparent));
                 }
                 else
                 {
