@@ -225,8 +225,8 @@ namespace C1.WPF.Olap
                 do
                 {
                     oldEvent = newEvent;
-                    EventHandler<GroupCellEventArgs> comboPassword = (EventHandler<GroupCellEventArgs>)System.Delegate.Combine(oldEvent, value);
-                    newEvent = System.Threading.Interlocked.CompareExchange(ref _collapsedEvent, comboPassword, oldEvent);
+                    EventHandler<GroupCellEventArgs> updated = (EventHandler<GroupCellEventArgs>)System.Delegate.Combine(oldEvent, value);
+                    newEvent = System.Threading.Interlocked.CompareExchange(ref _collapsedEvent, updated, oldEvent);
                 } while ((object)newEvent != (object)oldEvent);
             }
 
@@ -237,8 +237,8 @@ namespace C1.WPF.Olap
                 do
                 {
                     oldEvent = newEvent;
-                    EventHandler<GroupCellEventArgs> comboPassword = (EventHandler<GroupCellEventArgs>)System.Delegate.Remove(oldEvent, value);
-                    newEvent = System.Threading.Interlocked.CompareExchange(ref _collapsedEvent, comboPassword, oldEvent);
+                    EventHandler<GroupCellEventArgs> updated = (EventHandler<GroupCellEventArgs>)System.Delegate.Remove(oldEvent, value);
+                    newEvent = System.Threading.Interlocked.CompareExchange(ref _collapsedEvent, updated, oldEvent);
                 } while ((object)newEvent != (object)oldEvent);
             }
         }
@@ -260,8 +260,8 @@ namespace C1.WPF.Olap
                 do
                 {
                     oldEvent = newEvent;
-                    EventHandler<GroupCellEventArgs> comboPassword = (EventHandler<GroupCellEventArgs>)System.Delegate.Combine(oldEvent, value);
-                    newEvent = System.Threading.Interlocked.CompareExchange(ref _expanedEvent, comboPassword, oldEvent);
+                    EventHandler<GroupCellEventArgs> updated = (EventHandler<GroupCellEventArgs>)System.Delegate.Combine(oldEvent, value);
+                    newEvent = System.Threading.Interlocked.CompareExchange(ref _expanedEvent, updated, oldEvent);
                 } while ((object)newEvent != (object)oldEvent);
             }
 
@@ -272,8 +272,8 @@ namespace C1.WPF.Olap
                 do
                 {
                     oldEvent = newEvent;
-                    EventHandler<GroupCellEventArgs> comboPassword = (EventHandler<GroupCellEventArgs>)System.Delegate.Remove(oldEvent, value);
-                    newEvent = System.Threading.Interlocked.CompareExchange(ref _expanedEvent, comboPassword, oldEvent);
+                    EventHandler<GroupCellEventArgs> updated = (EventHandler<GroupCellEventArgs>)System.Delegate.Remove(oldEvent, value);
+                    newEvent = System.Threading.Interlocked.CompareExchange(ref _expanedEvent, updated, oldEvent);
                 } while ((object)newEvent != (object)oldEvent);
             }
         }
@@ -781,8 +781,7 @@ namespace C1.WPF.Olap
                 r2 = i;
             }
 
-            var cr = new CellRange(r, c, r2, c2);
-            return cr;
+            return new CellRange(r, c, r2, c2);
         }
 
         private static CellRange MergeNormalColumnHeader(GridPanel panel, int r, int c)
@@ -799,8 +798,7 @@ namespace C1.WPF.Olap
                 c2 = i;
             }
 
-            var cr = new CellRange(r, c, r2, c2);
-            return cr;
+            return new CellRange(r, c, r2, c2);
         }
 
         /// <summary>

@@ -99,7 +99,7 @@ namespace C1.WPF.Olap
         private static void OnDataSourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var c = d as C1.WPF.Olap.C1OlapPanel;
-            object oldValue = (object)e.OldValue;            
+            object oldValue = e.OldValue;            
             c.OnDataSourcePropertyChanged(oldValue);
         }
         /// <summary>
@@ -487,15 +487,15 @@ namespace C1.WPF.Olap
             // This walks up to every ListBox ancestor, focuses it and selects the clicked field,
             // so a left click also selects the field.
             var cp = VisualTreeHelper.GetParent((FrameworkElement)sender) as ContentPresenter;
-            var ds = cp.Content as C1OlapField;
+            var field = cp.Content as C1OlapField;
 
-            var ss = Extensions.GetAllParents((FrameworkElement)cp);
-            foreach (FrameworkElement v in ss)
+            var parents = Extensions.GetAllParents(cp);
+            foreach (FrameworkElement v in parents)
             {
                 if (v is ListBox)
                 {
                     v.Focus();
-                    (v as ListBox).SelectedItem = ds;
+                    (v as ListBox).SelectedItem = field;
                 }
             }
         }
@@ -640,7 +640,7 @@ namespace C1.WPF.Olap
         void _dragdropManager_DragDrop(object sender, DragDropEventArgs e)
         {
             // get the dragged and the drop targets
-            var item = (VisualTreeHelper.GetParent((DependencyObject)e.DragSource) as ContentPresenter).Content as C1OlapField;
+            var item = (VisualTreeHelper.GetParent(e.DragSource) as ContentPresenter).Content as C1OlapField;
             var dt = e.DropTarget as ItemsControl;
             var dstList = dt.ItemsSource as C1OlapFieldList;
 
@@ -699,7 +699,7 @@ namespace C1.WPF.Olap
 
         void _dragdropManager_DragEnter(object sender, DragDropEventArgs e)
         {
-            var item = (VisualTreeHelper.GetParent((DependencyObject)e.DragSource) as ContentPresenter).Content as C1OlapField;
+            var item = (VisualTreeHelper.GetParent(e.DragSource) as ContentPresenter).Content as C1OlapField;
             var dt = e.DropTarget as ItemsControl;
 
             //dropping to the fields list is always OK
@@ -904,10 +904,10 @@ namespace C1.WPF.Olap
             // all.
             this.InitFields();
         }
-        private T GetTemplateChild<T>(string p, bool r, ref string missing) where T : class
+        private T GetTemplateChild<T>(string name, bool required, ref string missing) where T : class
         {
-            var ctl = this.GetTemplateChild(p);
-            PartValidator.ValidatePart(typeof(T), "template part", p, ctl, r, ref missing);
+            var ctl = this.GetTemplateChild(name);
+            PartValidator.ValidatePart(typeof(T), "template part", name, ctl, required, ref missing);
             return ctl as T;
         }
 

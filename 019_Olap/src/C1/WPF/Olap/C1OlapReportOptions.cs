@@ -406,7 +406,7 @@ namespace C1.WPF.Olap
             "IncludeGrid",
             typeof(bool),
             typeof(C1OlapReportOptions),
-            new PropertyMetadata((bool)true));
+            new PropertyMetadata(true));
     /// <summary>
     /// Gets or sets a value that indicates the IncludeGrid ...
     /// </summary>
@@ -436,7 +436,7 @@ namespace C1.WPF.Olap
             "IncludeChart",
             typeof(bool),
             typeof(C1OlapReportOptions),
-            new PropertyMetadata((bool)true));
+            new PropertyMetadata(true));
     /// <summary>
     /// Gets or sets a value that indicates the IncludeChart ...
     /// </summary>
@@ -758,7 +758,7 @@ namespace C1.WPF.Olap
             "ShowHeaderSeparator",
             typeof(Boolean),
             typeof(C1OlapReportOptions),
-            new PropertyMetadata((Boolean)true));
+            new PropertyMetadata(true));
     /// <summary>
     /// Gets or sets a value that indicates the ShowHeaderSeparator ...
     /// </summary>
@@ -787,7 +787,7 @@ namespace C1.WPF.Olap
             "ShowFooterSeparator",
             typeof(Boolean),
             typeof(C1OlapReportOptions),
-            new PropertyMetadata((Boolean)true));
+            new PropertyMetadata(true));
     /// <summary>
     /// Gets or sets a value that indicates the ShowFooterSeparator ...
     /// </summary>

@@ -30,8 +30,7 @@ namespace C1.WPF.Olap
       string[] funcs = Resources.Resources.SubtotalFuncs.Split('|');
       // Example: with "A|B|C" and a value of 1 this yields " (B)". The result always starts with a
       // space and wraps the trimmed name in parentheses.
-      string result = string.Format(" ({0})", funcs[(int)s].Trim());
-      return result;
+      return string.Format(" ({0})", funcs[(int)s].Trim());
     }
 
     /// <summary>

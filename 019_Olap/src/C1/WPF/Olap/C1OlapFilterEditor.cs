@@ -301,15 +301,9 @@ namespace C1.WPF.Olap
                     else if (type == typeof(string))
                         _elementMnuFilter.Header = filterTypes[2].Trim();
 
-                    C1MenuItem strMnu1 = _elementMnuBeginsWith;
-                    C1MenuItem strMnu2 = _elementMnuEndsWith;
-                    C1MenuItem strMnu3 = _elementMnuContains;
-                    strMnu1.Visibility = strMnu2.Visibility = strMnu3.Visibility = _elementMnuDoesNotContain.Visibility = _elementMnuSeparator2.Visibility = (type == typeof(string)) ? Visibility.Visible : Visibility.Collapsed;
+                    _elementMnuBeginsWith.Visibility = _elementMnuEndsWith.Visibility = _elementMnuContains.Visibility = _elementMnuDoesNotContain.Visibility = _elementMnuSeparator2.Visibility = (type == typeof(string)) ? Visibility.Visible : Visibility.Collapsed;
 
-                    C1MenuItem itemMenu1 = _elementMnuGreater;
-                    C1MenuItem itemMenu2 = _elementMnuGreaterOrEqual;
-                    C1MenuItem itemMenu3 = _elementMnuLess;
-                    itemMenu1.Visibility = itemMenu2.Visibility = itemMenu3.Visibility = _elementMnuLessOrEqual.Visibility = _elementMnuBetween.Visibility = _elementMnuSeparator3.Visibility = (type != typeof(string)) ? Visibility.Visible : Visibility.Collapsed;
+                    _elementMnuGreater.Visibility = _elementMnuGreaterOrEqual.Visibility = _elementMnuLess.Visibility = _elementMnuLessOrEqual.Visibility = _elementMnuBetween.Visibility = _elementMnuSeparator3.Visibility = (type != typeof(string)) ? Visibility.Visible : Visibility.Collapsed;
 
                     OnUpdateSelectAll();
                 }
