@@ -4,9 +4,9 @@ using System.Xml;
 using C1.WPF.Olap;
 using Xunit;
 
-// Job 6 runs here up to the WPF page: the template checks every control makes (PartValidator), the attribute
+// The undo history runs here up to the WPF page: the template checks every control makes (PartValidator), the attribute
 // reader behind the report options' ReadXml (XmlAttributeReader) and the filter editor's list items (FilterItem).
-public class UndoJobHelpersTests
+public class UndoHelpersTests
 {
     [Fact]
     public void PartValidator_ReportsMissingRequiredAndWrongTypedPartsOnly()
