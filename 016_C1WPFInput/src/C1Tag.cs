@@ -166,7 +166,7 @@ namespace C1.WPF.Input
                 // IsEditable/IsTagEditable changing) commits whatever the editor holds at that
                 // moment, so every caller sets the editor text first when it wants the old value
                 // kept.
-                this.Content = ((TextBox)_elementEditor).Text; //keep the edited text as content
+                this.Content = _elementEditor.Text; //keep the edited text as content
             }
 
             UpdateVisualState();
@@ -374,7 +374,7 @@ namespace C1.WPF.Input
                 if (this.Template != null)
                 {
                     // don't throw any exceptions at design time.
-                    if (!PlatformIndependent.IsInDesignMode(this as DependencyObject))
+                    if (!PlatformIndependent.IsInDesignMode(this))
                     {
                         // UpdateVisualState returns early while the editor or content part is
                         // missing, so a partial template shows nothing changed at design time.

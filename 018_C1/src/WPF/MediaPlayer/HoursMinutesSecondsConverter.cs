@@ -10,16 +10,16 @@ namespace C1.WPF.MediaPlayer
 {
 	public class HoursMinutesSecondsConverter : IValueConverter
 	{
-		object IValueConverter.Convert(object a, Type b, object c, CultureInfo d)
+		object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// The bound value must be a TimeSpan; null or any other type throws here instead of
 			// showing a fallback.
-			var ts = (TimeSpan)a;
+			var ts = (TimeSpan)value;
 			// TotalHours is floored rather than using Hours so spans of a day or more keep
 			// counting up; 1 day 2 h 3 min 4 s shows as 26:03:04.
 			return string.Format(CultureInfo.CurrentCulture, "{0:00}:{1:00}:{2:00}", Math.Floor(ts.TotalHours), ts.Minutes, ts.Seconds);
 		}
-		object IValueConverter.ConvertBack(object a, Type b, object c, CultureInfo d)
+		object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			throw new NotSupportedException();
 		}
@@ -27,12 +27,12 @@ namespace C1.WPF.MediaPlayer
 
 	public class ToVisibilityConverter : IValueConverter
 	{
-		object IValueConverter.Convert(object a, Type b, object c, CultureInfo d)
+		object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// The value must be a bool; null throws on the unboxing cast.
-			return (bool)a ? Visibility.Visible : Visibility.Collapsed;
+			return (bool)value ? Visibility.Visible : Visibility.Collapsed;
 		}
-		object IValueConverter.ConvertBack(object a, Type b, object c, CultureInfo d)
+		object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			throw new NotSupportedException();
 		}
@@ -40,11 +40,11 @@ namespace C1.WPF.MediaPlayer
 
 	public class InverseToVisibilityConverter : IValueConverter
 	{
-		object IValueConverter.Convert(object a, Type b, object c, CultureInfo d)
+		object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			return (bool)a ? Visibility.Collapsed : Visibility.Visible;
+			return (bool)value ? Visibility.Collapsed : Visibility.Visible;
 		}
-		object IValueConverter.ConvertBack(object a, Type b, object c, CultureInfo d)
+		object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			throw new NotSupportedException();
 		}
@@ -52,13 +52,13 @@ namespace C1.WPF.MediaPlayer
 
 	public class InverseToOpacityConverter : IValueConverter
 	{
-		object IValueConverter.Convert(object a, Type b, object c, CultureInfo d)
+		object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// True hides the element through full transparency while it keeps its layout space and
 			// can still be hit-tested.
-			return (bool)a ? 0d : 1d;
+			return (bool)value ? 0d : 1d;
 		}
-		object IValueConverter.ConvertBack(object a, Type b, object c, CultureInfo d)
+		object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			throw new NotSupportedException();
 		}
@@ -66,13 +66,13 @@ namespace C1.WPF.MediaPlayer
 
 	public class FallbackConverter : IValueConverter
 	{
-		object IValueConverter.Convert(object a, Type b, object c, CultureInfo d)
+		object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// Returns the converter parameter whenever the bound value is null, so the parameter
 			// acts as the default shown.
-			return a ?? c;
+			return value ?? parameter;
 		}
-		object IValueConverter.ConvertBack(object a, Type b, object c, CultureInfo d)
+		object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			throw new NotSupportedException();
 		}
@@ -85,7 +85,7 @@ namespace C1.WPF.MediaPlayer
 
 		private object MyProperty
 		{
-			get { return (object)GetValue(MyPropertyProperty); }
+			get { return GetValue(MyPropertyProperty); }
 			set { SetValue(MyPropertyProperty, value); }
 		}
 
@@ -124,11 +124,11 @@ namespace C1.WPF.MediaPlayer
 
 		static void DataTemplateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			var me = (DataTemplate)e.NewValue;
+			var template = (DataTemplate)e.NewValue;
 			// A null template is ignored, so clearing DataTemplate leaves the previously applied
 			// template in place.
-			if (me != null)
-				((ContentPresenter)((TemplateControl)d).Content).ContentTemplate = me;
+			if (template != null)
+				((ContentPresenter)((TemplateControl)d).Content).ContentTemplate = template;
         }
 	}
 
@@ -441,15 +441,15 @@ namespace C1.WPF.MediaPlayer
 
     public class TimeSpanConverter : IValueConverter
 	{
-		object IValueConverter.Convert(object a, Type b, object c, CultureInfo d)
+		object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// Exposes playback time as seconds, the unit the slider range is expected to use.
-			return ((TimeSpan)a).TotalSeconds;
+			return ((TimeSpan)value).TotalSeconds;
 		}
-		object IValueConverter.ConvertBack(object a, Type b, object c, CultureInfo d)
+		object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// The incoming value must be a boxed double; other numeric types throw on the cast.
-			return TimeSpan.FromSeconds((double)a);
+			return TimeSpan.FromSeconds((double)value);
 		}
 	}
 }
