@@ -67,30 +67,29 @@ internal class RingSegment3D : FrameworkElement3D
     }
 
     /// <summary>
-    /// Builds a non-indexed torus segment: width is the ring radius, depth the tube radius, d the
-    /// start angle and height the span, both in degrees. Every triangle gets its own three
+    /// Builds a non-indexed torus segment: radius is the ring radius, thickness the tube radius,
+    /// angle the start angle and sweep the span, both in degrees. Every triangle gets its own three
     /// positions and normals.
     /// </summary>
-    public static MeshGeometry3D CreateRingMesh(Point3D center, double width, double depth, double height, double d)
+    public static MeshGeometry3D CreateRingMesh(Point3D center, double radius, double thickness, double sweep, double angle)
     {
         MeshGeometry3D mesh = new MeshGeometry3D();
 
         int nMins;
         // A span of 90 gives 15 ring stations and 14 slices; spans below 9 degrees are raised to 2
         // stations, so at least one slice always exists.
-        nMins = (int)Math.Round(Math.Abs(height) / 360 * _nMins);
+        nMins = (int)Math.Round(Math.Abs(sweep) / 360 * _nMins);
         if (nMins < 2)
             nMins = 2;
 
         // Angular step between stations, negative for a negative span; for 90 it is 90/14 ≈ 6.43°.
-        double h = height / (nMins - 1);
+        double h = sweep / (nMins - 1);
         int count, i, j;
-        double a = d;
 
         for (count = 0; count < nMins - 1; count++)
         {
-            double b = (a + h * count) * Math.PI / 180;
-            double c = (a + h * (count + 1)) * Math.PI / 180;
+            double b = (angle + h * count) * Math.PI / 180;
+            double c = (angle + h * (count + 1)) * Math.PI / 180;
 
             // The tube cross-section is split into 24 facets of 15°.
             double k = 15;
@@ -101,20 +100,20 @@ internal class RingSegment3D : FrameworkElement3D
 
                 // a1/b1 run around the tube, b/c around the ring; points 0 and 1 lie on the
                 // station at b, points 2 and 3 on the station at c.
-                double x0 = center.X + (width + depth * Math.Cos(a1)) * Math.Cos(b);
-                double y0 = center.Y + (width + depth * Math.Cos(a1)) * Math.Sin(b);
-                double z0 = center.Z + depth * Math.Sin(a1);
+                double x0 = center.X + (radius + thickness * Math.Cos(a1)) * Math.Cos(b);
+                double y0 = center.Y + (radius + thickness * Math.Cos(a1)) * Math.Sin(b);
+                double z0 = center.Z + thickness * Math.Sin(a1);
 
-                double x1 = center.X + (width + depth * Math.Cos(b1)) * Math.Cos(b);
-                double y1 = center.Y + (width + depth * Math.Cos(b1)) * Math.Sin(b);
-                double z1 = center.Z + depth * Math.Sin(b1);
+                double x1 = center.X + (radius + thickness * Math.Cos(b1)) * Math.Cos(b);
+                double y1 = center.Y + (radius + thickness * Math.Cos(b1)) * Math.Sin(b);
+                double z1 = center.Z + thickness * Math.Sin(b1);
 
-                double x2 = center.X + (width + depth * Math.Cos(a1)) * Math.Cos(c);
-                double y2 = center.Y + (width + depth * Math.Cos(a1)) * Math.Sin(c);
+                double x2 = center.X + (radius + thickness * Math.Cos(a1)) * Math.Cos(c);
+                double y2 = center.Y + (radius + thickness * Math.Cos(a1)) * Math.Sin(c);
                 double z2 = z0;
 
-                double x3 = center.X + (width + depth * Math.Cos(b1)) * Math.Cos(c);
-                double y3 = center.Y + (width + depth * Math.Cos(b1)) * Math.Sin(c);
+                double x3 = center.X + (radius + thickness * Math.Cos(b1)) * Math.Cos(c);
+                double y3 = center.Y + (radius + thickness * Math.Cos(b1)) * Math.Sin(c);
                 double z3 = z1;
 
                 // Two triangles per facet quad: (0,1,2) and (1,3,2).
@@ -127,8 +126,8 @@ internal class RingSegment3D : FrameworkElement3D
 
                 // Points on the ring's centre line at both stations; the normals are negated
                 // centre-to-surface vectors, so they point into the tube and are not normalised.
-                Point3D n0 = new Point3D(center.X + width * Math.Cos(b), center.Y + width * Math.Sin(b), center.Z);
-                Point3D n1 = new Point3D(center.X + width * Math.Cos(c), center.Y + width * Math.Sin(c), center.Z);
+                Point3D n0 = new Point3D(center.X + radius * Math.Cos(b), center.Y + radius * Math.Sin(b), center.Z);
+                Point3D n1 = new Point3D(center.X + radius * Math.Cos(c), center.Y + radius * Math.Sin(c), center.Z);
 
                 mesh.Normals.Add(-Point3D.Subtract(new Point3D(x0, y0, z0), n0));
                 mesh.Normals.Add(-Point3D.Subtract(new Point3D(x1, y1, z1), n0));

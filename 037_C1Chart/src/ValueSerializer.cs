@@ -42,8 +42,7 @@ internal class ShapeStyleValueSerializer : ValueSerializer
         if (value is ShapeStyle)
         {
             ShapeStyle style = (ShapeStyle)value;
-            string str = style.ToStyleString();
-            return str;
+            return style.ToStyleString();
         }
         return base.ConvertToString(value, context);
     }

@@ -225,7 +225,7 @@ namespace C1.WPF.C1Chart
                 else
                 {
                     bounds.X = 0;
-                    bounds.SizeX = (double)(_groupInfo.DataLength - 1);
+                    bounds.SizeX = _groupInfo.DataLength - 1;
                 }
 
                 bounds.X -= dx;
@@ -627,13 +627,12 @@ namespace C1.WPF.C1Chart
                                 Material = new SpecularMaterial(Brushes.Transparent, 0),
                                 Fill = Brushes.White
                             };
-                            RenderContext klas = (RenderContext)rc;
-                            double _sizeX = ((BaseRenderer)klas.Renderer).SizeX;
+                            double sizeX = ((BaseRenderer)rc.Renderer).SizeX;
                             Point3D p3d = rc.Current;
                             if (IsStacked)
-                                bar._sz = new Size3D(0.25 * _sizeX, 0.25 * _sizeX, 1.05 * _sizeX);
+                                bar._sz = new Size3D(0.25 * sizeX, 0.25 * sizeX, 1.05 * sizeX);
                             else
-                                bar._sz = new Size3D(0.15 * _sizeX, 0.15 * _sizeX, 1.05 * _sizeX);
+                                bar._sz = new Size3D(0.15 * sizeX, 0.15 * sizeX, 1.05 * sizeX);
                             bar._loc = new Point3D(p3d.X - 0.5 * bar._sz.X, p3d.Y - 0.5 * bar._sz.Y, p3d.Z - 0.5 * bar._sz.Z);
                             list.Add(uie3d);
                             AttachTooltip(d, uie3d);

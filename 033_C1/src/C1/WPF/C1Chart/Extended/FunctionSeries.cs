@@ -52,7 +52,7 @@ namespace C1.WPF.C1Chart.Extended
         }
         public static readonly DependencyProperty SampleCountProperty =
             DependencyProperty.Register("SampleCount", typeof(int), typeof(FunctionSeries),
-                                        new PropertyMetadata(((int)100), OnDPChanged));
+                                        new PropertyMetadata(100, OnDPChanged));
 
         /// <summary>
         /// Gets or sets a value that indicates whether exceptions should be thrown when 
