@@ -9,7 +9,7 @@ namespace C1.WPF.Theming.C1Blue
         /// Default theme with no override assembly and an empty overrides string.
         /// </summary>
         public C1ThemeC1Blue()
-          : this((Assembly)null, string.Empty)
+          : this(null, string.Empty)
         {
         }
 

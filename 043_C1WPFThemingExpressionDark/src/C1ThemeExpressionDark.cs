@@ -10,7 +10,7 @@ namespace C1.WPF.Theming.ExpressionDark
         /// Default theme with no override assembly; passes null and string.Empty so no custom
         /// styles are layered over.
         /// </summary>
-        public C1ThemeExpressionDark() : this((System.Reflection.Assembly)null, string.Empty)
+        public C1ThemeExpressionDark() : this(null, string.Empty)
         {
         }
 

@@ -12,7 +12,7 @@ namespace C1.WPF.Theming.ExpressionLight
 		/// <summary>
 		/// Initializes a new instance of the <see cref="C1ThemeExpressionLight"/> class.
 		/// </summary>
-		public C1ThemeExpressionLight() : this((System.Reflection.Assembly)null, string.Empty) 
+		public C1ThemeExpressionLight() : this(null, string.Empty) 
 		{ 
 		}
 
