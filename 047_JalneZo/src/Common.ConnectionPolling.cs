@@ -212,7 +212,7 @@ namespace JalneZo
                                                 for (int nFcIdx = 0; nFcIdx < Ct.FunctionData.Count; nFcIdx++)
                                                 {
                                                     FunctionClass FuncData = Ct.FunctionData[nFcIdx];
-                                                    if (FuncData.FunctionType == 0)
+                                                    if (FuncData.FunctionType == EM_FUNCTION_MAIL)
                                                     {
                                                         if (((FuncClass_Mail)FuncData).Contents.ConnectErrEna)
                                                         {
@@ -369,12 +369,12 @@ namespace JalneZo
                                                 // fills SER[0..4] and group 10 fills SER[45..49].
                                                 if (recvText.StartsWith("@R990"))
                                                 {
-                                                    int bbb;
-                                                    if (int.TryParse(recvText.Substring(5, 1), System.Globalization.NumberStyles.HexNumber, null, out bbb))
+                                                    int nGroup;
+                                                    if (int.TryParse(recvText.Substring(5, 1), System.Globalization.NumberStyles.HexNumber, null, out nGroup))
                                                     {
                                                         // Groups outside 1 to 10 are dropped, which keeps No
                                                         // + i within the 50 SER entries.
-                                                        if (!(bbb < 1) && !(bbb > 10))
+                                                        if (!(nGroup < 1) && !(nGroup > 10))
                                                         {
                                                             int No = (Convert.ToInt32(recvText.Substring(4, 2), 16) - 1) * 5;
                                                             for (int i = 0; i < 5; i++)
@@ -831,28 +831,28 @@ namespace JalneZo
                                             queueItem.Time = DateTime.Now;
                                             switch (FuncData.FunctionType)
                                             {
-                                                case 0: // 各種メール
+                                                case EM_FUNCTION_MAIL: // 各種メール
                                                     MotoData.m_CommonData.QueueData.MailQueue.Enqueue(queueItem);
                                                     break;
-                                                case 8:
+                                                case EM_FUNCTION_VIDEO:
                                                     // A video function is not queued again while an item
                                                     // with the same GUID is waiting or its video is
                                                     // still being saved. The request is logged and
                                                     // dropped instead.
-                                                    Boolean bRRR = true;
+                                                    Boolean bQueue = true;
                                                     foreach (QueueItemClass q in MotoData.m_CommonData.QueueData.VideoQueue)
                                                     {
                                                         if (q.Func.FunctionGuid == queueItem.Func.FunctionGuid)
                                                         {
-                                                            bRRR = false;
+                                                            bQueue = false;
                                                             break;
                                                         }
                                                     }
                                                     if (MotoData.m_CommonData.QueueData.VideoSaving.Contains(queueItem.Func.FunctionGuid.ToString()))
                                                     {
-                                                        bRRR = false;
+                                                        bQueue = false;
                                                     }
-                                                    if (bRRR)
+                                                    if (bQueue)
                                                     {
                                                         MotoData.m_CommonData.QueueData.VideoQueue.Enqueue(queueItem);
                                                     }
@@ -861,28 +861,28 @@ namespace JalneZo
                                                         MotoData.m_CommonData.LogOutDisp.LogOut(App.GetWord("動画データ生成中は受付できません。"), LogoutClass.MessageType.Error);
                                                     }
                                                     break;
-                                                case 1: // ファイル
-                                                case 7: // Word
-                                                case 12: // Shell
-                                                case 16: // Exe
-                                                case 19: // Auto Word
-                                                case 22: // Ping接続監視
+                                                case EM_FUNCTION_LOGOUT: // ファイル
+                                                case EM_FUNCTION_SOUND: // Word
+                                                case EM_FUNCTION_POWERPOINT: // Shell
+                                                case EM_FUNCTION_EXE: // Exe
+                                                case EM_FUNCTION_SAFIE: // Auto Word
+                                                case EM_FUNCTION_PDF: // Ping接続監視
                                                     MotoData.m_CommonData.QueueData.ProcessQueue.Enqueue(queueItem);
                                                     break;
-                                                case 23: // Enter
+                                                case EM_FUNCTION_ENTER: // Enter
                                                     ((FuncClass_Enter)FuncData).KeySend();
                                                     break;
-                                                case 2:  // アラーム
+                                                case EM_FUNCTION_ALARM:  // アラーム
                                                     ((FuncClass_Alarm)FuncData).AlarmWin.Dispatcher.Invoke(new Action(() => ((FuncClass_Alarm)FuncData).AlarmWin.Show()));
                                                     ((FuncClass_Alarm)FuncData).Time = DateTime.Now.ToString();
                                                     break;
-                                                case 9:
+                                                case EM_FUNCTION_PICTURE:
                                                     MotoData.m_CommonData.QueueData.ProcessQueue.Enqueue(queueItem);
                                                     break;
-                                                case 13:    // Macro
+                                                case EM_FUNCTION_MACRO:    // Macro
                                                     MotoData.m_CommonData.QueueData.MacroQueue.Enqueue(queueItem);
                                                     break;
-                                                case 21:    // Ether書込み
+                                                case EM_FUNCTION_ETHERWRITE:    // Ether書込み
                                                     // Ether writes with Cond 1 run on the trigger edge.
                                                     // The Update path further down queues writes
                                                     // requested from elsewhere, so one function can be
@@ -892,7 +892,7 @@ namespace JalneZo
                                                         func_EtherWrite.Add((FuncClass_EtherWrite)FuncData);
                                                     }
                                                     break;
-                                                case 17:    // CTtoExcel書込み
+                                                case EM_FUNCTION_CTTOEXCEL:    // CTtoExcel書込み
                                                     string strValue = "";
                                                     try
                                                     {
@@ -953,7 +953,7 @@ namespace JalneZo
                                             }
                                         }
 
-                                        if (FuncData.FunctionType == 20) // Display
+                                        if (FuncData.FunctionType == EM_FUNCTION_IO) // Display
                                         {
                                             ((FuncClass_Display)FuncData).DispData_1 = GetItemValue(FuncData.IO_ONOFFClass.DropDownItemParamData.Category, FuncData.CtNo, FuncData.IO_ONOFFClass.DropDownItemParamData.SignalId, 0);
                                             switch (FuncData.IO_ONOFFClass.DropDownItemParamData.Category)
@@ -982,7 +982,7 @@ namespace JalneZo
                                             }
 
                                         }
-                                        else if (FuncData.FunctionType == 2)    // アラーム
+                                        else if (FuncData.FunctionType == EM_FUNCTION_ALARM)    // アラーム
                                         {
                                             // An alarm with close enabled closes its window on the
                                             // edge of its own close condition. This is tracked
@@ -1006,7 +1006,7 @@ namespace JalneZo
                                                 ((FuncClass_Alarm)FuncData).CloseCond.ONOFF = selItemData_Alert.IO;
                                             }
                                         }
-                                        else if (FuncData.FunctionType == 16)   // Exe
+                                        else if (FuncData.FunctionType == EM_FUNCTION_EXE)   // Exe
                                         {
                                             if(((FuncClass_Exe)FuncData).CloseEna == 1)
                                             {
@@ -1034,7 +1034,7 @@ namespace JalneZo
                                                 ((FuncClass_Exe)FuncData).CloseCond.ONOFF = selItemData_Start.IO;
                                             }
                                         }
-                                        else if (FuncData.FunctionType == 14)   // CTtoメモリ
+                                        else if (FuncData.FunctionType == EM_FUNCTION_CTTOMEMORY)   // CTtoメモリ
                                         {
                                             using (var accessor = MotoData.m_CommonData.MemoryPairData.keyValuePairsExcel_Memory[((FuncClass_CtToMemory)FuncData).MemoryName].CreateViewAccessor())
                                             {
@@ -1044,7 +1044,7 @@ namespace JalneZo
                                                 accessor.Write(((FuncClass_CtToMemory)FuncData).Index, Convert.ToByte(selItemData.IO));
                                             }
                                         }
-                                        else if (FuncData.FunctionType == 11)   //Ether出力
+                                        else if (FuncData.FunctionType == EM_FUNCTION_SIGNALOUT)   //Ether出力
                                         {
                                             if (bMatch)
                                             {
@@ -1056,20 +1056,20 @@ namespace JalneZo
                                         }
                                         switch (FuncData.FunctionType)
                                         {
-                                            case 3: // カレンダー
+                                            case EM_FUNCTION_CLOCK: // カレンダー
                                                 if (((FuncClass_Calender)FuncData).CalenderUpdate())
                                                 {
                                                     OUTPUTdata.DataIn_Plus(FuncData.EtherOutputData);
                                                 }
                                                 break;
-                                            case 4: // TMR
-                                            case 6:
+                                            case EM_FUNCTION_BUTTON: // TMR
+                                            case EM_FUNCTION_TOGGLE:
                                                 if (FuncData.EtherOutputData.ONOFF)
                                                 {
                                                     OUTPUTdata.DataIn_Plus(FuncData.EtherOutputData);
                                                 }
                                                 break;
-                                            case 10:    // バーコード
+                                            case EM_FUNCTION_BARCODE:    // バーコード
                                                 ((FuncClass_Barcode)FuncData).CheckOnTime();
                                                 if (((FuncClass_Barcode)FuncData).EtherOutputData.ONOFF)
                                                 {
@@ -1086,7 +1086,7 @@ namespace JalneZo
                                                         }
                                                     }
                                                 break;
-                                            case 15:    //  Memory To Ctr
+                                            case EM_FUNCTION_MEMORYTOCT:    //  Memory To Ctr
                                                 try
                                                 {
                                                     using (var accessor = MotoData.m_CommonData.MemoryPairData.keyValuePairsExcel_Memory[((FuncClass_MemoryToCt)FuncData).MemoryName].CreateViewAccessor())
@@ -1118,7 +1118,7 @@ namespace JalneZo
                                                     MotoData.m_CommonData.LogOutDisp.LogOut(App.GetWord("CheckProcess処理") + ":" + ex.Message, LogoutClass.MessageType.Error);
                                                 }
                                                 break;
-                                            case 18:    // Excel→CTL出力
+                                            case EM_FUNCTION_EXCELTOCT:    // Excel→CTL出力
                                                 try
                                                 {
                                                     if (File.Exists(((FuncClass_ExcelToCt)FuncData).FilePath))
@@ -1181,7 +1181,7 @@ namespace JalneZo
                                                     MotoData.m_CommonData.LogOutDisp.LogOut(App.GetWord("CheckProcess処理") + ":" + ex.Message, LogoutClass.MessageType.Error);
                                                 }
                                                 break;
-                                            case 21:    // Ether書込み
+                                            case EM_FUNCTION_ETHERWRITE:    // Ether書込み
                                                 try
                                                 {
                                                     // Update is cleared as soon as the write is queued,
@@ -1222,7 +1222,7 @@ namespace JalneZo
                                     {
                                         if (Ct.GetConnect())
                                         {
-                                            string sss = "";
+                                            string strLogValue = "";
                                             string Msg = "";
                                             string strCommand = "";
                                             FuncClass_EtherWrite func = func_EtherWrite[i];
@@ -1341,10 +1341,10 @@ namespace JalneZo
                                                             }
                                                             if (bOK)
                                                             {
-                                                                sss = val[0] + "." + val[1];
+                                                                strLogValue = val[0] + "." + val[1];
                                                                 if (func.Contents.Substring(0, 1) == "-")
                                                                 {
-                                                                    sss = "-" + sss;
+                                                                    strLogValue = "-" + strLogValue;
                                                                 }
                                                                 strCommand += int.Parse(val[0].PadLeft(5, '0')).ToString("X5");
                                                                 // The fraction is right-padded to 5 digits before
@@ -1402,11 +1402,11 @@ namespace JalneZo
                                                 recvBuffer = new byte[30];
                                                 int bytesRead = await ReadWithTimeoutAsync(stream, recvBuffer, MotoData.m_CommonData.TimeoutData.Timeout, token);
                                                 recvText = System.Text.Encoding.ASCII.GetString(recvBuffer, 0, bytesRead);
-                                                if(sss == "")
+                                                if(strLogValue == "")
                                                 {
-                                                    sss = func.Contents;
+                                                    strLogValue = func.Contents;
                                                 }
-                                                MotoData.m_CommonData.LogOutDisp.LogOut(MotoData.m_CommonData.lstCtrlData[func.CtNo].CtrlName + " " + Msg + ":[" + sss + "] " + App.GetWord("書込み"), LogoutClass.MessageType.Information);
+                                                MotoData.m_CommonData.LogOutDisp.LogOut(MotoData.m_CommonData.lstCtrlData[func.CtNo].CtrlName + " " + Msg + ":[" + strLogValue + "] " + App.GetWord("書込み"), LogoutClass.MessageType.Information);
                                             }
                                         }
                                     }
@@ -1417,21 +1417,21 @@ namespace JalneZo
                                     if (WriteEther)
                                     {
                                         WriteEther = false;
-                                        string sss = "";
+                                        string strData = "";
                                         // The Ether payload width follows the write command. @W02
                                         // takes 8 items and @W04 takes 64, and any other command
                                         // sends the command with an empty payload.
                                         if (Ct.WriteCommand == "@W02")
                                         {
-                                            sss = EtherCommand(nIndex, 8);
+                                            strData = EtherCommand(nIndex, 8);
                                         }
                                         else if (Ct.WriteCommand == "@W04")
                                         {
-                                            sss = EtherCommand(nIndex, 64);
+                                            strData = EtherCommand(nIndex, 64);
                                         }
                                         if (Ct.GetConnect())
                                         {
-                                            byte[] sendData = System.Text.Encoding.ASCII.GetBytes(Ct.WriteCommand + sss + "\r\n");
+                                            byte[] sendData = System.Text.Encoding.ASCII.GetBytes(Ct.WriteCommand + strData + "\r\n");
                                             await stream!.WriteAsync(sendData, 0, sendData.Length, token);
                                             recvBuffer = new byte[10];
                                             int bytesRead = await ReadWithTimeoutAsync(stream, recvBuffer, MotoData.m_CommonData.TimeoutData.Timeout, token);
@@ -1447,24 +1447,24 @@ namespace JalneZo
                                         if (WriteOUT)
                                         {
                                             WriteOUT = false;
-                                            string sss = "";
+                                            string strData = "";
                                             if (Ct.CtrlType == ControllerDataClass.CtrlTypeNo.MiO)
                                             {
-                                                sss = OUTCommand_MiO(nIndex);
+                                                strData = OUTCommand_MiO(nIndex);
                                             }
                                             else if (Ct.CtrlType == ControllerDataClass.CtrlTypeNo.MiOX)
                                             {
-                                                sss = OUTCommand_MiOX(nIndex);
+                                                strData = OUTCommand_MiOX(nIndex);
                                             }
                                             else
                                             {
                                                 // SiO and EldaRa share the 64-item OUT command. MiO
                                                 // and MiOX have their own layouts.
-                                                sss = OUTCommand(nIndex, 64);
+                                                strData = OUTCommand(nIndex, 64);
                                             }
                                             if (Ct.GetConnect())
                                             {
-                                                byte[] sendData = System.Text.Encoding.ASCII.GetBytes("@W03" + sss + "\r\n");
+                                                byte[] sendData = System.Text.Encoding.ASCII.GetBytes("@W03" + strData + "\r\n");
                                                 await stream!.WriteAsync(sendData, 0, sendData.Length, token);
                                                 recvBuffer = new byte[30];
                                                 int bytesRead = await ReadWithTimeoutAsync(stream, recvBuffer, MotoData.m_CommonData.TimeoutData.Timeout, token);
@@ -1490,7 +1490,7 @@ namespace JalneZo
                                 for (int nFcIdx = 0; nFcIdx < Ct.FunctionData.Count; nFcIdx++)
                                 {
                                     FunctionClass FuncData = Ct.FunctionData[nFcIdx];
-                                    if (FuncData.FunctionType == 0)
+                                    if (FuncData.FunctionType == EM_FUNCTION_MAIL)
                                     {
                                         if (((FuncClass_Mail)FuncData).Contents.ConnectErrEna)
                                         {

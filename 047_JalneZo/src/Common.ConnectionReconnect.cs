@@ -51,7 +51,7 @@ namespace JalneZo
 
                         using (var cts = new CancellationTokenSource())
                         {
-                            Stopwatch fr = new Stopwatch();
+                            Stopwatch sendWatch = new Stopwatch();
                             // This single read is started before the first send and shared by
                             // every retry. A reply to any of the sends completes it, so a late
                             // answer to an earlier send still counts.
@@ -63,11 +63,11 @@ namespace JalneZo
                                 try
                                 {
                                     // A failed write is only logged, and the loop goes on to the
-                                    // next attempt. In that case fr is not restarted, so the wait
+                                    // next attempt. In that case sendWatch is not restarted, so the wait
                                     // below uses the time left from the last successful send.
                                     await stream.WriteAsync(ci.Command, 0, ci.Command.Length);
                                     Console.WriteLine($"送信 {i + 1}回目: {ci.Client.Client.RemoteEndPoint}");
-                                    fr.Restart();
+                                    sendWatch.Restart();
                                 }
                                 catch (Exception ex)
                                 {
@@ -78,7 +78,7 @@ namespace JalneZo
                                 // ms, not sendIntervalMs. With Timeout = 500 and retryCount = 3,
                                 // the sends alone can take about 1.5 s before the final wait
                                 // below.
-                                while (fr.ElapsedMilliseconds < MotoData.m_CommonData.TimeoutData.Timeout)
+                                while (sendWatch.ElapsedMilliseconds < MotoData.m_CommonData.TimeoutData.Timeout)
                                 {
                                     if (readTask.IsCompleted)
                                     {
@@ -550,7 +550,7 @@ namespace JalneZo
 
             /// <summary>
             /// This runs until Connect becomes false. Each pass retries every disconnected
-            /// controller at its stored address. Once FiVeClock passes 60 s, it also scans each
+            /// controller at its stored address. Once SubnetScanClock passes 60 s, it also scans each
             /// affected /24 subnet in case a controller now answers at a new address. Any exception
             /// in a pass is logged and the loop continues.
             /// </summary>
@@ -569,12 +569,12 @@ namespace JalneZo
                         {
                             if(MotoData.m_CommonData.lstCtrlData[nCtIdx].GetConnect() == false)
                             {
-                                // FiVeClock starts at the first disconnect seen. It is restarted
+                                // SubnetScanClock starts at the first disconnect seen. It is restarted
                                 // only after a subnet scan, so the 60 s counts from the disconnect
                                 // or from the last scan.
-                                if(!FiVeClock.IsRunning)
+                                if(!SubnetScanClock.IsRunning)
                                 {
-                                    FiVeClock.Start();
+                                    SubnetScanClock.Start();
                                 }
 
 
@@ -729,7 +729,7 @@ namespace JalneZo
                                 ns = null;
                             }
                             //一定時間ごとに再送する
-                            if (FiVeClock.ElapsedMilliseconds > 60000)
+                            if (SubnetScanClock.ElapsedMilliseconds > 60000)
                             { 
                                 // The disconnected list is rebuilt because some controllers may
                                 // have just reconnected above.
@@ -757,10 +757,10 @@ namespace JalneZo
                                     }
                                 }
 
-                                // n and lstN are static and filled by Ping_PingCompleted. They are
+                                // PingDoneCount and lstPingReply are static and filled by Ping_PingCompleted. They are
                                 // reset here so the count and results belong to this scan only.
-                                ConnectionStatusClass.n = 0;
-                                lstN.Clear();
+                                ConnectionStatusClass.PingDoneCount = 0;
+                                lstPingReply.Clear();
 
                                 for (int nCt = 0; nCt < lstNetwork.Count; nCt++)
                                 {
@@ -793,7 +793,7 @@ namespace JalneZo
                                         {
                                             nloop++;
                                             // The ping is asynchronous. Its result only shows up
-                                            // later through lstN and n.
+                                            // later through lstPingReply and PingDoneCount.
                                             PingSimpleTest(lstNetwork[nCt] + i.ToString(), MotoData.m_CommonData.TimeoutData.Timeout);
                                         }
                                         if ((i) % 30 == 0)
@@ -809,7 +809,7 @@ namespace JalneZo
                                     // This waits until every sent ping has reported completion, or
                                     // until 5 s have passed. The loop spins without yielding while
                                     // it waits.
-                                    while (ConnectionStatusClass.n != nloop)
+                                    while (ConnectionStatusClass.PingDoneCount != nloop)
                                     {
                                         if (stopWatch.ElapsedMilliseconds > 5000)
                                         {
@@ -825,13 +825,13 @@ namespace JalneZo
                                     }
 
 
-                                    // lstN holds every responder gathered so far, including those
+                                    // lstPingReply holds every responder gathered so far, including those
                                     // of earlier subnets. Every responder is tried against every
                                     // port of the disconnected controllers whose stored prefix
                                     // equals this subnet.
-                                    if (lstN.Count > 0)
+                                    if (lstPingReply.Count > 0)
                                     {
-                                        for (int i = 0; i < lstN.Count; i++)
+                                        for (int i = 0; i < lstPingReply.Count; i++)
                                         {
                                             List<int> nlstPo = new List<int>();
                                             List<int> nlstCt = new List<int>();
@@ -847,7 +847,7 @@ namespace JalneZo
                                                 }
                                             }
 
-                                            for (int nnn = 0; nnn < nlstPo.Count; nnn++)
+                                            for (int nTarget = 0; nTarget < nlstPo.Count; nTarget++)
                                             {
                                                 bool bRet = false;
                                                 NetworkStream ns = null;
@@ -857,7 +857,7 @@ namespace JalneZo
                                                     // Here the connect waits the full
                                                     // TimeoutData.Timeout, not 100 ms, because the
                                                     // address is unknown.
-                                                    if (!tcp.ConnectAsync(lstN[i].ToString(), nlstPo[nnn]).Wait(MotoData.m_CommonData.TimeoutData.Timeout))
+                                                    if (!tcp.ConnectAsync(lstPingReply[i].ToString(), nlstPo[nTarget]).Wait(MotoData.m_CommonData.TimeoutData.Timeout))
                                                     {
                                                         bRet = false;
                                                     }
@@ -866,8 +866,8 @@ namespace JalneZo
                                                         ns = tcp.GetStream();
                                                         ns.ReadTimeout = MotoData.m_CommonData.TimeoutData.Timeout;
                                                         ns.WriteTimeout = MotoData.m_CommonData.TimeoutData.Timeout;
-                                                        string str = CommonData.MacSend(nlstCt[nnn], ns, 1, true);
-                                                        if (MotoData.m_CommonData.lstCtrlData[nlstCt[nnn]].CtrlMacAdress != str)
+                                                        string str = CommonData.MacSend(nlstCt[nTarget], ns, 1, true);
+                                                        if (MotoData.m_CommonData.lstCtrlData[nlstCt[nTarget]].CtrlMacAdress != str)
                                                         {
                                                             bRet = false;
                                                             if (tcp != null)
@@ -886,7 +886,7 @@ namespace JalneZo
                                                             // The controller's address moves to the responder
                                                             // only after its MAC matches. If the later RV check
                                                             // fails, the changed address is kept.
-                                                            MotoData.m_CommonData.lstCtrlData[nlstCt[nnn]].CtrlIPAdress = lstN[i].ToString();
+                                                            MotoData.m_CommonData.lstCtrlData[nlstCt[nTarget]].CtrlIPAdress = lstPingReply[i].ToString();
                                                             // DisplayNo is set to its own current value.
                                                             MotoData.m_CommonData.TabDisplayData.DisplayNo = MotoData.m_CommonData.TabDisplayData.DisplayNo;
                                                             bRet = true;
@@ -900,7 +900,7 @@ namespace JalneZo
                                                         CtrlTypeNo nErrorNo = CtrlTypeNo.SiO;
                                                         string CtVer = "";
                                                         int nCtLevel = -1;
-                                                        if (!RV(ns, nlstCt[nnn], ControllerDataClass.Connect_IToB(1), true, out nErrorNo, out CtVer, out nCtLevel))
+                                                        if (!RV(ns, nlstCt[nTarget], ControllerDataClass.Connect_IToB(1), true, out nErrorNo, out CtVer, out nCtLevel))
                                                         {
                                                             bRet = false;
                                                             tcp.Close();
@@ -910,7 +910,7 @@ namespace JalneZo
                                                         }
                                                         else
                                                         {
-                                                            MotoData.m_CommonData.lstCtrlData[nlstCt[nnn]].CtrlLevel = nCtLevel;
+                                                            MotoData.m_CommonData.lstCtrlData[nlstCt[nTarget]].CtrlLevel = nCtLevel;
                                                             bRet = true;
                                                         }
                                                     }
@@ -919,14 +919,14 @@ namespace JalneZo
                                                     {
                                                         if(Connect)
                                                         { 
-                                                            MotoData.m_CommonData.lstCtrlData[nlstCt[nnn]].TcpClient_data = tcp;
-                                                            MotoData.m_CommonData.lstCtrlData[nlstCt[nnn]].NetworkStream_data = ns;
-                                                            for (int nFunc = 0; nFunc < MotoData.m_CommonData.lstCtrlData[nlstCt[nnn]].FunctionData.Count; nFunc++)
+                                                            MotoData.m_CommonData.lstCtrlData[nlstCt[nTarget]].TcpClient_data = tcp;
+                                                            MotoData.m_CommonData.lstCtrlData[nlstCt[nTarget]].NetworkStream_data = ns;
+                                                            for (int nFunc = 0; nFunc < MotoData.m_CommonData.lstCtrlData[nlstCt[nTarget]].FunctionData.Count; nFunc++)
                                                             {
-                                                                MotoData.m_CommonData.lstCtrlData[nlstCt[nnn]].FunctionData[nFunc].IO_ONOFFClass.MatchFlg = false;
+                                                                MotoData.m_CommonData.lstCtrlData[nlstCt[nTarget]].FunctionData[nFunc].IO_ONOFFClass.MatchFlg = false;
                                                             }
-                                                            MotoData.m_CommonData.lstCtrlData[nlstCt[nnn]].Connection = (int)ConnectType.Connecting;
-                                                            MotoData.m_CommonData.LogOutDisp.LogOut(App.GetWord("接続先：") + MotoData.m_CommonData.lstCtrlData[nlstCt[nnn]].CtrlName + App.GetWord("が接続されました。"), LogoutClass.MessageType.Information);
+                                                            MotoData.m_CommonData.lstCtrlData[nlstCt[nTarget]].Connection = (int)ConnectType.Connecting;
+                                                            MotoData.m_CommonData.LogOutDisp.LogOut(App.GetWord("接続先：") + MotoData.m_CommonData.lstCtrlData[nlstCt[nTarget]].CtrlName + App.GetWord("が接続されました。"), LogoutClass.MessageType.Information);
                                                         }
                                                     }
                                                 }
@@ -951,7 +951,7 @@ namespace JalneZo
                                 }
                                 // Restarting means the next subnet scan happens no sooner than 60
                                 // s after this one ends.
-                                FiVeClock.Restart();
+                                SubnetScanClock.Restart();
                             }
                         }
                         // This pause between passes keeps the retry loop from spinning when
@@ -1061,7 +1061,7 @@ namespace JalneZo
 
             /// <summary>
             /// This is fire-and-forget: the return value is always false. The outcome arrives in
-            /// Ping_PingCompleted through lstN and n, and the caller counts pings sent in order to
+            /// Ping_PingCompleted through lstPingReply and PingDoneCount, and the caller counts pings sent in order to
             /// wait for them.
             /// </summary>
             public static bool PingSimpleTest(string ip, int nWaitTime)
@@ -1072,7 +1072,7 @@ namespace JalneZo
                     System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
                     ping.SendAsync(ip, 1000);
                     // The handler is attached after SendAsync. A completion raised before this
-                    // line would not be counted in n.
+                    // line would not be counted in PingDoneCount.
                     ping.PingCompleted += Ping_PingCompleted;
                 }
                 catch (Exception ee)
@@ -1083,8 +1083,8 @@ namespace JalneZo
             }
 
             /// <summary>
-            /// n is raised for every completion, whatever the reply status, so the scan's wait can
-            /// finish once all pings have come back. Only successful replies are added to lstN.
+            /// PingDoneCount is raised for every completion, whatever the reply status, so the scan's wait can
+            /// finish once all pings have come back. Only successful replies are added to lstPingReply.
             /// </summary>
             public static void Ping_PingCompleted(object sender, PingCompletedEventArgs e)
             {
@@ -1092,8 +1092,8 @@ namespace JalneZo
                 {
                     if (e.Reply.Status == IPStatus.Success)
                     {
-                        // lstN and n are shared statics updated from completion callbacks.
-                        lstN.Add(e.Reply.Address);
+                        // lstPingReply and PingDoneCount are shared statics updated from completion callbacks.
+                        lstPingReply.Add(e.Reply.Address);
                         Console.WriteLine("Reply from {0}:bytes={1} time={2}ms TTL={3}", e.Reply.Address, e.Reply.Buffer.Length, e.Reply.RoundtripTime, e.Reply.Options.Ttl);
                     }
                     else
@@ -1101,7 +1101,7 @@ namespace JalneZo
                         Console.WriteLine("Ping送信に失敗。({0})", e.Reply.Status);
                     }
                 }
-                n++;
+                PingDoneCount++;
             }
 
             /// <summary>

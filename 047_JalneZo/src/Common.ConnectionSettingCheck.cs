@@ -1241,11 +1241,11 @@ namespace JalneZo
             /// Fixed array of 253 Ping slots, shared by every instance because it is static.
             /// </summary>
             public static System.Net.NetworkInformation.Ping[] ping = new System.Net.NetworkInformation.Ping[253];
-            public static int n = 0;
+            public static int PingDoneCount = 0;
             /// <summary>
             /// Static list of addresses, shared across all connection-status instances.
             /// </summary>
-            public static List<System.Net.IPAddress> lstN = new List<System.Net.IPAddress>();
+            public static List<System.Net.IPAddress> lstPingReply = new List<System.Net.IPAddress>();
             #endregion
 
             #region ネットワーク接続情報

@@ -56,7 +56,7 @@ namespace JalneZo
             }
             bool _MainEnabled = true;
             bool _ConnectEna = true;
-            Stopwatch FiVeClock = new Stopwatch();
+            Stopwatch SubnetScanClock = new Stopwatch();
             int _SD_Connect_Flg;
 
             public ConnectionStatusClass()

@@ -743,7 +743,7 @@ namespace JalneZo
                             // 11 survive. For EldaRa or MiOX, all functions are kept.
                             for (int i = 0, j = 0; i < sCnt; i++)
                             {
-                                if (TempCtrlData.CtrlType != CtrlTypeNo.EldaRa && TempCtrlData.CtrlType != CtrlTypeNo.MiOX && MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].FunctionData[j].FunctionType != 11)
+                                if (TempCtrlData.CtrlType != CtrlTypeNo.EldaRa && TempCtrlData.CtrlType != CtrlTypeNo.MiOX && MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].FunctionData[j].FunctionType != EM_FUNCTION_SIGNALOUT)
                                 {
                                     MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].FunctionData.RemoveAt(j);
                                 }
@@ -766,8 +766,8 @@ namespace JalneZo
                                 // controller start with the controller name, followed by a "["
                                 // part. The text before the first "[" is cut and replaced with the
                                 // new name. For example, "OldName[IN 3]" becomes "NewName[IN 3]".
-                                if ((MotoData.m_CommonData.FixTextDataList[i].AllData[j].FuncID == 10 ||
-                                    MotoData.m_CommonData.FixTextDataList[i].AllData[j].FuncID == 20) &&
+                                if ((MotoData.m_CommonData.FixTextDataList[i].AllData[j].FuncID == EM_FUNCTION_BARCODE ||
+                                    MotoData.m_CommonData.FixTextDataList[i].AllData[j].FuncID == EM_FUNCTION_IO) &&
                                     MotoData.m_CommonData.FixTextDataList[i].AllData[j].CtGuid ==
                                     MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].GUID)
                                 {
@@ -805,7 +805,7 @@ namespace JalneZo
                     {
                         for (int j = 0; j < MotoData.m_CommonData.lstCtrlData[i].FunctionData.Count; j++)
                         {
-                            if (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j].FunctionType == 11)
+                            if (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j].FunctionType == EM_FUNCTION_SIGNALOUT)
                             {
                                 FuncClass_SignalOut temp = (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j] as FuncClass_SignalOut);
                                 // Signal-out targets on the deleted controller reset to 0. Targets
@@ -820,7 +820,7 @@ namespace JalneZo
                                     temp.CtrlNoMinus(temp.CtrlNo - 1);
                                 }
                             }
-                            if (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j].FunctionType == 18 || MotoData.m_CommonData.lstCtrlData[i].FunctionData[j].FunctionType == 17)
+                            if (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j].FunctionType == EM_FUNCTION_EXCELTOCT || MotoData.m_CommonData.lstCtrlData[i].FunctionData[j].FunctionType == EM_FUNCTION_CTTOEXCEL)
                             {
                                 // Excel-output functions (types 17 and 18) that point at the
                                 // deleted controller lose their target (-1) and their item list.
@@ -838,7 +838,7 @@ namespace JalneZo
                                 }
 
                             }
-                            if (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j].FunctionType == 23)
+                            if (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j].FunctionType == EM_FUNCTION_ENTER)
                             {
                                 if (iDispNo == (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j] as Common.FuncClass_Enter).ControllerData.CtNo)
                                 {
@@ -851,7 +851,7 @@ namespace JalneZo
                                 }
 
                             }
-                            if (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j].FunctionType == 10)
+                            if (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j].FunctionType == EM_FUNCTION_BARCODE)
                             {
                                 if (iDispNo == (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j] as Common.FuncClass_Barcode).ControllerData.CtNo)
                                 {
@@ -875,8 +875,8 @@ namespace JalneZo
                             // Fixed texts of functions 10 or 20 that are bound by GUID to the
                             // deleted controller are cleared. This must happen before RemoveAt
                             // while lstCtrlData[iDispNo] still names that controller.
-                            if ((MotoData.m_CommonData.FixTextDataList[i].AllData[j].FuncID == 10 ||
-                                MotoData.m_CommonData.FixTextDataList[i].AllData[j].FuncID == 20) &&
+                            if ((MotoData.m_CommonData.FixTextDataList[i].AllData[j].FuncID == EM_FUNCTION_BARCODE ||
+                                MotoData.m_CommonData.FixTextDataList[i].AllData[j].FuncID == EM_FUNCTION_IO) &&
                                 MotoData.m_CommonData.FixTextDataList[i].AllData[j].CtGuid ==
                                 MotoData.m_CommonData.lstCtrlData[iDispNo].GUID)
                             {
@@ -913,7 +913,7 @@ namespace JalneZo
                         // the removal, because GetCtNo has to see the final list.
                         for (int j = 0; j < MotoData.m_CommonData.lstCtrlData[i].FunctionData.Count; j++)
                         {
-                            if (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j].FunctionType == 20)
+                            if (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j].FunctionType == EM_FUNCTION_IO)
                             {
                                 FuncClass_Display temp = (MotoData.m_CommonData.lstCtrlData[i].FunctionData[j] as FuncClass_Display);
                                 temp.GetCtNo();

@@ -84,7 +84,7 @@ namespace JalneZo
 
                     // The controller shown on the current tab decides which selection model and
                     // window are used. Type value 0 is handled the same way as EldaRa.
-                    if ((int)MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == 0 || MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
+                    if (MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.SiO || MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
                     {
                         // Work on a copy so the caller's data stays unchanged unless the user
                         // confirms with OK. The copy is written back through DataIn only on OK.
@@ -367,7 +367,7 @@ namespace JalneZo
                 /// </summary>
                 public void Execute(object parameter)
                 {
-                    if ((int)MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == 0 || MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
+                    if (MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.SiO || MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
                     {
                         // EldaRa and type 0 use a fresh selection object each time, so no state is
                         // kept between dialogs.

@@ -198,11 +198,11 @@ namespace JalneZo
                             for (int nFunc = 0; nFunc < MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData.Count; nFunc++)
                             {
                                 MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].IO_ONOFFClass.MatchFlg = false;
-                                if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 0)
+                                if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_MAIL)
                                 {
                                     bTaskFlg_Mail = true;
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 10)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_BARCODE)
                                 {
                                     ((FuncClass_Barcode)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc]).RegetMake(((FuncClass_Barcode)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc]).BarcodeContent);
                                     // The keyboard hook is installed only once, however many
@@ -216,11 +216,11 @@ namespace JalneZo
                                         MotoData.m_CommonData.KeyHookData.strCompBarcode = "";
                                     }
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 13)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_MACRO)
                                 {
                                     bTaskFlg_Macro = true;
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 14)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_CTTOMEMORY)
                                 {
                                     FuncClass_CtToMemory CtMemoData = (FuncClass_CtToMemory)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc];
                                     // Functions that use the same memory name share one 256-byte
@@ -232,7 +232,7 @@ namespace JalneZo
                                         MotoData.m_CommonData.MemoryPairData.keyValuePairsExcel_Memory.Add(CtMemoData.MemoryName, share_mem);
                                     }
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 15)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_MEMORYTOCT)
                                 {
                                     FuncClass_MemoryToCt MemoCtData = (FuncClass_MemoryToCt)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc];
                                     if (!MotoData.m_CommonData.MemoryPairData.keyValuePairsExcel_Memory.ContainsKey(MemoCtData.MemoryName))
@@ -241,7 +241,7 @@ namespace JalneZo
                                         MotoData.m_CommonData.MemoryPairData.keyValuePairsExcel_Memory.Add(MemoCtData.MemoryName, share_mem);
                                     }
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 9)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_PICTURE)
                                 {
                                     // The camera is looked up by Moniker in lstVideoDevice. A
                                     // moniker that is not present makes the indexer throw, which
@@ -252,8 +252,8 @@ namespace JalneZo
                                     }
                                     bTaskFlg_Video = true;
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 1 ||
-                                    MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 19)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_LOGOUT ||
+                                    MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_SAFIE)
                                 {
                                     FuncClass_LogOut Func = (FuncClass_LogOut)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc];
                                     for (int i = 0; i < Func.LogItem.LogItem_ControllerData.Count; i++)
@@ -261,12 +261,12 @@ namespace JalneZo
                                         SerialCommandGet(Func.LogItem.LogItem_ControllerData[i].CtNo, Func.LogItem.LogItem_ControllerData[i].ItemData.DropDownItemParamData);
                                     }
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 23)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_ENTER)
                                 {
                                     FuncClass_Enter Func = (FuncClass_Enter)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc];
                                     SerialCommandGet(Func.ControllerData.CtNo, Func.ControllerData.ItemData.DropDownItemParamData);
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 8)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_VIDEO)
                                 {
                                     if (!MotoData.m_CommonData.VideoCameraData.lstVideoDevice[((FuncClass_Video)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc]).Moniker].Disp)
                                     {
@@ -281,21 +281,21 @@ namespace JalneZo
                                     }
                                     bTaskFlg_Video = true;
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 20)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_IO)
                                 {
                                     FuncClass_Display Func = (FuncClass_Display)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc];
                                     SerialCommandGet(nCtrl, Func.IO_ONOFFClass.DropDownItemParamData);
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 21)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_ETHERWRITE)
                                 {
                                     FuncClass_EtherWrite Func = (FuncClass_EtherWrite)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc];
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 16)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_EXE)
                                 {
                                     FuncClass_Exe Func = (FuncClass_Exe)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc];
                                     Func.CloseCond.MatchFlg = false;
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 2)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_ALARM)
                                 {
                                     FuncClass_Alarm Func = (FuncClass_Alarm)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc];
                                     Func.CloseCond.MatchFlg = false;
@@ -322,7 +322,7 @@ namespace JalneZo
                         {
                             for (int nFunc = 0; nFunc < MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData.Count; nFunc++)
                             {
-                                if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 17)
+                                if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_CTTOEXCEL)
                                 {
                                     // When TxtStatus is 2, the value the spreadsheet needs is read
                                     // from the controller, so its serial command is registered
@@ -417,7 +417,7 @@ namespace JalneZo
                                     }
                                     cExcelMacro = null;
                                 }
-                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 18)
+                                else if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_EXCELTOCT)
                                 {
                                     if (((FuncClass_ExcelToCt)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc]).TxtStatus == 2)
                                     {
@@ -502,13 +502,13 @@ namespace JalneZo
                                 // and the other listed types (6, 4, 3, 10, 11, 15) are excluded.
                                 // This sets RunNGCheck from whether the function has Ethernet
                                 // output.
-                                if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType != 6 &&
-                                    MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType != 4 &&
-                                    MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType != 3 &&
-                                    MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType != 10 &&
-                                    MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType != 11 &&
-                                    MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType != 15
-                                    || MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == 18)
+                                if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType != EM_FUNCTION_TOGGLE &&
+                                    MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType != EM_FUNCTION_BUTTON &&
+                                    MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType != EM_FUNCTION_CLOCK &&
+                                    MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType != EM_FUNCTION_BARCODE &&
+                                    MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType != EM_FUNCTION_SIGNALOUT &&
+                                    MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType != EM_FUNCTION_MEMORYTOCT
+                                    || MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].FunctionType == EM_FUNCTION_EXCELTOCT)
                                 {
                                     MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].RunNGCheck = MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc].EtherOutputData.OUT_Ari();
                                 }

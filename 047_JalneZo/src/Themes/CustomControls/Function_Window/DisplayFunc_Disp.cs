@@ -27,7 +27,7 @@ namespace JalneZo.Themes.CustomControls.Function_Window
         }
 
         private int m_CtNo = 0;
-        private UserDataGrid urd;
+        private UserDataGrid dataGrid;
         Button btnAll;
         Button btnOnly;
         Button btnCancel;
@@ -88,10 +88,10 @@ namespace JalneZo.Themes.CustomControls.Function_Window
             var button6 = GetTemplateChild("btnSave") as Button;
             button6.Click += button5_Click;
             btnSave = button6;
-            urd = GetTemplateChild("GridData") as UserDataGrid;
+            dataGrid = GetTemplateChild("GridData") as UserDataGrid;
             // The grid's DataContext must be a FuncClass_Display; its CtNo picks the controller
             // entry used by every later read.
-            m_CtNo = ((Common.FuncClass_Display)urd.DataContext).CtNo;
+            m_CtNo = ((Common.FuncClass_Display)dataGrid.DataContext).CtNo;
 
             datacontext = (Common.FuncClass_Display)lblbyte.DataContext;
         }
@@ -106,8 +106,8 @@ namespace JalneZo.Themes.CustomControls.Function_Window
                 // the clear runs on a worker thread.
                 Task task = ConnectStart_Clear();
                 strReceiveData.Clear();
-                urd.strReceiveData.Clear();
-                urd.Update();
+                dataGrid.strReceiveData.Clear();
+                dataGrid.Update();
             }
         }
 
@@ -127,8 +127,8 @@ namespace JalneZo.Themes.CustomControls.Function_Window
         /// </summary>
         private void button2_Click(object sender, RoutedEventArgs e)
         {
-            nRow = urd.DataRows();
-            strReceiveData = urd.strReceiveData;
+            nRow = dataGrid.DataRows();
+            strReceiveData = dataGrid.strReceiveData;
             Task task = ConnectStart_One();
         }
 
@@ -146,8 +146,8 @@ namespace JalneZo.Themes.CustomControls.Function_Window
             if (MessageBox.Show(App.GetWord("読込んだデータを初期化します。よろしいですか？"), "", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation, MessageBoxResult.Cancel) == MessageBoxResult.OK)
             {
                 strReceiveData.Clear();
-                urd.strReceiveData.Clear();
-                urd.Update();
+                dataGrid.strReceiveData.Clear();
+                dataGrid.Update();
             }
         }
 
@@ -219,7 +219,7 @@ namespace JalneZo.Themes.CustomControls.Function_Window
         /// </summary>
         public void SDMonitor()
         {
-            if (urd == null)
+            if (dataGrid == null)
             {
                 return;
             }
@@ -378,8 +378,8 @@ namespace JalneZo.Themes.CustomControls.Function_Window
                     // On a resume this appends to the grid's own list, so the grid already holds
                     // the new rows before Update redraws it.
                     strReceiveData.AddRange(SDdata_Read(nCt, ns));
-                    urd.strReceiveData = strReceiveData;
-                    urd.Update();
+                    dataGrid.strReceiveData = strReceiveData;
+                    dataGrid.Update();
                 }
                 else
                 {

@@ -6,7 +6,7 @@ namespace JalneZo.Themes.CustomControls.Item
 
     public class FixTextItem : Control
     {
-        private TextBox txtxtxt;
+        private TextBox txtData;
 
         static FixTextItem()
         {
@@ -22,7 +22,7 @@ namespace JalneZo.Themes.CustomControls.Item
             // The template must contain a TextBox named txtData, because the handlers below are
             // attached to it without a null check.
             var txt = this.GetTemplateChild("txtData") as TextBox;
-            this.txtxtxt = txt;
+            this.txtData = txt;
             txt.GotKeyboardFocus += Txt_GotKeyboardFocus;
             txt.PreviewMouseLeftButtonDown += Txt_PreviewMouseLeftButtonDown;
         }
@@ -57,8 +57,8 @@ namespace JalneZo.Themes.CustomControls.Item
         /// </summary>
         public void txtFocus()
         {
-            this.txtxtxt.Focus();
-            this.txtxtxt.SelectAll();
+            this.txtData.Focus();
+            this.txtData.SelectAll();
         }
     }
 }
