@@ -66,8 +66,7 @@ namespace JalneZo.Converter
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             var strlist = value.ToString().Split(':');
-            object[] ret = strlist;
-            return ret;
+            return strlist;
         }
         #endregion
     }
@@ -111,8 +110,7 @@ namespace JalneZo.Converter
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             var strlist = value.ToString().Split(':');
-            object[] ret = strlist;
-            return ret;
+            return strlist;
         }
         #endregion
     }
@@ -156,8 +154,7 @@ namespace JalneZo.Converter
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             var strlist = value.ToString().Split(':');
-            object[] ret = strlist;
-            return ret;
+            return strlist;
         }
         #endregion
     }
@@ -287,8 +284,7 @@ namespace JalneZo.Converter
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             var strlist = value.ToString().Split(':');
-            object[] ret = strlist;
-            return ret;
+            return strlist;
         }
 
         #endregion
@@ -356,8 +352,7 @@ namespace JalneZo.Converter
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             var strlist = value.ToString().Split(':');
-            object[] ret = strlist;
-            return ret;
+            return strlist;
         }
 
         #endregion
@@ -455,8 +450,7 @@ namespace JalneZo.Converter
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             var strlist = value.ToString().Split(':');
-            object[] ret = strlist;
-            return ret;
+            return strlist;
         }
 
         #endregion
@@ -530,8 +524,7 @@ namespace JalneZo.Converter
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             var strlist = value.ToString().Split(':');
-            object[] ret = strlist;
-            return ret;
+            return strlist;
         }
 
         #endregion

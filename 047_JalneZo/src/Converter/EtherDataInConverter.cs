@@ -56,8 +56,7 @@ namespace JalneZo.Converter
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             var strlist = value.ToString().Split(':');
-            object[] ret = strlist;
-            return ret;
+            return strlist;
         }
 
         #endregion
@@ -100,8 +99,7 @@ namespace JalneZo.Converter
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             var strlist = value.ToString().Split(':');
-            object[] ret = strlist;
-            return ret;
+            return strlist;
         }
 
         #endregion

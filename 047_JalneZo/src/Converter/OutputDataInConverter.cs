@@ -70,8 +70,7 @@ namespace JalneZo.Converter
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             var strlist = value.ToString().Split(':');
-            object[] ret = strlist;
-            return ret;
+            return strlist;
         }
 
         #endregion
@@ -140,8 +139,7 @@ namespace JalneZo.Converter
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             var strlist = value.ToString().Split(':');
-            object[] ret = strlist;
-            return ret;
+            return strlist;
         }
 
         #endregion
