@@ -16,7 +16,7 @@ namespace JalneZo.Tests
     public class JalneZoTests
     {
         /// <summary>
-        /// Job 1/3: the search and the connection read the controller's MAC with @R16 over TCP on
+        /// The search and the connection read the controller's MAC with @R16 over TCP on
         /// 127.0.0.1 (the model check, RV, reaches MotoData and is followed through the code).
         /// </summary>
         [Fact]
@@ -43,7 +43,7 @@ namespace JalneZo.Tests
         }
 
         /// <summary>
-        /// Job 1/4/5: a controller that closes the link before its CRLF gives the failure marks
+        /// A controller that closes the link before its CRLF gives the failure marks
         /// the memo and SD readers test for ("" and a one-byte array), and no MAC.
         /// </summary>
         [Fact]
@@ -86,7 +86,7 @@ namespace JalneZo.Tests
         }
 
         /// <summary>
-        /// Job 6: the settings file's sections and keys; a missing file gives nothing.
+        /// The settings file's sections and keys; a missing file gives nothing.
         /// </summary>
         [Fact]
         public void IniFileIsReadBySectionAndKey()
@@ -108,7 +108,7 @@ namespace JalneZo.Tests
         }
 
         /// <summary>
-        /// Job 6/7: the Enter command's control characters are saved as tags and read back.
+        /// The Enter command's control characters are saved as tags and read back.
         /// </summary>
         [Fact]
         public void EnterCommandSurvivesSaveAndLoad()
@@ -125,7 +125,7 @@ namespace JalneZo.Tests
         }
 
         /// <summary>
-        /// Job 7 (mail): the message goes through SMTP to the server set in the function (a listener
+        /// Mail: the message goes through SMTP to the server set in the function (a listener
         /// on 127.0.0.1) with every address, the subject, the body and the attached file.
         /// </summary>
         [Fact]
@@ -205,7 +205,7 @@ namespace JalneZo.Tests
         }
 
         /// <summary>
-        /// Job 7 (CSV log and Safie): each condition appends one Shift-JIS line to the file, starting
+        /// CSV log and Safie: each condition appends one Shift-JIS line to the file, starting
         /// with the time of the condition.
         /// </summary>
         [Fact]
@@ -227,7 +227,7 @@ namespace JalneZo.Tests
         }
 
         /// <summary>
-        /// Job 7 (video): the camera runs while connected, so the saved video starts Before seconds
+        /// Video: the camera runs while connected, so the saved video starts Before seconds
         /// ahead of the condition.
         /// </summary>
         [Fact]
@@ -252,7 +252,7 @@ namespace JalneZo.Tests
         }
 
         /// <summary>
-        /// Job 7 (calendar): a date fires in its minute, every month on its day, and a weekday when checked.
+        /// Calendar: a date fires in its minute, every month on its day, and a weekday when checked.
         /// </summary>
         [Fact]
         public void CalendarFiresAtItsTime()

@@ -5,7 +5,7 @@ using Xunit;
 namespace JalneZo.Tests
 {
     /// <summary>
-    /// Job 7 (mail): the queued item, not the function's live signal, says whether the mail is a
+    /// Mail: the queued item, not the function's live signal, says whether the mail is a
     /// condition mail or a connection-error mail.
     /// </summary>
     public class MailKindTests

@@ -10,7 +10,7 @@ namespace JalneZo.Tests
     /// CTSearchClass.SendData as the SD reader and the polling send them, read at the offsets the
     /// program reads.
     /// </summary>
-    public class ControllerIssueTests
+    public class ControllerExchangeTests
     {
         /// <summary>
         /// Sends the commands in turn over one link and returns the last reply.
@@ -38,7 +38,7 @@ namespace JalneZo.Tests
         }
 
         /// <summary>
-        /// Job 5: the SD read (SDdata_Read: @W101, @R10, @R32, @R33, @R3100) counts the card's
+        /// The SD read (SDdata_Read: @W101, @R10, @R32, @R33, @R3100) counts the card's
         /// records; the delete sequence (@R34) empties the card.
         /// </summary>
         [Fact]
@@ -52,7 +52,7 @@ namespace JalneZo.Tests
         }
 
         /// <summary>
-        /// Job 7 (Ether write): an Ether barcode written with @W09 comes back in the SiO-X's @R9911
+        /// Ether write: an Ether barcode written with @W09 comes back in the SiO-X's @R9911
         /// (at 6 + 50i) and the MiO-X's @R8816 (at 715 + 50i).
         /// </summary>
         [Theory]
@@ -65,7 +65,7 @@ namespace JalneZo.Tests
         }
 
         /// <summary>
-        /// Job 3 (SiO-X registers): each of @R9901-990A's five values shows as the polling shows
+        /// SiO-X registers: each of @R9901-990A's five values shows as the polling shows
         /// it: "-" unless the sign is "1", then two 5-digit hex parts.
         /// </summary>
         [Fact]
