@@ -788,16 +788,16 @@ internal class MedianAggregate : AggregateCalculator
     int size = value_array.Length;
     if (size == 0)
     {
-        return (object)null;
+        return null;
     }
     // An even count averages the two middle values: 1, 3, 5, 7 gives (3 + 5) / 2 = 4.
     if (size % 2 == 0)
     {
         double dOne = value_array[(size / 2) - 1];
         double dTwo = value_array[(size / 2)];
-        return (double)(dOne + dTwo) / 2.0;
+        return (dOne + dTwo) / 2.0;
     }
-    return value_array[(int)(size / 2)];
+    return value_array[size / 2];
     }
 
     public override AggregateFunctionInfo Descriptor
@@ -814,7 +814,7 @@ internal class ModeAggregate : ListAggregateBase
         CollectValues(node, t, e, where, out valuesArray);
         if (valuesArray.Length == 0)
         {
-            return (object)null;
+            return null;
         }
         // call the NthMostFrequent function
         return NthMostFrequentAggregate.FindNthMostFrequent(valuesArray, 1);

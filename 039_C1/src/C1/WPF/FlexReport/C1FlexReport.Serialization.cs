@@ -20,7 +20,7 @@ namespace C1.WPF.FlexReport
         /// </summary>
         public static string[] GetReportList(XDocument doc)
         {
-            return GetReportList((XmlDocumentWrapperBase)XDocumentWrapper.FromXDocument(doc));
+            return GetReportList(XDocumentWrapper.FromXDocument(doc));
         }
         #endregion
 
@@ -28,7 +28,7 @@ namespace C1.WPF.FlexReport
 
         void IC1Serializable.Serialize(C1WriterBase writer)
         {
-            GetPropsTable().Serialize(writer, (IC1Serializable)this);
+            GetPropsTable().Serialize(writer, this);
             this.Write(writer);
 
         }
@@ -37,7 +37,7 @@ namespace C1.WPF.FlexReport
         {
             Sections2.ClearItems();
             DataSources.ClearItems();
-            GetPropsTable().Deserialize(reader, (IC1Serializable)this);
+            GetPropsTable().Deserialize(reader, this);
         }
 
         void IC1Serializable.ReadProp(C1ReaderBase reader)
@@ -227,8 +227,8 @@ namespace C1.WPF.FlexReport
             Field field = new Field();
             field.ParentReport = this;
             field.ReadLegacyXml(reader);
-            ReportVersion ver = ReportVersion.tq(version);
-            if (ver == null || ReportVersion.tr(ver, LicenseInfo) < 0)
+            ReportVersion ver = ReportVersion.TryParse(version);
+            if (ver == null || ReportVersion.Compare(ver, LicenseInfo) < 0)
                 field.LineSpacing = 100d;
             return field;
         }
@@ -558,7 +558,7 @@ namespace C1.WPF.FlexReport
                 foreach (var s in Sections2)
                 {
                     if (s.Type >= SectionTypeEnum.GroupHeader1)
-                        s.SetFlag(8, groupLayout);
+                        s.SetFlag(Section.UseColumnLayoutFlag, groupLayout);
                 }
             }
 

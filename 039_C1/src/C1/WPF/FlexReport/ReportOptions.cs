@@ -247,14 +247,14 @@ namespace C1.WPF.FlexReport
         }
 
         /// <summary>Reads a version; null when the text is not one.</summary>
-        public static ReportVersion tq(string text)
+        public static ReportVersion TryParse(string text)
         {
             Version v;
             return Version.TryParse(text, out v) ? new ReportVersion(v) : null;
         }
 
         /// <summary>Compares two versions.</summary>
-        public static int tr(ReportVersion a, ReportVersion b)
+        public static int Compare(ReportVersion a, ReportVersion b)
         {
             return a._version.CompareTo(b._version);
         }

@@ -612,7 +612,7 @@ namespace C1.WPF.FlexReport
             get
             {
                 // Bit 1 is VisibleFlag, the same mask the serializer reads into.
-                return this.GetFlag(1);
+                return this.GetFlag(VisibleFlag);
             }
             set
             {
@@ -620,7 +620,7 @@ namespace C1.WPF.FlexReport
                 {
                     return;
                 }
-                this.SetFlag(1, value);
+                this.SetFlag(VisibleFlag, value);
                 this.OnPropertyChanged();
             }
         }
@@ -655,7 +655,7 @@ namespace C1.WPF.FlexReport
             get
             {
                 // Bit 2 is PrintAtPageBottomFlag.
-                return this.GetFlag(2);
+                return this.GetFlag(PrintAtPageBottomFlag);
             }
             set
             {
@@ -663,7 +663,7 @@ namespace C1.WPF.FlexReport
                 {
                     return;
                 }
-                this.SetFlag(2, value);
+                this.SetFlag(PrintAtPageBottomFlag, value);
                 this.OnPropertyChanged();
             }
         }
