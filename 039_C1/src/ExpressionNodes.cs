@@ -132,17 +132,17 @@ internal class BinaryNode : ScriptNode {
     /// Operands are evaluated left then right, once each, before dispatch on the operator.
     /// </summary>
     public override object Evaluate() {
-        object obj2 = left.Evaluate();
-        object obj3 = right.Evaluate();
+        object leftValue = left.Evaluate();
+        object rightValue = right.Evaluate();
         TKID tokenId = token.TokenId;
         switch(tokenId) {
             // And and Or are bitwise on ints; with truth values of 0 and -1 the result is again 0
             // or -1.
             case TKID.AND: {
-                return this.context.ToInt(obj2) & this.context.ToInt(obj3);
+                return this.context.ToInt(leftValue) & this.context.ToInt(rightValue);
             }
             case TKID.OR: {
-                return this.context.ToInt(obj2) | this.context.ToInt(obj3);
+                return this.context.ToInt(leftValue) | this.context.ToInt(rightValue);
             }
             case TKID.GT:
             case TKID.LT:
@@ -150,63 +150,63 @@ internal class BinaryNode : ScriptNode {
             case TKID.LE:
             case TKID.EQ:
             case TKID.NE: {
-                double num;
-                double num2;
+                double leftNumber;
+                double rightNumber;
                 // When both sides convert to numbers, they are compared numerically, so 10 and "9"
                 // compare as 10 > 9 rather than as text.
-                if(this.context.TryGetDouble(obj2, false, out num) && this.context.TryGetDouble(obj3, false, out num2)) {
-                    return CompareResult(this.token.TokenId, Math.Sign(num - num2));
+                if(this.context.TryGetDouble(leftValue, false, out leftNumber) && this.context.TryGetDouble(rightValue, false, out rightNumber)) {
+                    return CompareResult(this.token.TokenId, Math.Sign(leftNumber - rightNumber));
                 }
-                return CompareResult(token.TokenId, this.context.Compare(obj2, obj3));
+                return CompareResult(token.TokenId, this.context.Compare(leftValue, rightValue));
             }
             // Plus has two modes, chosen by the report's AddOperatorAsInC1Report option.
             case TKID.ADD: {
-                ReportScriptContext reportContext = (object)this.context.Host as ReportScriptContext;
+                ReportScriptContext reportContext = this.context.Host as ReportScriptContext;
                 if(reportContext != null && reportContext.Report.BehaviorOptions.AddOperatorAsInC1Report) {
-                    if(obj2 is string || obj3 is string) {
-                        if(obj2 == null) {
-                            obj2 = string.Empty;
+                    if(leftValue is string || rightValue is string) {
+                        if(leftValue == null) {
+                            leftValue = string.Empty;
                         }
-                        if(obj3 == null) {
-                            obj3 = string.Empty;
+                        if(rightValue == null) {
+                            rightValue = string.Empty;
                         }
-                        return FormatOperand(obj2) + FormatOperand(obj3);
+                        return FormatOperand(leftValue) + FormatOperand(rightValue);
                     }
-                    return this.context.ToDouble(obj2) + this.context.ToDouble(obj3);
+                    return this.context.ToDouble(leftValue) + this.context.ToDouble(rightValue);
                 }
-                double num3;
-                double num4;
+                double leftNumber;
+                double rightNumber;
                 // Default mode adds only when both sides convert to numbers, so "1" + 2 gives 3
                 // and "a" + 2 gives "a2".
-                if(this.context.TryGetDouble(obj2, false, out num3) && this.context.TryGetDouble(obj3, false, out num4)) {
-                    return num3 + num4;
+                if(this.context.TryGetDouble(leftValue, false, out leftNumber) && this.context.TryGetDouble(rightValue, false, out rightNumber)) {
+                    return leftNumber + rightNumber;
                 }
-                return FormatOperand(obj2) + FormatOperand(obj3);
+                return FormatOperand(leftValue) + FormatOperand(rightValue);
             }
             case TKID.SUBTRACT: {
-                return this.context.ToDouble(obj2) - this.context.ToDouble(obj3);
+                return this.context.ToDouble(leftValue) - this.context.ToDouble(rightValue);
             }
             case TKID.CONCAT: {
-                return FormatOperand(obj2) + FormatOperand(obj3);
+                return FormatOperand(leftValue) + FormatOperand(rightValue);
             }
             case TKID.MUL: {
-                return this.context.ToDouble(obj2) * this.context.ToDouble(obj3);
+                return this.context.ToDouble(leftValue) * this.context.ToDouble(rightValue);
             }
             case TKID.DIV: {
-                return this.context.ToDouble(obj2) / this.context.ToDouble(obj3);
+                return this.context.ToDouble(leftValue) / this.context.ToDouble(rightValue);
             }
             // Integer division truncates toward zero: 7 \ 2 gives 3 and -7 \ 2 gives -3; the
             // result is still returned as a double.
             case TKID.DIVINT: {
-                return (double)((int)(this.context.ToDouble(obj2) / this.context.ToDouble(obj3)));
+                return (double)((int)(this.context.ToDouble(leftValue) / this.context.ToDouble(rightValue)));
             }
             // Mod keeps the sign of the dividend and drops the fraction: 7.5 Mod 2 gives 1, not
             // 1.5.
             case TKID.MOD: {
-                return (double)((int)(this.context.ToDouble(obj2) % this.context.ToDouble(obj3)));
+                return (double)((int)(this.context.ToDouble(leftValue) % this.context.ToDouble(rightValue)));
             }
             case TKID.POW: {
-                return Math.Pow(this.context.ToDouble(obj2), this.context.ToDouble(obj3));
+                return Math.Pow(this.context.ToDouble(leftValue), this.context.ToDouble(rightValue));
             } default: {
                 throw new ArgumentException(Strings.ScriptEngineExceptionBadExpression);
             }
@@ -284,8 +284,8 @@ internal class FunctionNode : ScriptNode {
     public override object Evaluate() {
         TKID tokenId = token.TokenId;
         object obj;
-        string text;
-        string text2;
+        string input;
+        string pattern;
         switch(tokenId) {
             case TKID.ABS: {
                 return Math.Abs(GetDouble(0));
@@ -532,8 +532,8 @@ internal class FunctionNode : ScriptNode {
                 return C1.WPF.Document.Utils.IsNull(GetArgument(0)) ? -1 : 0;
             }
             case TKID.ISNUMERIC: {
-                double num2;
-                return this.context.TryGetDouble(GetArgument(0), false, out num2) ? -1 : 0;
+                double number;
+                return this.context.TryGetDouble(GetArgument(0), false, out number) ? -1 : 0;
             }
             case TKID.ISOBJECT: {
                 // True for any non-value type, which includes strings and null.
@@ -791,11 +791,11 @@ internal class FunctionNode : ScriptNode {
             // value when it does not convert, instead of taking a default.
             case TKID.CBOOLINVARIANT: {
                 object value = GetArgument(0);
-                double num3;
-                if(!ScriptEvaluator.TryGetDouble(value, CultureInfo.InvariantCulture, true, out num3)) {
+                double number;
+                if(!ScriptEvaluator.TryGetDouble(value, CultureInfo.InvariantCulture, true, out number)) {
                     throw new Exception(string.Format(Strings.ScriptEngineInvalidValueNotBool, ScriptEvaluator.DescribeValue(value)));
                 }
-                return num3 == 0 ? 0 : -1;
+                return number == 0 ? 0 : -1;
             }
             case TKID.CBYTEINVARIANT:
             case TKID.CCURINVARIANT:
@@ -804,22 +804,22 @@ internal class FunctionNode : ScriptNode {
             case TKID.CLNGINVARIANT:
             case TKID.CSNGINVARIANT: {
                 object value = GetArgument(0);
-                double num4;
-                if(!ScriptEvaluator.TryGetDouble(value, CultureInfo.InvariantCulture, true, out num4)) {
+                double number;
+                if(!ScriptEvaluator.TryGetDouble(value, CultureInfo.InvariantCulture, true, out number)) {
                     throw new Exception(string.Format(Strings.ScriptEngineInvalidValueNotNumber, ScriptEvaluator.DescribeValue(value)));
                 }
                 TKID tokenId2 = token.TokenId;
                 switch(tokenId2) {
                     case TKID.CBYTEINVARIANT: {
-                        return (byte)num4;
+                        return (byte)number;
                     }
                     case TKID.CINTINVARIANT: {
-                        return (int)num4;
+                        return (int)number;
                     }
                     case TKID.CLNGINVARIANT: {
-                        return (long)num4;
+                        return (long)number;
                     } default: {
-                        return num4;
+                        return number;
                     }
                 }
             }
@@ -837,45 +837,45 @@ internal class FunctionNode : ScriptNode {
             // Only a leading and/or trailing % is treated as a wildcard; other characters,
             // including a % inside the pattern, match literally and case-sensitively.
             case TKID.LIKE: {
-                text = GetString(0);
-                text2 = GetString(1);
+                input = GetString(0);
+                pattern = GetString(1);
                 // For example, "%ab%" checks contains "ab", "ab%" checks starts with, and "%ab"
                 // checks ends with.
-                bool flag = text2.StartsWith("%");
-                if(flag) {
-                    text2 = text2.Remove(0, 1);
+                bool leadingWildcard = pattern.StartsWith("%");
+                if(leadingWildcard) {
+                    pattern = pattern.Remove(0, 1);
                 }
-                bool flag2 = text2.EndsWith("%");
-                if(flag2) {
-                    text2 = text2.Remove(text2.Length - 1, 1);
+                bool trailingWildcard = pattern.EndsWith("%");
+                if(trailingWildcard) {
+                    pattern = pattern.Remove(pattern.Length - 1, 1);
                 }
-                if(flag && flag2) {
-                    return text.Contains(text2);
+                if(leadingWildcard && trailingWildcard) {
+                    return input.Contains(pattern);
                 }
-                if(flag) {
-                    return text.EndsWith(text2);
+                if(leadingWildcard) {
+                    return input.EndsWith(pattern);
                 }
-                if(flag2) {
-                    return text.StartsWith(text2);
+                if(trailingWildcard) {
+                    return input.StartsWith(pattern);
                 }
-                return text2 == text;
+                return pattern == input;
             }
             // Each argument after the first is either one candidate or an array whose first
             // dimension is searched; the search stops at the first match.
             case TKID.IN: {
-                object obj2 = GetArgument(0);
+                object value = GetArgument(0);
                 for(int i = 1; i < ArgumentCount; i++) {
-                    object obj3 = GetArgument(i);
-                    Array array = obj3 as Array;
+                    object candidate = GetArgument(i);
+                    Array array = candidate as Array;
                     if(array != null) {
                         int length = array.GetLength(0);
                         for(int j = 0; j < length; j++) {
-                            if(this.context.Compare(obj2, array.GetValue(j)) == 0) {
+                            if(this.context.Compare(value, array.GetValue(j)) == 0) {
                                 return true;
                             }
                         }
                     }
-                    else if(this.context.Compare(obj2, obj3) == 0) {
+                    else if(this.context.Compare(value, candidate) == 0) {
                         return true;
                     }
                 }

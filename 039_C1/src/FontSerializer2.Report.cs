@@ -17,7 +17,7 @@ partial class FontSerializer2
 		FontSerializer serializer = (FontSerializer)_this.Serializer;
 		if (serializer.WriteFullReport2)
 		{
-			_this.WriteObject(name, (IC1Serializable)report, false, true);
+			_this.WriteObject(name, report, false, true);
 		}
 		else
 		{
@@ -40,19 +40,19 @@ partial class FontSerializer2
 
 		else
 		{
-			var nm = obj as string;
-			if (!string.IsNullOrEmpty(nm))
+			var reportName = obj as string;
+			if (!string.IsNullOrEmpty(reportName))
 			{
-				XmlNodeWrapperBase en = null;
+				XmlNodeWrapperBase reportNode = null;
 				if (serializer.XmlNodes != null)
 				{
 					// Names are compared ignoring case, and the first match wins. The parent of
 					// the matching node is taken as the sub-report definition.
 					foreach (XmlNodeWrapperBase s in serializer.XmlNodes)
 					{
-						if (string.Compare(s.GetInnerText(), nm, StringComparison.OrdinalIgnoreCase) == 0)
+						if (string.Compare(s.GetInnerText(), reportName, StringComparison.OrdinalIgnoreCase) == 0)
 						{
-							en = s.GetParent();
+							reportNode = s.GetParent();
 							break;
 						}
 					}
@@ -60,13 +60,13 @@ partial class FontSerializer2
 				else if (serializer.FindNode != null)
 				{
 					// Used only when no XmlNodes list is set.
-					en = serializer.FindNode(nm);
+					reportNode = serializer.FindNode(reportName);
 				}
-				if (en != null)
+				if (reportNode != null)
 				{
 					r = new C1FlexReport();
 					r.BasePath = serializer.BasePath;
-					r.DeserializeReport(en, serializer.BasePath, serializer.FormatVersion, serializer.XmlNodes, null);
+					r.DeserializeReport(reportNode, serializer.BasePath, serializer.FormatVersion, serializer.XmlNodes, null);
 					return r;
 				}
 			}

@@ -16,54 +16,54 @@ namespace C1.WPF.FlexReport
             /// </summary>
             public FlexReportPropsTable()
             {
-                RegisterProp("Name", (a, b) => { a.WriteIfNotNullOrEmpty("Name", b.Description); }, (a, b) => { b.Description = a.ReadString(); });
-                RegisterProp("DataSourceName", (a, b) => { a.WriteString("DataSourceName", b.LocalizationKey); }, (a, b) => { b.LocalizationKey = a.ReadString(); });
-                RegisterProp(MaxPages2, (a, b) => { a.WriteInt(MaxPages2, b.PageNumberStart, 0); }, (a, b) => { b.PageNumberStart = a.ReadInt(); });
-                RegisterProp(IgnoreScriptErrors2, (a, b) => { a.WriteBool(IgnoreScriptErrors2, b.ignoreScriptErrors, true); }, (a, b) => { b.ignoreScriptErrors = a.ReadBool(); });
-                RegisterProp(ExposeScriptObjects2, (a, b) => { a.WriteBool(ExposeScriptObjects2, b.IsDirty, false); }, (a, b) => { b.IsDirty = a.ReadBool(); });
-                RegisterProp(OnClose2, (a, b) => { a.WriteIfNotNullOrEmpty(OnClose2, b.SubjectText); }, (a, b) => { b.SubjectText = a.ReadString(); });
-                RegisterProp(OnError2, (a, b) => { a.WriteIfNotNullOrEmpty(OnError2, b.CommentsText); }, (a, b) => { b.CommentsText = a.ReadString(); });
-                RegisterProp(OnNoData2, (a, b) => { a.WriteIfNotNullOrEmpty(OnNoData2, b.AuthorText); }, (a, b) => { b.AuthorText = a.ReadString(); });
-                RegisterProp(OnOpen2, (a, b) => { a.WriteIfNotNullOrEmpty(OnOpen2, b.TitleText); }, (a, b) => { b.TitleText = a.ReadString(); });
-                RegisterProp(OnPage2, (a, b) => { a.WriteIfNotNullOrEmpty(OnPage2, b.KeywordsText); }, (a, b) => { b.KeywordsText = a.ReadString(); });
-                RegisterProp(GlobalScripts2, (a, b) => { a.WriteIfNotNullOrEmpty(GlobalScripts2, b.CompanyText); }, (a, b) => { b.CompanyText = a.ReadString(); });
+                RegisterProp("Name", (writer, report) => { writer.WriteIfNotNullOrEmpty("Name", report.Description); }, (reader, report) => { report.Description = reader.ReadString(); });
+                RegisterProp("DataSourceName", (writer, report) => { writer.WriteString("DataSourceName", report.LocalizationKey); }, (reader, report) => { report.LocalizationKey = reader.ReadString(); });
+                RegisterProp(MaxPages2, (writer, report) => { writer.WriteInt(MaxPages2, report.PageNumberStart, 0); }, (reader, report) => { report.PageNumberStart = reader.ReadInt(); });
+                RegisterProp(IgnoreScriptErrors2, (writer, report) => { writer.WriteBool(IgnoreScriptErrors2, report.ignoreScriptErrors, true); }, (reader, report) => { report.ignoreScriptErrors = reader.ReadBool(); });
+                RegisterProp(ExposeScriptObjects2, (writer, report) => { writer.WriteBool(ExposeScriptObjects2, report.IsDirty, false); }, (reader, report) => { report.IsDirty = reader.ReadBool(); });
+                RegisterProp(OnClose2, (writer, report) => { writer.WriteIfNotNullOrEmpty(OnClose2, report.SubjectText); }, (reader, report) => { report.SubjectText = reader.ReadString(); });
+                RegisterProp(OnError2, (writer, report) => { writer.WriteIfNotNullOrEmpty(OnError2, report.CommentsText); }, (reader, report) => { report.CommentsText = reader.ReadString(); });
+                RegisterProp(OnNoData2, (writer, report) => { writer.WriteIfNotNullOrEmpty(OnNoData2, report.AuthorText); }, (reader, report) => { report.AuthorText = reader.ReadString(); });
+                RegisterProp(OnOpen2, (writer, report) => { writer.WriteIfNotNullOrEmpty(OnOpen2, report.TitleText); }, (reader, report) => { report.TitleText = reader.ReadString(); });
+                RegisterProp(OnPage2, (writer, report) => { writer.WriteIfNotNullOrEmpty(OnPage2, report.KeywordsText); }, (reader, report) => { report.KeywordsText = reader.ReadString(); });
+                RegisterProp(GlobalScripts2, (writer, report) => { writer.WriteIfNotNullOrEmpty(GlobalScripts2, report.CompanyText); }, (reader, report) => { report.CompanyText = reader.ReadString(); });
                 // The tag is written only when set. It is read back as a new object that replaces
                 // the current value.
-                RegisterProp(Tag2, (a, b) => { if (b.ExtraData != null) { a.WriteObject(Tag2, b.ExtraData, false, true, false); } }, (a, b) => { b.ExtraData = a.ReadObject(null, null); });
-                RegisterProp(LabelOffset, (a, b) => { a.WriteInt(LabelOffset, b.ZoomLevel, 0); }, (a, b) => { b.ZoomLevel = a.ReadInt(); });
-                RegisterProp(GrowShrinkMode3, (a, b) => { a.WriteEnum(GrowShrinkMode3, b.GrowShrinkMode2, GrowShrinkModeEnum.C1Report); }, (a, b) => { b.GrowShrinkMode2 = a.ReadEnum<GrowShrinkModeEnum>(); });
-                RegisterProp(RecordsPerPage2, (a, b) => { a.WriteInt(RecordsPerPage2, b.ScaleFactor, 0); }, (a, b) => { b.ScaleFactor = a.ReadInt(); });
+                RegisterProp(Tag2, (writer, report) => { if (report.ExtraData != null) { writer.WriteObject(Tag2, report.ExtraData, false, true, false); } }, (reader, report) => { report.ExtraData = reader.ReadObject(null, null); });
+                RegisterProp(LabelOffset, (writer, report) => { writer.WriteInt(LabelOffset, report.ZoomLevel, 0); }, (reader, report) => { report.ZoomLevel = reader.ReadInt(); });
+                RegisterProp(GrowShrinkMode3, (writer, report) => { writer.WriteEnum(GrowShrinkMode3, report.GrowShrinkMode2, GrowShrinkModeEnum.C1Report); }, (reader, report) => { report.GrowShrinkMode2 = reader.ReadEnum<GrowShrinkModeEnum>(); });
+                RegisterProp(RecordsPerPage2, (writer, report) => { writer.WriteInt(RecordsPerPage2, report.ScaleFactor, 0); }, (reader, report) => { report.ScaleFactor = reader.ReadInt(); });
                 // Info, Behavior and PageLayout are read into the instances the report already
                 // holds rather than assigned, so the readers depend on those properties being
                 // non-null.
-                RegisterProp(ReportInfo2, (a, b) => { if (b.Info.ShouldSerialize()) { a.WriteObject(ReportInfo2, b.Info, false, false); } }, (a, b) => { a.ReadObject(b.Info, null); });
-                RegisterProp(BehaviorOptions2, (a, b) => { if (b.Behavior.ShouldSerialize()) { a.WriteObject(BehaviorOptions2, b.Behavior, false, false); } }, (a, b) => { a.ReadObject(b.Behavior, null); });
-                RegisterProp(Layout2, (a, b) => { a.WriteObject(Layout2, b.PageLayout, false, false); }, (a, b) => { a.ReadObject(b.PageLayout, null); });
+                RegisterProp(ReportInfo2, (writer, report) => { if (report.Info.ShouldSerialize()) { writer.WriteObject(ReportInfo2, report.Info, false, false); } }, (reader, report) => { reader.ReadObject(report.Info, null); });
+                RegisterProp(BehaviorOptions2, (writer, report) => { if (report.Behavior.ShouldSerialize()) { writer.WriteObject(BehaviorOptions2, report.Behavior, false, false); } }, (reader, report) => { reader.ReadObject(report.Behavior, null); });
+                RegisterProp(Layout2, (writer, report) => { writer.WriteObject(Layout2, report.PageLayout, false, false); }, (reader, report) => { reader.ReadObject(report.PageLayout, null); });
 
                 // Font has an empty writer, so it is never saved. A definition that contains it is
                 // still read into the existing Font object.
-                RegisterProp("Font", (a, b) => { }, (a, b) => { a.ReadObject(b.Font, null); });
+                RegisterProp("Font", (writer, report) => { }, (reader, report) => { reader.ReadObject(report.Font, null); });
                 // Fonts are skipped when the collection reports nothing worth saving. On read,
                 // entries are loaded into the existing collection.
-                RegisterProp(Fonts3, (a, b) => { if (b.Fonts2.ShouldSerialize()) { a.WriteCollection(Fonts3, b.Fonts2, false, false, false, true); } }, (a, b) => { a.ReadCollection(b.Fonts2, null); });
+                RegisterProp(Fonts3, (writer, report) => { if (report.Fonts2.ShouldSerialize()) { writer.WriteCollection(Fonts3, report.Fonts2, false, false, false, true); } }, (reader, report) => { reader.ReadCollection(report.Fonts2, null); });
 
                 // Empty data source, parameter and group collections are left out, so readers must
                 // accept a definition without these keys.
-                RegisterProp(DataSources, (a, b) => { if (b.DataSources.Count > 0) { a.WriteCollection(DataSources, b.DataSources, false, false, false, true); } }, (a, b) => { a.ReadCollection(b.DataSources, null); });
-                RegisterProp(ReportParameters, (a, b) => { if (b.Parameters.Count > 0) { a.WriteCollection(ReportParameters, b.Parameters, false, false, false, true); } }, (a, b) => { a.ReadCollection(b.Parameters, null); });
-                RegisterProp(Groups3, (a, b) => { if (b.Groups2.Count > 0) { a.WriteCollection(Groups3, b.Groups2, false, false, false, true); } }, (a, b) => { a.ReadCollection(b.Groups2, null); });
+                RegisterProp(DataSources, (writer, report) => { if (report.DataSources.Count > 0) { writer.WriteCollection(DataSources, report.DataSources, false, false, false, true); } }, (reader, report) => { reader.ReadCollection(report.DataSources, null); });
+                RegisterProp(ReportParameters, (writer, report) => { if (report.Parameters.Count > 0) { writer.WriteCollection(ReportParameters, report.Parameters, false, false, false, true); } }, (reader, report) => { reader.ReadCollection(report.Parameters, null); });
+                RegisterProp(Groups3, (writer, report) => { if (report.Groups2.Count > 0) { writer.WriteCollection(Groups3, report.Groups2, false, false, false, true); } }, (reader, report) => { reader.ReadCollection(report.Groups2, null); });
                 // Sections and fields use dedicated routines instead of inline lambdas.
                 RegisterProp(Sections3, WriteSections, ReadSections);
                 RegisterProp(Fields2, WriteFields, ReadFields);
 
                 // The culture is compared against the current thread's culture at save time, so
                 // the same report may be written differently on machines with different cultures.
-                RegisterProp(Culture2, (a, b) => { a.WriteCulture(Culture2, b.Culture, Thread.CurrentThread.CurrentCulture); }, (a, b) => { b.Culture = a.ReadCulture(); });
-                RegisterProp(Watermark2, (a, b) => { a.WriteIfNotNullOrEmpty(Watermark2, b.Watermark); }, (a, b) => { b.Watermark = a.ReadString(); });
-                RegisterProp(Overlay2, (a, b) => { a.WriteIfNotNullOrEmpty(Overlay2, b.Overlay); }, (a, b) => { b.Overlay = a.ReadString(); });
+                RegisterProp(Culture2, (writer, report) => { writer.WriteCulture(Culture2, report.Culture, Thread.CurrentThread.CurrentCulture); }, (reader, report) => { report.Culture = reader.ReadCulture(); });
+                RegisterProp(Watermark2, (writer, report) => { writer.WriteIfNotNullOrEmpty(Watermark2, report.Watermark); }, (reader, report) => { report.Watermark = reader.ReadString(); });
+                RegisterProp(Overlay2, (writer, report) => { writer.WriteIfNotNullOrEmpty(Overlay2, report.Overlay); }, (reader, report) => { report.Overlay = reader.ReadString(); });
                 // The text direction is stored as a FlowDirection value, with LeftToRight as its
                 // default.
-                RegisterProp(RightToLeft2, (a, b) => { a.WriteEnum(RightToLeft2,b.RightToLeft, FlowDirection.LeftToRight); }, (a, b) => { b.RightToLeft = a.ReadEnum<FlowDirection>(); });
+                RegisterProp(RightToLeft2, (writer, report) => { writer.WriteEnum(RightToLeft2,report.RightToLeft, FlowDirection.LeftToRight); }, (reader, report) => { report.RightToLeft = reader.ReadEnum<FlowDirection>(); });
             }
         }
         #endregion

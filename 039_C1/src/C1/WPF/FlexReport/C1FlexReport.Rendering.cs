@@ -19,7 +19,7 @@ namespace C1.WPF.FlexReport
     {
       double limitedHeight;
       double height1;
-      int i1;
+      int breakIndex;
       if (section.IsPageBreakAfter)
       {
         // The height is clamped to the space left, so a bottom-anchored section never starts above
@@ -31,12 +31,12 @@ namespace C1.WPF.FlexReport
       }
       else
       {
-        // Finds the first row that forces a page break after it. When no row does, i1 ends equal
+        // Finds the first row that forces a page break after it. When no row does, breakIndex ends equal
         // to Rows.Count.
-        i1 = 0;
-        while (i1 < section.Rows.Count && !section.Rows[i1].IsPageBreakAfter)
-          ++i1;
-        if (i1 >= section.Rows.Count)
+        breakIndex = 0;
+        while (breakIndex < section.Rows.Count && !section.Rows[breakIndex].IsPageBreakAfter)
+          ++breakIndex;
+        if (breakIndex >= section.Rows.Count)
         {
           section.Bounds = new Rect(left, top, right - left, section.Height);
           double height2 = 0.0;
@@ -47,15 +47,15 @@ namespace C1.WPF.FlexReport
           // A row break is present, so the section takes the whole remaining height. Rows before
           // the break flow from the top and the rest are pushed toward the bottom.
           section.Bounds = new Rect(left, top, right - left, bottom - top);
-          double num2 = 0.0;
-          SetFragmentBounds(section, 0, i1, ref num2);
-          double num3 = section.InnerHeight;
+          double offset = 0.0;
+          SetFragmentBounds(section, 0, breakIndex, ref offset);
+          double innerHeight = section.InnerHeight;
           // When the break row is shorter than the space left under the upper rows, the offset
           // jumps so that this row ends on the inner bottom. Example: inner height 500, upper rows
           // end at 200, break row 50 high, so the offset becomes 450.
-          if (DoubleExtensions.IsLessThan(section.Rows[i1].Height, num3 - num2))
-            num2 = num3 - section.Rows[i1].Height;
-          SetFragmentBounds(section, i1, section.Rows.Count, ref num2);
+          if (DoubleExtensions.IsLessThan(section.Rows[breakIndex].Height, innerHeight - offset))
+            offset = innerHeight - section.Rows[breakIndex].Height;
+          SetFragmentBounds(section, breakIndex, section.Rows.Count, ref offset);
         }
       }
       column.Sections.Add(section);
@@ -144,14 +144,14 @@ namespace C1.WPF.FlexReport
         // and stops at the first one that accepts a split.
         if (PrimaryRows.Count > 0 && DoubleExtensions.IsLessOrEqual(PrimaryRows[0].Position, height))
         {
-          int index1 = 0;
+          int breakIndex = 0;
           ValueBase split = null;
-          while (index1 < PrimaryRows.Count && DoubleExtensions.IsLessOrEqual(PrimaryRows[index1].Position, height))
+          while (breakIndex < PrimaryRows.Count && DoubleExtensions.IsLessOrEqual(PrimaryRows[breakIndex].Position, height))
           {
-            split = section.Split(new SplitRequest(PrimaryRows[index1], height - PrimaryRows[index1].Position), tracker);
+            split = section.Split(new SplitRequest(PrimaryRows[breakIndex], height - PrimaryRows[breakIndex].Position), tracker);
             if (split != null)
               break;
-            ++index1;
+            ++breakIndex;
           }
           if (split != null)
           {
@@ -169,7 +169,7 @@ namespace C1.WPF.FlexReport
             CommitSection(section1, CursorY, CurrentPage.Bottom);
             // The new page is a full page break only when the break point asks for one. Otherwise
             // only a new column is started.
-            StartNewPage(PrimaryRows[index1].Kind == BreakKind.NewPage);
+            StartNewPage(PrimaryRows[breakIndex].Kind == BreakKind.NewPage);
             PrimaryRows.Clear();
             section.Render2(this, PrimaryRows, section.Height, 0.0, 0.0, section.Height);
             PrimaryRows.RemoveEdges(section.Height);
@@ -178,7 +178,7 @@ namespace C1.WPF.FlexReport
           // No split was accepted but the last break point falls exactly on the page edge. The
           // section is committed whole when the page is still empty, otherwise a new page is
           // started and the loop retries there.
-          if (DoubleExtensions.AlmostEquals(PrimaryRows[index1 - 1].Position, height))
+          if (DoubleExtensions.AlmostEquals(PrimaryRows[breakIndex - 1].Position, height))
           {
             if (IsPageEnded)
             {
@@ -320,10 +320,10 @@ namespace C1.WPF.FlexReport
     /// </summary>
     private bool TryRenderSection(Section section)
     {
-      SectionElement section1 = CreateSectionInstance(section);
-      if (section1 == null)
+      SectionElement element = CreateSectionInstance(section);
+      if (element == null)
         return false;
-      return RenderSection(section1);
+      return RenderSection(element);
     }
 
     /// <summary>
@@ -375,7 +375,7 @@ namespace C1.WPF.FlexReport
         ActiveDataSource = DataSources.FindByName(LocalizationKey);
         if (ActiveDataSource == null)
         {
-          ReportError2(new DataAccessException(string.Format(Strings.DataSourceNotFound, (object) LocalizationKey)), true);
+          ReportError2(new DataAccessException(string.Format(Strings.DataSourceNotFound, LocalizationKey)), true);
           DataCursor = DataHandlers.Empty;
           DataContext = null;
           RootDataScope = new DataScopeAdapter(this);
@@ -406,13 +406,13 @@ namespace C1.WPF.FlexReport
               }
               catch (Exception ex)
               {
-                throw new Exception(string.Format(Strings.DataSourceGroupingError, (object) ex.Message), ex);
+                throw new Exception(string.Format(Strings.DataSourceGroupingError, ex.Message), ex);
               }
             }
           }
           catch (Exception ex)
           {
-            ReportError2(new DataAccessException(string.Format(Strings.DataSourceCanNotOpen, (object) LocalizationKey, (object) ex.Message), ex), true);
+            ReportError2(new DataAccessException(string.Format(Strings.DataSourceCanNotOpen, LocalizationKey, ex.Message), ex), true);
             DataCursor = DataHandlers.Empty;
             DataContext = null;
             RootDataScope = new DataScopeAdapter(this);
@@ -702,16 +702,16 @@ namespace C1.WPF.FlexReport
 
     private void RenderDetailRecords(IExecutionContext context, DataHandler dataHandler, LoopState globalState)
     {
-      int num1 = 0;
+      int renderedCount = 0;
       int recordsPerPage = RecordsPerPage;
       Section detail = Sections2.Detail;
       dataHandler.MoveFirst();
       // Keeps rendering detail blocks after EOF until recordsPerPage of them have been emitted,
       // which pads the output with blank records.
-      while (!dataHandler.EOF() || num1 < recordsPerPage)
+      while (!dataHandler.EOF() || renderedCount < recordsPerPage)
       {
         RenderSectionBlock(detail);
-        ++num1;
+        ++renderedCount;
         ++globalState.RecordIndex;
         // Progress is reported only while the index stays within RecordCount. The padding records
         // go past that count and must not push progress above 0.9.
@@ -1036,9 +1036,9 @@ namespace C1.WPF.FlexReport
         ContentBuilder.BeginTarget(outlineItem, null);
       GroupPagingInfo pagingInfo = CreateGroupPagingInfo(g, groupScope);
       SectionList.Add(pagingInfo);
-      bool flag1 = IsPageEnded;
+      bool wasPageEnded = IsPageEnded;
       // TryDeferSection always returns false, so this condition never sets IsPageEnded.
-      if (TryDeferSection(g.SectionHeader, state, state.DataHandler) && g.SectionHeader.Repeat & flag1)
+      if (TryDeferSection(g.SectionHeader, state, state.DataHandler) && g.SectionHeader.Repeat & wasPageEnded)
         IsPageEnded = true;
       ++SectionList.CurrentLevel;
       bool page_changing;
@@ -1089,31 +1089,31 @@ namespace C1.WPF.FlexReport
     /// </summary>
     private bool RenderDetailDeferred(IExecutionContext context, DataHandler dataHandler, DeferredSections globalState)
     {
-      int num1 = 0;
+      int recordsOnPage = 0;
       int recordsPerPage = RecordsPerPage;
       Section detail = Sections2.Detail;
       dataHandler.MoveFirst();
       while (!dataHandler.EOF())
       {
-        if (recordsPerPage > 0 && num1 == recordsPerPage)
+        if (recordsPerPage > 0 && recordsOnPage == recordsPerPage)
         {
           using (new DataCursor(dataHandler))
           {
             StartNewPage(true);
-            num1 = 0;
+            recordsOnPage = 0;
           }
         }
         TryDeferSection(detail, globalState, dataHandler);
-        ++num1;
+        ++recordsOnPage;
         ++globalState.RecordIndex;
         // RecordCount of zero cannot occur here, because the loop body runs only when there are
         // records.
-        context.LongOperationThrowIfCancelled(0.1 + 0.8 * (double) globalState.RecordIndex / (double) globalState.RecordCount);
+        context.LongOperationThrowIfCancelled(0.1 + 0.8 * globalState.RecordIndex / globalState.RecordCount);
         dataHandler.MoveNext();
       }
-      if (recordsPerPage <= 0 || num1 >= recordsPerPage)
+      if (recordsPerPage <= 0 || recordsOnPage >= recordsPerPage)
         return false;
-      for (int index = num1; index < recordsPerPage; ++index)
+      for (int index = recordsOnPage; index < recordsPerPage; ++index)
         TryDeferSection(detail, globalState, dataHandler);
       return true;
     }
@@ -1126,12 +1126,12 @@ namespace C1.WPF.FlexReport
     {
       if (LabelOffset <= 0 || Layout.ColumnLayout != ColumnLayoutEnum.Labels || Layout.Columns <= 1)
         return;
-      int num = LabelOffset / Layout.Columns;
+      int skippedRows = LabelOffset / Layout.Columns;
       PageInSection = LabelOffset % Layout.Columns + 1;
-      CursorY += Sections.Detail.Height * (double) num;
-      ColumnX += Layout.Width * (double) (PageInSection - 1);
+      CursorY += Sections.Detail.Height * skippedRows;
+      ColumnX += Layout.Width * (PageInSection - 1);
       // When whole rows are skipped the page is treated as holding content.
-      IsPageEnded = num <= 0;
+      IsPageEnded = skippedRows <= 0;
       LayoutMode = ColumnMode.Columns;
     }
 
@@ -1156,19 +1156,19 @@ namespace C1.WPF.FlexReport
         MoveToFirstRecord();
         StartNewPage(false);
         LayoutMode = ColumnMode.None;
-        bool flag = TryRenderSection(Sections2.Header);
+        bool headerRendered = TryRenderSection(Sections2.Header);
         if (PageState != BreakKind.None)
         {
           StartNewPage(PageState == BreakKind.NewPage);
           PageState = BreakKind.None;
         }
         SuppressHeaders = false;
-        bool flag1 = true;
+        bool pageHeaderFits = true;
         // The page header is placed across every column. When it does not fit on the first page it
         // is dropped and the page is not marked as holding content.
-        if (!flag || PageLayout.PageHeader == HdrFtrEnum.AllPages || PageLayout.PageHeader == HdrFtrEnum.NotWithReportFtr)
+        if (!headerRendered || PageLayout.PageHeader == HdrFtrEnum.AllPages || PageLayout.PageHeader == HdrFtrEnum.NotWithReportFtr)
         {
-          double num = 0.0;
+          double headerHeight = 0.0;
           for (int index = 0; index < CurrentPage.Pages.Count; ++index)
           {
             CurrentColumn = CurrentPage.Pages[index];
@@ -1178,27 +1178,27 @@ namespace C1.WPF.FlexReport
               double height = Sections2.PageHeader.RenderHeight;
               if (index == 0 && DoubleExtensions.IsLessThan(CurrentPage.Bottom - CursorY, height))
               {
-                flag1 = false;
+                pageHeaderFits = false;
                 break;
               }
               if (this.BehaviorOptions.AllowHorizontalSplitting)
                 RenderSectionAt(Sections2.PageHeader, CurrentColumn.Left, CursorY, CurrentColumn.Width - CurrentColumn.MarginRight, CursorY + height);
               else
                 RenderSectionAt(Sections2.PageHeader, CurrentColumn.Left, CursorY, CurrentColumn.Left + CurrentPage.ColumnWidth * CurrentPage.ColumnCount, CursorY + height);
-              num = Math.Max(num, height);
+              headerHeight = Math.Max(headerHeight, height);
             }
           }
-          if (flag1)
+          if (pageHeaderFits)
           {
-            CursorY += num;
+            CursorY += headerHeight;
             PreviousCursorY = CursorY;
             MaxCursorY = CursorY;
-            CurrentPage.BodyTop += num;
+            CurrentPage.BodyTop += headerHeight;
           }
         }
         context.LongOperationThrowIfCancelled(0.1);
         CurrentColumn = CurrentPage.Pages[0];
-        IsPageEnded = flag1;
+        IsPageEnded = pageHeaderFits;
         if (DataCursor == DataHandlers.Empty)
         {
           TryRenderSection(Sections2.Detail);

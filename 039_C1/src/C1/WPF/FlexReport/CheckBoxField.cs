@@ -1022,22 +1022,22 @@ namespace C1.WPF.FlexReport
 
             public override bool Equals(object obj)
             {
-                TextFieldStyle obj1 = obj as TextFieldStyle;
-                if (obj1 == null)
+                TextFieldStyle other = obj as TextFieldStyle;
+                if (other == null)
                 {
                     return false;
                 }
                 else
                 {
                     return base.Equals(obj) &&
-                           align == obj1.align &&
-                           textAngle == obj1.textAngle &&
-                           lineSpacing == obj1.lineSpacing &&
-                           wordWrap == obj1.wordWrap &&
-                           writingMode == obj1.writingMode &&
-                           textFitMode == obj1.textFitMode &&
-                           C1Colors.AreColorsEqual(foreColor, obj1.foreColor) &&
-                           font.Equals(obj1.font);
+                           align == other.align &&
+                           textAngle == other.textAngle &&
+                           lineSpacing == other.lineSpacing &&
+                           wordWrap == other.wordWrap &&
+                           writingMode == other.writingMode &&
+                           textFitMode == other.textFitMode &&
+                           C1Colors.AreColorsEqual(foreColor, other.foreColor) &&
+                           font.Equals(other.font);
                 }
             }
 
@@ -1113,17 +1113,17 @@ namespace C1.WPF.FlexReport
 
             public override bool Equals(object obj)
             {
-                CheckMarkTextStyle obj1 = obj as CheckMarkTextStyle;
-                if (obj1 == null)
+                CheckMarkTextStyle other = obj as CheckMarkTextStyle;
+                if (other == null)
                 {
                     return false;
                 }
                 else
                 {
                     return base.Equals(obj) &&
-                           checkAlign == obj1.checkAlign &&
-                           C1Colors.AreColorsEqual(foreColor, obj1.foreColor) &&
-                           font.Equals(obj1.font);
+                           checkAlign == other.checkAlign &&
+                           C1Colors.AreColorsEqual(foreColor, other.foreColor) &&
+                           font.Equals(other.font);
                 }
             }
 
@@ -1147,15 +1147,15 @@ namespace C1.WPF.FlexReport
 
             public override bool Equals(object obj)
             {
-                CheckImageAlignStyle obj1 = obj as CheckImageAlignStyle;
-                if (obj1 == null)
+                CheckImageAlignStyle other = obj as CheckImageAlignStyle;
+                if (other == null)
                 {
                     return false;
                 }
                 else
                 {
                     return base.Equals(obj) &&
-                           imageAlign == obj1.imageAlign;
+                           imageAlign == other.imageAlign;
                 }
             }
 
