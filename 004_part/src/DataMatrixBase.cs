@@ -13,21 +13,21 @@ internal abstract class DataMatrixBase : BarCodeBase
         {
             // Setup failures of any kind surface as BarCodeException; a BarCodeException is
             // rethrown as is, while any other exception is replaced by a new one.
-            aix();
+            InitializeCodeElements();
         }
-        catch (BarCodeException am)
+        catch (BarCodeException ex)
         {
-            throw am;
+            throw ex;
         }
         catch
         {
             throw new BarCodeException();
         }
-        // Runs only after aix has completed without throwing.
+        // Runs only after InitializeCodeElements has completed without throwing.
         bhn();
     }
 
-    protected virtual void aix()
+    protected virtual void InitializeCodeElements()
     {
         // Allocates one byte per unit of DataCapacity, 4096 unless a subclass overrides it.
         bja = new byte[DataCapacity];
@@ -40,11 +40,11 @@ internal abstract class DataMatrixBase : BarCodeBase
     protected override void bgi()
     {
         // The margin is four times ol on all sides; for example, ol = 2 gives 8 on each edge.
-        double am = ol * 4;
-        pq.Left = am;
-        pq.Top = am;
-        pq.Right = am;
-        pq.Bottom = am;
+        double margin = ol * 4;
+        pq.Left = margin;
+        pq.Top = margin;
+        pq.Right = margin;
+        pq.Bottom = margin;
     }
 
     public bool AddQuietZone;
