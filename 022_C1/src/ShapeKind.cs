@@ -304,7 +304,7 @@ internal enum ShapeKind
   kdc,
   kdd,
   kde,
-  // The drawing group's (pj.cs) picture frame and text box.
+  // The drawing group's (ShapeSupport.cs) picture frame and text box.
   Frame,
   Picture,
   // The drawing group names these kinds by what they draw.

@@ -24,24 +24,24 @@ internal class FreeformShape : Shape
 		}
 	}
 
-	public void AddPoint(double a, double b)
+	public void AddPoint(double x, double y)
 	{
 		int num = this.points.Count - 1;
-		if (num >= 0 && (this.points[num].X == (float)a && this.points[num].Y == (float)b))
+		if (num >= 0 && (this.points[num].X == (float)x && this.points[num].Y == (float)y))
 		{
 			return;
 		}
-		this.points.Add(new PathPoint((float)a, (float)b));
+		this.points.Add(new PathPoint((float)x, (float)y));
 	}
 
-	public void AddCurvePoint(double a, double b)
+	public void AddCurvePoint(double x, double y)
 	{
 		int num = this.points.Count - 1;
-		if (num >= 0 && (this.points[num].X == (float)a && this.points[num].Y == (float)b))
+		if (num >= 0 && (this.points[num].X == (float)x && this.points[num].Y == (float)y))
 		{
 			return;
 		}
-		this.points.Add(new PathPoint((float)a, (float)b, true));
+		this.points.Add(new PathPoint((float)x, (float)y, true));
 		this.hasCurves = true;
 	}
 
