@@ -116,26 +116,26 @@ internal abstract class TextLayoutBase : IDisposable
 
 	/// <summary>
 	/// Merges hyperlink attributes by state priority: active over hover over visited over normal.
-	/// Each ckh call appears to take the receiver's values first and fill the rest from its
+	/// Each MergeWith call appears to take the receiver's values first and fill the rest from its
 	/// argument.
 	/// </summary>
 	protected static C1HyperlinkAttrs ResolveHyperlinkAttrs(TextLayoutBase layout, LayoutItem item)
 	{
-		C1HyperlinkAttrs normal = item.Style.dju(layout.ScriptContext);
-		C1HyperlinkAttrs visited = (item.Hyperlink.State & C1HyperlinkStateEnum.Visited) != 0 ? item.Style.djv(layout.ScriptContext) : null;
-		C1HyperlinkAttrs hover = (item.Hyperlink.State & C1HyperlinkStateEnum.Hover) != 0 ? item.Style.djw(layout.ScriptContext) : null;
-		C1HyperlinkAttrs active = (item.Hyperlink.State & C1HyperlinkStateEnum.Active) != 0 ? item.Style.djx(layout.ScriptContext) : null;
+		C1HyperlinkAttrs normal = item.Style.GetHyperlinkAttrs(layout.ScriptContext);
+		C1HyperlinkAttrs visited = (item.Hyperlink.State & C1HyperlinkStateEnum.Visited) != 0 ? item.Style.GetVisitedHyperlinkAttrs(layout.ScriptContext) : null;
+		C1HyperlinkAttrs hover = (item.Hyperlink.State & C1HyperlinkStateEnum.Hover) != 0 ? item.Style.GetHoverHyperlinkAttrs(layout.ScriptContext) : null;
+		C1HyperlinkAttrs active = (item.Hyperlink.State & C1HyperlinkStateEnum.Active) != 0 ? item.Style.GetActiveHyperlinkAttrs(layout.ScriptContext) : null;
 		if (active != null)
 		{
-			return active.ckh(hover).ckh(visited).ckh(normal);
+			return active.MergeWith(hover).MergeWith(visited).MergeWith(normal);
 		}
 		if (hover != null)
 		{
-			return hover.ckh(visited).ckh(normal);
+			return hover.MergeWith(visited).MergeWith(normal);
 		}
 		if (visited != null)
 		{
-			return visited.ckh(normal);
+			return visited.MergeWith(normal);
 		}
 		return normal;
 	}
@@ -263,12 +263,12 @@ internal abstract class TextLayoutBase : IDisposable
 
 	internal static bool IsZeroAngle(float angle)
 	{
-		return FloatComparer.EQ(Utils.dsj(angle), 0f);
+		return FloatComparer.EQ(Utils.AngleNorm(angle), 0f);
 	}
 
 	internal static bool IsRightAngle(float angle)
 	{
-		return FloatComparer.EQ(Utils.dsj(angle), 90f);
+		return FloatComparer.EQ(Utils.AngleNorm(angle), 90f);
 	}
 
 	/// <summary>
@@ -457,13 +457,13 @@ internal abstract class TextLayoutBase : IDisposable
 	/// </summary>
 	protected virtual void ComputeLayoutMetrics()
 	{
-		LineHeightScale = Style.djr(ScriptContext) / 100f;
-		VerticalMetrics = Style.djy(ScriptContext);
-		HasSpacing = Style.dla(ScriptContext);
-		HasBorder = Style.dlb(ScriptContext);
-		WrapMode = Style.dlc(ScriptContext);
-		Mirrored = Style.dld(ScriptContext);
-		AngleDegrees = Utils.dsj(AdjustAngle(DefaultStyle.djo(ScriptContext), OwnAlignment));
+		LineHeightScale = Style.GetLineSpacing(ScriptContext) / 100f;
+		VerticalMetrics = Style.GetVerticalMetrics(ScriptContext);
+		HasSpacing = Style.GetCharacterSpacing(ScriptContext);
+		HasBorder = Style.GetHasBorders(ScriptContext);
+		WrapMode = Style.GetWordWrap(ScriptContext);
+		Mirrored = Style.GetMirrored(ScriptContext);
+		AngleDegrees = Utils.AngleNorm(AdjustAngle(DefaultStyle.GetTextAngle(ScriptContext), OwnAlignment));
 		double radians = AngleDegrees * Math.PI / 180d;
 		CosAngle = Math.Cos(radians);
 		SinAngle = Math.Sin(radians);
@@ -760,32 +760,32 @@ internal abstract class TextLayoutBase : IDisposable
 		{
 			// With font handling, the text is split into parts that may each need a substitute
 			// font. A part in the style's own font passes null, so it inherits the style font.
-			using (Style.v font = style.djz(ScriptContext))
+			using (Style.FontHandle font = style.GetFontHandle(ScriptContext))
 			{
-				IEnumerable<C1PrintDocument.b> parts = doc.bzd(
+				IEnumerable<C1PrintDocument.FontRun> parts = doc.SplitByFont(
 					text,
-					string.IsNullOrEmpty(fontFamilyName) ? font.dmc.Name : fontFamilyName,
-					font.dmc.Bold,
-					font.dmc.Italic,
+					string.IsNullOrEmpty(fontFamilyName) ? font.Font.Name : fontFamilyName,
+					font.Font.Bold,
+					font.Font.Italic,
 					!layoutPass && doc.BusyState == BusyStateEnum.Generating);
 				int start = Builder.Length;
-				foreach (C1PrintDocument.b part in parts)
+				foreach (C1PrintDocument.FontRun part in parts)
 				{
 					TextItem item;
-					if (part.cbh.IsInvalid)
+					if (part.Font.IsInvalid)
 					{
-						item = CreateTextItem(style, start, part.ahz, fontFamilyName, tag, link, linkTarget);
+						item = CreateTextItem(style, start, part.Length, fontFamilyName, tag, link, linkTarget);
 					}
-					else if (part.cbh.FontFamilyName == font.dmc.Name)
+					else if (part.Font.FontFamilyName == font.Font.Name)
 					{
-						item = CreateTextItem(style, start, part.ahz, null, tag, link, linkTarget);
+						item = CreateTextItem(style, start, part.Length, null, tag, link, linkTarget);
 					}
 					else
 					{
-						item = CreateTextItem(style, start, part.ahz, part.cbh.FontFamilyName, tag, link, linkTarget);
+						item = CreateTextItem(style, start, part.Length, part.Font.FontFamilyName, tag, link, linkTarget);
 					}
 					ItemStore.Add(item);
-					start += part.ahz;
+					start += part.Length;
 				}
 			}
 		}
@@ -865,7 +865,7 @@ internal abstract class TextLayoutBase : IDisposable
 		ClipActive = clipActive;
 		// The clip scope is disposed after drawing, which is expected to restore the previous
 		// clip.
-		using (C1.C1Preview.GraphicsUtils.c clipScope = new C1.C1Preview.GraphicsUtils.c(g, clip, ShouldClip(x, y, clip, g.DpiX, g.DpiY)))
+		using (C1.C1Preview.GraphicsUtils.ClipScope clipScope = new C1.C1Preview.GraphicsUtils.ClipScope(g, clip, ShouldClip(x, y, clip, g.DpiX, g.DpiY)))
 		{
 			DrawLines(g, x, y, clip);
 		}
@@ -963,7 +963,7 @@ internal abstract class TextLayoutBase : IDisposable
 		{
 			return RectangleD.Empty;
 		}
-		return Utils.dsd(corners[0].X, corners[0].Y, corners[2].X, corners[2].Y);
+		return RectangleD.FromLTRB(corners[0].X, corners[0].Y, corners[2].X, corners[2].Y);
 	}
 
 	/// <summary>
@@ -1130,7 +1130,7 @@ internal abstract class TextLayoutBase : IDisposable
 
 			RectangleD fromRect = GetCharRect(from, out lineIndex);
 			RectangleD toRect = GetCharRect(to, out lineIndex);
-			return new RectangleD[] { Utils.dsd(fromRect.Left, fromRect.Top, toRect.Right, toRect.Bottom) };
+			return new RectangleD[] { RectangleD.FromLTRB(fromRect.Left, fromRect.Top, toRect.Right, toRect.Bottom) };
 		}
 
 		// One slot per line from firstLine to lastLine inclusive, indexed by line - firstLine.
@@ -1139,29 +1139,29 @@ internal abstract class TextLayoutBase : IDisposable
 		GetRunCorners(firstLine, out topLeft, out topRight, out bottomRight, out bottomLeft);
 		if (firstRun == -1)
 		{
-			rects[0] = Utils.dsd(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
+			rects[0] = RectangleD.FromLTRB(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
 		}
 		else
 		{
 			RectangleD startRect = GetCharRect(start, out lineIndex);
-			rects[0] = Utils.dsd(startRect.Left, startRect.Top, bottomRight.X, bottomRight.Y);
+			rects[0] = RectangleD.FromLTRB(startRect.Left, startRect.Top, bottomRight.X, bottomRight.Y);
 		}
 
 		GetRunCorners(lastLine, out topLeft, out topRight, out bottomRight, out bottomLeft);
 		if (lastRun == -1)
 		{
-			rects[rects.Length - 1] = Utils.dsd(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
+			rects[rects.Length - 1] = RectangleD.FromLTRB(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
 		}
 		else
 		{
 			RectangleD endRect = GetCharRect(start + length - 1, out lineIndex);
-			rects[rects.Length - 1] = Utils.dsd(topLeft.X, topLeft.Y, endRect.Right, endRect.Bottom);
+			rects[rects.Length - 1] = RectangleD.FromLTRB(topLeft.X, topLeft.Y, endRect.Right, endRect.Bottom);
 		}
 
 		for (int line = firstLine + 1; line < lastLine; line++)
 		{
 			GetRunCorners(line, out topLeft, out topRight, out bottomRight, out bottomLeft);
-			rects[line - firstLine] = Utils.dsd(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
+			rects[line - firstLine] = RectangleD.FromLTRB(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
 		}
 		return rects;
 	}
@@ -1232,8 +1232,8 @@ internal abstract class TextLayoutBase : IDisposable
 
 	public bool Clipped
 	{
-		get { return Utils.bxs(LayoutFlags, FlagClipped); }
-		set { Utils.bxt(ref LayoutFlags, FlagClipped, value); }
+		get { return Utils.TestFlags(LayoutFlags, FlagClipped); }
+		set { Utils.SetFlags(ref LayoutFlags, FlagClipped, value); }
 	}
 
 	public double ExtraSpacing
@@ -1244,8 +1244,8 @@ internal abstract class TextLayoutBase : IDisposable
 
 	public bool Justified
 	{
-		get { return Utils.bxs(LayoutFlags, FlagJustified); }
-		set { Utils.bxt(ref LayoutFlags, FlagJustified, value); }
+		get { return Utils.TestFlags(LayoutFlags, FlagJustified); }
+		set { Utils.SetFlags(ref LayoutFlags, FlagJustified, value); }
 	}
 
 	public WordWrapMode WrapMode
@@ -1266,50 +1266,50 @@ internal abstract class TextLayoutBase : IDisposable
 
 	public bool StartsLine
 	{
-		get { return Utils.bxs(LayoutFlags, FlagStartsLine); }
-		protected set { Utils.bxt(ref LayoutFlags, FlagStartsLine, value); }
+		get { return Utils.TestFlags(LayoutFlags, FlagStartsLine); }
+		protected set { Utils.SetFlags(ref LayoutFlags, FlagStartsLine, value); }
 	}
 
 	public bool EndsLine
 	{
-		get { return Utils.bxs(LayoutFlags, FlagEndsLine); }
-		protected set { Utils.bxt(ref LayoutFlags, FlagEndsLine, value); }
+		get { return Utils.TestFlags(LayoutFlags, FlagEndsLine); }
+		protected set { Utils.SetFlags(ref LayoutFlags, FlagEndsLine, value); }
 	}
 
 	public bool VerticalMetrics
 	{
-		get { return Utils.bxs(LayoutFlags, FlagVerticalMetrics); }
-		protected set { Utils.bxt(ref LayoutFlags, FlagVerticalMetrics, value); }
+		get { return Utils.TestFlags(LayoutFlags, FlagVerticalMetrics); }
+		protected set { Utils.SetFlags(ref LayoutFlags, FlagVerticalMetrics, value); }
 	}
 
 	public bool HasSpacing
 	{
-		get { return Utils.bxs(LayoutFlags, FlagHasSpacing); }
-		protected set { Utils.bxt(ref LayoutFlags, FlagHasSpacing, value); }
+		get { return Utils.TestFlags(LayoutFlags, FlagHasSpacing); }
+		protected set { Utils.SetFlags(ref LayoutFlags, FlagHasSpacing, value); }
 	}
 
 	public bool HasBorder
 	{
-		get { return Utils.bxs(LayoutFlags, FlagHasBorder); }
-		protected set { Utils.bxt(ref LayoutFlags, FlagHasBorder, value); }
+		get { return Utils.TestFlags(LayoutFlags, FlagHasBorder); }
+		protected set { Utils.SetFlags(ref LayoutFlags, FlagHasBorder, value); }
 	}
 
 	public bool LayoutPending
 	{
-		get { return Utils.bxs(LayoutFlags, FlagLayoutPending); }
-		protected set { Utils.bxt(ref LayoutFlags, FlagLayoutPending, value); }
+		get { return Utils.TestFlags(LayoutFlags, FlagLayoutPending); }
+		protected set { Utils.SetFlags(ref LayoutFlags, FlagLayoutPending, value); }
 	}
 
 	public bool OwnAlignment
 	{
-		get { return Utils.bxs(LayoutFlags, FlagOwnAlignment); }
-		set { Utils.bxt(ref LayoutFlags, FlagOwnAlignment, value); }
+		get { return Utils.TestFlags(LayoutFlags, FlagOwnAlignment); }
+		set { Utils.SetFlags(ref LayoutFlags, FlagOwnAlignment, value); }
 	}
 
 	public bool Mirrored
 	{
-		get { return Utils.bxs(LayoutFlags, FlagMirrored); }
-		set { Utils.bxt(ref LayoutFlags, FlagMirrored, value); }
+		get { return Utils.TestFlags(LayoutFlags, FlagMirrored); }
+		set { Utils.SetFlags(ref LayoutFlags, FlagMirrored, value); }
 	}
 
 	public int TotalLength
@@ -1349,8 +1349,8 @@ internal abstract class TextLayoutBase : IDisposable
 
 	public bool ClipActive
 	{
-		get { return Utils.bxs(LayoutFlags, FlagClipActive); }
-		private set { Utils.bxt(ref LayoutFlags, FlagClipActive, value); }
+		get { return Utils.TestFlags(LayoutFlags, FlagClipActive); }
+		private set { Utils.SetFlags(ref LayoutFlags, FlagClipActive, value); }
 	}
 
 	public static Utils.FC Comparer
@@ -1453,7 +1453,7 @@ internal abstract class TextLayoutBase : IDisposable
 
 		public abstract FontStyle FontStyle { get; }
 
-		public abstract Style.v GetFontHandle();
+		public abstract Style.FontHandle GetFontHandle();
 
 		protected TextItem(TextLayoutBase owner, Style style, int start, int length, C1Hyperlink link, C1LinkTarget linkTarget)
 			: base(owner, style, start, link, linkTarget)
@@ -1461,8 +1461,8 @@ internal abstract class TextLayoutBase : IDisposable
 			_length = length;
 			// Text position and font size are read from the style once, at creation. Later style
 			// edits do not reach this item.
-			_textPos = Style.djt(owner.ScriptContext);
-			_fontSize = Style.dlf(owner.ScriptContext);
+			_textPos = Style.GetTextPosition(owner.ScriptContext);
+			_fontSize = Style.GetFontSize(owner.ScriptContext);
 		}
 
 		public override int Length
@@ -1529,12 +1529,12 @@ internal abstract class TextLayoutBase : IDisposable
 
 		protected bool HasFlag(byte bitMask)
 		{
-			return Utils.bxs(_flags, bitMask);
+			return Utils.TestFlags(_flags, bitMask);
 		}
 
 		protected void SetFlag(byte bitMask, bool value)
 		{
-			Utils.bxt(ref _flags, bitMask, value);
+			Utils.SetFlags(ref _flags, bitMask, value);
 		}
 
 		public void AddRun(LayoutItem item, int start, int length)

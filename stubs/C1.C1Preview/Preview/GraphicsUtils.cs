@@ -49,12 +49,12 @@ namespace C1.C1Preview
         /// A clip scope on a Graphics: while active, drawing is clipped to the rectangle; Dispose
         /// restores the previous clip.
         /// </summary>
-        public sealed class c : IDisposable
+        public sealed class ClipScope : IDisposable
         {
             private readonly Graphics _g;
             private readonly Region _saved;
 
-            public c(Graphics g, Rectangle clip, bool active)
+            public ClipScope(Graphics g, Rectangle clip, bool active)
             {
                 if (!active)
                     return;

@@ -104,18 +104,18 @@ namespace C1.C1Preview
             }
         }
 
-        /// <summary>A part of a text in one font: ahz is its length, cbh its font.</summary>
-        public class b
+        /// <summary>A part of a text in one font: its Length and its Font.</summary>
+        public class FontRun
         {
-            internal b(int length, FontInfo font)
+            internal FontRun(int length, FontInfo font)
             {
-                ahz = length;
-                cbh = font;
+                Length = length;
+                Font = font;
             }
 
-            public int ahz { get; private set; }
+            public int Length { get; private set; }
 
-            public FontInfo cbh { get; private set; }
+            public FontInfo Font { get; private set; }
         }
 
         public List<C1Page> Pages { get; private set; }
@@ -175,11 +175,11 @@ namespace C1.C1Preview
         /// The parts of a text by the font that draws them. Fonts are not substituted here, so the
         /// whole text is one part in the named font.
         /// </summary>
-        internal IEnumerable<b> bzd(string text, string fontName, bool bold, bool italic, bool generating)
+        internal IEnumerable<FontRun> SplitByFont(string text, string fontName, bool bold, bool italic, bool generating)
         {
             if (string.IsNullOrEmpty(text))
                 yield break;
-            yield return new b(text.Length, new FontInfo(fontName));
+            yield return new FontRun(text.Length, new FontInfo(fontName));
         }
 
         internal void SetCurrentPageLayout(PageLayout layout, RenderObject renderObject)
@@ -352,15 +352,15 @@ namespace C1.C1Preview
     /// </summary>
     public class Style
     {
-        /// <summary>A font taken from a style (dmc), disposed after use.</summary>
-        public class v : IDisposable
+        /// <summary>A font taken from a style (Font), disposed after use.</summary>
+        public class FontHandle : IDisposable
         {
-            internal v(Font font)
+            internal FontHandle(Font font)
             {
-                dmc = font;
+                Font = font;
             }
 
-            public Font dmc { get; private set; }
+            public Font Font { get; private set; }
 
             public void Dispose()
             {
@@ -442,20 +442,20 @@ namespace C1.C1Preview
         public LengthBase GetTextIndent(RenderFragment fragment) { return TextIndent; }
         public int GetOrphans(RenderFragment fragment) { return Orphans; }
 
-        internal float djr(IScriptContext ctx) { return LineSpacing; }
-        internal bool djy(IScriptContext ctx) { return VerticalMetrics; }
-        internal bool dla(IScriptContext ctx) { return CharacterSpacing; }
-        internal bool dlb(IScriptContext ctx) { return HasBorders; }
-        internal WordWrapMode dlc(IScriptContext ctx) { return WordWrap; }
-        internal bool dld(IScriptContext ctx) { return Mirrored; }
-        internal float djo(IScriptContext ctx) { return TextAngle; }
-        internal TextPositionEnum djt(IScriptContext ctx) { return TextPosition; }
-        internal float dlf(IScriptContext ctx) { return Font.SizeInPoints; }
-        internal C1HyperlinkAttrs dju(IScriptContext ctx) { return HyperlinkAttrs; }
-        internal C1HyperlinkAttrs djv(IScriptContext ctx) { return VisitedHyperlinkAttrs; }
-        internal C1HyperlinkAttrs djw(IScriptContext ctx) { return HoverHyperlinkAttrs; }
-        internal C1HyperlinkAttrs djx(IScriptContext ctx) { return ActiveHyperlinkAttrs; }
-        internal v djz(IScriptContext ctx) { return new v(Font); }
+        internal float GetLineSpacing(IScriptContext ctx) { return LineSpacing; }
+        internal bool GetVerticalMetrics(IScriptContext ctx) { return VerticalMetrics; }
+        internal bool GetCharacterSpacing(IScriptContext ctx) { return CharacterSpacing; }
+        internal bool GetHasBorders(IScriptContext ctx) { return HasBorders; }
+        internal WordWrapMode GetWordWrap(IScriptContext ctx) { return WordWrap; }
+        internal bool GetMirrored(IScriptContext ctx) { return Mirrored; }
+        internal float GetTextAngle(IScriptContext ctx) { return TextAngle; }
+        internal TextPositionEnum GetTextPosition(IScriptContext ctx) { return TextPosition; }
+        internal float GetFontSize(IScriptContext ctx) { return Font.SizeInPoints; }
+        internal C1HyperlinkAttrs GetHyperlinkAttrs(IScriptContext ctx) { return HyperlinkAttrs; }
+        internal C1HyperlinkAttrs GetVisitedHyperlinkAttrs(IScriptContext ctx) { return VisitedHyperlinkAttrs; }
+        internal C1HyperlinkAttrs GetHoverHyperlinkAttrs(IScriptContext ctx) { return HoverHyperlinkAttrs; }
+        internal C1HyperlinkAttrs GetActiveHyperlinkAttrs(IScriptContext ctx) { return ActiveHyperlinkAttrs; }
+        internal FontHandle GetFontHandle(IScriptContext ctx) { return new FontHandle(Font); }
     }
 
     /// <summary>The dimension a length is resolved against.</summary>

@@ -305,9 +305,9 @@ namespace C1.C1Preview
                 get { return Style.Font.Style; }
             }
 
-            public override Style.v GetFontHandle()
+            public override Style.FontHandle GetFontHandle()
             {
-                return Style.djz(null);
+                return Style.GetFontHandle(null);
             }
         }
 

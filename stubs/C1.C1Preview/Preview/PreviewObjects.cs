@@ -103,7 +103,7 @@ namespace C1.C1Preview
         public bool? Underline { get; set; }
 
         /// <summary>These attributes, with the ones not set taken from other.</summary>
-        internal C1HyperlinkAttrs ckh(C1HyperlinkAttrs other)
+        internal C1HyperlinkAttrs MergeWith(C1HyperlinkAttrs other)
         {
             if (other == null)
                 return this;

@@ -24,7 +24,7 @@ namespace C1.C1Preview
         }
 
         /// <summary>Whether the expression has text to save.</summary>
-        internal bool gpx()
+        internal bool ShouldSerialize()
         {
             return !string.IsNullOrEmpty(Text);
         }
@@ -140,11 +140,11 @@ namespace C1.C1Preview.Localization
 namespace C1.C1Preview.DataBinding
 {
     /// <summary>Serializes a collection: its items one after another.</summary>
-    internal sealed class lw
+    internal sealed class CollectionSerializer
     {
-        internal static readonly lw Instance = new lw();
+        internal static readonly CollectionSerializer Instance = new CollectionSerializer();
 
-        private lw()
+        private CollectionSerializer()
         {
         }
     }

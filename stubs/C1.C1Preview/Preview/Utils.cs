@@ -51,16 +51,6 @@ namespace C1.C1Preview
             return angle < 0 ? angle + 360d : angle;
         }
 
-        public static double dsj(double angle)
-        {
-            return AngleNorm(angle);
-        }
-
-        public static RectangleD dsd(double left, double top, double right, double bottom)
-        {
-            return RectangleD.FromLTRB(left, top, right, bottom);
-        }
-
         /// <summary>Units per inch of a unit; pixel and document units use the given dpi.</summary>
         private static double UnitsPerInch(UnitTypeEnum unit, double dpi)
         {
@@ -94,12 +84,12 @@ namespace C1.C1Preview
                 flags &= ~(1 << position);
         }
 
-        public static bool bxs(int flags, int mask)
+        public static bool TestFlags(int flags, int mask)
         {
             return (flags & mask) != 0;
         }
 
-        public static void bxt(ref int flags, int mask, bool value)
+        public static void SetFlags(ref int flags, int mask, bool value)
         {
             if (value)
                 flags |= mask;
@@ -107,7 +97,7 @@ namespace C1.C1Preview
                 flags &= ~mask;
         }
 
-        public static void bxt(ref byte flags, byte mask, bool value)
+        public static void SetFlags(ref byte flags, byte mask, bool value)
         {
             if (value)
                 flags |= mask;

@@ -29,11 +29,6 @@ namespace C1.C1Preview.NativeSerialization
             {
                 get { return ComplexOwner; }
             }
-
-            internal object hmi
-            {
-                get { return ComplexOwner; }
-            }
         }
 
         private readonly BinaryReader _reader;
@@ -78,17 +73,7 @@ namespace C1.C1Preview.NativeSerialization
             get { return _sections.Peek(); }
         }
 
-        internal Section hfk
-        {
-            get { return _sections.Peek(); }
-        }
-
         public int PropId
-        {
-            get { return _propId; }
-        }
-
-        internal int hjf
         {
             get { return _propId; }
         }
@@ -108,11 +93,6 @@ namespace C1.C1Preview.NativeSerialization
             return Next();
         }
 
-        internal bool neb()
-        {
-            return Next();
-        }
-
         public int ReadInt32()
         {
             return Convert.ToInt32(ReadValue(null));
@@ -124,11 +104,6 @@ namespace C1.C1Preview.NativeSerialization
         }
 
         public long ReadInt()
-        {
-            return ReadInt64();
-        }
-
-        internal long nee()
         {
             return ReadInt64();
         }
@@ -155,11 +130,6 @@ namespace C1.C1Preview.NativeSerialization
         public object ReadObj(object target, object arg1, object arg2)
         {
             return ReadValue(target);
-        }
-
-        internal object ikg(object target, object arg1, object arg2)
-        {
-            return ReadObj(target, arg1, arg2);
         }
 
         private object ReadValue(object target)

@@ -182,7 +182,7 @@ namespace C1.C1Preview.NativeSerialization
         }
 
         /// <summary>Writes the items of a collection (serializer names the collection serializer).</summary>
-        internal void hhk(int propId, System.Collections.IEnumerable items, object serializer, bool asReference)
+        internal void WriteCollection(int propId, System.Collections.IEnumerable items, object serializer, bool asReference)
         {
             System.Collections.Generic.List<object> list = new System.Collections.Generic.List<object>();
             foreach (object item in items)
@@ -191,16 +191,6 @@ namespace C1.C1Preview.NativeSerialization
             _writer.Write(list.Count);
             foreach (object item in list)
                 WriteValue(item);
-        }
-
-        internal void hgn(int propId, object value, bool asReference, bool compress)
-        {
-            WriteObj(propId, value, asReference, compress);
-        }
-
-        internal void hfw(int propId, long value, long defaultValue)
-        {
-            WriteInt64(propId, value, defaultValue);
         }
     }
 }

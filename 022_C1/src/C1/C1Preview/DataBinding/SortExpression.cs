@@ -66,29 +66,29 @@ namespace C1.C1Preview.DataBinding
     {
       // The expression is written only when the check on it passes; when it is absent on read, the
       // freshly created default expression stays.
-      if (_expression.gpx ()) {
-        writer.hgn (ExpressionId, _expression, false, false);
+      if (_expression.ShouldSerialize ()) {
+        writer.WriteObj (ExpressionId, _expression, false, false);
       }
       // Direction is written as a long with 0 as the default value passed to the writer.
-      writer.hfw (DirectionId, (long)(int)_direction, 0L);
+      writer.WriteInt64 (DirectionId, (long)_direction, 0L);
     }
     internal virtual void NS_Deserialize (SerializationReader reader)
     {
       // The owning collection is taken from the reader's parent context, not from the stream.
-      _owner = (SortExpressionCollection)reader.hfk.hmi;
-      while (reader.neb ()) {
+      _owner = (SortExpressionCollection)reader.Reader.ComplexOwner;
+      while (reader.Next ()) {
         NS_DeserializeProp (reader);
       }
     }
     internal virtual void NS_DeserializeProp (SerializationReader reader)
     {
       // Unrecognised ids are skipped, so the reader tolerates extra properties.
-      switch (reader.hjf) {
+      switch (reader.PropId) {
         case ExpressionId:
-          reader.ikg (_expression, null, null);
+          reader.ReadObj (_expression, null, null);
           break;
         case DirectionId:
-          _direction = (SortDirectionEnum)(int)(reader.nee());
+          _direction = (SortDirectionEnum)reader.ReadInt64();
           break;
       }
     }

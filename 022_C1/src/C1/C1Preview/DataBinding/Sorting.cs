@@ -43,23 +43,23 @@ namespace C1.C1Preview.DataBinding
     {
       // Writes the whole expression collection under property id 1, which NS_DeserializeProp reads
       // back.
-      writer.hhk (box, _expressions, lw.Instance, false);
+      writer.WriteCollection (box, _expressions, CollectionSerializer.Instance, false);
     }
     internal virtual void NS_Deserialize (SerializationReader reader)
     {
       // The owner is not stored in the stream; it is taken from the reader's current parent
       // object.
-      _owner = (C1DataBinding)reader.hfk.hmi;
-      while (reader.neb ()) {
+      _owner = (C1DataBinding)reader.Reader.ComplexOwner;
+      while (reader.Next ()) {
         NS_DeserializeProp (reader);
       }
     }
     internal virtual void NS_DeserializeProp (SerializationReader reader)
     {
       // Ids other than box are ignored, so unknown properties in the stream are skipped.
-      switch (reader.hjf) {
+      switch (reader.PropId) {
         case box:
-          reader.ikg (_expressions, lw.Instance, null);
+          reader.ReadObj (_expressions, CollectionSerializer.Instance, null);
           break;
       }
     }
