@@ -10,48 +10,48 @@ internal class NamedItemCollection : System.Collections.ObjectModel.Collection<C
         indexByName = new System.Collections.Generic.Dictionary<string, int>();
     }
 
-    public int IndexOfName(string a)
+    public int IndexOfName(string name)
     {
         // An unknown name gives -1 rather than an exception.
-        if (indexByName.ContainsKey(a))
+        if (indexByName.ContainsKey(name))
         {
-            return indexByName[a];
+            return indexByName[name];
         }
 
         return -1;
     }
 
-    protected override void InsertItem(int a, CellStyle b)
+    protected override void InsertItem(int index, CellStyle item)
     {
-        string luv = b.luv;
-        base.InsertItem(a, b);
+        string name = item.Name;
+        base.InsertItem(index, item);
         // With a duplicate name, the index already in the map is kept.
-        if (!indexByName.ContainsKey(luv))
+        if (!indexByName.ContainsKey(name))
         {
-            indexByName.Add(luv, a);
+            indexByName.Add(name, index);
         }
     }
 
-    protected override void SetItem(int a, CellStyle b)
+    protected override void SetItem(int index, CellStyle item)
     {
-        string luv = base.Items[a].luv;
-        if (indexByName.ContainsKey(luv))
+        string name = base.Items[index].Name;
+        if (indexByName.ContainsKey(name))
         {
-            indexByName.Remove(luv);
+            indexByName.Remove(name);
         }
 
-        base.SetItem(a, b);
+        base.SetItem(index, item);
         // Dictionary.Add throws ArgumentException if another item already holds the new name.
-        indexByName.Add(b.luv, a);
+        indexByName.Add(item.Name, index);
     }
 
-    protected override void RemoveItem(int a)
+    protected override void RemoveItem(int index)
     {
-        string luv = base.Items[a].luv;
-        base.RemoveItem(a);
-        if (indexByName.ContainsKey(luv))
+        string name = base.Items[index].Name;
+        base.RemoveItem(index);
+        if (indexByName.ContainsKey(name))
         {
-            indexByName.Remove(luv);
+            indexByName.Remove(name);
         }
     }
 

@@ -1108,62 +1108,62 @@ internal class PageSetup : ICloneable
 
     #region INTERNAL
     /// <summary>
-    /// Reads one record, chosen by r.jcx, into the matching fields. Record kinds this class does
+    /// Reads one record, chosen by r.Kind, into the matching fields. Record kinds this class does
     /// not know are ignored. Setters are bypassed, except for the odd/even header and footer
     /// strings.
     /// </summary>
     internal void ReadRecord(RecordReader r)
     {
-        switch (r.jcx)
+        switch (r.Kind)
         {
             case RecordKind.lko:
-                _header = r.hle();
+                _header = r.ReadString(true);
                 break;
             case RecordKind.lkp:
-                _footer = r.hle();
+                _footer = r.ReadString(true);
                 break;
             case RecordKind.lkq:
-                _blackAndWhite = (r.len() != 0);
+                _blackAndWhite = (r.ReadInt16() != 0);
                 break;
             case RecordKind.lkr:
-                _draftQuality = (r.len() != 0);
+                _draftQuality = (r.ReadInt16() != 0);
                 break;
             case RecordKind.lkt:
-                dMarginLeft = r.ler();
+                dMarginLeft = r.ReadDouble();
                 break;
             case RecordKind.lku:
-                dMarginRight = r.ler();
+                dMarginRight = r.ReadDouble();
                 break;
             case RecordKind.lkv:
-                dMarginTop = r.ler();
+                dMarginTop = r.ReadDouble();
                 break;
             case RecordKind.lkw:
-                dMarginBottom = r.ler();
+                dMarginBottom = r.ReadDouble();
                 break;
             case RecordKind.lkl:
-                _differentOddEven = (r.len() != 0);
+                _differentOddEven = (r.ReadInt16() != 0);
                 break;
             case RecordKind.lkm:
-                _differentFirstPage = (r.len() != 0);
+                _differentFirstPage = (r.ReadInt16() != 0);
                 break;
             case RecordKind.lks:
-                _printOptions = r.len();
+                _printOptions = r.ReadInt16();
                 break;
             case RecordKind.lky:
                 {
                     // The fields must be read in this exact order and with these widths, because
                     // WriteRecord emits the same record in the same sequence at 1261-1271.
-                    paperKind = r.len();
-                    iZoom = r.len();
-                    iScale = r.len();
-                    pagesWide = r.len();
-                    pagesTall = r.len();
-                    iFlags = r.lep();
-                    iPaperWidth = r.len();
-                    iPaperHeight = r.len();
-                    dHeaderMargin = r.ler();
-                    dFooterMargin = r.ler();
-                    iPrintNumberOfCopies = r.len();
+                    paperKind = r.ReadInt16();
+                    iZoom = r.ReadInt16();
+                    iScale = r.ReadInt16();
+                    pagesWide = r.ReadInt16();
+                    pagesTall = r.ReadInt16();
+                    iFlags = r.ReadUInt16();
+                    iPaperWidth = r.ReadInt16();
+                    iPaperHeight = r.ReadInt16();
+                    dHeaderMargin = r.ReadDouble();
+                    dFooterMargin = r.ReadDouble();
+                    iPrintNumberOfCopies = r.ReadInt16();
 
                     // When the stored flags carry SettingsChanged, the values just read are partly
                     // overridden by defaults. Zoom, paper kind, copies, paper size and
@@ -1177,43 +1177,43 @@ internal class PageSetup : ICloneable
             case RecordKind.lkx:
                 {
                     //ignore bounding rect
-                    r.len();
-                    r.len();
-                    r.leo();
-                    r.leo();
+                    r.ReadInt16();
+                    r.ReadInt16();
+                    r.ReadInt32();
+                    r.ReadInt32();
 
                     // This 16-byte value is read only to advance past it. WriteRecord writes
                     // Guid.Empty in its place.
-                    Guid unusedGuidProperty = new Guid(r.lem(16));
+                    Guid unusedGuidProperty = new Guid(r.ReadBytes(16));
 
                     //flags
-                    _headerFooterFlags = r.lep();
+                    _headerFooterFlags = r.ReadUInt16();
 
                     //header/footer data length
-                    short headerOddLength = r.len();
-                    short headerEvenLength = r.len();
-                    short footerOddLength = r.len();
-                    short footerEvenLength = r.len();
+                    short headerOddLength = r.ReadInt16();
+                    short headerEvenLength = r.ReadInt16();
+                    short footerOddLength = r.ReadInt16();
+                    short footerEvenLength = r.ReadInt16();
 
                     //header/footer data
                     if (headerOddLength > 0)
                     {
-                        HeaderOddPage = r.hle();
+                        HeaderOddPage = r.ReadString(true);
                     }
 
                     if (headerEvenLength > 0)
                     {
-                        HeaderEvenPage = r.hle();
+                        HeaderEvenPage = r.ReadString(true);
                     }
 
                     if (footerOddLength > 0)
                     {
-                        FooterOddPage = r.hle();
+                        FooterOddPage = r.ReadString(true);
                     }
 
                     if (footerEvenLength > 0)
                     {
-                        FooterEvenPage = r.hle();
+                        FooterEvenPage = r.ReadString(true);
                     }
                 }
                 break;
@@ -1229,64 +1229,64 @@ internal class PageSetup : ICloneable
     {
         RefreshHeaderFooter();
 
-        w.gqw(RecordKind.lks);
-        w.hjk(_printOptions);
-        w.fty();
+        w.BeginRecord(RecordKind.lks);
+        w.Write(_printOptions);
+        w.EndRecord();
 
         // only write out header/footer if necessary
         if (Header != null && Header.Length > 0)
         {
-            w.gqw(RecordKind.lko);
-            w.hjk(Header);
-            w.fty();
+            w.BeginRecord(RecordKind.lko);
+            w.WriteString(Header);
+            w.EndRecord();
         }
         if (Footer != null && Footer.Length > 0)
         {
-            w.gqw(RecordKind.lkp);
-            w.hjk(Footer);
-            w.fty();
+            w.BeginRecord(RecordKind.lkp);
+            w.WriteString(Footer);
+            w.EndRecord();
         }
         if (BlackAndWhite)
         {
-            w.gqw(RecordKind.lkq);
-            w.hjk((short)0x0001);
-            w.fty();
+            w.BeginRecord(RecordKind.lkq);
+            w.Write((short)0x0001);
+            w.EndRecord();
         }
         if (DraftQuality)
         {
-            w.gqw(RecordKind.lkr);
-            w.hjk((short)0x0001);
-            w.fty();
+            w.BeginRecord(RecordKind.lkr);
+            w.Write((short)0x0001);
+            w.EndRecord();
         }
 
         // A negative margin means "not set" (the constructor uses -1). Such margins are omitted
         // rather than written.
         if (LeftMargin >= 0)
         {
-            w.gqw(RecordKind.lkt);
-            w.hjk(LeftMargin);
-            w.fty();
+            w.BeginRecord(RecordKind.lkt);
+            w.Write(LeftMargin);
+            w.EndRecord();
         }
 
         if (RightMargin >= 0)
         {
-            w.gqw(RecordKind.lku);
-            w.hjk(RightMargin);
-            w.fty();
+            w.BeginRecord(RecordKind.lku);
+            w.Write(RightMargin);
+            w.EndRecord();
         }
 
         if (TopMargin >= 0)
         {
-            w.gqw(RecordKind.lkv);
-            w.hjk(TopMargin);
-            w.fty();
+            w.BeginRecord(RecordKind.lkv);
+            w.Write(TopMargin);
+            w.EndRecord();
         }
 
         if (BottomMargin >= 0)
         {
-            w.gqw(RecordKind.lkw);
-            w.hjk(BottomMargin);
-            w.fty();
+            w.BeginRecord(RecordKind.lkw);
+            w.Write(BottomMargin);
+            w.EndRecord();
         }
 
         // A header margin that is not set falls back to half the top margin, then to 0.5. For
@@ -1316,59 +1316,59 @@ internal class PageSetup : ICloneable
 
         SetFlag(PageFlags.SettingsChanged, false);
 
-        w.gqw(RecordKind.lky);
+        w.BeginRecord(RecordKind.lky);
         // Uses the clamped property getters rather than the raw fields. An unset paper kind is
         // written as A4, zoom below 10 as 10, scale below 1 as 1, negative page counts as 0, and
         // copies of 0 or less as 1.
-        w.hjk((short)PaperSize);
-        w.hjk((short)ZoomPercent);
-        w.hjk((short)ScalePercent);
-        w.hjk((short)PagesWide);
-        w.hjk((short)PagesTall);
-        w.hjk((short)iFlags);
-        w.hjk(iPaperWidth);
-        w.hjk(iPaperHeight);
-        w.hjk(hm);
-        w.hjk(fm);
-        w.hjk((short)Copies);
+        w.Write((short)PaperSize);
+        w.Write((short)ZoomPercent);
+        w.Write((short)ScalePercent);
+        w.Write((short)PagesWide);
+        w.Write((short)PagesTall);
+        w.Write((short)iFlags);
+        w.Write(iPaperWidth);
+        w.Write(iPaperHeight);
+        w.Write(hm);
+        w.Write(fm);
+        w.Write((short)Copies);
 
-        w.fty();
+        w.EndRecord();
 
         // The extended header/footer record is skipped only when the flags are exactly 4. The
         // default set in ResetProperties is 12, so a default object still writes it.
         if (_headerFooterFlags != 4)
         {
             Guid none = Guid.Empty;
-            w.gqw(RecordKind.lkx);
-            w.hjk((short)0x0898);
-            w.hjk((short)0);
-            w.hjk(0);
-            w.hjk(0);
-            w.hjk(none.ToByteArray());
-            w.hjk((short)_headerFooterFlags);
+            w.BeginRecord(RecordKind.lkx);
+            w.Write((short)0x0898);
+            w.Write((short)0);
+            w.Write(0);
+            w.Write(0);
+            w.Write(none.ToByteArray());
+            w.Write((short)_headerFooterFlags);
             // Lengths are written as 16-bit values. Strings longer than short.MaxValue would wrap
             // to a negative length, and the reader would then skip them.
-            w.hjk((short)HeaderOddPage.Length);
-            w.hjk((short)HeaderEvenPage.Length);
-            w.hjk((short)FooterOddPage.Length);
-            w.hjk((short)FooterEvenPage.Length);
+            w.Write((short)HeaderOddPage.Length);
+            w.Write((short)HeaderEvenPage.Length);
+            w.Write((short)FooterOddPage.Length);
+            w.Write((short)FooterEvenPage.Length);
             if (HeaderOddPage.Length > 0)
             {
-                w.hjk(HeaderOddPage);
+                w.WriteString(HeaderOddPage);
             }
             if (HeaderEvenPage.Length > 0)
             {
-                w.hjk(HeaderEvenPage);
+                w.WriteString(HeaderEvenPage);
             }
             if (FooterOddPage.Length > 0)
             {
-                w.hjk(FooterOddPage);
+                w.WriteString(FooterOddPage);
             }
             if (FooterEvenPage.Length > 0)
             {
-                w.hjk(FooterEvenPage);
+                w.WriteString(FooterEvenPage);
             }
-            w.fty();
+            w.EndRecord();
         }
     }
 

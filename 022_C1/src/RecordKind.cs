@@ -1,6 +1,6 @@
 /// <summary>
 /// The ids of the workbook records the record classes write (RecordWriter.BeginRecord) and read
-/// (RecordReader.jcx). Where the file format has a record of its own the id is its number: FONT,
+/// (RecordReader.Kind). Where the file format has a record of its own the id is its number: FONT,
 /// IMDATA, the shared string table (lji), HEADER (lko), FOOTER (lkp), the four margins (lkt, lku, lkv,
 /// lkw), SETUP (lky) and HEADERFOOTER (lkx); the page settings kept as single values use ids of
 /// their own.

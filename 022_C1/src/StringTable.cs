@@ -14,9 +14,9 @@ internal class StringTable
         Revision = 0;
     }
 
-    public StringTable(ColorPalette a) : this()
+    public StringTable(ColorPalette palette) : this()
     {
-        palette = a;
+        this.palette = palette;
     }
 
     public int Count => strings.Count;
@@ -36,32 +36,32 @@ internal class StringTable
     /// Revision goes up on every call, duplicates included, so it counts additions rather than
     /// distinct strings.
     /// </summary>
-    public void Add(string a)
+    public void Add(string text)
     {
         Revision++;
-        if (!indexByString.ContainsKey(a))
+        if (!indexByString.ContainsKey(text))
         {
             // A new string's index is the Count before the append, so map values match list
             // positions: the first string is 0 and the second is 1.
-            indexByString.Add(a, Count);
-            strings.Add(a);
+            indexByString.Add(text, Count);
+            strings.Add(text);
         }
     }
 
-    public int IndexOf(string a)
+    public int IndexOf(string text)
     {
         // Throws KeyNotFoundException for a string that was never added.
-        return indexByString[a];
+        return indexByString[text];
     }
 
-    internal void Read(RecordReader a)
+    internal void Read(RecordReader reader)
     {
         Clear();
         // The stored revision is taken as read, not recounted from the strings.
-        Revision = a.leo();
-        for (int i = a.leo(), j = 0; j < i; j++)
+        Revision = reader.ReadInt32();
+        for (int i = reader.ReadInt32(), j = 0; j < i; j++)
         {
-            string text = a.hle(palette);
+            string text = reader.ReadString(palette);
             // The indexer assignment lets a repeated string in the stream take its later index
             // instead of throwing.
             indexByString[text] = Count;
@@ -69,16 +69,16 @@ internal class StringTable
         }
     }
 
-    internal void Write(RecordWriter a)
+    internal void Write(RecordWriter writer)
     {
-        a.gqw(RecordKind.lji);
-        a.hjk(Revision);
-        a.hjk(Count);
+        writer.BeginRecord(RecordKind.lji);
+        writer.Write(Revision);
+        writer.Write(Count);
         for (int i = 0; i < Count; i++)
         {
-            a.hjk(palette, this[i]);
+            writer.WriteString(palette, this[i]);
         }
 
-        a.fty();
+        writer.EndRecord();
     }
 }

@@ -10,7 +10,7 @@ namespace C1_022.Tests
         private static Worksheet NewSheet()
         {
             ColorPalette book = new ColorPalette();
-            return book.lif.Add("Sheet1");
+            return book.Sheets.Add("Sheet1");
         }
 
         [Fact]
@@ -41,7 +41,7 @@ namespace C1_022.Tests
             Worksheet sheet = NewSheet();
 
             CellRange absolute = new CellRange(sheet, "$C$5");
-            CellRange offset = new CellRange(sheet.ghd, "OFFSET(Sheet1!A1,2,x,3)");
+            CellRange offset = new CellRange(sheet.Workbook, "OFFSET(Sheet1!A1,2,x,3)");
 
             Assert.Equal(XLReferenceType.Absolute, absolute.FirstRowRefType);
             Assert.Equal("Sheet1!$C$5", absolute.ToString());
@@ -95,7 +95,7 @@ namespace C1_022.Tests
             stream.Position = 0;
             RecordReader reader = new RecordReader(stream);
             Assert.True(reader.Next());
-            Assert.Equal(RecordKind.FONT, reader.jcx);
+            Assert.Equal(RecordKind.FONT, reader.Kind);
             FontSpec read = new FontSpec(reader);
 
             Assert.Equal("Arial", read.FontName);

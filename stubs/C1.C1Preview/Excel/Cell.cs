@@ -1,11 +1,11 @@
 // Stand-in for the workbook engine's cell (outside code).
 
 /// <summary>
-/// One cell of a worksheet: eyd is its value, frn its style.
+/// One cell of a worksheet: Value is its value, Style its style.
 /// </summary>
 internal class Cell
 {
-    internal object eyd { get; set; }
+    internal object Value { get; set; }
 
-    internal CellStyle frn { get; set; }
+    internal CellStyle Style { get; set; }
 }

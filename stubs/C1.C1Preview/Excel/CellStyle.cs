@@ -3,7 +3,7 @@
 using System.Drawing;
 
 /// <summary>
-/// A cell style: luv is its name, fha its number format. The static members convert colours to and
+/// A cell style: Name is its name, Format its number format. The static members convert colours to and
 /// from the file format's colour values: 0 to 63 index the default palette, other values are
 /// 0x00BBGGRR.
 /// </summary>
@@ -22,23 +22,23 @@ internal class CellStyle
 
     internal CellStyle(string name)
     {
-        luv = name;
-        fha = string.Empty;
+        Name = name;
+        Format = string.Empty;
     }
 
     /// <summary>The style's name.</summary>
-    internal string luv { get; set; }
+    internal string Name { get; set; }
 
     /// <summary>The number format, such as "$#,##0.00".</summary>
-    internal string fha { get; set; }
+    internal string Format { get; set; }
 
     /// <summary>
     /// The style two cells share: the format is kept when both have the same one, else cleared.
     /// </summary>
-    internal CellStyle jbp(CellStyle other, bool keepName)
+    internal CellStyle GetCommonStyle(CellStyle other, bool keepName)
     {
-        CellStyle common = new CellStyle(keepName ? luv : null);
-        common.fha = other != null && other.fha == fha ? fha : string.Empty;
+        CellStyle common = new CellStyle(keepName ? Name : null);
+        common.Format = other != null && other.Format == Format ? Format : string.Empty;
         return common;
     }
 

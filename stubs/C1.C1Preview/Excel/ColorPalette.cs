@@ -6,34 +6,35 @@ using System.Drawing;
 using C1.C1Excel;
 
 /// <summary>
-/// The workbook: lif holds its sheets, lir and lis the row and column limits, lin the address style
-/// CellRange parses and writes; GetColorIndex maps a colour to the palette index the FONT record stores.
+/// The workbook: Sheets holds its sheets, MaxRows and MaxCols the row and column limits,
+/// ReferenceStyle the address style CellRange parses and writes; GetColorIndex maps a colour to the
+/// palette index the FONT record stores.
 /// </summary>
 internal class ColorPalette
 {
     internal ColorPalette()
     {
-        lif = new RowCollection(this);
+        Sheets = new RowCollection(this);
         Blips = new List<Image>();
-        lir = 65536;
-        lis = 256;
-        lin = ReferenceStyles.ide;
+        MaxRows = 65536;
+        MaxCols = 256;
+        ReferenceStyle = ReferenceStyles.ide;
     }
 
     /// <summary>The pictures the shapes of the book show; shapes store a one-based position in it.</summary>
     internal List<Image> Blips { get; private set; }
 
     /// <summary>The worksheets.</summary>
-    internal RowCollection lif { get; private set; }
+    internal RowCollection Sheets { get; private set; }
 
     /// <summary>Number of rows a sheet can hold.</summary>
-    internal int lir { get; set; }
+    internal int MaxRows { get; set; }
 
     /// <summary>Number of columns a sheet can hold.</summary>
-    internal int lis { get; set; }
+    internal int MaxCols { get; set; }
 
     /// <summary>The style cell addresses are written in.</summary>
-    internal ReferenceStyles lin { get; set; }
+    internal ReferenceStyles ReferenceStyle { get; set; }
 
     /// <summary>Raised while a range writes cells, so cell formatting does not loop back.</summary>
     internal bool lgc { get; set; }

@@ -34,7 +34,7 @@ internal class RecordReader : BinaryReader
     }
 
     /// <summary>The id of the current record.</summary>
-    internal RecordKind jcx
+    internal RecordKind Kind
     {
         get { return _kind; }
     }
@@ -55,38 +55,8 @@ internal class RecordReader : BinaryReader
         return sb.ToString();
     }
 
-    internal string hle()
+    internal string ReadString(ColorPalette palette)
     {
         return ReadString(true);
-    }
-
-    internal string hle(ColorPalette palette)
-    {
-        return ReadString(true);
-    }
-
-    internal short len()
-    {
-        return ReadInt16();
-    }
-
-    internal int leo()
-    {
-        return ReadInt32();
-    }
-
-    internal ushort lep()
-    {
-        return ReadUInt16();
-    }
-
-    internal double ler()
-    {
-        return ReadDouble();
-    }
-
-    internal byte[] lem(int count)
-    {
-        return ReadBytes(count);
     }
 }

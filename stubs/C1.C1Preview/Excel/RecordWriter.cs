@@ -67,13 +67,5 @@ internal class RecordWriter
             _writer.Write((ushort)ch);
     }
 
-    internal void gqw(RecordKind kind) { BeginRecord(kind); }
-    internal void fty() { EndRecord(); }
-    internal void hjk(short value) { Write(value); }
-    internal void hjk(ushort value) { Write(value); }
-    internal void hjk(int value) { Write(value); }
-    internal void hjk(double value) { Write(value); }
-    internal void hjk(byte[] value) { Write(value); }
-    internal void hjk(string value) { WriteString(value); }
-    internal void hjk(ColorPalette palette, string value) { WriteString(value); }
+    internal void WriteString(ColorPalette palette, string value) { WriteString(value); }
 }

@@ -27,24 +27,24 @@ namespace C1.C1Excel
     }
 
     /// <summary>
-    /// One cell address: epb is the zero-based row and eqn the zero-based column, -1 when the address
-    /// leaves that part out ("A" or "3"); mdp and mdq say whether the row and the column are absolute;
-    /// mdo is the style ToString writes.
+    /// One cell address: Row is the zero-based row and Col the zero-based column, -1 when the address
+    /// leaves that part out ("A" or "3"); RowType and ColType say whether the row and the column are absolute;
+    /// Style is the style ToString writes.
     /// </summary>
     internal class ReferenceAddress
     {
-        internal int epb;
-        internal int eqn;
-        internal XLReferenceType mdp;
-        internal XLReferenceType mdq;
-        internal ReferenceStyles mdo;
+        internal int Row;
+        internal int Col;
+        internal XLReferenceType RowType;
+        internal XLReferenceType ColType;
+        internal ReferenceStyles Style;
 
         internal ReferenceAddress(int row, int col, XLReferenceType rowType, XLReferenceType colType)
         {
-            epb = row;
-            eqn = col;
-            mdp = rowType;
-            mdq = colType;
+            Row = row;
+            Col = col;
+            RowType = rowType;
+            ColType = colType;
         }
 
         /// <summary>
@@ -53,8 +53,8 @@ namespace C1.C1Excel
         /// </summary>
         internal ReferenceAddress(string text, ReferenceStyles style)
         {
-            mdo = style;
-            epb = eqn = -1;
+            Style = style;
+            Row = Col = -1;
             text = text.Trim().ToUpperInvariant();
             if (style == ReferenceStyles.lsm && ParseR1C1(text))
                 return;
@@ -101,10 +101,10 @@ namespace C1.C1Excel
             }
             if (i != text.Length || (letters == 0 && digits == 0) || (digits > 0 && row == 0))
                 return false;
-            eqn = letters > 0 ? col - 1 : -1;
-            epb = digits > 0 ? row - 1 : -1;
-            mdq = colType;
-            mdp = rowType;
+            Col = letters > 0 ? col - 1 : -1;
+            Row = digits > 0 ? row - 1 : -1;
+            ColType = colType;
+            RowType = rowType;
             return true;
         }
 
@@ -120,10 +120,10 @@ namespace C1.C1Excel
             }
             if (i != text.Length || (row == -1 && col == -1))
                 return false;
-            epb = row;
-            eqn = col;
-            mdp = rowType;
-            mdq = colType;
+            Row = row;
+            Col = col;
+            RowType = rowType;
+            ColType = colType;
             return true;
         }
 
@@ -176,25 +176,25 @@ namespace C1.C1Excel
         public override string ToString()
         {
             StringBuilder sb = new StringBuilder();
-            if (mdo == ReferenceStyles.lsm)
+            if (Style == ReferenceStyles.lsm)
             {
-                if (epb >= 0)
-                    sb.Append(mdp == XLReferenceType.Absolute ? string.Format("R{0}", epb + 1) : string.Format("R[{0}]", epb));
-                if (eqn >= 0)
-                    sb.Append(mdq == XLReferenceType.Absolute ? string.Format("C{0}", eqn + 1) : string.Format("C[{0}]", eqn));
+                if (Row >= 0)
+                    sb.Append(RowType == XLReferenceType.Absolute ? string.Format("R{0}", Row + 1) : string.Format("R[{0}]", Row));
+                if (Col >= 0)
+                    sb.Append(ColType == XLReferenceType.Absolute ? string.Format("C{0}", Col + 1) : string.Format("C[{0}]", Col));
                 return sb.ToString();
             }
-            if (eqn >= 0)
+            if (Col >= 0)
             {
-                if (mdq == XLReferenceType.Absolute)
+                if (ColType == XLReferenceType.Absolute)
                     sb.Append('$');
-                sb.Append(ColumnName(eqn));
+                sb.Append(ColumnName(Col));
             }
-            if (epb >= 0)
+            if (Row >= 0)
             {
-                if (mdp == XLReferenceType.Absolute)
+                if (RowType == XLReferenceType.Absolute)
                     sb.Append('$');
-                sb.Append(epb + 1);
+                sb.Append(Row + 1);
             }
             return sb.ToString();
         }

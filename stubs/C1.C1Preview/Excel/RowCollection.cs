@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The sheets of a workbook, in order; frr finds a sheet's position by sheet or by name.
+/// The sheets of a workbook, in order; IndexOf finds a sheet's position by sheet or by name.
 /// </summary>
 internal class RowCollection
 {
@@ -15,7 +15,7 @@ internal class RowCollection
     }
 
     /// <summary>Number of sheets.</summary>
-    internal int aep
+    internal int Count
     {
         get { return _sheets.Count; }
     }
@@ -33,17 +33,17 @@ internal class RowCollection
         return sheet;
     }
 
-    internal int frr(Worksheet sheet)
+    internal int IndexOf(Worksheet sheet)
     {
         return _sheets.IndexOf(sheet);
     }
 
     /// <summary>Position of the sheet with this name (case-insensitive), or -1.</summary>
-    internal int frr(string name)
+    internal int IndexOf(string name)
     {
         for (int i = 0; i < _sheets.Count; i++)
         {
-            if (string.Equals(_sheets[i].el, name, System.StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(_sheets[i].Name, name, System.StringComparison.OrdinalIgnoreCase))
                 return i;
         }
         return -1;

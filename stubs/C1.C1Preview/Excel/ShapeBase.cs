@@ -30,7 +30,7 @@ internal abstract class ShapeBase
     /// <summary>The workbook of the shape's sheet.</summary>
     internal ColorPalette Palette
     {
-        get { return Sheet != null ? Sheet.ghd : null; }
+        get { return Sheet != null ? Sheet.Workbook : null; }
     }
 
     /// <summary>The shape's name; header and footer pictures are named after their slot ("LH", "CF", ...).</summary>

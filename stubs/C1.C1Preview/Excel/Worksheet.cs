@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using C1.C1Excel;
 
 /// <summary>
-/// A sheet of a workbook: ghd is its book, el its name, fyc finds a cell without creating it and
-/// the indexer creates it; mgh lists the merged ranges.
+/// A sheet of a workbook: Workbook is its book, Name its name, FindCell finds a cell without creating it and
+/// the indexer creates it; MergedCells lists the merged ranges.
 /// </summary>
 internal class Worksheet
 {
@@ -13,24 +13,24 @@ internal class Worksheet
 
     internal Worksheet(ColorPalette book, string name)
     {
-        ghd = book;
-        el = name;
+        Workbook = book;
+        Name = name;
     }
 
     /// <summary>The workbook that holds the sheet.</summary>
-    internal ColorPalette ghd { get; set; }
+    internal ColorPalette Workbook { get; set; }
 
     /// <summary>The sheet's name.</summary>
-    internal string el { get; set; }
+    internal string Name { get; set; }
 
     /// <summary>The merged cell ranges.</summary>
-    internal List<CellRange> mgh
+    internal List<CellRange> MergedCells
     {
         get { return _merged; }
     }
 
     /// <summary>The cell at row, col, or null when it was never created.</summary>
-    internal Cell fyc(int row, int col)
+    internal Cell FindCell(int row, int col)
     {
         Cell cell;
         return _cells.TryGetValue(Key(row, col), out cell) ? cell : null;
@@ -41,7 +41,7 @@ internal class Worksheet
     {
         get
         {
-            Cell cell = fyc(row, col);
+            Cell cell = FindCell(row, col);
             if (cell == null)
             {
                 cell = new Cell();

@@ -86,18 +86,18 @@ namespace C1.C1Excel
 		    // with no workbook gets index 0 but no limits check.
 		    if (sheet != null)
 		    {
-			    if (sheet.ghd != null)
+			    if (sheet.Workbook != null)
 			    {
-				    this._sheet = sheet.ghd;
-				    _firstSheet = _lastSheet = this._sheet.lif.frr(sheet);
+				    this._sheet = sheet.Workbook;
+				    _firstSheet = _lastSheet = this._sheet.Sheets.IndexOf(sheet);
 
 				    // The limits are checked only after the workbook is known. The chained
 				    // constructor has already normalized the corners, so only the last row and
 				    // column need checking.
-				    if (_lastRow >= this._sheet.lir)
-					    throw new ArgumentException(string.Format(Strings.TooManyRowsFmt, this._sheet.lir - 1));
-				    if (_lastCol >= this._sheet.lis)
-					    throw new ArgumentException(string.Format(Strings.TooManyColsFmt, this._sheet.lis - 1));
+				    if (_lastRow >= this._sheet.MaxRows)
+					    throw new ArgumentException(string.Format(Strings.TooManyRowsFmt, this._sheet.MaxRows - 1));
+				    if (_lastCol >= this._sheet.MaxCols)
+					    throw new ArgumentException(string.Format(Strings.TooManyColsFmt, this._sheet.MaxCols - 1));
 			    }
 			    else
 			    {
@@ -169,8 +169,8 @@ namespace C1.C1Excel
 	    /// <param name="sheet"></param>
 	    /// <param name="cell"></param>
 	    public CellRange(Worksheet sheet, string cell)
-		    : this(sheet.ghd, (cell.IndexOf('!') != -1 ? cell :
-		    string.Format("{0}!{1}", sheet.el, cell)))
+		    : this(sheet.Workbook, (cell.IndexOf('!') != -1 ? cell :
+		    string.Format("{0}!{1}", sheet.Name, cell)))
 	    {
 	    }
 	    /// <summary>
@@ -229,12 +229,12 @@ namespace C1.C1Excel
 			    string[] sheets = cell.Substring(0, cell.Length - sheetRange.Length - 1).Split(new char[] { ':' });
 			    if (sheets.Length == 1)
 			    {
-				    _firstSheet = _lastSheet = workbook.lif.frr(sheets[0].Trim(new char[] { '\'' }));
+				    _firstSheet = _lastSheet = workbook.Sheets.IndexOf(sheets[0].Trim(new char[] { '\'' }));
 			    }
 			    else
 			    {
-				    FirstSheet = workbook.lif.frr(sheets[0].Trim(new char[] { '\'' }));
-				    LastSheet = workbook.lif.frr(sheets[1].Trim(new char[] { '\'' }));
+				    FirstSheet = workbook.Sheets.IndexOf(sheets[0].Trim(new char[] { '\'' }));
+				    LastSheet = workbook.Sheets.IndexOf(sheets[1].Trim(new char[] { '\'' }));
 			    }
 		    }
 
@@ -244,18 +244,18 @@ namespace C1.C1Excel
 		    // columns keep the empty defaults from this().
 		    if (cells.Length <= 2)
 		    {
-			    ReferenceAddress toa = new ReferenceAddress(cells[0].Trim(), workbook.lin);
-			    ReferenceAddress last = new ReferenceAddress(cells[cells.Length - 1].Trim(), workbook.lin);
-			    FirstColRefType = toa.mdq;
-			    LastColRefType = last.mdq;
+			    ReferenceAddress first = new ReferenceAddress(cells[0].Trim(), workbook.ReferenceStyle);
+			    ReferenceAddress last = new ReferenceAddress(cells[cells.Length - 1].Trim(), workbook.ReferenceStyle);
+			    FirstColRefType = first.ColType;
+			    LastColRefType = last.ColType;
 			    // The last row's reference type is set through the field and the others through
 			    // setters. None of these setters calls Normalize.
-			    FirstRowRefType = toa.mdp;
-			    _lastRowRefType = last.mdp;
-			    _firstCol = toa.eqn;
-			    _lastCol = last.eqn;
-			    _firstRow = toa.epb;
-			    _lastRow = last.epb;
+			    FirstRowRefType = first.RowType;
+			    _lastRowRefType = last.RowType;
+			    _firstCol = first.Col;
+			    _lastCol = last.Col;
+			    _firstRow = first.Row;
+			    _lastRow = last.Row;
 		    }
 	    }
 	    #endregion
@@ -305,13 +305,13 @@ namespace C1.C1Excel
 				// index lies inside its sheet list. Otherwise the output is the bare address.
 				if (this.Sheet != null && this.SheetCount > 0 && this._firstSheet >= 0)
 				{
-					RowCollection sheets = this.Sheet.lif;
-					if (this._firstSheet < sheets.aep)
+					RowCollection sheets = this.Sheet.Sheets;
+					if (this._firstSheet < sheets.Count)
 					{
 						if (this.FirstSheet != this.LastSheet)
-							sb.Append(QuoteSheetName(sheets[this._firstSheet].el, false)).Append(':').Append(QuoteSheetName(sheets[this._lastSheet].el, false));
+							sb.Append(QuoteSheetName(sheets[this._firstSheet].Name, false)).Append(':').Append(QuoteSheetName(sheets[this._lastSheet].Name, false));
 						else
-							sb.Append(QuoteSheetName(sheets[this._firstSheet].el, false));
+							sb.Append(QuoteSheetName(sheets[this._firstSheet].Name, false));
 						if (sb.Length > 0)
 							sb.Append('!');
 					}
@@ -360,25 +360,25 @@ namespace C1.C1Excel
 	    private string FormatRange(bool validate)
 	    {
 		    StringBuilder translatedReference = new StringBuilder();
-		    ReferenceAddress toa;
+		    ReferenceAddress address;
 
 		    if (this.FirstRow != this.LastRow || this.FirstCol != this.LastCol)
 		    {
 			    // Without a workbook, the limits fall back to 65536 rows and 256 columns.
-			    int maxRows = this._sheet != null ? this._sheet.lir : 65536;
-			    int maxCols = this._sheet != null ? this._sheet.lis : 256;
+			    int maxRows = this._sheet != null ? this._sheet.MaxRows : 65536;
+			    int maxCols = this._sheet != null ? this._sheet.MaxCols : 256;
 			    // If the range covers every row, the start row becomes -1. For example, rows
 			    // 0..65535 with the default limits give -1.
 			    int start_row = (this.RowCount > 0 && this.RowCount != maxRows) ? this.FirstRow : -1;
 			    int start_col = (this.ColCount > 0 && this.ColCount != maxCols) ? this.FirstCol : -1;
-			    toa = CreateAddress(start_row, start_col, this.FirstRowRefType, this.FirstColRefType, this._sheet, validate);
-			    translatedReference.Append(toa.ToString()).Append(':');
+			    address = CreateAddress(start_row, start_col, this.FirstRowRefType, this.FirstColRefType, this._sheet, validate);
+			    translatedReference.Append(address.ToString()).Append(':');
 			    // In validate mode, the end corner always keeps its real indexes. Only the start
 			    // corner can drop an axis.
 			    int end_row = (validate || this.RowCount != maxRows) ? this.LastRow : -1;
 			    start_col = (validate || this.ColCount != maxCols) ? this.LastCol : -1;
-			    toa = CreateAddress(end_row, start_col, this.LastRowRefType, this.LastColRefType, this._sheet, validate);
-			    translatedReference.Append(toa.ToString());
+			    address = CreateAddress(end_row, start_col, this.LastRowRefType, this.LastColRefType, this._sheet, validate);
+			    translatedReference.Append(address.ToString());
 		    }
 		    else
 		    {
@@ -386,7 +386,7 @@ namespace C1.C1Excel
 				int start_col;
 				// A single cell whose column count equals the sheet width drops its column index
 				// in the same way.
-				if (this.ColCount <= 0 || this.ColCount == (this._sheet != null ? this._sheet.lis : 256))
+				if (this.ColCount <= 0 || this.ColCount == (this._sheet != null ? this._sheet.MaxCols : 256))
 				{
 					start_col = -1;
 				}
@@ -394,8 +394,8 @@ namespace C1.C1Excel
 				{
 					start_col = this.FirstCol;
 				}
-                toa = CreateAddress(start_row, start_col, this.FirstRowRefType, this.FirstColRefType, this._sheet, validate);
-			    translatedReference.Append(toa.ToString());
+                address = CreateAddress(start_row, start_col, this.FirstRowRefType, this.FirstColRefType, this._sheet, validate);
+			    translatedReference.Append(address.ToString());
 		    }
 
 		    return translatedReference.ToString();
@@ -409,13 +409,13 @@ namespace C1.C1Excel
 		{
 			if (checkRange)
 			{
-				int maxR = sheet != null ? sheet.lir-1 : 65535;
-				int maxC = sheet != null ? sheet.lis-1 : 255;
+				int maxR = sheet != null ? sheet.MaxRows-1 : 65535;
+				int maxC = sheet != null ? sheet.MaxCols-1 : 255;
 
 				row = Math.Min(Math.Max(0, row), maxR);
 				col = Math.Min(Math.Max(0, col), maxC);
 			}
-			return new ReferenceAddress(row, col, r1, r2) { mdo = sheet != null ? sheet.lin : ReferenceStyles.ide };
+			return new ReferenceAddress(row, col, r1, r2) { Style = sheet != null ? sheet.ReferenceStyle : ReferenceStyles.ide };
 		}
 
 		    #region ** internal attributes
@@ -603,7 +603,7 @@ namespace C1.C1Excel
 					    {
 						    for (int i = this._firstSheet; i <= this._lastSheet; i++)
 						    {
-							    sheets.Add(this.Sheet.lif[i]);
+							    sheets.Add(this.Sheet.Sheets[i]);
 						    }
 					    }
 				    }
@@ -630,16 +630,16 @@ namespace C1.C1Excel
 				    // Missing cells are not created.
 				    if (numSheets == 1 && this.RowCount == 1 && this.ColCount == 1)
 				    {
-					    Cell cell = sheets[0].fyc(this._firstRow, this._firstCol);
+					    Cell cell = sheets[0].FindCell(this._firstRow, this._firstCol);
 					    if (cell == null)
 						    return null;
-					    return cell.eyd;
+					    return cell.Value;
 				    }
 
-				    // A range found in mgh on a single sheet reads only its top-left cell.
+				    // A range found in MergedCells on a single sheet reads only its top-left cell.
 				    // Indexing with [] may create that cell.
-				    if (numSheets == 1 && sheets[0].mgh.Contains(this))
-					    return sheets[0][this._firstRow, this._firstCol].eyd;
+				    if (numSheets == 1 && sheets[0].MergedCells.Contains(this))
+					    return sheets[0][this._firstRow, this._firstCol].Value;
 
 				    // Otherwise, existing cells across all sheets are joined with '\n' in sheet,
 				    // row, column order. Shapes, images and null values are skipped. A separator
@@ -651,13 +651,13 @@ namespace C1.C1Excel
 					    {
 						    for (int ci = this._firstCol; ci <= this._lastCol; ci++)
 						    {
-							    Cell cell = sheet.fyc(ri, ci);
+							    Cell cell = sheet.FindCell(ri, ci);
 							    if (cell != null)
 							    {
 								    if (sb.Length > 0)
 									    sb.Append('\n');
-								    CellStyle fmt = cell.frn;
-								    object o = cell.eyd;
+								    CellStyle fmt = cell.Style;
+								    object o = cell.Value;
 								    if (o != null && !(o is ShapeBase) && !(o is Image))
 								    {
 									    if (o is string)
@@ -673,15 +673,15 @@ namespace C1.C1Excel
 										    // the format uses invariant currency, then the current
 										    // culture's symbol, then the UI culture's symbol. Any
 										    // other number gets fixed-point "f" formatting.
-										    if (fmt != null && fmt.fha.IndexOf("$") > -1)
+										    if (fmt != null && fmt.Format.IndexOf("$") > -1)
 										    {
 											    sb.Append(((double)o).ToString("c", CultureInfo.InvariantCulture));
 										    }
-										    else if ((fmt != null && fmt.fha.IndexOf(CultureInfo.CurrentCulture.NumberFormat.CurrencySymbol) > -1))
+										    else if ((fmt != null && fmt.Format.IndexOf(CultureInfo.CurrentCulture.NumberFormat.CurrencySymbol) > -1))
 										    {
 											    sb.Append(((double)o).ToString("c", CultureInfo.CurrentCulture));
 										    }
-										    else if ((fmt != null && fmt.fha.IndexOf(CultureInfo.CurrentUICulture.NumberFormat.CurrencySymbol) > -1))
+										    else if ((fmt != null && fmt.Format.IndexOf(CultureInfo.CurrentUICulture.NumberFormat.CurrencySymbol) > -1))
 										    {
 											    sb.Append(((double)o).ToString("c", CultureInfo.CurrentUICulture));
 										    }
@@ -717,10 +717,10 @@ namespace C1.C1Excel
 					    return;
 
 				    // optimized as common scenario
-				    if (numSheets == 1 && sheets[0].mgh.Contains(this))
+				    if (numSheets == 1 && sheets[0].MergedCells.Contains(this))
 				    {
-					    // The fast path writes only the top-left cell of a range found in mgh.
-					    sheets[0][this._firstRow, this._firstCol].eyd = value;
+					    // The fast path writes only the top-left cell of a range found in MergedCells.
+					    sheets[0][this._firstRow, this._firstCol].Value = value;
 					    return;
 				    }
 
@@ -732,7 +732,7 @@ namespace C1.C1Excel
 						    {
 							    // Indexing with [] is used here, so every cell in the rectangle on
 							    // every sheet receives the value.
-							    sheet[ri, ci].eyd = value;
+							    sheet[ri, ci].Value = value;
 						    }
 					    }
 				    }
@@ -756,15 +756,15 @@ namespace C1.C1Excel
 					    return null;
 
 				    // optimized as common scenario
-				    if (numSheets == 1 && sheets[0].mgh.Contains(this))
-					    return sheets[0][this._firstRow, this._firstCol].frn;
+				    if (numSheets == 1 && sheets[0].MergedCells.Contains(this))
+					    return sheets[0][this._firstRow, this._firstCol].Style;
 
 				    // process multi-cell ranges
 				    // we call the cell style trait methods instead of the trait property
 				    // since this is more efficient and gets us the same values for
 				    // the trait properties of this style
 				    CellStyle style = null;
-				    // Existing cells are folded into one style with jbp, starting from the first
+				    // Existing cells are folded into one style with GetCommonStyle, starting from the first
 				    // cell's style. Missing cells are skipped. The result is null if no cell
 				    // exists.
 				    foreach (Worksheet sheet in sheets)
@@ -773,19 +773,19 @@ namespace C1.C1Excel
 					    {
 						    for (int ci = this._firstCol; ci <= this._lastCol; ci++)
 						    {
-							    Cell cell = sheet.fyc(ri, ci);
+							    Cell cell = sheet.FindCell(ri, ci);
 							    if (cell != null)
 							    {
 								    if (style == null)
 								    {
 									    // first one
-									    style = cell.frn;
+									    style = cell.Style;
 								    }
 								    else
 								    {
-									    CellStyle current = cell.frn;
+									    CellStyle current = cell.Style;
 									    if (current != null)
-										    style = current.jbp(style, false);
+										    style = current.GetCommonStyle(style, false);
 								    }
 							    }
 						    }
@@ -812,7 +812,7 @@ namespace C1.C1Excel
 					    {
 						    for (int ci = this._firstCol; ci <= this._lastCol; ci++)
 						    {
-							    sheet[ri, ci].frn = value;
+							    sheet[ri, ci].Style = value;
 						    }
 					    }
 				    }
@@ -835,13 +835,13 @@ namespace C1.C1Excel
 	    {
 		    // The sheet test applies only when the sheet belongs to a workbook. A null or detached
 		    // sheet is matched on rows and columns alone.
-		    if (sheet != null && sheet.ghd != null)
+		    if (sheet != null && sheet.Workbook != null)
 		    {
-			    if (sheet.ghd != this.Sheet)
+			    if (sheet.Workbook != this.Sheet)
 				    return false;
 			    else
 			    {
-				    int idx = sheet.ghd.lif.frr(sheet);
+				    int idx = sheet.Workbook.Sheets.IndexOf(sheet);
 				    if (this._firstSheet > idx || idx > this._lastSheet)
 					    return false;
 			    }
@@ -947,9 +947,9 @@ namespace C1.C1Excel
 		    if (sheet == null || position < 0 || delta == 0)
 			    return;
 
-		    ColorPalette workbook = this._sheet != null ? this._sheet : sheet.ghd;
+		    ColorPalette workbook = this._sheet != null ? this._sheet : sheet.Workbook;
 		    // Shift
-		    int sheetIndex = workbook != null ? workbook.lif.frr(sheet) : this._firstSheet;
+		    int sheetIndex = workbook != null ? workbook.Sheets.IndexOf(sheet) : this._firstSheet;
 		    if (sheetIndex == this._firstSheet && sheetIndex == this._lastSheet)
 		    {
 			    // Rows at or after the position move by delta. For example, rows 5..9 with
@@ -979,9 +979,9 @@ namespace C1.C1Excel
 		    if (sheet == null || position < 0 || delta == 0)
 			    return;
 
-		    ColorPalette workbook = this._sheet != null ? this._sheet : sheet.ghd;
+		    ColorPalette workbook = this._sheet != null ? this._sheet : sheet.Workbook;
 		    // Shift
-		    int sheetIndex = workbook != null ? workbook.lif.frr(sheet) : this._firstSheet;
+		    int sheetIndex = workbook != null ? workbook.Sheets.IndexOf(sheet) : this._firstSheet;
 		    if (sheetIndex == this._firstSheet && sheetIndex == this._lastSheet)
 		    {
 			    if (position <= this._firstCol)
@@ -1180,11 +1180,11 @@ namespace C1.C1Excel
 
 		public static string FormatCellAlt(int row, int col, XLReferenceType r1 = XLReferenceType.Relative, XLReferenceType r2 = XLReferenceType.Relative)
 		{
-			ReferenceAddress toa = CreateAddress(row, col, r1, r2);
+			ReferenceAddress address = CreateAddress(row, col, r1, r2);
 			// This is the same address as FormatCell, but written in the ReferenceStyles.lsm
 			// style.
-			toa.mdo = ReferenceStyles.lsm;
-			return toa.ToString();
+			address.Style = ReferenceStyles.lsm;
+			return address.ToString();
 		}
 
     }
