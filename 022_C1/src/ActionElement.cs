@@ -233,23 +233,23 @@ class ActionElement : FormFieldBase
 		{
 			// Later objects are addressed relative to this number: the Launch file spec at +1 and
 			// the next chained action at + GetObjectCount.
-			int objectNumber = writer.koy("Push button action (acrofield)");
-			writer.kpa();
+			int objectNumber = writer.BeginObject("Push button action (acrofield)");
+			writer.BeginDictionary();
 			switch (Kind)
 			{
 			case ActionKind2.Named:
 				// The argument is written as a PDF name, hence the leading "/".
-				writer.kpb("N", String.Format("/{0}", Argument));
-				writer.kpb("S", "/Named");
+				writer.WriteEntry("N", String.Format("/{0}", Argument));
+				writer.WriteEntry("S", "/Named");
 				break;
 			case ActionKind2.Uri:
-				writer.kpb("URI", Argument, true);
-				writer.kpb("S", "/URI");
+				writer.WriteEntry("URI", Argument, true);
+				writer.WriteEntry("S", "/URI");
 				break;
 			case ActionKind2.Launch:
-				writer.kpb("F", writer.kpp(objectNumber + 1));
-				writer.kpb("S", "/Launch");
-				writer.kpb("NewWindow", "true");
+				writer.WriteEntry("F", writer.FormatReference(objectNumber + 1));
+				writer.WriteEntry("S", "/Launch");
+				writer.WriteEntry("NewWindow", "true");
 				break;
 			case ActionKind2.GoTo:
 				// The target is an object number relative to this action. The page index (never
@@ -267,14 +267,14 @@ class ActionElement : FormFieldBase
 						else if (entry.Equals(this))
 							found = 1;
 					}
-				int ownerIndex = writer.klu.frr(owner);
-				// Adds khu(writer) for every entry of writer.klu after the owner's position, and
-				// for every entry whose kht is a RadioButtonField.
-				for (int i = writer.klu.Count; --i >= 0; )
-					if (i > ownerIndex || writer.klu[i].kht is RadioButtonField)
-						offset += writer.klu[i].khu(writer);
-				writer.kpb("D", string.Format("[{0}/Fit]", writer.kpp(objectNumber + offset)));
-				writer.kpb("S", "/GoTo");
+				int ownerIndex = writer.AcroFields.IndexOf(owner);
+				// Adds GetObjectCount(writer) for every entry of writer.AcroFields after the owner's
+				// position, and for every entry whose Field is a RadioButtonField.
+				for (int i = writer.AcroFields.Count; --i >= 0; )
+					if (i > ownerIndex || writer.AcroFields[i].Field is RadioButtonField)
+						offset += writer.AcroFields[i].GetObjectCount(writer);
+				writer.WriteEntry("D", string.Format("[{0}/Fit]", writer.FormatReference(objectNumber + offset)));
+				writer.WriteEntry("S", "/GoTo");
 				break;
 			case ActionKind2.ResetForm:
 				StringBuilder fields = new StringBuilder();
@@ -284,41 +284,41 @@ class ActionElement : FormFieldBase
 				{
 					foreach (string fieldName in Argument.Split(new char[] {' ', ',', ';'}))
 						fields.AppendFormat("({0})", fieldName);
-					writer.kpb("Fields", string.Format("[{0}]", fields.ToString()));
+					writer.WriteEntry("Fields", string.Format("[{0}]", fields.ToString()));
 				}
-				writer.kpb("Flags", "1");
-				writer.kpb("S", "/ResetForm");
+				writer.WriteEntry("Flags", "1");
+				writer.WriteEntry("S", "/ResetForm");
 				break;
 			case ActionKind2.Show:
 				// Show is written as a Hide action with H false; Hide relies on the PDF default
 				// for H.
-				writer.kpb("H", "false");
-				writer.kpb("S", "/Hide");
-				writer.kpb("T", Argument, true);
+				writer.WriteEntry("H", "false");
+				writer.WriteEntry("S", "/Hide");
+				writer.WriteEntry("T", Argument, true);
 				break;
 			case ActionKind2.Hide:
-				writer.kpb("S", "/Hide");
-				writer.kpb("T", Argument, true);
+				writer.WriteEntry("S", "/Hide");
+				writer.WriteEntry("T", Argument, true);
 				break;
 			}
 			if (hasNext)
 			{
 				// Points at the object right after this action's own objects, so the next action
 				// in the chain must be written immediately after them.
-				writer.kpb("Next", string.Format("{0} 0 R", objectNumber + GetObjectCount(writer)));
+				writer.WriteEntry("Next", string.Format("{0} 0 R", objectNumber + GetObjectCount(writer)));
 			}
-			writer.kpc();
-			writer.koz();
+			writer.EndDictionary();
+			writer.EndObject();
 			// The file spec is written after the action is closed, so it lands at objectNumber + 1
 			// as the F key expects. Directory separators become '/'.
 			if (Kind == ActionKind2.Launch)
 			{
-				writer.koy("File name (acrofield)");
-				writer.kpa();
-				writer.kpb("F", Argument.Replace(Path.DirectorySeparatorChar, '/'), true);
-				writer.kpb("Type", "/Filespec");
-				writer.kpc();
-				writer.koz();
+				writer.BeginObject("File name (acrofield)");
+				writer.BeginDictionary();
+				writer.WriteEntry("F", Argument.Replace(Path.DirectorySeparatorChar, '/'), true);
+				writer.WriteEntry("Type", "/Filespec");
+				writer.EndDictionary();
+				writer.EndObject();
 			}
 		}
 		#endregion

@@ -50,10 +50,10 @@ class ListBoxField2 : ChoiceField
 		index = -1;
 		
 		// Half the State value, at least 0.5; e.g. State 3 gives 1.5. Each row is this much taller
-		// than context.djr(Font).
+		// than context.GetLineHeight(Font).
 		float border = Math.Max(1, (Int32)State) / 2f;
 		
-		rowHeight = border + context.djr(Font);
+		rowHeight = border + context.GetLineHeight(Font);
 		
 		border++;
 		

@@ -124,7 +124,7 @@ class TextRun
 		}
 
 		// With no widths, the measurement comes from the writer instead.
-		var size = writer.fur(Text);
+		var size = writer.MeasureString(Text, null);
 		return size.Width;
 	}
 

@@ -119,8 +119,8 @@ internal class LineAnnotationData : AnnotationData
 }
 
 /// <summary>
-/// An annotation drawn as a shape (CircleShape): gdk is its line colour, jwt its fill colour, kyj
-/// its line width and jwp its opacity; ElementName is its subtype.
+/// An annotation drawn as a shape (CircleShape): Color is its line colour, FillColor its fill colour,
+/// LineWidth its line width and Opacity its opacity; ElementName is its subtype.
 /// </summary>
 internal abstract class PdfShape : SquareAnnotationData
 {
@@ -131,26 +131,6 @@ internal abstract class PdfShape : SquareAnnotationData
     internal override string SubtypeName
     {
         get { return ElementName; }
-    }
-
-    internal Color gdk
-    {
-        get { return Color; }
-    }
-
-    internal Color jwt
-    {
-        get { return FillColor; }
-    }
-
-    internal float kyj
-    {
-        get { return LineWidth; }
-    }
-
-    internal float jwp
-    {
-        get { return Opacity; }
     }
 
     internal abstract void WriteElement(PdfWriter writer, MarkupAnnotation annotation);

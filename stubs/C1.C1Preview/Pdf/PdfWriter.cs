@@ -28,7 +28,7 @@ internal class PdfWriter
         Annotations = new List<MarkupAnnotation>();
         FontFields = new List<FormField>();
         GraphicsStates = new GraphicsStateList();
-        klu = new AcroFieldList();
+        AcroFields = new AcroFieldList();
         PageBounds = new RectangleF(0, 0, 612, 792);
         ColorMode = PdfColorMode.Color;
     }
@@ -55,7 +55,7 @@ internal class PdfWriter
     internal GraphicsStateList GraphicsStates { get; private set; }
 
     /// <summary>The form fields written, in order.</summary>
-    internal AcroFieldList klu { get; private set; }
+    internal AcroFieldList AcroFields { get; private set; }
 
     /// <summary>The bounds of the current page, in points.</summary>
     internal RectangleF PageBounds { get; set; }
@@ -65,7 +65,7 @@ internal class PdfWriter
     /// <summary>Whether streams are written Flate-compressed.</summary>
     internal bool Compress { get; set; }
 
-    /// <summary>The font text is measured with (fur).</summary>
+    /// <summary>The font text is measured with when MeasureString is given no font.</summary>
     internal Font CurrentFont { get; set; }
 
     /// <summary>Starts a new object; returns its number.</summary>
@@ -191,22 +191,7 @@ internal class PdfWriter
         }
     }
 
-    /// <summary>The size of the text in the current font, in points.</summary>
-    internal SizeF fur(string text)
-    {
-        return MeasureString(text, null);
-    }
-
-    internal int koy(string comment) { return BeginObject(comment); }
-    internal void koz() { EndObject(); }
-    internal void kpa() { BeginDictionary(); }
-    internal void kpc() { EndDictionary(); }
-    internal void kpb(string key, string value) { WriteEntry(key, value); }
-    internal void kpb(string key, string value, bool isText) { WriteEntry(key, value, isText); }
-    internal string kpp(int objectNumber) { return FormatReference(objectNumber); }
-    internal string kpq(double value) { return FormatNumber(value); }
-    internal void hjk(string format, object[] args) { Write(format, args); }
-    internal void hjk(Color color, bool stroke) { Write(FormatColorOperator(color, stroke)); }
+    internal void WriteColor(Color color, bool stroke) { Write(FormatColorOperator(color, stroke)); }
 }
 
 /// <summary>Whether colours are written as RGB or as grey values.</summary>
@@ -232,30 +217,30 @@ internal class GraphicsStateList : List<float>
     }
 }
 
-/// <summary>One form field the writer writes: kht is the field, khu the number of objects it takes.</summary>
+/// <summary>One form field the writer writes: Field is the field, GetObjectCount the number of objects it takes.</summary>
 internal class AcroField
 {
     internal AcroField(FormFieldBase field, int objectCount)
     {
-        kht = field;
+        Field = field;
         ObjectCount = objectCount;
     }
 
-    internal FormFieldBase kht { get; private set; }
+    internal FormFieldBase Field { get; private set; }
 
     internal int ObjectCount { get; private set; }
 
-    internal int khu(PdfWriter writer)
+    internal int GetObjectCount(PdfWriter writer)
     {
         return ObjectCount;
     }
 }
 
-/// <summary>The form fields of the document in writing order; frr finds a field's position.</summary>
+/// <summary>The form fields of the document in writing order; IndexOf finds a field's position.</summary>
 internal class AcroFieldList : List<AcroField>
 {
-    internal int frr(FormFieldBase field)
+    internal int IndexOf(FormFieldBase field)
     {
-        return FindIndex(f => f.kht == field);
+        return FindIndex(f => f.Field == field);
     }
 }

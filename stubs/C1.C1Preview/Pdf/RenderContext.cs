@@ -62,11 +62,6 @@ internal class RenderContext : PdfWriter
         return font.SizeInPoints * font.FontFamily.GetLineSpacing(font.Style) / font.FontFamily.GetEmHeight(font.Style);
     }
 
-    internal float djr(Font font)
-    {
-        return GetLineHeight(font);
-    }
-
     /// <summary>
     /// Splits text into the lines that fit the width of bounds, breaking at spaces (or inside a word
     /// too long for a line) and at line feeds; each line is (start index, length).
@@ -120,10 +115,10 @@ internal class RenderContext : PdfWriter
         Write("(" + EscapeText(text) + ") Tj\r\nET\r\n");
     }
 
-    /// <summary>Adds a form field on the current page: it joins the document's fields (klu) and its border is drawn.</summary>
+    /// <summary>Adds a form field on the current page: it joins the document's fields (AcroFields) and its border is drawn.</summary>
     internal void RenderUI(FormFieldBase field, RectangleF bounds)
     {
-        klu.Add(new AcroField(field, 1));
+        AcroFields.Add(new AcroField(field, 1));
         PointF corner = ToPdfPoint(new PointF(bounds.Left, bounds.Bottom));
         if (field.BorderColor.A != 0)
         {
