@@ -122,12 +122,12 @@ internal static class FragmentLayoutHelpers
         }
     }
 
-    // Prepare the fragment [ b ] for actual splitting.
-    public static void SplitFragment(RenderFragment a, RenderFragment b, SplitParams s)
+    // Prepare the fragment [ dest ] for actual splitting.
+    public static void SplitFragment(RenderFragment f, RenderFragment dest, SplitParams s)
     {
-        SplitFragment c = (SplitFragment)a;
-        SplitFragment c2 = (SplitFragment)b;
-        c.prepareForWriteEntire(b, s);
+        SplitFragment c = (SplitFragment)f;
+        SplitFragment c2 = (SplitFragment)dest;
+        c.prepareForWriteEntire(dest, s);
         c2.StartIndex = c.StartIndex;
         c2.Count = c.Count;
     }

@@ -78,61 +78,61 @@ namespace C1.C1Preview
 			_ordinal = ordinal;
 		}
 
-		internal virtual void NS_Serialize(SerializationWriter a)
+		internal virtual void NS_Serialize(SerializationWriter writer)
 		{
 			// Each value is written only when it differs from the given default. On read, absent
 			// properties keep their field initializers, for example Size stays Unit.Auto.
-			a.WriteInt32(OrdinalPropId, _ordinal, 0);
-			a.WriteInt32(FlagsPropId, _flags, 0);
-			a.WriteStruct<Unit>(SizePropId, _size, Unit.Auto);
-			a.WriteReference(StylePropId, _style);
-			a.WriteReference(CellStylePropId, _cellStyle);
+			writer.WriteInt32(OrdinalPropId, _ordinal, 0);
+			writer.WriteInt32(FlagsPropId, _flags, 0);
+			writer.WriteStruct<Unit>(SizePropId, _size, Unit.Auto);
+			writer.WriteReference(StylePropId, _style);
+			writer.WriteReference(CellStylePropId, _cellStyle);
 
 			// Enums are written as Int64 with a default of 0, so a member whose enum value is 0 is
 			// omitted from the stream.
-			a.WriteInt64(PageBreakBehaviorPropId, (long)_pageBreakBehavior, 0L);
-			a.WriteInt64(SizingModePropId, (long)_sizingMode, 0L);
-			a.WriteInt64(SplitBehaviorPropId, (long)_splitBehavior, 0L);
+			writer.WriteInt64(PageBreakBehaviorPropId, (long)_pageBreakBehavior, 0L);
+			writer.WriteInt64(SizingModePropId, (long)_sizingMode, 0L);
+			writer.WriteInt64(SplitBehaviorPropId, (long)_splitBehavior, 0L);
 		}
 
-		internal virtual void NS_Deserialize(SerializationReader a)
+		internal virtual void NS_Deserialize(SerializationReader reader)
 		{
 			// The owner collection is taken from the reader context before any property is read,
 			// because the owner is not stored in the stream.
-			_owner = (TableVectorCollection)a.Reader.ComplexOwner;
-			while (a.Next())
-				NS_DeserializeProp(a);
+			_owner = (TableVectorCollection)reader.Reader.ComplexOwner;
+			while (reader.Next())
+				NS_DeserializeProp(reader);
 		}
 
-		internal virtual void NS_DeserializeProp(SerializationReader a)
+		internal virtual void NS_DeserializeProp(SerializationReader reader)
 		{
 			// Unknown property ids are skipped silently, so streams that carry extra properties
 			// still load.
-			switch (a.PropId)
+			switch (reader.PropId)
 			{
 				case OrdinalPropId:
-					_ordinal = a.ReadInt32();
+					_ordinal = reader.ReadInt32();
 					break;
 				case FlagsPropId:
-					_flags = a.ReadInt32();
+					_flags = reader.ReadInt32();
 					break;
 				case SizePropId:
-					a.ReadStruct<Unit>(ref _size);
+					reader.ReadStruct<Unit>(ref _size);
 					break;
 				case StylePropId:
-					_style = a.ReadReference(_style);
+					_style = reader.ReadReference(_style);
 					break;
 				case CellStylePropId:
-					_cellStyle = a.ReadReference(_cellStyle);
+					_cellStyle = reader.ReadReference(_cellStyle);
 					break;
 				case PageBreakBehaviorPropId:
-					_pageBreakBehavior = (PageBreakBehaviorEnum)a.ReadInt64();
+					_pageBreakBehavior = (PageBreakBehaviorEnum)reader.ReadInt64();
 					break;
 				case SizingModePropId:
-					_sizingMode = (TableSizingModeEnum)a.ReadInt64();
+					_sizingMode = (TableSizingModeEnum)reader.ReadInt64();
 					break;
 				case SplitBehaviorPropId:
-					_splitBehavior = (SplitBehaviorEnum)a.ReadInt64();
+					_splitBehavior = (SplitBehaviorEnum)reader.ReadInt64();
 					break;
 				default:
 					break;
@@ -459,14 +459,14 @@ namespace C1.C1Preview
 		#endregion
 
 		#region IC1NativeSerializable
-		void IC1NativeSerializable.Serialize(SerializationWriter a)
+		void IC1NativeSerializable.Serialize(SerializationWriter writer)
 		{
-			NS_Serialize(a);
+			NS_Serialize(writer);
 		}
 
-		void IC1NativeSerializable.Deserialize(SerializationReader a)
+		void IC1NativeSerializable.Deserialize(SerializationReader reader)
 		{
-			NS_Deserialize(a);
+			NS_Deserialize(reader);
 		}
 		#endregion
 
@@ -572,17 +572,17 @@ namespace C1.C1Preview
 		/// </summary>
 		private const int StretchPropId = 1001;
 		
-		internal override void NS_Serialize(SerializationWriter a)
+		internal override void NS_Serialize(SerializationWriter writer)
 		{
-			base.NS_Serialize(a);
-			a.WriteInt64(StretchPropId, (long)_stretch, 0L);
+			base.NS_Serialize(writer);
+			writer.WriteInt64(StretchPropId, (long)_stretch, 0L);
 		}
-		internal override void NS_DeserializeProp(SerializationReader a)
+		internal override void NS_DeserializeProp(SerializationReader reader)
 		{
-			if (a.PropId == StretchPropId)
-				_stretch = (StretchRowEnum)a.ReadInt64();
+			if (reader.PropId == StretchPropId)
+				_stretch = (StretchRowEnum)reader.ReadInt64();
 			else
-				base.NS_DeserializeProp(a);
+				base.NS_DeserializeProp(reader);
 		}
 		#endregion
 
@@ -690,17 +690,17 @@ namespace C1.C1Preview
 		private const int StretchPropId = 1001;
 		internal const StretchColumnEnum DefaultStretch = StretchColumnEnum.Default;
 
-		internal override void NS_Serialize(SerializationWriter a)
+		internal override void NS_Serialize(SerializationWriter writer)
 		{
-			base.NS_Serialize(a);
-			a.WriteInt64(StretchPropId, (long)_stretch, 0L);
+			base.NS_Serialize(writer);
+			writer.WriteInt64(StretchPropId, (long)_stretch, 0L);
 		}
-		internal override void NS_DeserializeProp(SerializationReader a)
+		internal override void NS_DeserializeProp(SerializationReader reader)
 		{
-			if (a.PropId == StretchPropId)
-				_stretch = (StretchColumnEnum)a.ReadInt64();
+			if (reader.PropId == StretchPropId)
+				_stretch = (StretchColumnEnum)reader.ReadInt64();
 			else
-				base.NS_DeserializeProp(a);
+				base.NS_DeserializeProp(reader);
 		}
 		#endregion
 
