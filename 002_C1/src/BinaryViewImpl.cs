@@ -176,7 +176,7 @@ internal abstract class BinaryViewImpl<TFirst, TSecond, TResult> : ViewImpl<TRes
 		}
 		// If either log demands it, the whole view is rebuilt instead of applying deltas, and true
 		// reports that a rebuild happened.
-		if (firstLog != null && firstLog.a || secondLog != null && secondLog.a)
+		if (firstLog != null && firstLog.ViewReset || secondLog != null && secondLog.ViewReset)
 		{
 			Rebuild();
 			return true;

@@ -1,12 +1,12 @@
-internal class CacheEntry<t> : System.IEquatable<CacheEntry<t>> {
- private Row<t> row;
+internal class CacheEntry<T> : System.IEquatable<CacheEntry<T>> {
+ private Row<T> row;
  public SourceInfo Source;
  private object value;
  private long version;
  private ChangeKind kind;
  private int ordinal;
- public CacheEntry<t> Next;
- public Row<t> Store { 
+ public CacheEntry<T> Next;
+ public Row<T> Store { 
   get{
    return row;
    }
@@ -14,9 +14,9 @@ internal class CacheEntry<t> : System.IEquatable<CacheEntry<t>> {
    row = value;
    }
  }
- public t Item { 
+ public T Item { 
   get{
-   return (t) Value;
+   return (T) Value;
    }
  }
  public object Value { 
@@ -51,7 +51,7 @@ internal class CacheEntry<t> : System.IEquatable<CacheEntry<t>> {
    ordinal = value;
    }
  }
- public CacheEntry(Row<t> row, object value, ChangeKind kind, int ordinal, long version, SourceInfo source) {
+ public CacheEntry(Row<T> row, object value, ChangeKind kind, int ordinal, long version, SourceInfo source) {
   Value=value;
   // Moved entries never keep the row, so Store stays null and any two Moved entries with the same
   // version compare equal whatever they moved.
@@ -64,15 +64,15 @@ internal class CacheEntry<t> : System.IEquatable<CacheEntry<t>> {
  public override string ToString() {
   return $"{'{'} Item = {Store}, Type = {Kind}, Ordinal = {Ordinal} {'}'}";
  }
- public bool Equals(CacheEntry<t> obj) {
+ public bool Equals(CacheEntry<T> obj) {
   // Ordinal, Value, Source and Next are left out, so repeated changes at different positions still
   // match; obj must be non-null.
   return obj.Version==Version && obj.Kind==Kind && object.Equals(obj.Store, Store);
  }
  public override bool Equals(object obj) {
   // Exact type match only; a derived entry never equals a base one.
-  if (obj.GetType()!=typeof(CacheEntry<t>)) return false;
-  return Equals((CacheEntry<t>) obj);
+  if (obj.GetType()!=typeof(CacheEntry<T>)) return false;
+  return Equals((CacheEntry<T>) obj);
  }
  public override int GetHashCode() {
   int aw = 0;
@@ -82,10 +82,10 @@ internal class CacheEntry<t> : System.IEquatable<CacheEntry<t>> {
   aw = aw * 397 ^ Kind.GetHashCode();
   return aw;
  }
- public static bool operator == (CacheEntry<t> left, CacheEntry<t> right) {
+ public static bool operator == (CacheEntry<T> left, CacheEntry<T> right) {
   return object.Equals(left, right);
  }
- public static bool operator != (CacheEntry<t> left, CacheEntry<t> right) {
+ public static bool operator != (CacheEntry<T> left, CacheEntry<T> right) {
   return !object.Equals(left, right);
  }
 }

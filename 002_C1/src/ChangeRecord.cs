@@ -8,22 +8,22 @@ using C1.LiveLinq.LiveViews;
 /// Immutable record of one pending change to a row; the With* methods return this instance when
 /// nothing differs, so callers may compare by reference.
 /// </summary>
-internal class ChangeRecord<t>
+internal class ChangeRecord<T>
 {
-	public readonly Row<t> Source;
+	public readonly Row<T> Source;
 	public readonly ChangeKind ChangeType;
 	public readonly int Ordinal;
 	public readonly object Value;
 
-	public t TypedValue { get { return (t)Value; } }
+	public T TypedValue { get { return (T)Value; } }
 
 	/// <summary>
 	/// Shared marker with no row; its Moved kind makes every conversion below produce a reset
 	/// rather than a per-row event.
 	/// </summary>
-	public static readonly ChangeRecord<t> ResetSentinel = new ChangeRecord<t>(null, ChangeKind.Moved);
+	public static readonly ChangeRecord<T> ResetSentinel = new ChangeRecord<T>(null, ChangeKind.Moved);
 
-	public ChangeRecord(Row<t> row, ChangeKind type, int ordinal = -1, object details = null)
+	public ChangeRecord(Row<T> row, ChangeKind type, int ordinal = -1, object details = null)
 	{
 		this.Source = row;
 		this.ChangeType = type;
@@ -34,37 +34,37 @@ internal class ChangeRecord<t>
 	/// <summary>
 	/// Returns the same instance when the ordinal already matches, avoiding an allocation.
 	/// </summary>
-	public ChangeRecord<t> WithOrdinal(int val)
+	public ChangeRecord<T> WithOrdinal(int val)
 	{
 		return Ordinal == val ?
 			this :
-			new ChangeRecord<t>(Source, ChangeType, val, Value);
+			new ChangeRecord<T>(Source, ChangeType, val, Value);
 	}
 
 	/// <summary>
 	/// The details are compared by reference, so an equal but distinct boxed value still yields a
 	/// new record.
 	/// </summary>
-	public ChangeRecord<t> WithChangeType(ChangeKind updateType, object details = null)
+	public ChangeRecord<T> WithChangeType(ChangeKind updateType, object details = null)
 	{
 		return ChangeType == updateType && this.Value == details ?
 			this :
-			new ChangeRecord<t>(Source, updateType, Ordinal, details);
+			new ChangeRecord<T>(Source, updateType, Ordinal, details);
 	}
 
-	public ChangeRecord<t> WithValue(object value)
+	public ChangeRecord<T> WithValue(object value)
 	{
 		return this.Value == value ?
 			this :
-			new ChangeRecord<t>(Source, ChangeType, Ordinal, value);
+			new ChangeRecord<T>(Source, ChangeType, Ordinal, value);
 	}
 
-	public SourceChangeEventArgs<Row<t>> ToItemEventArgs()
+	public SourceChangeEventArgs<Row<T>> ToItemEventArgs()
 	{
 		// Moved always maps to the shared Reset args, so no row or ordinal is carried for it.
 		return ChangeType == ChangeKind.Moved ?
-			SourceChangeEventArgs<Row<t>>.Reset :
-			new RowChangeEventArgs<Row<t>>(this);
+			SourceChangeEventArgs<Row<T>>.Reset :
+			new RowChangeEventArgs<Row<T>>(this);
 	}
 
 	public SourceChangeEventArgs<ViewRow> ToViewRowEventArgs()
@@ -78,42 +78,42 @@ internal class ChangeRecord<t>
 	/// Source is dereferenced here, so this must not be called on a record without a row unless it
 	/// is Moved.
 	/// </summary>
-	public SourceChangeEventArgs<t> ToEventArgs()
+	public SourceChangeEventArgs<T> ToEventArgs()
 	{
 		return ChangeType == ChangeKind.Moved ?
-			SourceChangeEventArgs<t>.Reset :
-			new SourceChangeEventArgs<t>(Source.Item, ChangeType.ToSourceChangeType(), Ordinal);
+			SourceChangeEventArgs<T>.Reset :
+			new SourceChangeEventArgs<T>(Source.Item, ChangeType.ToSourceChangeType(), Ordinal);
 	}
 
 	/// <summary>
 	/// Only a removal keeps the removed item as the value, so it is still available after the row
 	/// is gone.
 	/// </summary>
-	public static ChangeRecord<t> FromEventArgs(SourceChangeEventArgs<Row<t>> args)
+	public static ChangeRecord<T> FromEventArgs(SourceChangeEventArgs<Row<T>> args)
 	{
 		var changeType = args.ChangeType;
-		return new ChangeRecord<t>(args.Item, changeType.ToChangeType(), args.Ordinal,
+		return new ChangeRecord<T>(args.Item, changeType.ToChangeType(), args.Ordinal,
 			changeType == SourceChangeType.Remove ? (object)args.Item.Item : null);
 	}
 
-	internal static ChangeRecord<t> CreateUnordered(Row<t> row)
+	internal static ChangeRecord<T> CreateUnordered(Row<T> row)
 	{
 		return Create(row, -1);
 	}
 
-	internal static ChangeRecord<t> Create(Row<t> row, int ordinal)
+	internal static ChangeRecord<T> Create(Row<T> row, int ordinal)
 	{
-		return new ChangeRecord<t>(row, ChangeKind.Added, ordinal);
+		return new ChangeRecord<T>(row, ChangeKind.Added, ordinal);
 	}
 
 	/// <summary>
 	/// For Changed the row's current internal value is captured as the value; every other kind
 	/// carries none.
 	/// </summary>
-	public static ChangeRecord<t> CreateWithValue(Row<t> row, ChangeKind type, int ordinal)
+	public static ChangeRecord<T> CreateWithValue(Row<T> row, ChangeKind type, int ordinal)
 	{
 		var details = type == ChangeKind.Changed ? row.ValueInternal : null;
-		return new ChangeRecord<t>(row, type, ordinal, details);
+		return new ChangeRecord<T>(row, type, ordinal, details);
 	}
 
 	public override string ToString()
@@ -124,22 +124,22 @@ internal class ChangeRecord<t>
 	/// <summary>
 	/// Event args that also carry the originating change record through Details.
 	/// </summary>
-	internal class RowChangeEventArgs<u> : SourceChangeEventArgs<u> where u : ViewRow
+	internal class RowChangeEventArgs<TRow> : SourceChangeEventArgs<TRow> where TRow : ViewRow
 	{
-		private ChangeRecord<t> info;
+		private ChangeRecord<T> info;
 		internal override object Details
 		{
 			get { return Row; }
-			set { Row = (ChangeRecord<t>)value; }
+			set { Row = (ChangeRecord<T>)value; }
 		}
 
-		public ChangeRecord<t> Row
+		public ChangeRecord<T> Row
 		{
 			get { return info; }
 			private set { info = value; }
 		}
 
-		public RowChangeEventArgs(u row, SourceChangeType changeType, int ordinal, ChangeRecord<t> updateInfo)
+		public RowChangeEventArgs(TRow row, SourceChangeType changeType, int ordinal, ChangeRecord<T> updateInfo)
 			: base(row, changeType, ordinal)
 		{
 			this.Row = updateInfo;
@@ -148,8 +148,8 @@ internal class ChangeRecord<t>
 		/// <summary>
 		/// The cast yields null when the source row is not of type u.
 		/// </summary>
-		public RowChangeEventArgs(ChangeRecord<t> info)
-			: this((object)info.Source as u, info.ChangeType.ToSourceChangeType(), info.Ordinal, info)
+		public RowChangeEventArgs(ChangeRecord<T> info)
+			: this((object)info.Source as TRow, info.ChangeType.ToSourceChangeType(), info.Ordinal, info)
 		{
 		}
 	}
@@ -157,7 +157,7 @@ internal class ChangeRecord<t>
 	/// <summary>
 	/// Does nothing when there are no subscribers.
 	/// </summary>
-	internal void RaiseChanged(object sender, EventHandler<SourceChangeEventArgs<t>> handler)
+	internal void RaiseChanged(object sender, EventHandler<SourceChangeEventArgs<T>> handler)
 	{
 		if (handler == null)
 			return;
@@ -170,8 +170,8 @@ internal class ChangeRecord<t>
 			return;
 		}
 
-		handler(sender, new SourceChangeEventArgs<t>(TypedValue, SourceChangeType.Remove, Ordinal));
-		handler(sender, new SourceChangeEventArgs<t>(Source.Item, SourceChangeType.Add, Ordinal));
+		handler(sender, new SourceChangeEventArgs<T>(TypedValue, SourceChangeType.Remove, Ordinal));
+		handler(sender, new SourceChangeEventArgs<T>(Source.Item, SourceChangeType.Add, Ordinal));
 	}
 
 	internal void RaiseCollectionChanged(object sender, NotifyCollectionChangedEventHandler handler)

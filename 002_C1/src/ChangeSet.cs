@@ -19,22 +19,11 @@ internal abstract class ChangeSet<T> : IEnumerable<ListChangeRow<T>>
 	}
 
 	/// <summary>
-	/// Whether the change set stands for a reset of the view, under the names that the views
-	/// use.
+	/// Whether the change set stands for a reset of the view.
 	/// </summary>
 	public bool ViewReset
 	{
 		get { return ReferenceEquals(this, Reset); }
-	}
-
-	public bool a
-	{
-		get { return ViewReset; }
-	}
-
-	public int c
-	{
-		get { return Count; }
 	}
 
 	public virtual bool IsEmpty

@@ -5,14 +5,14 @@ using C1.LiveLinq.Listeners;
 /// <summary>
 /// Pending changes keyed by row; each row holds at most one entry.
 /// </summary>
-internal class ChangeTracker<t> : Dictionary<Row<t>, ChangeTracker<t>.TrackedEntry>
+internal class ChangeTracker<T> : Dictionary<Row<T>, ChangeTracker<T>.TrackedEntry>
 {
 	internal class TrackedEntry
 	{
 		public ChangeKind ChangeType;
 		public object Value;
 		internal PendingUpdate Pending;
-		public t TypedValue { get { return (t)Value; } }
+		public T TypedValue { get { return (T)Value; } }
 		public SourceInfo Info;
 		public TrackedEntry(ChangeKind updateType, object value, SourceInfo listener)
 		{
@@ -22,14 +22,14 @@ internal class ChangeTracker<t> : Dictionary<Row<t>, ChangeTracker<t>.TrackedEnt
 		}
 	}
 
-	public void Track(Row<t> row, ChangeKind updateType, object value, SourceInfo listener)
+	public void Track(Row<T> row, ChangeKind updateType, object value, SourceInfo listener)
 	{
 		// Dictionary.Add throws when the row is already tracked, so a second change must update
 		// the existing entry.
 		Add(row, new TrackedEntry(updateType, value, listener));
 	}
 
-	public bool HasChangeType(Row<t> row, ChangeKind updateType)
+	public bool HasChangeType(Row<T> row, ChangeKind updateType)
 	{
 		TrackedEntry upd;
 		return TryGetValue(row, out upd) && upd.ChangeType == updateType;
@@ -38,7 +38,7 @@ internal class ChangeTracker<t> : Dictionary<Row<t>, ChangeTracker<t>.TrackedEnt
 	/// <summary>
 	/// Only Added or Changed entries yield an update; Added becomes the primary flag.
 	/// </summary>
-	public PendingUpdate GetPending(Row<t> row)
+	public PendingUpdate GetPending(Row<T> row)
 	{
 		TrackedEntry upd;
 		if (!TryGetValue(row, out upd))
@@ -53,7 +53,7 @@ internal class ChangeTracker<t> : Dictionary<Row<t>, ChangeTracker<t>.TrackedEnt
 	/// <summary>
 	/// An addition is tracked as ChangeKind.None.
 	/// </summary>
-	public bool HasAddition(Row<t> row)
+	public bool HasAddition(Row<T> row)
 	{
 		return HasChangeType(row, ChangeKind.None);
 	}
@@ -61,7 +61,7 @@ internal class ChangeTracker<t> : Dictionary<Row<t>, ChangeTracker<t>.TrackedEnt
 	/// <summary>
 	/// The pending update is output whenever the row is tracked, even when the result is false.
 	/// </summary>
-	public bool TryGetRemoval(Row<t> row, out PendingUpdate mod)
+	public bool TryGetRemoval(Row<T> row, out PendingUpdate mod)
 	{
 		mod = null;
 		TrackedEntry upd;
@@ -76,10 +76,10 @@ internal class ChangeTracker<t> : Dictionary<Row<t>, ChangeTracker<t>.TrackedEnt
 	/// <summary>
 	/// Snapshot copy, so callers can change the tracker while iterating the result.
 	/// </summary>
-	public KeyValuePair<Row<t>, TrackedEntry>[] ToPairArray()
+	public KeyValuePair<Row<T>, TrackedEntry>[] ToPairArray()
 	{
-		var result = new KeyValuePair<Row<t>, TrackedEntry>[Count];
-		((ICollection<KeyValuePair<Row<t>, TrackedEntry>>)this).CopyTo(result, 0);
+		var result = new KeyValuePair<Row<T>, TrackedEntry>[Count];
+		((ICollection<KeyValuePair<Row<T>, TrackedEntry>>)this).CopyTo(result, 0);
 		return result;
 	}
 
@@ -93,15 +93,15 @@ internal class ChangeTracker<t> : Dictionary<Row<t>, ChangeTracker<t>.TrackedEnt
 	/// A row with a pending update is reported with that update's kind and payload in place of its
 	/// own.
 	/// </summary>
-	internal IEnumerable<ListChangeRow<t>> EnumerateRows()
+	internal IEnumerable<ListChangeRow<T>> EnumerateRows()
 	{
 		foreach (var pair in this)
 		{
-			var row = new ListChangeRow<t>(pair.Key, pair.Value.ChangeType, -1, pair.Value.Value, pair.Value.Info);
+			var row = new ListChangeRow<T>(pair.Key, pair.Value.ChangeType, -1, pair.Value.Value, pair.Value.Info);
 			var mod = pair.Value.Pending;
 			if (mod != null)
 			{
-				var update = new ListChangeRow<t>(row.Source, mod.IsPrimary ? ChangeKind.Added : ChangeKind.Changed, -1, mod.Payload, row.Metadata);
+				var update = new ListChangeRow<T>(row.Source, mod.IsPrimary ? ChangeKind.Added : ChangeKind.Changed, -1, mod.Payload, row.Metadata);
 				yield return update;
 			}
 			else

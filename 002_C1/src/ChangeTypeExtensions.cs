@@ -46,7 +46,7 @@ internal static class ChangeTypeExtensions
 		}
 	}
 
-	public static void Swap<t>(ref t v1, ref t v2)
+	public static void Swap<T>(ref T v1, ref T v2)
 	{
 		var temp = v1;
 		v1 = v2;

@@ -35,11 +35,11 @@ internal class FunctionKeyAccessor<T, TKey> : IIndexable<T>
 
 	public Subindex<T> GetSubindex(SubindexCollection<T> subindexes)
 	{
-		return subindexes.b<TKey>(KeyFunction);
+		return subindexes.GetOrCreate<TKey>(KeyFunction);
 	}
 
 	public Index<T> GetIndex(IndexCollection<T> indexes)
 	{
-		return indexes.b<TKey>(KeyFunction);
+		return indexes.GetOrCreate<TKey>(KeyFunction);
 	}
 }

@@ -64,7 +64,7 @@ internal abstract class GroupViewBase<TSourceRow, TKey, TItem, TGroup> : ViewImp
 
    internal override ViewImpl<TItem> Clone(bool visible) => null;
 
-   protected ViewImpl<TSourceRow> SourceView => source.Entries.aq_;
+   protected ViewImpl<TSourceRow> SourceView => source.Entries.Source;
 
    public override OperatorType OpType => OperatorType.Relation;
 
@@ -107,7 +107,7 @@ internal abstract class GroupViewBase<TSourceRow, TKey, TItem, TGroup> : ViewImp
       {
          // The enumerator is disposed even when the caller stops early, because the iterator's
          // finally runs on dispose.
-         using (var enumerator = items.x())
+         using (var enumerator = items.GetEnumerator())
          {
             while (enumerator.MoveNext())
             {
@@ -189,7 +189,7 @@ internal abstract class GroupViewBase<TSourceRow, TKey, TItem, TGroup> : ViewImp
          );
       }
 
-      items.d(CreateRow(sourceRow), deleted);
+      items.Add(CreateRow(sourceRow), deleted);
    }
    /// <summary>
    /// Removes the source row from this group if it is present.
@@ -223,7 +223,7 @@ internal abstract class GroupViewBase<TSourceRow, TKey, TItem, TGroup> : ViewImp
    /// </summary>
    public void Clear3()
    {
-      items.w(false);
+      items.Clear(false);
    }
 
    /// <summary>

@@ -7,7 +7,7 @@ internal class HintApplyingVisitor : ExpressionVisitorBase
     {
         // A hint converter, when one applies, rewrites the node before the base visitor descends,
         // so children are visited in their converted form.
-        IExpressionConverter converter = Hints.a(expression);
+        IExpressionConverter converter = Hints.FindConverter(expression);
         if (converter != null)
             expression = converter.Visit(expression);
         return base.Visit(expression);

@@ -11,9 +11,9 @@ internal partial class IndexFactory<T>
 {
     private abstract partial class IndexScanBase<TKey>
     {
-        private sealed partial class JoinScan<ac, y>
+        private sealed partial class JoinScan<TInner, TResult>
         {
-            private IEnumerator<y> ScanForward()
+            private IEnumerator<TResult> ScanForward()
             {
                 // No key match, or a null key on the outer root, produces no pairs; null keys
                 // never join even when both sides are null.
@@ -23,7 +23,7 @@ internal partial class IndexFactory<T>
                 }
 
                 IndexBucket outerBucket = indexScan.Root as IndexBucket;
-                IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket innerBucket = otherScan.Root as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
+                IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket innerBucket = otherScan.Root as IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket;
                 // Single-item buckets are read with GetSingleItem rather than enumerated, so the
                 // common one-to-one case avoids an enumerator.
                 if (outerBucket.ItemCount == 1)
@@ -35,14 +35,14 @@ internal partial class IndexFactory<T>
                     }
 
                     T outerKey = outerBucket.GetSingleItem();
-                    foreach (ac inner in innerBucket)
+                    foreach (TInner inner in innerBucket)
                     {
                         yield return Project(outerKey, inner);
                     }
                 }
                 else if (innerBucket.ItemCount == 1)
                 {
-                    ac innerKey = innerBucket.GetSingleItem();
+                    TInner innerKey = innerBucket.GetSingleItem();
                     foreach (T outer in outerBucket)
                     {
                         yield return Project(outer, innerKey);
@@ -50,10 +50,10 @@ internal partial class IndexFactory<T>
                 }
                 else if (outerBucket.ItemCount < innerBucket.ItemCount)
                 {
-                    IEnumerable<ac> innerCached = Sequence.CacheIfQuery<ac>(innerBucket);
+                    IEnumerable<TInner> innerCached = Sequence.CacheIfQuery<TInner>(innerBucket);
                     foreach (T outer in outerBucket)
                     {
-                        foreach (ac inner in innerCached)
+                        foreach (TInner inner in innerCached)
                         {
                             yield return Project(outer, inner);
                         }
@@ -64,7 +64,7 @@ internal partial class IndexFactory<T>
                     // Equal counts land here, so with 5 and 5 the outer bucket is cached and the
                     // inner one drives.
                     IEnumerable<T> outerCached = Sequence.CacheIfQuery<T>(outerBucket);
-                    foreach (ac inner in innerBucket)
+                    foreach (TInner inner in innerBucket)
                     {
                         foreach (T outer in outerCached)
                         {
@@ -75,23 +75,23 @@ internal partial class IndexFactory<T>
             }
         }
 
-        private sealed class OrderedJoinScan<ac, y> : JoinEnumerableBase<T, IEnumerable<ac>, y>
+        private sealed class OrderedJoinScan<TInner, TResult> : JoinEnumerableBase<T, IEnumerable<TInner>, TResult>
         {
-            private readonly IndexFactory<ac>.IndexScanBase<TKey> rightIndex;
-            private IEnumerable<y> ascendingCache;
-            private IEnumerable<y> descendingCache;
-            public OrderedJoinScan(IndexScanBase<TKey> left, IndexFactory<ac>.IndexScanBase<TKey> right, JoinSpec<T, IEnumerable<ac>, y> spec)
+            private readonly IndexFactory<TInner>.IndexScanBase<TKey> rightIndex;
+            private IEnumerable<TResult> ascendingCache;
+            private IEnumerable<TResult> descendingCache;
+            public OrderedJoinScan(IndexScanBase<TKey> left, IndexFactory<TInner>.IndexScanBase<TKey> right, JoinSpec<T, IEnumerable<TInner>, TResult> spec)
                 : base(left, spec)
             {
                 rightIndex = right;
             }
 
-            public override IEnumerator<y> GetEnumerator()
+            public override IEnumerator<TResult> GetEnumerator()
             {
                 // An empty left index yields nothing, whatever the right side holds.
                 if (indexScan.Count == 0)
                 {
-                    return EmptyEnumerator<y>.Instance;
+                    return EmptyEnumerator<TResult>.Instance;
                 }
 
                 if (indexScan.Count == 1)
@@ -104,11 +104,9 @@ internal partial class IndexFactory<T>
                     return IterateLeftOnly();
                 }
 
-                JoinSpec<T, IEnumerable<ac>, y> spec;
                 if (rightIndex.Count == 1)
                 {
-                    spec = definition;
-                    return IterateRightOrdered(spec.g);
+                    return IterateRightOrdered(definition.Order);
                 }
 
                 // Equal counts and equal hash checksums select the OuterJoin path, otherwise
@@ -118,10 +116,9 @@ internal partial class IndexFactory<T>
                 {
                     if (ascendingCache == null)
                     {
-                        spec = definition;
                         // The flag passed is true unless the join order is Descending, so
                         // Order.None enumerates ascending.
-                        ascendingCache = BuildAscendingJoin(spec.g != C1.LiveLinq.Order.Descending);
+                        ascendingCache = BuildAscendingJoin(definition.Order != C1.LiveLinq.Order.Descending);
                     }
 
                     return ascendingCache.GetEnumerator();
@@ -129,8 +126,7 @@ internal partial class IndexFactory<T>
 
                 if (descendingCache == null)
                 {
-                    spec = definition;
-                    descendingCache = BuildDescendingJoin(spec.g != C1.LiveLinq.Order.Descending);
+                    descendingCache = BuildDescendingJoin(definition.Order != C1.LiveLinq.Order.Descending);
                 }
 
                 return descendingCache.GetEnumerator();
@@ -140,14 +136,14 @@ internal partial class IndexFactory<T>
             /// Output order follows the left index key, so only the left key selector is published;
             /// the right side is a grouped sequence with no key of its own.
             /// </summary>
-            public override Function<T, TKey> LeftKeyFunction => indexScan.ParentRoot.KeySelector2;
-            public override Function<IEnumerable<ac>, TKey> RightKeyFunction => null;
+            public override Function<T, TKey> LeftKeyFunction => indexScan.ParentRoot.KeySelector;
+            public override Function<IEnumerable<TInner>, TKey> RightKeyFunction => null;
 
-            private IEnumerator<y> IterateBothSorted()
+            private IEnumerator<TResult> IterateBothSorted()
             {
                 IndexBucket leftBucket = indexScan.Root as IndexBucket;
-                IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket rightBucket = rightIndex.Root as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
-                IEnumerable<ac> matches = null;
+                IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket rightBucket = rightIndex.Root as IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket;
+                IEnumerable<TInner> matches = null;
                 // Matching needs both a comparer result of zero and a non-null key; otherwise
                 // every left item is projected with no matches.
                 if (indexScan.KeyComparer.Compare(leftBucket.Key4, rightBucket.Key4) == 0 && leftBucket.Key4 != null)
@@ -157,7 +153,7 @@ internal partial class IndexFactory<T>
                     // may enumerate it once per left item.
                     if (rightBucket.ItemCount > 1)
                     {
-                        matches = Sequence.CacheIfQuery<ac>(matches);
+                        matches = Sequence.CacheIfQuery<TInner>(matches);
                     }
                 }
 
@@ -173,15 +169,15 @@ internal partial class IndexFactory<T>
                 }
             }
 
-            private IEnumerator<y> IterateLeftOnly()
+            private IEnumerator<TResult> IterateLeftOnly()
             {
                 IndexBucket leftBucket = indexScan.Root as IndexBucket;
-                IEnumerable<ac> matches = null;
+                IEnumerable<TInner> matches = null;
                 if (leftBucket.Key4 != null)
                 {
                     // Find2 looks up the left key in the right index; a missing bucket leaves
                     // matches null, which Project turns into an empty sequence.
-                    IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket rightBucket = rightIndex.Find2(leftBucket.Key4) as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
+                    IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket rightBucket = rightIndex.Find2(leftBucket.Key4) as IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket;
                     if (rightBucket != null)
                     {
                         matches = rightBucket;
@@ -189,7 +185,7 @@ internal partial class IndexFactory<T>
                         // item reads them once, so no cache is built.
                         if (leftBucket.ItemCount > 1)
                         {
-                            matches = Sequence.CacheIfQuery<ac>(matches);
+                            matches = Sequence.CacheIfQuery<TInner>(matches);
                         }
                     }
                 }
@@ -206,22 +202,22 @@ internal partial class IndexFactory<T>
                 }
             }
 
-            private IEnumerator<y> IterateRightOrdered(C1.LiveLinq.Order order)
+            private IEnumerator<TResult> IterateRightOrdered(C1.LiveLinq.Order order)
             {
-                IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket rightBucket = rightIndex.Root as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
+                IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket rightBucket = rightIndex.Root as IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket;
                 // Left buckets are visited in the requested key order, which is what makes the
                 // output ordered; the right index holds one bucket, so each left bucket compares
                 // against that same root.
                 foreach (TreeNode<TKey> node in indexScan.EnumerateOrdered(order))
                 {
                     IndexBucket leftBucket = (IndexBucket)node;
-                    IEnumerable<ac> matches = null;
+                    IEnumerable<TInner> matches = null;
                     if (indexScan.KeyComparer.Compare(leftBucket.Key4, rightBucket.Key4) == 0 && leftBucket.Key4 != null)
                     {
                         matches = rightBucket;
                         if (leftBucket.ItemCount > 1)
                         {
-                            matches = Sequence.CacheIfQuery<ac>(matches);
+                            matches = Sequence.CacheIfQuery<TInner>(matches);
                         }
                     }
 
@@ -238,20 +234,20 @@ internal partial class IndexFactory<T>
                 }
             }
 
-            private static IEnumerable<y> CreateOrderedJoin(IEnumerable<RedBlackTree2<TKey>.NodePair> pairs, Func<T, IEnumerable<ac>, y> projector)
+            private static IEnumerable<TResult> CreateOrderedJoin(IEnumerable<RedBlackTree2<TKey>.NodePair> pairs, Func<T, IEnumerable<TInner>, TResult> projector)
             {
                 foreach (RedBlackTree2<TKey>.NodePair pair in pairs)
                 {
-                    IndexBucket leftBucket = pair.a as IndexBucket;
-                    IEnumerable<ac> matches = null;
+                    IndexBucket leftBucket = pair.First as IndexBucket;
+                    IEnumerable<TInner> matches = null;
                     // A null right node means the left key has no partner, and the left items
                     // still appear with empty matches.
-                    if (pair.b != null)
+                    if (pair.Second != null)
                     {
-                        matches = pair.b as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
+                        matches = pair.Second as IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket;
                         if (leftBucket.ItemCount > 1)
                         {
-                            matches = Sequence.CacheIfQuery<ac>(matches);
+                            matches = Sequence.CacheIfQuery<TInner>(matches);
                         }
                     }
 
@@ -268,12 +264,12 @@ internal partial class IndexFactory<T>
                 }
             }
 
-            private IEnumerable<y> BuildAscendingJoin(bool ascending)
+            private IEnumerable<TResult> BuildAscendingJoin(bool ascending)
             {
                 return CreateOrderedJoin(indexScan.OuterJoin(rightIndex, ascending), Project);
             }
 
-            private IEnumerable<y> BuildDescendingJoin(bool ascending)
+            private IEnumerable<TResult> BuildDescendingJoin(bool ascending)
             {
                 return CreateOrderedJoin(indexScan.JoinInner(rightIndex, ascending), Project);
             }
@@ -282,28 +278,28 @@ internal partial class IndexFactory<T>
             /// A null inner sequence becomes empty so the selector always receives a sequence,
             /// giving group-join semantics where unmatched outer items are kept.
             /// </summary>
-            protected override y Project(T outer, IEnumerable<ac> inner)
+            protected override TResult Project(T outer, IEnumerable<TInner> inner)
             {
-                return base.Project(outer, inner ?? Enumerable.Empty<ac>());
+                return base.Project(outer, inner ?? Enumerable.Empty<TInner>());
             }
         }
 
-        private abstract class JoinEnumerableBase<z, aa, y> : IOrderedSequence<y>, IEnumerable<y>, IEnumerable
+        private abstract class JoinEnumerableBase<TOuter, TInner, TResult> : IOrderedSequence<TResult>, IEnumerable<TResult>, IEnumerable
         {
-            protected readonly JoinSpec<z, aa, y> definition;
+            protected readonly JoinSpec<TOuter, TInner, TResult> definition;
             protected readonly IndexScanBase<TKey> indexScan;
-            private Func<z, aa, y> selector;
-            private OrderSpec<y> orderedResult;
+            private Func<TOuter, TInner, TResult> selector;
+            private OrderSpec<TResult> orderedResult;
             private bool orderBuilt;
-            public abstract IEnumerator<y> GetEnumerator();
-            public abstract Function<aa, TKey> RightKeyFunction { get; }
-            public abstract Function<z, TKey> LeftKeyFunction { get; }
+            public abstract IEnumerator<TResult> GetEnumerator();
+            public abstract Function<TInner, TKey> RightKeyFunction { get; }
+            public abstract Function<TOuter, TKey> LeftKeyFunction { get; }
             IEnumerator IEnumerable.GetEnumerator()
             {
                 return GetEnumerator();
             }
 
-            public OrderSpec<y> Order
+            public OrderSpec<TResult> Order
             {
                 get
                 {
@@ -311,11 +307,7 @@ internal partial class IndexFactory<T>
                     // check, marks it as built.
                     if (!orderBuilt)
                     {
-                        JoinSpec<z, aa, y> spec = definition;
-                        C1.LiveLinq.Order sortOrder = spec.g;
-                        Function<z, TKey> leftKey = LeftKeyFunction;
-                        Function<aa, TKey> rightKey = RightKeyFunction;
-                        orderedResult = OrderSpec<y>.m<aa, z, y, TKey>(sortOrder, leftKey, rightKey, spec.d);
+                        orderedResult = OrderSpec<TResult>.CreateJoinOrder<TInner, TOuter, TResult, TKey>(definition.Order, LeftKeyFunction, RightKeyFunction, definition.ResultSelector);
                         orderBuilt = true;
                     }
 
@@ -328,18 +320,18 @@ internal partial class IndexFactory<T>
                 return indexScan.KeyComparer.Compare(left, right);
             }
 
-            protected JoinEnumerableBase(IndexScanBase<TKey> index, JoinSpec<z, aa, y> spec)
+            protected JoinEnumerableBase(IndexScanBase<TKey> index, JoinSpec<TOuter, TInner, TResult> spec)
             {
                 indexScan = index;
                 definition = spec;
-                selector = definition.d.AsDelegate();
+                selector = definition.ResultSelector.AsDelegate();
             }
 
             /// <summary>
             /// Any exception from the user's selector is wrapped in InvalidOperationException with
             /// the original kept as the inner exception.
             /// </summary>
-            protected virtual y Project(z outer, aa inner)
+            protected virtual TResult Project(TOuter outer, TInner inner)
             {
                 try
                 {
@@ -352,22 +344,21 @@ internal partial class IndexFactory<T>
             }
         }
 
-        private sealed partial class ConstantScan<ac, y> : JoinEnumerableBase<T, IEnumerable<ac>, y>
+        private sealed partial class ConstantScan<TInner, TResult> : JoinEnumerableBase<T, IEnumerable<TInner>, TResult>
         {
-            private readonly IEnumerable<ac> source;
-            private readonly Function<ac, TKey> keyFunction;
-            private readonly IEnumerable<y> cachedResult;
-            public override Function<IEnumerable<ac>, TKey> RightKeyFunction => null;
-            public override Function<T, TKey> LeftKeyFunction => indexScan.ParentRoot.KeySelector2;
-            public ConstantScan(IEnumerable<ac> source, Function<ac, TKey> keyFunction, IndexScanBase<TKey> index, JoinSpec<T, IEnumerable<ac>, y> spec)
+            private readonly IEnumerable<TInner> source;
+            private readonly Function<TInner, TKey> keyFunction;
+            private readonly IEnumerable<TResult> cachedResult;
+            public override Function<IEnumerable<TInner>, TKey> RightKeyFunction => null;
+            public override Function<T, TKey> LeftKeyFunction => indexScan.ParentRoot.KeySelector;
+            public ConstantScan(IEnumerable<TInner> source, Function<TInner, TKey> keyFunction, IndexScanBase<TKey> index, JoinSpec<T, IEnumerable<TInner>, TResult> spec)
                 : base(index, spec)
             {
                 this.source = source;
                 this.keyFunction = keyFunction;
-                JoinSpec<T, IEnumerable<ac>, y> current = definition;
                 // With no requested order the constructor builds the cached sequence; any other
                 // order uses BuildSequence instead.
-                if (current.g == C1.LiveLinq.Order.None)
+                if (definition.Order == C1.LiveLinq.Order.None)
                 {
                     cachedResult = BuildCachedSequence();
                     return;
@@ -376,21 +367,21 @@ internal partial class IndexFactory<T>
                 cachedResult = BuildSequence();
             }
 
-            public override IEnumerator<y> GetEnumerator()
+            public override IEnumerator<TResult> GetEnumerator()
             {
                 // The index count is checked on every enumeration, so a left index emptied after
                 // construction returns nothing instead of the prebuilt sequence.
                 if (indexScan.Count == 0)
                 {
-                    return EmptyEnumerator<y>.Instance;
+                    return EmptyEnumerator<TResult>.Instance;
                 }
 
                 return cachedResult.GetEnumerator();
             }
 
-            protected override y Project(T outer, IEnumerable<ac> inner)
+            protected override TResult Project(T outer, IEnumerable<TInner> inner)
             {
-                return base.Project(outer, inner ?? Enumerable.Empty<ac>());
+                return base.Project(outer, inner ?? Enumerable.Empty<TInner>());
             }
         }
     }

@@ -41,7 +41,7 @@ internal partial class IndexFactory<T> {
                         switch (this.state) {
                             case 0:
                                 this.state = -1;
-                                this.nodes = owner.dcc.GetEnumerator();
+                                this.nodes = owner.Buckets.GetEnumerator();
                                 this.state = -3;
                                 break;
                             case 1:
@@ -55,7 +55,7 @@ internal partial class IndexFactory<T> {
                         if (this.nodes.MoveNext()) {
                             // Each bucket's subindex is picked by the target subindex's slot; a
                             // subindex of another key type throws rather than yielding null.
-                            var scanner = ((IndexScanBase<TKey>.IndexBucket)this.nodes.Current).Subindexes[this.pendingSubindex.d] as IIndexScanner<T, TSub>;
+                            var scanner = ((IndexScanBase<TKey>.IndexBucket)this.nodes.Current).Subindexes[this.pendingSubindex.Position] as IIndexScanner<T, TSub>;
                             if (scanner == null) {
                                 throw new InvalidCastException(EMIndexing.q);
                             }
@@ -168,7 +168,7 @@ internal partial class IndexFactory<T> {
                         switch (this.state) {
                             case 0:
                                 this.state = -1;
-                                this.outerEnumerator = owner.dcc.GetEnumerator();
+                                this.outerEnumerator = owner.Buckets.GetEnumerator();
                                 this.state = -3;
                                 break;
                             case 1:
@@ -993,10 +993,10 @@ internal partial class IndexFactory<T> {
                         // comparer, so results come out in tree order whatever order the caller
                         // passed them in.
                         this.buffer = new NodeBuffer<TKey>(this.source);
-                        this.buffer.b(owner.KeyComparer);
+                        this.buffer.Sort(owner.KeyComparer);
                         // Descending starts at the last buffered key (count - 1), ascending at 0.
                         // Example: 3 keys give a start index of 2 for descending.
-                        this.index = this.order == Order.Descending ? this.buffer.anw - 1 : 0;
+                        this.index = this.order == Order.Descending ? this.buffer.Count - 1 : 0;
                         break;
                     // States 1 and 2 record the direction of the last hit, so resuming steps past
                     // that key before the next lookup.
@@ -1014,7 +1014,7 @@ internal partial class IndexFactory<T> {
 
                 if (this.order == Order.Descending) {
                     for (; this.index >= 0; this.index--) {
-                        var node = owner.Find2(this.buffer.anv[this.index]);
+                        var node = owner.Find2(this.buffer.Items[this.index]);
                         // Keys with no node in the tree are skipped silently, so the sequence can
                         // be shorter than the key list.
                         if (node != null) {
@@ -1025,8 +1025,8 @@ internal partial class IndexFactory<T> {
                     }
                 }
                 else {
-                    for (; this.index < this.buffer.anw; this.index++) {
-                        var node = owner.Find2(this.buffer.anv[this.index]);
+                    for (; this.index < this.buffer.Count; this.index++) {
+                        var node = owner.Find2(this.buffer.Items[this.index]);
                         if (node != null) {
                             this.current = node;
                             this.state = 2;
@@ -1119,12 +1119,6 @@ internal partial class IndexFactory<T> {
             }
             private set {
                 this.comparer = value;
-            }
-        }
-
-        Function<T, TKey> IKeyedIndex<TKey>.KeySelector2 {
-            get {
-                return this.cuk;
             }
         }
 

@@ -28,7 +28,7 @@ internal partial class IndexFactory<T>
             {
                 var parent = (Subindex<T>) item.Parent;
                 foreach (IndexBucket bucket in EnumerateAll())
-                    bucket.Subindexes[parent.cj].InsertItem(item);
+                    bucket.Subindexes[parent.Position].InsertItem(item);
             }
         }
 
@@ -47,7 +47,7 @@ internal partial class IndexFactory<T>
             {
                 var parent = (Subindex<T>) subindex.Parent;
                 foreach (IndexBucket bucket in EnumerateAll())
-                    bucket.Subindexes[parent.cj].RemoveSubindex(subindex);
+                    bucket.Subindexes[parent.Position].RemoveSubindex(subindex);
             }
         }
 
@@ -57,7 +57,7 @@ internal partial class IndexFactory<T>
             // position.
             if (bucket.Subindexes.Count > 1)
             {
-                bucket.Subindexes.RemoveAt(subindex.d);
+                bucket.Subindexes.RemoveAt(subindex.Position);
                 return;
             }
             bucket.Subindexes.Clear();
@@ -75,7 +75,7 @@ internal partial class IndexFactory<T>
             // A lookup of all items by key is built only when the definition can scan its items.
             var scanner = (object) Definition as IIndexScanner<T>;
             if (scanner != null)
-                lookup = scanner.All(Order.Unordered).ToLookup(ParentRoot.bt.AsDelegate());
+                lookup = scanner.All(Order.Unordered).ToLookup(ParentRoot.KeySelector.AsDelegate());
             foreach (IndexBucket bucket in EnumerateAll())
             {
                 count += bucket.ItemCount;
@@ -93,24 +93,24 @@ internal partial class IndexFactory<T>
         /// </summary>
         private static readonly IndexBucket[] EmptyLeaves = new IndexBucket[0];
 
-        private sealed partial class JoinScan<ac, y> : JoinEnumerableBase<T, ac, y>
+        private sealed partial class JoinScan<TInner, TResult> : JoinEnumerableBase<T, TInner, TResult>
         {
-            private readonly IndexFactory<ac>.IndexScanBase<TKey> otherScan;
-            private IEnumerable<y> orderedPairs;
-            private IEnumerable<y> forwardPairs;
-            private IEnumerable<y> reversePairs;
+            private readonly IndexFactory<TInner>.IndexScanBase<TKey> otherScan;
+            private IEnumerable<TResult> orderedPairs;
+            private IEnumerable<TResult> forwardPairs;
+            private IEnumerable<TResult> reversePairs;
 
-            public override Function<ac, TKey> RightKeyFunction
+            public override Function<TInner, TKey> RightKeyFunction
             {
-                get { return otherScan.ParentRoot.bt; }
+                get { return otherScan.ParentRoot.KeySelector; }
             }
 
             public override Function<T, TKey> LeftKeyFunction
             {
-                get { return indexScan.ParentRoot.bt; }
+                get { return indexScan.ParentRoot.KeySelector; }
             }
 
-            public JoinScan(IndexScanBase<TKey> scan, IndexFactory<ac>.IndexScanBase<TKey> other, JoinSpec<T, ac, y> spec)
+            public JoinScan(IndexScanBase<TKey> scan, IndexFactory<TInner>.IndexScanBase<TKey> other, JoinSpec<T, TInner, TResult> spec)
                 : base(scan, spec)
             {
                 otherScan = other;
@@ -120,11 +120,11 @@ internal partial class IndexFactory<T>
             /// Picks the cheapest strategy from the key counts on each side; an empty side means no
             /// matches, so it returns before touching either tree.
             /// </summary>
-            public override IEnumerator<y> GetEnumerator()
+            public override IEnumerator<TResult> GetEnumerator()
             {
                 // optimization: empty source(s)
                 if (indexScan.Count == 0 || otherScan.Count == 0)
-                    return EmptyEnumerator<y>.Instance;
+                    return EmptyEnumerator<TResult>.Instance;
 
                 // optimization: a side has a single key
                 if (indexScan.Count == 1)
@@ -146,7 +146,7 @@ internal partial class IndexFactory<T>
                 {
                     // storing the result of an index operation is easy if they are matching
                     if (orderedPairs == null)
-                        orderedPairs = BuildOrderedPairs(definition.g != C1.LiveLinq.Order.Descending);
+                        orderedPairs = BuildOrderedPairs(definition.Order != C1.LiveLinq.Order.Descending);
 
                     return orderedPairs.GetEnumerator();
                 }
@@ -156,7 +156,7 @@ internal partial class IndexFactory<T>
                 if (indexScan.Count <= otherScan.Count)
                 {
                     if (forwardPairs == null)
-                        forwardPairs = BuildPairs(indexScan, otherScan, Project, definition.g != C1.LiveLinq.Order.Descending);
+                        forwardPairs = BuildPairs(indexScan, otherScan, Project, definition.Order != C1.LiveLinq.Order.Descending);
 
                     return forwardPairs.GetEnumerator();
                 }
@@ -166,44 +166,44 @@ internal partial class IndexFactory<T>
                 // argument order.
                 if (reversePairs == null)
                 {
-                    var foo = definition.d.f().AsDelegate();
-                    Func<ac, T, y> fin = (other, item) =>
+                    var swappedSelector = definition.ResultSelector.Swap().AsDelegate();
+                    Func<TInner, T, TResult> swappedProject = (other, item) =>
                     {
                         // Any failure inside the user's join function comes out as an
                         // InvalidOperationException, with the original as the inner exception.
-                        try { return foo(other, item); }
-                        catch (Exception execption) { throw new InvalidOperationException(EMCommon.ab, execption); }
+                        try { return swappedSelector(other, item); }
+                        catch (Exception exception) { throw new InvalidOperationException(EMCommon.ab, exception); }
                     };
-                    reversePairs = IndexFactory<ac>.IndexScanBase<TKey>.JoinScan<T, y>.BuildPairs(otherScan, indexScan, fin, definition.g != C1.LiveLinq.Order.Descending);
+                    reversePairs = IndexFactory<TInner>.IndexScanBase<TKey>.JoinScan<T, TResult>.BuildPairs(otherScan, indexScan, swappedProject, definition.Order != C1.LiveLinq.Order.Descending);
                 }
 
                 return reversePairs.GetEnumerator();
             }
 
-            private IEnumerator<y> ScanInnerJoin()
+            private IEnumerator<TResult> ScanInnerJoin()
             {
                 // Walks matching key pairs in the direction set by the definition; any order other
                 // than Descending counts as ascending.
-                foreach (RedBlackTree2<TKey>.NodePair pair in indexScan.InnerJoin(otherScan, definition.g != C1.LiveLinq.Order.Descending))
+                foreach (RedBlackTree2<TKey>.NodePair pair in indexScan.InnerJoin(otherScan, definition.Order != C1.LiveLinq.Order.Descending))
                 {
-                    var foo = (IndexBucket) pair.a;
-                    var bar = (IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket) pair.b;
+                    var leftBucket = (IndexBucket) pair.First;
+                    var rightBucket = (IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket) pair.Second;
                     // Single-item buckets skip the inner loop. Only many-to-many buckets need a
                     // nested loop, and there the smaller bucket is the outer loop.
-                    if (foo.ItemCount == 1)
+                    if (leftBucket.ItemCount == 1)
                     {
-                        if (bar.ItemCount == 1)
-                            yield return Project(foo.GetSingleItem(), bar.GetSingleItem());
+                        if (rightBucket.ItemCount == 1)
+                            yield return Project(leftBucket.GetSingleItem(), rightBucket.GetSingleItem());
                         else
-                            foreach (ac other in bar)
-                                yield return Project(foo.GetSingleItem(), other);
+                            foreach (TInner other in rightBucket)
+                                yield return Project(leftBucket.GetSingleItem(), other);
                     }
                     else
                     {
-                        if (bar.ItemCount == 1)
+                        if (rightBucket.ItemCount == 1)
                         {
-                            ac single = bar.GetSingleItem();
-                            foreach (T item in foo)
+                            TInner single = rightBucket.GetSingleItem();
+                            foreach (T item in leftBucket)
                                 yield return Project(item, single);
                         }
                         else
@@ -212,17 +212,17 @@ internal partial class IndexFactory<T>
                             // repeatedly. Example: 2 items against 5 gives 2 passes over the
                             // cached 5, yielding 10 results. When the right bucket is the smaller
                             // one, results are grouped by right item, not left item.
-                            if (foo.ItemCount < bar.ItemCount)
+                            if (leftBucket.ItemCount < rightBucket.ItemCount)
                             {
-                                IEnumerable<ac> cached = C1.LiveLinq.Sequence.CacheIfQuery(bar);
-                                foreach (T item in foo)
-                                    foreach (ac other in cached)
+                                IEnumerable<TInner> cached = C1.LiveLinq.Sequence.CacheIfQuery(rightBucket);
+                                foreach (T item in leftBucket)
+                                    foreach (TInner other in cached)
                                         yield return Project(item, other);
                             }
                             else
                             {
-                                IEnumerable<T> cached = C1.LiveLinq.Sequence.CacheIfQuery(foo);
-                                foreach (ac other in bar)
+                                IEnumerable<T> cached = C1.LiveLinq.Sequence.CacheIfQuery(leftBucket);
+                                foreach (TInner other in rightBucket)
                                     foreach (T item in cached)
                                         yield return Project(item, other);
                             }
@@ -231,45 +231,45 @@ internal partial class IndexFactory<T>
                 }
             }
 
-            private IEnumerator<y> ScanBackward()
+            private IEnumerator<TResult> ScanBackward()
             {
-                var foo = otherScan.Root as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
+                var rightBucket = otherScan.Root as IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket;
                 // A null key on the single root bucket matches nothing, so no lookup is made.
-                if (foo.Key4 == null)
+                if (rightBucket.Key4 == null)
                     yield break;
                 // A missing match in this index ends the enumeration with no results.
-                var bar = indexScan.Find2(foo.Key4) as IndexBucket;
-                if (bar == null)
+                var leftBucket = indexScan.Find2(rightBucket.Key4) as IndexBucket;
+                if (leftBucket == null)
                     yield break;
-                if (bar.ItemCount == 1)
+                if (leftBucket.ItemCount == 1)
                 {
-                    if (foo.ItemCount == 1)
-                        yield return Project(bar.GetSingleItem(), foo.GetSingleItem());
+                    if (rightBucket.ItemCount == 1)
+                        yield return Project(leftBucket.GetSingleItem(), rightBucket.GetSingleItem());
                     else
-                        foreach (ac other in foo)
-                            yield return Project(bar.GetSingleItem(), other);
+                        foreach (TInner other in rightBucket)
+                            yield return Project(leftBucket.GetSingleItem(), other);
                 }
                 else
                 {
-                    if (foo.ItemCount == 1)
+                    if (rightBucket.ItemCount == 1)
                     {
-                        ac single = foo.GetSingleItem();
-                        foreach (T item in bar)
+                        TInner single = rightBucket.GetSingleItem();
+                        foreach (T item in leftBucket)
                             yield return Project(item, single);
                     }
                     else
                     {
-                        if (bar.ItemCount < foo.ItemCount)
+                        if (leftBucket.ItemCount < rightBucket.ItemCount)
                         {
-                            IEnumerable<ac> cached = C1.LiveLinq.Sequence.CacheIfQuery(foo);
-                            foreach (T item in bar)
-                                foreach (ac other in cached)
+                            IEnumerable<TInner> cached = C1.LiveLinq.Sequence.CacheIfQuery(rightBucket);
+                            foreach (T item in leftBucket)
+                                foreach (TInner other in cached)
                                     yield return Project(item, other);
                         }
                         else
                         {
-                            IEnumerable<T> cached = C1.LiveLinq.Sequence.CacheIfQuery(bar);
-                            foreach (ac other in foo)
+                            IEnumerable<T> cached = C1.LiveLinq.Sequence.CacheIfQuery(leftBucket);
+                            foreach (TInner other in rightBucket)
                                 foreach (T item in cached)
                                     yield return Project(item, other);
                         }
@@ -277,44 +277,44 @@ internal partial class IndexFactory<T>
                 }
             }
 
-            private IEnumerator<y> ScanProbe()
+            private IEnumerator<TResult> ScanProbe()
             {
-                var foo = indexScan.Root as IndexBucket;
+                var leftBucket = indexScan.Root as IndexBucket;
                 // Same null-key rule as the backward scan, applied to this side's root bucket.
-                if (foo.Key4 == null)
+                if (leftBucket.Key4 == null)
                     yield break;
-                var bar = otherScan.Find2(foo.Key4) as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
-                if (bar == null)
+                var rightBucket = otherScan.Find2(leftBucket.Key4) as IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket;
+                if (rightBucket == null)
                     yield break;
-                if (foo.ItemCount == 1)
+                if (leftBucket.ItemCount == 1)
                 {
-                    if (bar.ItemCount == 1)
-                        yield return Project(foo.GetSingleItem(), bar.GetSingleItem());
+                    if (rightBucket.ItemCount == 1)
+                        yield return Project(leftBucket.GetSingleItem(), rightBucket.GetSingleItem());
                     else
-                        foreach (ac other in bar)
-                            yield return Project(foo.GetSingleItem(), other);
+                        foreach (TInner other in rightBucket)
+                            yield return Project(leftBucket.GetSingleItem(), other);
                 }
                 else
                 {
-                    if (bar.ItemCount == 1)
+                    if (rightBucket.ItemCount == 1)
                     {
-                        ac single = bar.GetSingleItem();
-                        foreach (T item in foo)
+                        TInner single = rightBucket.GetSingleItem();
+                        foreach (T item in leftBucket)
                             yield return Project(item, single);
                     }
                     else
                     {
-                        if (foo.ItemCount < bar.ItemCount)
+                        if (leftBucket.ItemCount < rightBucket.ItemCount)
                         {
-                            IEnumerable<ac> cached = C1.LiveLinq.Sequence.CacheIfQuery(bar);
-                            foreach (T item in foo)
-                                foreach (ac other in cached)
+                            IEnumerable<TInner> cached = C1.LiveLinq.Sequence.CacheIfQuery(rightBucket);
+                            foreach (T item in leftBucket)
+                                foreach (TInner other in cached)
                                     yield return Project(item, other);
                         }
                         else
                         {
-                            IEnumerable<T> cached = C1.LiveLinq.Sequence.CacheIfQuery(foo);
-                            foreach (ac other in bar)
+                            IEnumerable<T> cached = C1.LiveLinq.Sequence.CacheIfQuery(leftBucket);
+                            foreach (TInner other in rightBucket)
                                 foreach (T item in cached)
                                     yield return Project(item, other);
                         }
@@ -326,43 +326,43 @@ internal partial class IndexFactory<T>
             /// Shared by the ordered and outer join paths. The bucket pairs must come from this
             /// index and the other index in that order, because the casts assume it.
             /// </summary>
-            private static IEnumerable<y> CreatePairEnumerable(IEnumerable<RedBlackTree2<TKey>.NodePair> pairs, Func<T, ac, y> selector)
+            private static IEnumerable<TResult> CreatePairEnumerable(IEnumerable<RedBlackTree2<TKey>.NodePair> pairs, Func<T, TInner, TResult> selector)
             {
                 foreach (RedBlackTree2<TKey>.NodePair pair in pairs)
                 {
-                    var foo = pair.a as IndexBucket;
-                    var bar = pair.b as IndexFactory<ac>.IndexScanBase<TKey>.IndexBucket;
-                    if (foo.ItemCount == 1)
+                    var leftBucket = pair.First as IndexBucket;
+                    var rightBucket = pair.Second as IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket;
+                    if (leftBucket.ItemCount == 1)
                     {
-                        if (bar.ItemCount == 1)
-                            yield return selector(foo.GetSingleItem(), bar.GetSingleItem());
+                        if (rightBucket.ItemCount == 1)
+                            yield return selector(leftBucket.GetSingleItem(), rightBucket.GetSingleItem());
                         else
-                            foreach (ac other in bar)
-                                yield return selector(foo.GetSingleItem(), other);
+                            foreach (TInner other in rightBucket)
+                                yield return selector(leftBucket.GetSingleItem(), other);
                     }
                     else
                     {
-                        if (bar.ItemCount == 1)
+                        if (rightBucket.ItemCount == 1)
                         {
-                            ac single = bar.GetSingleItem();
-                            foreach (T item in foo)
+                            TInner single = rightBucket.GetSingleItem();
+                            foreach (T item in leftBucket)
                                 yield return selector(item, single);
                         }
                         else
                         {
                             // Same sizing rule as the forward scan: cache the larger bucket and
                             // loop over it once per item of the smaller one.
-                            if (foo.ItemCount < bar.ItemCount)
+                            if (leftBucket.ItemCount < rightBucket.ItemCount)
                             {
-                                IEnumerable<ac> cached = C1.LiveLinq.Sequence.CacheIfQuery(bar);
-                                foreach (T item in foo)
-                                    foreach (ac other in cached)
+                                IEnumerable<TInner> cached = C1.LiveLinq.Sequence.CacheIfQuery(rightBucket);
+                                foreach (T item in leftBucket)
+                                    foreach (TInner other in cached)
                                         yield return selector(item, other);
                             }
                             else
                             {
-                                IEnumerable<T> cached = C1.LiveLinq.Sequence.CacheIfQuery(foo);
-                                foreach (ac other in bar)
+                                IEnumerable<T> cached = C1.LiveLinq.Sequence.CacheIfQuery(leftBucket);
+                                foreach (TInner other in rightBucket)
                                     foreach (T item in cached)
                                         yield return selector(item, other);
                             }
@@ -371,12 +371,12 @@ internal partial class IndexFactory<T>
                 }
             }
 
-            private IEnumerable<y> BuildOrderedPairs(bool ascending)
+            private IEnumerable<TResult> BuildOrderedPairs(bool ascending)
             {
                 return CreatePairEnumerable(indexScan.InnerJoin(otherScan, ascending), Project);
             }
 
-            private static IEnumerable<y> BuildPairs(RedBlackTree2<TKey> left, RedBlackTree2<TKey> right, Func<T, ac, y> selector, bool ascending)
+            private static IEnumerable<TResult> BuildPairs(RedBlackTree2<TKey> left, RedBlackTree2<TKey> right, Func<T, TInner, TResult> selector, bool ascending)
             {
                 return CreatePairEnumerable(left.JoinOuter(right, ascending), selector);
             }

@@ -40,8 +40,6 @@ internal partial class IndexFactory<T>
 	internal interface IKeyedIndex<TKey> : IIndexSource
 	{
 		Function<T, TKey> KeySelector { get; }
-		Function<T, TKey> KeySelector2 { get; }
-		Function<T, TKey> bt { get; }
 		IComparer<TKey> Comparer { get; }
 		CultureInfo Locale { get; }
 		bool CanModifyKey { get; }
@@ -167,12 +165,7 @@ internal partial class IndexFactory<T>
 
 		Function<T, TKey> IKeyedIndex<TKey>.KeySelector
 		{
-			get { return cuk; }
-		}
-
-		Function<T, TKey> IKeyedIndex<TKey>.bt
-		{
-			get { return cuk; }
+			get { return keyFunction; }
 		}
 
 		CultureInfo IKeyedIndex<TKey>.Locale
@@ -288,7 +281,7 @@ internal partial class IndexFactory<T>
 {
 	private abstract partial class IndexScanBase<TKey>
 	{
-		private sealed partial class ConstantScan<ac, y>
+		private sealed partial class ConstantScan<TInner, TResult>
 		{
 			/// <summary>
 			/// The state of the iterator: the outer walk over the index buckets paired with the
@@ -297,7 +290,7 @@ internal partial class IndexFactory<T>
 			/// <summary>
 			/// The join in key order: the outer items grouped by key and merged with the index.
 			/// </summary>
-			private IEnumerable<y> BuildSequence()
+			private IEnumerable<TResult> BuildSequence()
 			{
 				return new ConstantIterator(-2) { owner = this };
 			}
@@ -306,7 +299,7 @@ internal partial class IndexFactory<T>
 			/// The join with no order asked: each index bucket with the outer items of its key,
 			/// looked up.
 			/// </summary>
-			private IEnumerable<y> BuildCachedSequence()
+			private IEnumerable<TResult> BuildCachedSequence()
 			{
 				return new LookupJoinEnumerator(-2) { owner = this };
 			}
@@ -315,11 +308,11 @@ internal partial class IndexFactory<T>
 			{
 				private int state;
 				private readonly int threadId;
-				private y current;
-				internal ConstantScan<ac, y> owner;
+				private TResult current;
+				internal ConstantScan<TInner, TResult> owner;
 				private IEnumerator<RedBlackTree2<TKey>.NodePair> outerEnumerator;
 				private IEnumerator<T> innerEnumerator;
-				private IEnumerable<ac> innerSeq;
+				private IEnumerable<TInner> innerSeq;
 
 				public ConstantIterator(int initialState)
 				{
@@ -357,7 +350,7 @@ internal partial class IndexFactory<T>
 			/// <summary>
 			/// The buckets that the query reads.
 			/// </summary>
-			private IEnumerable<TreeNode<TKey>> dcc
+			private IEnumerable<TreeNode<TKey>> Buckets
 			{
 				get { return nodes; }
 			}

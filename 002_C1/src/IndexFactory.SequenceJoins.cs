@@ -13,36 +13,35 @@ partial class IndexFactory<T>
 {
     private abstract partial class IndexScanBase<TKey>
     {
-        private sealed partial class ConstantScan<ac, y> : IndexFactory<T>.IndexScanBase<TKey>.JoinEnumerableBase<T, IEnumerable<ac>, y>
+        private sealed partial class ConstantScan<TInner, TResult> : IndexFactory<T>.IndexScanBase<TKey>.JoinEnumerableBase<T, IEnumerable<TInner>, TResult>
         {
-            private sealed partial class ConstantIterator : IEnumerable<y>, IEnumerable, IEnumerator<y>, IDisposable, IEnumerator
+            private sealed partial class ConstantIterator : IEnumerable<TResult>, IEnumerable, IEnumerator<TResult>, IDisposable, IEnumerator
             {
                 bool IEnumerator.MoveNext()
                 {
                     bool finished = false;
                     try
                     {
-                        IndexFactory<T>.IndexScanBase<TKey>.ConstantScan<ac, y> scan = this.owner;
+                        IndexFactory<T>.IndexScanBase<TKey>.ConstantScan<TInner, TResult> scan = this.owner;
                         switch (state)
                         {
                             case 0:
                             {
                                 state = -1;
-                                TreeDictionary<TKey, List<ac>> groups = new TreeDictionary<TKey, List<ac>>();
-                                Func<ac, TKey> func = scan.keyFunction.AsDelegate();
-                                foreach (ac value in scan.source)
+                                TreeDictionary<TKey, List<TInner>> groups = new TreeDictionary<TKey, List<TInner>>();
+                                Func<TInner, TKey> func = scan.keyFunction.AsDelegate();
+                                foreach (TInner value in scan.source)
                                 {
-                                    EntryNode<TKey, List<ac>> entry = groups.Find3(func(value)) as EntryNode<TKey, List<ac>>;
+                                    EntryNode<TKey, List<TInner>> entry = groups.Find3(func(value)) as EntryNode<TKey, List<TInner>>;
                                     if (entry.Value == null)
                                     {
-                                        entry.Value = new List<ac>();
+                                        entry.Value = new List<TInner>();
                                     }
 
                                     entry.Value.Add(value);
                                 }
 
-                                JoinSpec<T, IEnumerable<ac>, y> spec = scan.definition;
-                                this.outerEnumerator = scan.indexScan.OuterJoin(groups, spec.g == C1.LiveLinq.Order.Ascending).GetEnumerator();
+                                this.outerEnumerator = scan.indexScan.OuterJoin(groups, scan.definition.Order == C1.LiveLinq.Order.Ascending).GetEnumerator();
                                 state = -3;
                                 break;
                             }
@@ -85,11 +84,11 @@ partial class IndexFactory<T>
                             }
 
                             RedBlackTree2<TKey>.NodePair pair = this.outerEnumerator.Current;
-                            IndexBucket bucket = pair.a as IndexBucket;
+                            IndexBucket bucket = pair.First as IndexBucket;
                             this.innerSeq = null;
-                            if (pair.b != null)
+                            if (pair.Second != null)
                             {
-                                EntryNode<TKey, List<ac>> matched = pair.b as EntryNode<TKey, List<ac>>;
+                                EntryNode<TKey, List<TInner>> matched = pair.Second as EntryNode<TKey, List<TInner>>;
                                 this.innerSeq = matched.Value;
                             }
 
@@ -137,7 +136,7 @@ partial class IndexFactory<T>
                     }
                 }
 
-                y IEnumerator<y>.Current
+                TResult IEnumerator<TResult>.Current
                 {
                     [DebuggerHidden] get { return current; }
                 }
@@ -154,7 +153,7 @@ partial class IndexFactory<T>
                 }
 
                 [DebuggerHidden]
-                IEnumerator<y> IEnumerable<y>.GetEnumerator()
+                IEnumerator<TResult> IEnumerable<TResult>.GetEnumerator()
                 {
                     ConstantIterator iterator;
                     if (state == -2 && threadId == Environment.CurrentManagedThreadId)
@@ -174,25 +173,25 @@ partial class IndexFactory<T>
                 [DebuggerHidden]
                 IEnumerator IEnumerable.GetEnumerator()
                 {
-                    return ((IEnumerable<y>)this).GetEnumerator();
+                    return ((IEnumerable<TResult>)this).GetEnumerator();
                 }
             }
 
-            private sealed class LookupJoinEnumerator : IEnumerable<y>, IEnumerable, IEnumerator<y>, IDisposable, IEnumerator
+            private sealed class LookupJoinEnumerator : IEnumerable<TResult>, IEnumerable, IEnumerator<TResult>, IDisposable, IEnumerator
             {
                 private int state;
 
-                private y current;
+                private TResult current;
 
                 private int threadId;
 
-                public IndexFactory<T>.IndexScanBase<TKey>.ConstantScan<ac, y> owner;
+                public IndexFactory<T>.IndexScanBase<TKey>.ConstantScan<TInner, TResult> owner;
 
-                private ILookup<TKey, ac> keyLookup;
+                private ILookup<TKey, TInner> keyLookup;
 
                 private IEnumerator<TreeNode<TKey>> groupEnumerator;
 
-                private IEnumerable<ac> matchedItems;
+                private IEnumerable<TInner> matchedItems;
 
                 private IEnumerator<T> innerEnumerator;
 
@@ -228,7 +227,7 @@ partial class IndexFactory<T>
                     bool finished = false;
                     try
                     {
-                        IndexFactory<T>.IndexScanBase<TKey>.ConstantScan<ac, y> scan = this.owner;
+                        IndexFactory<T>.IndexScanBase<TKey>.ConstantScan<TInner, TResult> scan = this.owner;
                         switch (state)
                         {
                             case 0:
@@ -321,7 +320,7 @@ partial class IndexFactory<T>
                     }
                 }
 
-                y IEnumerator<y>.Current
+                TResult IEnumerator<TResult>.Current
                 {
                     [DebuggerHidden] get { return current; }
                 }
@@ -338,7 +337,7 @@ partial class IndexFactory<T>
                 }
 
                 [DebuggerHidden]
-                IEnumerator<y> IEnumerable<y>.GetEnumerator()
+                IEnumerator<TResult> IEnumerable<TResult>.GetEnumerator()
                 {
                     LookupJoinEnumerator enumerator;
                     if (state == -2 && threadId == Environment.CurrentManagedThreadId)
@@ -358,7 +357,7 @@ partial class IndexFactory<T>
                 [DebuggerHidden]
                 IEnumerator IEnumerable.GetEnumerator()
                 {
-                    return ((IEnumerable<y>)this).GetEnumerator();
+                    return ((IEnumerable<TResult>)this).GetEnumerator();
                 }
             }
         }
@@ -380,7 +379,7 @@ partial class IndexFactory<T>
 
             public ExpressionJoin(IndexFactory<T>.IndexScanBase<TKey> scan, IEnumerable<TOuter> items, Func<TOuter, TKey> selector, JoinSpec<T, TOuter, TResult> descriptor)
             {
-                if (descriptor.g != default(C1.LiveLinq.Order))
+                if (descriptor.Order != default(C1.LiveLinq.Order))
                 {
                     throw new NotSupportedException(EMIndexing.l);
                 }
@@ -394,8 +393,7 @@ partial class IndexFactory<T>
             public IEnumerator<TResult> GetEnumerator()
             {
                 IndexBucket[] x = indexScan.FlattenNodes();
-                JoinSpec<T, TOuter, TResult> md = this.joinDescriptor;
-                switch (md.f)
+                switch (this.joinDescriptor.Operator)
                 {
                     case JoinOperator.Less:
                         return CreateLessIterator(x, false);
@@ -406,8 +404,7 @@ partial class IndexFactory<T>
                     case JoinOperator.GreaterOrEqual:
                         return CreateGreaterIterator(x, true);
                     default:
-                        md = this.joinDescriptor;
-                        throw EnumValidator.a(md.f);
+                        throw EnumValidator.InvalidValue(this.joinDescriptor.Operator);
                 }
             }
 
@@ -419,7 +416,7 @@ partial class IndexFactory<T>
             private IEnumerator<TResult> CreateLessIterator(IndexBucket[] buckets, bool inclusive)
             {
                 int bound = inclusive ? 1 : 0;
-                Func<T, TOuter, TResult> projector = joinDescriptor.d.AsDelegate();
+                Func<T, TOuter, TResult> projector = joinDescriptor.ResultSelector.AsDelegate();
                 foreach (TOuter outer in outerItems)
                 {
                     TKey key = keySelector(outer);
@@ -441,7 +438,7 @@ partial class IndexFactory<T>
             private IEnumerator<TResult> CreateGreaterIterator(IndexBucket[] buckets, bool inclusive)
             {
                 int bound = inclusive ? -1 : 0;
-                Func<T, TOuter, TResult> projector = joinDescriptor.d.AsDelegate();
+                Func<T, TOuter, TResult> projector = joinDescriptor.ResultSelector.AsDelegate();
                 foreach (TOuter outer in outerItems)
                 {
                     TKey key = keySelector(outer);
@@ -471,7 +468,7 @@ partial class IndexFactory<T>
 
             public override Function<T, TKey> LeftKeyFunction
             {
-                get { return indexScan.ParentRoot.KeySelector2; }
+                get { return indexScan.ParentRoot.KeySelector; }
             }
 
             public override Function<TOuter, TKey> RightKeyFunction
@@ -484,8 +481,7 @@ partial class IndexFactory<T>
             {
                 sourceItems = items;
                 keyFunction = keys;
-                JoinSpec<T, TOuter, TResult> md = definition;
-                if (md.g == default(C1.LiveLinq.Order))
+                if (definition.Order == default(C1.LiveLinq.Order))
                 {
                     results = EnumerateUnordered();
                 }
@@ -507,29 +503,24 @@ partial class IndexFactory<T>
 
             private IEnumerable<TResult> BuildOrderedResults()
             {
-                IndexFactory<T>.IndexScanBase<TKey> scan = this.indexScan;
-                IEnumerable<TOuter> items = sourceItems;
-                Function<TOuter, TKey> keys = keyFunction;
-                JoinSpec<T, TOuter, TResult> md = definition;
-                return EnumerateOrderedGroups(scan.MatchKeys(items, keys, md.g == C1.LiveLinq.Order.Ascending));
+                return EnumerateOrderedGroups(this.indexScan.MatchKeys(sourceItems, keyFunction, definition.Order == C1.LiveLinq.Order.Ascending));
             }
 
             private IEnumerable<TResult> EnumerateOrderedGroups(IEnumerable<RedBlackTree2<TKey>.ElementNodePair<TOuter>> sourceGroups)
             {
-                JoinSpec<T, TOuter, TResult> md = definition;
-                Func<T, TOuter, TResult> projector = md.d.AsDelegate();
+                Func<T, TOuter, TResult> projector = definition.ResultSelector.AsDelegate();
                 foreach (RedBlackTree2<TKey>.ElementNodePair<TOuter> group in sourceGroups)
                 {
-                    IndexBucket bucket = group.a as IndexBucket;
+                    IndexBucket bucket = group.Node as IndexBucket;
                     if (bucket.ItemCount == 1)
                     {
-                        yield return projector(bucket.GetSingleItem(), group.b);
+                        yield return projector(bucket.GetSingleItem(), group.Element);
                     }
                     else
                     {
                         foreach (T item in bucket)
                         {
-                            yield return projector(item, group.b);
+                            yield return projector(item, group.Element);
                         }
                     }
                 }
@@ -583,8 +574,7 @@ partial class IndexFactory<T>
             {
                 source = items;
                 keyFunction = keys;
-                JoinSpec<IEnumerable<T>, TOuter, TResult> md = definition;
-                if (md.g == default(C1.LiveLinq.Order))
+                if (definition.Order == default(C1.LiveLinq.Order))
                 {
                     results = ScanSelected();
                 }

@@ -737,7 +737,7 @@ internal partial class IndexFactory<T>
 		{
 			// Key computation goes through CallSafe, which wraps how failures in the user's key
 			// selector surface.
-			return LiveLinqExtensions.CallSafe<T, TKey>(ParentRoot.KeySelector2.AsDelegate(), item);
+			return LiveLinqExtensions.CallSafe<T, TKey>(ParentRoot.KeySelector.AsDelegate(), item);
 		}
 
 		/// <summary>

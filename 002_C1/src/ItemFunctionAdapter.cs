@@ -23,7 +23,7 @@ internal class ItemFunctionAdapter<T, TResult> : Function<Row<T>, TResult>
 	{
 		// The lambda body is rebound from the item parameter to the row parameter so the
 		// expression takes a row.
-		return Lambda.Function<Row<T>, TResult>(Lambda.ExtractBody(expression, Row<T>.p), Row<T>.o);
+		return Lambda.Function<Row<T>, TResult>(Lambda.ExtractBody(expression, Row<T>.ParameterItem), Row<T>.Parameter);
 	}
 
 	public ItemFunctionAdapter(Function<T, TResult> innerFunction)
@@ -52,7 +52,7 @@ internal class BinaryItemFunctionAdapter<T1, T2, TResult> : BinaryFunction<Row<T
 
 	private static Expression<Func<Row<T1>, Row<T2>, TResult>> ConvertExpression(Expression<Func<T1, T2, TResult>> expression)
 	{
-		return Lambda.Function<Row<T1>, Row<T2>, TResult>(Lambda.ExtractBody(expression, Row<T1>.p, Row<T2>.p), Row<T1>.o, Row<T2>.o);
+		return Lambda.Function<Row<T1>, Row<T2>, TResult>(Lambda.ExtractBody(expression, Row<T1>.ParameterItem, Row<T2>.ParameterItem), Row<T1>.Parameter, Row<T2>.Parameter);
 	}
 
 	public BinaryItemFunctionAdapter(BinaryFunction<T1, T2, TResult> innerFunction)

@@ -74,7 +74,7 @@ internal sealed class JoinOperation<TOuter, TInner, TKey, TResult> : JoinBase<TO
             // Computed once on first use and cached; the swap depends only on ResultSelector,
             // which is set only in the constructors.
             if (flippedResultSelector == null)
-                flippedResultSelector = ResultSelector.f();
+                flippedResultSelector = ResultSelector.Swap();
             return flippedResultSelector;
         }
     }
@@ -92,7 +92,7 @@ internal sealed class JoinOperation<TOuter, TInner, TKey, TResult> : JoinBase<TO
             // check alone would recompute it on every access.
             if (!outerInverseComputed)
             {
-                outerInverse = ResultSelector.gg();
+                outerInverse = ResultSelector.InvertFirst();
                 outerInverseComputed = true;
             }
             return outerInverse;
@@ -155,7 +155,7 @@ internal sealed class JoinOperation<TOuter, TInner, TKey, TResult> : JoinBase<TO
                 if (Direction == C1.LiveLinq.Order.None)
                     return System.Linq.Enumerable.GroupJoin(outer.items, inner.items, outer.keySelector.AsDelegate(), inner.keySelector.AsDelegate(), ResultSelector.AsDelegate());
 
-                OrderBy = OrderSpec<TResult>.m<IEnumerable<TInner>, TOuter, TResult, TKey>(Direction, outerSide.KeySelector, null, ResultSelector);
+                OrderBy = OrderSpec<TResult>.CreateJoinOrder<IEnumerable<TInner>, TOuter, TResult, TKey>(Direction, outerSide.KeySelector, null, ResultSelector);
                 // The merge-join result is kept across recomputations and not rebuilt when an
                 // index goes stale or the culture changes, so it is reused as built the first
                 // time.

@@ -76,24 +76,9 @@ internal struct JoinSpec<TOuter, TInner, TResult>
 	{ }
 
 	/// <summary>
-	/// Order, ResultSelector and Operator under the names that the index scans read.
+	/// Operator under the name that the index scans read.
 	/// </summary>
 	internal JoinOperator JoinOperator
-	{
-		get { return this.joinOperator; }
-	}
-
-	internal Order g
-	{
-		get { return this.order; }
-	}
-
-	internal BinaryFunction<TOuter, TInner, TResult> d
-	{
-		get { return this.resultSelector; }
-	}
-
-	internal JoinOperator f
 	{
 		get { return this.joinOperator; }
 	}

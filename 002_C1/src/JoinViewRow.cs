@@ -16,7 +16,7 @@ internal class JoinViewRow<TFirst, TSecond, TResult> : Row<TResult>
 		set
 		{
 			// Assignments are wrapped in the row's n() scope rather than set directly.
-			using (n())
+			using (SnapshotParentRows())
 			{
 				first = value;
 			}
@@ -28,7 +28,7 @@ internal class JoinViewRow<TFirst, TSecond, TResult> : Row<TResult>
 		get { return second; }
 		set
 		{
-			using (n())
+			using (SnapshotParentRows())
 			{
 				second = value;
 			}
@@ -67,7 +67,7 @@ internal class JoinViewRow<TFirst, TSecond, TResult> : Row<TResult>
 	{
 		// The source row used for updates follows the owning view's Side; Unsorted yields no
 		// source row.
-		switch ((az_ as BinaryViewImpl<TFirst, TSecond, TResult>).Side)
+		switch ((_view as BinaryViewImpl<TFirst, TSecond, TResult>).Side)
 		{
 			case SortDirection2.Unsorted:
 				return null;

@@ -5,11 +5,11 @@ using C1.LiveLinq.Metadata;
 /// <summary>
 /// Change record that also keeps the source information it came from.
 /// </summary>
-internal class ListChangeRow<t> : ChangeRecord<t>
+internal class ListChangeRow<T> : ChangeRecord<T>
 {
 	public readonly SourceInfo Metadata;
 
-	public ListChangeRow(Row<t> row, ChangeKind type, int ordinal, object value, SourceInfo listener)
+	public ListChangeRow(Row<T> row, ChangeKind type, int ordinal, object value, SourceInfo listener)
 		: base(row, type, ordinal, value)
 	{
 		Metadata = listener;
@@ -18,8 +18,8 @@ internal class ListChangeRow<t> : ChangeRecord<t>
 	/// <summary>
 	/// Carries the entry's ordinal over unchanged.
 	/// </summary>
-	public static ListChangeRow<t> FromSnapshot(CacheEntry<t> entry)
+	public static ListChangeRow<T> FromSnapshot(CacheEntry<T> entry)
 	{
-		return new ListChangeRow<t>(entry.Store, entry.Kind, entry.Ordinal, entry.Value, entry.Source);
+		return new ListChangeRow<T>(entry.Store, entry.Kind, entry.Ordinal, entry.Value, entry.Source);
 	}
 }

@@ -57,7 +57,7 @@ internal sealed class ListGroupView<TSourceRow, TKey, TItem> : GroupingView<TSou
       // Re-maintain the entire cache. Note that no adding
       // notifications will be delivered because we are in a Rebuild.
       rowsByKey.Clear();
-      foreach (var sourceRow in Entries.aq_)
+      foreach (var sourceRow in Entries.Source)
       {
          TKey key = GetKey(sourceRow);
          var gRow = GetRow(key, true, false);

@@ -42,22 +42,22 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
 
     protected TFirst GetLeftValue(Row<TResult> row)
     {
-        return (TFirst)row.af;
+        return (TFirst)row.FirstValue;
     }
 
     protected TSecond GetRightValue(Row<TResult> row)
     {
-        return (TSecond)row.ag;
+        return (TSecond)row.SecondValue;
     }
 
     public LiveQuery(BinaryFunction<TFirst, TSecond, TResult> function, IPropertyProvider leftOperand, IPropertyProvider rightOperand)
     {
         BinaryFunction<TFirst, TSecond, TResult> currentQuery = function;
         originalFunction = currentQuery;
-        // The rewrite and the column map are built inside the delegate handed to cj.a;
+        // The rewrite and the column map are built inside the delegate handed to ViewBuildStep.Run;
         // currentQuery is captured, so Lookup is assigned only after that call and picks up any
         // rewritten expression.
-        cj.a(delegate
+        ViewBuildStep.Run(delegate
         {
             LambdaExpression lambdaExpression = EnhancedTypeFactory.ReplaceMemberInits(currentQuery.Expression);
             // A new BinaryFunction is built only when ReplaceMemberInits returned a different
@@ -67,7 +67,7 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
                 currentQuery = new BinaryFunction<TFirst, TSecond, TResult>(lambdaExpression);
             }
 
-            columnMap = new ViewNodeFactory().a(currentQuery.Expression);
+            columnMap = new ViewNodeFactory().Analyze(currentQuery.Expression);
         });
         Lookup = currentQuery;
         _ = columnMap;
@@ -79,7 +79,7 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
     {
         try
         {
-            return Lookup.g(first, second);
+            return Lookup.Invoke(first, second);
         }
         catch (Exception ex)
         {
@@ -116,7 +116,7 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
             // that null result must also be remembered, so gg is called at most once.
             if (!firstKeySelectorCreated)
             {
-                Function<TResult, TFirst> lambda = Lookup.gg();
+                Function<TResult, TFirst> lambda = Lookup.InvertFirst();
                 if (lambda != null)
                 {
                     firstKeySelector = lambda.AsDelegate();
@@ -136,7 +136,7 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
             // Same caching rule as FirstKeySelector: a null from gh is stored and never retried.
             if (!secondKeySelectorCreated)
             {
-                Function<TResult, TSecond> lambda = Lookup.gh();
+                Function<TResult, TSecond> lambda = Lookup.InvertSecond();
                 if (lambda != null)
                 {
                     secondKeySelector = lambda.AsDelegate();
@@ -261,7 +261,7 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
             // The lambda is rewritten against source before the node is made, so the node's
             // generic arguments come from the rewritten lambda's two parameters plus source's
             // parameter and body types.
-            lambda = ViewBase<TResult>.PathVisitor<TFirst, TSecond>.d(source, lambda);
+            lambda = ViewBase<TResult>.PathVisitor<TFirst, TSecond>.AdjustReturnType(source, lambda);
             // RowValueNode is nested in the generic LiveQuery, so its closed type needs all four
             // type arguments: first, second, result and value.
             return ReflectionExtensions.CreateInstance<OrderedNode>(typeof(LiveQuery<,,>.RowValueNode<>).MakeGenericType(lambda.Parameters[0].Type, lambda.Parameters[1].Type, source.Parameters[0].Type, source.Body.Type), new object[] { source, lambda, path });
@@ -271,11 +271,11 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
         {
             if (index == 0)
             {
-                return ce<TFirst, TSecond>.d;
+                return SelectorLambdas<TFirst, TSecond>.FirstLambda;
             }
             if (index == 1)
             {
-                return ce<TFirst, TSecond>.f;
+                return SelectorLambdas<TFirst, TSecond>.SecondLambda;
             }
             return null;
         }
@@ -301,8 +301,8 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
             this.function = function;
             // Path here is the bool hiding ExpressionBase.Path and records whether the body uses
             // the first parameter; HasRight records use of the second.
-            base.Path = function.Body.Contains(function.cg_);
-            this.HasRight = function.Body.Contains(function.ch_);
+            base.Path = function.Body.Contains(function.FirstParameter);
+            this.HasRight = function.Body.Contains(function.SecondParameter);
             if (path != null)
             {
                 ((ExpressionBase)this).Path = path;
@@ -313,11 +313,11 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
                 // the two inputs; a body using both or neither keeps a null path.
                 if (base.Path && !this.HasRight)
                 {
-                    ((ExpressionBase)this).Path = PropertyPath.FromExpression(this.function.Body, this.function.cg_);
+                    ((ExpressionBase)this).Path = PropertyPath.FromExpression(this.function.Body, this.function.FirstParameter);
                 }
                 else if (this.HasRight && !base.Path)
                 {
-                    ((ExpressionBase)this).Path = PropertyPath.FromExpression(this.function.Body, this.function.ch_);
+                    ((ExpressionBase)this).Path = PropertyPath.FromExpression(this.function.Body, this.function.SecondParameter);
                 }
             }
 
@@ -330,20 +330,20 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
             // one using neither never matches.
             if (base.Path)
             {
-                return function.b(value);
+                return function.IsFirstArgument(value);
             }
             if (HasRight)
             {
-                return function.d(value);
+                return function.IsSecondArgument(value);
             }
             return false;
         }
 
         public override object GetRowValue(ViewRow row)
         {
-            TFirst first = (TFirst)row.af;
-            TSecond second = (TSecond)row.ag;
-            return this.function.g(first, second);
+            TFirst first = (TFirst)row.FirstValue;
+            TSecond second = (TSecond)row.SecondValue;
+            return this.function.Invoke(first, second);
         }
     }
 }

@@ -11,20 +11,20 @@ using C1.LiveLinq.Indexing.Search;
 using C1.LiveLinq.Expressions;
 using C1.LiveLinq.Optimization;
 
-internal abstract class LiveQueryBase<t> : IOrderedSequence<t>, IEnumerable<t>, IEnumerable
+internal abstract class LiveQueryBase<T> : IOrderedSequence<T>, IEnumerable<T>, IEnumerable
 {
-    public abstract Function<t, bool> Predicate { get; }
+    public abstract Function<T, bool> Predicate { get; }
 
-    public abstract IEnumerator<t> GetEnumerator();
+    public abstract IEnumerator<T> GetEnumerator();
 
-    protected abstract IndexBinding<t> BuildSource(LambdaExpression selector, bool temporary);
+    protected abstract IndexBinding<T> BuildSource(LambdaExpression selector, bool temporary);
 
     internal CultureInfo QueryCulture
     {
         get { return CultureInfo.CurrentCulture; }
     }
 
-    public virtual OrderSpec<t> Order
+    public virtual OrderSpec<T> Order
     {
         get { return null; }
     }
@@ -39,9 +39,9 @@ internal abstract class LiveQueryBase<t> : IOrderedSequence<t>, IEnumerable<t>, 
     /// otherwise the index order would disagree with how the query compares strings, so this throws
     /// rather than return an index whose results could differ from a scan.
     /// </summary>
-    public IndexBinding<t> PlanLambda(LambdaExpression selector, bool temporary)
+    public IndexBinding<T> PlanLambda(LambdaExpression selector, bool temporary)
     {
-        IndexBinding<t> binding = BuildSource(selector, temporary);
+        IndexBinding<T> binding = BuildSource(selector, temporary);
         if (!binding.IsUnavailable && selector.Body.Type == typeof(string) && binding.Definition.Locale != CultureInfo.CurrentCulture)
         {
             throw new QueryOptimizationException(StringExtensions.InvariantFormat(EMOptimization.e, binding.Definition));
@@ -49,12 +49,12 @@ internal abstract class LiveQueryBase<t> : IOrderedSequence<t>, IEnumerable<t>, 
         return binding;
     }
 
-    public IndexBinding<t> PlanExpression(Expression expression, bool temporary)
+    public IndexBinding<T> PlanExpression(Expression expression, bool temporary)
     {
         LambdaExpression lambda = expression as LambdaExpression;
         if (lambda == null)
         {
-            ParameterExpression parameter = Expression.Parameter(typeof(t), "x");
+            ParameterExpression parameter = Expression.Parameter(typeof(T), "x");
             // A bare expression becomes a one-parameter lambda by replacing every parameter node
             // with one new parameter of type t. This assumes the expression refers to a single row
             // parameter; two distinct parameters would be merged into one.
@@ -67,12 +67,12 @@ internal abstract class LiveQueryBase<t> : IOrderedSequence<t>, IEnumerable<t>, 
     {
     }
 
-    protected IEnumerator<t> ConcatWith(LiveQueryBase<t> other)
+    protected IEnumerator<T> ConcatWith(LiveQueryBase<T> other)
     {
-        return Sequence.Concat<t>(GetEnumerator(), other.GetEnumerator());
+        return Sequence.Concat<T>(GetEnumerator(), other.GetEnumerator());
     }
 
-    public virtual IndexedQueryBase<t> TryCombine(LiveQueryBase<t> other, LoadState state)
+    public virtual IndexedQueryBase<T> TryCombine(LiveQueryBase<T> other, LoadState state)
     {
         return null;
     }
@@ -82,28 +82,28 @@ internal abstract class LiveQueryBase<t> : IOrderedSequence<t>, IEnumerable<t>, 
     }
 }
 
-internal abstract class IndexedQueryBase<t> : LiveQueryBase<t>
+internal abstract class IndexedQueryBase<T> : LiveQueryBase<T>
 {
-    public readonly IndexBinding<t> Source;
+    public readonly IndexBinding<T> Source;
     public readonly C1.LiveLinq.Order ResultOrder;
 
     public abstract Type KeyType { get; }
 
-    public abstract IndexQuery<t> CreateIndexQuery();
+    public abstract IndexQuery<T> CreateIndexQuery();
 
-    public abstract IEnumerator<t> Dispatch(IndexedQueryBase<t> other);
+    public abstract IEnumerator<T> Dispatch(IndexedQueryBase<T> other);
 
     public Expression KeyBody
     {
         get { return Source.Definition.KeySelector.Body; }
     }
 
-    public override OrderSpec<t> Order
+    public override OrderSpec<T> Order
     {
         get { return CreateIndexQuery().Order; }
     }
 
-    protected C1.LiveLinq.Order MergeOrder(IndexedQueryBase<t> other)
+    protected C1.LiveLinq.Order MergeOrder(IndexedQueryBase<T> other)
     {
         return UnifyOrder(other.ResultOrder);
     }
@@ -121,29 +121,29 @@ internal abstract class IndexedQueryBase<t> : LiveQueryBase<t>
         return order;
     }
 
-    protected IndexedQueryBase(IndexBinding<t> source, C1.LiveLinq.Order order)
+    protected IndexedQueryBase(IndexBinding<T> source, C1.LiveLinq.Order order)
     {
         Source = source;
         ResultOrder = order;
     }
 
-    public override IEnumerator<t> GetEnumerator()
+    public override IEnumerator<T> GetEnumerator()
     {
         return CreateIndexQuery().GetEnumerator();
     }
 
-    protected sealed override IndexBinding<t> BuildSource(LambdaExpression selector, bool temporary)
+    protected sealed override IndexBinding<T> BuildSource(LambdaExpression selector, bool temporary)
     {
         bool isTemporary = temporary;
         // The lookup may change isTemporary, so the binding records the value it returns and not
         // the one passed in. With no matching subindex the empty binding is returned, which
         // PlanLambda treats as unavailable.
-        Subindex<t> subindex = Source.Definition.Subindexes.d(selector, ref isTemporary);
+        Subindex<T> subindex = Source.Definition.Subindexes.FindExisting(selector, ref isTemporary);
         if (subindex == null)
         {
-            return IndexBinding<t>.Empty;
+            return IndexBinding<T>.Empty;
         }
-        return new IndexBinding<t>(() => CreateIndexQuery().Subindex(subindex), subindex, this, isTemporary, Source.Definition.Subindexes);
+        return new IndexBinding<T>(() => CreateIndexQuery().Subindex(subindex), subindex, this, isTemporary, Source.Definition.Subindexes);
     }
 
     public override void Invalidate()
@@ -153,48 +153,48 @@ internal abstract class IndexedQueryBase<t> : LiveQueryBase<t>
         Source.RemoveIfTemporary();
     }
 
-    protected Function<t, bool> MakeFilter(Expression body)
+    protected Function<T, bool> MakeFilter(Expression body)
     {
-        return new Function<t, bool>(body, Source.Definition.KeySelector.Parameters[0]);
+        return new Function<T, bool>(body, Source.Definition.KeySelector.Parameters[0]);
     }
 }
 
-internal abstract class KeyedQueryBase<t, v> : IndexedQueryBase<t>
+internal abstract class KeyedQueryBase<T, TKey> : IndexedQueryBase<T>
 {
-    public Function<v, bool> ValueFilter;
+    public Function<TKey, bool> ValueFilter;
 
-    protected abstract IEnumerator<t> EnumerateAgainst(KeyedQueryBase<t, v> other);
+    protected abstract IEnumerator<T> EnumerateAgainst(KeyedQueryBase<T, TKey> other);
 
-    protected KeyedQueryBase(IndexBinding<t> source, C1.LiveLinq.Order order) : base(source, order)
+    protected KeyedQueryBase(IndexBinding<T> source, C1.LiveLinq.Order order) : base(source, order)
     {
     }
 
-    protected static int PlanLambda(v x, v y)
+    protected static int PlanLambda(TKey x, TKey y)
     {
-        return Comparer<v>.Default.Compare(x, y);
+        return Comparer<TKey>.Default.Compare(x, y);
     }
 
-    protected static bool Equals(v x, v y)
+    protected static bool Equals(TKey x, TKey y)
     {
-        return EqualityComparer<v>.Default.Equals(x, y);
+        return EqualityComparer<TKey>.Default.Equals(x, y);
     }
 
-    private IEnumerator<t> UnionWith(IEnumerable<t> other)
+    private IEnumerator<T> UnionWith(IEnumerable<T> other)
     {
-        return Enumerable.Union<t>(this, other).GetEnumerator();
+        return Enumerable.Union<T>(this, other).GetEnumerator();
     }
 
     /// <summary>
     /// Together with EnumerateAgainst this is a double dispatch: the other node calls back into
     /// Visit with this node's concrete type, so each pair of node kinds gets its own union rule.
     /// </summary>
-    public sealed override IEnumerator<t> Dispatch(IndexedQueryBase<t> other)
+    public sealed override IEnumerator<T> Dispatch(IndexedQueryBase<T> other)
     {
-        KeyedQueryBase<t, v> keyed = other as KeyedQueryBase<t, v>;
+        KeyedQueryBase<T, TKey> keyed = other as KeyedQueryBase<T, TKey>;
         return EnumerateKeyed(keyed);
     }
 
-    public IEnumerator<t> EnumerateKeyed(KeyedQueryBase<t, v> other)
+    public IEnumerator<T> EnumerateKeyed(KeyedQueryBase<T, TKey> other)
     {
         return EnumerateAgainst(other);
     }
@@ -203,44 +203,44 @@ internal abstract class KeyedQueryBase<t, v> : IndexedQueryBase<t>
     /// These fallbacks union through LINQ, which drops duplicate rows using default equality on t
     /// and buffers the other side. Subclasses override them where the index gives a cheaper union.
     /// </summary>
-    public virtual IEnumerator<t> Visit(EqualityQuery<t, v> other)
+    public virtual IEnumerator<T> Visit(EqualityQuery<T, TKey> other)
     {
         return UnionWith(other);
     }
 
-    public virtual IEnumerator<t> Visit(MembershipQuery<t, v> other)
+    public virtual IEnumerator<T> Visit(MembershipQuery<T, TKey> other)
     {
         return UnionWith(other);
     }
 
-    public virtual IEnumerator<t> Visit(BoundQuery<t, v> other)
+    public virtual IEnumerator<T> Visit(BoundQuery<T, TKey> other)
     {
         return UnionWith(other);
     }
 
-    public virtual IEnumerator<t> Visit(RangeQuery<t, v> other)
+    public virtual IEnumerator<T> Visit(RangeQuery<T, TKey> other)
     {
         return UnionWith(other);
     }
 
-    public virtual IEnumerator<t> Visit(IndexedContainsQuery<t, v> other)
+    public virtual IEnumerator<T> Visit(IndexedContainsQuery<T, TKey> other)
     {
         return UnionWith(other);
     }
 
-    protected IIndexScanner<t, v> GetScanner()
+    protected IIndexScanner<T, TKey> GetScanner()
     {
-        return Source.ScannerFactory() as IIndexScanner<t, v>;
+        return Source.ScannerFactory() as IIndexScanner<T, TKey>;
     }
 
-    public static KeyValue<v> ToConstant(Expression expression)
+    public static KeyValue<TKey> ToConstant(Expression expression)
     {
-        return ExpressionExtensions.ToConst<v>(expression);
+        return ExpressionExtensions.ToConst<TKey>(expression);
     }
 
     public sealed override Type KeyType
     {
-        get { return typeof(v); }
+        get { return typeof(TKey); }
     }
 
     /// <summary>
@@ -248,7 +248,7 @@ internal abstract class KeyedQueryBase<t, v> : IndexedQueryBase<t>
     /// ANDed into ValueFilter and this node is returned in place of both. If it cannot be
     /// rewritten, the base returns null and the two stay separate.
     /// </summary>
-    public override IndexedQueryBase<t> TryCombine(LiveQueryBase<t> other, LoadState state)
+    public override IndexedQueryBase<T> TryCombine(LiveQueryBase<T> other, LoadState state)
     {
         if (state != LoadState.Loaded)
         {
@@ -259,42 +259,42 @@ internal abstract class KeyedQueryBase<t, v> : IndexedQueryBase<t>
         {
             return base.TryCombine(other, state);
         }
-        ValueFilter = ExpressionExtensions.AndAlso<v>(ValueFilter, filter as Expression<Func<v, bool>>);
+        ValueFilter = ExpressionExtensions.AndAlso<TKey>(ValueFilter, filter as Expression<Func<TKey, bool>>);
         return this;
     }
 }
 
-internal sealed class EqualityQuery<t, v> : KeyedQueryBase<t, v>
+internal sealed class EqualityQuery<T, TKey> : KeyedQueryBase<T, TKey>
 {
-    public readonly KeyValue<v> Key;
-    private Function<t, bool> predicate;
-    private IndexQuery<t> query;
-    private v queryKey;
+    public readonly KeyValue<TKey> Key;
+    private Function<T, bool> predicate;
+    private IndexQuery<T> query;
+    private TKey queryKey;
 
-    public EqualityQuery(IndexBinding<t> source, KeyValue<v> key) : base(source, C1.LiveLinq.Order.Unordered)
+    public EqualityQuery(IndexBinding<T> source, KeyValue<TKey> key) : base(source, C1.LiveLinq.Order.Unordered)
     {
         Key = key;
     }
 
-    public EqualityQuery(IndexBinding<t> source, Expression key) : this(source, new KeyValue<v>(key))
+    public EqualityQuery(IndexBinding<T> source, Expression key) : this(source, new KeyValue<TKey>(key))
     {
     }
 
-    public override Function<t, bool> Predicate
+    public override Function<T, bool> Predicate
     {
         get
         {
             if (predicate == null)
             {
-                predicate = MakeFilter(Expression.Equal(KeyBody, Key.f));
+                predicate = MakeFilter(Expression.Equal(KeyBody, Key.Body));
             }
             return predicate;
         }
     }
 
-    public override IndexQuery<t> CreateIndexQuery()
+    public override IndexQuery<T> CreateIndexQuery()
     {
-        v key = Key.c();
+        TKey key = Key.GetValue();
         return Find(key);
     }
 
@@ -302,7 +302,7 @@ internal sealed class EqualityQuery<t, v> : KeyedQueryBase<t, v>
     /// The scanner result is cached per key value, and a new lookup runs only when the key
     /// evaluates to a different value than last time.
     /// </summary>
-    private IndexQuery<t> Find(v key)
+    private IndexQuery<T> Find(TKey key)
     {
         if (query == null || !Equals(key, queryKey))
         {
@@ -312,18 +312,18 @@ internal sealed class EqualityQuery<t, v> : KeyedQueryBase<t, v>
         return query;
     }
 
-    public override IEnumerator<t> GetEnumerator()
+    public override IEnumerator<T> GetEnumerator()
     {
-        v key = Key.c();
+        TKey key = Key.GetValue();
         // A key rejected by ValueFilter matches no row, so the index is not searched at all.
         if (ValueFilter != null && !ValueFilter.Invoke(key))
         {
-            return EmptyEnumerator<t>.Instance;
+            return EmptyEnumerator<T>.Instance;
         }
         return Find(key).GetEnumerator();
     }
 
-    protected override IEnumerator<t> EnumerateAgainst(KeyedQueryBase<t, v> other)
+    protected override IEnumerator<T> EnumerateAgainst(KeyedQueryBase<T, TKey> other)
     {
         return other.Visit(this);
     }
@@ -332,9 +332,9 @@ internal sealed class EqualityQuery<t, v> : KeyedQueryBase<t, v>
     /// Equal keys select the same rows, so one side alone is the union. Different keys select
     /// disjoint rows, so concatenating gives no duplicates.
     /// </summary>
-    public override IEnumerator<t> Visit(EqualityQuery<t, v> other)
+    public override IEnumerator<T> Visit(EqualityQuery<T, TKey> other)
     {
-        if (!Equals(Key.c(), other.Key.c()))
+        if (!Equals(Key.GetValue(), other.Key.GetValue()))
         {
             return ConcatWith(other);
         }
@@ -345,12 +345,12 @@ internal sealed class EqualityQuery<t, v> : KeyedQueryBase<t, v>
     /// If this key is one of the set's keys, the set already holds every row of this node;
     /// otherwise the two results are disjoint.
     /// </summary>
-    public override IEnumerator<t> Visit(MembershipQuery<t, v> other)
+    public override IEnumerator<T> Visit(MembershipQuery<T, TKey> other)
     {
-        v key = Key.c();
-        foreach (KeyValue<v> entry in other.Entries)
+        TKey key = Key.GetValue();
+        foreach (KeyValue<TKey> entry in other.Entries)
         {
-            if (Equals(key, entry.c()))
+            if (Equals(key, entry.GetValue()))
             {
                 return other.GetEnumerator();
             }
@@ -358,10 +358,10 @@ internal sealed class EqualityQuery<t, v> : KeyedQueryBase<t, v>
         return ConcatWith(other);
     }
 
-    public override IEnumerator<t> Visit(IndexedContainsQuery<t, v> other)
+    public override IEnumerator<T> Visit(IndexedContainsQuery<T, TKey> other)
     {
-        v key = Key.c();
-        foreach (v value in other.ValueSource.c())
+        TKey key = Key.GetValue();
+        foreach (TKey value in other.ValueSource.GetValue())
         {
             if (Equals(key, value))
             {
@@ -376,9 +376,9 @@ internal sealed class EqualityQuery<t, v> : KeyedQueryBase<t, v>
     /// bound: key 5 against "above 3" has comparison 1, so it is covered. Against "at least 5" it
     /// has comparison 0 and is covered only because the bound is inclusive.
     /// </summary>
-    public override IEnumerator<t> Visit(BoundQuery<t, v> other)
+    public override IEnumerator<T> Visit(BoundQuery<T, TKey> other)
     {
-        int comparison = PlanLambda(Key.c(), other.Bound.c());
+        int comparison = PlanLambda(Key.GetValue(), other.Bound.GetValue());
         bool covered;
         if (other.UpperBound)
         {
@@ -399,14 +399,14 @@ internal sealed class EqualityQuery<t, v> : KeyedQueryBase<t, v>
     /// The key is covered only if it clears both ends under their own inclusivity. For [3,7) the
     /// key 7 fails the upper test and is concatenated, while 3 is covered.
     /// </summary>
-    public override IEnumerator<t> Visit(RangeQuery<t, v> other)
+    public override IEnumerator<T> Visit(RangeQuery<T, TKey> other)
     {
-        int lowerComparison = PlanLambda(Key.c(), other.LowerBound.c());
+        int lowerComparison = PlanLambda(Key.GetValue(), other.LowerBound.GetValue());
         if (other.LowerInclusive ? lowerComparison < 0 : lowerComparison <= 0)
         {
             return ConcatWith(other);
         }
-        int upperComparison = PlanLambda(Key.c(), other.UpperBound.c());
+        int upperComparison = PlanLambda(Key.GetValue(), other.UpperBound.GetValue());
         if (other.UpperInclusive ? upperComparison > 0 : upperComparison >= 0)
         {
             return ConcatWith(other);
@@ -419,21 +419,21 @@ internal sealed class EqualityQuery<t, v> : KeyedQueryBase<t, v>
     /// set into a single set lookup. Reference equality of the definitions is required because keys
     /// of different indexes cannot share one lookup.
     /// </summary>
-    public override IndexedQueryBase<t> TryCombine(LiveQueryBase<t> other, LoadState state)
+    public override IndexedQueryBase<T> TryCombine(LiveQueryBase<T> other, LoadState state)
     {
         if (state != LoadState.Loading)
         {
             return base.TryCombine(other, state);
         }
-        KeyedQueryBase<t, v> keyed = other as KeyedQueryBase<t, v>;
+        KeyedQueryBase<T, TKey> keyed = other as KeyedQueryBase<T, TKey>;
         if (keyed != null && object.ReferenceEquals(keyed.Source.Definition, Source.Definition))
         {
-            EqualityQuery<t, v> equality = keyed as EqualityQuery<t, v>;
+            EqualityQuery<T, TKey> equality = keyed as EqualityQuery<T, TKey>;
             if (equality != null)
             {
                 return MergeWith(equality);
             }
-            MembershipQuery<t, v> membership = keyed as MembershipQuery<t, v>;
+            MembershipQuery<T, TKey> membership = keyed as MembershipQuery<T, TKey>;
             if (membership != null)
             {
                 return AbsorbInto(membership);
@@ -445,28 +445,28 @@ internal sealed class EqualityQuery<t, v> : KeyedQueryBase<t, v>
     /// <summary>
     /// This mutates the other set and returns it, so that set now stands for both conditions.
     /// </summary>
-    public MembershipQuery<t, v> AbsorbInto(MembershipQuery<t, v> other)
+    public MembershipQuery<T, TKey> AbsorbInto(MembershipQuery<T, TKey> other)
     {
         other.AddKey(Key);
         return other;
     }
 
-    public MembershipQuery<t, v> MergeWith(EqualityQuery<t, v> other)
+    public MembershipQuery<T, TKey> MergeWith(EqualityQuery<T, TKey> other)
     {
-        MembershipQuery<t, v> membership = new MembershipQuery<t, v>(Source, Key, C1.LiveLinq.Order.Unordered);
+        MembershipQuery<T, TKey> membership = new MembershipQuery<T, TKey>(Source, Key, C1.LiveLinq.Order.Unordered);
         membership.AddKey(other.Key);
         return membership;
     }
 }
 
-internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
+internal sealed class MembershipQuery<T, TKey> : KeyedQueryBase<T, TKey>
 {
-    public readonly LinkedList<KeyValue<v>> Keys;
-    private Function<t, bool> predicate;
-    private v[] keyValues;
-    private IndexQuery<t> query;
+    public readonly LinkedList<KeyValue<TKey>> Keys;
+    private Function<T, bool> predicate;
+    private TKey[] keyValues;
+    private IndexQuery<T> query;
 
-    public IEnumerable<KeyValue<v>> Entries
+    public IEnumerable<KeyValue<TKey>> Entries
     {
         get { return Keys; }
     }
@@ -475,7 +475,7 @@ internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
     /// Every cache built from the key list is cleared, so the next CreateIndexQuery rebuilds the
     /// value array at the new length.
     /// </summary>
-    public void AddKey(KeyValue<v> key)
+    public void AddKey(KeyValue<TKey> key)
     {
         Keys.AddLast(key);
         query = null;
@@ -483,7 +483,7 @@ internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
         predicate = null;
     }
 
-    public override Function<t, bool> Predicate
+    public override Function<T, bool> Predicate
     {
         get
         {
@@ -493,9 +493,9 @@ internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
                 // reads (k==a || k==b) || k==c.
                 Expression keyBody = KeyBody;
                 Expression body = null;
-                for (LinkedListNode<KeyValue<v>> node = Keys.First; node != null; node = node.Next)
+                for (LinkedListNode<KeyValue<TKey>> node = Keys.First; node != null; node = node.Next)
                 {
-                    BinaryExpression equal = Expression.Equal(keyBody, node.Value.f);
+                    BinaryExpression equal = Expression.Equal(keyBody, node.Value.Body);
                     if (body == null)
                     {
                         body = equal;
@@ -511,13 +511,13 @@ internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
         }
     }
 
-    public MembershipQuery(IndexBinding<t> source, KeyValue<v> key, C1.LiveLinq.Order order) : base(source, order)
+    public MembershipQuery(IndexBinding<T> source, KeyValue<TKey> key, C1.LiveLinq.Order order) : base(source, order)
     {
-        Keys = new LinkedList<KeyValue<v>>();
+        Keys = new LinkedList<KeyValue<TKey>>();
         Keys.AddLast(key);
     }
 
-    public MembershipQuery(IndexBinding<t> source, Expression key, C1.LiveLinq.Order order) : this(source, new KeyValue<v>(key), order)
+    public MembershipQuery(IndexBinding<T> source, Expression key, C1.LiveLinq.Order order) : this(source, new KeyValue<TKey>(key), order)
     {
     }
 
@@ -525,28 +525,28 @@ internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
     /// The array length is fixed at Keys.Count when it is created. AddKey nulls it so that it
     /// always matches the list length.
     /// </summary>
-    public override IndexQuery<t> CreateIndexQuery()
+    public override IndexQuery<T> CreateIndexQuery()
     {
         if (keyValues == null)
         {
-            keyValues = new v[Keys.Count];
+            keyValues = new TKey[Keys.Count];
         }
         if (query == null)
         {
             int position = 0;
-            foreach (KeyValue<v> key in Entries)
+            foreach (KeyValue<TKey> key in Entries)
             {
-                keyValues[position++] = key.c();
+                keyValues[position++] = key.GetValue();
             }
             return query = GetScanner().FindKeys(keyValues, ResultOrder);
         }
         // The cached lookup is reused only if every key still evaluates to the same value. The
         // array is refreshed in either case, so the next comparison uses the latest values.
         int index = 0;
-        foreach (KeyValue<v> key in Entries)
+        foreach (KeyValue<TKey> key in Entries)
         {
-            v previous = keyValues[index];
-            v current = key.c();
+            TKey previous = keyValues[index];
+            TKey current = key.GetValue();
             if (!Equals(previous, current))
             {
                 query = null;
@@ -560,12 +560,12 @@ internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
         return query;
     }
 
-    protected override IEnumerator<t> EnumerateAgainst(KeyedQueryBase<t, v> other)
+    protected override IEnumerator<T> EnumerateAgainst(KeyedQueryBase<T, TKey> other)
     {
         return other.Visit(this);
     }
 
-    public override IEnumerator<t> Visit(EqualityQuery<t, v> other)
+    public override IEnumerator<T> Visit(EqualityQuery<T, TKey> other)
     {
         return other.Visit(this);
     }
@@ -574,17 +574,17 @@ internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
     /// The set gathers this node's keys, and shared counts how many of the other node's keys were
     /// already in it. With none shared, the two results are disjoint and can be concatenated.
     /// </summary>
-    public override IEnumerator<t> Visit(MembershipQuery<t, v> other)
+    public override IEnumerator<T> Visit(MembershipQuery<T, TKey> other)
     {
-        HashSet<v> values = new HashSet<v>();
-        foreach (KeyValue<v> key in Entries)
+        HashSet<TKey> values = new HashSet<TKey>();
+        foreach (KeyValue<TKey> key in Entries)
         {
-            values.Add(key.c());
+            values.Add(key.GetValue());
         }
         int shared = 0;
-        foreach (KeyValue<v> key in other.Entries)
+        foreach (KeyValue<TKey> key in other.Entries)
         {
-            if (!values.Add(key.c()))
+            if (!values.Add(key.GetValue()))
             {
                 shared++;
             }
@@ -608,16 +608,16 @@ internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
         return GetScanner().FindKeys(values, MergeOrder(other)).GetEnumerator();
     }
 
-    public override IEnumerator<t> Visit(IndexedContainsQuery<t, v> other)
+    public override IEnumerator<T> Visit(IndexedContainsQuery<T, TKey> other)
     {
-        HashSet<v> values = new HashSet<v>();
-        foreach (KeyValue<v> key in Entries)
+        HashSet<TKey> values = new HashSet<TKey>();
+        foreach (KeyValue<TKey> key in Entries)
         {
-            values.Add(key.c());
+            values.Add(key.GetValue());
         }
         int shared = 0;
         int otherCount = 0;
-        foreach (v value in other.ValueSource.c())
+        foreach (TKey value in other.ValueSource.GetValue())
         {
             otherCount++;
             if (!values.Add(value))
@@ -648,13 +648,13 @@ internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
     /// before the bound's rows, so no row appears twice. For keys {1,5,9} and "above 4", only 1 is
     /// looked up.
     /// </summary>
-    public override IEnumerator<t> Visit(BoundQuery<t, v> other)
+    public override IEnumerator<T> Visit(BoundQuery<T, TKey> other)
     {
-        v bound = other.Bound.c();
-        List<v> uncovered = new List<v>(Keys.Count);
-        foreach (KeyValue<v> key in Entries)
+        TKey bound = other.Bound.GetValue();
+        List<TKey> uncovered = new List<TKey>(Keys.Count);
+        foreach (KeyValue<TKey> key in Entries)
         {
-            v value = key.c();
+            TKey value = key.GetValue();
             int comparison = PlanLambda(value, bound);
             bool covered;
             if (other.UpperBound)
@@ -674,21 +674,21 @@ internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
         {
             return other.GetEnumerator();
         }
-        return Sequence.Concat<t>(GetScanner().FindKeys(uncovered, MergeOrder(other)), other.GetEnumerator());
+        return Sequence.Concat<T>(GetScanner().FindKeys(uncovered, MergeOrder(other)), other.GetEnumerator());
     }
 
-    public override IEnumerator<t> Visit(RangeQuery<t, v> other)
+    public override IEnumerator<T> Visit(RangeQuery<T, TKey> other)
     {
-        v lower = other.LowerBound.c();
-        v upper = other.UpperBound.c();
-        List<v> uncovered = new List<v>(Keys.Count);
+        TKey lower = other.LowerBound.GetValue();
+        TKey upper = other.UpperBound.GetValue();
+        List<TKey> uncovered = new List<TKey>(Keys.Count);
         // The limits turn inclusivity into a compare threshold: exclusive lower needs compare >=
         // 1, inclusive >= 0; inclusive upper needs <= 0, exclusive <= -1.
         int lowerLimit = !other.LowerInclusive ? 1 : 0;
         int upperLimit = other.UpperInclusive ? 0 : -1;
-        foreach (KeyValue<v> key in Entries)
+        foreach (KeyValue<TKey> key in Entries)
         {
-            v value = key.c();
+            TKey value = key.GetValue();
             bool inRange = PlanLambda(value, lower) >= lowerLimit && PlanLambda(value, upper) <= upperLimit;
             if (!inRange)
             {
@@ -699,25 +699,25 @@ internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
         {
             return other.GetEnumerator();
         }
-        return Sequence.Concat<t>(GetScanner().FindKeys(uncovered, MergeOrder(other)), other.GetEnumerator());
+        return Sequence.Concat<T>(GetScanner().FindKeys(uncovered, MergeOrder(other)), other.GetEnumerator());
     }
 
     /// <summary>
     /// Set with equality is handed to the equality side, which adds its key to this set. Set with
     /// set appends the other's keys here, and duplicate keys are kept in the list.
     /// </summary>
-    public override IndexedQueryBase<t> TryCombine(LiveQueryBase<t> other, LoadState state)
+    public override IndexedQueryBase<T> TryCombine(LiveQueryBase<T> other, LoadState state)
     {
         if (state != LoadState.Loading)
         {
             return base.TryCombine(other, state);
         }
-        EqualityQuery<t, v> equality = other as EqualityQuery<t, v>;
+        EqualityQuery<T, TKey> equality = other as EqualityQuery<T, TKey>;
         if (equality != null)
         {
             return equality.TryCombine(this, state);
         }
-        MembershipQuery<t, v> membership = other as MembershipQuery<t, v>;
+        MembershipQuery<T, TKey> membership = other as MembershipQuery<T, TKey>;
         if (membership != null)
         {
             AddAll(membership);
@@ -726,23 +726,23 @@ internal sealed class MembershipQuery<t, v> : KeyedQueryBase<t, v>
         return base.TryCombine(other, state);
     }
 
-    private void AddAll(MembershipQuery<t, v> other)
+    private void AddAll(MembershipQuery<T, TKey> other)
     {
-        foreach (KeyValue<v> key in other.Keys)
+        foreach (KeyValue<TKey> key in other.Keys)
         {
             AddKey(key);
         }
     }
 }
 
-internal sealed class BoundQuery<t, v> : KeyedQueryBase<t, v>, IActivatable
+internal sealed class BoundQuery<T, TKey> : KeyedQueryBase<T, TKey>, IActivatable
 {
-    public readonly KeyValue<v> Bound;
+    public readonly KeyValue<TKey> Bound;
     public readonly bool Inclusive;
     public readonly bool UpperBound;
-    private Function<t, bool> predicate;
-    private v lastValue;
-    private IndexQuery<t> query;
+    private Function<T, bool> predicate;
+    private TKey lastValue;
+    private IndexQuery<T> query;
 
     /// <summary>
     /// Activity follows the direction flag alone.
@@ -752,13 +752,13 @@ internal sealed class BoundQuery<t, v> : KeyedQueryBase<t, v>, IActivatable
         get { return UpperBound; }
     }
 
-    public override Function<t, bool> Predicate
+    public override Function<T, bool> Predicate
     {
         get
         {
             if (predicate == null)
             {
-                predicate = MakeFilter(Expression.MakeBinary(ComparisonKind, KeyBody, Bound.f));
+                predicate = MakeFilter(Expression.MakeBinary(ComparisonKind, KeyBody, Bound.Body));
             }
             return predicate;
         }
@@ -788,61 +788,61 @@ internal sealed class BoundQuery<t, v> : KeyedQueryBase<t, v>, IActivatable
         }
     }
 
-    public BoundQuery(IndexBinding<t> source, KeyValue<v> bound, bool inclusive, bool upperBound, C1.LiveLinq.Order order) : base(source, order)
+    public BoundQuery(IndexBinding<T> source, KeyValue<TKey> bound, bool inclusive, bool upperBound, C1.LiveLinq.Order order) : base(source, order)
     {
         Bound = bound;
         UpperBound = upperBound;
         Inclusive = inclusive;
     }
 
-    public BoundQuery(IndexBinding<t> source, Expression bound, bool inclusive, bool upperBound, C1.LiveLinq.Order order) : this(source, new KeyValue<v>(bound), inclusive, upperBound, order)
+    public BoundQuery(IndexBinding<T> source, Expression bound, bool inclusive, bool upperBound, C1.LiveLinq.Order order) : this(source, new KeyValue<TKey>(bound), inclusive, upperBound, order)
     {
     }
 
-    public override IndexQuery<t> CreateIndexQuery()
+    public override IndexQuery<T> CreateIndexQuery()
     {
-        v value = Bound.c();
+        TKey value = Bound.GetValue();
         // The lookup is rebuilt only when the bound evaluates to a new value. ValueFilter is read
         // only at rebuild, so a filter added later takes effect on the next value change.
         if (query == null || !object.Equals(value, lastValue))
         {
             if (UpperBound)
             {
-                query = GetScanner().FindGreater(value, Inclusive, (Func<v, bool>)ValueFilter, ResultOrder);
+                query = GetScanner().FindGreater(value, Inclusive, (Func<TKey, bool>)ValueFilter, ResultOrder);
             }
             else
             {
-                query = GetScanner().FindLess(value, Inclusive, (Func<v, bool>)ValueFilter, ResultOrder);
+                query = GetScanner().FindLess(value, Inclusive, (Func<TKey, bool>)ValueFilter, ResultOrder);
             }
             lastValue = value;
         }
         return query;
     }
 
-    protected override IEnumerator<t> EnumerateAgainst(KeyedQueryBase<t, v> other)
+    protected override IEnumerator<T> EnumerateAgainst(KeyedQueryBase<T, TKey> other)
     {
         return other.Visit(this);
     }
 
-    public override IEnumerator<t> Visit(EqualityQuery<t, v> other)
+    public override IEnumerator<T> Visit(EqualityQuery<T, TKey> other)
     {
         return other.Visit(this);
     }
 
-    public override IEnumerator<t> Visit(MembershipQuery<t, v> other)
+    public override IEnumerator<T> Visit(MembershipQuery<T, TKey> other)
     {
         return other.Visit(this);
     }
 
-    public override IEnumerator<t> Visit(IndexedContainsQuery<t, v> other)
+    public override IEnumerator<T> Visit(IndexedContainsQuery<T, TKey> other)
     {
         return other.Visit(this);
     }
 
-    public override IEnumerator<t> Visit(BoundQuery<t, v> other)
+    public override IEnumerator<T> Visit(BoundQuery<T, TKey> other)
     {
-        v value = Bound.c();
-        v otherValue = other.Bound.c();
+        TKey value = Bound.GetValue();
+        TKey otherValue = other.Bound.GetValue();
         int comparison = PlanLambda(value, otherValue);
         // Same direction: the looser bound contains the other. At equal values the inclusive one
         // wins, and if inclusivity also matches either side serves.
@@ -871,8 +871,8 @@ internal sealed class BoundQuery<t, v> : KeyedQueryBase<t, v>, IActivatable
             {
                 return Source.Rows.GetEnumerator();
             }
-            ParameterExpression parameter = Expression.Parameter(typeof(t), "x");
-            Expression<Func<t, bool>> filter = Expression.Lambda<Func<t, bool>>(Expression.NotEqual(Lambda.ExtractBody(Source.Definition.KeySelector, parameter), Expression.Constant(value)), parameter);
+            ParameterExpression parameter = Expression.Parameter(typeof(T), "x");
+            Expression<Func<T, bool>> filter = Expression.Lambda<Func<T, bool>>(Expression.NotEqual(Lambda.ExtractBody(Source.Definition.KeySelector, parameter), Expression.Constant(value)), parameter);
             return Source.Rows.Where(filter.Compile()).GetEnumerator();
         }
         // Opposite directions that overlap cover all rows, as with "above 3" or "below 5". If they
@@ -892,23 +892,23 @@ internal sealed class BoundQuery<t, v> : KeyedQueryBase<t, v>, IActivatable
         return ConcatWith(other);
     }
 
-    public override IEnumerator<t> Visit(RangeQuery<t, v> other)
+    public override IEnumerator<T> Visit(RangeQuery<T, TKey> other)
     {
         bool inclusive = Inclusive;
-        v bound = Bound.c();
-        v lower = other.LowerBound.c();
-        v upper = other.UpperBound.c();
-        Function<v, bool> filter = ValueFilter;
-        Function<v, bool> otherFilter = other.ValueFilter;
+        TKey bound = Bound.GetValue();
+        TKey lower = other.LowerBound.GetValue();
+        TKey upper = other.UpperBound.GetValue();
+        Function<TKey, bool> filter = ValueFilter;
+        Function<TKey, bool> otherFilter = other.ValueFilter;
         // An empty range adds nothing, so this bound alone is the union.
-        if (RangeQuery<t, v>.IsEmptyRange(lower, other.LowerInclusive, upper, other.UpperInclusive))
+        if (RangeQuery<T, TKey>.IsEmptyRange(lower, other.LowerInclusive, upper, other.UpperInclusive))
         {
             return GetEnumerator();
         }
         // The range must reach the bound at its near edge, or the two are disjoint or leave a gap.
         // Touching at an equal value counts only if both sides include it.
         bool edgeInclusive = UpperBound ? other.UpperInclusive : other.LowerInclusive;
-        v edge = UpperBound ? upper : lower;
+        TKey edge = UpperBound ? upper : lower;
         int comparison = PlanLambda(bound, edge);
         if (comparison == 0)
         {
@@ -942,46 +942,46 @@ internal sealed class BoundQuery<t, v> : KeyedQueryBase<t, v>, IActivatable
         }
         if (UpperBound)
         {
-            return GetScanner().FindGreater(bound, inclusive, (Func<v, bool>)filter, C1.LiveLinq.Order.Unordered).GetEnumerator();
+            return GetScanner().FindGreater(bound, inclusive, (Func<TKey, bool>)filter, C1.LiveLinq.Order.Unordered).GetEnumerator();
         }
-        return GetScanner().FindLess(bound, inclusive, (Func<v, bool>)filter, C1.LiveLinq.Order.Unordered).GetEnumerator();
+        return GetScanner().FindLess(bound, inclusive, (Func<TKey, bool>)filter, C1.LiveLinq.Order.Unordered).GetEnumerator();
     }
 
     /// <summary>
     /// Once loaded, two opposite bounds with the same order AND into one range. The greater-than
     /// side always supplies the lower end.
     /// </summary>
-    public override IndexedQueryBase<t> TryCombine(LiveQueryBase<t> other, LoadState state)
+    public override IndexedQueryBase<T> TryCombine(LiveQueryBase<T> other, LoadState state)
     {
         if (state != LoadState.Loaded)
         {
             return base.TryCombine(other, state);
         }
-        BoundQuery<t, v> bound = other as BoundQuery<t, v>;
+        BoundQuery<T, TKey> bound = other as BoundQuery<T, TKey>;
         if (bound != null && bound.UpperBound != UpperBound && bound.ResultOrder == ResultOrder)
         {
             if (UpperBound)
             {
-                return new RangeQuery<t, v>(Source, Bound, Inclusive, bound.Bound, bound.Inclusive, ResultOrder);
+                return new RangeQuery<T, TKey>(Source, Bound, Inclusive, bound.Bound, bound.Inclusive, ResultOrder);
             }
-            return new RangeQuery<t, v>(Source, bound.Bound, bound.Inclusive, Bound, Inclusive, ResultOrder);
+            return new RangeQuery<T, TKey>(Source, bound.Bound, bound.Inclusive, Bound, Inclusive, ResultOrder);
         }
         return base.TryCombine(other, state);
     }
 }
 
-internal sealed class RangeQuery<t, v> : KeyedQueryBase<t, v>
+internal sealed class RangeQuery<T, TKey> : KeyedQueryBase<T, TKey>
 {
-    public readonly KeyValue<v> LowerBound;
-    public readonly KeyValue<v> UpperBound;
+    public readonly KeyValue<TKey> LowerBound;
+    public readonly KeyValue<TKey> UpperBound;
     public readonly bool LowerInclusive;
     public readonly bool UpperInclusive;
-    private Function<t, bool> predicate;
-    private v lastLower;
-    private v lastUpper;
-    private IndexQuery<t> query;
+    private Function<T, bool> predicate;
+    private TKey lastLower;
+    private TKey lastUpper;
+    private IndexQuery<T> query;
 
-    public RangeQuery(IndexBinding<t> source, KeyValue<v> lowerBound, bool lowerInclusive, KeyValue<v> upperBound, bool upperInclusive, C1.LiveLinq.Order order) : base(source, order)
+    public RangeQuery(IndexBinding<T> source, KeyValue<TKey> lowerBound, bool lowerInclusive, KeyValue<TKey> upperBound, bool upperInclusive, C1.LiveLinq.Order order) : base(source, order)
     {
         LowerBound = lowerBound;
         UpperInclusive = upperInclusive;
@@ -989,69 +989,69 @@ internal sealed class RangeQuery<t, v> : KeyedQueryBase<t, v>
         LowerInclusive = lowerInclusive;
     }
 
-    public RangeQuery(IndexBinding<t> source, Expression lowerBound, bool lowerInclusive, Expression upperBound, bool upperInclusive, C1.LiveLinq.Order order) : this(source, new KeyValue<v>(lowerBound), lowerInclusive, new KeyValue<v>(upperBound), upperInclusive, order)
+    public RangeQuery(IndexBinding<T> source, Expression lowerBound, bool lowerInclusive, Expression upperBound, bool upperInclusive, C1.LiveLinq.Order order) : this(source, new KeyValue<TKey>(lowerBound), lowerInclusive, new KeyValue<TKey>(upperBound), upperInclusive, order)
     {
     }
 
-    public override Function<t, bool> Predicate
+    public override Function<T, bool> Predicate
     {
         get
         {
             if (predicate == null)
             {
-                BinaryExpression lower = ComparisonBuilder.e(KeyBody, LowerBound.f, LowerInclusive);
-                BinaryExpression upper = ComparisonBuilder.f(KeyBody, UpperBound.f, UpperInclusive);
+                BinaryExpression lower = ComparisonBuilder.GreaterThan(KeyBody, LowerBound.Body, LowerInclusive);
+                BinaryExpression upper = ComparisonBuilder.LessThan(KeyBody, UpperBound.Body, UpperInclusive);
                 predicate = MakeFilter(Expression.AndAlso(lower, upper));
             }
             return predicate;
         }
     }
 
-    public override IndexQuery<t> CreateIndexQuery()
+    public override IndexQuery<T> CreateIndexQuery()
     {
-        v lower = LowerBound.c();
-        v upper = UpperBound.c();
+        TKey lower = LowerBound.GetValue();
+        TKey upper = UpperBound.GetValue();
         if (query == null || !Equals(lower, lastLower) || !Equals(upper, lastUpper))
         {
-            query = GetScanner().FindBetween(lower, LowerInclusive, upper, UpperInclusive, (Func<v, bool>)ValueFilter, ResultOrder);
+            query = GetScanner().FindBetween(lower, LowerInclusive, upper, UpperInclusive, (Func<TKey, bool>)ValueFilter, ResultOrder);
             lastUpper = upper;
             lastLower = lower;
         }
         return query;
     }
 
-    protected override IEnumerator<t> EnumerateAgainst(KeyedQueryBase<t, v> other)
+    protected override IEnumerator<T> EnumerateAgainst(KeyedQueryBase<T, TKey> other)
     {
         return other.Visit(this);
     }
 
-    public override IEnumerator<t> Visit(EqualityQuery<t, v> other)
+    public override IEnumerator<T> Visit(EqualityQuery<T, TKey> other)
     {
         return other.Visit(this);
     }
 
-    public override IEnumerator<t> Visit(MembershipQuery<t, v> other)
+    public override IEnumerator<T> Visit(MembershipQuery<T, TKey> other)
     {
         return other.Visit(this);
     }
 
-    public override IEnumerator<t> Visit(BoundQuery<t, v> other)
+    public override IEnumerator<T> Visit(BoundQuery<T, TKey> other)
     {
         return other.Visit(this);
     }
 
-    public override IEnumerator<t> Visit(RangeQuery<t, v> other)
+    public override IEnumerator<T> Visit(RangeQuery<T, TKey> other)
     {
-        v lower = LowerBound.c();
-        v upper = UpperBound.c();
-        v otherLower = other.LowerBound.c();
-        v otherUpper = other.UpperBound.c();
+        TKey lower = LowerBound.GetValue();
+        TKey upper = UpperBound.GetValue();
+        TKey otherLower = other.LowerBound.GetValue();
+        TKey otherUpper = other.UpperBound.GetValue();
         // Empty ranges are settled first so that they never take part in the overlap tests below.
         if (IsEmptyRange(lower, LowerInclusive, upper, UpperInclusive))
         {
             if (IsEmptyRange(otherLower, other.LowerInclusive, otherUpper, other.UpperInclusive))
             {
-                return EmptyEnumerator<t>.Instance;
+                return EmptyEnumerator<T>.Instance;
             }
             return other.GetEnumerator();
         }
@@ -1087,9 +1087,9 @@ internal sealed class RangeQuery<t, v> : KeyedQueryBase<t, v>
             }
         }
         bool mergedLowerInclusive;
-        v mergedLower = PickBound(lower, LowerInclusive, otherLower, other.LowerInclusive, true, out mergedLowerInclusive);
+        TKey mergedLower = PickBound(lower, LowerInclusive, otherLower, other.LowerInclusive, true, out mergedLowerInclusive);
         bool mergedUpperInclusive;
-        v mergedUpper = PickBound(upper, UpperInclusive, otherUpper, other.UpperInclusive, false, out mergedUpperInclusive);
+        TKey mergedUpper = PickBound(upper, UpperInclusive, otherUpper, other.UpperInclusive, false, out mergedUpperInclusive);
         // The filters of both ranges are dropped here, so the merged scan relies on the bounds
         // alone.
         return GetScanner().FindBetween(mergedLower, mergedLowerInclusive, mergedUpper, mergedUpperInclusive, null, MergeOrder(other)).GetEnumerator();
@@ -1099,7 +1099,7 @@ internal sealed class RangeQuery<t, v> : KeyedQueryBase<t, v>
     /// Lower above upper is empty, and so are equal ends unless both are inclusive: (5,5] is empty,
     /// [5,5] holds the key 5.
     /// </summary>
-    public static bool IsEmptyRange(v lower, bool lowerInclusive, v upper, bool upperInclusive)
+    public static bool IsEmptyRange(TKey lower, bool lowerInclusive, TKey upper, bool upperInclusive)
     {
         int comparison = PlanLambda(lower, upper);
         if (comparison != 0)
@@ -1113,14 +1113,14 @@ internal sealed class RangeQuery<t, v> : KeyedQueryBase<t, v>
     /// With lower true the smaller value wins. For upper the comparison is negated, so the larger
     /// wins. On a tie the bound is inclusive if either side is: [3 and (3 give [3.
     /// </summary>
-    private static v PickBound(v first, bool firstInclusive, v second, bool secondInclusive, bool lower, out bool inclusive)
+    private static TKey PickBound(TKey first, bool firstInclusive, TKey second, bool secondInclusive, bool lower, out bool inclusive)
     {
         int comparison = PlanLambda(first, second);
         if (!lower)
         {
             comparison *= -1;
         }
-        v result;
+        TKey result;
         if (comparison == 0)
         {
             result = first;
@@ -1139,7 +1139,7 @@ internal sealed class RangeQuery<t, v> : KeyedQueryBase<t, v>
         return result;
     }
 
-    public override IEnumerator<t> Visit(IndexedContainsQuery<t, v> other)
+    public override IEnumerator<T> Visit(IndexedContainsQuery<T, TKey> other)
     {
         return other.Visit(this);
     }

@@ -1,4 +1,4 @@
-internal class NestedCollection : fd<object>
+internal class NestedCollection : NestedCollection<object>
 {
 	/// <summary>
 	/// Nested collections are flattened recursively, so only non-collection items reach the base.

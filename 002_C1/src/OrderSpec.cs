@@ -198,11 +198,6 @@ internal sealed class OrderSpec<T>
 		return inverse == null ? null : PushThrough<TResult>((LambdaExpression)inverse.Expression);
 	}
 
-	public OrderSpec<TResult> e<TResult>(Function<TResult, T> inverse)
-	{
-		return ApplyOrder(inverse);
-	}
-
 	public int Count
 	{
 		get { return _keys.Count; }
@@ -285,11 +280,6 @@ internal sealed class OrderSpec<T>
 			return Create(selector, direction == Order.Ascending);
 		}
 		return null;
-	}
-
-	public static OrderSpec<T> m<TRight, TLeft, TResult, TKey>(Order direction, Function<TLeft, TKey> leftKey, Function<TRight, TKey> rightKey, BinaryFunction<TLeft, TRight, TResult> resultSelector)
-	{
-		return CreateJoinOrder<TRight, TLeft, TResult, TKey>(direction, leftKey, rightKey, resultSelector);
 	}
 
 	/// <summary>

@@ -13,33 +13,33 @@ using C1.LiveLinq.Optimization.LogicalOperators;
 /// Sorted node that caches its result as a skeleton, reusing the source's own order or its indexes
 /// before falling back to a LINQ sort.
 /// </summary>
-internal sealed class OrderedSource<t> : QueryBase<t, t>, IOrderByNode, ISingleSourceNode, IOperatorNode, IQueryNode
+internal sealed class OrderedSource<T> : QueryBase<T, T>, IOrderByNode, ISingleSourceNode, IOperatorNode, IQueryNode
 {
-  private IEnumerable<t> skeleton;
+  private IEnumerable<T> skeleton;
   private int version;
-  private ReadOnlyCollection<OrderKey<t>> keys;
-  private OrderSpec<t> orderX;
+  private ReadOnlyCollection<OrderKey<T>> keys;
+  private OrderSpec<T> orderX;
   private CultureInfo skeletonCulture;
-  private OrderSpec<t> order;
+  private OrderSpec<T> order;
 
-  public ReadOnlyCollection<OrderKey<t>> OrderKeys
+  public ReadOnlyCollection<OrderKey<T>> OrderKeys
   {
     get { return this.keys; }
     private set { this.keys = value; }
   }
 
-  public OrderedSource(QuerySource<t> source, OrderKey<t> key)
+  public OrderedSource(QuerySource<T> source, OrderKey<T> key)
     : base(OperatorType.Ordering, source)
   {
-    Argument.NotNull<OrderKey<t>>(key, "key");
-    this.OrderKeys = new ReadOnlyCollection<OrderKey<t>>(new OrderKey<t>[] { key });
+    Argument.NotNull<OrderKey<T>>(key, "key");
+    this.OrderKeys = new ReadOnlyCollection<OrderKey<T>>(new OrderKey<T>[] { key });
   }
 
-  public OrderedSource(QuerySource<t> source, IEnumerable<OrderKey<t>> keys)
+  public OrderedSource(QuerySource<T> source, IEnumerable<OrderKey<T>> keys)
     : base(OperatorType.Ordering, source)
   {
-    Argument.NotNull<IEnumerable<OrderKey<t>>>(keys, "keys");
-    this.OrderKeys = new ReadOnlyCollection<OrderKey<t>>(keys.ToList());
+    Argument.NotNull<IEnumerable<OrderKey<T>>>(keys, "keys");
+    this.OrderKeys = new ReadOnlyCollection<OrderKey<T>>(keys.ToList());
     if (this.OrderKeys.Count == 0)
     {
       // At least one key is required, since naive() starts from OrderKeys[0].
@@ -47,12 +47,12 @@ internal sealed class OrderedSource<t> : QueryBase<t, t>, IOrderByNode, ISingleS
     }
   }
 
-  public OrderedSource(QuerySource<t> source, params OrderKey<t>[] keys)
-    : this(source, (IEnumerable<OrderKey<t>>)keys)
+  public OrderedSource(QuerySource<T> source, params OrderKey<T>[] keys)
+    : this(source, (IEnumerable<OrderKey<T>>)keys)
   {
   }
 
-  public override IEnumerator<t> GetEnumerator()
+  public override IEnumerator<T> GetEnumerator()
   {
     this.ensureSkeletonIsCurrent();
     return this.skeleton.GetEnumerator();
@@ -63,10 +63,10 @@ internal sealed class OrderedSource<t> : QueryBase<t, t>, IOrderByNode, ISingleS
     get { return this.Order.Keys.Cast<IKeyComponent>().ToList(); }
   }
 
-  public override IndexQuery<t> CreateIndexQuery()
+  public override IndexQuery<T> CreateIndexQuery()
   {
     this.ensureSkeletonIsCurrent();
-    var iqSource = this.skeleton as QuerySource<t>;
+    var iqSource = this.skeleton as QuerySource<T>;
     if (iqSource != null)
     {
       return iqSource.CreateIndexQuery();
@@ -90,7 +90,7 @@ internal sealed class OrderedSource<t> : QueryBase<t, t>, IOrderByNode, ISingleS
     }
   }
 
-  IEnumerable<t> recalculateSkeleton()
+  IEnumerable<T> recalculateSkeleton()
   {
     // If the source is already sorted by exactly these keys, it is returned unsorted rather than
     // sorted again.
@@ -104,9 +104,9 @@ internal sealed class OrderedSource<t> : QueryBase<t, t>, IOrderByNode, ISingleS
     return ix ?? this.naive();
   }
 
-  private IEnumerable<t> indexBased()
+  private IEnumerable<T> indexBased()
   {
-    IIndexedSource<t> currentIndex = this.Source;
+    IIndexedSource<T> currentIndex = this.Source;
 
     for (var i = 0; i < this.OrderKeys.Count; i++)
     {
@@ -126,9 +126,9 @@ internal sealed class OrderedSource<t> : QueryBase<t, t>, IOrderByNode, ISingleS
     return currentIndex;
   }
 
-  bool isOrderPreserved(OrderSpec<t> candidate)
+  bool isOrderPreserved(OrderSpec<T> candidate)
   {
-    if (candidate == (OrderSpec<t>)null)
+    if (candidate == (OrderSpec<T>)null)
     {
       return false;
     }
@@ -137,7 +137,7 @@ internal sealed class OrderedSource<t> : QueryBase<t, t>, IOrderByNode, ISingleS
     return candidate.Skeleton.SequenceEqual(this.OrderKeys);
   }
 
-  IEnumerable<t> naive()
+  IEnumerable<T> naive()
   {
     var result = this.OrderKeys[0].OrderBy(this.Source);
 
@@ -151,20 +151,20 @@ internal sealed class OrderedSource<t> : QueryBase<t, t>, IOrderByNode, ISingleS
   }
 
 
-  protected override QuerySource<t> Clone(QuerySource<t> newSource)
+  protected override QuerySource<T> Clone(QuerySource<T> newSource)
   {
-    Argument.NotNull<QuerySource<t>>(newSource, "newSource");
-    return new OrderedSource<t>(newSource, this.OrderKeys);
+    Argument.NotNull<QuerySource<T>>(newSource, "newSource");
+    return new OrderedSource<T>(newSource, this.OrderKeys);
   }
 
-  public override OrderSpec<t> Order
+  public override OrderSpec<T> Order
   {
     get
     {
-      if (this.order == (OrderSpec<t>)null)
+      if (this.order == (OrderSpec<T>)null)
       {
         // Created lazily once and cached, so the same OrderSpec instance is returned each time.
-        this.order = new OrderSpec<t>(this);
+        this.order = new OrderSpec<T>(this);
       }
 
       return this.order;

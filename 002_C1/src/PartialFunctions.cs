@@ -31,32 +31,17 @@ internal class IdentitySelector<T> {
     }
 
     public readonly static Function<T, T> Instance = new Function<T, T>((x => x));
-
-    /// <summary>
-    /// The identity under the names that the views use: as a delegate, a function and a lambda.
-    /// </summary>
-    public static Func<T, T> Instance2 {
-        get { return Identity; }
-    }
-
-    public static Function<T, T> a {
-        get { return Instance; }
-    }
-
-    public static LambdaExpression c {
-        get { return Instance.Expression; }
-    }
 }
 
 /// <summary>
 /// The selectors of the first and of the second argument, as lambdas.
 /// </summary>
-internal static class ce<T, TOther> {
-    public static LambdaExpression d {
+internal static class SelectorLambdas<T, TOther> {
+    public static LambdaExpression FirstLambda {
         get { return SelectorFunctions<T, TOther>.FirstFunction.Expression; }
     }
 
-    public static LambdaExpression f {
+    public static LambdaExpression SecondLambda {
         get { return SelectorFunctions<T, TOther>.SecondFunction.Expression; }
     }
 }
@@ -64,8 +49,8 @@ internal static class ce<T, TOther> {
 /// <summary>
 /// Runs the building step of a view's description.
 /// </summary>
-internal static class cj {
-    public static void a(Action build) {
+internal static class ViewBuildStep {
+    public static void Run(Action build) {
         build();
     }
 }

@@ -10,11 +10,11 @@ using C1.LiveLinq.Optimization.LogicalOperators;
 /// Projection node; its order is derived by carrying the source order through the inverse of the
 /// selector.
 /// </summary>
-internal sealed class ProjectedSource<w, y> : QueryBase<y, w>, ISelectNode, ISingleSourceNode, IOperatorNode, IQueryNode
+internal sealed class ProjectedSource<TSource, TResult> : QueryBase<TResult, TSource>, ISelectNode, ISingleSourceNode, IOperatorNode, IQueryNode
 {
-  private Function<w, y> selector;
+  private Function<TSource, TResult> selector;
 
-  public Function<w, y> Selector2
+  public Function<TSource, TResult> Selector2
   {
     get { return this.selector; }
     private set { this.selector = value; }
@@ -25,21 +25,21 @@ internal sealed class ProjectedSource<w, y> : QueryBase<y, w>, ISelectNode, ISin
     get { return this.Selector2.Expression; }
   }
 
-  public ProjectedSource(IEnumerable<w> source, Expression<Func<w, y>> selector)
-    : base(OperatorType.Projection, IndexedQueryExtensions.AsIndexedSequence<w>(source))
+  public ProjectedSource(IEnumerable<TSource> source, Expression<Func<TSource, TResult>> selector)
+    : base(OperatorType.Projection, IndexedQueryExtensions.AsIndexedSequence<TSource>(source))
   {
-    Argument.NotNull<Expression<Func<w, y>>>(selector, "selector");
-    this.Selector2 = new Function<w, y>(selector);
+    Argument.NotNull<Expression<Func<TSource, TResult>>>(selector, "selector");
+    this.Selector2 = new Function<TSource, TResult>(selector);
   }
 
-  public ProjectedSource(QuerySource<w> source, Function<w, y> selector)
+  public ProjectedSource(QuerySource<TSource> source, Function<TSource, TResult> selector)
     : base(OperatorType.Projection, source)
   {
-    Argument.NotNull<Function<w, y>>(selector, "selector");
+    Argument.NotNull<Function<TSource, TResult>>(selector, "selector");
     this.Selector2 = selector;
   }
 
-  public override IEnumerator<y> GetEnumerator()
+  public override IEnumerator<TResult> GetEnumerator()
   {
     // Converted to a delegate once per enumeration rather than once per item.
     var selectorDelegate = this.Selector2.AsDelegate();
@@ -49,19 +49,19 @@ internal sealed class ProjectedSource<w, y> : QueryBase<y, w>, ISelectNode, ISin
     }
   }
 
-  protected override QuerySource<y> Clone(QuerySource<w> newSource)
+  protected override QuerySource<TResult> Clone(QuerySource<TSource> newSource)
   {
-    Argument.NotNull<QuerySource<w>>(newSource, "newSource");
-    return new ProjectedSource<w, y>(newSource, this.Selector2);
+    Argument.NotNull<QuerySource<TSource>>(newSource, "newSource");
+    return new ProjectedSource<TSource, TResult>(newSource, this.Selector2);
   }
 
-  OrderSpec<y> orderX;
+  OrderSpec<TResult> orderX;
   /// <summary>
   /// The order is worked out only once; later changes to the source order are not picked up.
   /// </summary>
   bool recalculationRequired = true;
 
-  public override OrderSpec<y> Order
+  public override OrderSpec<TResult> Order
   {
           get
           {
@@ -70,7 +70,7 @@ internal sealed class ProjectedSource<w, y> : QueryBase<y, w>, ISelectNode, ISin
                   // With no source order, orderX stays null and the projection reports no order.
                   if (this.Source.Order != null)
                   {
-                      this.orderX = this.Source.Order.PushThrough<y>(this.Selector2.Invert());
+                      this.orderX = this.Source.Order.PushThrough<TResult>(this.Selector2.Invert());
                   }
 
                   this.recalculationRequired = false;

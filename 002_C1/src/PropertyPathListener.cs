@@ -12,7 +12,7 @@ using C1.LiveLinq.LiveViews;
 /// reports a change of the item whenever one of them changes. The path is listened to again
 /// from a changed object down, since the objects after it may be others now.
 /// </summary>
-internal sealed class le : PropertyChangeListener<ViewRow>
+internal sealed class PropertyPathListener : PropertyChangeListener<ViewRow>
 {
 	private readonly PropertyPath _path;
 	private readonly int _depth;
@@ -23,7 +23,7 @@ internal sealed class le : PropertyChangeListener<ViewRow>
 	/// <param name="depth">How many segments of the path to listen along (the whole path when
 	/// larger).</param>
 	/// <param name="wantCollection">Whether the value at the end is listened to as a collection.</param>
-	public le(PropertyPath path, int depth, bool wantCollection)
+	public PropertyPathListener(PropertyPath path, int depth, bool wantCollection)
 	{
 		_path = path;
 		_depth = Math.Min(Math.Max(depth, 1), path.Length);

@@ -30,7 +30,7 @@ internal abstract class ViewSourceBase<TItem, T> : IObservableSource<TItem>, IEn
 		if (_changeHandler != null)
 			return;
 
-		_changeHandler = view.ChangeEvents.b(new ChangeHandler<ChangeRecord<T>>(OnViewChanged));
+		_changeHandler = view.ChangeEvents.Subscribe(new ChangeHandler<ChangeRecord<T>>(OnViewChanged));
 	}
 
 	#region IObservableSource<T> implementation

@@ -14,36 +14,36 @@ using C1.LiveLinq.Optimization.LogicalOperators;
 /// Base for every live query node; subclasses supply enumeration and may expose an index query and
 /// an order, otherwise no indexes and no order are reported.
 /// </summary>
-internal abstract class QuerySource<t> : IIndexedSource<t>, IEnumerable<t>, IOrderedSequence<t>, IOperatorNode, IQueryNode
+internal abstract class QuerySource<T> : IIndexedSource<T>, IEnumerable<T>, IOrderedSequence<T>, IOperatorNode, IQueryNode
 {
   bool optimized;
   bool orderIsRemoved;
 
-  public abstract IEnumerator<t> GetEnumerator();
+  public abstract IEnumerator<T> GetEnumerator();
 
   public OperatorType OpType { get; private set; }
 
   Type IOperatorNode.ItemType
   {
-    get { return typeof(t); }
+    get { return typeof(T); }
   }
 
-  public virtual IndexQuery<t> CreateIndexQuery()
+  public virtual IndexQuery<T> CreateIndexQuery()
   {
     return null;
   }
 
-  public virtual ScannerCollection<t> Indexes
+  public virtual ScannerCollection<T> Indexes
   {
     get
     {
       // A null index query means the node cannot be searched by index, so the shared empty
       // collection is returned instead of null.
-      IIndexedSource<t> indexQuery = this.CreateIndexQuery();
+      IIndexedSource<T> indexQuery = this.CreateIndexQuery();
 
       if (indexQuery == null)
       {
-        return ScannerCollection<t>.cut;
+        return ScannerCollection<T>.Empty;
       }
 
       return indexQuery.Indexes;
@@ -57,7 +57,7 @@ internal abstract class QuerySource<t> : IIndexedSource<t>, IEnumerable<t>, IOrd
 
   IEnumerator IEnumerable.GetEnumerator()
   {
-    return ((IEnumerable<t>)this).GetEnumerator();
+    return ((IEnumerable<T>)this).GetEnumerator();
   }
 
   public bool IsOptimized
@@ -72,11 +72,11 @@ internal abstract class QuerySource<t> : IIndexedSource<t>, IEnumerable<t>, IOrd
     set { this.orderIsRemoved = value; }
   }
 
-  public QuerySource<t> Snapshot()
+  public QuerySource<T> Snapshot()
   {
     // Runs the ordering optimizer with false as its second argument; the result is cast with "as",
     // so a non-QuerySource result comes back as null.
-    return OrderingOptimizer.Instance.Optimize(this, false) as QuerySource<t>;
+    return OrderingOptimizer.Instance.Optimize(this, false) as QuerySource<T>;
   }
 
   public override string ToString()
@@ -84,7 +84,7 @@ internal abstract class QuerySource<t> : IIndexedSource<t>, IEnumerable<t>, IOrd
     return this.ToXml().ToString();
   }
 
-    public virtual OrderSpec<t> Order
+    public virtual OrderSpec<T> Order
     {
         get { return null; }
     }
@@ -95,29 +95,29 @@ internal abstract class QuerySource<t> : IIndexedSource<t>, IEnumerable<t>, IOrd
         // singletons, or null, give no explicit order.
         var orderForLogicalSource = order as OrderDescriptor;
 
-        OrderSpec<t> orderX = (orderForLogicalSource != null)
-                         ? new OrderSpec<t>(orderForLogicalSource.Keys.Cast<OrderKey<t>>())
+        OrderSpec<T> orderX = (orderForLogicalSource != null)
+                         ? new OrderSpec<T>(orderForLogicalSource.Keys.Cast<OrderKey<T>>())
                          : null;
 
-        var logicalPredicate = new Function<t, bool>(predicate);
+        var logicalPredicate = new Function<T, bool>(predicate);
 
         // Reference comparison against the singleton, so only Preserved itself marks the filter as
         // logically ordered; PartiallyPreserved does not.
         Boolean logicallyOrdered = object.ReferenceEquals(order, ViewOrderMode.Preserved);
 
-        return new FilterQuery<t>(this, logicalPredicate, logicallyOrdered, orderX);
+        return new FilterQuery<T>(this, logicalPredicate, logicallyOrdered, orderX);
     }
 
     IOrderByNode IQueryNode.OrderBy(IList<IKeyComponent> keys)
     {
-        return new OrderedSource<t>(this, keys.Cast<OrderKey<t>>());
+        return new OrderedSource<T>(this, keys.Cast<OrderKey<T>>());
     }
 
     IKeyComponent IQueryNode.CreateOrderingKey(LambdaExpression selector, C1.LiveLinq.Order order)
     {
-        // The key type depends on the selector's result type, so OrderKey<t, TKey> is built by
+        // The key type depends on the selector's result type, so OrderKey<T, TKey> is built by
         // reflection; true means ascending.
-        Type keyType = typeof (OrderKey<,>).MakeGenericType(new[] {typeof (t), selector.Body.Type});
+        Type keyType = typeof (OrderKey<,>).MakeGenericType(new[] {typeof (T), selector.Body.Type});
         return keyType.CreateInstance<IKeyComponent>(selector, order == C1.LiveLinq.Order.Ascending);
     }
 }

@@ -31,7 +31,7 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 			case Order.Descending:
 				return new DescendingRangeEnumerable(this, lower, lowerInclusive, upper, upperInclusive, filter);
 			default:
-				throw EnumValidator.a<Order>(order);
+				throw EnumValidator.InvalidValue<Order>(order);
 		}
 	}
 
@@ -186,12 +186,12 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 	/// Pairs tree nodes with sequence elements of equal key. An unsorted sequence is sorted first
 	/// with the tree's comparer applied to the projected keys, so both sides follow the same order.
 	/// </summary>
-	public IEnumerable<ElementNodePair<t>> MatchKeys<t>(IEnumerable<t> innerSequence, Function<t, TKey> innerKeySelector, bool ascending)
+	public IEnumerable<ElementNodePair<TElement>> MatchKeys<TElement>(IEnumerable<TElement> innerSequence, Function<TElement, TKey> innerKeySelector, bool ascending)
 	{
 		// If the inner sequence is unsorted we must sort it.
 		if (!Sequence.IsOrderedSequence(innerSequence, innerKeySelector.Expression, ascending))
 		{
-			IComparer<t> comparerWithKeyProjection = ComparerExtensions.Project(KeyComparer, innerKeySelector.AsDelegate(), ascending);
+			IComparer<TElement> comparerWithKeyProjection = ComparerExtensions.Project(KeyComparer, innerKeySelector.AsDelegate(), ascending);
 			innerSequence = Sequence.OrderBy(innerSequence, comparerWithKeyProjection);
 		}
 
@@ -338,12 +338,12 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 	/// Left join of a sequence against the tree: every element is reported once, with the matching
 	/// node or with a null Node.
 	/// </summary>
-	public IEnumerable<ElementNodePair<t>> MatchKeysOrdered<t>(IEnumerable<t> innerSequence, Function<t, TKey> innerKeySelector, bool ascending)
+	public IEnumerable<ElementNodePair<TElement>> MatchKeysOrdered<TElement>(IEnumerable<TElement> innerSequence, Function<TElement, TKey> innerKeySelector, bool ascending)
 	{
 		// If the inner sequence is unsorted we must sort it.
 		if (!Sequence.IsOrderedSequence(innerSequence, innerKeySelector.Expression, ascending))
 		{
-			IComparer<t> comparerWithKeyProjection = ComparerExtensions.Project(KeyComparer, innerKeySelector.AsDelegate(), ascending);
+			IComparer<TElement> comparerWithKeyProjection = ComparerExtensions.Project(KeyComparer, innerKeySelector.AsDelegate(), ascending);
 			innerSequence = Sequence.OrderBy(innerSequence, comparerWithKeyProjection);
 		}
 
@@ -906,7 +906,7 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 			case Order.Descending:
 				return EnumerateAboveDescending(key, inclusive, filter);
 			default:
-				throw EnumValidator.a<Order>(order);
+				throw EnumValidator.InvalidValue<Order>(order);
 		}
 	}
 
@@ -1750,12 +1750,6 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 		public TreeNode<TKey> First;
 		public TreeNode<TKey> Second;
 
-		/// <summary>
-		/// First and Second under the names that the join scans read.
-		/// </summary>
-		public TreeNode<TKey> a { get { return First; } }
-		public TreeNode<TKey> b { get { return Second; } }
-
 		public bool Equals(NodePair obj)
 		{
 			return object.Equals(obj.First, First) && object.Equals(obj.Second, Second);
@@ -1786,12 +1780,6 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 	{
 		public TreeNode<TKey> Node;
 		public TElement Element;
-
-		/// <summary>
-		/// Node and Element under the names that the join scans read.
-		/// </summary>
-		public TreeNode<TKey> a { get { return Node; } }
-		public TElement b { get { return Element; } }
 
 		public bool Equals(ElementNodePair<TElement> obj)
 		{

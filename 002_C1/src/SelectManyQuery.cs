@@ -73,7 +73,7 @@ internal sealed class SelectManyQuery<TSource, TCollection, TResult> : QueryBase
                 // Without a source order the result order stays null; the flag still records that
                 // this was decided so it is not recomputed.
                 if (Source.Order != null)
-                    order = Source.Order.e<TResult>(ResultSelector2.gg());
+                    order = Source.Order.ApplyOrder<TResult>(ResultSelector2.InvertFirst());
                 orderComputed = true;
             }
             return order;

@@ -8,27 +8,27 @@ using C1.LiveLinq.Optimization.LogicalOperators;
 /// Leaf node wrapping a plain sequence; indexes and index queries are available only when the
 /// wrapped sequence itself provides them.
 /// </summary>
-internal class SequenceSource<t> : QuerySource<t>
+internal class SequenceSource<T> : QuerySource<T>
 {
-  private IEnumerable<t> sequence;
+  private IEnumerable<T> sequence;
   private static Beta beta;
 
-  public IEnumerable<t> Sequence
+  public IEnumerable<T> Sequence
   {
     get { return this.sequence; }
     private set { this.sequence = value; }
   }
 
-  public override IndexQuery<t> CreateIndexQuery()
+  public override IndexQuery<T> CreateIndexQuery()
   {
     // Returns null unless the sequence is itself an index query.
-    return this.Sequence as IndexQuery<t>;
+    return this.Sequence as IndexQuery<T>;
   }
 
-  public SequenceSource(IEnumerable<t> sequence)
+  public SequenceSource(IEnumerable<T> sequence)
     : base(OperatorType.Relation)
   {
-    Argument.NotNull<IEnumerable<t>>(sequence, "sequence");
+    Argument.NotNull<IEnumerable<T>>(sequence, "sequence");
     this.Sequence = sequence;
 
     if (beta == null)
@@ -37,19 +37,19 @@ internal class SequenceSource<t> : QuerySource<t>
     }
   }
 
-  public override IEnumerator<t> GetEnumerator()
+  public override IEnumerator<T> GetEnumerator()
   {
     return this.Sequence.GetEnumerator();
   }
 
-  public override ScannerCollection<t> Indexes
+  public override ScannerCollection<T> Indexes
   {
     get
     {
-      var iq = this.Sequence as IIndexedSource<t>;
+      var iq = this.Sequence as IIndexedSource<T>;
       if (iq == null)
       {
-        return ScannerCollection<t>.cut;
+        return ScannerCollection<T>.Empty;
       }
       return iq.Indexes;
     }

@@ -10,11 +10,11 @@ using C1.LiveLinq.Metadata;
 /// Holds an indexed list and the comparer last applied to it. By default it supports no sorting or
 /// filtering.
 /// </summary>
-internal class SortableListBase<t> : SortState<t>
+internal class SortableListBase<T> : SortState<T>
 {
-    private IIndexedList<t> _collection;
+    private IIndexedList<T> _collection;
 
-    public IIndexedList<t> Source
+    public IIndexedList<T> Source
     {
         get { return _collection; }
         private set { _collection = value; }
@@ -25,18 +25,18 @@ internal class SortableListBase<t> : SortState<t>
         get { return Source.Count; }
     }
 
-    protected SortableListBase(IIndexedList<t> collection)
+    protected SortableListBase(IIndexedList<T> collection)
     {
         Source = collection;
     }
 
-    internal static IComparer<t> CreateComparer(Func<t, object> properyGetter, Type propertyType, ListSortDirection direction)
+    internal static IComparer<T> CreateComparer(Func<T, object> properyGetter, Type propertyType, ListSortDirection direction)
     {
         return PropertyDescriptorExtensions.CreateItemComparer(properyGetter, propertyType,
             direction == ListSortDirection.Ascending, PropertyDescriptorExtensions.DifferentTypeComparison.CompareTypeNames);
     }
 
-    protected IComparer<t> Combine(IEnumerable<IComparer<t>> comparers)
+    protected IComparer<T> Combine(IEnumerable<IComparer<T>> comparers)
     {
         var array = comparers.ToArray();
         // No comparers gives null, which Sort treats as unsorted. A single comparer is returned as
@@ -49,7 +49,7 @@ internal class SortableListBase<t> : SortState<t>
         {
             return array.First();
         }
-        return new ComparerExtensions.CompositeComparer<t>(array);
+        return new ComparerExtensions.CompositeComparer<T>(array);
     }
 
     public void Refresh()
@@ -61,7 +61,7 @@ internal class SortableListBase<t> : SortState<t>
         }
     }
 
-    internal void Sort(IComparer<t> comparer)
+    internal void Sort(IComparer<T> comparer)
     {
         // A null comparer only clears the sort state. Items keep their current order.
         if (comparer == null)
@@ -83,10 +83,10 @@ internal class SortableListBase<t> : SortState<t>
         }
     }
 
-    public IComparer<t> Comparer { get; protected set; }
+    public IComparer<T> Comparer { get; protected set; }
     public bool IsSorted { get { return Comparer != null; } }
     public virtual bool IsFiltered { get { return false; } }
     public virtual bool CanSort { get { return false; } }
-    public virtual bool Matches(t item) { return true; }
+    public virtual bool Matches(T item) { return true; }
     public virtual void ClearFilter() { }
 }

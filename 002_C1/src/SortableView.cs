@@ -8,20 +8,20 @@ using C1.LiveLinq;
 /// View over an indexed list that sorts by property descriptors and filters by text, while keeping
 /// the single-property accessors that list binding reads.
 /// </summary>
-internal class SortableView<t> : SortableListBase<t>
+internal class SortableView<T> : SortableListBase<T>
 {
     private ListSortDescriptionCollection _sort;
 
     private FilterState filterPredicate;
 
-    public SortableView(IIndexedList<t> source)
+    public SortableView(IIndexedList<T> source)
         : base(source)
     {
     }
 
-    public ISortableSource<t> SourceList
+    public ISortableSource<T> SourceList
     {
-        get { return (ISortableSource<t>)base.Source; }
+        get { return (ISortableSource<T>)base.Source; }
     }
 
     public ListSortDescriptionCollection SortDescriptions
@@ -99,7 +99,7 @@ internal class SortableView<t> : SortableListBase<t>
         set { filterPredicate.Filter = value; }
     }
 
-    public override bool Matches(t item)
+    public override bool Matches(T item)
     {
         return filterPredicate.PassesFilter(item);
     }
@@ -114,6 +114,6 @@ internal class SortableView<t> : SortableListBase<t>
         Argument.NotNull(property, nameof(property));
         // Linear scan with object.Equals on the property value, so the result does not depend on
         // sort order.
-        return Sequence.LinearSearch<t>(SourceList, item => object.Equals(property.GetValue(item), key));
+        return Sequence.LinearSearch<T>(SourceList, item => object.Equals(property.GetValue(item), key));
     }
 }

@@ -15,11 +15,6 @@ internal class SourceInfo
         get { return Count < 0; }
     }
 
-    internal bool d
-    {
-        get { return HasPins; }
-    }
-
     public SourceInfo Clone()
     {
         return new SourceInfo { Count = Count };

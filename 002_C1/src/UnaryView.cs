@@ -127,7 +127,7 @@ internal abstract class UnaryView<TSource, TResult> : ViewImpl<TResult>, ISingle
 	public override bool IsDeletedStateAvailable
 	{
 		// New rows need their own deleted-state support; pass-through rows inherit the source's.
-		get { return ProducesNewRows ? DeletedState<TResult>.a() : Entries.View2.IsDeletedStateAvailable; }
+		get { return ProducesNewRows ? DeletedState<TResult>.IsDeletedStateSupported() : Entries.View2.IsDeletedStateAvailable; }
 	}
 
 	/// <summary>
@@ -144,12 +144,12 @@ internal abstract class UnaryView<TSource, TResult> : ViewImpl<TResult>, ISingle
 
 		// A reset flag in the batch means incremental changes cannot be applied, so the whole view
 		// is rebuilt.
-		if (batch.a)
+		if (batch.ViewReset)
 		{
 			Rebuild();
 			return true;
 		}
-		else if (batch.c == 0)
+		else if (batch.Count == 0)
 			return false;
 		else
 		{

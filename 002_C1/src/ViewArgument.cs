@@ -44,11 +44,6 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 		get { return _view; }
 	}
 
-	public ViewImpl<T> aq_
-	{
-		get { return _view; }
-	}
-
 	public ChangeSet<T> GetChanges(bool ordered)
 	{
 		return GetLog(ordered);
@@ -114,7 +109,7 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 
 	public void StartListening()
 	{
-		_maintainedBySourceLogs = View2.ChangeEvents.b(new ChangeHandler<ChangeRecord<T>>(View_ChangeEvent));
+		_maintainedBySourceLogs = View2.ChangeEvents.Subscribe(new ChangeHandler<ChangeRecord<T>>(View_ChangeEvent));
 		// ResetSentinel has kind None, which starts property listeners on the current rows.
 		UpdatePropertyListeners(ChangeRecord<T>.ResetSentinel);
 
@@ -163,7 +158,7 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 		// to the item.
 		var pd = nestedCollection.Prepend(TypeInfo.GetProperties<Row<T>>()["Value"]);
 
-		IPropertyChangeListener<ViewRow> pl = new DefaultPropertyChangeListener<ViewRow>(new le(pd, 2, true));
+		IPropertyChangeListener<ViewRow> pl = new DefaultPropertyChangeListener<ViewRow>(new PropertyPathListener(pd, 2, true));
 		_propertyChangeListeners[nestedCollection] = pl;
 		
 		pl.PropertyChanged += Listener_PropertyChanged;
@@ -252,7 +247,7 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 		if (_savedLogPosition != null && _savedLogPosition.Next == null)
 			return null;
 		CacheEntry<T> newPosition;
-		var log = View2.Log.f(_savedLogPosition, ordered, out newPosition);
+		var log = View2.Log.GetChangeSet(_savedLogPosition, ordered, out newPosition);
 		// With advance false the log can be peeked without consuming it.
 		if (advance)
 		{
@@ -265,7 +260,7 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 	public void ResetChangePointer()
 	{
 		// Marks the current log position as read, so earlier changes are skipped.
-		_savedLogPosition = View2.Log.am_;
+		_savedLogPosition = View2.Log.Head;
 	}
 
 	public IEnumerator<Row<T>> GetEnumerator()
@@ -323,7 +318,7 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 			if (!View2.Contains(change.Source))
 				return;
 
-			View2.Log.c(change);
+			View2.Log.EnqueueRecord(change);
 			NotifyLogChanges(change);
 		}));
 	}

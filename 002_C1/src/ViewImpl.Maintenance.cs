@@ -50,7 +50,7 @@ internal class ScopedChangeTracker<TEntry, T> : ChangeQueue<TEntry, ChangeRecord
 		PushScope(item);
 		try
 		{
-			t(ordinal, true);
+			RemoveEntryAt(ordinal, true);
 		}
 		finally
 		{
@@ -89,17 +89,9 @@ internal class ItemEnumerableBase<TRow, T> : ScopedChangeTracker<TRow, T> where 
 		return GetItemEnumerator();
 	}
 
-	/// <summary>
-	/// Removes the row at the position, reporting the removal of the item it had.
-	/// </summary>
-	internal void c(int ordinal, T item)
-	{
-		TrackChange(ordinal, item);
-	}
-
 	internal IEnumerator<Row<T>> GetItemEnumerator()
 	{
-		using (var entries = x())
+		using (var entries = GetEnumerator())
 		{
 			while (entries.MoveNext())
 				yield return (Row<T>)entries.Current;

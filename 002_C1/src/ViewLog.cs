@@ -16,7 +16,7 @@ internal class ViewLog<T>
 	/// <summary>
 	/// Opens the log again after Close.
 	/// </summary>
-	public void a()
+	public void Reopen()
 	{
 		_isFrozen = false;
 	}
@@ -44,24 +44,6 @@ internal class ViewLog<T>
 		{
 			_lock.ExitWriteLock();
 		}
-	}
-
-	/// <summary>
-	/// The log's members under the names that the view arguments use.
-	/// </summary>
-	public ChangeSet<T> f(CacheEntry<T> startAfter, bool mergeChanges, out CacheEntry<T> current)
-	{
-		return GetChangeSet(startAfter, mergeChanges, out current);
-	}
-
-	public CacheEntry<T> am_
-	{
-		get { return Head; }
-	}
-
-	public void c(ChangeRecord<T> record)
-	{
-		EnqueueRecord(record);
 	}
 
 	public void Add(ChangeRecord<T> record)

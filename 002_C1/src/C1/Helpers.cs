@@ -151,11 +151,6 @@ namespace C1
 		{
 			return new ArgumentOutOfRangeException(typeof(T).Name, value, null);
 		}
-
-		public static Exception a<T>(T value)
-		{
-			return InvalidValue(value);
-		}
 	}
 }
 

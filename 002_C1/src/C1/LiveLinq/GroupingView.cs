@@ -63,7 +63,7 @@ namespace C1.LiveLinq
         this.Owner = this.Entries.View2.Properties[path.Name];
 
       base.Initialize();
-      this.Entries.View2.Log.a();
+      this.Entries.View2.Log.Reopen();
     }
 
     public override IPropertyProvider ResultInfo
@@ -88,8 +88,8 @@ namespace C1.LiveLinq
       return new PropertyDescriptorCollection(
         new PropertyDescriptor[]
         {
-          GroupView<TKey, TElement>.bwd,
-          GroupView<TKey, TElement>.b
+          GroupView<TKey, TElement>.KeyDescriptor,
+          GroupView<TKey, TElement>.ContentDescriptor
         });
     }
 
@@ -205,7 +205,7 @@ namespace C1.LiveLinq
     internal void RouteChange(Row<TSource> item, GroupRow<TSource, TKey, TElement> row, int ordinal)
     {
       // Rows flagged ax_ on either side are not moved.
-      if (item.ax_ || row.ax_)
+      if (item.IsReplacingItem || row.IsReplacingItem)
       {
         return;
       }
@@ -217,7 +217,7 @@ namespace C1.LiveLinq
       this.RemoveRowItem(row, ordinal, item, item.Item);
       // The old group is only dropped when neither row is flagged s, and only if it is empty (see
       // TryRemoveEmptyRow).
-      if (!item.s && !row.s)
+      if (!item.HasPins && !row.HasPins)
         this.TryRemoveEmptyRow(row, ordinal);
       this.AddToGroup(key, item);
     }
@@ -255,14 +255,14 @@ namespace C1.LiveLinq
               oldRow.Container.AddItem(change.Source, change.ChangeType == ChangeKind.Changed, newValue);
               // When the group is unchanged, or either row is flagged ax_, the item stays where it
               // is and only a change notice is raised for its group.
-              if (!ReferenceEquals(row, oldRow) && !change.Source.ax_ && !oldRow.ax_)
+              if (!ReferenceEquals(row, oldRow) && !change.Source.IsReplacingItem && !oldRow.IsReplacingItem)
               {
                 // For an add, the current item is passed; for an edit, the new value from the
                 // change is passed.
                 this.RemoveRowItem(oldRow, oldOrdinal, change.Source, change.ChangeType == ChangeKind.Added ? change.Source.Item : change.TypedValue);
                 // Removing the old row can shift positions, so the target row's ordinal is looked
                 // up again before the item is added.
-                if (!oldRow.s && !change.Source.s && !change.Metadata.d && this.TryRemoveEmptyRow(oldRow, oldOrdinal))
+                if (!oldRow.HasPins && !change.Source.HasPins && !change.Metadata.HasPins && this.TryRemoveEmptyRow(oldRow, oldOrdinal))
                   ordinal = this.IndexOf(row);
                 this.AddRowItem(row, ordinal, change.Source);
               }
@@ -425,7 +425,7 @@ namespace C1.LiveLinq
       if (base.SkipValidationFor(row))
         return true;
       // A group is skipped when all of its element rows are flagged ax_.
-      return !row.Item.a<TSource>().AsRowSequence().Cast<Row<TElement>>().Any(item => !item.ax_);
+      return !row.Item.AsJoinOp<TSource>().AsRowSequence().Cast<Row<TElement>>().Any(item => !item.IsReplacingItem);
     }
 
     protected override bool MatchesSkippedValidationRow(Row<GroupView<TKey, TElement>> row, GroupView<TKey, TElement> group)
@@ -610,7 +610,7 @@ namespace C1.LiveLinq
     {
       GroupingView<TSource, TKey, TElement> view;
       // Does nothing when the row has no grouping view as its owner.
-      if ((view = this.az_ as GroupingView<TSource, TKey, TElement>) == null)
+      if ((view = this._view as GroupingView<TSource, TKey, TElement>) == null)
         return;
       int ordinal = view.IndexOf(this);
       // The items are copied with ToList before routing, since RouteChange may move items out of
@@ -652,7 +652,7 @@ namespace C1.LiveLinq
     private void OnViewRowAdding(object sender, ViewRowAddingEventArgs e)
     {
       var view = ((IViewOwner)this.RootOp).View as GroupingView<TSource, TKey, TElement>;
-      view.FrontEnd.RowCollection.h(e.Row);
+      view.FrontEnd.RowCollection.RaiseViewRowAdding(e.Row);
     }
 
     private void OnOwnerRowCollectionInitialized(object sender, EventArgs e)
@@ -715,12 +715,12 @@ namespace C1.LiveLinq
 
     protected override void RemoveAtOrdinal(int ordinal, TSource value)
     {
-      this.items.c(ordinal, (TElement)(object)value);
+      this.items.TrackChange(ordinal, (TElement)(object)value);
     }
 
     protected override IEnumerator<Row<TElement>> GetEnumeratorCore()
     {
-      return this.items.x();
+      return this.items.GetEnumerator();
     }
 
     protected override TElement CreateItem()

@@ -117,7 +117,7 @@ namespace C1.LiveLinq
 		/// <summary>
 		/// The converter of a hint call, or null for any other expression.
 		/// </summary>
-		internal static IExpressionConverter a(Expression expression)
+		internal static IExpressionConverter FindConverter(Expression expression)
 		{
 			var call = expression as MethodCallExpression;
 			return call == null ? null : GetConverter(call.Method);

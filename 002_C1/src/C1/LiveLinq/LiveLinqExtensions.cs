@@ -50,7 +50,7 @@ namespace C1.LiveLinq
 
 			// Identity selectors for both item and key mean the materialized list holds the source
 			// items themselves, ordered as the view order requires.
-			return new MaterializedList<T, T>(source, IdentitySelector<T>.Instance2, IdentitySelector<T>.Instance2, ViewOrderMode.FromViewOrder(order));
+			return new MaterializedList<T, T>(source, IdentitySelector<T>.Identity, IdentitySelector<T>.Identity, ViewOrderMode.FromViewOrder(order));
 		}
 
 		internal static bool HasSameSourceAs(this object left, object right)

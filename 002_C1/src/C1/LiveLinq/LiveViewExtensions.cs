@@ -108,7 +108,7 @@ namespace C1.LiveLinq
 
             // When ba_ is set no clone is made, so the caller gets back the very instance it
             // passed in.
-            if (view.ba_)
+            if (view.IsUpdateTarget)
                 return view;
 
             // A root that is an IViewOwner is never cloned into an updatable form. The call throws
@@ -138,7 +138,7 @@ namespace C1.LiveLinq
             // Only views with ba_ set are cloned, using the flag false. Other views come back as
             // the same instance. Unlike AsUpdatable there is no IViewOwner check on this path, so
             // it never throws for group roots.
-            if (view.ba_)
+            if (view.IsUpdateTarget)
                 view = view.RootOp.Clone(false).Wrapper;
 
             return view;
@@ -247,7 +247,7 @@ namespace C1.LiveLinq
             index = 0;
             foreach (Row<T> row in rows)
             {
-                if (row.a(item))
+                if (row.Contains(item))
                 {
                     return row;
                 }
@@ -348,7 +348,7 @@ namespace C1.LiveLinq
                     {
                         // IdentitySelector passes each source item straight to the accumulators,
                         // so funcAdd and funcRemove receive the elements themselves.
-                        return new SeededView<TSource, TSource, TAccumulate, TResult>(source.GetArgument(), seed, Lambda.ToFunc(funcAdd), Lambda.ToFunc(funcRemove), Lambda.ToFunc(funcRemoveDefined), IdentitySelector<TSource>.a, Lambda.ToFunc(resultSelector));
+                        return new SeededView<TSource, TSource, TAccumulate, TResult>(source.GetArgument(), seed, Lambda.ToFunc(funcAdd), Lambda.ToFunc(funcRemove), Lambda.ToFunc(funcRemoveDefined), IdentitySelector<TSource>.Instance, Lambda.ToFunc(resultSelector));
                     });
         }
 
@@ -364,7 +364,7 @@ namespace C1.LiveLinq
 			// maintained without rescanning the view. The sum is cast to double before dividing,
 			// so a sum of 7 over 2 items gives 3.5 rather than 3.
 			return
-            ViewKey.GetOrCreateViewForSource<int, double>(source, ExpressionNodeKind.bq, delegate { return new AverageView<int, int, double>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => a + x), new BinaryFunction<int, int, int>((a, x) => a - x), new BinaryFunction<int, int, double>((a, x) => a / (double)x), IdentitySelector<int>.a); });
+            ViewKey.GetOrCreateViewForSource<int, double>(source, ExpressionNodeKind.bq, delegate { return new AverageView<int, int, double>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => a + x), new BinaryFunction<int, int, int>((a, x) => a - x), new BinaryFunction<int, int, double>((a, x) => a / (double)x), IdentitySelector<int>.Instance); });
 		}
         
         public static AggregationView<int?, double?> LiveAverage(this View<int?> source)
@@ -372,7 +372,7 @@ namespace C1.LiveLinq
 			// Lifted int? arithmetic makes the sum null whenever either operand is null. A zero
 			// count yields a null average instead of a division, so an empty view reports null.
 			return
-            ViewKey.GetOrCreateViewForSource<int?, double?>(source, ExpressionNodeKind.br, delegate { return new NullableAverageView<int?, int, double>(source.GetArgument(), new BinaryFunction<int?, int?, int?>((a, x) => a + x), new BinaryFunction<int?, int?, int?>((a, x) => a - x), new BinaryFunction<int?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), IdentitySelector<int?>.a); });
+            ViewKey.GetOrCreateViewForSource<int?, double?>(source, ExpressionNodeKind.br, delegate { return new NullableAverageView<int?, int, double>(source.GetArgument(), new BinaryFunction<int?, int?, int?>((a, x) => a + x), new BinaryFunction<int?, int?, int?>((a, x) => a - x), new BinaryFunction<int?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), IdentitySelector<int?>.Instance); });
 		}
         
         /// <summary>
@@ -402,7 +402,7 @@ namespace C1.LiveLinq
         public static AggregationView<long, double> LiveAverage(this View<long> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<long, double>(source, ExpressionNodeKind.by, delegate { return new AverageView<long, long, double>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => a + x), new BinaryFunction<long, long, long>((a, x) => a - x), new BinaryFunction<long, int, double>((a, x) => a / (double)x), IdentitySelector<long>.a); });
+            ViewKey.GetOrCreateViewForSource<long, double>(source, ExpressionNodeKind.by, delegate { return new AverageView<long, long, double>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => a + x), new BinaryFunction<long, long, long>((a, x) => a - x), new BinaryFunction<long, int, double>((a, x) => a / (double)x), IdentitySelector<long>.Instance); });
 		}
         
         /// <summary>
@@ -411,7 +411,7 @@ namespace C1.LiveLinq
         public static AggregationView<long?, double?> LiveAverage(this View<long?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<long?, double?>(source, ExpressionNodeKind.bz, delegate { return new NullableAverageView<long?, long, double>(source.GetArgument(), new BinaryFunction<long?, long?, long?>((a, x) => a + x), new BinaryFunction<long?, long?, long?>((a, x) => a - x), new BinaryFunction<long?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), IdentitySelector<long?>.a); });
+            ViewKey.GetOrCreateViewForSource<long?, double?>(source, ExpressionNodeKind.bz, delegate { return new NullableAverageView<long?, long, double>(source.GetArgument(), new BinaryFunction<long?, long?, long?>((a, x) => a + x), new BinaryFunction<long?, long?, long?>((a, x) => a - x), new BinaryFunction<long?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), IdentitySelector<long?>.Instance); });
 		}
         
         public static AggregationView<TSource, double> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, long>> selector)
@@ -433,7 +433,7 @@ namespace C1.LiveLinq
         public static AggregationView<decimal, decimal> LiveAverage(this View<decimal> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<decimal, decimal>(source, ExpressionNodeKind.bu, delegate { return new AverageView<decimal, decimal, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => a + x), new BinaryFunction<decimal, decimal, decimal>((a, x) => a - x), new BinaryFunction<decimal, int, decimal>((a, x) => a / x), IdentitySelector<decimal>.a); });
+            ViewKey.GetOrCreateViewForSource<decimal, decimal>(source, ExpressionNodeKind.bu, delegate { return new AverageView<decimal, decimal, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => a + x), new BinaryFunction<decimal, decimal, decimal>((a, x) => a - x), new BinaryFunction<decimal, int, decimal>((a, x) => a / x), IdentitySelector<decimal>.Instance); });
 		}
         
         /// <summary>
@@ -443,7 +443,7 @@ namespace C1.LiveLinq
         public static AggregationView<decimal?, decimal?> LiveAverage(this View<decimal?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<decimal?, decimal?>(source, ExpressionNodeKind.bv, delegate { return new NullableAverageView<decimal?, decimal, decimal>(source.GetArgument(), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a + x), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a - x), new BinaryFunction<decimal?, int, decimal?>((a, x) => x == 0 ? null : a / (decimal)x), IdentitySelector<decimal?>.a); });
+            ViewKey.GetOrCreateViewForSource<decimal?, decimal?>(source, ExpressionNodeKind.bv, delegate { return new NullableAverageView<decimal?, decimal, decimal>(source.GetArgument(), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a + x), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a - x), new BinaryFunction<decimal?, int, decimal?>((a, x) => x == 0 ? null : a / (decimal)x), IdentitySelector<decimal?>.Instance); });
 		}
         
         public static AggregationView<TSource, decimal> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, decimal>> selector)
@@ -465,7 +465,7 @@ namespace C1.LiveLinq
         public static AggregationView<double, double> LiveAverage(this View<double> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<double, double>(source, ExpressionNodeKind.cc, delegate { return new AverageView<double, double, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => a + x), new BinaryFunction<double, double, double>((a, x) => a - x), new BinaryFunction<double, int, double>((a, x) => a / x), IdentitySelector<double>.a); });
+            ViewKey.GetOrCreateViewForSource<double, double>(source, ExpressionNodeKind.cc, delegate { return new AverageView<double, double, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => a + x), new BinaryFunction<double, double, double>((a, x) => a - x), new BinaryFunction<double, int, double>((a, x) => a / x), IdentitySelector<double>.Instance); });
 		}
         
         /// <summary>
@@ -474,7 +474,7 @@ namespace C1.LiveLinq
         public static AggregationView<double?, double?> LiveAverage(this View<double?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<double?, double?>(source, ExpressionNodeKind.cd, delegate { return new NullableAverageView<double?, double, double>(source.GetArgument(), new BinaryFunction<double?, double?, double?>((a, x) => a + x), new BinaryFunction<double?, double?, double?>((a, x) => a - x), new BinaryFunction<double?, int, double?>((a, x) => x == 0 ? null : a / (double)x), IdentitySelector<double?>.a); });
+            ViewKey.GetOrCreateViewForSource<double?, double?>(source, ExpressionNodeKind.cd, delegate { return new NullableAverageView<double?, double, double>(source.GetArgument(), new BinaryFunction<double?, double?, double?>((a, x) => a + x), new BinaryFunction<double?, double?, double?>((a, x) => a - x), new BinaryFunction<double?, int, double?>((a, x) => x == 0 ? null : a / (double)x), IdentitySelector<double?>.Instance); });
 		}
         
         public static AggregationView<TSource, double> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, double>> selector)
@@ -496,7 +496,7 @@ namespace C1.LiveLinq
         public static AggregationView<float, double> LiveAverage(this View<float> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<float, double>(source, ExpressionNodeKind.cg, delegate { return new AverageView<float, float, double>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => a + x), new BinaryFunction<float, float, float>((a, x) => a - x), new BinaryFunction<float, int, double>((a, x) => a / (double)x), IdentitySelector<float>.a); });
+            ViewKey.GetOrCreateViewForSource<float, double>(source, ExpressionNodeKind.cg, delegate { return new AverageView<float, float, double>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => a + x), new BinaryFunction<float, float, float>((a, x) => a - x), new BinaryFunction<float, int, double>((a, x) => a / (double)x), IdentitySelector<float>.Instance); });
 		}
         
         /// <summary>
@@ -506,7 +506,7 @@ namespace C1.LiveLinq
         public static AggregationView<float?, double?> LiveAverage(this View<float?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<float?, double?>(source, ExpressionNodeKind.ch, delegate { return new NullableAverageView<float?, float, double>(source.GetArgument(), new BinaryFunction<float?, float?, float?>((a, x) => a + x), new BinaryFunction<float?, float?, float?>((a, x) => a - x), new BinaryFunction<float?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), IdentitySelector<float?>.a); });
+            ViewKey.GetOrCreateViewForSource<float?, double?>(source, ExpressionNodeKind.ch, delegate { return new NullableAverageView<float?, float, double>(source.GetArgument(), new BinaryFunction<float?, float?, float?>((a, x) => a + x), new BinaryFunction<float?, float?, float?>((a, x) => a - x), new BinaryFunction<float?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), IdentitySelector<float?>.Instance); });
 		}
         
         public static AggregationView<TSource, double> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, float>> selector)
@@ -834,7 +834,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, TSource> LiveMin<TSource>(this View<TSource> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, TSource>(source, ExpressionNodeKind.bm, delegate { return new MinMaxView<TSource, TSource>(source.GetArgument(), IdentitySelector<TSource>.a, true); });
+            ViewKey.GetOrCreateViewForSource<TSource, TSource>(source, ExpressionNodeKind.bm, delegate { return new MinMaxView<TSource, TSource>(source.GetArgument(), IdentitySelector<TSource>.Instance, true); });
 		}
         
         /// <summary>
@@ -849,7 +849,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, TSource> LiveMax<TSource>(this View<TSource> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, TSource>(source, ExpressionNodeKind.bo, delegate { return new MinMaxView<TSource, TSource>(source.GetArgument(), IdentitySelector<TSource>.a, false); });
+            ViewKey.GetOrCreateViewForSource<TSource, TSource>(source, ExpressionNodeKind.bo, delegate { return new MinMaxView<TSource, TSource>(source.GetArgument(), IdentitySelector<TSource>.Instance, false); });
 		}
         #endregion
 

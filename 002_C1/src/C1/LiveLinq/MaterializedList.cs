@@ -43,7 +43,7 @@ namespace C1.LiveLinq
 		/// <summary>
 		/// Starts a change of the item at the ordinal (-1 when unknown).
 		/// </summary>
-		public void a(T item, int ordinal)
+		public void Begin(T item, int ordinal)
 		{
 			_item = item;
 			_ordinal = ordinal;
@@ -53,7 +53,7 @@ namespace C1.LiveLinq
 		/// <summary>
 		/// Ends the change.
 		/// </summary>
-		public void b()
+		public void End()
 		{
 			_item = default(T);
 			_hasItem = false;
@@ -287,24 +287,10 @@ namespace C1.LiveLinq
 			return DeletedStateHelper<T>.IsAvailable();
 		}
 
-		public static bool a()
-		{
-			return DeletedStateHelper<T>.IsAvailable();
-		}
-
 		public static bool IsDeletedStateSupported(IObservableSource<T> source)
 		{
 			return IsAvailable(source);
 		}
 
-		public static bool a(IObservableSource<T> source)
-		{
-			return IsAvailable(source);
-		}
-
-		public static bool b(IObservableSource<T> source)
-		{
-			return IsAvailable(source);
-		}
 	}
 }

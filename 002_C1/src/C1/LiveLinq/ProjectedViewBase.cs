@@ -63,7 +63,7 @@ namespace C1.LiveLinq
 
         bool IObservableSource<TTarget>.IsDeletedStateAvailable
         {
-            get { return DeletedState<TSource>.b(source); }
+            get { return DeletedState<TSource>.IsAvailable(source); }
         }
 
         private TTarget CreateNewItem()
@@ -275,14 +275,14 @@ namespace C1.LiveLinq
                 throw NotSupported();
             // Records the pending add at the current end position before the source raises its own
             // Add event, and the finally clears it even when the source add throws.
-            pendingChanges.a(item, Count);
+            pendingChanges.Begin(item, Count);
             try
             {
                 sourceCollection.Add(toSource(item));
             }
             finally
             {
-                pendingChanges.b();
+                pendingChanges.End();
             }
         }
 
@@ -322,14 +322,14 @@ namespace C1.LiveLinq
                 throw NotSupported();
             // Records the pending removal with -1 as its position, since the position is not
             // looked up here.
-            pendingChanges.a(item, -1);
+            pendingChanges.Begin(item, -1);
             try
             {
                 return sourceCollection.Remove(toSource(item));
             }
             finally
             {
-                pendingChanges.b();
+                pendingChanges.End();
             }
         }
 

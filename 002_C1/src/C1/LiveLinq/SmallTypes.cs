@@ -98,11 +98,6 @@ internal sealed class KeyValue<T>
 		get { return _expression; }
 	}
 
-	public Expression f
-	{
-		get { return _expression; }
-	}
-
 	public T GetValue()
 	{
 		var constant = _expression as ConstantExpression;
@@ -114,11 +109,6 @@ internal sealed class KeyValue<T>
 			_value = Expression.Lambda<Func<T>>(body).Compile();
 		}
 		return _value();
-	}
-
-	public T c()
-	{
-		return GetValue();
 	}
 
 	public T Value()

@@ -204,18 +204,6 @@ namespace C1.LiveLinq
 				return C1.LiveLinq.Expressions.Lambda.MakeReturnType(source, selector.Body.Type);
 			}
 
-			/// <summary>Called form of <see cref="AdjustReturnType"/>: the second lambda is given the first one's result type.</summary>
-			internal static LambdaExpression d(LambdaExpression selector, LambdaExpression source)
-			{
-				return AdjustReturnType(selector, source);
-			}
-
-			/// <summary>Called form of <see cref="Analyze"/>.</summary>
-			internal ColumnMap a(LambdaExpression lambda)
-			{
-				return Analyze(lambda);
-			}
-
 			private bool TryParseKey(LambdaExpression lambda)
 			{
 				PropertyPath path = PropertyPath.ParseExpression(lambda.Body, true, out ParameterExpression parameter);
@@ -261,7 +249,7 @@ namespace C1.LiveLinq
 				{
 					return false;
 				}
-				LambdaExpression source = ((secondParameter != null) ? ((node != firstParameter) ? (LambdaExpression)ce<TLeft, TRight>.f : ce<TLeft, TRight>.d) : IdentitySelector<TLeft>.c);
+				LambdaExpression source = ((secondParameter != null) ? ((node != firstParameter) ? SelectorLambdas<TLeft, TRight>.SecondLambda : SelectorLambdas<TLeft, TRight>.FirstLambda) : IdentitySelector<TLeft>.IdentityExpression);
 				AddColumn(CreateColumn(selector, source));
 				return true;
 			}
@@ -546,10 +534,10 @@ namespace C1.LiveLinq
 
 		protected bool ReplaceItem(Row<T> row, bool enabled, int index, bool notify)
 		{
-			row.bup++;
+			row.ItemReplacements++;
 			try
 			{
-				if (row.s || ((enabled & notify) && suspendDepth == 0))
+				if (row.HasPins || ((enabled & notify) && suspendDepth == 0))
 				{
 					View.OnChanged(row, ChangeKind.Added, index);
 				}
@@ -569,7 +557,7 @@ namespace C1.LiveLinq
 				// A disabled view checks the recomputed item against the row first. If that check
 				// holds, it returns false without replacing the item or raising a replace
 				// notification.
-				if (!enabled && row.a(item))
+				if (!enabled && row.Contains(item))
 				{
 					return false;
 				}
@@ -582,7 +570,7 @@ namespace C1.LiveLinq
 			}
 			finally
 			{
-				row.bup--;
+				row.ItemReplacements--;
 			}
 		}
 
@@ -978,7 +966,7 @@ namespace C1.LiveLinq
 
 			protected override LambdaExpression GetSelector(int index)
 			{
-				return IdentitySelector<TSource>.c;
+				return IdentitySelector<TSource>.IdentityExpression;
 			}
 		}
 
@@ -1043,7 +1031,7 @@ namespace C1.LiveLinq
 		{
 			Function<TSource, T> current = function;
 			originalFunction = current;
-			cj.a(delegate
+			ViewBuildStep.Run(delegate
 			{
 				if (enhanceTypes)
 				{

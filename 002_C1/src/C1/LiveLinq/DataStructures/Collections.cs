@@ -212,22 +212,12 @@ internal sealed class NodeBuffer<T>
 		get { return _items; }
 	}
 
-	public T[] anv
-	{
-		get { return _items; }
-	}
-
 	public int Count
 	{
 		get { return _count; }
 	}
 
 	public int Length
-	{
-		get { return _count; }
-	}
-
-	public int anw
 	{
 		get { return _count; }
 	}
@@ -241,11 +231,6 @@ internal sealed class NodeBuffer<T>
 	}
 
 	public void SetComparer(IComparer<T> comparer)
-	{
-		Sort(comparer);
-	}
-
-	public void b(IComparer<T> comparer)
 	{
 		Sort(comparer);
 	}
@@ -378,11 +363,6 @@ internal abstract class ChangeQueue<TEntry, TChange> : IList<TEntry>
 		Insert(count, entry, notify);
 	}
 
-	public void d(TEntry entry, bool notify)
-	{
-		Add(entry, notify);
-	}
-
 	public void Insert(int index, TEntry entry)
 	{
 		Insert(index, entry, true);
@@ -402,7 +382,7 @@ internal abstract class ChangeQueue<TEntry, TChange> : IList<TEntry>
 	/// <summary>
 	/// Removes the entry at the position, reporting the removal when notify is true.
 	/// </summary>
-	public void t(int index, bool notify)
+	public void RemoveEntryAt(int index, bool notify)
 	{
 		var entry = this[index];
 		Array.Copy(items, index + 1, items, index, count - index - 1);
@@ -415,12 +395,12 @@ internal abstract class ChangeQueue<TEntry, TChange> : IList<TEntry>
 
 	public void RemoveAt(int index)
 	{
-		t(index, true);
+		RemoveEntryAt(index, true);
 	}
 
 	public void RemoveAt(int index, bool notify)
 	{
-		t(index, notify);
+		RemoveEntryAt(index, notify);
 	}
 
 	public bool Remove(TEntry entry, bool notify)
@@ -428,7 +408,7 @@ internal abstract class ChangeQueue<TEntry, TChange> : IList<TEntry>
 		int index = IndexOf(entry);
 		if (index < 0)
 			return false;
-		t(index, notify);
+		RemoveEntryAt(index, notify);
 		return true;
 	}
 
@@ -461,11 +441,6 @@ internal abstract class ChangeQueue<TEntry, TChange> : IList<TEntry>
 	}
 
 	public void Reset(bool notify)
-	{
-		Clear(notify);
-	}
-
-	public void w(bool notify)
 	{
 		Clear(notify);
 	}
@@ -533,14 +508,6 @@ internal abstract class ChangeQueue<TEntry, TChange> : IList<TEntry>
 	{
 		for (int i = 0; i < count; i++)
 			yield return items[i];
-	}
-
-	/// <summary>
-	/// The entries, in order.
-	/// </summary>
-	internal IEnumerator<TEntry> x()
-	{
-		return GetEnumerator();
 	}
 
 	IEnumerator IEnumerable.GetEnumerator()

@@ -30,7 +30,7 @@ namespace C1.LiveLinq.Expressions
 		/// <summary>
 		/// key &gt;= bound (or &gt; when not inclusive).
 		/// </summary>
-		public static BinaryExpression e(Expression key, Expression bound, bool inclusive)
+		public static BinaryExpression GreaterThan(Expression key, Expression bound, bool inclusive)
 		{
 			return Compare(key, bound, inclusive ? ExpressionType.GreaterThanOrEqual : ExpressionType.GreaterThan);
 		}
@@ -38,7 +38,7 @@ namespace C1.LiveLinq.Expressions
 		/// <summary>
 		/// key &lt;= bound (or &lt; when not inclusive).
 		/// </summary>
-		public static BinaryExpression f(Expression key, Expression bound, bool inclusive)
+		public static BinaryExpression LessThan(Expression key, Expression bound, bool inclusive)
 		{
 			return Compare(key, bound, inclusive ? ExpressionType.LessThanOrEqual : ExpressionType.LessThan);
 		}

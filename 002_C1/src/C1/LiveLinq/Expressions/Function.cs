@@ -199,11 +199,6 @@ namespace C1.LiveLinq.Expressions
 			return new BinaryFunction<T2, T1, TResult>(System.Linq.Expressions.Expression.Lambda<Func<T2, T1, TResult>>(Body, SecondParameter, FirstParameter));
 		}
 
-		public BinaryFunction<T2, T1, TResult> f()
-		{
-			return Swap();
-		}
-
 		/// <summary>
 		/// The function that reads the first (or second) argument back from the result, when the
 		/// result keeps it; null otherwise.
@@ -235,44 +230,9 @@ namespace C1.LiveLinq.Expressions
 		}
 
 		// The members under the names that the query nodes use.
-		public TResult g(T1 first, T2 second)
-		{
-			return Invoke(first, second);
-		}
-
-		public Function<TResult, T1> gg()
-		{
-			return InvertFirst();
-		}
-
-		public Function<TResult, T2> gh()
-		{
-			return InvertSecond();
-		}
-
 		public Function<TResult, T1> GetTargetResultSelecter()
 		{
 			return InvertFirst();
-		}
-
-		public ParameterExpression cg_
-		{
-			get { return FirstParameter; }
-		}
-
-		public ParameterExpression ch_
-		{
-			get { return SecondParameter; }
-		}
-
-		public bool b(bool strict)
-		{
-			return IsFirstArgument(strict);
-		}
-
-		public bool d(bool strict)
-		{
-			return IsSecondArgument(strict);
 		}
 
 		public static implicit operator BinaryFunction<T1, T2, TResult>(Expression<Func<T1, T2, TResult>> expression)

@@ -114,7 +114,7 @@ namespace C1.LiveLinq.Indexing
 		/// <summary>
 		/// The index on the key, created if there is none.
 		/// </summary>
-		internal Index<T> b<TKey>(Function<T, TKey> keySelector)
+		internal Index<T> GetOrCreate<TKey>(Function<T, TKey> keySelector)
 		{
 			bool wasCreated;
 			return (Index<T>)GetOrCreateScanner(keySelector, false, false, IndexingAlgorithm.RedBlackTree, CultureInfo.CurrentCulture, out wasCreated);

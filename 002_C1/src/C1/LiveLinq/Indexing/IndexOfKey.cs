@@ -16,27 +16,27 @@ namespace C1.LiveLinq.Indexing
 	/// <typeparam name="TKey">The type of the key.</typeparam>
 	public abstract class Index<T, TKey> : Index<T>, IIndexScanner<T, TKey>, IJoinableIndex<T, TKey>
 	{
-		internal readonly Function<T, TKey> cuk;
+		internal readonly Function<T, TKey> keyFunction;
 
 		internal Index(Function<T, TKey> keySelector, bool keyIsUnique, CultureInfo locale)
 			: base(keySelector.Expression, keyIsUnique, locale)
 		{
-			cuk = keySelector;
+			keyFunction = keySelector;
 		}
 
 		internal Function<T, TKey> KeySelectorFunc
 		{
-			get { return cuk; }
+			get { return keyFunction; }
 		}
 
 		internal Function<T, TKey> KeyScanner
 		{
-			get { return cuk; }
+			get { return keyFunction; }
 		}
 
 		internal override object KeyValue
 		{
-			get { return cuk; }
+			get { return keyFunction; }
 		}
 
 		/// <summary>

@@ -17,15 +17,15 @@ namespace C1.LiveLinq.Indexing {
         /// Wraps a plain sequence as an observable source so that one creation path serves both
         /// inputs.
         /// </summary>
-        internal Index<t, v> CreateIndexFromEnumerable<t, v>(IEnumerable<t> source, Function<t, v> keySelector, bool keyIsUnique, CultureInfo locale) {
-            Argument.NotNull<IEnumerable<t>>(source, "source");
-            return this.CreateIndexCore<t, v>(new EnumerableObservableSource<t>(source), keySelector, keyIsUnique, locale);
+        internal Index<T, TKey> CreateIndexFromEnumerable<T, TKey>(IEnumerable<T> source, Function<T, TKey> keySelector, bool keyIsUnique, CultureInfo locale) {
+            Argument.NotNull<IEnumerable<T>>(source, "source");
+            return this.CreateIndexCore<T, TKey>(new EnumerableObservableSource<T>(source), keySelector, keyIsUnique, locale);
         }
 
         public Index<T, TKey> CreateIndex<T, TKey>(IObservableSource<T> source, Expression<Func<T, TKey>> keySelector, bool keyIsUnique, CultureInfo locale) {
             return this.CreateIndexCore(source, keySelector.ToFunc(), keyIsUnique, locale);
         }
-        internal abstract Index<t, v> CreateIndexCore<t, v>(IObservableSource<t> source, Function<t, v> keySelector, bool keyIsUnique, CultureInfo locale);
+        internal abstract Index<T, TKey> CreateIndexCore<T, TKey>(IObservableSource<T> source, Function<T, TKey> keySelector, bool keyIsUnique, CultureInfo locale);
 
         /// <summary>
         /// A single shared instance that every caller uses.
@@ -73,8 +73,8 @@ namespace C1.LiveLinq.Indexing {
     /// supported.
     /// </summary>
     internal sealed class RedBlackTreeAlgorithm : IndexingAlgorithm {
-        internal override Index<t, v> CreateIndexCore<t, v>(IObservableSource<t> source, Function<t, v> keySelector, bool keyIsUnique, CultureInfo locale) {
-            return IndexFactory<t>.BuildIndex(source, keySelector, keyIsUnique, locale);
+        internal override Index<T, TKey> CreateIndexCore<T, TKey>(IObservableSource<T> source, Function<T, TKey> keySelector, bool keyIsUnique, CultureInfo locale) {
+            return IndexFactory<T>.BuildIndex(source, keySelector, keyIsUnique, locale);
         }
 
         internal override bool SupportsFind { get => true; }

@@ -52,13 +52,7 @@ namespace C1.LiveLinq.Indexing
 		/// <summary>
 		/// A collection with no scanners, for sources that have no indexes.
 		/// </summary>
-		internal static readonly ScannerCollection<T> cut = new EmptyScanners();
-
-		internal int cl_
-		{
-			get { return version; }
-			set { version = value; }
-		}
+		internal static readonly ScannerCollection<T> Empty = new EmptyScanners();
 
 		/// <summary>
 		/// The version of the collection, changed whenever an index is added, removed or changes.

@@ -68,16 +68,6 @@ namespace C1.LiveLinq.Indexing
 			get { return this.ordinal; }
 		}
 
-		internal int d
-		{
-			get { return this.ordinal; }
-		}
-
-		internal int cj
-		{
-			get { return this.ordinal; }
-		}
-
 		/// <summary>
 		/// Whether the subindex is under another subindex rather than under the root index.
 		/// </summary>
@@ -247,7 +237,7 @@ namespace C1.LiveLinq.Indexing
 		/// <summary>
 		/// The subindex on the key, created if there is none.
 		/// </summary>
-		internal Subindex<T, TKey> b<TKey>(Function<T, TKey> keySelector)
+		internal Subindex<T, TKey> GetOrCreate<TKey>(Function<T, TKey> keySelector)
 		{
 			bool wasCreated;
 			return AddSubindex(keySelector, false, false, IndexingAlgorithm.RedBlackTree, CultureInfo.CurrentCulture, out wasCreated);
@@ -257,7 +247,7 @@ namespace C1.LiveLinq.Indexing
 		/// The subindex on the key selector, if there is one; none is created here, so
 		/// isTemporary stays false.
 		/// </summary>
-		internal Subindex<T> d(LambdaExpression keySelector, ref bool isTemporary)
+		internal Subindex<T> FindExisting(LambdaExpression keySelector, ref bool isTemporary)
 		{
 			isTemporary = false;
 			return Find(keySelector);

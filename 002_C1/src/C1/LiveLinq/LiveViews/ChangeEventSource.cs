@@ -53,18 +53,4 @@ internal class ChangeEventSource<T>
 		}
 	}
 
-	public ChangeSubscription<T> b(ChangeHandler<T> handler)
-	{
-		return Subscribe(handler);
-	}
-
-	public void c(ChangeSubscription<T> subscription)
-	{
-		Unsubscribe(subscription);
-	}
-
-	public void d(T change)
-	{
-		Send(change);
-	}
 }

@@ -51,11 +51,6 @@ namespace C1.LiveLinq.LiveViews
 			return RootOp as IGroupView<TRow, TKey, TElement>;
 		}
 
-		internal IGroupView<TRow, TKey, TElement> a<TRow>()
-		{
-			return AsJoinOp<TRow>();
-		}
-
         public View Parent
         {
             get
@@ -105,10 +100,5 @@ namespace C1.LiveLinq.LiveViews
 		internal static readonly PropertyDescriptor KeyDescriptor = new ReflectedPropertyDescriptor(typeof(GroupView<TKey, TElement>), "Key");
 
 		internal static readonly PropertyDescriptor ContentDescriptor = new ReflectedPropertyDescriptor(typeof(GroupView<TKey, TElement>), "Content");
-
-		// The descriptors under the names that GroupingView uses.
-		internal static PropertyDescriptor bwd { get { return KeyDescriptor; } }
-
-		internal static PropertyDescriptor b { get { return ContentDescriptor; } }
     }
 }

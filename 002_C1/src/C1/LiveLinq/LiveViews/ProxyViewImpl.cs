@@ -26,7 +26,7 @@ namespace C1.LiveLinq.LiveViews
 				_realListenerDependency.Dispose();
 				if (_real != null)
 				{
-					_real.ChangeEvents.c(_changeHandler);
+					_real.ChangeEvents.Unsubscribe(_changeHandler);
 					_real.DeferredMaintenanceChanged -= _real_DeferredMaintenanceChangedHandler;
 				}
 				if (_realDeferMaintenance != null)
@@ -41,8 +41,8 @@ namespace C1.LiveLinq.LiveViews
 
 				if (_real != null)
 				{
-					_changeHandler = _real.ChangeEvents.b(new ChangeHandler<ChangeRecord<T>>(
-						(s, c) => ChangeEvents.d(c)));
+					_changeHandler = _real.ChangeEvents.Subscribe(new ChangeHandler<ChangeRecord<T>>(
+						(s, c) => ChangeEvents.Send(c)));
 					// This view's listeners are hooked into the new view's listener set so that
 					// activity is propagated to the new view.
 					_realListenerDependency = _real.Listeners.Subscribe(Listeners);

@@ -10,29 +10,12 @@ internal abstract class Row<T> : TypedViewRow<T>
 	/// <summary>
 	/// A row parameter for expressions over rows, and the row's item read from it.
 	/// </summary>
-	internal static readonly System.Linq.Expressions.ParameterExpression o = System.Linq.Expressions.Expression.Parameter(typeof(Row<T>), "row");
-	internal static readonly System.Linq.Expressions.Expression p = System.Linq.Expressions.Expression.Property(o, ItemPropertyInfo);
+	internal static readonly System.Linq.Expressions.ParameterExpression Parameter = System.Linq.Expressions.Expression.Parameter(typeof(Row<T>), "row");
+	internal static readonly System.Linq.Expressions.Expression ParameterItem = System.Linq.Expressions.Expression.Property(Parameter, ItemPropertyInfo);
 
 	internal Row(T item, ViewImpl<T> view)
 		: base(item, view)
 	{
-	}
-
-	/// <summary>
-	/// The view that owns the row.
-	/// </summary>
-	internal ViewImpl<T> az_
-	{
-		get { return _view; }
-	}
-
-	/// <summary>
-	/// A scope around a change of the row's source rows: pins move from the old source rows to
-	/// the new ones when it is disposed.
-	/// </summary>
-	internal System.IDisposable n()
-	{
-		return SnapshotParentRows();
 	}
 
 	/// <summary>
@@ -47,32 +30,19 @@ internal abstract class Row<T> : TypedViewRow<T>
 	/// <summary>
 	/// Counts the replacements of the row's item in progress.
 	/// </summary>
-	internal int bup;
+	internal int ItemReplacements;
 
 	/// <summary>
 	/// True while the row's item is being replaced; such a row is not moved between groups.
 	/// </summary>
-	internal bool ax_
+	internal bool IsReplacingItem
 	{
-		get { return bup > 0; }
+		get { return ItemReplacements > 0; }
 	}
 
 	/// <summary>
-	/// True while the row is pinned (being edited); its group is kept even when empty.
+	/// Whether the row holds the item.
 	/// </summary>
-	internal bool s
-	{
-		get { return HasPins; }
-	}
-
-	/// <summary>
-	/// Whether the row holds the item, under the names that the views use.
-	/// </summary>
-	internal bool a(T item)
-	{
-		return Equals(item);
-	}
-
 	internal bool Contains(T item)
 	{
 		return Equals(item);

@@ -10,25 +10,25 @@ using System.Reflection;
 namespace C1.LiveLinq.LiveViews
 {
     [DebuggerDisplay("{" + nameof(Item) + "}", Type = nameof(ViewRow))]
-    internal abstract class TypedViewRow<t> : ViewRow
+    internal abstract class TypedViewRow<T> : ViewRow
     {
-        internal ViewImpl<t> _view
+        internal ViewImpl<T> _view
         {
-            get { return (ViewImpl<t>)Owner; }
+            get { return (ViewImpl<T>)Owner; }
         }
 
-        public t Item
+        public T Item
         {
-            get { return (t)ValueInternal; }
+            get { return (T)ValueInternal; }
             set { ValueInternal = value; }
         }
 
-        internal bool Equals(t item)
+        internal bool Equals(T item)
         {
-            return EqualityComparer<t>.Default.Equals(Item, item);
+            return EqualityComparer<T>.Default.Equals(Item, item);
         }
 
-        internal TypedViewRow(t item, ViewImpl<t> view)
+        internal TypedViewRow(T item, ViewImpl<T> view)
             : base(view, item)
         { }
 
@@ -36,23 +36,23 @@ namespace C1.LiveLinq.LiveViews
         /// If the change does not carry a PropertyDescriptor, the name is null, which reports every
         /// property as changed.
         /// </summary>
-        static string GetPropertyName(ChangeRecord<t> change)
+        static string GetPropertyName(ChangeRecord<T> change)
         {
             var propertyDescriptor = change.Value as PropertyDescriptor;
             return propertyDescriptor == null ? null : propertyDescriptor.Name;
         }
 
-        internal void OnPropertyChanged(ChangeRecord<t> change)
+        internal void OnPropertyChanged(ChangeRecord<T> change)
         {
             OnPropertyChanged(GetPropertyName(change));
         }
         
 
         /// <summary>
-        /// Shared per t for building expressions that read row.Item.
+        /// Shared per T for building expressions that read row.Item.
         /// </summary>
-        internal static PropertyInfo ItemPropertyInfo = typeof(TypedViewRow<t>).GetProperty(nameof(Item), typeof(t));
-        internal static readonly ParameterExpression RowParameter = Expression.Parameter(typeof(TypedViewRow<t>), "row");
+        internal static PropertyInfo ItemPropertyInfo = typeof(TypedViewRow<T>).GetProperty(nameof(Item), typeof(T));
+        internal static readonly ParameterExpression RowParameter = Expression.Parameter(typeof(TypedViewRow<T>), "row");
         internal static readonly Expression ItemExpression = Expression.Property(RowParameter, ItemPropertyInfo);
     }
 }

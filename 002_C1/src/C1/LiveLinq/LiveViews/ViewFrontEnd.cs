@@ -72,8 +72,8 @@ namespace C1.LiveLinq.LiveViews
 
 			var result = new MaterializedList<Row<T>, Row<T>>
 				(ObservableRootOp, 
-				IdentitySelector<Row<T>>.Instance2, 
-				IdentitySelector<Row<T>>.Instance2, 
+				IdentitySelector<Row<T>>.Identity, 
+				IdentitySelector<Row<T>>.Identity, 
 				order,
 				true);
 			// Set before Initialize, so the list is already unsynchronized when it first fills.

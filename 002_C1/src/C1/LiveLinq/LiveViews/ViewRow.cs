@@ -27,16 +27,11 @@ namespace C1.LiveLinq.LiveViews
         internal abstract ViewRow GetBaseRow();
 
         /// <summary>
-        /// The values of the two source rows of a joined row (null for other rows), also under
-        /// the names af and ag.
+        /// The values of the two source rows of a joined row (null for other rows).
         /// </summary>
         internal virtual object FirstValue { get { return null; } }
 
         internal virtual object SecondValue { get { return null; } }
-
-        internal object af { get { return FirstValue; } }
-
-        internal object ag { get { return SecondValue; } }
 
         /// <summary>
         /// The view the row belongs to, its listeners and its row properties, under the names

@@ -216,11 +216,6 @@ namespace C1.LiveLinq.LiveViews
 		#region NewEvents
 		public event EventHandler<ViewRowAddingEventArgs> ViewRowAdding;
 
-		internal void h(ViewRow row)
-		{
-			RaiseViewRowAdding(row);
-		}
-
 		internal void RaiseViewRowAdding(ViewRow row)
 		{
 			var eh = ViewRowAdding;

@@ -36,14 +36,14 @@ namespace C1.LiveLinq.LiveViews
 		/// <summary>
 		/// True when the view writes through to its items' sources (see AsUpdatable).
 		/// </summary>
-		internal bool ba_
+		internal bool IsUpdateTarget
 		{
 			get { return _rootOp.IsUpdateTarget; }
 		}
 
 		internal bool _areKeysUpdatable
 		{
-			get { return ba_; }
+			get { return IsUpdateTarget; }
 		}
 
 		/// <summary>

@@ -51,7 +51,7 @@ namespace C1.LiveLinq.Indexing.Search {
       private void OnSubindexesChanged(object sender, IndexChangeEventArgs<T> e)
       {
         // Bumped before anything else, so the change counter has already moved when handlers run.
-        this.cl_++;
+        this.version++;
 
         OnChanged(e);
 

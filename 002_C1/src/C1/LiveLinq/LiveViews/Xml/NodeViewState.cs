@@ -160,7 +160,7 @@ internal sealed class NodeViewState
 /// <summary>
 /// A collection that nested collections can be added to as items.
 /// </summary>
-internal class fd<T> : IEnumerable<T>
+internal class NestedCollection<T> : IEnumerable<T>
 {
 	private readonly List<T> _items = new List<T>();
 
