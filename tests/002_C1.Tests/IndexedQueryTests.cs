@@ -11,7 +11,7 @@ namespace LiveLinq002.Tests
         static IndexedCollection<Person> IndexedPeople()
         {
             var people = new IndexedCollection<Person>();
-            foreach (var p in JobTests.People()) people.Add(p);
+            foreach (var p in LiveViewTests.People()) people.Add(p);
             return people;
         }
 

@@ -24,7 +24,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void RowEditIsBufferedUntilEndEditAndUndoneByCancel()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var view = people.AsLive().AsUpdatable();
             var row = view.Rows[0];
 
@@ -45,7 +45,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void FilteredRowLeavesViewWhenItsEditEnds()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var adults = people.AsLive().Where(p => p.Age >= 18).AsUpdatable();
             var row = adults.Rows[0];
 
@@ -60,7 +60,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void RowWriteOutsideEditGoesStraightToItem()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var view = people.AsLive().AsUpdatable();
             view.Rows[1]["Name"] = "Rob";
             Assert.Equal("Rob", people[1].Name);
@@ -69,7 +69,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void SelectProjectionFollowsPropertyChange()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var names = people.AsLive().Select(p => p.Name.ToUpper());
             Assert.Equal(new[] { "ANN", "BOB", "CID" }, names.ToArray().AsEnumerable());
             people[1].Name = "Bea";
@@ -79,7 +79,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void JoinFollowsKeyChange()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var cities = new BindingList<City>
             {
                 new City { Name = "Oslo", Country = "NO" },

@@ -14,7 +14,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void GroupJoinLive()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var cities = new BindingList<City> { new City { Name = "Oslo", Country = "NO" }, new City { Name = "Rome", Country = "IT" } };
             var gj = cities.AsLive().GroupJoin(people.AsLive(), c => c.Name, p => p.City, (c, g) => new CityCount { Name = c.Name, People = g });
             Assert.Equal(new[] { "Oslo:2", "Rome:1" }, Enumerable.Select(gj, x => x.Name + ":" + x.People.Count()).ToArray());
@@ -39,7 +39,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void LiveAverageFollowsAdds()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var avg = people.AsLive().LiveAverage(p => p.Age);
             Assert.Equal(92 / 3.0, avg.Value, 6);
             people.Add(new Person { Name = "X", Age = 8 });
@@ -50,7 +50,7 @@ namespace LiveLinq002.Tests
         public void IndexedCollectionAsLiveSource()
         {
             var people = new IndexedCollection<Person>();
-            foreach (var p in JobTests.People()) people.Add(p);
+            foreach (var p in LiveViewTests.People()) people.Add(p);
             var view = people.AsLive().Where(p => p.Age > 18);
             Assert.Equal(2, Enumerable.Count(view));
             people.Add(new Person { Name = "X", Age = 40 });
@@ -62,7 +62,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void SelectManyLive()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var cities = new BindingList<City> { new City { Name = "Oslo" }, new City { Name = "Rome" } };
             var view = cities.AsLive().SelectMany(c => people.AsLive().Where(p => p.City == c.Name), (c, p) => p.Name);
             Assert.Equal(3, Enumerable.Count(view));
@@ -73,7 +73,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void ViewAsIListForBinding()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var view = people.AsLive().OrderBy(p => p.Name);
             var list = (System.Collections.IList)view;
             Assert.Equal(3, list.Count);

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace LiveLinq002.Tests
 {
-    /// <summary>The rules the jobs rest on: ordering, grouping, joins, filters and index upkeep.</summary>
+    /// <summary>The rules the live views rest on: ordering, grouping, joins, filters and index upkeep.</summary>
     public class RuleTests
     {
         static string[] Names(IEnumerable<Person> people)
@@ -22,7 +22,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void FilterDropsItemWhenItsPropertyChanges()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var adults = people.AsLive().Where(p => p.Age >= 18);
             Assert.Equal(2, Enumerable.Count(adults));
 
@@ -36,7 +36,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void FilterFollowsRemoval()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var adults = people.AsLive().Where(p => p.Age >= 18);
             people.RemoveAt(0);
             Assert.Equal(new[] { "Cid" }, Names(adults));
@@ -45,7 +45,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void OrderByKeepsOrderOnAddAndChange()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var byAge = people.AsLive().OrderBy(p => p.Age);
             Assert.Equal(new[] { "Bob", "Ann", "Cid" }, Names(byAge));
 
@@ -59,7 +59,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void OrderByDescendingThenBy()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             people.Add(new Person { Name = "Abe", Age = 30, City = "Rome" });
             var ordered = people.AsLive().OrderByDescending(p => p.Age).ThenBy(p => p.Name);
             Assert.Equal(new[] { "Cid", "Abe", "Ann", "Bob" }, Names(ordered));
@@ -68,7 +68,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void GroupByMakesGroupsAndMovesItems()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var byCity = people.AsLive().GroupBy(p => p.City);
 
             var groups = byCity.ToDictionary(g => g.Key, g => g.Count());
@@ -86,7 +86,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void JoinPairsMatchingItemsAndFollowsAdds()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var cities = new BindingList<City>
             {
                 new City { Name = "Oslo", Country = "NO" },
@@ -106,7 +106,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void LiveCountAndMaxFollowChanges()
         {
-            var people = JobTests.People();
+            var people = LiveViewTests.People();
             var count = people.AsLive().LiveCount(p => p.Age >= 18);
             var max = people.AsLive().LiveMax(p => p.Age);
             Assert.Equal(2, count.Value);
@@ -123,7 +123,7 @@ namespace LiveLinq002.Tests
         [Fact]
         public void AggregatesOfOneKindWithOtherSelectorsKeepTheirOwnValues()
         {
-            var view = JobTests.People().AsLive();
+            var view = LiveViewTests.People().AsLive();
             Assert.Equal(92, view.LiveSum(p => p.Age).Value);
             Assert.Equal(9, view.LiveSum(p => p.Name.Length).Value);
             Assert.Equal(2, view.LiveCount(p => p.Age >= 18).Value);
@@ -136,7 +136,7 @@ namespace LiveLinq002.Tests
         public void IndexIsMaintainedWhenItemsChange()
         {
             var people = new IndexedCollection<Person>();
-            foreach (var p in JobTests.People()) people.Add(p);
+            foreach (var p in LiveViewTests.People()) people.Add(p);
             var byCity = people.Indexes.Add(p => p.City);
 
             Assert.Equal(new[] { "Ann", "Cid" }, Names(byCity.Find("Oslo")).OrderBy(n => n));
@@ -168,7 +168,7 @@ namespace LiveLinq002.Tests
         public void IndexRangeQueries()
         {
             var people = new IndexedCollection<Person>();
-            foreach (var p in JobTests.People()) people.Add(p);
+            foreach (var p in LiveViewTests.People()) people.Add(p);
             var byAge = people.Indexes.Add(p => p.Age);
 
             Assert.Equal(new[] { "Ann", "Cid" }, Names(byAge.FindGreater(18, true, null, Order.Ascending)));

@@ -32,8 +32,8 @@ namespace LiveLinq002.Tests
         public override string ToString() { return Name; }
     }
 
-    /// <summary>One short test per job the part does.</summary>
-    public class JobTests
+    /// <summary>Live views, indexed queries and live aggregates over each kind of source.</summary>
+    public class LiveViewTests
     {
         internal static BindingList<Person> People()
         {
