@@ -6,7 +6,7 @@ internal partial class FontMetrics
     /// </summary>
     private static FontMetrics CreateCourier()
     {
-        FontMetrics metrics = Build();
+        FontMetrics metrics = CreateCourierOblique();
         metrics.name = "Courier";
         return metrics;
     }
@@ -16,7 +16,7 @@ internal partial class FontMetrics
     /// </summary>
     private static FontMetrics CreateCourierBold()
     {
-        FontMetrics metrics = Build();
+        FontMetrics metrics = CreateCourierOblique();
         metrics.name = "Courier-Bold";
         return metrics;
     }

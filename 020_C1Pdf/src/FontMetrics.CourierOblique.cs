@@ -8,7 +8,7 @@ internal partial class FontMetrics
 	/// pt. A new entry with any other Count would break that uniformity, which the rest of this
 	/// table keeps.
 	/// </summary>
-	private static FontMetrics Build()
+	private static FontMetrics CreateCourierOblique()
 	{
 		FontMetrics metrics = new FontMetrics();
 		// The name is the exact PostScript face name, including case and hyphen. Any comparison or

@@ -7,7 +7,7 @@ internal partial class FontMetrics
 	/// instance and refills all 315 entries, so callers that need the table often should keep the
 	/// result rather than call this repeatedly.
 	/// </summary>
-	private static FontMetrics Create()
+	private static FontMetrics CreateHelveticaBoldOblique()
 	{
 		// The instance stays local until the final return. If any Add below throws, the exception
 		// leaves this method and no half-filled table reaches a caller.

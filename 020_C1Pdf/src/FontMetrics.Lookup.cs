@@ -14,12 +14,12 @@ internal partial class FontMetrics
     /// <summary>
     /// Returns null for an unknown glyph name, never an empty metric.
     /// </summary>
-    public GlyphMetric FindEntry(string a)
+    public GlyphMetric FindEntry(string glyphName)
     {
-        GlyphMetric aj;
-        if (entries.TryGetValue(a, out aj))
+        GlyphMetric metric;
+        if (entries.TryGetValue(glyphName, out metric))
         {
-            return aj;
+            return metric;
         }
         return null;
     }
@@ -32,12 +32,12 @@ internal partial class FontMetrics
     /// <summary>
     /// Returns null for an unknown font name; a null name makes TryGetValue throw.
     /// </summary>
-    public static FontMetrics Find(string a)
+    public static FontMetrics Find(string fontName)
     {
-        FontMetrics aj;
-        if (fontsByName.TryGetValue(a, out aj))
+        FontMetrics metrics;
+        if (fontsByName.TryGetValue(fontName, out metrics))
         {
-            return aj;
+            return metrics;
         }
         return null;
     }

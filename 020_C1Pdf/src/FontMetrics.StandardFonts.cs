@@ -15,17 +15,17 @@ internal partial class FontMetrics
     {
         fontsByName.Add("Courier-Bold", CreateCourierBold());
         fontsByName.Add("Courier-BoldOblique", BuildCourierBoldOblique());
-        fontsByName.Add("Courier-Oblique", Build());
+        fontsByName.Add("Courier-Oblique", CreateCourierOblique());
         fontsByName.Add("Courier", CreateCourier());
         fontsByName.Add("Helvetica-Bold", BuildHelveticaBold());
-        fontsByName.Add("Helvetica-BoldOblique", Create());
+        fontsByName.Add("Helvetica-BoldOblique", CreateHelveticaBoldOblique());
         fontsByName.Add("Helvetica-Oblique", CreateHelveticaOblique());
         fontsByName.Add("Helvetica", CreateHelvetica());
         fontsByName.Add("Symbol", CreateSymbolFontMetrics());
         fontsByName.Add("Times-Bold", CreateTimesBold());
         fontsByName.Add("Times-BoldItalic", CreateTimesBoldItalic());
-        fontsByName.Add("Times-Italic", Create2());
-        fontsByName.Add("Times-Roman", Create3());
-        fontsByName.Add("ZapfDingbats", BuildMetrics());
+        fontsByName.Add("Times-Italic", CreateTimesItalic());
+        fontsByName.Add("Times-Roman", CreateTimesRoman());
+        fontsByName.Add("ZapfDingbats", CreateZapfDingbats());
     }
 }

@@ -12,7 +12,7 @@ internal partial class FontMetrics
 	/// glyph means adding one more pair in the same shape, with a unique key, a matching Label and
 	/// a width in the same thousandths-of-size unit as the rest.
 	/// </summary>
-	private static FontMetrics BuildMetrics()
+	private static FontMetrics CreateZapfDingbats()
 	{
 		FontMetrics result = new FontMetrics
 		{

@@ -5,14 +5,14 @@ internal partial class FontMetrics
     /// <summary>
     /// Build the metrics of the Times-Roman standard font.
     /// </summary>
-    private static FontMetrics Create3()
+    private static FontMetrics CreateTimesRoman()
     {
         // Each call builds a new FontMetrics with its own GlyphMetric objects, so nothing built
         // here is shared between callers.
-        FontMetrics tt = new FontMetrics();
+        FontMetrics metrics = new FontMetrics();
         // This is the standard base font name, spelled exactly as such, hyphen and capitals
         // included, and it names the font these widths belong to.
-        tt.name = "Times-Roman";
+        metrics.name = "Times-Roman";
 
         // Keys are standard glyph names and compare case-sensitively, so "A" and "a" or "Eth" and
         // "eth" are separate entries with their own widths. Because the initializer calls Add for
@@ -352,8 +352,8 @@ internal partial class FontMetrics
             glyph.Count = pair.Value;
             // The key is the same glyph name as Label, so a lookup by name returns the glyph whose
             // width was read from the same pair.
-            tt.entries.Add(pair.Key, glyph);
+            metrics.entries.Add(pair.Key, glyph);
         }
-        return tt;
+        return metrics;
     }
 }
