@@ -56,8 +56,8 @@ internal class CMap
 
 		public CodespaceRange(byte[] start, byte[] end)
 		{
-			this.Start = NumericConverter.f(start);
-			this.End = NumericConverter.f(end);
+			this.Start = NumericConverter.ToUInt32(start);
+			this.End = NumericConverter.ToUInt32(end);
 		}
 
 		int System.IComparable<CMap.CodespaceRange>.CompareTo(CMap.CodespaceRange other)
@@ -115,7 +115,7 @@ internal class CMap
 			this.Tokenizer = new CMapTokenizer(stream);
 			while (true)
 			{
-				object obj = this.Tokenizer.m();
+				object obj = this.Tokenizer.NextObject();
 				if (obj == null)
 				{
 					break;
@@ -168,7 +168,7 @@ internal class CMap
 			}
 			if (dictionary.TryGetValue("/WMode", out value))
 			{
-				this.Result.WritingMode = new int?(NumericConverter.v(value));
+				this.Result.WritingMode = new int?(NumericConverter.ToInt32(value));
 			}
 			if (dictionary.TryGetValue("/UseCMap", out value))
 			{
@@ -206,7 +206,7 @@ internal class CMap
 				}
 				if (key == "/WMode")
 				{
-					int mode = NumericConverter.v(value);
+					int mode = NumericConverter.ToInt32(value);
 					if (!this.Result.WritingMode.HasValue)
 					{
 						this.Result.WritingMode = new int?(mode);
@@ -229,13 +229,13 @@ internal class CMap
 		{
 			while (true)
 			{
-				object obj = this.Tokenizer.m();
+				object obj = this.Tokenizer.NextObject();
 				if (obj is string && (string)obj == "endcodespacerange")
 				{
 					break;
 				}
 				byte[] array = (byte[])obj;
-				byte[] end = (byte[])this.Tokenizer.m();
+				byte[] end = (byte[])this.Tokenizer.NextObject();
 				this.Result.CodespaceRanges[array.Length - 1].Add(new CMap.CodespaceRange(array, end));
 			}
 		}
@@ -244,13 +244,13 @@ internal class CMap
 		{
 			while (true)
 			{
-				object obj = this.Tokenizer.m();
+				object obj = this.Tokenizer.NextObject();
 				if (obj is string && (string)obj == "endbfchar")
 				{
 					break;
 				}
-				uint key = NumericConverter.f((byte[])obj);
-				string value = new string(NumericConverter.j((byte[])this.Tokenizer.m()));
+				uint key = NumericConverter.ToUInt32((byte[])obj);
+				string value = new string(NumericConverter.ToChars((byte[])this.Tokenizer.NextObject()));
 				this.Result.UnicodeMap[key] = value;
 			}
 		}
@@ -259,20 +259,20 @@ internal class CMap
 		{
 			while (true)
 			{
-				object obj = this.Tokenizer.m();
+				object obj = this.Tokenizer.NextObject();
 				if (obj is string && (string)obj == "endbfrange")
 				{
 					break;
 				}
-				uint start = NumericConverter.f((byte[])obj);
-				uint end = NumericConverter.f((byte[])this.Tokenizer.m());
-				obj = this.Tokenizer.m();
+				uint start = NumericConverter.ToUInt32((byte[])obj);
+				uint end = NumericConverter.ToUInt32((byte[])this.Tokenizer.NextObject());
+				obj = this.Tokenizer.NextObject();
 				if (obj is List<object>)
 				{
 					List<object> list = (List<object>)obj;
 					for (uint code = start; code <= end; code += 1u)
 					{
-						this.Result.UnicodeMap.Add(code, new string(NumericConverter.j((byte[])list[(int)(code - start)])));
+						this.Result.UnicodeMap.Add(code, new string(NumericConverter.ToChars((byte[])list[(int)(code - start)])));
 					}
 				}
 				else
@@ -281,7 +281,7 @@ internal class CMap
 					{
 						Start = start,
 						End = end,
-						Chars = NumericConverter.j((byte[])obj)
+						Chars = NumericConverter.ToChars((byte[])obj)
 					});
 				}
 			}
@@ -291,20 +291,20 @@ internal class CMap
 		{
 			while (true)
 			{
-				object obj = this.Tokenizer.m();
+				object obj = this.Tokenizer.NextObject();
 				if (obj is string && (string)obj == "endcidrange")
 				{
 					break;
 				}
-				uint start = NumericConverter.f((byte[])obj);
-				uint end = NumericConverter.f((byte[])this.Tokenizer.m());
-				obj = this.Tokenizer.m();
+				uint start = NumericConverter.ToUInt32((byte[])obj);
+				uint end = NumericConverter.ToUInt32((byte[])this.Tokenizer.NextObject());
+				obj = this.Tokenizer.NextObject();
 				if (obj is List<object>)
 				{
 					List<object> list = (List<object>)obj;
 					for (uint code = start; code <= end; code += 1u)
 					{
-						this.Result.cidMap.Add(code, (uint)NumericConverter.v(list[(int)(code - start)]));
+						this.Result.cidMap.Add(code, (uint)NumericConverter.ToInt32(list[(int)(code - start)]));
 					}
 				}
 				else
@@ -313,7 +313,7 @@ internal class CMap
 					{
 						Start = start,
 						End = end,
-						FirstCid = (uint)NumericConverter.v(obj)
+						FirstCid = (uint)NumericConverter.ToInt32(obj)
 					});
 				}
 			}
@@ -323,13 +323,13 @@ internal class CMap
 		{
 			while (true)
 			{
-				object obj = this.Tokenizer.m();
+				object obj = this.Tokenizer.NextObject();
 				if (obj is string && (string)obj == "endcidchar")
 				{
 					break;
 				}
-				uint key = NumericConverter.f((byte[])obj);
-				uint value = (uint)NumericConverter.v(this.Tokenizer.m());
+				uint key = NumericConverter.ToUInt32((byte[])obj);
+				uint value = (uint)NumericConverter.ToInt32(this.Tokenizer.NextObject());
 				this.Result.cidMap.Add(key, value);
 			}
 		}
@@ -338,13 +338,13 @@ internal class CMap
 		{
 			while (true)
 			{
-				object obj = this.Tokenizer.m();
+				object obj = this.Tokenizer.NextObject();
 				if (obj is string && (string)obj == "endnotdefchar")
 				{
 					break;
 				}
-				uint key = NumericConverter.f((byte[])obj);
-				uint value = (uint)NumericConverter.v(this.Tokenizer.m());
+				uint key = NumericConverter.ToUInt32((byte[])obj);
+				uint value = (uint)NumericConverter.ToInt32(this.Tokenizer.NextObject());
 				this.Result.notDefMap.Add(key, value);
 			}
 		}
@@ -353,20 +353,20 @@ internal class CMap
 		{
 			while (true)
 			{
-				object obj = this.Tokenizer.m();
+				object obj = this.Tokenizer.NextObject();
 				if (obj is string && (string)obj == "endnotdefrange")
 				{
 					break;
 				}
-				uint start = NumericConverter.f((byte[])obj);
-				uint end = NumericConverter.f((byte[])this.Tokenizer.m());
-				obj = this.Tokenizer.m();
+				uint start = NumericConverter.ToUInt32((byte[])obj);
+				uint end = NumericConverter.ToUInt32((byte[])this.Tokenizer.NextObject());
+				obj = this.Tokenizer.NextObject();
 				if (obj is List<object>)
 				{
 					List<object> list = (List<object>)obj;
 					for (uint code = start; code <= end; code += 1u)
 					{
-						this.Result.notDefMap.Add(code, (uint)NumericConverter.v(list[(int)(code - start)]));
+						this.Result.notDefMap.Add(code, (uint)NumericConverter.ToInt32(list[(int)(code - start)]));
 					}
 				}
 				else
@@ -375,7 +375,7 @@ internal class CMap
 					{
 						Start = start,
 						End = end,
-						FirstCid = (uint)NumericConverter.v(obj)
+						FirstCid = (uint)NumericConverter.ToInt32(obj)
 					});
 				}
 			}
@@ -524,10 +524,10 @@ internal class CMap
 		for (int i = 0; i < manifestResourceNames.Length; i++)
 		{
 			string item = manifestResourceNames[i];
-			int index = item.IndexOf(".Font.CMap.Standard.");
+			int index = item.IndexOf(ResourcePrefix);
 			if (index >= 0)
 			{
-				string key = "/" + item.Substring(index + ".Font.CMap.Standard.".Length, item.Length - index - ".Font.CMap.Standard.".Length - 4);
+				string key = "/" + item.Substring(index + ResourcePrefix.Length, item.Length - index - ResourcePrefix.Length - 4);
 				CMap.predefinedCMaps.Add(key, new CMap.ResourceEntry
 				{
 					ResourceName = item
@@ -563,7 +563,7 @@ internal class CMap
 				{
 					return false;
 				}
-				code = NumericConverter.g(data, offset, i + 1);
+				code = NumericConverter.ToUInt32(data, offset, i + 1);
 				if (this.IsInCodespace(this.CodespaceRanges[i], code))
 				{
 					offset += i + 1;

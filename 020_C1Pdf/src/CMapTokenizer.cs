@@ -49,7 +49,7 @@ internal class CMapTokenizer
     /// The next object, or null at the end of the data. A closing "]" or "&gt;&gt;" comes back as
     /// that string, which ends the array or dictionary being read.
     /// </summary>
-    public object m()
+    public object NextObject()
     {
         int c;
         while (true)
@@ -77,7 +77,7 @@ internal class CMapTokenizer
                 {
                     List<object> list = new List<object>();
                     object item;
-                    while ((item = this.m()) != null && !"]".Equals(item))
+                    while ((item = this.NextObject()) != null && !"]".Equals(item))
                     {
                         list.Add(item);
                     }
@@ -91,9 +91,9 @@ internal class CMapTokenizer
                     this.Read();
                     Dictionary<string, object> dictionary = new Dictionary<string, object>();
                     object key;
-                    while ((key = this.m()) != null && !">>".Equals(key))
+                    while ((key = this.NextObject()) != null && !">>".Equals(key))
                     {
-                        dictionary[(string)key] = this.m();
+                        dictionary[(string)key] = this.NextObject();
                     }
                     return dictionary;
                 }

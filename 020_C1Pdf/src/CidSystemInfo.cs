@@ -11,15 +11,15 @@ internal class CidSystemInfo
 		object value;
 		if (entries.TryGetValue("/Registry", out value))
 		{
-			this.Registry = NumericConverter.t(value);
+			this.Registry = NumericConverter.ToText(value);
 		}
 		if (entries.TryGetValue("/Ordering", out value))
 		{
-			this.Ordering = NumericConverter.t(value);
+			this.Ordering = NumericConverter.ToText(value);
 		}
 		if (entries.TryGetValue("/Supplement", out value))
 		{
-			this.Supplement = NumericConverter.v(value);
+			this.Supplement = NumericConverter.ToInt32(value);
 		}
 	}
 

@@ -11,15 +11,15 @@ internal static class NumericConverter
     /// <summary>
     /// The big-endian value of all bytes, e.g. &lt;01 02&gt; gives 258.
     /// </summary>
-    public static uint f(byte[] bytes)
+    public static uint ToUInt32(byte[] bytes)
     {
-        return g(bytes, 0, bytes.Length);
+        return ToUInt32(bytes, 0, bytes.Length);
     }
 
     /// <summary>
     /// The big-endian value of <paramref name="count"/> bytes from <paramref name="offset"/>.
     /// </summary>
-    public static uint g(byte[] bytes, int offset, int count)
+    public static uint ToUInt32(byte[] bytes, int offset, int count)
     {
         uint value = 0;
         for (int i = 0; i < count; i++)
@@ -32,7 +32,7 @@ internal static class NumericConverter
     /// <summary>
     /// UTF-16BE text from a byte string; a lone byte is one character.
     /// </summary>
-    public static char[] j(byte[] bytes)
+    public static char[] ToChars(byte[] bytes)
     {
         if (bytes.Length == 1)
         {
@@ -49,7 +49,7 @@ internal static class NumericConverter
     /// <summary>
     /// An integer operand: a number, or text holding one.
     /// </summary>
-    public static int v(object value)
+    public static int ToInt32(object value)
     {
         if (value is string text)
         {
@@ -61,7 +61,7 @@ internal static class NumericConverter
     /// <summary>
     /// A string operand: a byte string read as Latin-1 text, or a name without its slash.
     /// </summary>
-    public static string t(object value)
+    public static string ToText(object value)
     {
         if (value is byte[] bytes)
         {
