@@ -3,34 +3,34 @@ class CachedSubrIndex : CffIndexBase
     private int charStringType;
     private ushort bias;
     private byte[][] cache;
-    public CachedSubrIndex(long a, int b)
-        : base(a)
+    public CachedSubrIndex(long offset, int charStringType)
+        : base(offset)
     {
-        this.charStringType = b;
+        this.charStringType = charStringType;
     }
 
-    public byte[] GetCharString(FontReader a, ushort b)
+    public byte[] GetCharString(FontReader reader, ushort index)
     {
         // Adds the bias in ushort arithmetic, so a large sum wraps around rather than failing.
-        b += this.bias;
+        index += this.bias;
         // An empty index or an out-of-range number yields an empty array, not an exception.
-        if (this.cache == null || b >= this.cache.Length)
+        if (this.cache == null || index >= this.cache.Length)
             return new byte[0];
         // Each subroutine is read from the font once and then served from the cache.
-        if (this.cache[b] == null)
-            this.cache[b] = this.ReadCharString(a, b);
-        return this.cache[b];
+        if (this.cache[index] == null)
+            this.cache[index] = this.ReadCharString(reader, index);
+        return this.cache[index];
     }
 
-    private byte[] ReadCharString(FontReader a, ushort b)
+    private byte[] ReadCharString(FontReader reader, ushort index)
     {
-        a.Position = this.Offset + this.ItemOffsets[b];
-        return a.ReadBytes(this.GetItemLength(b));
+        reader.Position = this.Offset + this.ItemOffsets[index];
+        return reader.ReadBytes(this.GetItemLength(index));
     }
 
-    public override void InitializeSubrs(FontReader a)
+    public override void InitializeSubrs(FontReader reader)
     {
-        base.InitializeSubrs(a);
+        base.InitializeSubrs(reader);
         if (this.Count == 0)
             return;
         this.cache = new byte[this.Count][];

@@ -20,16 +20,16 @@ internal class CffIndexBase : FontTable
     /// <summary>
     /// Reads the count and the offsets; an empty INDEX is only its two count bytes.
     /// </summary>
-    public virtual void InitializeSubrs(FontReader a)
+    public virtual void InitializeSubrs(FontReader reader)
     {
-        a.Position = this.Offset;
-        this.Count = (ushort)((a.m() << 8) | a.m());
+        reader.Position = this.Offset;
+        this.Count = (ushort)((reader.m() << 8) | reader.m());
         if (this.Count == 0)
         {
             this.ItemOffsets = new int[0];
             return;
         }
-        int offSize = a.m();
+        int offSize = reader.m();
         // Offsets count from the byte before the data, which starts after the offset array.
         int dataStart = 3 + (this.Count + 1) * offSize - 1;
         this.ItemOffsets = new int[this.Count + 1];
@@ -37,7 +37,7 @@ internal class CffIndexBase : FontTable
         {
             int value = 0;
             for (int j = 0; j < offSize; j++)
-                value = (value << 8) | a.m();
+                value = (value << 8) | reader.m();
             this.ItemOffsets[i] = dataStart + value;
         }
     }

@@ -11,10 +11,10 @@ internal partial class StringTable
     private Encoding encoding;
 
     private object syncRoot;
-    private cm source;
+    private StringTableSource source;
     private string name;
     internal bool IsActive;
-    private List<eb> entries;
+    private List<StringTableEntry> entries;
     private Dictionary<int, string> stringsById;
     internal string Title;
     internal string FilePath;

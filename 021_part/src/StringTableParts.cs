@@ -1,8 +1,8 @@
 // Stand-ins for the two types that StringTable's fields name (its source and its entries); no code of this part reads them.
-internal class cm
+internal class StringTableSource
 {
 }
 
-internal class eb
+internal class StringTableEntry
 {
 }
