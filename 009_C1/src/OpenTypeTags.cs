@@ -22,13 +22,13 @@ internal enum LangSysTag : uint
 internal static class OpenTypeTags
 {
     /// <summary>The script tag of four tag bytes.</summary>
-    internal static ScriptTag b(uint tag)
+    internal static ScriptTag ToScriptTag(uint tag)
     {
         return (ScriptTag)tag;
     }
 
     /// <summary>The language-system tag of four tag bytes.</summary>
-    internal static LangSysTag d(uint tag)
+    internal static LangSysTag ToLangSysTag(uint tag)
     {
         return (LangSysTag)tag;
     }
@@ -120,7 +120,7 @@ internal static class OpenTypeTags
 /// </summary>
 internal static class ClassDefinitionReader
 {
-    internal static unsafe OpenTypeTags.ClassDefinition[] a(byte* data)
+    internal static unsafe OpenTypeTags.ClassDefinition[] ReadLookups(byte* data)
     {
         int count = BigEndianReader.g(data);
         OpenTypeTags.ClassDefinition[] lookups = new OpenTypeTags.ClassDefinition[count];

@@ -10,7 +10,7 @@ internal class ScriptList : FontTable
     data += 6;
     for (int i = 0; i < count; i++)
     {
-      ScriptTag tag = OpenTypeTags.b(BigEndianReader.p(data));
+      ScriptTag tag = OpenTypeTags.ToScriptTag(BigEndianReader.p(data));
       this.scripts[i] = new ScriptList.Script(start + BigEndianReader.g(data + 4), tag);
       data += 6;
     }
@@ -53,7 +53,7 @@ internal class ScriptList : FontTable
         data += 6;
         for (int i = 0; i < count; i++)
         {
-          LangSysTag langSysTag = OpenTypeTags.d(BigEndianReader.p(data));
+          LangSysTag langSysTag = OpenTypeTags.ToLangSysTag(BigEndianReader.p(data));
           this.langSysRecords[i] = new ScriptList.LangSys(start + BigEndianReader.g(data + 4), langSysTag);
           data += 6;
         }
@@ -184,7 +184,7 @@ internal class ScriptList : FontTable
       offset = (int)BigEndianReader.g(data + 8);
       if (offset != 0)
       {
-        this.rangeSets = ClassDefinitionReader.a(data + offset);
+        this.rangeSets = ClassDefinitionReader.ReadLookups(data + offset);
       }
 
       offset = (int)BigEndianReader.g(data + 10);
@@ -214,7 +214,7 @@ internal class ScriptList : FontTable
       offset = (int)BigEndianReader.g(data + 18);
       if (offset != 0)
       {
-        this.classSets = ClassDefinitionReader.a(data + offset);
+        this.classSets = ClassDefinitionReader.ReadLookups(data + offset);
       }
     }
 
