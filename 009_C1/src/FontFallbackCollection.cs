@@ -82,32 +82,30 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       this.rwLock.EnterWriteLock();
       try
       {
-        List<GrapeCity.Documents.Text.Font> fallbackFonts1 = this.fallbackFontList;
-        if (fallbackFonts1 == null)
+        List<GrapeCity.Documents.Text.Font> fallbackFonts = this.fallbackFontList;
+        if (fallbackFonts == null)
         {
-          List<GrapeCity.Documents.Text.Font> fallbackFonts2 = new List<GrapeCity.Documents.Text.Font>();
-          List<GrapeCity.Documents.Text.Font> fallbackFonts3 = fallbackFonts2;
-          this.fallbackFontList = fallbackFonts2;
-          fallbackFonts1 = fallbackFonts3;
+          fallbackFonts = new List<GrapeCity.Documents.Text.Font>();
+          this.fallbackFontList = fallbackFonts;
         }
         for (int index1 = 0; index1 < fonts.Length; ++index1)
         {
           GrapeCity.Documents.Text.Font font = fonts[index1];
           if (font != null)
           {
-            int count = fallbackFonts1.Count;
+            int count = fallbackFonts.Count;
             bool flag = false;
             for (int index2 = 0; index2 < count; ++index2)
             {
               // Reference equality: two distinct Font objects for the same face are both kept.
-              if ((object) fallbackFonts1[index2] == (object) font)
+              if ((object) fallbackFonts[index2] == (object) font)
               {
                 flag = true;
                 break;
               }
             }
             if (!flag)
-              fallbackFonts1.Add(font);
+              fallbackFonts.Add(font);
           }
         }
       }
@@ -286,31 +284,29 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       this.rwLock.EnterWriteLock();
       try
       {
-        List<GrapeCity.Documents.Text.Font> eudcFonts1 = this.eudcFontList;
-        if (eudcFonts1 == null)
+        List<GrapeCity.Documents.Text.Font> eudcFonts = this.eudcFontList;
+        if (eudcFonts == null)
         {
-          List<GrapeCity.Documents.Text.Font> eudcFonts2 = new List<GrapeCity.Documents.Text.Font>();
-          List<GrapeCity.Documents.Text.Font> eudcFonts3 = eudcFonts2;
-          this.eudcFontList = eudcFonts2;
-          eudcFonts1 = eudcFonts3;
+          eudcFonts = new List<GrapeCity.Documents.Text.Font>();
+          this.eudcFontList = eudcFonts;
         }
         for (int index1 = 0; index1 < fonts.Length; ++index1)
         {
           GrapeCity.Documents.Text.Font font = fonts[index1];
           if (font != null)
           {
-            int count = eudcFonts1.Count;
+            int count = eudcFonts.Count;
             bool flag = false;
             for (int index2 = 0; index2 < count; ++index2)
             {
-              if ((object) eudcFonts1[index2] == (object) font)
+              if ((object) eudcFonts[index2] == (object) font)
               {
                 flag = true;
                 break;
               }
             }
             if (!flag)
-              eudcFonts1.Add(font);
+              eudcFonts.Add(font);
           }
         }
       }
@@ -383,7 +379,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
           return font;
       }
     }
-    return (GrapeCity.Documents.Text.Font) null;
+    return null;
   }
 
   [EditorBrowsable(EditorBrowsableState.Never)]
@@ -401,7 +397,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
           return font;
       }
     }
-    return (GrapeCity.Documents.Text.Font) null;
+    return null;
   }
 
   /// <summary>
@@ -414,7 +410,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
     bool bold = false)
   {
     if (string.IsNullOrEmpty(familyName))
-      return (GrapeCity.Documents.Text.Font) null;
+      return null;
     GrapeCity.Documents.Text.Font[] fontArray;
     // Uses a plain monitor on the lock object, not the reader/writer lock itself. It serializes
     // cache access between the family lookups only, not against the fallback-list mutators.
@@ -423,7 +419,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       if (!this.familyCache.TryGetValue(familyName, out fontArray))
       {
         List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
-        List<GrapeCity.Documents.Text.Font> fontList = (List<GrapeCity.Documents.Text.Font>) null;
+        List<GrapeCity.Documents.Text.Font> fontList = null;
         for (int index = 0; index < items.Count; ++index)
         {
           GrapeCity.Documents.Text.Font font = items[index];
@@ -440,16 +436,16 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       }
     }
     if (fontArray.Length == 0)
-      return (GrapeCity.Documents.Text.Font) null;
+      return null;
     FontFlags style = FontFlags.None;
     if (italic)
       style |= FontFlags.Italic;
     if (bold)
       style |= FontFlags.Bold;
-    GrapeCity.Documents.Text.Font font1 = (GrapeCity.Documents.Text.Font) null;
-    GrapeCity.Documents.Text.Font font2 = (GrapeCity.Documents.Text.Font) null;
-    GrapeCity.Documents.Text.Font font3 = (GrapeCity.Documents.Text.Font) null;
-    GrapeCity.Documents.Text.Font font4 = (GrapeCity.Documents.Text.Font) null;
+    GrapeCity.Documents.Text.Font font1 = null;
+    GrapeCity.Documents.Text.Font font2 = null;
+    GrapeCity.Documents.Text.Font font3 = null;
+    GrapeCity.Documents.Text.Font font4 = null;
     for (int index = 0; index < fontArray.Length; ++index)
     {
       GrapeCity.Documents.Text.Font font5 = fontArray[index];
@@ -517,22 +513,22 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
     bool bold = false)
   {
     if (familyNames == null || familyNames.Length == 0)
-      return (GrapeCity.Documents.Text.Font) null;
+      return null;
     FontFlags style = FontFlags.None;
     if (italic)
       style |= FontFlags.Italic;
     if (bold)
       style |= FontFlags.Bold;
-    GrapeCity.Documents.Text.Font font1 = (GrapeCity.Documents.Text.Font) null;
-    GrapeCity.Documents.Text.Font font2 = (GrapeCity.Documents.Text.Font) null;
-    GrapeCity.Documents.Text.Font font3 = (GrapeCity.Documents.Text.Font) null;
-    GrapeCity.Documents.Text.Font font4 = (GrapeCity.Documents.Text.Font) null;
+    GrapeCity.Documents.Text.Font font1 = null;
+    GrapeCity.Documents.Text.Font font2 = null;
+    GrapeCity.Documents.Text.Font font3 = null;
+    GrapeCity.Documents.Text.Font font4 = null;
     lock (this.rwLock)
     {
       List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
       // One scratch list is reused across families. It is cleared after each copy so results do
       // not leak into the next family.
-      List<GrapeCity.Documents.Text.Font> fontList = (List<GrapeCity.Documents.Text.Font>) null;
+      List<GrapeCity.Documents.Text.Font> fontList = null;
       int count = items.Count;
       for (int index1 = 0; index1 < familyNames.Length; ++index1)
       {
@@ -629,7 +625,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
           return font;
       }
     }
-    return (GrapeCity.Documents.Text.Font) null;
+    return null;
   }
 
   public GrapeCity.Documents.Text.Font FindFontPath(string fontPath)
@@ -646,7 +642,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
           return font;
       }
     }
-    return (GrapeCity.Documents.Text.Font) null;
+    return null;
   }
 
   [EditorBrowsable(EditorBrowsableState.Never)]
@@ -675,7 +671,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
         this.rwLock.ExitReadLock();
       }
     }
-    return (GrapeCity.Documents.Text.Font) null;
+    return null;
   }
 
   public List<GrapeCity.Documents.Text.Font> SelectByFullName(string fullName)
@@ -724,7 +720,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       if (!this.familyCache.TryGetValue(familyName, out collection))
       {
         List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
-        List<GrapeCity.Documents.Text.Font> selectedList = (List<GrapeCity.Documents.Text.Font>) null;
+        List<GrapeCity.Documents.Text.Font> selectedList = null;
         for (int index = 0; index < items.Count; ++index)
         {
           GrapeCity.Documents.Text.Font font = items[index];
@@ -862,7 +858,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
     bool onlyFontProgramNotUsed = false,
     bool selectBySystemFont = false)
   {
-    GrapeCity.Documents.Text.Font font1 = (GrapeCity.Documents.Text.Font) null;
+    GrapeCity.Documents.Text.Font font1 = null;
     this.rwLock.EnterReadLock();
     try
     {
@@ -873,7 +869,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
         for (int index = 0; index < fallbackFonts.Count; ++index)
         {
           GrapeCity.Documents.Text.Font font2 = fallbackFonts[index];
-          GrapeCity.Documents.Text.Font font3 = (GrapeCity.Documents.Text.Font) null;
+          GrapeCity.Documents.Text.Font font3 = null;
           // When onlyFontProgramNotUsed is set, non-embeddable fonts are rejected unless a linked
           // font supplies the glyph.
           if ((font2.CanEmbed || !onlyFontProgramNotUsed) && font2.ContainsCodePoint(codePoint))
@@ -902,7 +898,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
         GrapeCity.Documents.Text.Font font4 = this.FindFamilyName(fallbackFontFamilies[index], matchPitchAndFamily, matchQuality);
         if (font4 != null)
         {
-          GrapeCity.Documents.Text.Font font5 = (GrapeCity.Documents.Text.Font) null;
+          GrapeCity.Documents.Text.Font font5 = null;
           if ((font4.CanEmbed || !onlyFontProgramNotUsed) && font4.ContainsCodePoint(codePoint))
             font5 = font4;
           else if (selectBySystemFont)
@@ -944,7 +940,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
     bool avoidNotdef = false,
     bool onlyFontProgramNotUsed = false)
   {
-    GrapeCity.Documents.Text.Font font1 = (GrapeCity.Documents.Text.Font) null;
+    GrapeCity.Documents.Text.Font font1 = null;
     this.rwLock.EnterReadLock();
     try
     {
@@ -955,7 +951,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
         for (int index = 0; index < fallbackFonts.Count; ++index)
         {
           GrapeCity.Documents.Text.Font fallback = fallbackFonts[index];
-          GrapeCity.Documents.Text.Font font3 = (GrapeCity.Documents.Text.Font) null;
+          GrapeCity.Documents.Text.Font font3 = null;
           if (fallback.CanEmbed || !onlyFontProgramNotUsed)
           {
             // Scans from cp1 down to cp0. The candidate is nulled on the first missing code point.
@@ -963,7 +959,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
             {
               if (!fallback.ContainsCodePoint(codePoints[index1]))
               {
-                fallback = (GrapeCity.Documents.Text.Font) null;
+                fallback = null;
                 break;
               }
             }
@@ -986,14 +982,14 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
         GrapeCity.Documents.Text.Font font4 = this.FindFamilyName(fallbackFontFamilies[index], matchPitchAndFamily, matchQuality);
         if (font4 != null)
         {
-          GrapeCity.Documents.Text.Font font6 = (GrapeCity.Documents.Text.Font) null;
+          GrapeCity.Documents.Text.Font font6 = null;
           if (font4.CanEmbed || !onlyFontProgramNotUsed)
           {
             for (int index2 = cp1; index2 >= cp0; --index2)
             {
               if (!font4.ContainsCodePoint(codePoints[index2]))
               {
-                font4 = (GrapeCity.Documents.Text.Font) null;
+                font4 = null;
                 break;
               }
             }

@@ -70,7 +70,7 @@ internal class HeadTable : FontTable
   {
     get
     {
-      return (int)this.flags;
+      return this.flags;
     }
   }
 
@@ -102,7 +102,7 @@ internal class HeadTable : FontTable
   {
     get
     {
-      return (short)((int)this.xMax - (int)this.xMin);
+      return (short)(this.xMax - this.xMin);
     }
   }
 
@@ -110,7 +110,7 @@ internal class HeadTable : FontTable
   {
     get
     {
-      return (short)((int)this.yMax - (int)this.yMin);
+      return (short)(this.yMax - this.yMin);
     }
   }
 
@@ -150,7 +150,7 @@ internal class HeadTable : FontTable
   {
     get
     {
-      return (int)this.macStyle;
+      return this.macStyle;
     }
   }
 

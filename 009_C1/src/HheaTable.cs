@@ -83,7 +83,7 @@ internal class HheaTable : FontTable
   {
     get
     {
-      return (int)this.advanceWidthMax;
+      return this.advanceWidthMax;
     }
   }
 

@@ -109,7 +109,7 @@ internal class NameTable : TableBlock
     {
       get
       {
-        return (int)this.platformId;
+        return this.platformId;
       }
     }
 
@@ -117,7 +117,7 @@ internal class NameTable : TableBlock
     {
       get
       {
-        return (int)this.encodingId;
+        return this.encodingId;
       }
     }
 
@@ -125,7 +125,7 @@ internal class NameTable : TableBlock
     {
       get
       {
-        return (int)this.languageId;
+        return this.languageId;
       }
     }
 
@@ -133,7 +133,7 @@ internal class NameTable : TableBlock
     {
       get
       {
-        return (int)this.nameId;
+        return this.nameId;
       }
     }
 

@@ -35,5 +35,5 @@ internal abstract class PsObjectTag : IEquatable<PsObjectTag>
 
   /// <summary>Gets string representation of the Postscript object.</summary>
   /// <returns>String representation of the Postscript object.</returns>
-  public override string ToString() => string.Format("<{0}>", (object) this.objectType);
+  public override string ToString() => string.Format("<{0}>", this.objectType);
 }

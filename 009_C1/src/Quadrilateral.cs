@@ -66,11 +66,11 @@ internal struct Quadrilateral : IEquatable<Quadrilateral>
 	/// </summary>
 	public RectangleF Bounds()
 	{
-		float num = Math.Min(Math.Min(Math.Min(BottomLeft.X, TopLeft.X), TopRight.X), BottomRight.X);
-		float num2 = Math.Min(Math.Min(Math.Min(BottomLeft.Y, TopLeft.Y), TopRight.Y), BottomRight.Y);
-		float num3 = Math.Max(Math.Max(Math.Max(BottomLeft.X, TopLeft.X), TopRight.X), BottomRight.X);
-		float num4 = Math.Max(Math.Max(Math.Max(BottomLeft.Y, TopLeft.Y), TopRight.Y), BottomRight.Y);
-		return new RectangleF(num, num2, num3 - num, num4 - num2);
+		float left = Math.Min(Math.Min(Math.Min(BottomLeft.X, TopLeft.X), TopRight.X), BottomRight.X);
+		float top = Math.Min(Math.Min(Math.Min(BottomLeft.Y, TopLeft.Y), TopRight.Y), BottomRight.Y);
+		float right = Math.Max(Math.Max(Math.Max(BottomLeft.X, TopLeft.X), TopRight.X), BottomRight.X);
+		float bottom = Math.Max(Math.Max(Math.Max(BottomLeft.Y, TopLeft.Y), TopRight.Y), BottomRight.Y);
+		return new RectangleF(left, top, right - left, bottom - top);
 	}
 
 	public override string ToString()

@@ -114,7 +114,7 @@ internal class StructList<T> where T : struct
       // Creates the lock object lazily. CompareExchange makes racing callers agree on one
       // instance.
       if (this._syncRoot == null)
-        Interlocked.CompareExchange<object>(ref this._syncRoot, new object(), (object) null);
+        Interlocked.CompareExchange<object>(ref this._syncRoot, new object(), null);
       return this._syncRoot;
     }
   }

@@ -13,36 +13,36 @@ internal struct TableEntry
 
   internal unsafe TableEntry(byte* ptr)
   {
-    int num = ((int) *ptr << 8) + (int) ptr[1] << 8 | (int) ptr[2];
+    int num = (*ptr << 8) + ptr[1] << 8 | ptr[2];
     if ((num & 8388608) == 0)
     {
       this.Offset = num;
-      this.Length = (ushort) (((int) ptr[3] << 8) + (int) ptr[4]);
+      this.Length = (ushort) ((ptr[3] << 8) + ptr[4]);
       this.Kind = ptr[5];
       this.Tag = byte.MaxValue;
     }
     else
     {
       this.Offset = num & 8388607;
-      this.Length = (ushort) ptr[3];
+      this.Length = ptr[3];
       this.Kind = ptr[4];
       this.Tag = ptr[5];
     }
   }
 
-  internal int EndOffset => this.Offset + (int) this.Length;
+  internal int EndOffset => this.Offset + this.Length;
 
   internal void WriteTo(byte[] ptr)
   {
     uint num = (uint) this.Offset;
     // A Tag of 255 selects the long form, so the long-form Tag can never be stored. In the short
     // form, a Length above 255 is truncated to its low byte.
-    if ((int) this.Tag == (int) byte.MaxValue)
+    if (this.Tag == byte.MaxValue)
     {
       ptr[0] = (byte) (num >> 16 /*0x10*/);
       ptr[1] = (byte) (num >> 8);
       ptr[2] = (byte) num;
-      ptr[3] = (byte) ((uint) this.Length >> 8);
+      ptr[3] = (byte) (this.Length >> 8);
       ptr[4] = (byte) this.Length;
       ptr[5] = this.Kind;
     }

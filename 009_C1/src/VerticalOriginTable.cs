@@ -90,11 +90,10 @@ class VerticalOriginTable : FontTable
 	{
 		int i = 0;
 		int j = this.recordCount - 1;
-		var z = this.glyphIndices;
 		while (i <= j)
 		{
 			int k = (i + j) >> 1;
-			int n = z[k];
+			int n = this.glyphIndices[k];
 			if (n < glyph)
 			{
 				i = k + 1;
