@@ -119,7 +119,7 @@ internal struct LengthValue
     // a zero value.
     if (LengthValue.TryParse(measurementString, out this._value, out this._unit))
       return;
-    throw new Exception(string.Format(LengthValue.TYPE_FROM_STRING_MISMATCH, measurementString, (object) typeof (LengthValue)));
+    throw new Exception(string.Format(LengthValue.TYPE_FROM_STRING_MISMATCH, measurementString, typeof (LengthValue)));
   }
 
   /// <summary>
@@ -244,7 +244,7 @@ internal struct LengthValue
     LengthValue measureSupportedUnit;
     if (LengthValue.TryParse(s, out measureSupportedUnit))
       return measureSupportedUnit;
-    throw new Exception(string.Format(LengthValue.TYPE_FROM_STRING_MISMATCH, s, (object) typeof (LengthValue)));
+    throw new Exception(string.Format(LengthValue.TYPE_FROM_STRING_MISMATCH, s, typeof (LengthValue)));
   }
 
   /// <summary>
@@ -253,31 +253,31 @@ internal struct LengthValue
   /// </summary>
   public static float ConvertToInches(float value, float dpi, LengthUnit toUnit)
   {
-    if (double.IsPositiveInfinity((double) value) || double.IsNegativeInfinity((double) value))
+    if (double.IsPositiveInfinity(value) || double.IsNegativeInfinity(value))
       return value;
     switch (toUnit)
     {
       case LengthUnit.Doc:
-        return value * 300f / dpi;
+        return value * LengthValue.DocumentUnitsPerInch / dpi;
       case LengthUnit.Inch:
         return value / dpi;
       case LengthUnit.InchHighSpeed:
         // InchHighSpeed counts 100 units per inch. It has no constant of its own.
         return value * 100f / dpi;
       case LengthUnit.Millimeter:
-        return value * 25.4f / dpi;
+        return value * LengthValue.MillimetresPerInch / dpi;
       case LengthUnit.PicaPoint:
-        return value * 6f / dpi;
+        return value * LengthValue.PicasPerInch / dpi;
       case LengthUnit.TypographicPoint:
-        return value * 72f / dpi;
+        return value * LengthValue.PointsPerInch / dpi;
       case LengthUnit.Twip:
-        return value * 1440f / dpi;
+        return value * LengthValue.TwipsPerInch / dpi;
       case LengthUnit.DisplayPixel:
-        return value * 75f / dpi;
+        return value * LengthValue.DisplayUnitsPerInch / dpi;
       case LengthUnit.Centimeter:
-        return value * 2.54f / dpi;
+        return value * LengthValue.CentimetresPerInch / dpi;
       case LengthUnit.DependencyPixel:
-        return value * 96f / dpi;
+        return value * LengthValue.DipsPerInch / dpi;
       default:
         throw new ArgumentException();
     }
@@ -289,30 +289,30 @@ internal struct LengthValue
   /// </summary>
   public static float ConvertFromInches(float value, LengthUnit fromUnit, float dpi)
   {
-    if (double.IsPositiveInfinity((double) value) || double.IsNegativeInfinity((double) value))
+    if (double.IsPositiveInfinity(value) || double.IsNegativeInfinity(value))
       return value;
     switch (fromUnit)
     {
       case LengthUnit.Doc:
-        return value / 300f * dpi;
+        return value / LengthValue.DocumentUnitsPerInch * dpi;
       case LengthUnit.Inch:
         return value * dpi;
       case LengthUnit.InchHighSpeed:
         return value / 100f * dpi;
       case LengthUnit.Millimeter:
-        return value / 25.4f * dpi;
+        return value / LengthValue.MillimetresPerInch * dpi;
       case LengthUnit.PicaPoint:
-        return value / 6f * dpi;
+        return value / LengthValue.PicasPerInch * dpi;
       case LengthUnit.TypographicPoint:
-        return value / 72f * dpi;
+        return value / LengthValue.PointsPerInch * dpi;
       case LengthUnit.Twip:
-        return value / 1440f * dpi;
+        return value / LengthValue.TwipsPerInch * dpi;
       case LengthUnit.DisplayPixel:
-        return value / 75f * dpi;
+        return value / LengthValue.DisplayUnitsPerInch * dpi;
       case LengthUnit.Centimeter:
-        return value / 2.54f * dpi;
+        return value / LengthValue.CentimetresPerInch * dpi;
       case LengthUnit.DependencyPixel:
-        return value / 96f * dpi;
+        return value / LengthValue.DipsPerInch * dpi;
       default:
         throw new ArgumentException();
     }
@@ -330,42 +330,42 @@ internal struct LengthValue
   {
     // Infinite values and same-unit requests are returned unchanged. An unknown unit throws
     // ArgumentException.
-    if (fromUnit == toUnit || double.IsPositiveInfinity((double) value) || double.IsNegativeInfinity((double) value))
+    if (fromUnit == toUnit || double.IsPositiveInfinity(value) || double.IsNegativeInfinity(value))
       return value;
     // Converts to inches first, then from inches to the target unit. For example, 150 Doc is 0.5
     // inch, which gives 36 points.
-    float num1 = 0.0f;
+    float inches = 0.0f;
     switch (fromUnit)
     {
       case LengthUnit.Doc:
-        num1 = value / 300f;
+        inches = value / LengthValue.DocumentUnitsPerInch;
         break;
       case LengthUnit.Inch:
-        num1 = value;
+        inches = value;
         break;
       case LengthUnit.InchHighSpeed:
-        num1 = value / 100f;
+        inches = value / 100f;
         break;
       case LengthUnit.Millimeter:
-        num1 = value / 25.4f;
+        inches = value / LengthValue.MillimetresPerInch;
         break;
       case LengthUnit.PicaPoint:
-        num1 = value / 6f;
+        inches = value / LengthValue.PicasPerInch;
         break;
       case LengthUnit.TypographicPoint:
-        num1 = value / 72f;
+        inches = value / LengthValue.PointsPerInch;
         break;
       case LengthUnit.Twip:
-        num1 = value / 1440f;
+        inches = value / LengthValue.TwipsPerInch;
         break;
       case LengthUnit.DisplayPixel:
-        num1 = value / 75f;
+        inches = value / LengthValue.DisplayUnitsPerInch;
         break;
       case LengthUnit.Centimeter:
-        num1 = value / 2.54f;
+        inches = value / LengthValue.CentimetresPerInch;
         break;
       case LengthUnit.DependencyPixel:
-        num1 = value / 96f;
+        inches = value / LengthValue.DipsPerInch;
         break;
       default:
         throw new ArgumentException();
@@ -373,25 +373,25 @@ internal struct LengthValue
     switch (toUnit)
     {
       case LengthUnit.Doc:
-        return num1 * 300f;
+        return inches * LengthValue.DocumentUnitsPerInch;
       case LengthUnit.Inch:
-        return num1;
+        return inches;
       case LengthUnit.InchHighSpeed:
-        return num1 * 100f;
+        return inches * 100f;
       case LengthUnit.Millimeter:
-        return num1 * 25.4f;
+        return inches * LengthValue.MillimetresPerInch;
       case LengthUnit.PicaPoint:
-        return num1 * 6f;
+        return inches * LengthValue.PicasPerInch;
       case LengthUnit.TypographicPoint:
-        return num1 * 72f;
+        return inches * LengthValue.PointsPerInch;
       case LengthUnit.Twip:
-        return num1 * 1440f;
+        return inches * LengthValue.TwipsPerInch;
       case LengthUnit.DisplayPixel:
-        return num1 * 75f;
+        return inches * LengthValue.DisplayUnitsPerInch;
       case LengthUnit.Centimeter:
-        return num1 * 2.54f;
+        return inches * LengthValue.CentimetresPerInch;
       case LengthUnit.DependencyPixel:
-        return num1 * 96f;
+        return inches * LengthValue.DipsPerInch;
       default:
         throw new ArgumentException();
     }
