@@ -22,7 +22,7 @@ namespace C1.WPF.GanttView
         {
             // The old value is kept only after at least one zoom has been applied and the stored
             // factor has been initialised. A negative value marks it as not yet computed.
-            return cr && cs >= 0;
+            return _zoomApplied && _zoomFactor >= 0;
         }
         #endregion //Private members
 
@@ -37,12 +37,12 @@ namespace C1.WPF.GanttView
             {
                 // A negative stored factor means no layout has derived it yet. Running the first
                 // chart layout fills it before it is returned.
-                if (cs < 0)
+                if (_zoomFactor < 0)
                 {
                     Chart_ExecuteFirstLayout();
                 }
 
-                return cs;
+                return _zoomFactor;
             }
             set
             {
@@ -64,11 +64,11 @@ namespace C1.WPF.GanttView
                 }
                 // Assigning the current value is a no-op, so no zoom events fire and the tiers are
                 // not rebuilt.
-                if (cs == value)
+                if (_zoomFactor == value)
                     return;
                 // While loading, the value is only stored and nothing is laid out. The stored
                 // value is expected to be applied once loading finishes.
-                if (!bo)
+                if (!_loading)
                 {
                     ScaleTier tier = Timescale.GetTopTier();
                     // Without a top tier there is nothing to scale, so the value is left unchanged
@@ -84,7 +84,7 @@ namespace C1.WPF.GanttView
                         fireUBeforeZoom();
                     // This flag is set for the duration of the tier rewrite and cleared before the
                     // value is committed. If an exception is thrown in between, it stays set.
-                    cp = true;
+                    _rewritingTiers = true;
                     // The integer part selects the preset scale, and the fractional part
                     // interpolates toward the next preset.
                     int ind = (int)Math.Floor(value);
@@ -160,12 +160,12 @@ namespace C1.WPF.GanttView
                         while (Chart.ComputeTierWidth(stParent) > chartWidth && stParent.Count < 50)
                             stParent.Count++;
                     }
-                    cp = false;
+                    _rewritingTiers = false;
                     // The value is committed only after all tiers have been rewritten, so the
                     // getter never reports a factor the tiers do not yet reflect.
-                    cs = value;
-                    cr = true;
-                    cq = false;
+                    _zoomFactor = value;
+                    _zoomApplied = true;
+                    _zoomPending = false;
                     UpdateChartViewGradations(true);
                     if (!IsUpdating)
                         fireUZoom();
@@ -173,7 +173,7 @@ namespace C1.WPF.GanttView
                 else
                 {
                     // This value is stored while loading and is not applied to the tiers here.
-                    ct = value;
+                    _loadingZoomFactor = value;
                 }
             }
         }
@@ -184,8 +184,8 @@ namespace C1.WPF.GanttView
         [C1Category("Behavior")]
         public event EventHandler ZoomFactorChanged
         {
-            add { cz += value; }
-            remove { cz -= value; }
+            add { _zoomFactorChanged += value; }
+            remove { _zoomFactorChanged -= value; }
         }
 
         /// <summary>
@@ -194,9 +194,9 @@ namespace C1.WPF.GanttView
         /// <param name="e"></param>
         protected virtual void OnZoomFactorChanged(EventArgs e)
         {
-            if (cz != null)
+            if (_zoomFactorChanged != null)
             {
-                cz(this, e);
+                _zoomFactorChanged(this, e);
             }
         }
 
@@ -211,8 +211,8 @@ namespace C1.WPF.GanttView
         [C1Category("Behavior")]
         public event EventHandler BeforeZoomFactorChange
         {
-            add { da += value; }
-            remove { da -= value; }
+            add { _beforeZoomFactorChange += value; }
+            remove { _beforeZoomFactorChange -= value; }
         }
 
         /// <summary>
@@ -221,9 +221,9 @@ namespace C1.WPF.GanttView
         /// <param name="e"></param>
         protected virtual void OnBeforeZoomFactorChange(EventArgs e)
         {
-            if (da != null)
+            if (_beforeZoomFactorChange != null)
             {
-                da(this, e);
+                _beforeZoomFactorChange(this, e);
             }
         }
 
@@ -239,8 +239,8 @@ namespace C1.WPF.GanttView
         [C1Description("C1GanttView.SelectedIndexChanged", "Occurs when the selected task index changes.")]
         public event EventHandler SelectedIndexChanged
         {
-            add { db += value; }
-            remove { db -= value; }
+            add { _selectedIndexChanged += value; }
+            remove { _selectedIndexChanged -= value; }
         }
 
         /// <summary>
@@ -249,9 +249,9 @@ namespace C1.WPF.GanttView
         /// <param name="e"></param>
         protected virtual void OnSelectedIndexChanged(EventArgs e)
         {
-            if (db != null)
+            if (_selectedIndexChanged != null)
             {
-                db(this, e);
+                _selectedIndexChanged(this, e);
             }
         }
 
@@ -276,7 +276,7 @@ namespace C1.WPF.GanttView
         [C1Category("Data")]
         public NestedPropertySetterCollection NestedSetters
         {
-            get { return this.bn; }
+            get { return this._nestedSetters; }
         }
 
         /// <summary>
@@ -288,7 +288,7 @@ namespace C1.WPF.GanttView
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public C1GanttViewStorage DataStorage
         {
-            get { return this.bm; }
+            get { return this._dataStorage; }
         }
 
         #endregion
@@ -305,7 +305,7 @@ namespace C1.WPF.GanttView
         {
             get
             {
-                return bl.Tasks;
+                return _project.Tasks;
             }
         }
 
@@ -319,7 +319,7 @@ namespace C1.WPF.GanttView
         {
             get
             {
-                return bl.Resources;
+                return _project.Resources;
             }
         }
 
@@ -332,11 +332,11 @@ namespace C1.WPF.GanttView
         {
             get
             {
-                return bl.ProjectSummary;
+                return _project.ProjectSummary;
             }
             set
             {
-                bl.ProjectSummary = value;
+                _project.ProjectSummary = value;
             }
         }
 
@@ -351,11 +351,11 @@ namespace C1.WPF.GanttView
         {
             get
             {
-                return bl.ScheduleFrom;
+                return _project.ScheduleFrom;
             }
             set
             {
-                bl.ScheduleFrom = value;
+                _project.ScheduleFrom = value;
             }
         }
 
@@ -368,7 +368,7 @@ namespace C1.WPF.GanttView
         {
             get
             {
-                return bl.StartDate;
+                return _project.StartDate;
             }
             set
             {
@@ -378,16 +378,16 @@ namespace C1.WPF.GanttView
                 {
                     try
                     {
-                        bl.StartDate = value;
+                        _project.StartDate = value;
                     }
                     catch (ArgumentOutOfRangeException)
                     {
-						bl.StartDate = DateTime.Today;
+						_project.StartDate = DateTime.Today;
                     }
                 }
                 else
                 {
-                    bl.StartDate = value;
+                    _project.StartDate = value;
                 }
             }
         }
@@ -401,7 +401,7 @@ namespace C1.WPF.GanttView
         {
             get
             {
-                return bl.FinishDate;
+                return _project.FinishDate;
             }
             set
             {
@@ -411,16 +411,16 @@ namespace C1.WPF.GanttView
                 {
                     try
                     {
-                        bl.FinishDate = value;
+                        _project.FinishDate = value;
                     }
                     catch (ArgumentOutOfRangeException)
                     {
-						bl.FinishDate = DateTime.Today;
+						_project.FinishDate = DateTime.Today;
                     }
                 }
                 else
                 {
-                    bl.FinishDate = value;
+                    _project.FinishDate = value;
                 }
             }
         }
@@ -438,8 +438,8 @@ namespace C1.WPF.GanttView
         [Localizable(true)]
         public string GridDateFormat
         {
-            get { return bt.GridDateFormat; }
-            set { bt.GridDateFormat = value; }
+            get { return _schedule.GridDateFormat; }
+            set { _schedule.GridDateFormat = value; }
         }
 
         /// <summary>
@@ -451,8 +451,8 @@ namespace C1.WPF.GanttView
         [Localizable(true)]
         public string ChartDateFormat
         {
-            get { return bt.ChartDateFormat; }
-            set { bt.ChartDateFormat = value; }
+            get { return _schedule.ChartDateFormat; }
+            set { _schedule.ChartDateFormat = value; }
         }
 
         /// <summary>
@@ -464,8 +464,8 @@ namespace C1.WPF.GanttView
         [Localizable(true)]
         public FirstMonthOfFY FirstMonthOfFY
         {
-            get { return bt.FirstMonthOfFY; }
-            set { bt.FirstMonthOfFY = value; }
+            get { return _schedule.FirstMonthOfFY; }
+            set { _schedule.FirstMonthOfFY = value; }
         }
 
         /// <summary>
@@ -477,8 +477,8 @@ namespace C1.WPF.GanttView
         [Localizable(true)]
         public bool UseStartingYearForFY
         {
-            get { return bt.UseStartingYearForFY; }
-            set { bt.UseStartingYearForFY = value; }
+            get { return _schedule.UseStartingYearForFY; }
+            set { _schedule.UseStartingYearForFY = value; }
         }
 
         /// <summary>
@@ -488,8 +488,8 @@ namespace C1.WPF.GanttView
         [C1Description("C1GanttView.CultureInfoChanged", "Occurs when the value of the CultureInfo property changes.")]
         public event EventHandler CultureInfoChanged
         {
-            add { dc += value; }
-            remove { dc -= value; }
+            add { _cultureInfoChanged += value; }
+            remove { _cultureInfoChanged -= value; }
         }
 
         /// <summary>
@@ -498,9 +498,9 @@ namespace C1.WPF.GanttView
         /// <param name="e"></param>
         protected virtual void OnCultureInfoChanged(EventArgs e)
         {
-            if (dc != null)
+            if (_cultureInfoChanged != null)
             {
-                dc(this, e);
+                _cultureInfoChanged(this, e);
             }
         }
 
@@ -518,7 +518,7 @@ namespace C1.WPF.GanttView
         [TypeConverter(typeof(WorkWeekConverter))]
         public BaseWorkWeek DefaultWorkWeek
         {
-            get { return bt.DefaultWorkWeek; }
+            get { return _schedule.DefaultWorkWeek; }
         }
 
         /// <summary>
@@ -530,8 +530,8 @@ namespace C1.WPF.GanttView
         [C1Description("C1GanttView.UserCultureOverride", "If true, current user regional settings override the selected culture.")]
         public bool UserCultureOverride
         {
-            get { return bt.UserCultureOverride; }
-            set { bt.UserCultureOverride = value; }
+            get { return _schedule.UserCultureOverride; }
+            set { _schedule.UserCultureOverride = value; }
         }
 
         /// <summary>
@@ -542,7 +542,7 @@ namespace C1.WPF.GanttView
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public CustomCalendarCollection CustomCalendars
         {
-            get { return bt.CustomCalendars; }
+            get { return _schedule.CustomCalendars; }
         }
 
         /// <summary>
@@ -553,7 +553,7 @@ namespace C1.WPF.GanttView
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public CalendarExceptionCollection CalendarExceptions
         {
-            get { return bt.CalendarExceptions; }
+            get { return _schedule.CalendarExceptions; }
         }
 
         /// <summary>
@@ -566,11 +566,11 @@ namespace C1.WPF.GanttView
         {
             get
             {
-                return bt.DefaultDaysOff;
+                return _schedule.DefaultDaysOff;
             }
             set
             {
-                bt.DefaultDaysOff = value;
+                _schedule.DefaultDaysOff = value;
             }
         }
 
@@ -582,10 +582,10 @@ namespace C1.WPF.GanttView
         [DefaultValue(20)]
         public int DaysPerMonth
         {
-            get { return bt.DaysPerMonth; }
+            get { return _schedule.DaysPerMonth; }
             set
             {
-                bt.DaysPerMonth = value;
+                _schedule.DaysPerMonth = value;
             }
         }
 
@@ -599,7 +599,7 @@ namespace C1.WPF.GanttView
         [TypeConverter(typeof(WorkingTimesConverter))]
         public WorkingTimes DefaultWorkingTimes
         {
-            get { return bt.DefaultWorkingTimes; }
+            get { return _schedule.DefaultWorkingTimes; }
         }
         /// <summary>
         /// Gets or sets the first working day of the week.
@@ -610,8 +610,8 @@ namespace C1.WPF.GanttView
         [Localizable(true)]
         public DayofWeek FirstDayOfWeek
         {
-            get { return bt.FirstDayOfWeek; }
-            set { bt.FirstDayOfWeek = value; }
+            get { return _schedule.FirstDayOfWeek; }
+            set { _schedule.FirstDayOfWeek = value; }
         }
 
         /// <summary>
@@ -622,8 +622,8 @@ namespace C1.WPF.GanttView
         [DefaultValue(8.0)]
         public double HoursPerDay
         {
-            get { return bt.HoursPerDay; }
-            set { bt.HoursPerDay = value; }
+            get { return _schedule.HoursPerDay; }
+            set { _schedule.HoursPerDay = value; }
         }
 
         /// <summary>
@@ -634,8 +634,8 @@ namespace C1.WPF.GanttView
         [DefaultValue(40.0)]
         public double HoursPerWeek
         {
-            get { return bt.HoursPerWeek; }
-            set { bt.HoursPerWeek = value; }
+            get { return _schedule.HoursPerWeek; }
+            set { _schedule.HoursPerWeek = value; }
         }
 
         /// <summary>
@@ -648,9 +648,9 @@ namespace C1.WPF.GanttView
         [Localizable(true)]
         public int Culture
         {
-            get { return bt.CultureCode; }
+            get { return _schedule.CultureCode; }
             set
-            { bt.CultureCode = value; }
+            { _schedule.CultureCode = value; }
         } //-- Culture
 
         /// <summary>
@@ -662,7 +662,7 @@ namespace C1.WPF.GanttView
         {
             get
             {
-                return bt.CultureInfo;
+                return _schedule.CultureInfo;
             }
         }
         #endregion
@@ -680,13 +680,13 @@ namespace C1.WPF.GanttView
         [DefaultValue(false)]
         public bool AdaptiveBarHeight
         {
-            get { return cv; }
+            get { return _adaptiveBarHeight; }
             set
             {
                 // The bar layout is refreshed only on a real change to avoid redundant relayouts.
-                if (cv != value)
+                if (_adaptiveBarHeight != value)
                 {
-                    cv = value;
+                    _adaptiveBarHeight = value;
                     updateBarHeight(true);
                 }
             }
@@ -707,13 +707,13 @@ namespace C1.WPF.GanttView
                 {
                     return MeasureBarHeight(this.FontFamily, this.FontSize, this.FontWeight);
                 }
-                return cw;
+                return _barHeight;
             }
             set
             {
-                if (cw != value)
+                if (_barHeight != value)
                 {
-                    cw = value;
+                    _barHeight = value;
                     updateBarHeight(true);
                 }
             }
@@ -733,7 +733,7 @@ namespace C1.WPF.GanttView
         [XmlElement(ElementName = "options")]
         public Options Options
         {
-            get { return cu; }
+            get { return _options; }
         }
 
         #endregion  //Options
@@ -743,12 +743,12 @@ namespace C1.WPF.GanttView
         [DefaultValue(true)]
         public bool ShowLinks
         {
-            get { return ca; }
+            get { return _showLinks; }
             set
             {
-                if (ca != value)
+                if (_showLinks != value)
                 {
-                    ca = value;
+                    _showLinks = value;
                     UpdateLinks();
                 }
             }
@@ -758,28 +758,28 @@ namespace C1.WPF.GanttView
         #region Internal Properties
         internal bool IsSortApplied
         {
-            get { return dd; }
-            set { dd = value; }
+            get { return _sortApplied; }
+            set { _sortApplied = value; }
         }
         internal bool IsGroupApplied
         {
-            get { return de; }
-            set { de = value; }
+            get { return _groupApplied; }
+            set { _groupApplied = value; }
         }
-        internal bool Sorting => ci;
+        internal bool Sorting => _sorting;
         internal bool IsLoading
         {
-            get { return bo; }
+            get { return _loading; }
         }
         internal bool IsFilterPending
         {
-            get { return df; }
-            set { df = value; }
+            get { return _filterPending; }
+            set { _filterPending = value; }
         }
         internal bool IsUpdatingSelection
         {
-            get { return bp; }
-            set { bp = value; }
+            get { return _updatingSelection; }
+            set { _updatingSelection = value; }
         }
         internal bool IsDesignTime
         {
@@ -796,8 +796,8 @@ namespace C1.WPF.GanttView
         }
         internal int PendingRowIndex
         {
-            get { return bx; }
-            set { bx = value; }
+            get { return _pendingRowIndex; }
+            set { _pendingRowIndex = value; }
         }
 
         internal RowHeightSync LayoutHelper
@@ -806,12 +806,12 @@ namespace C1.WPF.GanttView
             {
                 // This is created lazily on first access. The selection handler is attached
                 // exactly once because creation only happens while the field is null.
-                if (cm == null)
+                if (_layoutHelper == null)
                 {
-                    cm = new RowHeightSync(this);
-                    cm.SelectedTaskChanged += OnSelectedTaskChanged;
+                    _layoutHelper = new RowHeightSync(this);
+                    _layoutHelper.SelectedTaskChanged += OnSelectedTaskChanged;
                 }
-                return cm;
+                return _layoutHelper;
             }
         }
 
@@ -825,11 +825,11 @@ namespace C1.WPF.GanttView
 
         internal Brush BarBrush
         {
-            get { return this.dg; }
+            get { return this._barBrush; }
         }
         internal ProjectSettings ProjectLayout
         {
-            get { return this.bl.ProjectLayout; }
+            get { return this._project.ProjectLayout; }
         }
         #endregion //Internal Properties
 
@@ -1014,8 +1014,8 @@ namespace C1.WPF.GanttView
         {
             // Both history stacks are emptied before the toolbar is told, so the undo and redo
             // buttons are disabled to match.
-            ck.Clear();
-            cl.Clear();
+            UndoStack.Clear();
+            RedoStack.Clear();
             if (_elementMainToolBar != null)
             {
                 ToolBarViewModel _toolbarViewModel = _elementMainToolBar.DataContext as ToolBarViewModel;
@@ -1071,14 +1071,13 @@ namespace C1.WPF.GanttView
             measure.FontSize = emSize;
             measure.FontWeight = weight;
             measure.Measure(standardSize);
-            double retValue = ((double)measure.DesiredSize.Height / sizeStandard) * 11.0;
-            return retValue;
+            return (measure.DesiredSize.Height / sizeStandard) * 11.0;
         }
         internal bool IsUpdating
         {
             // The control counts as updating while loading or while any nested update is open (the
             // counter is non-zero).
-            get { return bo || (bw != 0); }
+            get { return _loading || (_updateCount != 0); }
         }
 
         /// <summary>

@@ -19,30 +19,30 @@ namespace C1.WPF.GanttView
     public partial class C1GanttView
     {
         #region Fields
-        private readonly Project bl = new Project();
-        private readonly C1GanttViewStorage bm;
-        private readonly NestedPropertySetterCollection bn = new NestedPropertySetterCollection();
-        private bool bo;                  // loading
-        private bool bp;                  // updating the selection
-        private readonly ScheduleSettings bt = new ScheduleSettings();
-        private int bw;                   // open BeginUpdate calls
-        private int bx = -1;              // pending row index
-        private bool ca = true;           // show links
-        private bool ci;                  // sorting
+        private readonly Project _project = new Project();
+        private readonly C1GanttViewStorage _dataStorage;
+        private readonly NestedPropertySetterCollection _nestedSetters = new NestedPropertySetterCollection();
+        private bool _loading;
+        private bool _updatingSelection;
+        private readonly ScheduleSettings _schedule = new ScheduleSettings();
+        private int _updateCount;                   // open BeginUpdate calls
+        private int _pendingRowIndex = -1;
+        private bool _showLinks = true;
+        private bool _sorting;
         private readonly UndoHistory _history = new UndoHistory();
         private GridViewContextMenuViewModel _contextMenuModel;
-        private RowHeightSync cm;
-        private bool cp;                  // rewriting tiers
-        private bool cq;                  // zoom pending
-        private bool cr;                  // zoom applied once
-        private double cs = -1;           // zoom factor, negative until computed
-        private double ct;                // zoom factor stored while loading
-        private readonly Options cu = new Options();
-        private bool cv;                  // adaptive bar height
-        private double cw = 11.0;         // bar height
-        private EventHandler cz, da, db, dc;
-        private bool dd, de, df;          // sort applied, group applied, filter pending
-        private Brush dg = Brushes.Black; // bar text brush
+        private RowHeightSync _layoutHelper;
+        private bool _rewritingTiers;
+        private bool _zoomPending;
+        private bool _zoomApplied;                  // zoom applied once
+        private double _zoomFactor = -1;           // zoom factor, negative until computed
+        private double _loadingZoomFactor;                // zoom factor stored while loading
+        private readonly Options _options = new Options();
+        private bool _adaptiveBarHeight;
+        private double _barHeight = 11.0;
+        private EventHandler _zoomFactorChanged, _beforeZoomFactorChange, _selectedIndexChanged, _cultureInfoChanged;
+        private bool _sortApplied, _groupApplied, _filterPending;
+        private Brush _barBrush = Brushes.Black; // bar text brush
         private readonly GridView _elementGridView;
         private readonly GanttChartView _elementGanttChartView;
         private FrameworkElement _elementMainToolBar;
@@ -57,9 +57,9 @@ namespace C1.WPF.GanttView
 
         public C1GanttView()
         {
-            bl.View = this;
-            bl.Schedule = bt;
-            bm = new C1GanttViewStorage(this);
+            _project.View = this;
+            _project.Schedule = _schedule;
+            _dataStorage = new C1GanttViewStorage(this);
             _barStyles.View = this;
             _elementGridView = new GridView { AutoGenerateColumns = false, CellFactory = new GanttCellFactory() };
             _elementGanttChartView = new GanttChartView();
@@ -70,9 +70,9 @@ namespace C1.WPF.GanttView
                 if (style.BarType != BarType.Undefined)
                     _barStyles.Add(style.Clone());
             AddDefaultColumns();
-            _elementGridView.ItemsSource = bl.Tasks;
-            _elementGanttChartView.ItemsSource = bl.Tasks;
-            bl.Tasks.CollectionChanged += (s, e) => { if (!bo) ApplyRows(bl.Tasks); };
+            _elementGridView.ItemsSource = _project.Tasks;
+            _elementGanttChartView.ItemsSource = _project.Tasks;
+            _project.Tasks.CollectionChanged += (s, e) => { if (!_loading) ApplyRows(_project.Tasks); };
             InitializeLayout();
             LayoutHelper.SyncRows();
         }
@@ -132,7 +132,7 @@ namespace C1.WPF.GanttView
             _elementGridView.ContextMenu = menu;
 
             var body = new System.Windows.Controls.Grid();
-            body.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(bl.ProjectLayout.GridWidth) });
+            body.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(_project.ProjectLayout.GridWidth) });
             body.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             body.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
             var splitter = new GridSplitter { Width = 4, HorizontalAlignment = HorizontalAlignment.Stretch };
@@ -155,13 +155,13 @@ namespace C1.WPF.GanttView
 
         public void Dispose()
         {
-            ck.Clear();
-            cl.Clear();
+            UndoStack.Clear();
+            RedoStack.Clear();
         }
 
         #region Properties
-        internal Project Project { get { return bl; } }
-        internal ScheduleSettings Schedule { get { return bt; } }
+        internal Project Project { get { return _project; } }
+        internal ScheduleSettings Schedule { get { return _schedule; } }
         public Timescale Timescale { get { return _timescale; } }
         public ProgressLine ProgressLine { get { return _progressLine; } }
         public BarStyleCollection BarStyles { get { return _barStyles; } }
@@ -192,8 +192,8 @@ namespace C1.WPF.GanttView
             set
             {
                 _showProjectSummary = value;
-                if (value && bl.ProjectSummary == null)
-                    bl.ProjectSummary = new Task { Name = "Project Summary", Summary = true, OutlineLevel = 0, Project = bl };
+                if (value && _project.ProjectSummary == null)
+                    _project.ProjectSummary = new Task { Name = "Project Summary", Summary = true, OutlineLevel = 0, Project = _project };
                 UpdateView();
             }
         }
@@ -227,7 +227,7 @@ namespace C1.WPF.GanttView
         /// </summary>
         public void BeginUpdate()
         {
-            bw++;
+            _updateCount++;
         }
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace C1.WPF.GanttView
         /// </summary>
         public void EndUpdate()
         {
-            if (bw > 0 && --bw == 0)
+            if (_updateCount > 0 && --_updateCount == 0)
                 UpdateView();
         }
 
@@ -255,7 +255,7 @@ namespace C1.WPF.GanttView
         internal void RefreshChartHeader()
         {
             _elementGanttChartView.SyncTierUnits();
-            cs = -1;
+            _zoomFactor = -1;
             UpdateChartViewGradations(true);
             _elementGanttChartView.Invalidate(true);
         }
@@ -309,8 +309,8 @@ namespace C1.WPF.GanttView
         #endregion
 
         #region Undo / redo
-        private Stack<IUndoableEdit> ck { get { return _history.UndoStack; } }   // undo
-        private Stack<IUndoableEdit> cl { get { return _history.RedoStack; } }   // redo
+        private Stack<IUndoableEdit> UndoStack { get { return _history.UndoStack; } }   // undo
+        private Stack<IUndoableEdit> RedoStack { get { return _history.RedoStack; } }   // redo
 
         internal void PushUndo(GanttCommand command)
         {
@@ -347,8 +347,8 @@ namespace C1.WPF.GanttView
             var vm = _elementMainToolBar != null ? _elementMainToolBar.DataContext as ToolBarViewModel : null;
             if (vm != null)
             {
-                ((RelayCommand)vm.UndoCommand).CanExecuteb = ck.Count > 0;
-                ((RelayCommand)vm.RedoCommand).CanExecuteb = cl.Count > 0;
+                ((RelayCommand)vm.UndoCommand).CanExecuteb = UndoStack.Count > 0;
+                ((RelayCommand)vm.RedoCommand).CanExecuteb = RedoStack.Count > 0;
             }
         }
         #endregion
@@ -361,7 +361,7 @@ namespace C1.WPF.GanttView
         {
             var dlg = new SaveFileDialog { DefaultExt = ".xml", Filter = "XML files|*.xml|All files|*.*" };
             if (dlg.ShowDialog() == true)
-                bm.SaveXml(dlg.FileName);
+                _dataStorage.SaveXml(dlg.FileName);
         }
 
         /// <summary>
@@ -372,17 +372,17 @@ namespace C1.WPF.GanttView
             var dlg = new OpenFileDialog { DefaultExt = ".xml", Filter = "XML files|*.xml|All files|*.*" };
             if (dlg.ShowDialog() == true)
             {
-                bo = true;
+                _loading = true;
                 try
                 {
-                    bm.LoadXml(dlg.FileName);
+                    _dataStorage.LoadXml(dlg.FileName);
                 }
                 finally
                 {
-                    bo = false;
+                    _loading = false;
                 }
                 // The rows were not rebuilt task by task while loading: rebuild them once now.
-                ApplyRows(bl.Tasks);
+                ApplyRows(_project.Tasks);
                 ClearUndoRedo();
                 UpdateView();
             }
@@ -394,7 +394,7 @@ namespace C1.WPF.GanttView
         public void ImportFromMsProjectXml(string fileName, bool clear)
         {
             using (var stream = File.OpenRead(fileName))
-                MsProjectXml.Import(bl, stream, clear);
+                MsProjectXml.Import(_project, stream, clear);
             ClearUndoRedo();
             UpdateView();
         }
@@ -407,20 +407,20 @@ namespace C1.WPF.GanttView
             var dlg = new SaveFileDialog { DefaultExt = ".xml", Filter = "XML files|*.xml|All files|*.*" };
             if (dlg.ShowDialog() == true)
                 using (var stream = File.Create(dlg.FileName))
-                    MsProjectXml.Export(bl, stream);
+                    MsProjectXml.Export(_project, stream);
         }
         #endregion
 
         #region Task commands
         private int SelectedIndex
         {
-            get { return SelectedTask != null ? bl.Tasks.IndexOf(SelectedTask) : -1; }
+            get { return SelectedTask != null ? _project.Tasks.IndexOf(SelectedTask) : -1; }
         }
 
         /// <summary>Adds a new task below the selected one (or at the end).</summary>
         public void AddTask()
         {
-            InsertTask(new Task { Name = "New Task", Start = bl.StartDate, Duration = 1 });
+            InsertTask(new Task { Name = "New Task", Start = _project.StartDate, Duration = 1 });
         }
 
         /// <summary>Adds a blank row below the selected one.</summary>
@@ -433,11 +433,11 @@ namespace C1.WPF.GanttView
         public void AddSummaryTask()
         {
             var selected = SelectedTask;
-            int index = selected != null ? bl.Tasks.IndexOf(selected) : bl.Tasks.Count;
+            int index = selected != null ? _project.Tasks.IndexOf(selected) : _project.Tasks.Count;
             var summary = new Task { Name = "New Summary Task", Summary = true, OutlineLevel = selected != null ? selected.OutlineLevel : 1 };
             new TaskListCommand(this, () =>
             {
-                bl.Tasks.Insert(index, summary);
+                _project.Tasks.Insert(index, summary);
                 if (selected != null)
                     Indent(selected);
             }).Execute();
@@ -449,11 +449,11 @@ namespace C1.WPF.GanttView
             new TaskListCommand(this, () =>
             {
                 if (index < 0)
-                    bl.Tasks.Add(task);
+                    _project.Tasks.Add(task);
                 else
                 {
-                    task.OutlineLevel = bl.Tasks[index].OutlineLevel;
-                    bl.Tasks.Insert(index + 1, task);
+                    task.OutlineLevel = _project.Tasks[index].OutlineLevel;
+                    _project.Tasks.Insert(index + 1, task);
                 }
             }).Execute();
         }
@@ -466,10 +466,10 @@ namespace C1.WPF.GanttView
                 return;
             new TaskListCommand(this, () =>
             {
-                foreach (var t in bl.Tasks)
+                foreach (var t in _project.Tasks)
                     foreach (var p in t.Predecessors.Where(p => p.PredecessorTaskID == task.ID).ToList())
                         t.Predecessors.Remove(p);
-                bl.Tasks.Remove(task);
+                _project.Tasks.Remove(task);
             }).Execute();
         }
 
@@ -483,8 +483,8 @@ namespace C1.WPF.GanttView
 
         private void Indent(Task task)
         {
-            int index = bl.Tasks.IndexOf(task);
-            if (index > 0 && bl.Tasks[index - 1].OutlineLevel >= task.OutlineLevel)
+            int index = _project.Tasks.IndexOf(task);
+            if (index > 0 && _project.Tasks[index - 1].OutlineLevel >= task.OutlineLevel)
             {
                 task.OutlineLevel++;
                 RebuildOutline();
@@ -504,7 +504,7 @@ namespace C1.WPF.GanttView
         /// </summary>
         private void RebuildOutline()
         {
-            var tasks = bl.Tasks;
+            var tasks = _project.Tasks;
             foreach (var t in tasks)
                 t.Subtasks.Clear();
             for (int i = 0; i < tasks.Count; i++)
@@ -527,14 +527,14 @@ namespace C1.WPF.GanttView
         {
             int index = SelectedIndex;
             if (index > 0)
-                new TaskListCommand(this, () => bl.Tasks.Move(index, index - 1)).Execute();
+                new TaskListCommand(this, () => _project.Tasks.Move(index, index - 1)).Execute();
         }
 
         public void MoveTaskDown()
         {
             int index = SelectedIndex;
-            if (index >= 0 && index < bl.Tasks.Count - 1)
-                new TaskListCommand(this, () => bl.Tasks.Move(index, index + 1)).Execute();
+            if (index >= 0 && index < _project.Tasks.Count - 1)
+                new TaskListCommand(this, () => _project.Tasks.Move(index, index + 1)).Execute();
         }
 
         /// <summary>Switches the selected task between active and inactive.</summary>
@@ -572,19 +572,19 @@ namespace C1.WPF.GanttView
                 return false;
             if (task.ConstraintType != ConstraintType.Default)
             {
-                if (cu.AskAboutConstraintType)
+                if (_options.AskAboutConstraintType)
                     ShowDialog("Planning Wizard", new Size(420, 240), new ConflictResolverEditor { DataContext = new ConstraintConflictDialog(this, task.ConstraintType) });
-                if (cu.HowToResolveConstraintType == ResolveConflict.Cancel)
+                if (_options.HowToResolveConstraintType == ResolveConflict.Cancel)
                     return false;
                 task.ConstraintType = ConstraintType.Default;
                 task.ConstraintDate = null;
             }
-            bool outside = bl.ScheduleFrom == ScheduleFrom.ProjectStartDate ? start < bl.StartDate : finish > bl.FinishDate;
+            bool outside = _project.ScheduleFrom == ScheduleFrom.ProjectStartDate ? start < _project.StartDate : finish > _project.FinishDate;
             if (outside)
             {
-                if (cu.AskAboutProjectLimits)
+                if (_options.AskAboutProjectLimits)
                     ShowDialog("Planning Wizard", new Size(420, 240), new ConflictResolverEditor { DataContext = new ProjectLimitDialog2(this, task, start, finish) });
-                if (cu.HowToResolveProjectLimits == ResolveConflict.Cancel)
+                if (_options.HowToResolveProjectLimits == ResolveConflict.Cancel)
                     return false;
             }
             return true;
@@ -605,14 +605,14 @@ namespace C1.WPF.GanttView
         public void NoSort()
         {
             CurrentComparer = null;
-            dd = false;
-            ApplyRows(bl.Tasks);
+            _sortApplied = false;
+            ApplyRows(_project.Tasks);
         }
 
         /// <summary>Shows the rows in the given order.</summary>
         internal void ApplyRows(IEnumerable<BaseTask> tasks)
         {
-            ci = true;
+            _sorting = true;
             try
             {
                 _elementGridView.ItemsSource = tasks.ToList();
@@ -620,7 +620,7 @@ namespace C1.WPF.GanttView
             }
             finally
             {
-                ci = false;
+                _sorting = false;
             }
             ApplyRowVisibilityFilter();
         }
@@ -644,7 +644,7 @@ namespace C1.WPF.GanttView
         internal void RunFilter()
         {
             var filter = _filterDefinition.CurrentFilter;
-            foreach (var t in bl.Tasks)
+            foreach (var t in _project.Tasks)
                 t.Visible = filter == null || filter.IsMatch(t);
             ApplyRowVisibilityFilter();
             UpdateFilterDescription();
@@ -699,8 +699,8 @@ namespace C1.WPF.GanttView
         {
             _previousGroupDefinition = _groupDefinition;
             _groupDefinition = definition;
-            de = definition.Groups.Count > 0;
-            ApplyRows(de ? definition.BuildRows(bl.Tasks) : bl.Tasks.Cast<BaseTask>().ToList());
+            _groupApplied = definition.Groups.Count > 0;
+            ApplyRows(_groupApplied ? definition.BuildRows(_project.Tasks) : _project.Tasks.Cast<BaseTask>().ToList());
         }
 
         /// <summary>
@@ -726,7 +726,7 @@ namespace C1.WPF.GanttView
         /// <summary>Scales the chart so that the whole project fits its width.</summary>
         public void ZoomEntireProject()
         {
-            ZoomToRange(bl.GetMinDate(), bl.GetMaxDate());
+            ZoomToRange(_project.GetMinDate(), _project.GetMaxDate());
         }
 
         /// <summary>Scales the chart so that the selected task fits its width.</summary>
@@ -788,7 +788,7 @@ namespace C1.WPF.GanttView
         public void ShowSortDialog() { ShowDialog("Sort", new Size(380, 260), new SortOptions { DataContext = new SortDialogViewModel(this) }); }
         public void ShowTimescaleDialog() { ShowDialog("Timescale", new Size(520, 420), new TimescaleOptions { DataContext = new TimescaleViewModel(this) }); }
         public void ShowProjectInfoDialog() { ShowDialog("Project Information", new Size(420, 300), new ProjectInfoEditor(this)); }
-        public void ShowWorkingTimeDialog() { ShowDialog("Change Working Time", new Size(640, 520), new WorkingTimeOptions { DataContext = new CalendarEditorViewModel(this, bl.GetMinDate(), bl.GetMaxDate()) }); }
+        public void ShowWorkingTimeDialog() { ShowDialog("Change Working Time", new Size(640, 520), new WorkingTimeOptions { DataContext = new CalendarEditorViewModel(this, _project.GetMinDate(), _project.GetMaxDate()) }); }
         public void ShowBarStylesDialog() { ShowDialog("Bar Styles", new Size(560, 480), new BarStyleOptions { DataContext = new BarStyleEditor(this, false) }); }
         public void ShowResourceDialog() { ShowDialog("Resources", new Size(420, 320), new ResourceEditor(this)); }
         public void ShowProgressLineDialog() { ShowDialog("Progress Lines", new Size(420, 300), new ProgressLineOptions { DataContext = new ProgressLineOptionsViewModel(this) }); }
@@ -875,7 +875,7 @@ namespace C1.WPF.GanttView
         private void Chart_ExecuteFirstLayout()
         {
             var tier = Timescale.GetTopTier();
-            cs = 0;
+            _zoomFactor = 0;
             if (tier == null)
                 return;
             // The factor is the first preset of the top tier's level with the tier's units.
@@ -883,7 +883,7 @@ namespace C1.WPF.GanttView
             for (int i = 0; i < presets.Length && i <= 11; i++)
                 if (presets[i].Units == tier.Units)
                 {
-                    cs = i;
+                    _zoomFactor = i;
                     break;
                 }
         }
