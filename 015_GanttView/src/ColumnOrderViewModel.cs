@@ -15,11 +15,11 @@ internal class ColumnOrderViewModel : DialogViewModel
             selectedColumnIndex = value;
             // Move up is enabled only when a row exists above the selection, so MoveUp never
             // inserts at index -1.
-            moveUpCommand.rr = selectedColumnIndex > 0;
+            moveUpCommand.IsEnabled = selectedColumnIndex > 0;
             // Move down is enabled only when a row exists below; with an empty list this is false,
             // since -1 is not below -1.
-            moveDownCommand.rr = selectedColumnIndex < columns.Count - 1;
-            ux(nameof(SelectColumnIndex));
+            moveDownCommand.IsEnabled = selectedColumnIndex < columns.Count - 1;
+            OnPropertyChanged(nameof(SelectColumnIndex));
         }
     }
     public BindingList<BaseColumn> Columns => columns;
@@ -43,7 +43,7 @@ internal class ColumnOrderViewModel : DialogViewModel
     void LoadColumns()
     {
         columns = new BindingList<BaseColumn>();
-        foreach (var item in avk.Columns)
+        foreach (var item in Gantt.Columns)
         {
             // Columns with an empty caption are left out, as are custom field columns with an
             // empty name.
@@ -83,11 +83,11 @@ internal class ColumnOrderViewModel : DialogViewModel
         SelectColumnIndex = index + 1;
     }
 
-    internal override void cgt(object parameter)
+    internal override void ConfirmAndClose(object parameter)
     {
-        var cmd = new ColumnLayoutApplier(avk);
-        cmd.bls(avk.Columns);
-        cmd.blt(columns);
+        var cmd = new ColumnLayoutApplier(Gantt);
+        cmd.SetColumns(Gantt.Columns);
+        cmd.SetNewOrder(columns);
         cmd.Execute();
         // The new order is applied before the dialog closes.
         CloseCommand.Execute(parameter);

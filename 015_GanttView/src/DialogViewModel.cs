@@ -32,7 +32,6 @@ internal class DialogViewModel : INotifyPropertyChanged
     public C1GanttView GanttView { get { return _owner; } }
     internal C1GanttView Gantt { get { return _owner; } }
     internal C1GanttView _GV { get { return _owner; } }
-    internal C1GanttView avk { get { return _owner; } }
     internal C1GanttView _view { get { return _owner; } }
     internal C1GanttView view { get { return _owner; } }
     internal C1GanttView _ganttView { get { return _owner; } }
@@ -50,7 +49,6 @@ internal class DialogViewModel : INotifyPropertyChanged
     internal void RaisePropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) { OnPropertyChanged(propertyName); }
     internal void Notify(string propertyName) { OnPropertyChanged(propertyName); }
     internal void Changed(string propertyName) { OnPropertyChanged(propertyName); }
-    internal void ux(string propertyName) { OnPropertyChanged(propertyName); }
     internal void NotifyPropertyChanged(string propertyName) { OnPropertyChanged(propertyName); }
     #endregion
 
@@ -71,8 +69,8 @@ internal class DialogViewModel : INotifyPropertyChanged
     internal virtual void OnConfirm(object parameter) { Confirm(parameter); }
     internal virtual void Confirm(object parameter) { ApplySort(parameter); }
     internal virtual void ApplySort(object parameter) { ApplyAndClose(parameter); }
-    internal virtual void ApplyAndClose(object parameter) { cgt(parameter); }
-    internal virtual void cgt(object parameter) { Close(parameter); }
+    internal virtual void ApplyAndClose(object parameter) { ConfirmAndClose(parameter); }
+    internal virtual void ConfirmAndClose(object parameter) { Close(parameter); }
     #endregion
 
     #region Close-check chain

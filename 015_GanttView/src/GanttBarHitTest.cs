@@ -162,7 +162,7 @@ internal class GanttBarHitTest
 		// start handles win instead.
 		if (flag && _barRectangle.Width > 4.0 && Math.Abs(x - _barRectangle.Margin.Left - _progressWidth) < 6.0)
 		{
-			_hitArea = BarHitArea.ns;
+			_hitArea = BarHitArea.Inner;
 		}
 		else if (flag && Math.Abs(x - _barRectangle.Margin.Left - _barRectangle.Width) < 6.0)
 		{
@@ -174,10 +174,10 @@ internal class GanttBarHitTest
 		}
 		else if (!double.IsNaN(_task.Duration))
 		{
-			_hitArea = BarHitArea.nr;
+			_hitArea = BarHitArea.Start;
 		}
 		// Only a body hit goes on to check split segments or reflected tasks.
-		if (_hitArea != BarHitArea.nr)
+		if (_hitArea != BarHitArea.Start)
 		{
 			return;
 		}
@@ -210,14 +210,14 @@ internal class GanttBarHitTest
 				// The gap after the last segment is never reported, because no segment follows it.
 				if (flag && Math.Abs(x - (bars[i].Margin.Left + bars[i].Width)) < 6.0 && i < bars.Length - 1)
 				{
-					_hitArea = BarHitArea.nu;
+					_hitArea = BarHitArea.PartFinish;
 					_barRectangle = bars[i];
 					_segmentIndex = i;
 					break;
 				}
 				if (i > 0)
 				{
-					_hitArea = BarHitArea.nt;
+					_hitArea = BarHitArea.Part;
 					_barRectangle = bars[i];
 					_segmentIndex = i;
 					break;

@@ -34,7 +34,7 @@ internal abstract class LinkSegment
     /// Adds the piece's shape to <paramref name="grid"/>. The shapes share the bars' coordinates,
     /// which already move with the chart, so <paramref name="scroll"/> needs no further offset.
     /// </summary>
-    internal abstract void cgk(Point scroll, Grid grid);
+    internal abstract void AddTo(Point scroll, Grid grid);
 
     protected Brush Brush
     {
@@ -51,23 +51,23 @@ internal abstract class LinkSegment
 }
 
 /// <summary>
-/// A straight piece from (vz, wa) to (wd, we).
+/// A straight piece from (X1, Y1) to (X2, Y2).
 /// </summary>
 internal class LinkLine : LinkSegment
 {
-    internal readonly double vz, wa, wd, we;
+    internal readonly double X1, Y1, X2, Y2;
 
     public LinkLine(C1.GanttView.Predecessor predecessor, Color color, double x1, double y1, double x2, double y2) : base(predecessor, color)
     {
-        vz = x1;
-        wa = y1;
-        wd = x2;
-        we = y2;
+        X1 = x1;
+        Y1 = y1;
+        X2 = x2;
+        Y2 = y2;
     }
 
-    internal override void cgk(Point scroll, Grid grid)
+    internal override void AddTo(Point scroll, Grid grid)
     {
-        Place(new Line { X1 = vz, Y1 = wa, X2 = wd, Y2 = we, Stroke = Brush, StrokeThickness = 1 }, grid);
+        Place(new Line { X1 = X1, Y1 = Y1, X2 = X2, Y2 = Y2, Stroke = Brush, StrokeThickness = 1 }, grid);
     }
 }
 
@@ -84,7 +84,7 @@ internal class LinkCorner : LinkSegment
         _y = y;
     }
 
-    internal override void cgk(Point scroll, Grid grid)
+    internal override void AddTo(Point scroll, Grid grid)
     {
         Place(new Rectangle { Width = 1, Height = 1, Fill = Brush, Margin = new Thickness(_x, _y, 0, 0) }, grid);
     }
@@ -116,7 +116,7 @@ internal class LinkEndCap : LinkSegment
         _side = side;
     }
 
-    internal override void cgk(Point scroll, Grid grid)
+    internal override void AddTo(Point scroll, Grid grid)
     {
         PointCollection points;
         switch (_side)

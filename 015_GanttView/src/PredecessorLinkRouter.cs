@@ -53,7 +53,7 @@ internal class PredecessorLinkRouter
                 var task = rows[i].DataItem as C1.GanttView.BaseTask;
                 if (task != null && !task.HideBar)
                 {
-                    var barType = task.chm();
+                    var barType = task.GetBarType();
                     if (barType != BarType.None)
                     {
                         var style = task.GetStyle(barType);
@@ -72,7 +72,7 @@ internal class PredecessorLinkRouter
             var target = tasks[targetIndex];
             // Same test as the source check below. bars[targetIndex] is only assigned when all
             // three conditions hold, so the bar read after it is always set.
-            if (target != null && !target.HideBar && target.chm() != BarType.None)
+            if (target != null && !target.HideBar && target.GetBarType() != BarType.None)
             {
                 var targetBar    = bars[targetIndex];
                 // Bar-centre Y in the target row's local coordinates. For example, a row 24 high
@@ -90,7 +90,7 @@ internal class PredecessorLinkRouter
                     for (var sourceIndex = 0; sourceIndex < rowCount; sourceIndex++)
                     {
                         var source = tasks[sourceIndex];
-                        if (source == null || source.HideBar || source.ID != predecessor.PredecessorTaskID || source.chm() == BarType.None)
+                        if (source == null || source.HideBar || source.ID != predecessor.PredecessorTaskID || source.GetBarType() == BarType.None)
                         {
                             continue;
                         }
@@ -564,7 +564,7 @@ internal class PredecessorLinkRouter
                 // corners.
                 if (!(item is LinkDiagonal))
                 {
-                    item.cgk(scroll, grid);
+                    item.AddTo(scroll, grid);
                 }
             }
         }
@@ -592,10 +592,10 @@ internal class PredecessorLinkRouter
             }
             // Widened by 3 on each side, which makes the box 6 units wider than the line. A
             // vertical line at x = 50 is therefore hit for x between 47 and 53.
-            var left    = line.vz < line.wd ? line.vz - 3.0 : line.wd - 3.0;
-            var right   = left + Math.Abs(line.wd - line.vz) + 6.0;
-            var top     = line.wa < line.we ? line.wa - 3.0 : line.we - 3.0;
-            var bottom  = top + Math.Abs(line.we - line.wa) + 6.0;
+            var left    = line.X1 < line.X2 ? line.X1 - 3.0 : line.X2 - 3.0;
+            var right   = left + Math.Abs(line.X2 - line.X1) + 6.0;
+            var top     = line.Y1 < line.Y2 ? line.Y1 - 3.0 : line.Y2 - 3.0;
+            var bottom  = top + Math.Abs(line.Y2 - line.Y1) + 6.0;
             // The comparisons are strict, so a point exactly on the widened edge does not count.
             if (clickWPosition > left && clickWPosition < right && num > top && num < bottom)
             {

@@ -60,14 +60,14 @@ namespace C1.WPF.GanttView
         }
 
         /// <summary>Sets the column list the command changes (and keeps its current order).</summary>
-        public void bls(List<BaseColumn> columns)
+        public void SetColumns(List<BaseColumn> columns)
         {
             _target = columns;
             _old = new List<BaseColumn>(columns);
         }
 
         /// <summary>Sets the edited copies, in the new order.</summary>
-        public void blt(IEnumerable<BaseColumn> copies)
+        public void SetNewOrder(IEnumerable<BaseColumn> copies)
         {
             _new = new List<BaseColumn>();
             foreach (var copy in copies)

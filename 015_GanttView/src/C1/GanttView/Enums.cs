@@ -23,7 +23,7 @@ namespace C1.GanttView
 namespace C1.WPF.GanttView
 {
     /// <summary>
-    /// The part of a bar under the pointer. The hit test names some parts by short names: ns is
+    /// The part of a bar under the pointer. Some parts also go by short names: ns is
     /// the progress handle (Inner), nr the bar body (Start), nt a split part (Part) and nu the
     /// finish edge of a split part (PartFinish).
     /// </summary>

@@ -42,7 +42,6 @@ namespace C1.WPF.GanttView
 
         /// <summary>The same flag under the names the dialogs set it by.</summary>
         public bool IsEnabled { get { return CanExecuteb; } set { CanExecuteb = value; } }
-        public bool rr { get { return CanExecuteb; } set { CanExecuteb = value; } }
 
         public bool CanExecute { get { return CanExecuteb; } set { CanExecuteb = value; } }
 
