@@ -127,8 +127,8 @@ namespace C1.WPF.GanttView
                 // Pixel positions are kept as doubles and rounded only for widths, so rounding
                 // errors do not add up across cells.
                 double posDismax = posLength + dateStartLeft;
-                int int1 = (int)Math.Round(dateStartLeft);
-                int int2 = (int)Math.Round(posDismax);
+                int left = (int)Math.Round(dateStartLeft);
+                int right = (int)Math.Round(posDismax);
 
                 Border border = new Border();
                 border.BorderThickness = new System.Windows.Thickness(1);
@@ -137,8 +137,8 @@ namespace C1.WPF.GanttView
                 textBlock.Foreground = chartView.ColumnHeaderForeground;
                 border.Child = textBlock;
                 // A cell that starts left of the chart is cut at 0, so its width is only the
-                // visible part to its right edge, e.g. int1 = -12, int2 = 30 gives width 30.
-                border.Width = textBlock.Width = (int1 < 0) ? (int2) : (int2 - int1);
+                // visible part to its right edge, e.g. left = -12, right = 30 gives width 30.
+                border.Width = textBlock.Width = (left < 0) ? (right) : (right - left);
 
                 if (tier.Format.Length > 0)
                 {
@@ -210,12 +210,12 @@ namespace C1.WPF.GanttView
                 TimeSpan diff2 = dateTime.Subtract(start);
                 double posWidthDate = diff2.TotalDays * posStart;
                 double posWidthDateMax = posWidthDate + dDismax;
-                int int1 = (int)Math.Round(dDismax);
-                int int2 = (int)Math.Round(posWidthDateMax);
+                int left = (int)Math.Round(dDismax);
+                int right = (int)Math.Round(posWidthDateMax);
 
                 // Cells that end at or before the left edge add nothing visible and are skipped;
                 // dDismax is only advanced inside this branch.
-                if (int2 > 0)
+                if (right > 0)
                 {
                     Border border = new Border();
                     border.BorderThickness = new System.Windows.Thickness(0.5);
@@ -223,7 +223,7 @@ namespace C1.WPF.GanttView
                     TextBlock textBlock = new TextBlock() { VerticalAlignment = System.Windows.VerticalAlignment.Center };
                     textBlock.Foreground = _grid.View.BarBrush;
                     border.Child = textBlock;
-                    border.Width = textBlock.Width = (int1 < 0) ? (int2) : (int2 - int1);
+                    border.Width = textBlock.Width = (left < 0) ? (right) : (right - left);
 
                     if (tier.Format.Length > 0)
                     {
@@ -316,8 +316,8 @@ namespace C1.WPF.GanttView
         public override void CreateCellContent(C1FlexGrid grid, Border cell, CellRange range)
         {
             _grid = grid as GanttChartView;
-            var grid1 = new System.Windows.Controls.Grid();
-            double double_0 = 0;
+            var cellGrid = new System.Windows.Controls.Grid();
+            double columnLeft = 0;
             double cellactml_height = 0;
             // Nothing is drawn for a hidden chart; the empty grid is not attached to the cell.
             if (_grid.Visibility != System.Windows.Visibility.Visible) return;
@@ -326,7 +326,7 @@ namespace C1.WPF.GanttView
             {
                 cellactml_height += _grid.Rows[i].ActualHeight;
             }
-            int int1 = _grid.TimescaleStartIndex;
+            int columnIndex = _grid.TimescaleStartIndex;
             DateTime date = _grid.OriginDate;
             DateTime dateBackup = date;
             DateTime dateTimeBackup = date;
@@ -380,33 +380,33 @@ namespace C1.WPF.GanttView
                         _grid.ChartLayout.DrawLinks(i, horizontalLineGrid);
                 }
             }
-            while (double_0 < _grid.Columns[0].Width.Value)
+            while (columnLeft < _grid.Columns[0].Width.Value)
             {
-                int1++;
+                columnIndex++;
                 // Columns are stepped by the smallest visible unit; units above weeks use the
                 // dominant tier's dates, or the helper's when there is no dominant tier.
                 if (pre > TimescaleUnits.Weeks)
                 {
                     if (_grid.DominantTier != null)
-                        date = _grid.DominantTier.GetDate(int1);
+                        date = _grid.DominantTier.GetDate(columnIndex);
                     else
-                        date = TimescaleHelper.getDate(pre, int1);
+                        date = TimescaleHelper.getDate(pre, columnIndex);
                 }
                 else
                 {
                     switch (pre)
                     {
                         case TimescaleUnits.Minutes:
-                            date = dateBackup.AddDays(int1 / (24.0 * 60.0));
+                            date = dateBackup.AddDays(columnIndex / (24.0 * 60.0));
                             break;
                         case TimescaleUnits.Hours:
-                            date = dateBackup.AddDays(int1 / 24.0);
+                            date = dateBackup.AddDays(columnIndex / 24.0);
                             break;
                         case TimescaleUnits.Days:
-                            date = dateBackup.AddDays(int1);
+                            date = dateBackup.AddDays(columnIndex);
                             break;
                         case TimescaleUnits.Weeks:
-                            date = dateBackup.AddDays(int1 * 7);
+                            date = dateBackup.AddDays(columnIndex * 7);
                             break;
                         default:
                             date = dateTimeBackup;
@@ -415,13 +415,13 @@ namespace C1.WPF.GanttView
                 }
                 TimeSpan diff = date.Subtract(dateTimeBackup);
                 double posLeft = diff.TotalDays * _grid.PixelsPerDay;
-                if (((double_0 - posInitMax) - posLeft) > _grid.Columns[0].Width.Value)
+                if (((columnLeft - posInitMax) - posLeft) > _grid.Columns[0].Width.Value)
                 {
                     break;
                 }
-                double posDelta = posLeft + double_0;
-                int int2 = (int)Math.Round(double_0);
-                int int3 = (int)Math.Round(posDelta);
+                double posDelta = posLeft + columnLeft;
+                int left = (int)Math.Round(columnLeft);
+                int right = (int)Math.Round(posDelta);
 
                 #region Paint Shading
                 // The PaintDay event is raised once per column, with the task of the row being
@@ -431,10 +431,10 @@ namespace C1.WPF.GanttView
                 _grid.View.OnPaintDay(e);       // OnPaintDay Event
 
                 if (e.BackColor.HasValue)
-                    grid1.Children.Add(createMirBorder((int3 - int2), cellactml_height, new System.Windows.Thickness(int2 - 1, 0, 0, 0), e.BackColor.Value));
+                    cellGrid.Children.Add(createMirBorder((right - left), cellactml_height, new System.Windows.Thickness(left - 1, 0, 0, 0), e.BackColor.Value));
                 #endregion
 
-                if (int3 > 0)
+                if (right > 0)
                 {
                     #region Paint Nonworking Time
                     if (_grid.View.ShowNonworkingTime)
@@ -454,17 +454,17 @@ namespace C1.WPF.GanttView
                         else
                         {
                             var mir = e.BackColor.HasValue ? e.BackColor.Value : _grid.View.NonworkingTimeColor;
-                            var rectangleNonWorkingMir = createMirBorder((int3 - int2), cellactml_height, new System.Windows.Thickness(int2 - 1, 0, 0, 0), mir);
-                            grid1.Children.Add(rectangleNonWorkingMir);
+                            var rectangleNonWorkingMir = createMirBorder((right - left), cellactml_height, new System.Windows.Thickness(left - 1, 0, 0, 0), mir);
+                            cellGrid.Children.Add(rectangleNonWorkingMir);
                             // Between two adjacent shaded columns at day scale or finer, the
                             // shaded block is shifted right one pixel and narrowed one pixel so a
                             // gap shows at the boundary.
-                            if (isPaintedHasHline && int2 > 0 && pre <= TimescaleUnits.Days && (rectangleNonWorkingMir.Width > 1))
+                            if (isPaintedHasHline && left > 0 && pre <= TimescaleUnits.Days && (rectangleNonWorkingMir.Width > 1))
                             {
                                 DateTime dateClone = dateTimeBackup.AddMinutes(0.5);
                                 if (pre == TimescaleUnits.Days || (int)dateClone.TimeOfDay.TotalMinutes == 0)
                                 {
-                                    rectangleNonWorkingMir.Margin = new System.Windows.Thickness(int2, 0, 0, 0);
+                                    rectangleNonWorkingMir.Margin = new System.Windows.Thickness(left, 0, 0, 0);
                                     rectangleNonWorkingMir.Width -= 1;
                                 }
                             }
@@ -475,18 +475,18 @@ namespace C1.WPF.GanttView
 
                     #region Paint Today & Startfinish Line
                     // Today is marked at the left edge of the column that contains it.
-                    if (_grid.View.ShowToday && int2 > 0 && dateTimeBackup <= today && date > today)
+                    if (_grid.View.ShowToday && left > 0 && dateTimeBackup <= today && date > today)
                     {
                         var today_line = new Line();
                         today_line.Stroke = new SolidColorBrush(_grid.View.TodayLineColor);
-                        today_line.X1 = today_line.X2 = int2 - 1;
+                        today_line.X1 = today_line.X2 = left - 1;
                         today_line.Y1 = 0;
                         today_line.Y2 = cellactml_height;
                         today_line.StrokeThickness = 0.5;
-                        grid1.Children.Add(today_line);
+                        cellGrid.Children.Add(today_line);
                     }
 
-                    if (_grid.View.ShowStartFinish && int2 > 0)
+                    if (_grid.View.ShowStartFinish && left > 0)
                     {
                         // One dashed line is drawn per column that contains the project start or
                         // finish.
@@ -494,26 +494,26 @@ namespace C1.WPF.GanttView
                         {
                             var startFinish_line = new Line();
                             startFinish_line.Stroke = new SolidColorBrush(_grid.View.StartFinishLineColor);
-                            startFinish_line.X1 = startFinish_line.X2 = int2 - 1;
+                            startFinish_line.X1 = startFinish_line.X2 = left - 1;
                             startFinish_line.Y1 = 0;
                             startFinish_line.Y2 = cellactml_height;
                             startFinish_line.StrokeThickness = 0.5;
                             startFinish_line.StrokeDashArray = new System.Windows.Media.DoubleCollection(new List<double> { 4, 4 });
-                            grid1.Children.Add(startFinish_line);
+                            cellGrid.Children.Add(startFinish_line);
                         }
                     }
 
                     #endregion
                 }
 
-                double_0 = posDelta;
+                columnLeft = posDelta;
                 dateTimeBackup = date;
             }
             // The row panels are added last so bars and links sit above the shading and marker
             // lines.
-            grid1.Children.Add(hlinegrid);
+            cellGrid.Children.Add(hlinegrid);
 
-            cell.Child = grid1;
+            cell.Child = cellGrid;
             cell.Padding = new System.Windows.Thickness(0);
         }
 
