@@ -13,17 +13,17 @@ internal class ThumbnailItem : ItemBase
 	public ThumbnailItem(C1FlexViewerPane pane, PageModel model)
 	{
 		this.model = model;
-		System.Windows.Thickness padding = pane.cde;
-		base.Padding.qe((float)padding.Left, (float)padding.Top, (float)padding.Right, (float)padding.Bottom);
-		this.aci = (float)pane.cdh;
+		System.Windows.Thickness padding = pane.ThumbnailPadding;
+		base.Padding.Set((float)padding.Left, (float)padding.Top, (float)padding.Right, (float)padding.Bottom);
+		this.Spacing = (float)pane.ThumbnailLabelSpacing;
 		ThumbnailLabel label = new ThumbnailLabel(this);
-		label.afb = (float)pane.cdf.Width;
-		label.afc = (float)pane.cdf.Height;
+		label.RequestedWidth = (float)pane.ThumbnailLabelSize.Width;
+		label.RequestedHeight = (float)pane.ThumbnailLabelSize.Height;
 		// The label must be added before the image. The Label and Image properties read children 0
 		// and 1 by position.
-		this.ach.Add(label);
-		this.ach.Add(new ThumbnailImage(this));
-		System.Windows.Size size = pane.cdc;
+		this.Children.Add(label);
+		this.Children.Add(new ThumbnailImage(this));
+		System.Windows.Size size = pane.ThumbnailImageSize;
 		this.UpdateImageSize((float)size.Width, (float)size.Height);
 	}
 
@@ -39,7 +39,7 @@ internal class ThumbnailItem : ItemBase
 	{
 		get
 		{
-			return (ThumbnailLabel)this.ach[0];
+			return (ThumbnailLabel)this.Children[0];
 		}
 	}
 
@@ -47,7 +47,7 @@ internal class ThumbnailItem : ItemBase
 	{
 		get
 		{
-			return (ThumbnailImage)this.ach[1];
+			return (ThumbnailImage)this.Children[1];
 		}
 	}
 
@@ -55,17 +55,17 @@ internal class ThumbnailItem : ItemBase
 	{
 		get
 		{
-			ThumbnailList list = this.aer as ThumbnailList;
-			return list != null && list.SelectedIndex == this.model.bbf;
+			ThumbnailList list = this.Parent as ThumbnailList;
+			return list != null && list.SelectedIndex == this.model.Index;
 		}
 
 		// Setting false does nothing. The selection changes only when another item is selected.
 		set
 		{
-			ThumbnailList list = this.aer as ThumbnailList;
+			ThumbnailList list = this.Parent as ThumbnailList;
 			if (value && list != null)
 			{
-				list.SelectedIndex = this.model.bbf;
+				list.SelectedIndex = this.model.Index;
 			}
 		}
 	}
@@ -109,7 +109,7 @@ internal class ThumbnailItem : ItemBase
 			switch (e.Target)
 			{
 			case InputEventKind.Pressed:
-				this.aed();
+				this.Focus();
 				if (e.IsLeftButton)
 				{
 					this.Pressed = true;
@@ -126,10 +126,10 @@ internal class ThumbnailItem : ItemBase
 			case InputEventKind.hg:
 				if (e.IsLeftButton)
 				{
-					C1FlexViewerPane pane = (C1FlexViewerPane)this.rd;
+					C1FlexViewerPane pane = (C1FlexViewerPane)this.Pane;
 					// Leaves thumbnail view before navigating to the page.
 					pane.ThumbViewMode = false;
-					pane.bxp(this.model.bbf);
+					pane.GoToPageIndex(this.model.Index);
 					e.IsHandled = true;
 				}
 				break;
@@ -142,7 +142,7 @@ internal class ThumbnailItem : ItemBase
 		{
 			// This path clears any keyboard selection first, so only the pressed highlight is
 			// drawn during the wait.
-			ThumbnailList list = this.aer as ThumbnailList;
+			ThumbnailList list = this.Parent as ThumbnailList;
 			if (list != null)
 			{
 				list.SelectedIndex = -1;
@@ -155,13 +155,13 @@ internal class ThumbnailItem : ItemBase
 			// state is visible first.
 			do
 			{
-				MessagePump.si();
+				MessagePump.DoEvents();
 			}
-			while (Clock.avq() - start < 3000000L);
+			while (Clock.Now() - start < 3000000L);
 			this.Pressed = false;
-			C1FlexViewerPane pane = (C1FlexViewerPane)this.rd;
+			C1FlexViewerPane pane = (C1FlexViewerPane)this.Pane;
 			pane.ThumbViewMode = false;
-			pane.bxp(this.model.bbf);
+			pane.GoToPageIndex(this.model.Index);
 			e.IsHandled = true;
 		}
 		base.HandleInput(e);
@@ -170,8 +170,8 @@ internal class ThumbnailItem : ItemBase
 	internal void SetLabelSize(float width, float height)
 	{
 		ThumbnailLabel label = this.Label;
-		label.afb = width;
-		label.afc = height;
+		label.RequestedWidth = width;
+		label.RequestedHeight = height;
 	}
 
 	internal void ReleaseLabel()
@@ -182,46 +182,46 @@ internal class ThumbnailItem : ItemBase
 	internal void UpdateImageSize(float width, float height)
 	{
 		ThumbnailImage image = this.Image;
-		switch (this.model.bbj.caz)
+		switch (this.model.Pane.RotateView)
 		{
 		// Quarter-turn rotations swap the image box's width and height, so the thumbnail keeps the
 		// page's orientation.
 		case FlexViewerRotateView.NoRotation:
 		case FlexViewerRotateView.Rotation180:
-			image.afb = width;
-			image.afc = height;
+			image.RequestedWidth = width;
+			image.RequestedHeight = height;
 			break;
 		case FlexViewerRotateView.Rotation90Clockwise:
 		case FlexViewerRotateView.Rotation90CounterClockwise:
-			image.afb = height;
-			image.afc = width;
+			image.RequestedWidth = height;
+			image.RequestedHeight = width;
 			break;
 		}
-		image.hp();
+		image.InvalidateLayout();
 	}
 
 	internal override void DrawSelection(float x, float y, RectF clip)
 	{
 		// The highlight, if shown, wins over the selection colour.
-		bool highlighted = this.aeo(2621440u);
+		bool highlighted = this.HasState(HoverFlag | PressedFlag);
 		if (!highlighted && !this.Selected)
 		{
 			return;
 		}
-		RectF bounds = this.afr;
+		RectF bounds = this.Bounds;
 		bounds.Offset(x, y);
 		clip.IntersectFast(ref bounds);
 		if (!clip.HasSpace)
 		{
 			return;
 		}
-		PaneBase paneBase = this.rd;
-		DeviceContext context = paneBase.coe;
+		PaneBase paneBase = this.Pane;
+		DeviceContext context = paneBase.ScreenContext;
 		C1FlexViewerPane pane = (C1FlexViewerPane)paneBase;
-		SolidColorBrush brush = paneBase.coq;
+		SolidColorBrush brush = paneBase.SharedBrush;
 		if (highlighted)
 		{
-			System.Windows.Media.Color color = pane.cce;
+			System.Windows.Media.Color color = pane.ThumbnailHoverColor;
 			// A fully transparent colour means that state is not painted.
 			if (color.A == 0)
 			{
@@ -235,7 +235,7 @@ internal class ThumbnailItem : ItemBase
 			{
 				return;
 			}
-			if (pane.ccc.A == 0)
+			if (pane.ThumbnailHoverInnerColor.A == 0)
 			{
 				return;
 			}
@@ -248,11 +248,11 @@ internal class ThumbnailItem : ItemBase
 			{
 				return;
 			}
-			brush.SetColor(new ColorF(pane.ccc));
+			brush.SetColor(new ColorF(pane.ThumbnailHoverInnerColor));
 		}
 		else
 		{
-			System.Windows.Media.Color color = pane.ccd;
+			System.Windows.Media.Color color = pane.ThumbnailSelectedColor;
 			if (color.A == 0)
 			{
 				return;
@@ -299,45 +299,45 @@ internal class ThumbnailItem : ItemBase
 
 		internal override void DrawContent(float x, float y, RectF clip)
 		{
-			RectF bounds = this.afr;
+			RectF bounds = this.Bounds;
 			bounds.Offset(x, y);
 			clip.IntersectFast(ref bounds);
 			if (!clip.HasSpace)
 			{
 				return;
 			}
-			PaneBase paneBase = this.rd;
-			DeviceContext context = paneBase.coe;
+			PaneBase paneBase = this.Pane;
+			DeviceContext context = paneBase.ScreenContext;
 			C1FlexViewerPane pane = (C1FlexViewerPane)paneBase;
 			if (this.textLayout == null)
 			{
-				C1.Util.DX.DirectWrite.Factory1 factory = paneBase.cny;
+				C1.Util.DX.DirectWrite.Factory1 factory = paneBase.TextFactory;
 				CultureInfo culture = CultureInfo.CurrentUICulture;
 				// Converts points to DIPs at 96 per 72. For example, 10 pt becomes 13.33.
-				TextFormat textFormat = factory.CreateTextFormat("Segoe UI", (FontCollection)null, FontWeight.Bold, FontStyle.Normal, FontStretch.Normal, (float)pane.cdg * 96f / 72f, culture.Name);
+				TextFormat textFormat = factory.CreateTextFormat("Segoe UI", (FontCollection)null, FontWeight.Bold, FontStyle.Normal, FontStretch.Normal, (float)pane.ThumbnailLabelFontSize * 96f / 72f, culture.Name);
 				// Page numbers are shown 1-based. The layout is built once and cached until
 				// DisposeTextLayout runs.
-				this.textLayout = TextLayout1.Create(factory, (this.owner.Model.bbf + 1).ToString(culture), textFormat, this.afh, this.afi);
+				this.textLayout = TextLayout1.Create(factory, (this.owner.Model.Index + 1).ToString(culture), textFormat, this.InnerWidth, this.InnerHeight);
 				this.textLayout.SetTextAlignment(TextAlignment.Center);
 				this.textLayout.SetParagraphAlignment(ParagraphAlignment.Center);
 				textFormat.Dispose();
 			}
-			SolidColorBrush brush = paneBase.coq;
+			SolidColorBrush brush = paneBase.SharedBrush;
 			context.PushAxisAlignedClip(clip, AntialiasMode.Aliased);
-			if (pane.ccg.A != 0)
+			if (pane.ThumbnailLabelBackground.A != 0)
 			{
-				brush.SetColor(new ColorF(pane.ccg));
+				brush.SetColor(new ColorF(pane.ThumbnailLabelBackground));
 				context.FillRectangle(clip, brush);
 			}
-			if (pane.cch.A != 0)
+			if (pane.ThumbnailLabelForeground.A != 0)
 			{
-				float scale = this.aex;
+				float scale = this.PixelScale;
 				// The context is scaled, so the bounds are divided by the same factor to keep the
 				// text origin in place.
 				context.Transform = Matrix3x2.Scale(scale);
 				bounds.Scale(1f / scale);
-				brush.SetColor(new ColorF(pane.cch));
-				this.textLayout.SetReadingDirection((!this.ah) ? ReadingDirection.LeftToRight : ReadingDirection.RightToLeft);
+				brush.SetColor(new ColorF(pane.ThumbnailLabelForeground));
+				this.textLayout.SetReadingDirection((!this.IsRightToLeft) ? ReadingDirection.LeftToRight : ReadingDirection.RightToLeft);
 				context.DrawTextLayout(new Point2F(bounds.X, bounds.Y), this.textLayout, brush, DrawTextOptions.None);
 				context.Transform = Matrix3x2.Identity;
 			}
@@ -357,9 +357,9 @@ internal class ThumbnailItem : ItemBase
 		internal void RenderThumbnail()
 		{
 			PageModel page = this.owner.Model;
-			float pageHeight = page.bbh;
-			float pageWidth = page.bbg;
-			RectF bounds = this.afr;
+			float pageHeight = page.Height;
+			float pageWidth = page.Width;
+			RectF bounds = this.Bounds;
 			// Adding 0.5 before truncating rounds to the nearest pixel: 99.6 becomes 100. A zero
 			// size or an empty page leaves no thumbnail.
 			int width = (int)(bounds.Width + 0.5f);
@@ -368,10 +368,10 @@ internal class ThumbnailItem : ItemBase
 			{
 				return;
 			}
-			PaneBase paneBase = this.rd;
+			PaneBase paneBase = this.Pane;
 			C1FlexViewerPane pane = (C1FlexViewerPane)paneBase;
 			float scale = 0f;
-			switch (pane.caz)
+			switch (pane.RotateView)
 			{
 			case FlexViewerRotateView.NoRotation:
 			case FlexViewerRotateView.Rotation180:
@@ -390,14 +390,14 @@ internal class ThumbnailItem : ItemBase
 				height = swap;
 				break;
 			}
-			DeviceContext context = paneBase.coi;
+			DeviceContext context = paneBase.OffscreenContext;
 			BitmapProperties1 properties = new BitmapProperties1(new C1.Util.DX.Direct2D.PixelFormat(C1.Util.DX.DXGI.Format.B8G8R8A8_UNorm, AlphaMode.Premultiplied), 96f, 96f, BitmapOptions.Target);
 			Bitmap1 bitmap = Bitmap1.Create(context, new Size2L(width, height), null, 0, properties);
 			context.SetTarget(bitmap);
 			context.BeginDraw();
-			context.Clear(new ColorF(pane.cbu));
+			context.Clear(new ColorF(pane.PageColor));
 			context.Transform = Matrix3x2.Scale(scale);
-			page.aic(context);
+			page.Draw(context);
 			context.Transform = Matrix3x2.Identity;
 			// If EndDraw fails, the bitmap is dropped and no thumbnail is stored. The target is
 			// still reset below in either case.
@@ -409,63 +409,63 @@ internal class ThumbnailItem : ItemBase
 			context.SetTarget(null);
 			if (bitmap != null)
 			{
-				C1Bitmap thumbnail = new C1Bitmap(paneBase.cnw);
+				C1Bitmap thumbnail = new C1Bitmap(paneBase.ImagingFactory);
 				thumbnail.Import(bitmap, context, new RectL(width, height));
 				// The imported copy keeps the pixels, so the device bitmap can be disposed here.
 				bitmap.Dispose();
-				this.owner.Model.bau(thumbnail);
+				this.owner.Model.SetThumbnail(thumbnail);
 			}
 		}
 
 		internal override void DrawContent(float x, float y, RectF clip)
 		{
-			RectF bounds = this.afr;
+			RectF bounds = this.Bounds;
 			bounds.Offset(x, y);
 			clip.IntersectFast(ref bounds);
 			if (!clip.HasSpace)
 			{
 				return;
 			}
-			PaneBase paneBase = this.rd;
+			PaneBase paneBase = this.Pane;
 			C1FlexViewerPane pane = (C1FlexViewerPane)paneBase;
-			DeviceContext context = paneBase.coe;
-			SolidColorBrush brush = paneBase.coq;
+			DeviceContext context = paneBase.ScreenContext;
+			SolidColorBrush brush = paneBase.SharedBrush;
 			context.PushAxisAlignedClip(clip, AntialiasMode.Aliased);
-			if (pane.ccf.A != 0)
+			if (pane.ThumbnailImageBackground.A != 0)
 			{
-				brush.SetColor(new ColorF(pane.ccf));
+				brush.SetColor(new ColorF(pane.ThumbnailImageBackground));
 				context.FillRectangle(clip, brush);
 			}
 			PageModel page = this.owner.Model;
-			Bitmap1 bitmap = this.owner.Model.bav(context);
+			Bitmap1 bitmap = this.owner.Model.GetThumbnailBitmap(context);
 			// The clip must be popped before the early return, to keep the push/pop pair on the
 			// context balanced. A missing bitmap makes the pane render this item.
 			if (bitmap == null)
 			{
 				context.PopAxisAlignedClip();
-				if (page.bbe != null)
+				if (page.Document != null)
 				{
-					pane.bxz(this.owner);
+					pane.RequestThumbnail(this.owner);
 				}
 				return;
 			}
 			Matrix3x2 translation = Matrix3x2.Identity;
 			Matrix3x2 rotation = Matrix3x2.Identity;
-			float imageWidth = page.bbg;
+			float imageWidth = page.Width;
 			float width = bounds.Width;
 			float height = bounds.Height;
 			clip.Offset(-bounds.Left, -bounds.Top);
-			switch (pane.caz)
+			switch (pane.RotateView)
 			{
 			case FlexViewerRotateView.NoRotation:
 				// imageWidth becomes the page width at the fit scale. It is used only for the
 				// centring above.
-				imageWidth *= Math.Min(bounds.Width / imageWidth, bounds.Height / page.bbh);
+				imageWidth *= Math.Min(bounds.Width / imageWidth, bounds.Height / page.Height);
 				translation = Matrix3x2.Translation(bounds.Left, bounds.Top);
 				bounds = new RectF(0f, 0f, width, height);
 				break;
 			case FlexViewerRotateView.Rotation90Clockwise:
-				imageWidth *= Math.Min(bounds.Height / imageWidth, bounds.Width / page.bbh);
+				imageWidth *= Math.Min(bounds.Height / imageWidth, bounds.Width / page.Height);
 				translation = Matrix3x2.Translation(bounds.Right, bounds.Top);
 				rotation = Matrix3x2.Rotation(90f);
 				// Maps the clip, which is relative to the item, into the rotated drawing space. A
@@ -475,14 +475,14 @@ internal class ThumbnailItem : ItemBase
 				bounds = new RectF(0f, 0f, height, width);
 				break;
 			case FlexViewerRotateView.Rotation90CounterClockwise:
-				imageWidth *= Math.Min(bounds.Height / imageWidth, bounds.Width / page.bbh);
+				imageWidth *= Math.Min(bounds.Height / imageWidth, bounds.Width / page.Height);
 				translation = Matrix3x2.Translation(bounds.Left, bounds.Bottom);
 				rotation = Matrix3x2.Rotation(-90f);
 				clip = new RectF(height - clip.Bottom, clip.Left, clip.Height, clip.Width);
 				bounds = new RectF(0f, 0f, height, width);
 				break;
 			case FlexViewerRotateView.Rotation180:
-				imageWidth *= Math.Min(bounds.Width / imageWidth, bounds.Height / page.bbh);
+				imageWidth *= Math.Min(bounds.Width / imageWidth, bounds.Height / page.Height);
 				translation = Matrix3x2.Translation(bounds.Right, bounds.Bottom);
 				rotation = Matrix3x2.Rotation(180f);
 				clip = new RectF(width - clip.Right, height - clip.Bottom, width, height);
@@ -531,7 +531,7 @@ internal class ThumbnailList : ItemsControlBase
 			// Only the upper end is clamped. With 10 items, 12 becomes 9. This lets the paging
 			// keys pass items.Count and land on the last item. Negative values are kept, and -1
 			// means no selection.
-			value = Math.Min(value, this.ach.Count - 1);
+			value = Math.Min(value, this.Children.Count - 1);
 			if (this.selectedIndex == value)
 			{
 				return;
@@ -541,13 +541,13 @@ internal class ThumbnailList : ItemsControlBase
 			// invalidates below.
 			if (value >= 0)
 			{
-				this.pane.ccw.alz(this.ach[value], (float)this.pane.cbo.Width, (float)this.pane.cbo.Height, -1f, -1f);
+				this.pane.Scroller.ScrollIntoView(this.Children[value], (float)this.pane.ItemSpacing.Width, (float)this.pane.ItemSpacing.Height, -1f, -1f);
 			}
-			if (this.pane.ps != null)
+			if (this.pane.FocusedItem != null)
 			{
-				this.pane.ps.aeu = false;
+				this.pane.FocusedItem.ShowFocusCue = false;
 			}
-			this.aec();
+			this.Invalidate();
 		}
 	}
 
@@ -594,7 +594,7 @@ internal class ThumbnailList : ItemsControlBase
 	internal override void OnKeyDown(KeyEventArgs2 e)
 	{
 		int index = this.SelectedIndex;
-		bool vertical = this.pane.cdb == FlexViewerThumbScrollDirection.Vertical;
+		bool vertical = this.pane.ThumbnailScrollDirection == FlexViewerThumbScrollDirection.Vertical;
 		KeyCode key = e.ModifiedKey;
 		switch (key)
 		{
@@ -617,7 +617,7 @@ internal class ThumbnailList : ItemsControlBase
 			if (index >= 0)
 			{
 				this.pane.ThumbViewMode = false;
-				this.pane.bxp(index);
+				this.pane.GoToPageIndex(index);
 			}
 			e.IsHandled = true;
 			return;
@@ -626,7 +626,7 @@ internal class ThumbnailList : ItemsControlBase
 			e.IsHandled = true;
 			return;
 		case KeyCode.End:
-			this.SelectedIndex = this.ach.Count - 1;
+			this.SelectedIndex = this.Children.Count - 1;
 			e.IsHandled = true;
 			return;
 		case KeyCode.Up:
@@ -666,7 +666,7 @@ internal class ThumbnailList : ItemsControlBase
 			{
 				this.SelectedIndex = 0;
 			}
-			else if (!this.ah)
+			else if (!this.IsRightToLeft)
 			{
 				if (!vertical)
 				{
@@ -692,7 +692,7 @@ internal class ThumbnailList : ItemsControlBase
 			{
 				this.SelectedIndex = 0;
 			}
-			else if (!this.ah)
+			else if (!this.IsRightToLeft)
 			{
 				if (!vertical)
 				{
@@ -760,11 +760,11 @@ internal class ThumbnailList : ItemsControlBase
 	/// </summary>
 	private void SelectNearestInPreviousColumn(int index)
 	{
-		ItemList items = this.ach;
-		float left = items[index].afk;
-		Point2F center = items[index].afr.Center;
+		ItemList items = this.Children;
+		float left = items[index].Left;
+		Point2F center = items[index].Bounds.Center;
 		index--;
-		while (index >= 0 && items[index].afk == left)
+		while (index >= 0 && items[index].Left == left)
 		{
 			index--;
 		}
@@ -772,11 +772,11 @@ internal class ThumbnailList : ItemsControlBase
 		{
 			return;
 		}
-		float distance = center.DistanceSquared(items[index].afr.Center);
-		left = items[index].afk;
-		for (int i = index - 1; i >= 0 && items[i].afk == left; i--)
+		float distance = center.DistanceSquared(items[index].Bounds.Center);
+		left = items[index].Left;
+		for (int i = index - 1; i >= 0 && items[i].Left == left; i--)
 		{
-			float candidate = center.DistanceSquared(items[i].afr.Center);
+			float candidate = center.DistanceSquared(items[i].Bounds.Center);
 			if (distance > candidate)
 			{
 				distance = candidate;
@@ -791,11 +791,11 @@ internal class ThumbnailList : ItemsControlBase
 	/// </summary>
 	private void SelectNearestInNextColumn(int index)
 	{
-		ItemList items = this.ach;
-		float left = items[index].afk;
-		Point2F center = items[index].afr.Center;
+		ItemList items = this.Children;
+		float left = items[index].Left;
+		Point2F center = items[index].Bounds.Center;
 		index++;
-		while (index < items.Count && items[index].afk == left)
+		while (index < items.Count && items[index].Left == left)
 		{
 			index++;
 		}
@@ -803,11 +803,11 @@ internal class ThumbnailList : ItemsControlBase
 		{
 			return;
 		}
-		float distance = center.DistanceSquared(items[index].afr.Center);
-		left = items[index].afk;
-		for (int i = index + 1; i < items.Count && items[i].afk == left; i++)
+		float distance = center.DistanceSquared(items[index].Bounds.Center);
+		left = items[index].Left;
+		for (int i = index + 1; i < items.Count && items[i].Left == left; i++)
 		{
-			float candidate = center.DistanceSquared(items[i].afr.Center);
+			float candidate = center.DistanceSquared(items[i].Bounds.Center);
 			if (distance > candidate)
 			{
 				distance = candidate;
@@ -823,11 +823,11 @@ internal class ThumbnailList : ItemsControlBase
 	/// </summary>
 	private void SelectNearestInPreviousRow(int index)
 	{
-		ItemList items = this.ach;
-		float top = items[index].afl;
-		Point2F center = items[index].afr.Center;
+		ItemList items = this.Children;
+		float top = items[index].Top;
+		Point2F center = items[index].Bounds.Center;
 		index--;
-		while (index >= 0 && items[index].afl == top)
+		while (index >= 0 && items[index].Top == top)
 		{
 			index--;
 		}
@@ -835,11 +835,11 @@ internal class ThumbnailList : ItemsControlBase
 		{
 			return;
 		}
-		float distance = center.DistanceSquared(items[index].afr.Center);
-		top = items[index].afl;
-		for (int i = index - 1; i >= 0 && items[i].afl == top; i--)
+		float distance = center.DistanceSquared(items[index].Bounds.Center);
+		top = items[index].Top;
+		for (int i = index - 1; i >= 0 && items[i].Top == top; i--)
 		{
-			float candidate = center.DistanceSquared(items[i].afr.Center);
+			float candidate = center.DistanceSquared(items[i].Bounds.Center);
 			if (distance > candidate)
 			{
 				distance = candidate;
@@ -854,11 +854,11 @@ internal class ThumbnailList : ItemsControlBase
 	/// </summary>
 	private void SelectNearestInNextRow(int index)
 	{
-		ItemList items = this.ach;
-		float top = items[index].afl;
-		Point2F center = items[index].afr.Center;
+		ItemList items = this.Children;
+		float top = items[index].Top;
+		Point2F center = items[index].Bounds.Center;
 		index++;
-		while (index < items.Count && items[index].afl == top)
+		while (index < items.Count && items[index].Top == top)
 		{
 			index++;
 		}
@@ -866,11 +866,11 @@ internal class ThumbnailList : ItemsControlBase
 		{
 			return;
 		}
-		float distance = center.DistanceSquared(items[index].afr.Center);
-		top = items[index].afl;
-		for (int i = index + 1; i < items.Count && items[i].afl == top; i++)
+		float distance = center.DistanceSquared(items[index].Bounds.Center);
+		top = items[index].Top;
+		for (int i = index + 1; i < items.Count && items[i].Top == top; i++)
 		{
-			float candidate = center.DistanceSquared(items[i].afr.Center);
+			float candidate = center.DistanceSquared(items[i].Bounds.Center);
 			if (distance > candidate)
 			{
 				distance = candidate;
@@ -882,25 +882,25 @@ internal class ThumbnailList : ItemsControlBase
 
 	private void PageUpHorizontal(int index)
 	{
-		ItemList items = this.ach;
+		ItemList items = this.Children;
 		// The step is this difference, compared against the distance between item edges.
-		float pageSize = this.pane.ccw.afo - (float)this.pane.cbo.Width * this.pane.ccw.aex;
-		if (!this.ah)
+		float pageSize = this.pane.Scroller.Width - (float)this.pane.ItemSpacing.Width * this.pane.Scroller.PixelScale;
+		if (!this.IsRightToLeft)
 		{
-			float right = items[index].afm;
+			float right = items[index].Right;
 			index--;
 			// Walks back over items that still fit within one page step of the current item's far
 			// edge.
-			while (index >= 0 && right - items[index].afk <= pageSize)
+			while (index >= 0 && right - items[index].Left <= pageSize)
 			{
 				index--;
 			}
 		}
 		else
 		{
-			float left = items[index].afk;
+			float left = items[index].Left;
 			index--;
-			while (index >= 0 && items[index].afm - left <= pageSize)
+			while (index >= 0 && items[index].Right - left <= pageSize)
 			{
 				index--;
 			}
@@ -913,9 +913,9 @@ internal class ThumbnailList : ItemsControlBase
 		{
 			// Snaps to the first item of the column that was reached, so a page step always lands
 			// on a column start.
-			float columnLeft = items[index].afk;
+			float columnLeft = items[index].Left;
 			index--;
-			while (index >= 0 && items[index].afk == columnLeft)
+			while (index >= 0 && items[index].Left == columnLeft)
 			{
 				index--;
 			}
@@ -926,22 +926,22 @@ internal class ThumbnailList : ItemsControlBase
 
 	private void PageDownHorizontal(int index)
 	{
-		ItemList items = this.ach;
-		float pageSize = this.pane.ccw.afo - (float)this.pane.cbo.Width * this.pane.ccw.aex;
-		if (!this.ah)
+		ItemList items = this.Children;
+		float pageSize = this.pane.Scroller.Width - (float)this.pane.ItemSpacing.Width * this.pane.Scroller.PixelScale;
+		if (!this.IsRightToLeft)
 		{
-			float left = items[index].afk;
+			float left = items[index].Left;
 			index++;
-			while (index < items.Count && items[index].afm - left <= pageSize)
+			while (index < items.Count && items[index].Right - left <= pageSize)
 			{
 				index++;
 			}
 		}
 		else
 		{
-			float right = items[index].afm;
+			float right = items[index].Right;
 			index++;
-			while (index < items.Count && right - items[index].afk <= pageSize)
+			while (index < items.Count && right - items[index].Left <= pageSize)
 			{
 				index++;
 			}
@@ -951,11 +951,11 @@ internal class ThumbnailList : ItemsControlBase
 
 	private void PageUpVertical(int index)
 	{
-		ItemList items = this.ach;
-		float pageSize = this.pane.ccw.afp - (float)this.pane.cbo.Height * this.pane.ccw.aex;
-		float bottom = items[index].afn;
+		ItemList items = this.Children;
+		float pageSize = this.pane.Scroller.Height - (float)this.pane.ItemSpacing.Height * this.pane.Scroller.PixelScale;
+		float bottom = items[index].Bottom;
 		index--;
-		while (index >= 0 && bottom - items[index].afl <= pageSize)
+		while (index >= 0 && bottom - items[index].Top <= pageSize)
 		{
 			index--;
 		}
@@ -966,9 +966,9 @@ internal class ThumbnailList : ItemsControlBase
 		else
 		{
 			// Snaps to the first item of the row that was reached.
-			float rowTop = items[index].afl;
+			float rowTop = items[index].Top;
 			index--;
-			while (index >= 0 && items[index].afl == rowTop)
+			while (index >= 0 && items[index].Top == rowTop)
 			{
 				index--;
 			}
@@ -979,12 +979,12 @@ internal class ThumbnailList : ItemsControlBase
 
 	private void PageDownVertical(int index)
 	{
-		ItemList items = this.ach;
-		float pageSize = this.pane.ccw.afp - (float)this.pane.cbo.Height * this.pane.ccw.aex;
-		float top = items[index].afl;
+		ItemList items = this.Children;
+		float pageSize = this.pane.Scroller.Height - (float)this.pane.ItemSpacing.Height * this.pane.Scroller.PixelScale;
+		float top = items[index].Top;
 		index++;
 		// This can stop at items.Count, which the SelectedIndex setter clamps to the last item.
-		while (index < items.Count && items[index].afn - top <= pageSize)
+		while (index < items.Count && items[index].Bottom - top <= pageSize)
 		{
 			index++;
 		}
@@ -995,7 +995,7 @@ internal class ThumbnailList : ItemsControlBase
 	{
 		if (e.Target == InputEventKind.Pressed)
 		{
-			this.aed();
+			this.Focus();
 		}
 		base.HandleInput(e);
 	}

@@ -101,7 +101,7 @@ class ItemPayload
 /// </summary>
 static class Clock
 {
-    internal static long avq()
+    internal static long Now()
     {
         return DateTime.UtcNow.Ticks;
     }
@@ -112,7 +112,7 @@ static class Clock
 /// </summary>
 static class MessagePump
 {
-    internal static void si()
+    internal static void DoEvents()
     {
         Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
     }

@@ -15,7 +15,7 @@ class PaddingF
     /// <summary>
     /// Sets all four sides.
     /// </summary>
-    internal void qe(float left, float top, float right, float bottom)
+    internal void Set(float left, float top, float right, float bottom)
     {
         Left = left;
         Top = top;
@@ -72,8 +72,8 @@ class ItemList
 /// <summary>
 /// An element of the viewer's own drawn user interface. Items form a tree under a pane; each has
 /// bounds in the pane's content coordinates, a padding, a requested size and state flags.
-/// Without children an item takes its requested size (afb by afc) plus padding; with children it
-/// stacks them top to bottom, aci apart.
+/// Without children an item takes its requested size (RequestedWidth by RequestedHeight) plus padding; with children it
+/// stacks them top to bottom, Spacing apart.
 /// </summary>
 abstract class ItemBase : IDisposable
 {
@@ -103,52 +103,52 @@ abstract class ItemBase : IDisposable
     }
 
     /// <summary>The parent item.</summary>
-    internal ItemBase aer { get { return _parent; } }
+    internal ItemBase Parent { get { return _parent; } }
 
     /// <summary>The pane the item belongs to, through its parents.</summary>
-    internal PaneBase rd { get { return _pane ?? (_parent != null ? _parent.rd : null); } }
+    internal PaneBase Pane { get { return _pane ?? (_parent != null ? _parent.Pane : null); } }
 
     /// <summary>The children.</summary>
-    internal ItemList ach { get { return _children ?? (_children = new ItemList(this)); } }
+    internal ItemList Children { get { return _children ?? (_children = new ItemList(this)); } }
 
     internal PaddingF Padding { get { return _padding; } }
 
     /// <summary>Space between stacked children.</summary>
-    internal float aci { get; set; }
+    internal float Spacing { get; set; }
 
     /// <summary>Requested content width and height.</summary>
-    internal float afb { get; set; }
-    internal float afc { get; set; }
+    internal float RequestedWidth { get; set; }
+    internal float RequestedHeight { get; set; }
 
     /// <summary>Bounds in content coordinates.</summary>
-    internal RectF afr { get { return _bounds; } }
-    internal float afk { get { return _bounds.Left; } }
-    internal float afl { get { return _bounds.Top; } }
-    internal float afm { get { return _bounds.Right; } }
-    internal float afn { get { return _bounds.Bottom; } }
-    internal float afo { get { return _bounds.Width; } }
-    internal float afp { get { return _bounds.Height; } }
+    internal RectF Bounds { get { return _bounds; } }
+    internal float Left { get { return _bounds.Left; } }
+    internal float Top { get { return _bounds.Top; } }
+    internal float Right { get { return _bounds.Right; } }
+    internal float Bottom { get { return _bounds.Bottom; } }
+    internal float Width { get { return _bounds.Width; } }
+    internal float Height { get { return _bounds.Height; } }
 
     /// <summary>Width and height inside the padding.</summary>
-    internal float afh { get { return _bounds.Width - _padding.Left - _padding.Right; } }
-    internal float afi { get { return _bounds.Height - _padding.Top - _padding.Bottom; } }
+    internal float InnerWidth { get { return _bounds.Width - _padding.Left - _padding.Right; } }
+    internal float InnerHeight { get { return _bounds.Height - _padding.Top - _padding.Bottom; } }
 
     /// <summary>Device pixels per device-independent pixel.</summary>
-    internal float aex { get { return DpiScale.ScaleAverage; } }
+    internal float PixelScale { get { return DpiScale.ScaleAverage; } }
 
     /// <summary>Right-to-left flow, from the pane.</summary>
-    internal bool ah { get { PaneBase pane = rd; return pane != null && pane.FlowDirection == FlowDirection.RightToLeft; } }
+    internal bool IsRightToLeft { get { PaneBase pane = Pane; return pane != null && pane.FlowDirection == FlowDirection.RightToLeft; } }
 
     /// <summary>Whether the keyboard focus cue is drawn.</summary>
-    internal bool aeu { get; set; }
+    internal bool ShowFocusCue { get; set; }
 
     internal bool Pressed
     {
-        get { return aeo(PressedFlag); }
+        get { return HasState(PressedFlag); }
         set { SetState(PressedFlag, value); }
     }
 
-    internal bool aeo(uint mask)
+    internal bool HasState(uint mask)
     {
         return (_state & mask) != 0;
     }
@@ -159,33 +159,33 @@ abstract class ItemBase : IDisposable
         if (state != _state)
         {
             _state = state;
-            aec();
+            Invalidate();
         }
     }
 
     /// <summary>Asks the pane to draw again.</summary>
-    internal void aec()
+    internal void Invalidate()
     {
-        PaneBase pane = rd;
+        PaneBase pane = Pane;
         if (pane != null)
             pane.InvalidateVisual();
     }
 
     /// <summary>Takes the keyboard focus within the pane.</summary>
-    internal void aed()
+    internal void Focus()
     {
-        PaneBase pane = rd;
+        PaneBase pane = Pane;
         if (pane != null && CanFocus)
         {
-            pane.ps = this;
+            pane.FocusedItem = this;
             pane.Focus();
         }
     }
 
     /// <summary>Asks the pane to lay out its items again.</summary>
-    internal void hp()
+    internal void InvalidateLayout()
     {
-        PaneBase pane = rd;
+        PaneBase pane = Pane;
         if (pane != null)
             pane.InvalidateItems();
     }
@@ -216,8 +216,8 @@ abstract class ItemBase : IDisposable
     /// <summary>The size the item needs, padding included.</summary>
     internal virtual void Measure(float availableWidth, float availableHeight, out float width, out float height)
     {
-        width = Math.Max(0, afb);
-        height = Math.Max(0, afc);
+        width = Math.Max(0, RequestedWidth);
+        height = Math.Max(0, RequestedHeight);
         if (_children != null && _children.Count > 0)
         {
             width = 0;
@@ -227,7 +227,7 @@ abstract class ItemBase : IDisposable
                 float w, h;
                 _children[i].Measure(availableWidth, availableHeight, out w, out h);
                 width = Math.Max(width, w);
-                height += h + (i > 0 ? aci : 0);
+                height += h + (i > 0 ? Spacing : 0);
             }
         }
         width += _padding.Left + _padding.Right;
@@ -250,7 +250,7 @@ abstract class ItemBase : IDisposable
             child.Measure(availableWidth, availableHeight, out cw, out ch);
             float inner = w - _padding.Left - _padding.Right;
             child.Arrange(x + _padding.Left + (inner - cw) / 2, top, cw, ch);
-            top += ch + aci;
+            top += ch + Spacing;
         }
     }
 
@@ -328,7 +328,7 @@ abstract class ContentItem : ItemBase
 #region ItemsControlBase
 /// <summary>
 /// An item that flows its children in rows, wrapping at the available width, or in columns,
-/// wrapping at the available height when FlowInColumns is set. Children are aci apart.
+/// wrapping at the available height when FlowInColumns is set. Children are Spacing apart.
 /// </summary>
 abstract class ItemsControlBase : ItemBase
 {
@@ -351,7 +351,7 @@ abstract class ItemsControlBase : ItemBase
         PaddingF p = Padding;
         float limit = FlowInColumns ? availableHeight - p.Top - p.Bottom : availableWidth - p.Left - p.Right;
         float along = 0, across = 0, line = 0;
-        ItemList items = ach;
+        ItemList items = Children;
         for (int i = 0; i < items.Count; i++)
         {
             float w, h;
@@ -359,7 +359,7 @@ abstract class ItemsControlBase : ItemBase
             float size = FlowInColumns ? h : w, thickness = FlowInColumns ? w : h;
             if (along > 0 && along + size > limit)
             {
-                across += line + aci;
+                across += line + Spacing;
                 along = 0;
                 line = 0;
             }
@@ -373,16 +373,16 @@ abstract class ItemsControlBase : ItemBase
                 }
                 else
                 {
-                    ix = ah ? Math.Max(limit, 0) - along - w : along;
+                    ix = IsRightToLeft ? Math.Max(limit, 0) - along - w : along;
                     iy = across;
                 }
                 items[i].Arrange(x + p.Left + ix, y + p.Top + iy, w, h);
             }
-            along += size + aci;
+            along += size + Spacing;
             line = Math.Max(line, thickness);
         }
         float extent = across + line;
-        float length = Math.Max(0, Math.Min(limit, along - aci));
+        float length = Math.Max(0, Math.Min(limit, along - Spacing));
         width = (FlowInColumns ? extent : Math.Max(length, limit)) + p.Left + p.Right;
         height = (FlowInColumns ? Math.Max(length, limit) : extent) + p.Top + p.Bottom;
     }
@@ -399,13 +399,13 @@ class ScrollItem : ItemBase
 
     internal ItemBase Content
     {
-        get { return ach.Count > 0 ? ach[0] : null; }
+        get { return Children.Count > 0 ? Children[0] : null; }
         set
         {
-            ach.Detach();
+            Children.Detach();
             _offsetX = _offsetY = 0;
             if (value != null)
-                ach.Add(value);
+                Children.Add(value);
         }
     }
 
@@ -431,40 +431,40 @@ class ScrollItem : ItemBase
     internal void ScrollTo(float offsetX, float offsetY)
     {
         ItemBase content = Content;
-        float maxX = content != null ? Math.Max(0, content.afo - afo) : 0;
-        float maxY = content != null ? Math.Max(0, content.afp - afp) : 0;
+        float maxX = content != null ? Math.Max(0, content.Width - Width) : 0;
+        float maxY = content != null ? Math.Max(0, content.Height - Height) : 0;
         _offsetX = Math.Max(0, Math.Min(maxX, offsetX));
         _offsetY = Math.Max(0, Math.Min(maxY, offsetY));
-        aec();
+        Invalidate();
     }
 
     /// <summary>
     /// Scrolls the item into view with the given margins around it. A negative alignment scrolls as
     /// little as needed; 0 to 1 puts the item at that fraction of the viewport.
     /// </summary>
-    internal void alz(ItemBase item, float marginX, float marginY, float alignX, float alignY)
+    internal void ScrollIntoView(ItemBase item, float marginX, float marginY, float alignX, float alignY)
     {
-        RectF r = item.afr;
-        r.Offset(-afk, -afl);
+        RectF r = item.Bounds;
+        r.Offset(-Left, -Top);
         float x = _offsetX, y = _offsetY;
         if (alignX >= 0)
-            x = r.Left - (afo - r.Width) * alignX;
+            x = r.Left - (Width - r.Width) * alignX;
         else if (r.Left - marginX < x)
             x = r.Left - marginX;
-        else if (r.Right + marginX > x + afo)
-            x = r.Right + marginX - afo;
+        else if (r.Right + marginX > x + Width)
+            x = r.Right + marginX - Width;
         if (alignY >= 0)
-            y = r.Top - (afp - r.Height) * alignY;
+            y = r.Top - (Height - r.Height) * alignY;
         else if (r.Top - marginY < y)
             y = r.Top - marginY;
-        else if (r.Bottom + marginY > y + afp)
-            y = r.Bottom + marginY - afp;
+        else if (r.Bottom + marginY > y + Height)
+            y = r.Bottom + marginY - Height;
         ScrollTo(x, y);
     }
 
     internal override void Draw(float x, float y, RectF clip)
     {
-        RectF view = afr;
+        RectF view = Bounds;
         view.Offset(x, y);
         clip.IntersectFast(ref view);
         ItemBase content = Content;

@@ -55,20 +55,20 @@ namespace C1.WPF.FlexViewer
         }
 
         /// <summary>The context that draws the pane.</summary>
-        internal DeviceContext coe { get { return _screenContext ?? (_screenContext = new DeviceContext()); } }
+        internal DeviceContext ScreenContext { get { return _screenContext ?? (_screenContext = new DeviceContext()); } }
 
         /// <summary>The context that draws off screen, such as thumbnails.</summary>
-        internal DeviceContext coi { get { return _offscreenContext ?? (_offscreenContext = new DeviceContext()); } }
+        internal DeviceContext OffscreenContext { get { return _offscreenContext ?? (_offscreenContext = new DeviceContext()); } }
 
         /// <summary>A brush shared by the items; each sets its colour before use.</summary>
-        internal SolidColorBrush coq { get { return _brush ?? (_brush = new SolidColorBrush(default(ColorF))); } }
+        internal SolidColorBrush SharedBrush { get { return _brush ?? (_brush = new SolidColorBrush(default(ColorF))); } }
 
-        internal Factory1 cny { get { return _textFactory ?? (_textFactory = new Factory1()); } }
+        internal Factory1 TextFactory { get { return _textFactory ?? (_textFactory = new Factory1()); } }
 
-        internal ImagingFactory cnw { get { return _imagingFactory ?? (_imagingFactory = ImagingFactory.Create()); } }
+        internal ImagingFactory ImagingFactory { get { return _imagingFactory ?? (_imagingFactory = ImagingFactory.Create()); } }
 
         /// <summary>The item with the keyboard focus.</summary>
-        internal ItemBase ps { get; set; }
+        internal ItemBase FocusedItem { get; set; }
 
         /// <summary>The root of the item tree.</summary>
         internal abstract ItemBase RootItem { get; }
@@ -117,7 +117,7 @@ namespace C1.WPF.FlexViewer
             if (root == null || width <= 0 || height <= 0)
                 return;
             ArrangeItems();
-            DeviceContext context = coe;
+            DeviceContext context = ScreenContext;
             if (_target == null || _presented.PixelWidth != width || _presented.PixelHeight != height)
             {
                 if (_target != null)
@@ -169,7 +169,7 @@ namespace C1.WPF.FlexViewer
             base.OnMouseDown(e);
             Focus();
             Point p = e.GetPosition(this);
-            var args = new InputEventArgs(PointerAction.Down, (int)p.X, (int)p.Y, Clock.avq(),
+            var args = new InputEventArgs(PointerAction.Down, (int)p.X, (int)p.Y, Clock.Now(),
                 e.ChangedButton == MouseButton.Left, e.ChangedButton == MouseButton.Right);
             args.Target = e.ClickCount == 2 ? InputEventKind.hi : InputEventKind.Pressed;
             args.IsFlagged = true;
@@ -184,14 +184,14 @@ namespace C1.WPF.FlexViewer
             Point p = e.GetPosition(this);
             bool left = e.ChangedButton == MouseButton.Left, right = e.ChangedButton == MouseButton.Right;
             ItemBase item = HitTest(p);
-            var args = new InputEventArgs(PointerAction.Up, (int)p.X, (int)p.Y, Clock.avq(), left, right);
+            var args = new InputEventArgs(PointerAction.Up, (int)p.X, (int)p.Y, Clock.Now(), left, right);
             args.Target = InputEventKind.hk;
             args.IsFlagged = true;
             bool handled = Route(item, args);
             // A release over the item that was pressed completes a click.
             if (item != null && item == _pressed)
             {
-                var click = new InputEventArgs(PointerAction.Up, (int)p.X, (int)p.Y, Clock.avq(), left, right);
+                var click = new InputEventArgs(PointerAction.Up, (int)p.X, (int)p.Y, Clock.Now(), left, right);
                 click.Target = InputEventKind.hg;
                 click.IsFlagged = true;
                 handled |= Route(item, click);
@@ -207,7 +207,7 @@ namespace C1.WPF.FlexViewer
         {
             base.OnTouchDown(e);
             Point p = e.GetTouchPoint(this).Position;
-            var args = new InputEventArgs(PointerAction.Down, (int)p.X, (int)p.Y, Clock.avq(), true, false);
+            var args = new InputEventArgs(PointerAction.Down, (int)p.X, (int)p.Y, Clock.Now(), true, false);
             args.Target = InputEventKind.Pressed;
             e.Handled = Route(HitTest(p), args);
         }
@@ -218,7 +218,7 @@ namespace C1.WPF.FlexViewer
             // The highlight goes to the nearest item that can be pressed.
             ItemBase item = HitTest(e.GetPosition(this));
             while (item != null && !item.CanPress)
-                item = item.aer;
+                item = item.Parent;
             if (item != _hover)
             {
                 if (_hover != null)
@@ -253,7 +253,7 @@ namespace C1.WPF.FlexViewer
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
-            ItemBase item = ps ?? RootItem;
+            ItemBase item = FocusedItem ?? RootItem;
             if (item == null)
                 return;
             var args = new KeyEventArgs2(e, Keyboard.Modifiers);

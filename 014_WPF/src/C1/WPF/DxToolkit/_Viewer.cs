@@ -394,44 +394,44 @@ class InputEventArgs : EventArgs
     /// Action stays Move on every path here. The wheel path leaves ClickCount at 0; all other
     /// messages get 1.
     /// </summary>
-    internal InputEventArgs(long timeStamp, ref NativeApi.NativeMessage sce)
+    internal InputEventArgs(long timeStamp, ref NativeApi.NativeMessage msg)
     {
         _timestamp = timeStamp;
         _action = PointerAction.Move;
         // The raw low word of wParam is kept as-is, so its bits are read through the same masks as
         // LeftFlag to WheelFlag.
-        _flags = NativeApi.LOWORD(sce.wParam);
-        if (sce.message == WM_MOUSEWHEEL)
+        _flags = NativeApi.LOWORD(msg.wParam);
+        if (msg.message == WM_MOUSEWHEEL)
         {
             // Only the direction survives: the delta becomes -1, 0 or +1, and the magnitude is
             // dropped.
-            _delta = Math.Sign(NativeApi.HIWORD(sce.wParam));
+            _delta = Math.Sign(NativeApi.HIWORD(msg.wParam));
             // Wheel messages carry screen coordinates, unlike other mouse messages. They must be
             // mapped to the window's client area to match the other events.
-            Point2L pnt = new Point2L() { X = NativeApi.GET_X_LPARAM(sce.lParam), Y = NativeApi.GET_Y_LPARAM(sce.lParam) };
-            NativeApi.ScreenToClient(sce.hwnd, ref pnt);
+            Point2L pnt = new Point2L() { X = NativeApi.GET_X_LPARAM(msg.lParam), Y = NativeApi.GET_Y_LPARAM(msg.lParam) };
+            NativeApi.ScreenToClient(msg.hwnd, ref pnt);
             _x = pnt.X;
             _y = pnt.Y;
             return;
         }
         // Non-wheel mouse messages already carry client coordinates.
-        _x = NativeApi.GET_X_LPARAM(sce.lParam);
-        _y = NativeApi.GET_Y_LPARAM(sce.lParam);
+        _x = NativeApi.GET_X_LPARAM(msg.lParam);
+        _y = NativeApi.GET_Y_LPARAM(msg.lParam);
         _clicks = 1;
         // On a button-up message the key-state word no longer shows the released button. Its bit
         // is added back here so handlers can tell which button was let go.
-        if (sce.message == WM_LBUTTONUP)
+        if (msg.message == WM_LBUTTONUP)
         {
             _flags |= LeftFlag;
             return;
         }
-        if (sce.message == WM_RBUTTONUP)
+        if (msg.message == WM_RBUTTONUP)
         {
             _flags |= RightFlag;
             return;
         }
         // The middle button is recorded under WheelFlag.
-        if (sce.message == WM_MBUTTONUP)
+        if (msg.message == WM_MBUTTONUP)
             _flags |= WheelFlag;
     }
 

@@ -46,29 +46,29 @@ namespace C1.WPF.FlexViewer
 
         #region thumbnail appearance
         /// <summary>Padding inside a thumbnail.</summary>
-        internal Thickness cde = new Thickness(6);
+        internal Thickness ThumbnailPadding = new Thickness(6);
         /// <summary>Space between a thumbnail's label and its image.</summary>
-        internal double cdh = 4;
+        internal double ThumbnailLabelSpacing = 4;
         /// <summary>Size of a thumbnail's page-number label.</summary>
-        internal Size cdf = new Size(120, 20);
+        internal Size ThumbnailLabelSize = new Size(120, 20);
         /// <summary>Size of a thumbnail's image box.</summary>
-        internal Size cdc = new Size(120, 150);
+        internal Size ThumbnailImageSize = new Size(120, 150);
         /// <summary>Space between thumbnails, kept clear when one is scrolled into view.</summary>
-        internal Size cbo = new Size(12, 12);
+        internal Size ItemSpacing = new Size(12, 12);
         /// <summary>Direction in which the thumbnails scroll.</summary>
-        internal FlexViewerThumbScrollDirection cdb = FlexViewerThumbScrollDirection.Vertical;
+        internal FlexViewerThumbScrollDirection ThumbnailScrollDirection = FlexViewerThumbScrollDirection.Vertical;
         /// <summary>Outer and inner colours of a thumbnail under the pointer, and of the selected one.</summary>
-        internal Color cce = Color.FromRgb(0xC5, 0xE0, 0xF8);
-        internal Color ccc = Color.FromRgb(0xE3, 0xF0, 0xFB);
-        internal Color ccd = Color.FromRgb(0x99, 0xC9, 0xEF);
+        internal Color ThumbnailHoverColor = Color.FromRgb(0xC5, 0xE0, 0xF8);
+        internal Color ThumbnailHoverInnerColor = Color.FromRgb(0xE3, 0xF0, 0xFB);
+        internal Color ThumbnailSelectedColor = Color.FromRgb(0x99, 0xC9, 0xEF);
         /// <summary>Background and text colours of the label, and background of the image box.</summary>
-        internal Color ccg = Colors.Transparent;
-        internal Color cch = Colors.Black;
-        internal Color ccf = Colors.Transparent;
+        internal Color ThumbnailLabelBackground = Colors.Transparent;
+        internal Color ThumbnailLabelForeground = Colors.Black;
+        internal Color ThumbnailImageBackground = Colors.Transparent;
         /// <summary>Colour of the page paper.</summary>
-        internal Color cbu = Colors.White;
+        internal Color PageColor = Colors.White;
         /// <summary>Font size of the label, in points.</summary>
-        internal double cdg = 9;
+        internal double ThumbnailLabelFontSize = 9;
         #endregion
 
         /// <summary>
@@ -107,10 +107,10 @@ namespace C1.WPF.FlexViewer
         internal override ItemBase RootItem { get { return _scroller; } }
 
         /// <summary>The scroll viewport over the pages or thumbnails.</summary>
-        internal ScrollItem ccw { get { return _scroller; } }
+        internal ScrollItem Scroller { get { return _scroller; } }
 
         /// <summary>The page rotation.</summary>
-        internal FlexViewerRotateView caz { get { return _rotation; } }
+        internal FlexViewerRotateView RotateView { get { return _rotation; } }
 
         internal IList<PageModel> Pages { get { return _pages; } }
 
@@ -248,16 +248,16 @@ namespace C1.WPF.FlexViewer
 
         private void ScrollToCurrentPage()
         {
-            if (_thumbViewMode || _pageNumber < 1 || _pageNumber > _pageList.ach.Count)
+            if (_thumbViewMode || _pageNumber < 1 || _pageNumber > _pageList.Children.Count)
                 return;
             ArrangeItems();
-            _scroller.alz(_pageList.ach[_pageNumber - 1], 0f, (float)cbo.Height, -1f, 0f);
+            _scroller.ScrollIntoView(_pageList.Children[_pageNumber - 1], 0f, (float)ItemSpacing.Height, -1f, 0f);
         }
 
         /// <summary>
         /// Goes to a page by its index from 0.
         /// </summary>
-        internal void bxp(int pageIndex)
+        internal void GoToPageIndex(int pageIndex)
         {
             NavigateTo(pageIndex + 1);
         }
@@ -334,8 +334,8 @@ namespace C1.WPF.FlexViewer
             _rotation = (FlexViewerRotateView)(((int)_rotation + quarterTurns) % 4);
             if (_thumbnails != null)
             {
-                for (int i = 0; i < _thumbnails.ach.Count; i++)
-                    ((ThumbnailItem)_thumbnails.ach[i]).UpdateImageSize((float)cdc.Width, (float)cdc.Height);
+                for (int i = 0; i < _thumbnails.Children.Count; i++)
+                    ((ThumbnailItem)_thumbnails.Children[i]).UpdateImageSize((float)ThumbnailImageSize.Width, (float)ThumbnailImageSize.Height);
             }
             InvalidateItems();
             OnPropertyChanged("RotateView");
@@ -382,8 +382,8 @@ namespace C1.WPF.FlexViewer
         /// </summary>
         internal float GetPageScale(float maxWidth, float maxHeight, int perRow)
         {
-            float width = (float)ActualWidth - (float)cbo.Width * (perRow + 1);
-            float height = (float)ActualHeight - (float)cbo.Height * 2;
+            float width = (float)ActualWidth - (float)ItemSpacing.Width * (perRow + 1);
+            float height = (float)ActualHeight - (float)ItemSpacing.Height * 2;
             switch (_zoomMode)
             {
                 case FlexViewerZoomMode.PageWidth:
@@ -418,7 +418,7 @@ namespace C1.WPF.FlexViewer
                 }
                 else
                 {
-                    ps = null;
+                    FocusedItem = null;
                     _scroller.Content = _pageList;
                     InvalidateItems();
                     ScrollToCurrentPage();
@@ -432,17 +432,17 @@ namespace C1.WPF.FlexViewer
             if (_thumbnails == null)
             {
                 _thumbnails = new ThumbnailList(this);
-                _thumbnails.FlowInColumns = cdb == FlexViewerThumbScrollDirection.Horizontal;
-                _thumbnails.aci = (float)cbo.Width;
-                _thumbnails.Padding.qe((float)cbo.Width, (float)cbo.Height, (float)cbo.Width, (float)cbo.Height);
+                _thumbnails.FlowInColumns = ThumbnailScrollDirection == FlexViewerThumbScrollDirection.Horizontal;
+                _thumbnails.Spacing = (float)ItemSpacing.Width;
+                _thumbnails.Padding.Set((float)ItemSpacing.Width, (float)ItemSpacing.Height, (float)ItemSpacing.Width, (float)ItemSpacing.Height);
                 foreach (PageModel page in _pages)
-                    _thumbnails.ach.Add(new ThumbnailItem(this, page));
+                    _thumbnails.Children.Add(new ThumbnailItem(this, page));
             }
             _scroller.Content = _thumbnails;
             InvalidateItems();
             ArrangeItems();
             _thumbnails.SelectedIndex = _pageNumber - 1;
-            ps = _thumbnails;
+            FocusedItem = _thumbnails;
             Focus();
         }
 
@@ -450,16 +450,16 @@ namespace C1.WPF.FlexViewer
         /// Renders the thumbnail of an item when the dispatcher is idle, once however often it is
         /// asked for.
         /// </summary>
-        internal void bxz(ThumbnailItem item)
+        internal void RequestThumbnail(ThumbnailItem item)
         {
             if (!_pendingThumbnails.Add(item))
                 return;
             Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {
-                if (!_pendingThumbnails.Remove(item) || item.Model.bbe == null)
+                if (!_pendingThumbnails.Remove(item) || item.Model.Document == null)
                     return;
                 item.Image.RenderThumbnail();
-                item.aec();
+                item.Invalidate();
             }));
         }
         #endregion
@@ -472,9 +472,9 @@ namespace C1.WPF.FlexViewer
         /// </summary>
         public void FocusFirstElement(bool showCue)
         {
-            ps = _thumbViewMode ? (ItemBase)_thumbnails : null;
-            if (ps != null)
-                ps.aeu = showCue;
+            FocusedItem = _thumbViewMode ? (ItemBase)_thumbnails : null;
+            if (FocusedItem != null)
+                FocusedItem.ShowFocusCue = showCue;
             Focus();
         }
 
@@ -667,29 +667,29 @@ namespace C1.WPF.FlexViewer
         {
             _pane = pane;
             foreach (PageModel page in pane.Pages)
-                ach.Add(new PageItem(page));
+                Children.Add(new PageItem(page));
         }
 
         internal override void Arrange(float x, float y, float availableWidth, float availableHeight)
         {
             C1FlexViewerPane pane = _pane;
             int perRow = pane.WideLayout ? int.MaxValue : Math.Max(1, pane.PagesPerView);
-            bool quarter = pane.caz == FlexViewerRotateView.Rotation90Clockwise || pane.caz == FlexViewerRotateView.Rotation90CounterClockwise;
+            bool quarter = pane.RotateView == FlexViewerRotateView.Rotation90Clockwise || pane.RotateView == FlexViewerRotateView.Rotation90CounterClockwise;
             float maxWidth = 0, maxHeight = 0;
             foreach (PageModel page in pane.Pages)
             {
-                maxWidth = Math.Max(maxWidth, quarter ? page.bbh : page.bbg);
-                maxHeight = Math.Max(maxHeight, quarter ? page.bbg : page.bbh);
+                maxWidth = Math.Max(maxWidth, quarter ? page.Height : page.Width);
+                maxHeight = Math.Max(maxHeight, quarter ? page.Width : page.Height);
             }
             float scale = pane.GetPageScale(maxWidth, maxHeight, pane.WideLayout ? 1 : perRow);
-            float gapX = (float)pane.cbo.Width, gapY = (float)pane.cbo.Height;
+            float gapX = (float)pane.ItemSpacing.Width, gapY = (float)pane.ItemSpacing.Height;
             float left = x + gapX, top = y + gapY, rowHeight = 0, right = left;
             int inRow = pane.FacingPages ? 1 : 0;
-            for (int i = 0; i < ach.Count; i++)
+            for (int i = 0; i < Children.Count; i++)
             {
-                PageItem item = (PageItem)ach[i];
-                float w = (quarter ? item.Page.bbh : item.Page.bbg) * scale;
-                float h = (quarter ? item.Page.bbg : item.Page.bbh) * scale;
+                PageItem item = (PageItem)Children[i];
+                float w = (quarter ? item.Page.Height : item.Page.Width) * scale;
+                float h = (quarter ? item.Page.Width : item.Page.Height) * scale;
                 bool full = pane.WideLayout ? left > x + gapX && left + w > x + availableWidth : inRow >= perRow;
                 if (full)
                 {
@@ -700,8 +700,8 @@ namespace C1.WPF.FlexViewer
                 }
                 if (pane.FacingPages && i == 0)
                     left += w + gapX;
-                item.afb = w;
-                item.afc = h;
+                item.RequestedWidth = w;
+                item.RequestedHeight = h;
                 item.Arrange(left, top, w, h);
                 left += w + gapX;
                 right = Math.Max(right, left);
@@ -726,33 +726,33 @@ namespace C1.WPF.FlexViewer
 
         internal override void DrawContent(float x, float y, RectF clip)
         {
-            RectF bounds = afr;
+            RectF bounds = Bounds;
             bounds.Offset(x, y);
             clip.IntersectFast(ref bounds);
             if (!clip.HasSpace)
                 return;
-            C1FlexViewerPane pane = (C1FlexViewerPane)rd;
-            DeviceContext context = pane.coe;
-            float scale = Page.bbg > 0 ? (pane.caz == FlexViewerRotateView.NoRotation || pane.caz == FlexViewerRotateView.Rotation180
-                ? afr.Width / Page.bbg : afr.Height / Page.bbg) : 1f;
-            float degrees = 90f * (int)pane.caz;
+            C1FlexViewerPane pane = (C1FlexViewerPane)Pane;
+            DeviceContext context = pane.ScreenContext;
+            float scale = Page.Width > 0 ? (pane.RotateView == FlexViewerRotateView.NoRotation || pane.RotateView == FlexViewerRotateView.Rotation180
+                ? Bounds.Width / Page.Width : Bounds.Height / Page.Width) : 1f;
+            float degrees = 90f * (int)pane.RotateView;
             Matrix3x2 rotation = Matrix3x2.Rotation(degrees);
-            float originX = afr.Left + x, originY = afr.Top + y;
-            switch (pane.caz)
+            float originX = Bounds.Left + x, originY = Bounds.Top + y;
+            switch (pane.RotateView)
             {
-                case FlexViewerRotateView.Rotation90Clockwise: originX += afr.Width; break;
-                case FlexViewerRotateView.Rotation180: originX += afr.Width; originY += afr.Height; break;
-                case FlexViewerRotateView.Rotation90CounterClockwise: originY += afr.Height; break;
+                case FlexViewerRotateView.Rotation90Clockwise: originX += Bounds.Width; break;
+                case FlexViewerRotateView.Rotation180: originX += Bounds.Width; originY += Bounds.Height; break;
+                case FlexViewerRotateView.Rotation90CounterClockwise: originY += Bounds.Height; break;
             }
             Matrix3x2 scaling = Matrix3x2.Scale(scale);
             Matrix3x2 translation = Matrix3x2.Translation(originX, originY);
             Matrix3x2 turned = Matrix3x2.Multiply(ref scaling, ref rotation);
             context.PushAxisAlignedClip(clip, AntialiasMode.Aliased);
-            SolidColorBrush brush = pane.coq;
-            brush.SetColor(new ColorF(pane.cbu));
+            SolidColorBrush brush = pane.SharedBrush;
+            brush.SetColor(new ColorF(pane.PageColor));
             context.FillRectangle(clip, brush);
             context.Transform = Matrix3x2.Multiply(ref turned, ref translation);
-            Page.aic(context);
+            Page.Draw(context);
             context.Transform = Matrix3x2.Identity;
             context.PopAxisAlignedClip();
         }

@@ -14,45 +14,45 @@ namespace C1.WPF.FlexViewer
 
         internal PageModel(C1FlexViewerPane pane, C1DocumentSource document, int index)
         {
-            bbj = pane;
-            bbe = document;
-            bbf = index;
+            Pane = pane;
+            Document = document;
+            Index = index;
             System.Windows.Size size = document.GetPageSize(index);
-            bbg = (float)size.Width;
-            bbh = (float)size.Height;
+            Width = (float)size.Width;
+            Height = (float)size.Height;
         }
 
         /// <summary>The page index, from 0.</summary>
-        internal int bbf { get; private set; }
+        internal int Index { get; private set; }
 
         /// <summary>The pane showing the page.</summary>
-        internal C1FlexViewerPane bbj { get; private set; }
+        internal C1FlexViewerPane Pane { get; private set; }
 
         /// <summary>The document the page belongs to; null once the page is released.</summary>
-        internal C1DocumentSource bbe { get; private set; }
+        internal C1DocumentSource Document { get; private set; }
 
         /// <summary>The page width and height in device-independent pixels.</summary>
-        internal float bbg { get; private set; }
-        internal float bbh { get; private set; }
+        internal float Width { get; private set; }
+        internal float Height { get; private set; }
 
         /// <summary>
         /// Draws the page: its paper in the pane's page colour, then the document's content.
         /// </summary>
-        internal void aic(DeviceContext context)
+        internal void Draw(DeviceContext context)
         {
-            SolidColorBrush brush = bbj.coq;
-            brush.SetColor(new ColorF(bbj.cbu));
-            context.FillRectangle(new RectF(0f, 0f, bbg, bbh), brush);
-            if (bbe != null)
+            SolidColorBrush brush = Pane.SharedBrush;
+            brush.SetColor(new ColorF(Pane.PageColor));
+            context.FillRectangle(new RectF(0f, 0f, Width, Height), brush);
+            if (Document != null)
             {
-                bbe.RenderPage(bbf, context);
+                Document.RenderPage(Index, context);
             }
         }
 
         /// <summary>
         /// Stores a new thumbnail, releasing the previous one.
         /// </summary>
-        internal void bau(C1Bitmap thumbnail)
+        internal void SetThumbnail(C1Bitmap thumbnail)
         {
             if (_thumbnail != null)
             {
@@ -65,7 +65,7 @@ namespace C1.WPF.FlexViewer
         /// The thumbnail as a device bitmap of the context, or null before it is rendered. The
         /// caller disposes it.
         /// </summary>
-        internal Bitmap1 bav(DeviceContext context)
+        internal Bitmap1 GetThumbnailBitmap(DeviceContext context)
         {
             if (_thumbnail == null || !_thumbnail.HasImage)
             {
@@ -76,8 +76,8 @@ namespace C1.WPF.FlexViewer
 
         public void Dispose()
         {
-            bau(null);
-            bbe = null;
+            SetThumbnail(null);
+            Document = null;
         }
     }
 }
