@@ -156,16 +156,16 @@ internal class Ref3dToken : XLPtgToken
 
         // The column word packs the column in bits 0-13, the column relative flag in bit 14 and
         // the row relative flag in bit 15.
-        ushort colu = reader.ReadUInt16();
+        ushort columnWord = reader.ReadUInt16();
         
         //Bits 0 - 13
-        _column = colu & 0x3fff;
+        _column = columnWord & 0x3fff;
         
         //Bit 15
-        _rowType = (XLReferenceType)(byte)((colu & 0x8000) >> 15);
+        _rowType = (XLReferenceType)((columnWord & 0x8000) >> 15);
 
         //Bit 14
-        _colType = (XLReferenceType)(byte)((colu & 0x4000) >> 14);
+        _colType = (XLReferenceType)((columnWord & 0x4000) >> 14);
     }
 
     /// <summary>
@@ -180,22 +180,22 @@ internal class Ref3dToken : XLPtgToken
         base.WriteTo(writer);
         writer.Write(_xtiIndex);
 
-        ushort cch2 = (ushort)0;
+        ushort columnWord = 0;
         if (_rowType == XLReferenceType.Relative)
         {
             // Same bit layout ReadFrom decodes: bit 15 for a relative row, bit 14 for a relative
             // column.
-            cch2 |= 0x8000;
+            columnWord |= 0x8000;
         }
         if (_colType == XLReferenceType.Relative)
         {
-            cch2 |= 0x4000;
+            columnWord |= 0x4000;
         }
 
         writer.Write((ushort)_row);
         // The column must fit in 14 bits; larger values would spill into the flag bits.
-        cch2 |= (ushort)_column;
-        writer.Write(cch2);
+        columnWord |= (ushort)_column;
+        writer.Write(columnWord);
     }
 
     /// <summary>
@@ -554,17 +554,17 @@ internal class Area3dToken : Ref3dToken
         Row = reader.ReadUInt16();
         _lastRow = reader.ReadUInt16();
 
-        ushort cch2 = reader.ReadUInt16();
-        ushort lastCch2 = reader.ReadUInt16();
+        ushort columnWord = reader.ReadUInt16();
+        ushort lastColumnWord = reader.ReadUInt16();
 
-        Column = cch2 & 0x3fff;
-        _lastCol = lastCch2 & 0x3fff;
+        Column = columnWord & 0x3fff;
+        _lastCol = lastColumnWord & 0x3fff;
 
-        RowRelativity = (XLReferenceType)(byte)((cch2 & 0x8000) >> 15);
-        ColumnRelativity = (XLReferenceType)(byte)((cch2 & 0x4000) >> 14);
+        RowRelativity = (XLReferenceType)((columnWord & 0x8000) >> 15);
+        ColumnRelativity = (XLReferenceType)((columnWord & 0x4000) >> 14);
 
-        _lastRowType = (XLReferenceType)(byte)((lastCch2 & 0x8000) >> 15);
-        _lastColType = (XLReferenceType)(byte)((lastCch2 & 0x4000) >> 14);
+        _lastRowType = (XLReferenceType)((lastColumnWord & 0x8000) >> 15);
+        _lastColType = (XLReferenceType)((lastColumnWord & 0x4000) >> 14);
     }
 
     /// <summary>
@@ -578,36 +578,36 @@ internal class Area3dToken : Ref3dToken
 
         writer.Write((ushort)XtiIndex);
 
-        ushort cch2 = (ushort)0;
-        ushort lastCch2 = (ushort)0;
+        ushort columnWord = 0;
+        ushort lastColumnWord = 0;
 
         if (RowRelativity == XLReferenceType.Relative)
         {
-            cch2 |= 0x8000;
+            columnWord |= 0x8000;
         }
         if (ColumnRelativity == XLReferenceType.Relative)
         {
-            cch2 |= 0x4000;
+            columnWord |= 0x4000;
         }
         if (_lastRowType == XLReferenceType.Relative)
         {
-            lastCch2 |= 0x8000;
+            lastColumnWord |= 0x8000;
         }
         if (_lastColType == XLReferenceType.Relative)
         {
-            lastCch2 |= 0x4000;
+            lastColumnWord |= 0x4000;
         }
 
         //write cells
         writer.Write((ushort)Row);
         // The end row and column are cut down to the book's last row and column, so ranges grown
         // by inserts stay within the grid.
-        writer.Write((ushort)Math.Min(this.Book.MaxRows - 1, (int)(ushort)_lastRow));
-        cch2 |= (ushort)Column;
-        lastCch2 |= (ushort)Math.Min(this.Book.MaxCols - 1, (int)(ushort)_lastCol);
+        writer.Write((ushort)Math.Min(this.Book.MaxRows - 1, (ushort)_lastRow));
+        columnWord |= (ushort)Column;
+        lastColumnWord |= (ushort)Math.Min(this.Book.MaxCols - 1, (ushort)_lastCol);
 
-        writer.Write(cch2);
-        writer.Write(lastCch2);
+        writer.Write(columnWord);
+        writer.Write(lastColumnWord);
     }
 
     /// <summary>

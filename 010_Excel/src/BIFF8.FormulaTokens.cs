@@ -130,7 +130,7 @@ internal abstract class FormulaToken
     internal void SetValueClass(byte tokenID)
     {
         // Keeps only the top bits of the token byte, which hold the value class.
-        _vt = (VT)(byte)(tokenID >> 5);
+        _vt = (VT)(tokenID >> 5);
     }
 
     /// <summary>
@@ -187,10 +187,10 @@ internal abstract class FormulaToken
     {
         FormulaToken token = null;
         byte tokenBase = reader.ReadByte();
-        VT vt = (VT)(byte)(tokenBase >> 5);
+        VT vt = (VT)(tokenBase >> 5);
         // Tokens with bit 6 set are normalised to have bit 5 set too, so both class variants of an
         // operand map to the same token kind.
-        TokenType tokenType = (TokenType)(byte)(((tokenBase & 0x40) != 0 ? tokenBase | 0x20 : tokenBase) & 0x3f);
+        TokenType tokenType = (TokenType)(((tokenBase & 0x40) != 0 ? tokenBase | 0x20 : tokenBase) & 0x3f);
         switch (tokenType)
         {
             case TokenType.No:

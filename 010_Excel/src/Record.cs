@@ -575,8 +575,8 @@ internal class BiffWriter
 
 		if (str.Length > 32767)
 			str = str.Substring(0, 32767);
-		bool isMultybyte;
-		byte[] buffer = GetBytes(str, false, out isMultybyte);
+		bool isCompressed;
+		byte[] buffer = GetBytes(str, false, out isCompressed);
 		int minLen = (buffer.Length + 1 + (buffer.Length == 0 ? 0 : usesCompressdCharsLen ? 1: 2));
 		if (Writer.BaseStream.Length > 0 && (int)Writer.BaseStream.Length + minLen > 8214)
 		{
@@ -598,7 +598,7 @@ internal class BiffWriter
 				BeginRecord(RecordType.XLCONTINUE);
 			}
 			int len = Math.Min(maxLen, buffer.Length - idx);
-			byte flag = (byte)(isMultybyte ? 0 : 1);
+			byte flag = (byte)(isCompressed ? 0 : 1);
 			if (formattingRuns.Count > 0)
 				flag = (byte)(flag | 0x8);
 			Writer.Write(flag);
@@ -617,22 +617,22 @@ internal class BiffWriter
 		}
 	}
 
-	private static byte[] GetBytes(string str, bool forceUnicode, out bool isMultybyte)
+	private static byte[] GetBytes(string str, bool forceUnicode, out bool isCompressed)
 	{
 		byte[] unicodeBuf = System.Text.Encoding.Unicode.GetBytes(str);
 		byte[] compressedBuf = Encoding1252.GetBytes(str);
-		isMultybyte = false;
+		isCompressed = false;
 		if (!forceUnicode && unicodeBuf.Length == 2 * compressedBuf.Length)
 		{
-			isMultybyte = true;
+			isCompressed = true;
 			for (int i = 0; i < compressedBuf.Length; i++)
 				if (unicodeBuf[2 * i] != compressedBuf[i] || unicodeBuf[2 * i + 1] != 0)
 				{
-					isMultybyte = false;
+					isCompressed = false;
 					break;
 				}
 		}
-		if (isMultybyte)
+		if (isCompressed)
 			return compressedBuf;
 		else
 			return unicodeBuf;
@@ -640,15 +640,15 @@ internal class BiffWriter
 
 	internal static bool NeedsUnicode(string str)
 	{
-		bool isMultybyte;
-		GetBytes(str, false, out isMultybyte);
-		return !isMultybyte;
+		bool isCompressed;
+		GetBytes(str, false, out isCompressed);
+		return !isCompressed;
 	}
 
 	internal void WriteRawString(string str, bool isMultibyte)
 	{
-		bool isMultybyte;
-		byte[] buffer = GetBytes(str, isMultibyte, out isMultybyte);
+		bool isCompressed;
+		byte[] buffer = GetBytes(str, isMultibyte, out isCompressed);
 		Writer.Write(buffer, 0, buffer.Length);
 	}
 }

@@ -22,7 +22,7 @@ internal class CellReferenceToken : ReferenceToken
     int nRow = _nRow;
     // Folding applies only when the reference mode is 0; in any other mode the fields are written
     // unchanged.
-    if ((int)_referenceMode == 0)
+    if (_referenceMode == CompatibilityMode.Excel2007)
     {
       // An offset past the older limit is moved down by the difference between the two formats'
       // limits, so a value counted against the larger grid fits the smaller one.
@@ -86,7 +86,7 @@ internal class AreaReferenceToken : RangeReferenceToken
     int nRow = _nRow;
     int nCol2 = _nCol2;
     int nRow2 = _nRow2;
-    if ((int)_referenceMode == 0)
+    if (_referenceMode == CompatibilityMode.Excel2007)
     {
       if (_nCol > C1XLBook.GetMaxColumnCount(CompatibilityMode.Excel2003))
         _nCol -= C1XLBook.GetMaxColumnCount(CompatibilityMode.Excel2007) - C1XLBook.GetMaxColumnCount(CompatibilityMode.Excel2003);
