@@ -35,7 +35,7 @@ namespace C1.WPF.Ssrs
         public static readonly string AltDirectorySeparator = new string(Path.AltDirectorySeparatorChar, 1);
 
         // Private instance members.
-        private string _rs;
+        private string _reportServer;
         private ConnectionOptions _options;
         private CultureInfo _language;
 
@@ -473,7 +473,7 @@ namespace C1.WPF.Ssrs
 
         public virtual void SetConnectionOptions(string reportServer, ConnectionOptions connectionOptions)
         {
-            _rs = reportServer;
+            _reportServer = reportServer;
             _options = connectionOptions;
         }
 
@@ -491,7 +491,7 @@ namespace C1.WPF.Ssrs
         /// </summary>
         public string ReportServer
         {
-            get { return _rs; }
+            get { return _reportServer; }
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace C1.WPF.Ssrs
 
         internal class ReportRpl : ReportSession.ReportFormat
         {
-            private const string HTML5 = "<DeviceInfo><Toolbar>False</Toolbar><SecondaryStreams>Embedded</SecondaryStreams><StreamNames>False</StreamNames><PageCountMode>Estimate</PageCountMode><StartPage>{0}</StartPage><EndPage>{1}</EndPage><ErrorResponsiveAsXml>true</ErrorResponsiveAsXml><AllowNewSessions>false</AllowNewSessions><MeasureItems>True</MeasureItems></DeviceInfo>";
+            private const string deviceInfoFormat = "<DeviceInfo><Toolbar>False</Toolbar><SecondaryStreams>Embedded</SecondaryStreams><StreamNames>False</StreamNames><PageCountMode>Estimate</PageCountMode><StartPage>{0}</StartPage><EndPage>{1}</EndPage><ErrorResponsiveAsXml>true</ErrorResponsiveAsXml><AllowNewSessions>false</AllowNewSessions><MeasureItems>True</MeasureItems></DeviceInfo>";
 
 			internal override string BuildDeviceInfo(PageLayout pageLayout, int? dpiX, int? dpiY)
             {
@@ -74,14 +74,14 @@ namespace C1.WPF.Ssrs
                 {
                     throw new ArgumentException();
                 }
-				return string.Format(HTML5,
+				return string.Format(deviceInfoFormat,
 					pageNumberStart, pageNumberEnd);
 			}
 			internal override string BuildDeviceInfo(PageLayout pageLayout)
             {
 				// Start and end pages of 0 are what GetPageCount sends for its full render, whose
 				// output is discarded.
-				return string.Format(HTML5,
+				return string.Format(deviceInfoFormat,
 					0, 0);
 			}
 
@@ -254,7 +254,7 @@ namespace C1.WPF.Ssrs
 
         internal class ReportRgdi: ReportSession.ReportFormat
         {
-            private const string HTML5 = "<DeviceInfo><Toolbar>False</Toolbar><SecondaryStreams>Embedded</SecondaryStreams><StreamNames>False</StreamNames><PageCountMode>Estimate</PageCountMode><StartPage>{0}</StartPage><EndPage>{1}</EndPage><ErrorResponsiveAsXml>true</ErrorResponsiveAsXml><AllowNewSessions>false</AllowNewSessions><MeasureItems>True</MeasureItems></DeviceInfo>";
+            private const string deviceInfoFormat = "<DeviceInfo><Toolbar>False</Toolbar><SecondaryStreams>Embedded</SecondaryStreams><StreamNames>False</StreamNames><PageCountMode>Estimate</PageCountMode><StartPage>{0}</StartPage><EndPage>{1}</EndPage><ErrorResponsiveAsXml>true</ErrorResponsiveAsXml><AllowNewSessions>false</AllowNewSessions><MeasureItems>True</MeasureItems></DeviceInfo>";
 
 			internal override string BuildDeviceInfo(PageLayout pageLayout, int? dpiX, int? dpiY)
             {
@@ -269,12 +269,12 @@ namespace C1.WPF.Ssrs
                 {
                     throw new ArgumentException();
                 }
-				return string.Format(HTML5,
+				return string.Format(deviceInfoFormat,
 					pageNumberStart, pageNumberEnd);
 			}
 			internal override string BuildDeviceInfo(PageLayout pageLayout)
             {
-				return string.Format(HTML5,
+				return string.Format(deviceInfoFormat,
 					0, 0);
 			}
 

@@ -243,10 +243,10 @@ namespace C1.WPF.Ssrs
                 // setup report web service
                 Binding binding = CreateBinding(reportServer);
                 this._reportingService = new ChannelFactory<ReportingService2005.ReportingService2005SoapChannel>(
-                    binding, new EndpointAddress(Combine(reportServer, "ReportService2005.asmx")));
+                    binding, new EndpointAddress(Combine(reportServer, RS)));
                 OnProcessClientCredentials(this._reportingService.Credentials);
                 this._reportExecutionService = new ChannelFactory<ReportExecutionServiceSoapChannel>(
-                    binding, new EndpointAddress(Combine(reportServer, "ReportExecution2005.asmx")));
+                    binding, new EndpointAddress(Combine(reportServer, RE)));
                 OnProcessClientCredentials(this._reportExecutionService.Credentials);
             }
         }
@@ -279,12 +279,12 @@ namespace C1.WPF.Ssrs
                 {
                     // Open report.
                     
-                    if (reportAddress is ReportAddress ra1)
+                    if (reportAddress is ReportAddress pathAddress)
                     {
                         using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                         {
                             var request = new LoadReportRequest();
-                            request.Report = CheckReportPath(ra1.ReportPath);
+                            request.Report = CheckReportPath(pathAddress.ReportPath);
                             var response = reportExecution.proxy.BeginLoadReport(request, null, null);
                             // Blocks until the call finishes or the token fires. An index of 1
                             // means cancellation won, and the channel is aborted so the pending
@@ -299,16 +299,16 @@ namespace C1.WPF.Ssrs
                             reportExecutionInfo = reportExecution.proxy.EndLoadReport(response).executionInfo;
                         }
                     }
-                    else if (reportAddress is DrillthroughReportAddress ra2)
+                    else if (reportAddress is DrillthroughReportAddress drillthroughAddress)
                     {
                         using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                         {
                             var request = new LoadDrillthroughTargetRequest();
                             request.ExecutionHeader = new ExecutionHeader
                             {
-                                ExecutionID = ra2.ExecutionID
+                                ExecutionID = drillthroughAddress.ExecutionID
                             };
-                            request.DrillthroughID = ra2.DrillthroughID;
+                            request.DrillthroughID = drillthroughAddress.DrillthroughID;
                             var response = reportExecution.proxy.BeginLoadDrillthroughTarget(request, null, null);
                             if (!response.CompletedSynchronously &&
                                 WaitHandle.WaitAny(new WaitHandle[] { response.AsyncWaitHandle, cancellationToken.WaitHandle }) ==
@@ -320,14 +320,14 @@ namespace C1.WPF.Ssrs
                             reportExecutionInfo = reportExecution.proxy.EndLoadDrillthroughTarget(response).ExecutionInfo;
                         }
                     }
-                    else if (reportAddress is SessionReportAddress ra3)
+                    else if (reportAddress is SessionReportAddress sessionAddress)
                     {
                         using (var scope = base.OnOperationContextChanged(reportExecution.proxy))
                         {
                             var request = new GetExecutionInfoRequest();
                             request.ExecutionHeader = new ExecutionHeader
                             {
-                                ExecutionID = ra3.SessionID
+                                ExecutionID = sessionAddress.SessionID
                             };
                             request.TrustedUserHeader = new TrustedUserHeader();
                             var response = reportExecution.proxy.BeginGetExecutionInfo(request, null, null);
@@ -818,10 +818,9 @@ namespace C1.WPF.Ssrs
                         SortResponse srcResult = reportExecution.proxy.EndSort(response);
                         // Server page numbers are one-based. Subtracting 1 gives the zero-based
                         // index used by GetContent, so server page 1 becomes index 0.
-                        var dstResult = new ReportPosition(
+                        return new ReportPosition(
                             srcResult.ReportItem,
                             srcResult.PageNumber-1);
-                        return dstResult;
                     }
                 }
                 catch (Exception ex)
@@ -864,8 +863,7 @@ namespace C1.WPF.Ssrs
                         NavigateDocumentMapResponse srcResult = reportExecution.proxy.EndNavigateDocumentMap(response);
                         // Echoes the requested ID back as the position's item and converts the
                         // page to zero-based.
-                        var dstResult = new ReportPosition(docMapID, srcResult.PageNumber - 1);
-                        return dstResult;
+                        return new ReportPosition(docMapID, srcResult.PageNumber - 1);
                     }
                 }
                 catch (Exception ex)
@@ -907,8 +905,7 @@ namespace C1.WPF.Ssrs
                         NavigateBookmarkResponse srcResult = reportExecution.proxy.EndNavigateBookmark(response);
                         // Uses the server's unique name for the target item. The page number is
                         // made zero-based as in the other navigation calls.
-                        var dstResult = new ReportPosition(srcResult.UniqueName, srcResult.PageNumber-1);
-                        return dstResult;
+                        return new ReportPosition(srcResult.UniqueName, srcResult.PageNumber-1);
                     }
                 }
                 catch (Exception ex)

@@ -54,7 +54,7 @@ namespace C1.WPF.Ssrs
         Binding binding = CreateBinding(reportServer);
         m_ReportingServiceFactory = new ChannelFactory<ReportingService2005SoapChannel>(
           binding,
-          new EndpointAddress(Combine(reportServer, "ReportService2005.asmx")));
+          new EndpointAddress(Combine(reportServer, RS)));
         // Credentials must be applied before the first CreateChannel. Channels created afterwards
         // would not pick up the change.
         OnProcessClientCredentials(m_ReportingServiceFactory.Credentials);
@@ -251,9 +251,9 @@ namespace C1.WPF.Ssrs.RplReader
       m_PageContentOffsets = new List<long>();
       // The stream must start with the signature string. Then come a six-byte version, the file
       // marker 0 and the version marker 2, and only after them the report properties record.
-      if (ReadStringUTF8() != "RPLIF")
+      if (ReadStringUTF8() != Signature)
       {
-        throw new RplParsingException(RplStrings.KeyNotValidRpl, new object[] { "RPLIF" });
+        throw new RplParsingException(RplStrings.KeyNotValidRpl, new object[] { Signature });
       }
       Recs.Version sver = new Recs.Version();
       sver.ReadRec(this);
@@ -722,7 +722,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 
     protected virtual byte FinishCode
     {
-      get { return 0xFF; }
+      get { return c_RecType_Terminator; }
     }
     protected abstract RecTable Table { get; }
   }

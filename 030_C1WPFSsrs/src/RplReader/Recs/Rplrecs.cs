@@ -9,49 +9,49 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 			// Markers shared with every report item come first. The markers below add the
 			// properties record (15) and the child item kinds.
 			ChildTable.Add(m_Table);
-			ChildTable.Add(15, delegate()
+			ChildTable.Add(c_ElementProperties, delegate()
 			{
 				return new RectangleProperties();
 			}, null);
-			ChildTable.Add(8, delegate()
+			ChildTable.Add(c_Line, delegate()
 			{
 				return new Line();
 			}, null);
-			ChildTable.Add(9, delegate()
+			ChildTable.Add(c_Image, delegate()
 			{
 				return new Image();
 			}, null);
-			ChildTable.Add(10, delegate()
+			ChildTable.Add(c_Rectangle, delegate()
 			{
 				// A rectangle may contain rectangles, so nesting is recursive through this same
 				// table.
 				return new Rectangle();
 			}, null);
-			ChildTable.Add(7, delegate()
+			ChildTable.Add(c_RichTextBox, delegate()
 			{
 				return new RichTextBox();
 			}, null);
-			ChildTable.Add(11, delegate()
+			ChildTable.Add(c_Chart, delegate()
 			{
 				return new Chart();
 			}, null);
-			ChildTable.Add(21, delegate()
+			ChildTable.Add(c_Map, delegate()
 			{
 				return new Map();
 			}, null);
-			ChildTable.Add(14, delegate()
+			ChildTable.Add(c_GaugePanel, delegate()
 			{
 				return new GaugePanel();
 			}, null);
-			ChildTable.Add(12, delegate()
+			ChildTable.Add(c_SubReport, delegate()
 			{
 				return new SubReport();
 			}, null);
-			ChildTable.Add(13, delegate()
+			ChildTable.Add(c_Tablix, delegate()
 			{
 				return new Tablix();
 			}, null);
-			ChildTable.Add(16, delegate()
+			ChildTable.Add(c_Measurements, delegate()
 			{
 				return new Measurements();
 			}, null);
@@ -92,67 +92,67 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 			// match the record: ByteBool.False for flags, 0f for floats, and null where none
 			// applies.
 			ChildTable.Add(m_Table);
-			ChildTable.Add(7, delegate()
+			ChildTable.Add(c_ActionInfo, delegate()
 			{
 				return new ActionInfo();
 			}, null);
-			ChildTable.Add(27, delegate()
+			ChildTable.Add(c_Value, delegate()
 			{
 				return new StringRec();
 			}, null);
-			ChildTable.Add(28, delegate()
+			ChildTable.Add(c_ToggleState, delegate()
 			{
 				return new EnumRec<ByteBool>();
 			}, ByteBool.False);
-			ChildTable.Add(30, delegate()
+			ChildTable.Add(c_SortState, delegate()
 			{
 				return new EnumRec<SortType>();
 			}, SortType.None);
-			ChildTable.Add(32, delegate()
+			ChildTable.Add(c_IsToggleParent, delegate()
 			{
 				return new EnumRec<ByteBool>();
 			}, ByteBool.False);
-			ChildTable.Add(36, delegate()
+			ChildTable.Add(c_ContentHeight, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
-			ChildTable.Add(37, delegate()
+			ChildTable.Add(c_ContentOffset, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
-			ChildTable.Add(46, delegate()
+			ChildTable.Add(c_ProcessedWithError, delegate()
 			{
 				return new EnumRec<ByteBool>();
 			}, ByteBool.False);
-			ChildTable.Add(33, delegate()
+			ChildTable.Add(c_TypeCode, delegate()
 			{
 				return new EnumRec<TypeCode>();
 			}, TypeCode.String);
-			ChildTable.Add(34, delegate()
+			ChildTable.Add(c_OriginalValue, delegate()
 			{
 				return new ValueRec();
 			}, null);
-			ChildTable.Add(25, delegate()
+			ChildTable.Add(c_CanGrow, delegate()
 			{
 				return new EnumRec<ByteBool>();
 			}, ByteBool.False);
-			ChildTable.Add(26, delegate()
+			ChildTable.Add(c_CanShrink, delegate()
 			{
 				return new EnumRec<ByteBool>();
 			}, ByteBool.False);
-			ChildTable.Add(29, delegate()
+			ChildTable.Add(c_CanSort, delegate()
 			{
 				return new EnumRec<ByteBool>();
 			}, ByteBool.False);
-			ChildTable.Add(31, delegate()
+			ChildTable.Add(c_Formula, delegate()
 			{
 				return new StringRec();
 			}, null);
-			ChildTable.Add(35, delegate()
+			ChildTable.Add(c_IsSimple, delegate()
 			{
 				return new EnumRec<ByteBool>();
 			}, ByteBool.False);
-			ChildTable.Add(45, delegate()
+			ChildTable.Add(c_FormattedValueExpressionBased, delegate()
 			{
 				return new EnumRec<ByteBool>();
 			}, ByteBool.False);
@@ -196,59 +196,59 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		static TextRunProperties()
 		{
 			ChildTable = new RecTable();
-			ChildTable.Add(4, delegate()
+			ChildTable.Add(c_UniqueName, delegate()
 			{
 				return new StringRec();
 			}, null);
-			ChildTable.Add(5, delegate()
+			ChildTable.Add(c_ID, delegate()
 			{
 				return new StringRec();
 			}, null);
-			ChildTable.Add(6, delegate()
+			ChildTable.Add(c_Style, delegate()
 			{
 				return new ElementStyle();
 			}, null);
-			ChildTable.Add(7, delegate()
+			ChildTable.Add(c_Markup, delegate()
 			{
 				return new EnumRec<MarkupType>();
 			}, MarkupType.None);
-			ChildTable.Add(8, delegate()
+			ChildTable.Add(c_Label, delegate()
 			{
 				return new StringRec();
 			}, null);
-			ChildTable.Add(9, delegate()
+			ChildTable.Add(c_ToolTip, delegate()
 			{
 				return new StringRec();
 			}, null);
-			ChildTable.Add(10, delegate()
+			ChildTable.Add(c_Value, delegate()
 			{
 				return new StringRec();
 			}, null);
-			ChildTable.Add(11, delegate()
+			ChildTable.Add(c_ActionInfo, delegate()
 			{
 				return new ActionInfo();
 			}, null);
-			ChildTable.Add(12, delegate()
+			ChildTable.Add(c_Formula, delegate()
 			{
 				return new StringRec();
 			}, null);
-			ChildTable.Add(13, delegate()
+			ChildTable.Add(c_ProcessedWithError, delegate()
 			{
 				return new EnumRec<ByteBool>();
 			}, ByteBool.False);
-			ChildTable.Add(0, delegate()
+			ChildTable.Add(c_ContentTop, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
-			ChildTable.Add(1, delegate()
+			ChildTable.Add(c_ContentLeft, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
-			ChildTable.Add(2, delegate()
+			ChildTable.Add(c_ContentWidth, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
-			ChildTable.Add(3, delegate()
+			ChildTable.Add(c_ContentHeight, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
@@ -275,7 +275,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		static TextRun()
 		{
 			ChildTable = new RecTable();
-			ChildTable.Add(15, delegate()
+			ChildTable.Add(c_ElementProperties, delegate()
 			{
 				return new TextRunProperties();
 			}, null);
@@ -319,55 +319,55 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		static ParagraphProperties()
 		{
 			ChildTable = new RecTable();
-			ChildTable.Add(4, delegate()
+			ChildTable.Add(c_UniqueName, delegate()
 			{
 				return new StringRec();
 			}, null);
-			ChildTable.Add(5, delegate()
+			ChildTable.Add(c_ID, delegate()
 			{
 				return new StringRec();
 			}, null);
-			ChildTable.Add(6, delegate()
+			ChildTable.Add(c_Style, delegate()
 			{
 				return new ElementStyle();
 			}, null);
-			ChildTable.Add(7, delegate()
+			ChildTable.Add(c_ListStyle, delegate()
 			{
 				return new EnumRec<ListType>();
 			}, ListType.None);
-			ChildTable.Add(8, delegate()
+			ChildTable.Add(c_ListLevel, delegate()
 			{
 				return new Int32Rec();
 			}, 0);
-			ChildTable.Add(14, delegate()
+			ChildTable.Add(c_ParagraphNumber, delegate()
 			{
 				return new Int32Rec();
 			}, 0);
-			ChildTable.Add(15, delegate()
+			ChildTable.Add(c_FirstLine, delegate()
 			{
 				return new EnumRec<ByteBool>();
 			}, 0);
-			ChildTable.Add(0, delegate()
+			ChildTable.Add(c_ContentTop, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
-			ChildTable.Add(1, delegate()
+			ChildTable.Add(c_ContentLeft, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
-			ChildTable.Add(2, delegate()
+			ChildTable.Add(c_ContentWidth, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
-			ChildTable.Add(3, delegate()
+			ChildTable.Add(c_ContentHeight, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
-			ChildTable.Add(12, delegate()
+			ChildTable.Add(c_SpaceBefore, delegate()
 			{
 				return new RplSizeRec();
 			}, null);
-			ChildTable.Add(13, delegate()
+			ChildTable.Add(c_SpaceAfter, delegate()
 			{
 				return new RplSizeRec();
 			}, null);
@@ -391,12 +391,12 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		/// </summary>
 		public ElementStyle GetSharedStyle()
 		{
-			return GetSharedStyle(6);
+			return GetSharedStyle(c_Style);
 		}
 		
 		public ElementStyle GetNonSharedStyle()
 		{
-			return GetNonSharedStyle(6);
+			return GetNonSharedStyle(c_Style);
 		}
 	}
 	
@@ -428,7 +428,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				offsets.Add(rr.ReadInt64());
 			}
 			Offsets = offsets.ToArray();
-			if (rr.ReadByte() != 255)
+			if (rr.ReadByte() != c_RecType_Terminator)
 				throw new RplParsingException();
 		}
 	}
@@ -456,7 +456,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				offsets.Add(rr.ReadInt64());
 			}
 			OffsetsParagraphContent = offsets.ToArray();
-			if (rr.ReadByte() != 255)
+			if (rr.ReadByte() != c_RecType_Terminator)
 				throw new RplParsingException();
 		}
 	}
@@ -471,19 +471,19 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		{
 			ChildTable = new RecTable();
 			ChildTable.Add(m_Table);
-			ChildTable.Add(15, delegate()
+			ChildTable.Add(c_ElementProperties, delegate()
 			{
 				return new RichTextBoxProperties();
 			}, null);
-			ChildTable.Add(20, delegate()
+			ChildTable.Add(c_TextRun, delegate()
 			{
 				return new TextRun();
 			}, null);
-			ChildTable.Add(19, delegate()
+			ChildTable.Add(c_Paragraph, delegate()
 			{
 				return new Paragraph();
 			}, null);
-			ChildTable.Add(18, delegate()
+			ChildTable.Add(c_RichTextBoxStructure, delegate()
 			{
 				return new RichTextBoxStructure();
 			}, null);
@@ -542,7 +542,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 			while (!rr.Eof)
 			{
 				var b = rr.ReadByte();
-				if (b == 255)
+				if (b == c_RecType_Terminator)
 					break;
 				if (b != c_TablixBodyCell)
 					throw new RplParsingException();
@@ -650,19 +650,19 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		static TablixMemberDef()
 		{
 			ChildTable = new RecTable();
-			ChildTable.Add(0, delegate()
+			ChildTable.Add(c_DefinitionPath, delegate()
 			{
 				return new StringRec();
 			}, null);
-			ChildTable.Add(1, delegate()
+			ChildTable.Add(c_Level, delegate()
 			{
 				return new Int32Rec();
 			}, 0);
-			ChildTable.Add(2, delegate()
+			ChildTable.Add(c_MemberCellIndex, delegate()
 			{
 				return new Int32Rec();
 			}, 0);
-			ChildTable.Add(3, delegate()
+			ChildTable.Add(c_MemberDefState, delegate()
 			{
 				return new EnumRec<TablixMemberDefState>();
 			}, TablixMemberDefState.None);
@@ -727,42 +727,42 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		static TablixCellBase()
 		{
 			s_Table = new RecTable();
-			s_Table.Add(4, delegate()
+			s_Table.Add(c_CellItemOffset, delegate()
 			{
 				// The default literal matches the record's value type: -1L for the Int64 offset,
 				// int 1 for the spans.
 				return new Int64Rec();
 			}, -1L);
-			s_Table.Add(5, delegate()
+			s_Table.Add(c_ColSpan, delegate()
 			{
 				// A cell spans one column and one row unless the stream says otherwise.
 				return new Int32Rec();
 			}, 1);
-			s_Table.Add(6, delegate()
+			s_Table.Add(c_RowSpan, delegate()
 			{
 				return new Int32Rec();
 			}, 1);
-			s_Table.Add(8, delegate()
+			s_Table.Add(c_ColumnIndex, delegate()
 			{
 				return new Int32Rec();
 			}, -1);
-			s_Table.Add(13, delegate()
+			s_Table.Add(c_CellItemState, delegate()
 			{
 				return new EnumRec<ItemState>();
 			}, ItemState.None);
-			s_Table.Add(0, delegate()
+			s_Table.Add(c_ContentTop, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
-			s_Table.Add(1, delegate()
+			s_Table.Add(c_ContentLeft, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
-			s_Table.Add(2, delegate()
+			s_Table.Add(c_ContentWidth, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
-			s_Table.Add(3, delegate()
+			s_Table.Add(c_ContentHeight, delegate()
 			{
 				return new FloatRec();
 			}, 0f);
@@ -782,7 +782,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 			s_Table = new RecTable();
 			// Base markers are copied before marker 9 is added.
 			s_Table.Add(TablixCellBase.s_Table);
-			s_Table.Add(9, delegate()
+			s_Table.Add(c_RowIndex, delegate()
 			{
 				return new Int32Rec();
 			}, -1);
@@ -816,23 +816,23 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 			// Builds on the header table: base cell markers, row index 9, then the markers added
 			// here.
 			s_Table.Add(TablixHeaderCellBase.s_Table);
-			s_Table.Add(7, delegate()
+			s_Table.Add(c_DefIndex, delegate()
 			{
 				return new Int32Rec();
 			}, -1);
-			s_Table.Add(10, delegate()
+			s_Table.Add(c_GroupLabel, delegate()
 			{
 				return new StringRec();
 			}, null);
-			s_Table.Add(11, delegate()
+			s_Table.Add(c_UniqueName, delegate()
 			{
 				return new StringRec();
 			}, null);
-			s_Table.Add(12, delegate()
+			s_Table.Add(c_State, delegate()
 			{
 				return new EnumRec<TablixMemberState>();
 			}, TablixMemberState.None);
-			s_Table.Add(14, delegate()
+			s_Table.Add(c_RecursiveToggleLevel, delegate()
 			{
 				return new Int32Rec();
 			}, -1);
@@ -881,19 +881,19 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		static TablixRow()
 		{
 			ChildTable = new RecTable();
-			ChildTable.Add(10, delegate()
+			ChildTable.Add(c_TablixCorner, delegate()
 			{
 				return new TablixCorner();
 			}, null);
-			ChildTable.Add(11, delegate()
+			ChildTable.Add(c_TablixColumnHeader, delegate()
 			{
 				return new TablixColumnHeader();
 			}, null);
-			ChildTable.Add(12, delegate()
+			ChildTable.Add(c_TablixRowHeader, delegate()
 			{
 				return new TablixRowHeader();
 			}, null);
-			ChildTable.Add(9, delegate()
+			ChildTable.Add(c_TablixBodyRowCells, delegate()
 			{
 				return new TablixBodyRowCells();
 			}, null);
@@ -948,48 +948,48 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				var type = rr.ReadByte();
 				switch (type)
 				{
-				case 0:
+				case c_ColumnHeaderRows:
 					ColumnHeaderRows = rr.ReadInt32();
 					break;
-				case 1:
+				case c_RowHeaderColumns:
 					RowHeaderColumns = rr.ReadInt32();
 					break;
-				case 2:
+				case c_ColsBeforeRowHeader:
 					ColsBeforeRowHeader = rr.ReadInt32();
 					break;
-				case 3:
+				case c_LayoutDirection:
 					LayoutDirection = (Direction)rr.ReadByte();
 					break;
-				case 4:
+				case c_ColumnsWidths:
 					ColumnsWidths = new ColumnsWidths();
 					ColumnsWidths.ReadRec(rr);
 					break;
-				case 5:
+				case c_RowHeights:
 					RowHeights = new RowHeights();
 					RowHeights.ReadRec(rr);
 					break;
-				case 6:
+				case c_ContentTop:
 					ContentTop = rr.ReadFloat();
 					break;
-				case 7:
+				case c_ContentLeft:
 					ContentLeft = rr.ReadFloat();
 					break;
-				case 14:
+				case c_TablixRowMembersDef:
 					TablixRowMembersDef = new TablixRowColMembersDef();
 					TablixRowMembersDef.ReadRec(rr);
 					break;
-				case 15:
+				case c_TablixColMembersDef:
 					TablixColMembersDef = new TablixRowColMembersDef();
 					TablixColMembersDef.ReadRec(rr);
 					break;
-				case 8:
+				case c_TablixRow:
 					{
 					var tr = new TablixRow();
 					tr.ReadRec(rr);
 					Rows.Add(tr);
 					break;
 					}
-				case 255:
+				case c_RecType_Terminator:
 					return;
 				// Field sizes differ per tag and are not stored, so an unknown tag cannot be
 				// skipped and aborts the read.
