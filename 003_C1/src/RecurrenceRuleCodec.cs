@@ -331,32 +331,32 @@ internal class RecurrenceRuleCodec
 		}
 		else
 		{
-			rule.y = parser.count;
+			rule.count = parser.count;
 		}
-		rule.s = parser.interval;
-		rule.q = parser.weekStart;
+		rule.interval = parser.interval;
+		rule.weekStart = parser.weekStart;
 		rule.type = parser.frequency;
 		switch (parser.frequency)
 		{
 			case RecurrenceTypeEnum.Weekly:
-				rule.weekNumber = WeekdayOccurrence.ToWeekDays(parser.weekDays);
+				rule.weekDays = WeekdayOccurrence.ToWeekDays(parser.weekDays);
 				break;
 			case RecurrenceTypeEnum.Monthly:
 				if (parser.setPositions.Count > 0)
 				{
 					rule.type = RecurrenceTypeEnum.MonthlyNth;
-					rule.z = (WeekOfMonthEnum)parser.setPositions[0];
-					rule.weekNumber = WeekdayOccurrence.ToWeekDays(parser.weekDays);
+					rule.weekOfMonth = (WeekOfMonthEnum)parser.setPositions[0];
+					rule.weekDays = WeekdayOccurrence.ToWeekDays(parser.weekDays);
 				}
 				else
 				{
 					if (parser.weekDays.Count > 0)
 					{
-						rule.weekNumber = ToWeekDaysEnum(parser.weekDays[0].Day);
+						rule.weekDays = ToWeekDaysEnum(parser.weekDays[0].Day);
 						// Ordinal 1 stays plain Monthly; any other ordinal, including 5 for -1,
 						// switches the record to MonthlyNth.
-						rule.z = (WeekOfMonthEnum)parser.weekDays[0].Ordinal;
-						if (rule.z != WeekOfMonthEnum.First)
+						rule.weekOfMonth = (WeekOfMonthEnum)parser.weekDays[0].Ordinal;
+						if (rule.weekOfMonth != WeekOfMonthEnum.First)
 						{
 							rule.type = RecurrenceTypeEnum.MonthlyNth;
 						}
@@ -366,9 +366,9 @@ internal class RecurrenceRuleCodec
 						while (parser.weekDays.Count > 0)
 						{
 							var copy = new RecurrenceRule(rule);
-							copy.weekNumber = ToWeekDaysEnum(parser.weekDays[0].Day);
-							copy.z = (WeekOfMonthEnum)parser.weekDays[0].Ordinal;
-							if (copy.z != WeekOfMonthEnum.First)
+							copy.weekDays = ToWeekDaysEnum(parser.weekDays[0].Day);
+							copy.weekOfMonth = (WeekOfMonthEnum)parser.weekDays[0].Ordinal;
+							if (copy.weekOfMonth != WeekOfMonthEnum.First)
 							{
 								copy.type = RecurrenceTypeEnum.MonthlyNth;
 							}
@@ -397,16 +397,16 @@ internal class RecurrenceRuleCodec
 				if (parser.setPositions.Count > 0)
 				{
 					rule.type = RecurrenceTypeEnum.YearlyNth;
-					rule.z = (WeekOfMonthEnum)parser.setPositions[0];
-					rule.weekNumber = WeekdayOccurrence.ToWeekDays(parser.weekDays);
+					rule.weekOfMonth = (WeekOfMonthEnum)parser.setPositions[0];
+					rule.weekDays = WeekdayOccurrence.ToWeekDays(parser.weekDays);
 				}
 				else
 				{
 					if (parser.weekDays.Count > 0)
 					{
-						rule.weekNumber = ToWeekDaysEnum(parser.weekDays[0].Day);
-						rule.z = (WeekOfMonthEnum)parser.weekDays[0].Ordinal;
-						if (rule.z != WeekOfMonthEnum.First)
+						rule.weekDays = ToWeekDaysEnum(parser.weekDays[0].Day);
+						rule.weekOfMonth = (WeekOfMonthEnum)parser.weekDays[0].Ordinal;
+						if (rule.weekOfMonth != WeekOfMonthEnum.First)
 						{
 							rule.type = RecurrenceTypeEnum.YearlyNth;
 						}
@@ -414,9 +414,9 @@ internal class RecurrenceRuleCodec
 						while (parser.weekDays.Count > 0)
 						{
 							var copy = new RecurrenceRule(rule);
-							copy.weekNumber = ToWeekDaysEnum(parser.weekDays[0].Day);
-							copy.z = (WeekOfMonthEnum)parser.weekDays[0].Ordinal;
-							if (copy.z != WeekOfMonthEnum.First)
+							copy.weekDays = ToWeekDaysEnum(parser.weekDays[0].Day);
+							copy.weekOfMonth = (WeekOfMonthEnum)parser.weekDays[0].Ordinal;
+							if (copy.weekOfMonth != WeekOfMonthEnum.First)
 							{
 								copy.type = RecurrenceTypeEnum.YearlyNth;
 							}
@@ -459,7 +459,7 @@ internal class RecurrenceRuleCodec
 		{
 			foreach (RecurrenceRule existing in recurrences)
 			{
-				existing.u = parser.times[0];
+				existing.timeOfDay = parser.times[0];
 			}
 		}
 		if (parser.times.Count > 1)
@@ -474,7 +474,7 @@ internal class RecurrenceRuleCodec
 				while (j < tmpCount)
 				{
 					RecurrenceRule copy = new RecurrenceRule(recurrences[j]);
-					copy.u = parser.times[i];
+					copy.timeOfDay = parser.times[i];
 					recurrences.Add(copy);
 					j++;
 				}

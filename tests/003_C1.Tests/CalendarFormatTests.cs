@@ -80,9 +80,9 @@ namespace C1.Schedule.Tests
             Assert.True(RecurrenceRuleCodec.Parse(line.Substring("RRULE:".Length), rules));
             var rule = Assert.Single(rules);
             Assert.Equal(RecurrenceTypeEnum.MonthlyNth, rule.type);
-            Assert.Equal(WeekOfMonthEnum.Second, rule.z);
-            Assert.Equal(WeekDaysEnum.Tuesday, rule.weekNumber);
-            Assert.Equal(2, rule.s);
+            Assert.Equal(WeekOfMonthEnum.Second, rule.weekOfMonth);
+            Assert.Equal(WeekDaysEnum.Tuesday, rule.weekDays);
+            Assert.Equal(2, rule.interval);
             Assert.Equal(new DateTime(2024, 12, 31), rule.dateEnd);
         }
 
@@ -93,11 +93,11 @@ namespace C1.Schedule.Tests
             Assert.True(RecurrenceRuleCodec.Parse("FREQ=MONTHLY;BYDAY=1MO,-1FR;UNTIL=20240630T000000;COUNT=4", rules));
             Assert.Equal(2, rules.Count);
             Assert.Equal(RecurrenceTypeEnum.Monthly, rules[0].type);
-            Assert.Equal(WeekDaysEnum.Monday, rules[0].weekNumber);
+            Assert.Equal(WeekDaysEnum.Monday, rules[0].weekDays);
             Assert.Equal(RecurrenceTypeEnum.MonthlyNth, rules[1].type);
-            Assert.Equal(WeekOfMonthEnum.Last, rules[1].z);
+            Assert.Equal(WeekOfMonthEnum.Last, rules[1].weekOfMonth);
             // COUNT wins over UNTIL.
-            Assert.Equal(4, rules[0].y);
+            Assert.Equal(4, rules[0].count);
             Assert.True(rules[0].noEnd);
 
             Assert.False(RecurrenceRuleCodec.Parse("FREQ=DAILY;BYDAY=MO", new List<RecurrenceRule>()));

@@ -116,7 +116,7 @@ namespace C1.Schedule
 			{
 				// When a pattern is removed, its remaining exceptions in the calendar range lose
 				// their parent. Each one is taken out of the days and processed as a deletion.
-				var exceptions = changedRecord.GetRecurrencePattern().f(_info.FirstDate, _info.LastTime, true);
+				var exceptions = changedRecord.GetRecurrencePattern().GetOccurrences(_info.FirstDate, _info.LastTime, true);
 				foreach (var exception in exceptions)
 				{
 					_days.RemoveAppointment(exception);
@@ -338,7 +338,7 @@ namespace C1.Schedule
 			if (!pattern.IsRecurring)
 				return null;
 			RecurrencePattern patt = pattern.GetRecurrencePattern();
-			return patt.f(startDate, info);
+			return patt.GetOccurrence(startDate, info);
 		}
 
 		/// <summary>

@@ -310,14 +310,14 @@ namespace C1.Schedule
 			DateTime start = series.Start;
 			RecurrencePattern pattern = series.GetRecurrencePattern();
 			pattern.RecurrenceType = rule.type;
-			pattern.Interval = rule.s;
-			pattern.Instance = rule.z;
-			pattern.DayOfWeekMask = rule.weekNumber != WeekDaysEnum.None ? rule.weekNumber : RecurrenceRuleCodec.ToWeekDaysEnum(start.DayOfWeek);
+			pattern.Interval = rule.interval;
+			pattern.Instance = rule.weekOfMonth;
+			pattern.DayOfWeekMask = rule.weekDays != WeekDaysEnum.None ? rule.weekDays : RecurrenceRuleCodec.ToWeekDaysEnum(start.DayOfWeek);
 			pattern.DayOfMonth = rule.dayOfMonth != 0 ? rule.dayOfMonth : start.Day;
 			pattern.MonthOfYear = rule.month != 0 ? rule.month : start.Month;
 			pattern.PatternStartDate = start.Date;
-			if (rule.y > 0)
-				pattern.Occurrences = rule.y;
+			if (rule.count > 0)
+				pattern.Occurrences = rule.count;
 			else if (!rule.noEnd)
 				pattern.PatternEndDate = rule.dateEnd;
 

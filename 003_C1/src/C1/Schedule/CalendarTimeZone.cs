@@ -468,9 +468,9 @@ namespace C1.Schedule
 								{
 									rec.dayOfMonth = tempTimeZoneSection.Start.Day;
 								}
-								if (rec.type == RecurrenceTypeEnum.YearlyNth && rec.weekNumber == 0)
+								if (rec.type == RecurrenceTypeEnum.YearlyNth && rec.weekDays == 0)
 								{
-									rec.weekNumber = RecurrenceRuleCodec.ToWeekDaysEnum(tempTimeZoneSection.Start.DayOfWeek);
+									rec.weekDays = RecurrenceRuleCodec.ToWeekDaysEnum(tempTimeZoneSection.Start.DayOfWeek);
 								}
 								if (rec.month == 0)
 								{

@@ -279,7 +279,7 @@ namespace C1.Schedule
 		/// else the occurrence the pattern gives, unless it was deleted or changed; null when there
 		/// is none. What is returned is added to the storage's days.
 		/// </summary>
-		internal Appointment f(DateTime startDate, CalendarInfo info)
+		internal Appointment GetOccurrence(DateTime startDate, CalendarInfo info)
 		{
 			DateTime date = startDate.Date;
 			Appointment result = null;
@@ -323,7 +323,7 @@ namespace C1.Schedule
 		/// Returns the exceptions that start in [first, last]; unless <paramref name="exceptionsOnly"/>
 		/// is set, the occurrences of the period are returned too.
 		/// </summary>
-		internal List<Appointment> f(DateTime first, DateTime last, bool exceptionsOnly)
+		internal List<Appointment> GetOccurrences(DateTime first, DateTime last, bool exceptionsOnly)
 		{
 			List<Appointment> list = new List<Appointment>();
 			if (exceptionsOnly)
@@ -337,7 +337,7 @@ namespace C1.Schedule
 			}
 			for (DateTime d = first.Date; d <= last; d = d.AddDays(1))
 			{
-				Appointment apt = f(d, Info);
+				Appointment apt = GetOccurrence(d, Info);
 				if (apt != null && apt.Start >= first && apt.Start <= last && !list.Contains(apt))
 					list.Add(apt);
 			}

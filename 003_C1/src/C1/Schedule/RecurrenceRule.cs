@@ -10,21 +10,21 @@ namespace C1.Schedule
 		/// <summary>The frequency of the rule.</summary>
 		internal RecurrenceTypeEnum type = RecurrenceTypeEnum.Weekly;
 		/// <summary>The interval between occurrences.</summary>
-		internal int s = 1;
+		internal int interval = 1;
 		/// <summary>The first day of week.</summary>
-		internal DayOfWeek q = DayOfWeek.Monday;
+		internal DayOfWeek weekStart = DayOfWeek.Monday;
 		/// <summary>The number of occurrences; 0 for none given.</summary>
-		internal int y;
+		internal int count;
 		/// <summary>The week of month of Nth-day rules.</summary>
-		internal WeekOfMonthEnum z = WeekOfMonthEnum.First;
+		internal WeekOfMonthEnum weekOfMonth = WeekOfMonthEnum.First;
 		/// <summary>The days of week of the rule.</summary>
-		internal WeekDaysEnum weekNumber;
+		internal WeekDaysEnum weekDays;
 		/// <summary>The day of month; 0 for none given.</summary>
 		internal int dayOfMonth;
 		/// <summary>The month; 0 for none given.</summary>
 		internal int month;
 		/// <summary>The time of day of the occurrences.</summary>
-		internal DateTime u;
+		internal DateTime timeOfDay;
 		/// <summary>The first date the rule applies to.</summary>
 		internal DateTime dateBeginning = DateTime.MinValue;
 		/// <summary>The last date the rule applies to; MaxValue for none.</summary>
@@ -37,14 +37,14 @@ namespace C1.Schedule
 		internal RecurrenceRule(RecurrenceRule rule)
 		{
 			type = rule.type;
-			s = rule.s;
-			q = rule.q;
-			y = rule.y;
-			z = rule.z;
-			weekNumber = rule.weekNumber;
+			interval = rule.interval;
+			weekStart = rule.weekStart;
+			count = rule.count;
+			weekOfMonth = rule.weekOfMonth;
+			weekDays = rule.weekDays;
 			dayOfMonth = rule.dayOfMonth;
 			month = rule.month;
-			u = rule.u;
+			timeOfDay = rule.timeOfDay;
 			dateBeginning = rule.dateBeginning;
 			dateEnd = rule.dateEnd;
 		}
@@ -70,15 +70,15 @@ namespace C1.Schedule
 				case RecurrenceTypeEnum.Workdays:
 					return info.WorkDays.Contains(date.DayOfWeek);
 				case RecurrenceTypeEnum.Weekly:
-					return (weekNumber & RecurrenceRuleCodec.ToWeekDaysEnum(date.DayOfWeek)) != 0;
+					return (weekDays & RecurrenceRuleCodec.ToWeekDaysEnum(date.DayOfWeek)) != 0;
 				case RecurrenceTypeEnum.Monthly:
 					return date.Day == dayOfMonth;
 				case RecurrenceTypeEnum.MonthlyNth:
-					return IsNthDay(date, z, weekNumber);
+					return IsNthDay(date, weekOfMonth, weekDays);
 				case RecurrenceTypeEnum.Yearly:
 					return date.Month == month && date.Day == dayOfMonth;
 				case RecurrenceTypeEnum.YearlyNth:
-					return date.Month == month && IsNthDay(date, z, weekNumber);
+					return date.Month == month && IsNthDay(date, weekOfMonth, weekDays);
 				default:
 					return false;
 			}
