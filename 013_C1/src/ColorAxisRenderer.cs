@@ -32,8 +32,8 @@ internal class ColorAxisRenderer
                     // runs the other way, so colours still increase along the axis direction.
                     int index = axis.Reversed ? step - 1 - i : i;
                     var r = axis.Position == Position.Bottom ?
-                        new _Rect(rc.Left + index * rc.Width / step, rc.Top + gap, rc.Width / step, (double)(axis.TickLength - gap)) :
-                        new _Rect(rc.Left + index * rc.Width / step, rc.Bottom - axis.TickLength, rc.Width / step, (double)(axis.TickLength - gap));
+                        new _Rect(rc.Left + index * rc.Width / step, rc.Top + gap, rc.Width / step, axis.TickLength - gap) :
+                        new _Rect(rc.Left + index * rc.Width / step, rc.Bottom - axis.TickLength, rc.Width / step, axis.TickLength - gap);
                     var start = axis.Reversed ? new _Point(1, 0) : new _Point(0, 0);
                     var end = axis.Reversed ? new _Point(0, 0) : new _Point(1, 0);
 
@@ -48,8 +48,8 @@ internal class ColorAxisRenderer
                     // grows downward, unless the axis is reversed.
                     int index = axis.Reversed ? i : step - 1 - i;
                     var r = axis.Position == Position.Right ?
-                        new _Rect(rc.Left + gap, rc.Top + index * rc.Height / step, (double)(axis.TickLength - gap), rc.Height / step) :
-                        new _Rect(rc.Right - axis.TickLength, rc.Top + index * rc.Height / step, (double)(axis.TickLength - gap), rc.Height / step);
+                        new _Rect(rc.Left + gap, rc.Top + index * rc.Height / step, axis.TickLength - gap, rc.Height / step) :
+                        new _Rect(rc.Right - axis.TickLength, rc.Top + index * rc.Height / step, axis.TickLength - gap, rc.Height / step);
                     var start = axis.Reversed ? new _Point(0, 0) : new _Point(0, 1);
                     var end = axis.Reversed ? new _Point(0, 1) : new _Point(0, 0);
 

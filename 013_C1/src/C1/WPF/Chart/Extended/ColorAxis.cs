@@ -84,10 +84,9 @@ namespace C1.WPF.Chart.Extended
             // 60.
             if (((C1FlexChart)Chart).RenderMode == RenderMode.Direct2D)
             {
-                Point pt_ = new Point(r.Left + r.Width * pt1.X, r.Top + r.Height * pt1.Y);
-                Point pt2_ = new Point(r.Left + r.Width * pt2.X, r.Top + r.Height * pt2.Y);
-                var brush = new LinearGradientBrush(clr1.ToColor(), clr2.ToColor(), pt_, pt2_) { MappingMode = BrushMappingMode.Absolute };
-                return brush;
+                Point startPoint = new Point(r.Left + r.Width * pt1.X, r.Top + r.Height * pt1.Y);
+                Point endPoint = new Point(r.Left + r.Width * pt2.X, r.Top + r.Height * pt2.Y);
+                return new LinearGradientBrush(clr1.ToColor(), clr2.ToColor(), startPoint, endPoint) { MappingMode = BrushMappingMode.Absolute };
             }
             // Otherwise the normalized points are used as they are, in the brush's default
             // relative mapping.
