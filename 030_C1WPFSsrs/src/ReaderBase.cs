@@ -92,7 +92,7 @@ namespace C1.WPF.Ssrs
         /// that another byte follows; 0x96 0x01 gives 22 + 128 = 150. Reading stops at the end of
         /// the stream even if the prefix is unfinished. The bytes are decoded as UTF-16.
         /// </summary>
-        internal string ReadStringUTF8()
+        internal string ReadString()
         {
             // Parses lengh.
             int leb128 = 0;
@@ -108,8 +108,8 @@ namespace C1.WPF.Ssrs
                 }
                 shift += 7;
             }
-            byte[] utf8 = m_Br.ReadBytes(leb128);
-            return Encoding.Unicode.GetString(utf8, 0, utf8.Length);
+            byte[] bytes = m_Br.ReadBytes(leb128);
+            return Encoding.Unicode.GetString(bytes, 0, bytes.Length);
         }
 
         internal byte ReadByte()

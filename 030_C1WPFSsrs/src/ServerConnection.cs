@@ -251,7 +251,7 @@ namespace C1.WPF.Ssrs.RplReader
       m_PageContentOffsets = new List<long>();
       // The stream must start with the signature string. Then come a six-byte version, the file
       // marker 0 and the version marker 2, and only after them the report properties record.
-      if (ReadStringUTF8() != Signature)
+      if (ReadString() != Signature)
       {
         throw new RplParsingException(RplStrings.KeyNotValidRpl, new object[] { Signature });
       }
@@ -766,7 +766,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
   {
     protected override void Read(RplReader rr)
     {
-      Value = rr.ReadStringUTF8();
+      Value = rr.ReadString();
     }
   }
 
@@ -837,7 +837,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
   {
     protected override void Read(RplReader rr)
     {
-      string strColor = rr.ReadStringUTF8();
+      string strColor = rr.ReadString();
       // Null, empty, unparsable or unknown colour strings all become transparent, and color
       // parsing never throws.
       if (string.IsNullOrEmpty(strColor))
@@ -1087,7 +1087,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
   {
     protected override void Read(RplReader rr)
     {
-      string strSize = rr.ReadStringUTF8();
+      string strSize = rr.ReadString();
       if (!RplSize.TryParse(strSize, out Value))
       {
         throw new RplParsingException(RplStrings.KeyWrongSize, new object[] { strSize });

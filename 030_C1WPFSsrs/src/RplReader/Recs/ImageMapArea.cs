@@ -32,7 +32,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				return;
 			if (type != ReportItemProperties.c_ToolTip)
 				throw new RplParsingException(RplStrings.KeyUnexpectedRec, GetType().Name);
-			ToolTip = rr.ReadStringUTF8();
+			ToolTip = rr.ReadString();
 		}
 	}
 }

@@ -462,7 +462,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
                 case TypeCode.Double: Value = br.ReadDouble(); break;
                 case TypeCode.Decimal: Value = br.ReadDecimal(); break;
                 case TypeCode.DateTime: Value = rr.ReadDateTime(); break;
-                case TypeCode.String: Value = rr.ReadStringUTF8(); break;
+                case TypeCode.String: Value = rr.ReadString(); break;
                 default: throw new RplParsingException();
             }
         }
