@@ -59,7 +59,7 @@ internal class ColumnOrderViewModel : DialogViewModel
 
                     // The dialog edits copies, so the schedule's own columns stay unchanged until
                     // confirm.
-                    item.bux(col);
+                    item.CopyTo(col);
                     columns.Add(col);
                 }
             }

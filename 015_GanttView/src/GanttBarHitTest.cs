@@ -127,7 +127,7 @@ internal class GanttBarHitTest
 		{
 			return;
 		}
-		BarType barType = _task.chm();
+		BarType barType = _task.GetBarType();
 		_barRectangle = view.GetBar(_row, _task, barType, _task.GetStyle(barType));
 		Rectangle[] bars = view.LayoutBars(_row, _task, barType, _task.GetStyle(barType), out BarStyle[] barStyles);
 		_ = bars.Length;
@@ -143,7 +143,7 @@ internal class GanttBarHitTest
 		List<BaseTask> list = new List<BaseTask>();
 		if (barStyles != null)
 		{
-			foreach (BaseTask item in _task.cia)
+			foreach (BaseTask item in _task.Subtasks)
 			{
 				if (item.ReflectOnSummary || item.ReflectOnGroup)
 				{

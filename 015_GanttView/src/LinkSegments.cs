@@ -5,14 +5,14 @@ using System.Windows.Shapes;
 
 /// <summary>
 /// Where a link's arrow meets its target bar: Right points right onto its left edge, Left points
-/// left onto its right edge, nv points up onto its bottom and nw points down onto its top.
+/// left onto its right edge, Up points up onto its bottom and Down points down onto its top.
 /// </summary>
 internal enum LinkSide
 {
     Left,
     Right,
-    nv,
-    nw
+    Up,
+    Down
 }
 
 /// <summary>
@@ -121,10 +121,10 @@ internal class LinkEndCap : LinkSegment
         PointCollection points;
         switch (_side)
         {
-            case LinkSide.nv: // pointing up onto the bar's bottom
+            case LinkSide.Up: // pointing up onto the bar's bottom
                 points = new PointCollection { new Point(_x - 3, _y + 4), new Point(_x + 3, _y + 4), new Point(_x, _y) };
                 break;
-            case LinkSide.nw: // pointing down onto the bar's top
+            case LinkSide.Down: // pointing down onto the bar's top
                 points = new PointCollection { new Point(_x - 3, _y - 4), new Point(_x + 3, _y - 4), new Point(_x, _y) };
                 break;
             case LinkSide.Left: // pointing left onto the bar's right edge

@@ -142,7 +142,7 @@ internal class PredecessorLinkRouter
                                             // (rowHeight + barHeight) / 2. For example, a row of
                                             // 24 and a bar of 10 give 17.
                                             segments[row].Add(new LinkLine(predecessor, color, x, rows[row].Height, x, (rows[targetIndex].Height + targetBar.Height) / 2.0));
-                                            segments[row].Add(new LinkEndCap(predecessor, color, x, (rows[targetIndex].Height + targetBar.Height) / 2.0, LinkSide.nv));
+                                            segments[row].Add(new LinkEndCap(predecessor, color, x, (rows[targetIndex].Height + targetBar.Height) / 2.0, LinkSide.Up));
                                         }
                                     }
                                     else
@@ -165,7 +165,7 @@ internal class PredecessorLinkRouter
                                         if (segments[row] != null)
                                         {
                                             segments[row].Add(new LinkLine(predecessor, color, x, 0.0, x, (rows[targetIndex].Height - targetBar.Height) / 2.0 - 1.0));
-                                            segments[row].Add(new LinkEndCap(predecessor, color, x, (rows[targetIndex].Height - targetBar.Height) / 2.0, LinkSide.nw));
+                                            segments[row].Add(new LinkEndCap(predecessor, color, x, (rows[targetIndex].Height - targetBar.Height) / 2.0, LinkSide.Down));
                                         }
                                     }
                                 }

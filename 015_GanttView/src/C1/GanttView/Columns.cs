@@ -73,7 +73,7 @@ namespace C1.WPF.GanttView
             foreach (var copy in copies)
             {
                 var original = _old.Find(c => c.ColumnId == copy.ColumnId && c.Name == copy.Name) ?? copy;
-                copy.bux(original);
+                copy.CopyTo(original);
                 _new.Add(original);
             }
             foreach (var c in _old)

@@ -23,9 +23,8 @@ namespace C1.GanttView
 namespace C1.WPF.GanttView
 {
     /// <summary>
-    /// The part of a bar under the pointer. Some parts also go by short names: ns is
-    /// the progress handle (Inner), nr the bar body (Start), nt a split part (Part) and nu the
-    /// finish edge of a split part (PartFinish).
+    /// The part of a bar under the pointer: Inner is the progress handle, Start the bar body, Part
+    /// a split part and PartFinish the finish edge of a split part.
     /// </summary>
     public enum BarHitArea
     {
@@ -37,11 +36,7 @@ namespace C1.WPF.GanttView
         TaskFinish,
         Part,
         PartFinish,
-        Deadline,
-        ns = Inner,
-        nr = Start,
-        nt = Part,
-        nu = PartFinish
+        Deadline
     }
 
     /// <summary>

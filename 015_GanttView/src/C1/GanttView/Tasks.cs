@@ -307,7 +307,6 @@ namespace C1.GanttView
         public List<BaseTask> Subtasks { get; private set; }
         public List<BaseTask> Tasks { get { return Subtasks; } }
         public List<BaseTask> ChildTasks { get { return Subtasks; } }
-        public List<BaseTask> cia { get { return Subtasks; } }
         public bool Summary { get; set; }
         public bool IsCollapsed { get { return _isCollapsed; } set { _isCollapsed = value; OnPropertyChanged("IsCollapsed"); } }
         public bool Visible { get; set; }
@@ -597,7 +596,6 @@ namespace C1.GanttView
             return _duration == 0 ? BarType.Milestone : BarType.AutoTask;
         }
 
-        public BarType chm() { return GetBarType(); }
         public BarType ActualBarType { get { return GetBarType(); } }
 
         /// <summary>

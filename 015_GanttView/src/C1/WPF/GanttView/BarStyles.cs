@@ -244,7 +244,7 @@ namespace C1.GanttView
         /// <summary>
         /// Copies this column's settings into <paramref name="target"/>.
         /// </summary>
-        public void bux(BaseColumn target)
+        public void CopyTo(BaseColumn target)
         {
             target.ColumnId = ColumnId;
             target.Name = Name;
