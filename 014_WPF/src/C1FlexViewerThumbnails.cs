@@ -116,14 +116,14 @@ internal class ThumbnailItem : ItemBase
 					e.IsHandled = true;
 				}
 				break;
-			case InputEventKind.hk:
+			case InputEventKind.Released:
 				if (e.IsLeftButton)
 				{
 					this.Pressed = false;
 					e.IsHandled = true;
 				}
 				break;
-			case InputEventKind.hg:
+			case InputEventKind.Click:
 				if (e.IsLeftButton)
 				{
 					C1FlexViewerPane pane = (C1FlexViewerPane)this.Pane;
@@ -133,7 +133,7 @@ internal class ThumbnailItem : ItemBase
 					e.IsHandled = true;
 				}
 				break;
-			case InputEventKind.hi:
+			case InputEventKind.DoubleClick:
 				e.IsHandled = true;
 				break;
 			}

@@ -5,16 +5,16 @@ using System.Windows.Threading;
 
 /// <summary>
 /// What happened to the item an input event is routed to. Pressed comes with a button going down;
-/// hk with the button released over the item; hg with a completed click (press and release over
-/// the same item); hi with a double click.
+/// Released with the button released over the item; Click with a completed click (press and release over
+/// the same item); DoubleClick with a double click.
 /// </summary>
 enum InputEventKind
 {
     None,
     Pressed,
-    hk,
-    hg,
-    hi,
+    Released,
+    Click,
+    DoubleClick,
 }
 
 /// <summary>

@@ -171,7 +171,7 @@ namespace C1.WPF.FlexViewer
             Point p = e.GetPosition(this);
             var args = new InputEventArgs(PointerAction.Down, (int)p.X, (int)p.Y, Clock.Now(),
                 e.ChangedButton == MouseButton.Left, e.ChangedButton == MouseButton.Right);
-            args.Target = e.ClickCount == 2 ? InputEventKind.hi : InputEventKind.Pressed;
+            args.Target = e.ClickCount == 2 ? InputEventKind.DoubleClick : InputEventKind.Pressed;
             args.IsFlagged = true;
             args.ClickCount = e.ClickCount;
             _pressed = HitTest(p);
@@ -185,14 +185,14 @@ namespace C1.WPF.FlexViewer
             bool left = e.ChangedButton == MouseButton.Left, right = e.ChangedButton == MouseButton.Right;
             ItemBase item = HitTest(p);
             var args = new InputEventArgs(PointerAction.Up, (int)p.X, (int)p.Y, Clock.Now(), left, right);
-            args.Target = InputEventKind.hk;
+            args.Target = InputEventKind.Released;
             args.IsFlagged = true;
             bool handled = Route(item, args);
             // A release over the item that was pressed completes a click.
             if (item != null && item == _pressed)
             {
                 var click = new InputEventArgs(PointerAction.Up, (int)p.X, (int)p.Y, Clock.Now(), left, right);
-                click.Target = InputEventKind.hg;
+                click.Target = InputEventKind.Click;
                 click.IsFlagged = true;
                 handled |= Route(item, click);
             }
