@@ -23,7 +23,6 @@ using AForge.Video.DirectShow;
 using AForge.Video;
 using NAudio.Wave;
 using static JalneZo.Common;
-using RalleTia = JalneZo.MotoData;
 
 /// <summary>
 /// 本ツールの中心となるクラスです
@@ -33,7 +32,7 @@ namespace JalneZo
     /// <summary>
     /// Central shared state: the controller list, the fixed-size lists the project file format
     /// depends on, the toolbar and menu commands, and the project file reader and writer. Most
-    /// members reach the live instance through RalleTia.m_CommonData, not through this.
+    /// members reach the live instance through MotoData.m_CommonData, not through this.
     /// </summary>
     public class CommonData : INotifyPropertyChanged
     {
@@ -108,8 +107,8 @@ namespace JalneZo
                 return;
             // Moves the dragged function from DragNo to index within the shown controller. Both
             // must be valid positions, or Move throws ArgumentOutOfRangeException.
-            RalleTia.m_CommonData.lstCtrlData[RalleTia.m_CommonData.TabDisplayData.DisplayNo].FunctionData.Move(
-                RalleTia.m_CommonData.SelectedNo.DragNo, index);
+            MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].FunctionData.Move(
+                MotoData.m_CommonData.SelectedNo.DragNo, index);
         }
         private DragDropObject _temporaryData = null;       //ドラッグ用
         public DragDropObject TemporaryData
@@ -665,14 +664,14 @@ namespace JalneZo
             {
                 JalneZo.Wins.ControllerSearchWindow window
                         = new JalneZo.Wins.ControllerSearchWindow();
-                window.DataContext = RalleTia.m_CommonData.SearchWindowData;
-                int nCnt = RalleTia.m_CommonData.SearchWindowData.CtList.Count;
+                window.DataContext = MotoData.m_CommonData.SearchWindowData;
+                int nCnt = MotoData.m_CommonData.SearchWindowData.CtList.Count;
 
                 // The previous result list is emptied one RemoveAt(0) at a time, so bound views
                 // see every removal.
                 for (int n = 0; n < nCnt; n++)
                 {
-                    RalleTia.m_CommonData.SearchWindowData.CtList.RemoveAt(0);
+                    MotoData.m_CommonData.SearchWindowData.CtList.RemoveAt(0);
                 }
 
                 if (window.ShowDialog()
@@ -714,7 +713,7 @@ namespace JalneZo
                                     Console.WriteLine(ex.Message);
                                 }
                             }
-                            RalleTia.m_CommonData.lstCtrlData.Add(
+                            MotoData.m_CommonData.lstCtrlData.Add(
                                     new ControllerDataClass()
                                     {
                                         CtrlIPAdress = window.items[n].IP,
@@ -733,7 +732,7 @@ namespace JalneZo
                         }
                         // The last added controller is selected, only when the dialog returned
                         // items.
-                        RalleTia.m_CommonData.TabDisplayData.DisplayNo = RalleTia.m_CommonData.lstCtrlData.Count - 1;
+                        MotoData.m_CommonData.TabDisplayData.DisplayNo = MotoData.m_CommonData.lstCtrlData.Count - 1;
                     }
                 }
             }
@@ -758,7 +757,7 @@ namespace JalneZo
                 data = CtrlStatusWindowShow(new ControllerDataClass());
                 if(data != null)
                 {
-                    RalleTia.m_CommonData.lstCtrlData.Add(data);
+                    MotoData.m_CommonData.lstCtrlData.Add(data);
                     if (data.CtrlType == ControllerDataClass.CtrlTypeNo.EldaRa)
                     {
                         try
@@ -786,7 +785,7 @@ namespace JalneZo
                 }
                 // Runs on cancel too. It then selects the last existing controller, or -1 when
                 // there is none.
-                RalleTia.m_CommonData.TabDisplayData.DisplayNo = RalleTia.m_CommonData.lstCtrlData.Count - 1;
+                MotoData.m_CommonData.TabDisplayData.DisplayNo = MotoData.m_CommonData.lstCtrlData.Count - 1;
             }
         }
         //---------------------------------------------------//ファンクション定型文-----------------------------------------------//
@@ -856,34 +855,34 @@ namespace JalneZo
             public void Execute(object parameter)
             {
                 // One FixTextWindow is kept and reused across calls.
-                if (RalleTia.m_CommonData.TxtWindow == null)
+                if (MotoData.m_CommonData.TxtWindow == null)
                 {
-                    RalleTia.m_CommonData.TxtWindow = new JalneZo.Wins.FixTextWindow();
+                    MotoData.m_CommonData.TxtWindow = new JalneZo.Wins.FixTextWindow();
                     // A stored size of 0 × 0 means no location was saved, so the window is centred
                     // on its owner.
-                    if (RalleTia.m_CommonData.FixTxtLocation.Width == 0 && RalleTia.m_CommonData.FixTxtLocation.Height == 0)
+                    if (MotoData.m_CommonData.FixTxtLocation.Width == 0 && MotoData.m_CommonData.FixTxtLocation.Height == 0)
                     {
-                        RalleTia.m_CommonData.TxtWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                        MotoData.m_CommonData.TxtWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     }
                     else
                     {
-                        WindowLocationRead(RalleTia.m_CommonData.FixTxtLocation, RalleTia.m_CommonData.TxtWindow);
+                        WindowLocationRead(MotoData.m_CommonData.FixTxtLocation, MotoData.m_CommonData.TxtWindow);
                     }
                 }
                 else
                 {
-                    if (RalleTia.m_CommonData.FixTxtLocation.Width == 0 && RalleTia.m_CommonData.FixTxtLocation.Height == 0)
+                    if (MotoData.m_CommonData.FixTxtLocation.Width == 0 && MotoData.m_CommonData.FixTxtLocation.Height == 0)
                     {
-                        RalleTia.m_CommonData.TxtWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                        MotoData.m_CommonData.TxtWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     }
                     else
                     {
-                        WindowLocationRead(RalleTia.m_CommonData.FixTxtLocation, RalleTia.m_CommonData.TxtWindow);
+                        WindowLocationRead(MotoData.m_CommonData.FixTxtLocation, MotoData.m_CommonData.TxtWindow);
                     }
                 }
-                RalleTia.m_CommonData.TxtWindow.DataContext = RalleTia.m_CommonData;
+                MotoData.m_CommonData.TxtWindow.DataContext = MotoData.m_CommonData;
                 // Non-modal. Later calls reshow the same instance with the stored bounds.
-                RalleTia.m_CommonData.TxtWindow.Show();
+                MotoData.m_CommonData.TxtWindow.Show();
 
             }
         }
@@ -908,7 +907,7 @@ namespace JalneZo
                 Mainwindow.DataContext = data;
 
                 // Owned by the text window. With no text window it has no owner.
-                Mainwindow.Owner = RalleTia.m_CommonData.TxtWindow;
+                Mainwindow.Owner = MotoData.m_CommonData.TxtWindow;
                 if (Mainwindow.ShowDialog().Value)
                 {
                     ((FixTextDataListClass)parameter).Title = data.Title;
@@ -947,7 +946,7 @@ namespace JalneZo
             public event EventHandler CanExecuteChanged;
             public void Execute(object parameter)
             {
-                RalleTia.m_CommonData.logoutClass.LogMsg = "";
+                MotoData.m_CommonData.logoutClass.LogMsg = "";
             }
         }
         public ICommand CommandMsgLogSave
@@ -995,16 +994,16 @@ namespace JalneZo
                         }
                     }
 
-                    System.IO.File.AppendAllText(filePath, RalleTia.m_CommonData.logoutClass.LogMsg.Substring(0, RalleTia.m_CommonData.logoutClass.LogMsg.Length));
+                    System.IO.File.AppendAllText(filePath, MotoData.m_CommonData.logoutClass.LogMsg.Substring(0, MotoData.m_CommonData.logoutClass.LogMsg.Length));
 
                 }
                 catch (Exception ex)
                 {
-                    RalleTia.m_CommonData.LogOutDisp.LogOut("LogFileSave()" + ex.Message, LogoutClass.MessageType.Error);
+                    MotoData.m_CommonData.LogOutDisp.LogOut("LogFileSave()" + ex.Message, LogoutClass.MessageType.Error);
                 }
                 finally
                 {
-                    RalleTia.m_CommonData.logoutClass.LogMsg = RalleTia.m_CommonData.logoutClass.LogMsg.Remove(0, RalleTia.m_CommonData.logoutClass.LogMsg.Length);
+                    MotoData.m_CommonData.logoutClass.LogMsg = MotoData.m_CommonData.logoutClass.LogMsg.Remove(0, MotoData.m_CommonData.logoutClass.LogMsg.Length);
 
                     // Process.Start on a folder path opens it in the shell.
                     Process.Start(Common.SYSTEM_PATH + "\\LogFile");
@@ -1033,9 +1032,9 @@ namespace JalneZo
                 {
                     // DisplayNo is cleared before ClearAll, so no view indexes a controller that
                     // is being removed.
-                    RalleTia.m_CommonData.TabDisplayData.DisplayNo = -1;
+                    MotoData.m_CommonData.TabDisplayData.DisplayNo = -1;
                     ClearAll();
-                    RalleTia.m_CommonData.LogOutDisp.LogOut(App.GetWord("初期化が完了しました。"), LogoutClass.MessageType.Information);
+                    MotoData.m_CommonData.LogOutDisp.LogOut(App.GetWord("初期化が完了しました。"), LogoutClass.MessageType.Information);
                 }
             }
             /// <summary>
@@ -1045,56 +1044,56 @@ namespace JalneZo
             /// </summary>
             public void ClearAll()
             {
-                RalleTia.m_CommonData.ReadFileData.FilePath = "";
-                RalleTia.m_CommonData.WindowTitleData.SetMainTitle();
-                RalleTia.m_CommonData.TimeoutData.Clear();
+                MotoData.m_CommonData.ReadFileData.FilePath = "";
+                MotoData.m_CommonData.WindowTitleData.SetMainTitle();
+                MotoData.m_CommonData.TimeoutData.Clear();
 
-                for (int n = 0; n < RalleTia.m_CommonData.lstCtrlData.Count; n++)
+                for (int n = 0; n < MotoData.m_CommonData.lstCtrlData.Count; n++)
                 {
-                    for (int nData = 0; nData < RalleTia.m_CommonData.lstCtrlData[n].FunctionData.Count; nData++)
+                    for (int nData = 0; nData < MotoData.m_CommonData.lstCtrlData[n].FunctionData.Count; nData++)
                     {
-                        switch (RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData].FunctionType)
+                        switch (MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData].FunctionType)
                         {
                             case Common.EM_FUNCTION_LAMP:
-                                if (((FuncClass_Lamp)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).LampWin
+                                if (((FuncClass_Lamp)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).LampWin
                                             != null)
                                 {
-                                    ((FuncClass_Lamp)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).LampWin.Close();
+                                    ((FuncClass_Lamp)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).LampWin.Close();
                                 }
                                 break;
                             case Common.EM_FUNCTION_ALARM:
-                                if (((FuncClass_Alarm)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).AlarmWin
+                                if (((FuncClass_Alarm)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).AlarmWin
                                             != null)
                                 {
-                                    ((FuncClass_Alarm)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).AlarmWin.Close();
+                                    ((FuncClass_Alarm)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).AlarmWin.Close();
                                 }
                                 break;
                             case Common.EM_FUNCTION_BUTTON:
-                                if (((FuncClass_Button)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).ButtonWin
+                                if (((FuncClass_Button)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).ButtonWin
                                             != null)
                                 {
-                                    ((FuncClass_Button)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).ButtonWin.Close();
+                                    ((FuncClass_Button)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).ButtonWin.Close();
                                 }
                                 break;
                             case Common.EM_FUNCTION_TOGGLE:
-                                if (((FuncClass_Toggle)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).ToggleWin
+                                if (((FuncClass_Toggle)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).ToggleWin
                                             != null)
                                 {
-                                    ((FuncClass_Toggle)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).ToggleWin.Close();
+                                    ((FuncClass_Toggle)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).ToggleWin.Close();
                                 }
                                 break;
                             case Common.EM_FUNCTION_IO:
-                                if (((FuncClass_Display)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).DispWindow
+                                if (((FuncClass_Display)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).DispWindow
                                             != null)
                                 {
-                                    ((FuncClass_Display)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).DispWindow.Close();
+                                    ((FuncClass_Display)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).DispWindow.Close();
                                 }
                                 break;
                             case Common.EM_FUNCTION_ETHERWRITE:
-                                if (((FuncClass_EtherWrite)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).EtherWriteWindow
+                                if (((FuncClass_EtherWrite)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).EtherWriteWindow
                                             != null)
                                 {
-                                    ((FuncClass_EtherWrite)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).EtherWriteWindow.Close();
+                                    ((FuncClass_EtherWrite)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).EtherWriteWindow.Close();
                                 }
                                 break;
                             case Common.EM_FUNCTION_PDF:
@@ -1107,44 +1106,44 @@ namespace JalneZo
                                 break;
                         }
                     }
-                    if (RalleTia.m_CommonData.lstCtrlData[n].AllMonitorData != null)
+                    if (MotoData.m_CommonData.lstCtrlData[n].AllMonitorData != null)
                     {
-                        RalleTia.m_CommonData.lstCtrlData[n].AllMonitorData.MonitorWindow.Close();
+                        MotoData.m_CommonData.lstCtrlData[n].AllMonitorData.MonitorWindow.Close();
                     }
                 }
-                int nAll = RalleTia.m_CommonData.lstCtrlData.Count;
+                int nAll = MotoData.m_CommonData.lstCtrlData.Count;
                 for (int n = 0; n < nAll; n++)
                 {
-                    RalleTia.m_CommonData.lstCtrlData.RemoveAt(0);
+                    MotoData.m_CommonData.lstCtrlData.RemoveAt(0);
                     // DisplayNo is held at -1 while the list shrinks, so it never points past the
                     // end.
-                    RalleTia.m_CommonData.TabDisplayData.DisplayNo = -1;
+                    MotoData.m_CommonData.TabDisplayData.DisplayNo = -1;
                 }
 
                 //文字列定型文クリア
-                for (int n = 0; n < RalleTia.m_CommonData.FixTextDataList.Count; n++)
+                for (int n = 0; n < MotoData.m_CommonData.FixTextDataList.Count; n++)
                 {
-                    RalleTia.m_CommonData.FixTextDataList[n].Clear();
+                    MotoData.m_CommonData.FixTextDataList[n].Clear();
                 }
 
                 //ファイル生成クリア
-                for (int n = 0; n < RalleTia.m_CommonData.FileGenerateData.Count; n++)
+                for (int n = 0; n < MotoData.m_CommonData.FileGenerateData.Count; n++)
                 {
-                    RalleTia.m_CommonData.FileGenerateData[n].Clear();
+                    MotoData.m_CommonData.FileGenerateData[n].Clear();
                 }
-                for (int n = 0; n < RalleTia.m_CommonData.PhotoGenerateData.Count; n++)
+                for (int n = 0; n < MotoData.m_CommonData.PhotoGenerateData.Count; n++)
                 {
                     // Only the names are cleared; No keeps its 1..16 numbering.
-                    RalleTia.m_CommonData.PhotoGenerateData[n].Name = "";
+                    MotoData.m_CommonData.PhotoGenerateData[n].Name = "";
                 }
 
-                foreach (var key in RalleTia.m_CommonData.VideoCameraData.lstVideoDevice.Keys)
+                foreach (var key in MotoData.m_CommonData.VideoCameraData.lstVideoDevice.Keys)
                 {
-                    RalleTia.m_CommonData.VideoCameraData.lstVideoDevice[key].Disp = false;
+                    MotoData.m_CommonData.VideoCameraData.lstVideoDevice[key].Disp = false;
                 }
-                foreach (var key in RalleTia.m_CommonData.VideoCameraData.listMikeDevice.Keys)
+                foreach (var key in MotoData.m_CommonData.VideoCameraData.listMikeDevice.Keys)
                 {
-                    RalleTia.m_CommonData.VideoCameraData.listMikeDevice[key].Disp = false;
+                    MotoData.m_CommonData.VideoCameraData.listMikeDevice[key].Disp = false;
                 }
             }
         }
@@ -1188,10 +1187,10 @@ namespace JalneZo
                     //ファイル読み込み
                     if (ReadFile(dlg.FileName))
                     {
-                        RalleTia.m_CommonData.LogOutDisp.LogOut(App.GetWord("ファイル読込みが完了しました。"), LogoutClass.MessageType.Information);
+                        MotoData.m_CommonData.LogOutDisp.LogOut(App.GetWord("ファイル読込みが完了しました。"), LogoutClass.MessageType.Information);
                         // Path and title are updated only after a successful load.
-                        RalleTia.m_CommonData.ReadFileData.FilePath = dlg.FileName;
-                        RalleTia.m_CommonData.WindowTitleData.SetMainTitle();
+                        MotoData.m_CommonData.ReadFileData.FilePath = dlg.FileName;
+                        MotoData.m_CommonData.WindowTitleData.SetMainTitle();
                     }
 
                 }
@@ -1213,11 +1212,11 @@ namespace JalneZo
             public void Execute(object parameter)
             {
                 // With no path yet, Save behaves as Save As.
-                if (RalleTia.m_CommonData.ReadFileData.FilePath != "")
+                if (MotoData.m_CommonData.ReadFileData.FilePath != "")
                 {
-                    if (SaveFile(RalleTia.m_CommonData.ReadFileData.FilePath))
+                    if (SaveFile(MotoData.m_CommonData.ReadFileData.FilePath))
                     {
-                        RalleTia.m_CommonData.LogOutDisp.LogOut(App.GetWord("ファイル保存が完了しました。"), LogoutClass.MessageType.Information);
+                        MotoData.m_CommonData.LogOutDisp.LogOut(App.GetWord("ファイル保存が完了しました。"), LogoutClass.MessageType.Information);
                     }
                 }
                 else
@@ -1254,9 +1253,9 @@ namespace JalneZo
                     //ファイル書き込み
                     if (SaveFile(dlg.FileName))
                     {
-                        RalleTia.m_CommonData.LogOutDisp.LogOut("[" + dlg.FileName + "] " + App.GetWord("ファイル保存が完了しました。"), LogoutClass.MessageType.Information);
-                        RalleTia.m_CommonData.ReadFileData.FilePath = dlg.FileName;
-                        RalleTia.m_CommonData.WindowTitleData.SetMainTitle();
+                        MotoData.m_CommonData.LogOutDisp.LogOut("[" + dlg.FileName + "] " + App.GetWord("ファイル保存が完了しました。"), LogoutClass.MessageType.Information);
+                        MotoData.m_CommonData.ReadFileData.FilePath = dlg.FileName;
+                        MotoData.m_CommonData.WindowTitleData.SetMainTitle();
                     }
 
                 }
@@ -1279,7 +1278,7 @@ namespace JalneZo
             {
                 // Needs a controller and a selected tab. A parameter, when given, becomes the
                 // window's data instead of the shown controller.
-                if (RalleTia.m_CommonData.lstCtrlData.Count > 0 && RalleTia.m_CommonData.TabDisplayData.DisplayNo >= 0)
+                if (MotoData.m_CommonData.lstCtrlData.Count > 0 && MotoData.m_CommonData.TabDisplayData.DisplayNo >= 0)
                 {
                     MemoWindow window = new MemoWindow();
 
@@ -1289,7 +1288,7 @@ namespace JalneZo
                     }
                     else
                     {
-                        window.DataContext = RalleTia.m_CommonData.lstCtrlData[RalleTia.m_CommonData.TabDisplayData.DisplayNo];
+                        window.DataContext = MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo];
                     }
                     window.ShowDialog();
                 }
@@ -1343,12 +1342,12 @@ namespace JalneZo
 
                 // The dialog edits a copy, so cancel discards the changes; OK copies them back
                 // with DataIn.
-                data.DataIn(RalleTia.m_CommonData.AutoStartData);
+                data.DataIn(MotoData.m_CommonData.AutoStartData);
 
                 window.DataContext = data;
                 if (window.ShowDialog() == true)
                 {
-                    RalleTia.m_CommonData.AutoStartData.DataIn(data);
+                    MotoData.m_CommonData.AutoStartData.DataIn(data);
                 }
             }
         }
@@ -1372,12 +1371,12 @@ namespace JalneZo
 
                 // The dialog edits a copy, so cancel discards the changes; OK copies them back
                 // with DataIn.
-                data.DataIn(RalleTia.m_CommonData.TimeoutData);
+                data.DataIn(MotoData.m_CommonData.TimeoutData);
 
                 window.DataContext = data;
                 if (window.ShowDialog() == true)
                 {
-                    RalleTia.m_CommonData.TimeoutData.DataIn(data);
+                    MotoData.m_CommonData.TimeoutData.DataIn(data);
                 }
             }
         }
@@ -1402,17 +1401,17 @@ namespace JalneZo
                 LanguageWindow window = new LanguageWindow();
                 LanguageClass data = new LanguageClass();
 
-                data.Now_Langage = RalleTia.m_CommonData.LanguageData.Now_Langage;
+                data.Now_Langage = MotoData.m_CommonData.LanguageData.Now_Langage;
 
                 window.DataContext = data;
                 if (window.ShowDialog() == true)
                 {
-                    RalleTia.m_CommonData.LanguageData.Now_Langage = data.Now_Langage;
-                    RalleTia.m_CommonData.LanguageData.LanguageSwitch();
+                    MotoData.m_CommonData.LanguageData.Now_Langage = data.Now_Langage;
+                    MotoData.m_CommonData.LanguageData.LanguageSwitch();
 
-                    for (int Ctrl = 0; Ctrl < RalleTia.m_CommonData.lstCtrlData.Count; Ctrl++)
+                    for (int Ctrl = 0; Ctrl < MotoData.m_CommonData.lstCtrlData.Count; Ctrl++)
                     {
-                        for (int No = 0; No < RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData.Count; No++)
+                        for (int No = 0; No < MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData.Count; No++)
                         {
                             string strIndex = "";
                             string strData = "";
@@ -1420,41 +1419,41 @@ namespace JalneZo
                             // Display functions use the key 切出し値 for SerMae and the other types
                             // their own title keys. Types not listed keep both strings empty and
                             // are skipped.
-                            if(RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_IO)
+                            if(MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_IO)
                             {
                                 strIndex = "切出し値";
-                                strData = ((FuncClass_Display)RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).SerMae;
+                                strData = ((FuncClass_Display)MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).SerMae;
                             }
-                            else if (RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_LAMP)
+                            else if (MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_LAMP)
                             {
                                 strIndex = "ランプ名";
-                                strData = ((FuncClass_Lamp)RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title;
+                                strData = ((FuncClass_Lamp)MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title;
                             }
-                            else if (RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_ALARM)
+                            else if (MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_ALARM)
                             {
                                 strIndex = "タイトル";
-                                strData = ((FuncClass_Alarm)RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title;
+                                strData = ((FuncClass_Alarm)MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title;
                             }
-                            else if (RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_BUTTON)
+                            else if (MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_BUTTON)
                             {
                                 strIndex = "ボタン名";
-                                strData = ((FuncClass_Button)RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title;
+                                strData = ((FuncClass_Button)MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title;
                             }
-                            else if (RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_TOGGLE)
+                            else if (MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_TOGGLE)
                             {
                                 strIndex = "スイッチ名";
-                                strData = ((FuncClass_Toggle)RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title;
+                                strData = ((FuncClass_Toggle)MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title;
                             }
-                            else if (RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_BARCODE)
+                            else if (MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_BARCODE)
                             {
                                 strIndex = "バーコード名";
-                                strData = ((FuncClass_Barcode)RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title;
+                                strData = ((FuncClass_Barcode)MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title;
                             }
                             if (strData != "")
                             {
-                                for (int n = 0; n < RalleTia.m_CommonData.LanguageData.strLanguageCode.Count(); n++)
+                                for (int n = 0; n < MotoData.m_CommonData.LanguageData.strLanguageCode.Count(); n++)
                                 {
-                                    var normalizeCode = RalleTia.m_CommonData.LanguageData.strLanguageCode[n].item;
+                                    var normalizeCode = MotoData.m_CommonData.LanguageData.strLanguageCode[n].item;
 
                                     ResourceDictionary dic = new ResourceDictionary();
                                     // Each supported language's dictionary is loaded from
@@ -1470,47 +1469,47 @@ namespace JalneZo
                             }
                             if (strOutData != "")
                             {
-                                if (RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_IO)
+                                if (MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_IO)
                                 {
-                                    ((FuncClass_Display)RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).SerMae = strOutData;
+                                    ((FuncClass_Display)MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).SerMae = strOutData;
                                 }
-                                else if (RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_LAMP)
+                                else if (MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_LAMP)
                                 {
-                                    ((FuncClass_Lamp)RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title = strOutData;
+                                    ((FuncClass_Lamp)MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title = strOutData;
                                 }
-                                else if (RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_ALARM)
+                                else if (MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_ALARM)
                                 {
-                                    ((FuncClass_Alarm)RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title = strOutData;
+                                    ((FuncClass_Alarm)MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title = strOutData;
                                 }
-                                else if (RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_BUTTON)
+                                else if (MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_BUTTON)
                                 {
-                                    ((FuncClass_Button)RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title = strOutData;
+                                    ((FuncClass_Button)MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title = strOutData;
                                 }
-                                else if (RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_TOGGLE)
+                                else if (MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_TOGGLE)
                                 {
-                                    ((FuncClass_Toggle)RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title = strOutData;
+                                    ((FuncClass_Toggle)MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title = strOutData;
                                 }
-                                else if (RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_BARCODE)
+                                else if (MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No].FunctionType == Common.EM_FUNCTION_BARCODE)
                                 {
-                                    ((FuncClass_Barcode)RalleTia.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title = strOutData;
+                                    ((FuncClass_Barcode)MotoData.m_CommonData.lstCtrlData[Ctrl].FunctionData[No]).Title = strOutData;
                                 }
                             }
                         }
                     }
 
-                    for (int n = 0; n < RalleTia.m_CommonData.FixTextDataList.Count; n++)
+                    for (int n = 0; n < MotoData.m_CommonData.FixTextDataList.Count; n++)
                     {
-                        for (int nLanguageCode = 0; nLanguageCode < RalleTia.m_CommonData.LanguageData.strLanguageCode.Count(); nLanguageCode++)
+                        for (int nLanguageCode = 0; nLanguageCode < MotoData.m_CommonData.LanguageData.strLanguageCode.Count(); nLanguageCode++)
                         {
-                            var normalizeCode = RalleTia.m_CommonData.LanguageData.strLanguageCode[nLanguageCode].item;
+                            var normalizeCode = MotoData.m_CommonData.LanguageData.strLanguageCode[nLanguageCode].item;
 
                             ResourceDictionary dic = new ResourceDictionary();
                             dic.Source = new System.Uri("ResourceDictionary/Lang_" + normalizeCode + ".xaml", UriKind.Relative);
                             // Row n's title is compared with that language's テキスト word plus n + 1,
                             // the form the constructor builds.
-                            if (dic["テキスト"].ToString() + (n + 1).ToString() == RalleTia.m_CommonData.FixTextDataList[n].Title)
+                            if (dic["テキスト"].ToString() + (n + 1).ToString() == MotoData.m_CommonData.FixTextDataList[n].Title)
                             {
-                                RalleTia.m_CommonData.FixTextDataList[n].Title = App.GetWord("テキスト") + (n + 1).ToString();
+                                MotoData.m_CommonData.FixTextDataList[n].Title = App.GetWord("テキスト") + (n + 1).ToString();
                                 break;
                             }
                         }
@@ -1571,7 +1570,7 @@ namespace JalneZo
                     data.DataIn(((FuncClass_Display)parameter).IO_ONOFFClass.DropDownItemParamData);
                     // A display function uses the controller currently shown. The other types
                     // carry their own CtNo.
-                    nNo = RalleTia.m_CommonData.TabDisplayData.DisplayNo;
+                    nNo = MotoData.m_CommonData.TabDisplayData.DisplayNo;
                     type = FuncClass_Display.ConditionType.DisplayFunc;
                 }
                 else if (parameter.GetType().Name == "FuncClass_CtToExcel")
@@ -1607,7 +1606,7 @@ namespace JalneZo
                 }
 
                 // A controller number outside lstCtrlData opens no dialog.
-                if (nNo >= 0 && nNo < RalleTia.m_CommonData.lstCtrlData.Count)
+                if (nNo >= 0 && nNo < MotoData.m_CommonData.lstCtrlData.Count)
                 {
                     var newWindow = new SelItemWindow_DispFunc(nNo, type);
                     newWindow.DataContext = data;
@@ -1771,20 +1770,20 @@ namespace JalneZo
         {
             List<No2Data> CameraPathList = new List<No2Data>();
             //カメラ文字列取得
-            for (int CtNo = 0; CtNo < RalleTia.m_CommonData.lstCtrlData.Count; CtNo++)
+            for (int CtNo = 0; CtNo < MotoData.m_CommonData.lstCtrlData.Count; CtNo++)
             {
-                for (int n = 0; n < RalleTia.m_CommonData.lstCtrlData[CtNo].FunctionData.Count; n++)
+                for (int n = 0; n < MotoData.m_CommonData.lstCtrlData[CtNo].FunctionData.Count; n++)
                 {
                     // Video entries are read through FuncClass_Photo here, so the cast must hold
                     // for both types.
-                    if (RalleTia.m_CommonData.lstCtrlData[CtNo].FunctionData[n].FunctionType == Common.EM_FUNCTION_VIDEO
-                        || RalleTia.m_CommonData.lstCtrlData[CtNo].FunctionData[n].FunctionType == Common.EM_FUNCTION_PICTURE)
+                    if (MotoData.m_CommonData.lstCtrlData[CtNo].FunctionData[n].FunctionType == Common.EM_FUNCTION_VIDEO
+                        || MotoData.m_CommonData.lstCtrlData[CtNo].FunctionData[n].FunctionType == Common.EM_FUNCTION_PICTURE)
                     {
                         CameraPathList.Add(new No2Data()
                         {
                             No1 = CtNo,
                             No2 = n,
-                            Data = ((FuncClass_Photo)RalleTia.m_CommonData.lstCtrlData[CtNo].FunctionData[n]).Moniker,
+                            Data = ((FuncClass_Photo)MotoData.m_CommonData.lstCtrlData[CtNo].FunctionData[n]).Moniker,
                         });
                     }
                     
@@ -1794,9 +1793,9 @@ namespace JalneZo
 
             //取得したリスト
             var nowList = new List<string>();
-            foreach (string key in RalleTia.m_CommonData.VideoCameraData.lstVideoDevice.Keys)
+            foreach (string key in MotoData.m_CommonData.VideoCameraData.lstVideoDevice.Keys)
             {
-                nowList.Add(RalleTia.m_CommonData.VideoCameraData.lstVideoDevice[key].MonikerString);
+                nowList.Add(MotoData.m_CommonData.VideoCameraData.lstVideoDevice[key].MonikerString);
             }
             //更新リスト
             var filterInfoCollection = new FilterInfoCollection(FilterCategory.VideoInputDevice);
@@ -1820,7 +1819,7 @@ namespace JalneZo
                         data.Title = filterInfoCollection[i].Name;
                         data.MonikerString = filterInfoCollection[i].MonikerString;
                         data.VideoWindow = new VideoCamera_Window();
-                        RalleTia.m_CommonData.VideoCameraData.lstVideoDevice.Add(filterInfoCollection[i].MonikerString, data);
+                        MotoData.m_CommonData.VideoCameraData.lstVideoDevice.Add(filterInfoCollection[i].MonikerString, data);
                     }
                 }
             }
@@ -1828,11 +1827,11 @@ namespace JalneZo
 
             // Adds the monikers just added, so the removal pass sees every key. They are all in
             // errorList2 and stay.
-            foreach (string key in RalleTia.m_CommonData.VideoCameraData.lstVideoDevice.Keys)
+            foreach (string key in MotoData.m_CommonData.VideoCameraData.lstVideoDevice.Keys)
             {
-                if (!nowList.Contains(RalleTia.m_CommonData.VideoCameraData.lstVideoDevice[key].MonikerString))
+                if (!nowList.Contains(MotoData.m_CommonData.VideoCameraData.lstVideoDevice[key].MonikerString))
                 {
-                    nowList.Add(RalleTia.m_CommonData.VideoCameraData.lstVideoDevice[key].MonikerString);       //まだ追加していないものはすべてリストに追加
+                    nowList.Add(MotoData.m_CommonData.VideoCameraData.lstVideoDevice[key].MonikerString);       //まだ追加していないものはすべてリストに追加
                 }
             }
 
@@ -1849,16 +1848,16 @@ namespace JalneZo
             }
             for (int i = 0; i < errorList3.Count; ++i)
             {
-                RalleTia.m_CommonData.VideoCameraData.lstVideoDevice.Remove(errorList3[i]);
+                MotoData.m_CommonData.VideoCameraData.lstVideoDevice.Remove(errorList3[i]);
             }
 
-            RalleTia.m_CommonData.VideoCameraData.ListUpdate();
+            MotoData.m_CommonData.VideoCameraData.ListUpdate();
 
             // The (controller, function) index pairs were taken before the refresh, and nothing
             // here changes lstCtrlData, so they still point at the same functions.
             for (int i = 0; i < CameraPathList.Count; ++i)
             {
-                FuncClass_Photo dataCorrection = (FuncClass_Photo)RalleTia.m_CommonData.lstCtrlData[CameraPathList[i].No1].FunctionData[CameraPathList[i].No2];
+                FuncClass_Photo dataCorrection = (FuncClass_Photo)MotoData.m_CommonData.lstCtrlData[CameraPathList[i].No1].FunctionData[CameraPathList[i].No2];
                 dataCorrection.Moniker = CameraPathList[i].Data;
             }
         }
@@ -1870,17 +1869,17 @@ namespace JalneZo
         {
             List<No2Data> CameraPathList = new List<No2Data>();
             //カメラ文字列取得
-            for (int CtNo = 0; CtNo < RalleTia.m_CommonData.lstCtrlData.Count; CtNo++)
+            for (int CtNo = 0; CtNo < MotoData.m_CommonData.lstCtrlData.Count; CtNo++)
             {
-                for (int n = 0; n < RalleTia.m_CommonData.lstCtrlData[CtNo].FunctionData.Count; n++)
+                for (int n = 0; n < MotoData.m_CommonData.lstCtrlData[CtNo].FunctionData.Count; n++)
                 {
-                    if (RalleTia.m_CommonData.lstCtrlData[CtNo].FunctionData[n].FunctionType == Common.EM_FUNCTION_VIDEO)
+                    if (MotoData.m_CommonData.lstCtrlData[CtNo].FunctionData[n].FunctionType == Common.EM_FUNCTION_VIDEO)
                     {
                         CameraPathList.Add(new No2Data()
                         {
                             No1 = CtNo,
                             No2 = n,
-                            Data = ((FuncClass_Video)RalleTia.m_CommonData.lstCtrlData[CtNo].FunctionData[n]).MikeGuid,
+                            Data = ((FuncClass_Video)MotoData.m_CommonData.lstCtrlData[CtNo].FunctionData[n]).MikeGuid,
                         });
                     }
                 }
@@ -1889,9 +1888,9 @@ namespace JalneZo
 
             //取得したリスト
             var nowList = new List<string>();
-            foreach (string key in RalleTia.m_CommonData.VideoCameraData.listMikeDevice.Keys)
+            foreach (string key in MotoData.m_CommonData.VideoCameraData.listMikeDevice.Keys)
             {
-                nowList.Add(RalleTia.m_CommonData.VideoCameraData.listMikeDevice[key].Guid);
+                nowList.Add(MotoData.m_CommonData.VideoCameraData.listMikeDevice[key].Guid);
             }
             //更新リスト
             var errorList2 = new List<string>();
@@ -1912,17 +1911,17 @@ namespace JalneZo
                         WaveDeviceClass data = new WaveDeviceClass();
                         data.Name = WaveIn.GetCapabilities(i).ProductName;
                         data.Guid = WaveIn.GetCapabilities(i).ProductGuid.ToString();
-                        RalleTia.m_CommonData.VideoCameraData.listMikeDevice.Add(data.Guid, data);
+                        MotoData.m_CommonData.VideoCameraData.listMikeDevice.Add(data.Guid, data);
                     }
                 }
             }
 
 
-            foreach (string key in RalleTia.m_CommonData.VideoCameraData.listMikeDevice.Keys)
+            foreach (string key in MotoData.m_CommonData.VideoCameraData.listMikeDevice.Keys)
             {
-                if (!nowList.Contains(RalleTia.m_CommonData.VideoCameraData.listMikeDevice[key].Guid))
+                if (!nowList.Contains(MotoData.m_CommonData.VideoCameraData.listMikeDevice[key].Guid))
                 {
-                    nowList.Add(RalleTia.m_CommonData.VideoCameraData.listMikeDevice[key].Guid);       //まだ追加していないものはすべてリストに追加
+                    nowList.Add(MotoData.m_CommonData.VideoCameraData.listMikeDevice[key].Guid);       //まだ追加していないものはすべてリストに追加
                 }
             }
 
@@ -1937,14 +1936,14 @@ namespace JalneZo
             }
             for (int i = 0; i < errorList3.Count; ++i)
             {
-                RalleTia.m_CommonData.VideoCameraData.listMikeDevice.Remove(errorList3[i]);
+                MotoData.m_CommonData.VideoCameraData.listMikeDevice.Remove(errorList3[i]);
             }
 
-            RalleTia.m_CommonData.VideoCameraData.ListUpdate_Mike();
+            MotoData.m_CommonData.VideoCameraData.ListUpdate_Mike();
 
             for (int i = 0; i < CameraPathList.Count; ++i)
             {
-                FuncClass_Video dataCorrection = (FuncClass_Video)RalleTia.m_CommonData.lstCtrlData[CameraPathList[i].No1].FunctionData[CameraPathList[i].No2];
+                FuncClass_Video dataCorrection = (FuncClass_Video)MotoData.m_CommonData.lstCtrlData[CameraPathList[i].No1].FunctionData[CameraPathList[i].No2];
                 dataCorrection.MikeGuid = CameraPathList[i].Data;
             }
         }
@@ -2371,7 +2370,7 @@ namespace JalneZo
             bool bRet = false;
             nErrorNo = -1;
             Thread.Sleep(5);
-            string retval = SendData(ns, "@R19" + "\r" + "\n", RalleTia.m_CommonData.lstCtrlData[nContNo].Connection, nContNo);
+            string retval = SendData(ns, "@R19" + "\r" + "\n", MotoData.m_CommonData.lstCtrlData[nContNo].Connection, nContNo);
             if (retval != "")
             {
                 if (retval.StartsWith("@R19"))        //ファイル名がソフト名とバージョンになっている
@@ -2379,7 +2378,7 @@ namespace JalneZo
                     // The version is the 40 characters from index 14, with trailing spaces
                     // removed. A reply shorter than 14 + 40 = 54 characters throws
                     // ArgumentOutOfRangeException to the caller.
-                    RalleTia.m_CommonData.lstCtrlData[nContNo].CtVersion = retval.Substring(14, 40).TrimEnd(' ');
+                    MotoData.m_CommonData.lstCtrlData[nContNo].CtVersion = retval.Substring(14, 40).TrimEnd(' ');
                     bRet = true;
                 }
             }
@@ -2387,8 +2386,8 @@ namespace JalneZo
             {
                 // "-" is the "no version" mark that CtrlAddCommander skips when it checks the
                 // version.
-                RalleTia.m_CommonData.lstCtrlData[nContNo].CtVersion = "-";
-                RalleTia.m_CommonData.lstCtrlData[nContNo].Connection = 0;
+                MotoData.m_CommonData.lstCtrlData[nContNo].CtVersion = "-";
+                MotoData.m_CommonData.lstCtrlData[nContNo].Connection = 0;
             }
             return bRet;
         }
@@ -2401,30 +2400,30 @@ namespace JalneZo
         /// </summary>
         public static void NetworkReset()
         {
-            for (int CtNo = 0; CtNo < RalleTia.m_CommonData.lstCtrlData.Count; CtNo++)
+            for (int CtNo = 0; CtNo < MotoData.m_CommonData.lstCtrlData.Count; CtNo++)
             {
-                var tempTcClient = RalleTia.m_CommonData.lstCtrlData[CtNo].TcpClient_data;
+                var tempTcClient = MotoData.m_CommonData.lstCtrlData[CtNo].TcpClient_data;
                 if (tempTcClient != null)
                 {
                     tempTcClient.Close();
                     tempTcClient = null;
                 }
-                if (RalleTia.m_CommonData.lstCtrlData[CtNo].TcpClient_data != null)
+                if (MotoData.m_CommonData.lstCtrlData[CtNo].TcpClient_data != null)
                 {
-                    RalleTia.m_CommonData.lstCtrlData[CtNo].TcpClient_data.Close();
-                    RalleTia.m_CommonData.lstCtrlData[CtNo].TcpClient_data = null;
+                    MotoData.m_CommonData.lstCtrlData[CtNo].TcpClient_data.Close();
+                    MotoData.m_CommonData.lstCtrlData[CtNo].TcpClient_data = null;
                 }
 
-                var tempNsClient = RalleTia.m_CommonData.lstCtrlData[CtNo].NetworkStream_data;
+                var tempNsClient = MotoData.m_CommonData.lstCtrlData[CtNo].NetworkStream_data;
                 if (tempNsClient != null)
                 {
                     tempNsClient.Close();
                     tempNsClient = null;
                 }
-                if (RalleTia.m_CommonData.lstCtrlData[CtNo].NetworkStream_data != null)
+                if (MotoData.m_CommonData.lstCtrlData[CtNo].NetworkStream_data != null)
                 {
-                    RalleTia.m_CommonData.lstCtrlData[CtNo].NetworkStream_data.Close();
-                    RalleTia.m_CommonData.lstCtrlData[CtNo].NetworkStream_data = null;
+                    MotoData.m_CommonData.lstCtrlData[CtNo].NetworkStream_data.Close();
+                    MotoData.m_CommonData.lstCtrlData[CtNo].NetworkStream_data = null;
                 }
             }
         }
@@ -2434,22 +2433,22 @@ namespace JalneZo
         /// </summary>
         public static void UpdateMemo()
         {
-            for (int n = 0; n < RalleTia.m_CommonData.lstCtrlData.Count; n++)
+            for (int n = 0; n < MotoData.m_CommonData.lstCtrlData.Count; n++)
             {
-                for (int nData = 0; nData < RalleTia.m_CommonData.lstCtrlData[n].FunctionData.Count; nData++)
+                for (int nData = 0; nData < MotoData.m_CommonData.lstCtrlData[n].FunctionData.Count; nData++)
                 {
-                    RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData].UpdateMemo();
-                    if (RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData].FunctionType == Common.EM_FUNCTION_ALARM)
+                    MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData].UpdateMemo();
+                    if (MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData].FunctionType == Common.EM_FUNCTION_ALARM)
                     {
-                        ((FuncClass_Alarm)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).CloseCond.DropDownItemParamData.UpdateMemo();
+                        ((FuncClass_Alarm)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).CloseCond.DropDownItemParamData.UpdateMemo();
                     }
-                    else if (RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData].FunctionType == Common.EM_FUNCTION_EXE)
+                    else if (MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData].FunctionType == Common.EM_FUNCTION_EXE)
                     {
-                        ((FuncClass_Exe)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).CloseCond.DropDownItemParamData.UpdateMemo();
+                        ((FuncClass_Exe)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).CloseCond.DropDownItemParamData.UpdateMemo();
                     }
-                    else if (RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData].FunctionType == Common.EM_FUNCTION_BARCODE)
+                    else if (MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData].FunctionType == Common.EM_FUNCTION_BARCODE)
                     {
-                        ((FuncClass_Barcode)RalleTia.m_CommonData.lstCtrlData[n].FunctionData[nData]).ScanAlert.UpdateMemo();
+                        ((FuncClass_Barcode)MotoData.m_CommonData.lstCtrlData[n].FunctionData[nData]).ScanAlert.UpdateMemo();
                     }
                 }
             }
@@ -2492,9 +2491,9 @@ namespace JalneZo
                     {
 
                         bool AddFile = false;   //新規ファイルかどうか
-                        for (int nExcelFiles = 0; nExcelFiles < RalleTia.m_CommonData.ExcelFiles.Count(); nExcelFiles++)
+                        for (int nExcelFiles = 0; nExcelFiles < MotoData.m_CommonData.ExcelFiles.Count(); nExcelFiles++)
                         {
-                            if (Path.GetFileName(files[nFile]) == RalleTia.m_CommonData.ExcelFiles[nExcelFiles].FileName)
+                            if (Path.GetFileName(files[nFile]) == MotoData.m_CommonData.ExcelFiles[nExcelFiles].FileName)
                             {
                                 AddFile = true;
                                 break;
@@ -2507,7 +2506,7 @@ namespace JalneZo
                                 FilePath = files[nFile],
                                 FileName = Path.GetFileName(files[nFile]),
                             };
-                            RalleTia.m_CommonData.ExcelFiles.Add(data);
+                            MotoData.m_CommonData.ExcelFiles.Add(data);
                         }
                     }
                 }
@@ -2515,7 +2514,7 @@ namespace JalneZo
                 List<string> deleteFile = new List<string>();
 
                 //削除のための確認
-                for (int nExcelFiles = 0; nExcelFiles < RalleTia.m_CommonData.ExcelFiles.Count(); nExcelFiles++)
+                for (int nExcelFiles = 0; nExcelFiles < MotoData.m_CommonData.ExcelFiles.Count(); nExcelFiles++)
                 {
                     // True when the entry's file still exists. Entries left false are collected
                     // and removed below.
@@ -2524,7 +2523,7 @@ namespace JalneZo
                     {
                         if (Path.GetFileNameWithoutExtension(files[nFile]).StartsWith("~$") == false && Path.GetExtension(files[nFile]).EndsWith("xlsm"))
                         {
-                            if (Path.GetFileName(files[nFile]) == RalleTia.m_CommonData.ExcelFiles[nExcelFiles].FileName)
+                            if (Path.GetFileName(files[nFile]) == MotoData.m_CommonData.ExcelFiles[nExcelFiles].FileName)
                             {
                                 DeleteFile = true;
                                 break;
@@ -2533,18 +2532,18 @@ namespace JalneZo
                     }
                     if (DeleteFile == false)
                     {
-                        deleteFile.Add(RalleTia.m_CommonData.ExcelFiles[nExcelFiles].FileName);
+                        deleteFile.Add(MotoData.m_CommonData.ExcelFiles[nExcelFiles].FileName);
                     }
                 }
                 //削除
                 for (int nFile = 0; nFile < deleteFile.Count(); nFile++)
                 {
-                    for (int nExcelFiles = 0; nExcelFiles < RalleTia.m_CommonData.ExcelFiles.Count(); nExcelFiles++)
+                    for (int nExcelFiles = 0; nExcelFiles < MotoData.m_CommonData.ExcelFiles.Count(); nExcelFiles++)
                     {
-                        if (deleteFile[nFile] == RalleTia.m_CommonData.ExcelFiles[nExcelFiles].FileName)
+                        if (deleteFile[nFile] == MotoData.m_CommonData.ExcelFiles[nExcelFiles].FileName)
                         {
                             // Removes the first entry with that name, once per name in deleteFile.
-                            RalleTia.m_CommonData.ExcelFiles.RemoveAt(nExcelFiles);
+                            MotoData.m_CommonData.ExcelFiles.RemoveAt(nExcelFiles);
                             break;
                         }
                     }
@@ -2562,11 +2561,11 @@ namespace JalneZo
         public static int FunctionToCt(Guid Guid)
         {
             int retv = -1;
-            for (int nCtrl = 0; nCtrl < RalleTia.m_CommonData.lstCtrlData.Count; nCtrl++)
+            for (int nCtrl = 0; nCtrl < MotoData.m_CommonData.lstCtrlData.Count; nCtrl++)
             {
-                for (int nFunction = 0; nFunction < RalleTia.m_CommonData.lstCtrlData[nCtrl].FunctionData.Count; nFunction++)
+                for (int nFunction = 0; nFunction < MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData.Count; nFunction++)
                 {
-                    if (RalleTia.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunction].FunctionGuid == Guid)
+                    if (MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunction].FunctionGuid == Guid)
                     {
                         retv = nCtrl;
                         break;
@@ -2602,7 +2601,7 @@ namespace JalneZo
 
             // DisplayNo goes to -1 first, so nothing indexes a controller while the list is
             // rebuilt.
-            RalleTia.m_CommonData.TabDisplayData.DisplayNo = -1;
+            MotoData.m_CommonData.TabDisplayData.DisplayNo = -1;
             try
             {
                 string text = "";
@@ -2652,12 +2651,12 @@ namespace JalneZo
                         int nValue = 1000;
                         if (int.TryParse(text, out nValue))
                         {
-                            RalleTia.m_CommonData.TimeoutData.Timeout = nValue;
+                            MotoData.m_CommonData.TimeoutData.Timeout = nValue;
                         }
                         text = strReader.ReadLine();
                         if (int.TryParse(text, out nValue))
                         {
-                            RalleTia.m_CommonData.TimeoutData.Delay = nValue;
+                            MotoData.m_CommonData.TimeoutData.Delay = nValue;
                         }
                         continue;
                     }
@@ -2681,7 +2680,7 @@ namespace JalneZo
                             data.FolderPath = strNAME[2];
                             data.FileName = strNAME[3];
                             data.UpdateTiming = Convert.ToInt32(strNAME[4]);
-                            RalleTia.m_CommonData.FileGenerateData[n].DataIn(data);
+                            MotoData.m_CommonData.FileGenerateData[n].DataIn(data);
                         }
                     }
                     //---- 文字列定型文 ----//
@@ -2691,13 +2690,13 @@ namespace JalneZo
                         // text window opens at once at that location.
                         text = strReader.ReadLine();
                         string[] tmp = text.Split('\t');
-                        RalleTia.m_CommonData.FixTxtLocation.Left = System.Convert.ToDouble(tmp[1]);
-                        RalleTia.m_CommonData.FixTxtLocation.Top = System.Convert.ToDouble(tmp[2]);
-                        RalleTia.m_CommonData.FixTxtLocation.Width = System.Convert.ToDouble(tmp[3]);
-                        RalleTia.m_CommonData.FixTxtLocation.Height = System.Convert.ToDouble(tmp[4]);
+                        MotoData.m_CommonData.FixTxtLocation.Left = System.Convert.ToDouble(tmp[1]);
+                        MotoData.m_CommonData.FixTxtLocation.Top = System.Convert.ToDouble(tmp[2]);
+                        MotoData.m_CommonData.FixTxtLocation.Width = System.Convert.ToDouble(tmp[3]);
+                        MotoData.m_CommonData.FixTxtLocation.Height = System.Convert.ToDouble(tmp[4]);
                         if (System.Convert.ToInt32(tmp[0]) == 1)
                         {
-                            RalleTia.m_CommonData.CommandFixTextDisp.Execute(null);
+                            MotoData.m_CommonData.CommandFixTextDisp.Execute(null);
                         }
 
                         // Next come a row-count line and a column-count line, then for each row a
@@ -2766,7 +2765,7 @@ namespace JalneZo
                         int nItemSize = nColumn <= 3 ? nColumn : 3;
                         for (int i = 0; i < nAllSize; i++)
                         {
-                            RalleTia.m_CommonData.FixTextDataList[i].Title = allData[i].Title;
+                            MotoData.m_CommonData.FixTextDataList[i].Title = allData[i].Title;
                             for (int j = 0; j < nItemSize; j++)
                             {
                                 // The loaded item objects replace the live ones instead of being
@@ -2774,7 +2773,7 @@ namespace JalneZo
                                 // later tag these live items with their FuncID and Guid. This
                                 // section must therefore come before [Machine Num] in the file, as
                                 // SaveFile writes it.
-                                RalleTia.m_CommonData.FixTextDataList[i].AllData[j] = allData[i].AllData[j];
+                                MotoData.m_CommonData.FixTextDataList[i].AllData[j] = allData[i].AllData[j];
                             }
                         }
                     }
@@ -2790,8 +2789,8 @@ namespace JalneZo
                         {
                             text = strReader.ReadLine();
                             string[] strNAME = text.Split('\t');
-                            RalleTia.m_CommonData.PhotoGenerateData[n].No = Convert.ToInt32(strNAME[0]);
-                            RalleTia.m_CommonData.PhotoGenerateData[n].Name = strNAME[1];
+                            MotoData.m_CommonData.PhotoGenerateData[n].No = Convert.ToInt32(strNAME[0]);
+                            MotoData.m_CommonData.PhotoGenerateData[n].Name = strNAME[1];
                         }
                     }
 
@@ -3147,8 +3146,8 @@ namespace JalneZo
                                         // Both device lists are refreshed before the function is
                                         // built, once per video record. The moniker and mike GUID
                                         // read below are then kept across that refresh.
-                                        RalleTia.m_CommonData.CommandCameraUpdate.Execute(null);
-                                        RalleTia.m_CommonData.CommandMikeUpdate.Execute(null);
+                                        MotoData.m_CommonData.CommandCameraUpdate.Execute(null);
+                                        MotoData.m_CommonData.CommandMikeUpdate.Execute(null);
                                         FuncClass_Video data_Video = new FuncClass_Video();
                                         data_Video.IO_ONOFFClass.ReadValue(strData, 1);
                                         // Video: 7 camera path, 8 moniker, 9 folder, 10 before, 11
@@ -3166,7 +3165,7 @@ namespace JalneZo
                                         // Only the camera list is refreshed for pictures. Fields:
                                         // 7 camera path, 8 moniker, 9 folder, 10 photo number, 11
                                         // index.
-                                        RalleTia.m_CommonData.CommandCameraUpdate.Execute(null);
+                                        MotoData.m_CommonData.CommandCameraUpdate.Execute(null);
                                         FuncClass_Photo data_Photo = new FuncClass_Photo();
                                         data_Photo.IO_ONOFFClass.ReadValue(strData, 1);
                                         data_Photo.CameraPath = strData[7];
@@ -3209,8 +3208,8 @@ namespace JalneZo
                                         // No2 below 3.
                                         if (data_Barcode.FixTxtData.No1 != -1 && data_Barcode.FixTxtData.No2 != -1)
                                         {
-                                            RalleTia.m_CommonData.FixTextDataList[data_Barcode.FixTxtData.No1].AllData[data_Barcode.FixTxtData.No2].FuncID = data_Barcode.FunctionType;
-                                            RalleTia.m_CommonData.FixTextDataList[data_Barcode.FixTxtData.No1].AllData[data_Barcode.FixTxtData.No2].Guid = data_Barcode.FunctionGuid;
+                                            MotoData.m_CommonData.FixTextDataList[data_Barcode.FixTxtData.No1].AllData[data_Barcode.FixTxtData.No2].FuncID = data_Barcode.FunctionType;
+                                            MotoData.m_CommonData.FixTextDataList[data_Barcode.FixTxtData.No1].AllData[data_Barcode.FixTxtData.No2].Guid = data_Barcode.FunctionGuid;
                                         }
 
                                         data_Barcode.ScanOutputOK = Convert.ToInt32(strData[nIOtemp + 4]);
@@ -3491,8 +3490,8 @@ namespace JalneZo
                                         // none, otherwise No1 must be below 16 and No2 below 3.
                                         if (data_Disp.FixTxtData.No1 != -1 && data_Disp.FixTxtData.No2 != -1)
                                         {
-                                            RalleTia.m_CommonData.FixTextDataList[data_Disp.FixTxtData.No1].AllData[data_Disp.FixTxtData.No2].FuncID = data_Disp.FunctionType;
-                                            RalleTia.m_CommonData.FixTextDataList[data_Disp.FixTxtData.No1].AllData[data_Disp.FixTxtData.No2].Guid = data_Disp.FunctionGuid;
+                                            MotoData.m_CommonData.FixTextDataList[data_Disp.FixTxtData.No1].AllData[data_Disp.FixTxtData.No2].FuncID = data_Disp.FunctionType;
+                                            MotoData.m_CommonData.FixTextDataList[data_Disp.FixTxtData.No1].AllData[data_Disp.FixTxtData.No2].Guid = data_Disp.FunctionGuid;
                                         }
                                         data_Disp.FixTxtData.Guid = data_Disp.FunctionGuid;
                                         data_Disp.FontSize = Convert.ToInt32(strData[12]);
@@ -3580,13 +3579,13 @@ namespace JalneZo
 
                             // Windows are opened only after this Add, and the controller is the
                             // last entry of lstCtrlData.
-                            RalleTia.m_CommonData.lstCtrlData.Add(ctrl);
+                            MotoData.m_CommonData.lstCtrlData.Add(ctrl);
 
 
                             //ランプモニター設定
                             for (int i = 0; i < LampMonitorWinFunctionList.Count; ++i)
                             {
-                                FunctionClass data = RalleTia.m_CommonData.lstCtrlData[RalleTia.m_CommonData.lstCtrlData.Count - 1].FunctionData[LampMonitorWinFunctionList[i]];
+                                FunctionClass data = MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.lstCtrlData.Count - 1].FunctionData[LampMonitorWinFunctionList[i]];
                                 switch (data.FunctionType)
                                 {
                                     case Common.EM_FUNCTION_LAMP:
@@ -3616,13 +3615,13 @@ namespace JalneZo
                             {
                                 // The controller's monitor window opens after its function
                                 // windows.
-                                RalleTia.m_CommonData.lstCtrlData[RalleTia.m_CommonData.lstCtrlData.Count - 1].CommandMonitorDisp.Execute(RalleTia.m_CommonData.lstCtrlData[RalleTia.m_CommonData.lstCtrlData.Count - 1]);
+                                MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.lstCtrlData.Count - 1].CommandMonitorDisp.Execute(MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.lstCtrlData.Count - 1]);
                             }
                         }
                         // The first controller is shown after a load that found any.
-                        if (RalleTia.m_CommonData.lstCtrlData.Count > 0)
+                        if (MotoData.m_CommonData.lstCtrlData.Count > 0)
                         {
-                            RalleTia.m_CommonData.TabDisplayData.DisplayNo = 0;
+                            MotoData.m_CommonData.TabDisplayData.DisplayNo = 0;
                         }
                         // Only this section sets the success result.
                         retv = true;
@@ -3650,48 +3649,48 @@ namespace JalneZo
                                     switch (Convert.ToInt32(strComment[1]))
                                     {
                                         case 0://Sio IN
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SiO_Data.IN[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SiO_Data.IN[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 1://Sio OUT
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SiO_Data.OUT[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SiO_Data.OUT[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 2://Sio FLAG
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SiO_Data.FLAG[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SiO_Data.FLAG[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 19://Sio ETHER
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SiO_Data.Ether[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SiO_Data.Ether[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 3://Sio TMR
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.TMR[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.TMR[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 4://Sio CNT
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.CNT[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.CNT[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 5://Sio SER/Ser2
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SER[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SER[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 13://Gl MO_IN
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_IN[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_IN[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 14://Gl MO_OUT
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_OUT[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_OUT[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 15://Gl CHO_FLAG
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_GFLAG[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_GFLAG[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 16://Loc MO_IN
                                             // For the three local types, field 3 picks the
                                             // MiO_ID_Data block.
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_ID_Data[Convert.ToInt32(strComment[3])].IN[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_ID_Data[Convert.ToInt32(strComment[3])].IN[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 17://Loc MO_OUT
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_ID_Data[Convert.ToInt32(strComment[3])].OUT[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_ID_Data[Convert.ToInt32(strComment[3])].OUT[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 18://Loc LO_FLAG
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_ID_Data[Convert.ToInt32(strComment[3])].FLAG[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_ID_Data[Convert.ToInt32(strComment[3])].FLAG[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 20://Sio SER2
-                                            RalleTia.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SER2[Convert.ToInt32(strComment[2])].Memo = strComment[4];
+                                            MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SER2[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                     }
                                 }
@@ -3756,12 +3755,12 @@ namespace JalneZo
 
                 sw.Write("[Option]" + "\r\n");
 
-                sw.Write(Convert.ToInt32(RalleTia.m_CommonData.AutoStartData.Ena).ToString() + "\t");
-                sw.Write(RalleTia.m_CommonData.AutoStartData.FilePath + "\r\n");
+                sw.Write(Convert.ToInt32(MotoData.m_CommonData.AutoStartData.Ena).ToString() + "\t");
+                sw.Write(MotoData.m_CommonData.AutoStartData.FilePath + "\r\n");
                 sw.Write("\r\n");
                 sw.Write("[TIMEOUT]" + "\r\n");
-                sw.Write(RalleTia.m_CommonData.TimeoutData.Timeout.ToString() + "\r\n");
-                sw.Write(RalleTia.m_CommonData.TimeoutData.Delay.ToString() + "\r\n");
+                sw.Write(MotoData.m_CommonData.TimeoutData.Timeout.ToString() + "\r\n");
+                sw.Write(MotoData.m_CommonData.TimeoutData.Delay.ToString() + "\r\n");
 
 
                 //---- ファイル生成 ----//
@@ -3772,11 +3771,11 @@ namespace JalneZo
                 sw.Write(Common.FILE_NUM.ToString() + "\r\n");
                 for (int n = 0; n < Common.FILE_NUM; n++)
                 {
-                    sw.Write(RalleTia.m_CommonData.FileGenerateData[n].No.ToString() + "\t");
-                    sw.Write(RalleTia.m_CommonData.FileGenerateData[n].Name.ToString() + "\t");
-                    sw.Write(RalleTia.m_CommonData.FileGenerateData[n].FolderPath.ToString() + "\t");
-                    sw.Write(RalleTia.m_CommonData.FileGenerateData[n].FileName.ToString() + "\t");
-                    sw.Write(RalleTia.m_CommonData.FileGenerateData[n].UpdateTiming.ToString() + "\r\n");
+                    sw.Write(MotoData.m_CommonData.FileGenerateData[n].No.ToString() + "\t");
+                    sw.Write(MotoData.m_CommonData.FileGenerateData[n].Name.ToString() + "\t");
+                    sw.Write(MotoData.m_CommonData.FileGenerateData[n].FolderPath.ToString() + "\t");
+                    sw.Write(MotoData.m_CommonData.FileGenerateData[n].FileName.ToString() + "\t");
+                    sw.Write(MotoData.m_CommonData.FileGenerateData[n].UpdateTiming.ToString() + "\r\n");
                 }
 
                 sw.Write("\r\n");
@@ -3786,8 +3785,8 @@ namespace JalneZo
                 sw.Write(16.ToString() + "\r\n");
                 for (int n = 0; n < 16; n++)
                 {
-                    sw.Write(RalleTia.m_CommonData.PhotoGenerateData[n].No.ToString() + "\t");
-                    sw.Write(RalleTia.m_CommonData.PhotoGenerateData[n].Name.ToString() + "\r\n");
+                    sw.Write(MotoData.m_CommonData.PhotoGenerateData[n].No.ToString() + "\t");
+                    sw.Write(MotoData.m_CommonData.PhotoGenerateData[n].Name.ToString() + "\r\n");
                 }
 
                 //---- 文字列定型文 ----//
@@ -3795,15 +3794,15 @@ namespace JalneZo
                 sw.Write("[Fix Text]" + "\r\n");
                 // An open text window's current bounds are captured first, so the saved location
                 // is where it is now.
-                if (RalleTia.m_CommonData.TxtWindow != null)
+                if (MotoData.m_CommonData.TxtWindow != null)
                 {
-                    CommonData.WindowLocationSave(RalleTia.m_CommonData.FixTxtLocation, RalleTia.m_CommonData.TxtWindow);
+                    CommonData.WindowLocationSave(MotoData.m_CommonData.FixTxtLocation, MotoData.m_CommonData.TxtWindow);
                 }
-                sw.Write((RalleTia.m_CommonData.TxtWindow == null ? 0 : 1).ToString() + "\t"
-                    + RalleTia.m_CommonData.FixTxtLocation.Left.ToString() + "\t"
-                    + RalleTia.m_CommonData.FixTxtLocation.Top.ToString() + "\t"
-                    + RalleTia.m_CommonData.FixTxtLocation.Width.ToString() + "\t"
-                    + RalleTia.m_CommonData.FixTxtLocation.Height.ToString());
+                sw.Write((MotoData.m_CommonData.TxtWindow == null ? 0 : 1).ToString() + "\t"
+                    + MotoData.m_CommonData.FixTxtLocation.Left.ToString() + "\t"
+                    + MotoData.m_CommonData.FixTxtLocation.Top.ToString() + "\t"
+                    + MotoData.m_CommonData.FixTxtLocation.Width.ToString() + "\t"
+                    + MotoData.m_CommonData.FixTxtLocation.Height.ToString());
                 sw.Write("\r\n");
 
                 //個数
@@ -3815,24 +3814,24 @@ namespace JalneZo
                 string txt = "";
                 for (int n = 0; n < 16; n++)
                 {
-                    txt = RalleTia.m_CommonData.FixTextDataList[n].Title + "\r\n";
+                    txt = MotoData.m_CommonData.FixTextDataList[n].Title + "\r\n";
                     for (int i = 0; i < 3; i++)
                     {
-                        txt = txt + RalleTia.m_CommonData.FixTextDataList[n].AllData[i].Item.ToString() + "\t";
+                        txt = txt + MotoData.m_CommonData.FixTextDataList[n].AllData[i].Item.ToString() + "\t";
                         // CR and LF are removed because each item must stay on one line.
-                        txt = txt + RalleTia.m_CommonData.FixTextDataList[n].AllData[i].Content.Replace("\r", "").Replace("\n", "") + "\t";
+                        txt = txt + MotoData.m_CommonData.FixTextDataList[n].AllData[i].Content.Replace("\r", "").Replace("\n", "") + "\t";
                         // The empty field keeps Guid at column 3, where ReadFile expects it;
                         // ReadFile skips column 2.
                         txt = txt + "\t";
-                        txt = txt + RalleTia.m_CommonData.FixTextDataList[n].AllData[i].Guid.ToString() + "\t";
-                        txt = txt + RalleTia.m_CommonData.FixTextDataList[n].AllData[i].FunctionComment + "\t";
+                        txt = txt + MotoData.m_CommonData.FixTextDataList[n].AllData[i].Guid.ToString() + "\t";
+                        txt = txt + MotoData.m_CommonData.FixTextDataList[n].AllData[i].FunctionComment + "\t";
 
-                        txt = txt + RalleTia.m_CommonData.FixTextDataList[n].AllData[i].Data.DropDownItemParamData.CtrlMiOID.ToString() + "\t";
-                        txt = txt + RalleTia.m_CommonData.FixTextDataList[n].AllData[i].Data.DropDownItemParamData.CtrlId.ToString() + "\t";
-                        txt = txt + RalleTia.m_CommonData.FixTextDataList[n].AllData[i].Data.DropDownItemParamData.Category.ToString() + "\t";
-                        txt = txt + RalleTia.m_CommonData.FixTextDataList[n].AllData[i].Data.DropDownItemParamData.SignalId.ToString() + "\t";
-                        txt = txt + RalleTia.m_CommonData.FixTextDataList[n].AllData[i].Data.DropDownItemParamData.Guid + "\t";
-                        txt = txt + RalleTia.m_CommonData.FixTextDataList[n].AllData[i].CtGuid.ToString() + "\r\n";
+                        txt = txt + MotoData.m_CommonData.FixTextDataList[n].AllData[i].Data.DropDownItemParamData.CtrlMiOID.ToString() + "\t";
+                        txt = txt + MotoData.m_CommonData.FixTextDataList[n].AllData[i].Data.DropDownItemParamData.CtrlId.ToString() + "\t";
+                        txt = txt + MotoData.m_CommonData.FixTextDataList[n].AllData[i].Data.DropDownItemParamData.Category.ToString() + "\t";
+                        txt = txt + MotoData.m_CommonData.FixTextDataList[n].AllData[i].Data.DropDownItemParamData.SignalId.ToString() + "\t";
+                        txt = txt + MotoData.m_CommonData.FixTextDataList[n].AllData[i].Data.DropDownItemParamData.Guid + "\t";
+                        txt = txt + MotoData.m_CommonData.FixTextDataList[n].AllData[i].CtGuid.ToString() + "\r\n";
                         
                     }
                     sw.Write(txt);
@@ -3844,8 +3843,8 @@ namespace JalneZo
                 sw.Write("[VideoMonitor Parameter]" + "\r\n");
                 // Device keys are written, but ReadFile has no handler for this section and skips
                 // its lines.
-                sw.Write(RalleTia.m_CommonData.VideoCameraData.lstVideoDevice.Count().ToString() + "\r\n");
-                foreach (var kvp in RalleTia.m_CommonData.VideoCameraData.lstVideoDevice)
+                sw.Write(MotoData.m_CommonData.VideoCameraData.lstVideoDevice.Count().ToString() + "\r\n");
+                foreach (var kvp in MotoData.m_CommonData.VideoCameraData.lstVideoDevice)
                 {
                     sw.Write(kvp.Key + "\t");
                     sw.Write("\r\n");
@@ -3856,43 +3855,43 @@ namespace JalneZo
 
                 sw.Write("\r\n");
                 sw.Write("[Machine Num]" + "\r\n");
-                sw.Write(RalleTia.m_CommonData.lstCtrlData.Count.ToString() + "\r\n");
-                for (int nCt = 0; nCt < RalleTia.m_CommonData.lstCtrlData.Count; nCt++)
+                sw.Write(MotoData.m_CommonData.lstCtrlData.Count.ToString() + "\r\n");
+                for (int nCt = 0; nCt < MotoData.m_CommonData.lstCtrlData.Count; nCt++)
                 {
-                    sw.Write(RalleTia.m_CommonData.lstCtrlData[nCt].CtrlNo + "\t");
-                    sw.Write(RalleTia.m_CommonData.lstCtrlData[nCt].GUID.ToString() + "\t");
-                    sw.Write((Int32)RalleTia.m_CommonData.lstCtrlData[nCt].CtrlType + "\t");
-                    sw.Write(RalleTia.m_CommonData.lstCtrlData[nCt].CtrlName + "\t");
-                    sw.Write(RalleTia.m_CommonData.lstCtrlData[nCt].CtrlIPAdress + "\t");
-                    sw.Write(RalleTia.m_CommonData.lstCtrlData[nCt].CtrlPort + "\t");
-                    sw.Write(RalleTia.m_CommonData.lstCtrlData[nCt].CtrlMacAdress + "\t");
+                    sw.Write(MotoData.m_CommonData.lstCtrlData[nCt].CtrlNo + "\t");
+                    sw.Write(MotoData.m_CommonData.lstCtrlData[nCt].GUID.ToString() + "\t");
+                    sw.Write((Int32)MotoData.m_CommonData.lstCtrlData[nCt].CtrlType + "\t");
+                    sw.Write(MotoData.m_CommonData.lstCtrlData[nCt].CtrlName + "\t");
+                    sw.Write(MotoData.m_CommonData.lstCtrlData[nCt].CtrlIPAdress + "\t");
+                    sw.Write(MotoData.m_CommonData.lstCtrlData[nCt].CtrlPort + "\t");
+                    sw.Write(MotoData.m_CommonData.lstCtrlData[nCt].CtrlMacAdress + "\t");
                     // CR and LF are stripped so the controller header stays one line.
-                    sw.Write(RalleTia.m_CommonData.lstCtrlData[nCt].CtVersion.Replace("\r", "").Replace("\n", "") + "\t");
+                    sw.Write(MotoData.m_CommonData.lstCtrlData[nCt].CtVersion.Replace("\r", "").Replace("\n", "") + "\t");
                     // An open monitor window's current bounds and column count are captured before
                     // they are written.
-                    if (RalleTia.m_CommonData.lstCtrlData[nCt].AllMonitorData != null)
+                    if (MotoData.m_CommonData.lstCtrlData[nCt].AllMonitorData != null)
                     {
-                        CommonData.WindowLocationSave(RalleTia.m_CommonData.lstCtrlData[nCt].LocData, RalleTia.m_CommonData.lstCtrlData[nCt].AllMonitorData.MonitorWindow);
-                        RalleTia.m_CommonData.lstCtrlData[nCt].AllMonitorCol = RalleTia.m_CommonData.lstCtrlData[nCt].AllMonitorData.MonitorWindow.ColValue;
+                        CommonData.WindowLocationSave(MotoData.m_CommonData.lstCtrlData[nCt].LocData, MotoData.m_CommonData.lstCtrlData[nCt].AllMonitorData.MonitorWindow);
+                        MotoData.m_CommonData.lstCtrlData[nCt].AllMonitorCol = MotoData.m_CommonData.lstCtrlData[nCt].AllMonitorData.MonitorWindow.ColValue;
                     }
-                    sw.Write(RalleTia.m_CommonData.lstCtrlData[nCt].AllMonitorCol.ToString() + "\t");
-                    sw.Write((RalleTia.m_CommonData.lstCtrlData[nCt].AllMonitorData == null ? 0 : 1).ToString() + "\t"
-                       + RalleTia.m_CommonData.lstCtrlData[nCt].LocData.Left.ToString() + "\t"
-                    + RalleTia.m_CommonData.lstCtrlData[nCt].LocData.Top.ToString() + "\t"
-                    + RalleTia.m_CommonData.lstCtrlData[nCt].LocData.Width.ToString() + "\t"
-                    + RalleTia.m_CommonData.lstCtrlData[nCt].LocData.Height.ToString() + "\t");
+                    sw.Write(MotoData.m_CommonData.lstCtrlData[nCt].AllMonitorCol.ToString() + "\t");
+                    sw.Write((MotoData.m_CommonData.lstCtrlData[nCt].AllMonitorData == null ? 0 : 1).ToString() + "\t"
+                       + MotoData.m_CommonData.lstCtrlData[nCt].LocData.Left.ToString() + "\t"
+                    + MotoData.m_CommonData.lstCtrlData[nCt].LocData.Top.ToString() + "\t"
+                    + MotoData.m_CommonData.lstCtrlData[nCt].LocData.Width.ToString() + "\t"
+                    + MotoData.m_CommonData.lstCtrlData[nCt].LocData.Height.ToString() + "\t");
 
                     // The function count ends the controller header line, field 14 for ReadFile.
-                    sw.Write(RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData.Count.ToString() + "\r\n");
-                    for (int nData = 0; nData < RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData.Count; nData++)
+                    sw.Write(MotoData.m_CommonData.lstCtrlData[nCt].FunctionData.Count.ToString() + "\r\n");
+                    for (int nData = 0; nData < MotoData.m_CommonData.lstCtrlData[nCt].FunctionData.Count; nData++)
                     {
                         // Type comes first so ReadFile can pick the layout for the rest of the
                         // line.
-                        sw.Write(RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData].FunctionType.ToString() + "\t");
-                        switch (RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData].FunctionType)
+                        sw.Write(MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData].FunctionType.ToString() + "\t");
+                        switch (MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData].FunctionType)
                         {
                             case Common.EM_FUNCTION_LAMP:
-                                FuncClass_Lamp lamp = (FuncClass_Lamp)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Lamp lamp = (FuncClass_Lamp)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
 
                                 lamp.IO_ONOFFClass.SaveValue(sw);
                                 sw.Write(lamp.Title + "\t");
@@ -3913,7 +3912,7 @@ namespace JalneZo
                                 sw.Write("\r\n");
                                 break;
                             case Common.EM_FUNCTION_MAIL:
-                                FuncClass_Mail mail = (FuncClass_Mail)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Mail mail = (FuncClass_Mail)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 mail.IO_ONOFFClass.SaveValue(sw);
                                 sw.Write(mail.SMTPData.Type.ToString() + "\t");
                                 sw.Write(mail.SMTPData.SMTP_Name + "\t");
@@ -3984,7 +3983,7 @@ namespace JalneZo
                                 break;
 
                             case Common.EM_FUNCTION_LOGOUT:
-                                FuncClass_LogOut file = (FuncClass_LogOut)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_LogOut file = (FuncClass_LogOut)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 file.IO_ONOFFClass.SaveValue(sw);
                                 sw.Write(Convert.ToInt32(file.LogItem.Header).ToString() + "\t");
                                 sw.Write(file.LogItem.LogItem.ToString() + "\t");
@@ -4006,7 +4005,7 @@ namespace JalneZo
                                 break;
 
                             case Common.EM_FUNCTION_ALARM:
-                                FuncClass_Alarm alm = (FuncClass_Alarm)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Alarm alm = (FuncClass_Alarm)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 alm.IO_ONOFFClass.SaveValue(sw);
                                 sw.Write(alm.Title + "\t");
                                 sw.Write(alm.AlarmNo.ToString() + "\t");
@@ -4031,7 +4030,7 @@ namespace JalneZo
 
                                 break;
                             case Common.EM_FUNCTION_CLOCK:
-                                FuncClass_Calender clk = (FuncClass_Calender)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Calender clk = (FuncClass_Calender)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
 
                                 sw.Write(((int)clk.CalendarData.CalendarType).ToString() + "\t");
                                 sw.Write(Convert.ToInt32(clk.CalendarData.EveryHour).ToString() + "\t");
@@ -4062,7 +4061,7 @@ namespace JalneZo
                                 clk.EtherOutputData.SaveValue(sw, true);
                                 break;
                             case Common.EM_FUNCTION_BUTTON:
-                                FuncClass_Button but = (FuncClass_Button)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Button but = (FuncClass_Button)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 sw.Write(but.Title + "\t");
                                 sw.Write(but.Index.ToString() + "\t");
                                 // false ends the Ether fields with a tab, so the window fields
@@ -4081,7 +4080,7 @@ namespace JalneZo
                                 sw.Write("\r\n");
                                 break;
                             case Common.EM_FUNCTION_TOGGLE:
-                                FuncClass_Toggle tog = (FuncClass_Toggle)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Toggle tog = (FuncClass_Toggle)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 sw.Write(tog.Title + "\t");
                                 tog.EtherOutputData.SaveValue(sw, false);
                                 if (tog.ToggleWin != null)
@@ -4097,12 +4096,12 @@ namespace JalneZo
                                 sw.Write("\r\n");
                                 break;
                             case Common.EM_FUNCTION_SOUND:
-                                FuncClass_Sound snd = (FuncClass_Sound)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Sound snd = (FuncClass_Sound)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 snd.IO_ONOFFClass.SaveValue(sw);
                                 sw.Write(snd.SoundNo.ToString() + "\r\n");
                                 break;
                             case Common.EM_FUNCTION_ENTER:
-                                FuncClass_Enter ent = (FuncClass_Enter)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Enter ent = (FuncClass_Enter)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 ent.IO_ONOFFClass.SaveValue(sw);
                                 // Control characters go from the send form to the CONV form, the
                                 // reverse of ReadFile.
@@ -4116,7 +4115,7 @@ namespace JalneZo
                                 sw.Write("\r\n");
                                 break;
                             case Common.EM_FUNCTION_VIDEO:
-                                FuncClass_Video vid = (FuncClass_Video)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Video vid = (FuncClass_Video)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 vid.IO_ONOFFClass.SaveValue(sw);
                                 //CameraPathがデータの本体
                                 sw.Write(vid.CameraPath + "\t");
@@ -4128,7 +4127,7 @@ namespace JalneZo
                                 sw.Write(vid.MikeGuid + "\r\n");
                                 break;
                             case Common.EM_FUNCTION_PICTURE:
-                                FuncClass_Photo pt = (FuncClass_Photo)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Photo pt = (FuncClass_Photo)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 pt.IO_ONOFFClass.SaveValue(sw);
                                 //CameraPathがデータの本体
                                 sw.Write(pt.CameraPath + "\t");
@@ -4140,7 +4139,7 @@ namespace JalneZo
 
                                 break;
                             case Common.EM_FUNCTION_BARCODE:
-                                FuncClass_Barcode bar = (FuncClass_Barcode)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Barcode bar = (FuncClass_Barcode)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 sw.Write(bar.Title + "\t");
                                 sw.Write(bar.BarcodeContent + "\t");
                                 sw.Write(bar.Match.ToString() + "\t");
@@ -4159,13 +4158,13 @@ namespace JalneZo
                                 sw.Write("\r\n");
                                 break;
                             case Common.EM_FUNCTION_SIGNALOUT:
-                                FuncClass_SignalOut sig = (FuncClass_SignalOut)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_SignalOut sig = (FuncClass_SignalOut)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 sig.IO_ONOFFClass.SaveValue(sw);
                                 sw.Write(sig.CtrlNo.ToString() + "\t");
                                 sig.EtherOutputData.SaveValue(sw, true);
                                 break;
                             case Common.EM_FUNCTION_POWERPOINT:
-                                FuncClass_PowerPoint pow = (FuncClass_PowerPoint)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_PowerPoint pow = (FuncClass_PowerPoint)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 pow.IO_ONOFFClass.SaveValue(sw);
                                 pow.CloseCond.SaveValue(sw);
                                 sw.Write(pow.PowerPointNo.ToString() + "\t");
@@ -4173,7 +4172,7 @@ namespace JalneZo
                                 sw.Write(pow.FilePath + "\r\n");
                                 break;
                             case Common.EM_FUNCTION_PDF:
-                                FuncClass_Pdf pdf = (FuncClass_Pdf)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Pdf pdf = (FuncClass_Pdf)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 pdf.IO_ONOFFClass.SaveValue(sw);
                                 pdf.CloseCond.SaveValue(sw);
                                 sw.Write(pdf.PowerPointNo.ToString() + "\t");
@@ -4208,7 +4207,7 @@ namespace JalneZo
                                 sw.Write("\r\n");
                                 break;
                             case Common.EM_FUNCTION_MACRO:
-                                FuncClass_Macro mac = (FuncClass_Macro)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Macro mac = (FuncClass_Macro)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 mac.IO_ONOFFClass.SaveValue(sw);
                                 sw.Write(mac.FilePath + "\t");
                                 sw.Write(mac.MethodName + "\t");
@@ -4228,27 +4227,27 @@ namespace JalneZo
                                 sw.Write("\r\n");
                                 break;
                             case Common.EM_FUNCTION_CTTOMEMORY:
-                                FuncClass_CtToMemory ctmem= (FuncClass_CtToMemory)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_CtToMemory ctmem= (FuncClass_CtToMemory)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 ctmem.IO_ONOFFClass.SaveValue(sw);
                                 sw.Write(ctmem.MemoryName + "\t");
                                 sw.Write(ctmem.Index.ToString() + "\r\n");
                                 break;
                             case Common.EM_FUNCTION_MEMORYTOCT:
-                                FuncClass_MemoryToCt memct = (FuncClass_MemoryToCt)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_MemoryToCt memct = (FuncClass_MemoryToCt)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 sw.Write(memct.MemoryName + "\t");
                                 sw.Write(memct.Index.ToString() + "\t");
                                 sw.Write(memct.ONOFF.ToString() + "\t");
                                 memct.EtherOutputData.SaveValue(sw, true);
                                 break;
                             case Common.EM_FUNCTION_EXE:
-                                FuncClass_Exe exe = (FuncClass_Exe)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Exe exe = (FuncClass_Exe)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 exe.IO_ONOFFClass.SaveValue(sw);
                                 exe.CloseCond.SaveValue(sw);
                                 sw.Write(exe.FilePath + "\t");
                                 sw.Write(exe.CloseEna.ToString() + "\r\n");
                                 break;
                             case Common.EM_FUNCTION_CTTOEXCEL:
-                                FuncClass_CtToExcel cttoexc = (FuncClass_CtToExcel)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_CtToExcel cttoexc = (FuncClass_CtToExcel)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 cttoexc.IO_ONOFFClass.SaveValue(sw);
                                 sw.Write(cttoexc.FileName + "\t");
                                 sw.Write(cttoexc.FilePath + "\t");
@@ -4261,7 +4260,7 @@ namespace JalneZo
                                 sw.Write("\r\n");
                                 break;
                             case Common.EM_FUNCTION_EXCELTOCT:
-                                FuncClass_ExcelToCt excttoexc = (FuncClass_ExcelToCt)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_ExcelToCt excttoexc = (FuncClass_ExcelToCt)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 sw.Write(excttoexc.FileName + "\t");
                                 sw.Write(excttoexc.FilePath + "\t");
                                 sw.Write(excttoexc.Cell.ToString() + "\t");
@@ -4276,7 +4275,7 @@ namespace JalneZo
                                 sw.Write("\r\n");
                                 break;
                             case Common.EM_FUNCTION_SAFIE:
-                                FuncClass_Safie saf = (FuncClass_Safie)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Safie saf = (FuncClass_Safie)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 saf.IO_ONOFFClass.SaveValue(sw);
                                 sw.Write(Convert.ToInt32(saf.LogItem.Header).ToString() + "\t");
                                 sw.Write(saf.LogItem.LogItem.ToString() + "\t");
@@ -4300,7 +4299,7 @@ namespace JalneZo
                                 break;
                             case Common.EM_FUNCTION_IO:
 
-                                FuncClass_Display data_Disp = (FuncClass_Display)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_Display data_Disp = (FuncClass_Display)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
                                 data_Disp.IO_ONOFFClass.SaveValue(sw);
                                 sw.Write(data_Disp.Kind.ToString() + "\t");
                                 sw.Write(data_Disp.No.ToString() + "\t");
@@ -4335,7 +4334,7 @@ namespace JalneZo
                                 break;
 
                             case Common.EM_FUNCTION_ETHERWRITE:
-                                FuncClass_EtherWrite data_EtherWrite = (FuncClass_EtherWrite)RalleTia.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
+                                FuncClass_EtherWrite data_EtherWrite = (FuncClass_EtherWrite)MotoData.m_CommonData.lstCtrlData[nCt].FunctionData[nData];
 
                                 // Cond comes before the condition block, which is why ReadFile
                                 // starts that block at 2.
@@ -4369,165 +4368,165 @@ namespace JalneZo
                 // for MiO_ID types and is empty otherwise.
                 sw.Write("[Comment Data]" + "\r\n");
                 //****************** Memoの記入した部分をデータとして保存 ******************//
-                for (int nCt = 0; nCt < RalleTia.m_CommonData.lstCtrlData.Count; nCt++)
+                for (int nCt = 0; nCt < MotoData.m_CommonData.lstCtrlData.Count; nCt++)
                 {
                     //SIO-X/IN
-                    for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.IN.Count; m++)
+                    for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.IN.Count; m++)
                     {
-                        if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.IN[m].Memo != "")
+                        if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.IN[m].Memo != "")
                         {
                             sw.Write(nCt.ToString() + "\t"
                             + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_IN).ToString() + "\t"
                             + m.ToString() + "\t"
                             + "\t"
-                            + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.IN[m].Memo + "\r\n");
+                            + MotoData.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.IN[m].Memo + "\r\n");
                         }
                     }
                     //SIO-X/OUT
-                    for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.OUT.Count; m++)
+                    for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.OUT.Count; m++)
                     {
-                        if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.OUT[m].Memo != "")
+                        if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.OUT[m].Memo != "")
                         {
                             sw.Write(nCt.ToString() + "\t"
                             + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_OUT).ToString() + "\t"
                             + m.ToString() + "\t"
                             + "\t"
-                            + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.OUT[m].Memo + "\r\n");
+                            + MotoData.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.OUT[m].Memo + "\r\n");
                         }
                     }
                     //SIO-X/FLAG
-                    for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.FLAG.Count; m++)
+                    for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.FLAG.Count; m++)
                     {
-                        if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.FLAG[m].Memo != "")
+                        if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.FLAG[m].Memo != "")
                         {
                             sw.Write(nCt.ToString() + "\t"
                             + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_FLAG).ToString() + "\t"
                             + m.ToString() + "\t"
                             + "\t"
-                            + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.FLAG[m].Memo + "\r\n");
+                            + MotoData.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.FLAG[m].Memo + "\r\n");
                         }
                     }
                     //SIO-X/ETHER
-                    for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.Ether.Count; m++)
+                    for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.Ether.Count; m++)
                     {
-                        if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.Ether[m].Memo != "")
+                        if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.Ether[m].Memo != "")
                         {
                             sw.Write(nCt.ToString() + "\t"
                             + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_ETHER).ToString() + "\t"
                             + m.ToString() + "\t"
                             + "\t"
-                            + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.Ether[m].Memo + "\r\n");
+                            + MotoData.m_CommonData.lstCtrlData[nCt].IOData.SiO_Data.Ether[m].Memo + "\r\n");
                         }
                     }
                     //SIO-X/TMR
-                    for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.TMR.Count; m++)
+                    for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.TMR.Count; m++)
                     {
-                        if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.TMR[m].Memo != "")
+                        if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.TMR[m].Memo != "")
                         {
                             sw.Write(nCt.ToString() + "\t"
                             + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_TMR).ToString() + "\t"
                             + m.ToString() + "\t"
                             + "\t"
-                            + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.TMR[m].Memo + "\r\n");
+                            + MotoData.m_CommonData.lstCtrlData[nCt].IOData.TMR[m].Memo + "\r\n");
                         }
                     }
                     //SIO-X/CNT
-                    for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.CNT.Count; m++)
+                    for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.CNT.Count; m++)
                     {
-                        if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.CNT[m].Memo != "")
+                        if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.CNT[m].Memo != "")
                         {
                             sw.Write(nCt.ToString() + "\t"
                             + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_CNT).ToString() + "\t"
                             + m.ToString() + "\t"
                             + "\t"
-                            + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.CNT[m].Memo + "\r\n");
+                            + MotoData.m_CommonData.lstCtrlData[nCt].IOData.CNT[m].Memo + "\r\n");
                         }
                     }
                     //SIO-X/SER
-                    for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SER.Count; m++)
+                    for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.SER.Count; m++)
                     {
-                        if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SER[m].Memo != "")
+                        if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.SER[m].Memo != "")
                         {
                             sw.Write(nCt.ToString() + "\t"
                             + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_SER).ToString() + "\t"
                             + m.ToString() + "\t"
                             + "\t"
-                            + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.SER[m].Memo + "\r\n");
+                            + MotoData.m_CommonData.lstCtrlData[nCt].IOData.SER[m].Memo + "\r\n");
                         }
                     }
                     //Global/GflagMIO
-                    for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_GFLAG.Count; m++)
+                    for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_GFLAG.Count; m++)
                     {
-                        if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_GFLAG[m].Memo != "")
+                        if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_GFLAG[m].Memo != "")
                         {
                             sw.Write(nCt.ToString() + "\t"
                             + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_MiO_GFLAG).ToString() + "\t"
                             + m.ToString() + "\t"
                             + "\t"
-                            + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_GFLAG[m].Memo + "\r\n");
+                            + MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_GFLAG[m].Memo + "\r\n");
                         }
                     }
                     //Global/MIO_IN
-                    for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_IN.Count; m++)
+                    for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_IN.Count; m++)
                     {
-                        if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_IN[m].Memo != "")
+                        if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_IN[m].Memo != "")
                         {
                             sw.Write(nCt.ToString() + "\t"
                             + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_MiO_IN).ToString() + "\t"
                             + m.ToString() + "\t"
                             + "\t"
-                            + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_IN[m].Memo + "\r\n");
+                            + MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_IN[m].Memo + "\r\n");
                         }
                     }
                     //Global/MIO_OUT
-                    for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_OUT.Count; m++)
+                    for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_OUT.Count; m++)
                     {
-                        if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_OUT[m].Memo != "")
+                        if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_OUT[m].Memo != "")
                         {
                             sw.Write(nCt.ToString() + "\t"
                             + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_MiO_OUT).ToString() + "\t"
                             + m.ToString() + "\t"
                             + "\t"
-                            + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_OUT[m].Memo + "\r\n");
+                            + MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_OUT[m].Memo + "\r\n");
                         }
                     }
                     //局所変数
-                    for (int LocalNo = 0; LocalNo < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data.Count; LocalNo++)
+                    for (int LocalNo = 0; LocalNo < MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data.Count; LocalNo++)
                     {
                         //LOC_MIO_IN
-                        for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].IN.Count; m++)
+                        for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].IN.Count; m++)
                         {
-                            if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].IN[m].Memo != "")
+                            if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].IN[m].Memo != "")
                             {
                                 sw.Write(nCt.ToString() + "\t"
                                 + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_MiO_ID_IN).ToString() + "\t"
                                 + m.ToString() + "\t"
                                 + LocalNo.ToString() + "\t"
-                                + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].IN[m].Memo + "\r\n");
+                                + MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].IN[m].Memo + "\r\n");
                             }
                         }
                         //LOC_MIO_OUT
-                        for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].OUT.Count; m++)
+                        for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].OUT.Count; m++)
                         {
-                            if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].OUT[m].Memo != "")
+                            if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].OUT[m].Memo != "")
                             {
                                 sw.Write(nCt.ToString() + "\t"
                                 + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_MiO_ID_OUT).ToString() + "\t"
                                 + m.ToString() + "\t"
                                 + LocalNo.ToString() + "\t"
-                                + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].OUT[m].Memo + "\r\n");
+                                + MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].OUT[m].Memo + "\r\n");
                             }
                         }
                         //LOC_MIO_FLAG
-                        for (int m = 0; m < RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].FLAG.Count; m++)
+                        for (int m = 0; m < MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].FLAG.Count; m++)
                         {
-                            if (RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].FLAG[m].Memo != "")
+                            if (MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].FLAG[m].Memo != "")
                             {
                                 sw.Write(nCt.ToString() + "\t"
                                 + ((Int32)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_MiO_ID_FLAG).ToString() + "\t"
                                 + m.ToString() + "\t"
                                 + LocalNo.ToString() + "\t"
-                                + RalleTia.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].FLAG[m].Memo + "\r\n");
+                                + MotoData.m_CommonData.lstCtrlData[nCt].IOData.MiO_ID_Data[LocalNo].FLAG[m].Memo + "\r\n");
                             }
                         }
                     }
@@ -4536,7 +4535,7 @@ namespace JalneZo
                 retv = true;
                 // Set here as well as by the callers, so Save As and plain Save both leave
                 // FilePath pointing at this file.
-                RalleTia.m_CommonData.ReadFileData.FilePath = strFileName;
+                MotoData.m_CommonData.ReadFileData.FilePath = strFileName;
             }
             catch (Exception ex)
             {
@@ -4569,7 +4568,7 @@ namespace JalneZo
 
             control.PreviewDrop += (s, e) =>
             {
-                if (RalleTia.m_CommonData.ConnectionStatusData.Connect)
+                if (MotoData.m_CommonData.ConnectionStatusData.Connect)
                 {
                     return;
                 }
@@ -4587,9 +4586,9 @@ namespace JalneZo
                             {
                                 if (CommonData.ReadFile(dropFiles[0]))
                                 {
-                                    RalleTia.m_CommonData.ReadFileData.FilePath = dropFiles[0];
-                                    RalleTia.m_CommonData.WindowTitleData.SetMainTitle();
-                                    RalleTia.m_CommonData.LogOutDisp.LogOut(App.GetWord("ファイル読込みが完了しました。"), LogoutClass.MessageType.Information);
+                                    MotoData.m_CommonData.ReadFileData.FilePath = dropFiles[0];
+                                    MotoData.m_CommonData.WindowTitleData.SetMainTitle();
+                                    MotoData.m_CommonData.LogOutDisp.LogOut(App.GetWord("ファイル読込みが完了しました。"), LogoutClass.MessageType.Information);
                                 }
                             }
                             else if(Path.GetExtension(dropFiles[0]) == ".eldara"
@@ -4599,7 +4598,7 @@ namespace JalneZo
                             {
 
                                 // Program files are read only when at least one controller exists.
-                                if (RalleTia.m_CommonData.lstCtrlData.Count > 0)
+                                if (MotoData.m_CommonData.lstCtrlData.Count > 0)
                                 {
                                     ControllerDataClass.ReadPjFile(dropFiles[0]);
                                 }
@@ -4617,12 +4616,12 @@ namespace JalneZo
             // The dialog edits the object GetData returns. It is copied back with DataIn only on
             // OK, and nNo must be a valid index.
             var Mainwindow = new JalneZo.Wins.FileGenerateWindow();
-            FileGenerateClass data = RalleTia.m_CommonData.FileGenerateData[nNo].GetData();
+            FileGenerateClass data = MotoData.m_CommonData.FileGenerateData[nNo].GetData();
             Mainwindow.DataContext = data;
 
             if (Mainwindow.ShowDialog().Value == true)
             {
-                RalleTia.m_CommonData.FileGenerateData[nNo].DataIn(data);
+                MotoData.m_CommonData.FileGenerateData[nNo].DataIn(data);
             }
         }
         /// <summary>
