@@ -6,7 +6,6 @@ using Boolean = System.Boolean;
 using Char = System.Char;
 using MouseButtons = System.Windows.Forms.MouseButtons;
 using CheckState = System.Windows.Forms.CheckState;
-using LiteralString = System.String;
 
 using List = System.Collections.Generic.List<System.String>;
 
@@ -85,14 +84,14 @@ abstract class ChoiceField : SpellCheckedField
 		}
 	}
 
-	internal LiteralString GetOptionText(object value)
+	internal string GetOptionText(object value)
 	{
 		if (value == null)
 		{
 			return string.Empty;
 		}
 
-		LiteralString text = value.ToString();
+		string text = value.ToString();
 		int index;
 		// An integer from 1 to Count maps to that item; anything else is returned as its own text.
 		// With items ["A", "B"], 2 gives "B" and 3 gives "3".
@@ -100,7 +99,7 @@ abstract class ChoiceField : SpellCheckedField
 			this.items[index - 1] : text;
 	}
 
-	internal object GetOptionValue(LiteralString value)
+	internal object GetOptionValue(string value)
 	{
 		if (string.IsNullOrEmpty(value))
 		{
