@@ -17,7 +17,7 @@ namespace C1
 	{
 		public static void ShiftRight<T>(this T[] array, int index, int count)
 		{
-			for (int i = index + count; i > index; i--)
+			for (int i = index + count - 1; i >= index; i--)
 			{
 				array[i + 1] = array[i];
 			}
@@ -38,7 +38,7 @@ namespace C1
 
 		public static void Clear<T>(this T[] array, int startIndex, int count)
 		{
-			for (int i = startIndex; i < count; i++)
+			for (int i = startIndex; i < startIndex + count; i++)
 			{
 				array[i] = default(T);
 			}
@@ -354,7 +354,7 @@ namespace C1
 						case NotifyCollectionChangedAction.Replace:
 							if (e.NewItems != null)
 							{
-								int index = Math.Max(e.NewStartingIndex, target.Count);
+								int index = e.NewStartingIndex < 0 ? target.Count : Math.Min(e.NewStartingIndex, target.Count);
 								foreach (T item in e.NewItems)
 								{
 									if (!syncAsSet || !target.Contains(item))
@@ -374,7 +374,7 @@ namespace C1
 								{
 									for (int i = 0; i < e.OldItems.Count; i++)
 									{
-										target.RemoveAt(e.OldStartingIndex);
+										target.RemoveAt(e.NewItems != null && e.NewStartingIndex >= 0 && e.NewStartingIndex <= e.OldStartingIndex ? e.OldStartingIndex + e.NewItems.Count : e.OldStartingIndex);
 									}
 								}
 							}
@@ -481,7 +481,7 @@ namespace C1
 							// below appends the next source item.
 							int pageRelativeIndex = e.OldStartingIndex - pageStart;
 							if (pageRelativeIndex < 0) { pageRelativeIndex = 0; }
-							items.RemoveAt(pageRelativeIndex);
+							if (pageRelativeIndex < items.Count) { items.RemoveAt(pageRelativeIndex); }
 						}
 						if (e.NewItems != null && e.NewStartingIndex < pageEnd)
 						{
@@ -495,8 +495,12 @@ namespace C1
 								// An insertion before the page shifts the source right by one, so
 								// the item now at pageStart (formerly at pageStart - 1) goes to
 								// the front.
-								items.Insert(0, (T)sourceList[pageStart - 1]);
+								if (pageStart < sourceList.Count) { items.Insert(0, (T)sourceList[pageStart]); }
 							}
+						}
+						while (items.Count > pageSize)
+						{
+							items.RemoveAt(items.Count - 1);
 						}
 						// Top the page up from the source until it holds pageSize items or the
 						// source runs out.
@@ -579,17 +583,19 @@ namespace C1
 								if (subscriptions.TryGetValue(item, out subscription))
 								{
 									subscription.Dispose();
+									subscriptions.Remove(item);
 								}
 							}
 						}
 						break;
 					case NotifyCollectionChangedAction.Reset:
-						// On Reset every stored subscription is disposed, then the current items
-						// are subscribed again, overwriting the old entries.
+						// On Reset every stored subscription is disposed and its entry removed, then
+						// the current items are subscribed again.
 						foreach (IDisposable subscription in subscriptions.Values)
 						{
 							subscription.Dispose();
 						}
+						subscriptions.Clear();
 						subscribeMany((IEnumerable)collection);
 						break;
 				}
