@@ -112,9 +112,21 @@ namespace C1.LiveLinq.AdoNet
 		bool IObservableSource<TRow>.SupportsItemOrdinals { get { return true; } }
 
 		private event EventHandler<SourceChangeEventArgs<TRow>> _changed;
-		event EventHandler<SourceChangeEventArgs<TRow>> IObservableSource<TRow>.Changed { add { _changed += value; } remove { _changed -= value; } }
+		event EventHandler<SourceChangeEventArgs<TRow>> IObservableSource<TRow>.Changed { add { OnSubscribing(); _changed += value; } remove { _changed -= value; } }
 
 		private bool IsChangedListenerExisting { get { return _changed != null || _listChanged != null; } }
+
+		/// <summary>
+		/// Rows added or deleted while nobody listened were not tracked, so the first subscriber gets
+		/// the row listeners and the pending-row fields rebuilt from the view, as the constructor does.
+		/// </summary>
+		private void OnSubscribing()
+		{
+			if (IsChangedListenerExisting) return;
+			_rowBeingAdded = null;
+			SynchronizeKeeperCollection();
+			_rowRemovedBeforeSet = View.Count > 0 && View[View.Count - 1].Row.RowState == DataRowState.Detached ? (TRow)View[View.Count - 1].Row : null;
+		}
 
 		private void OnChanged(TRow row, SourceChangeType changeType, int ordinal)
 		{
@@ -160,8 +172,9 @@ namespace C1.LiveLinq.AdoNet
 		private TRow _rowRemovedBeforeSet;
 		private void OnListChanged(object sender, ListChangedEventArgs e)
 		{
-			// Without subscribers, nothing is tracked, including the pending-row fields. A
-			// listener attached later will see only later changes.
+			// Without subscribers, nothing is tracked, including the pending-row fields, until the
+			// first subscriber rebuilds the row listeners. A listener attached later will see only
+			// later changes.
 			if (!IsChangedListenerExisting) return;
 			TRow row = null;
 			SourceChangeType changeType;
@@ -470,7 +483,7 @@ namespace C1.LiveLinq.AdoNet
 		private ListChangedEventHandler _listChanged;
 		event ListChangedEventHandler IBindingList.ListChanged
 		{
-			add { _listChanged += value; }
+			add { OnSubscribing(); _listChanged += value; }
 			remove { _listChanged -= value; }
 		}
 
