@@ -99,7 +99,7 @@ namespace C1.LiveLinq
       // update target is refused.
       if (arguments.IsUpdateTarget)
         throw new InvalidOperationException(EMLiveViews.AggregationViewCantBeUpdateTarget);
-      return Clone(arguments);
+      return Clone(arguments.Source);
     }
 
     protected abstract UnaryView<TSource, TResult> Clone(ViewArgument<TSource> source);
