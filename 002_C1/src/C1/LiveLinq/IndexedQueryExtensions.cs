@@ -442,12 +442,12 @@ namespace C1.LiveLinq
             // Its body is rewritten over one parameter g.
             var groupParameter = Expression.Parameter(typeof(IGrouping<TKey, TElement>), "g");
             var keyAccess = Expression.Property(groupParameter, "Key");
-            // Every parameter node in the body is replaced: the first lambda parameter becomes
-            // g.Key and any other becomes g itself, since IGrouping is also the IEnumerable of its
+            // The two lambda parameters in the body are replaced: the first becomes
+            // g.Key and the second becomes g itself, since IGrouping is also the IEnumerable of its
             // elements. Example: (k, items) => items.Count() + k becomes g => g.Count() + g.Key.
             var selector = new Function<IGrouping<TKey, TElement>, TResult>(
                 ExpressionExtensions.Replace(resultSelector.Body,
-                    p => p.NodeType == ExpressionType.Parameter,
+                    p => p == resultSelector.Parameters[0] || p == resultSelector.Parameters[1],
                     p => p == resultSelector.Parameters[0] ? (Expression)keyAccess : groupParameter),
                 groupParameter);
 
