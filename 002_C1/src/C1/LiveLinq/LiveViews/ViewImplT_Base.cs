@@ -163,7 +163,7 @@ namespace C1.LiveLinq.LiveViews
 
 		protected override IEnumerable<PropertyDescriptor> GetPropertiesOfNestedCollectionCore(PropertyPath itemProperty)
 		{
-			if (itemProperty == null)
+			if (itemProperty == null || Transformation == null)
 				return base.GetPropertiesOfNestedCollectionCore(itemProperty);
 
 			Func<int, IViewArgument> ArgFromOrdinal = argOrd => argOrd == 0 ? ArgView1 : argOrd == 1 ? ArgView2 : null;
@@ -198,7 +198,7 @@ namespace C1.LiveLinq.LiveViews
 						// length 1 and a requested path of length 3 carry 2 segments over.
 						if (itemProperty.Length > itemDef.KeyPath.Length)
 						{
-							PropertyPath additionalProp = itemProperty.SkipSegments(itemProperty.Length - itemDef.KeyPath.Length);
+							PropertyPath additionalProp = itemProperty.SkipSegments(itemDef.KeyPath.Length);
 							origProp = origProp.AppendPath(additionalProp);
 						}
 						// An empty source path means the member is the argument parameter itself,
