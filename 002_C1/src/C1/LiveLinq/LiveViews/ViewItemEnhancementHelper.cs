@@ -122,7 +122,7 @@ using System.ComponentModel;
 		}
 
 		object ICustomTypeDescriptor.GetPropertyOwner(PropertyDescriptor pd) {
-			return this;
+			return _item;
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged {
