@@ -90,6 +90,7 @@ namespace C1.LiveLinq.LiveViews
 		{
 			Impl.CheckAnonymousTypesUsage();
 			Impl.OnExpectedToBeLoaded();
+			Maintain();
 			return _rows.GetEnumerator();
 		}
 
