@@ -273,7 +273,7 @@ namespace C1.LiveLinq.Metadata
 
         public override bool CanResetValue(object component)
         {
-            return _baseProperty.CanResetValue(GetTarget(component));
+            return !IsReadOnly && _baseProperty.CanResetValue(GetTarget(component));
         }
 
         /// <summary>
@@ -296,7 +296,8 @@ namespace C1.LiveLinq.Metadata
 
         public override void ResetValue(object component)
         {
-            _baseProperty.ResetValue(GetTarget(component));
+            if (!IsReadOnly)
+                _baseProperty.ResetValue(GetTarget(component));
         }
 
         public override bool ShouldSerializeValue(object component)
