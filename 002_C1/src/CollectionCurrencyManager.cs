@@ -90,11 +90,11 @@ internal class CollectionCurrencyManager<T> : INotifyPropertyChanged {
                     // A moved current item travels with its block; e.g. moved from 2 to 6, current
                     // 3 becomes 7.
                     CurrentPosition += e.NewStartingIndex - e.OldStartingIndex;
-                } else if (movedItemEndIndex < CurrentPosition && moveToIndex > CurrentPosition) {
+                } else if (movedItemEndIndex < CurrentPosition && moveToIndex + movedItems.Count - 1 >= CurrentPosition) {
                     // A block moving from before to after the current item shifts it left; moving
                     // from after to before shifts it right.
                     CurrentPosition -= movedItems.Count;
-                } else if (movedItemEndIndex > CurrentPosition && moveToIndex < CurrentPosition) {
+                } else if (movedItemEndIndex > CurrentPosition && moveToIndex <= CurrentPosition) {
                     CurrentPosition += movedItems.Count;
                 }
 
