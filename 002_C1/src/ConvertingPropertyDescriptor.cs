@@ -67,10 +67,10 @@ internal sealed class ConvertingPropertyDescriptor : PropertyDescriptorDecorator
 
     protected override void SetValueCore(object component, object value)
     {
-        // Writes go through Convert.ChangeType into the target type even when a conversion method
+        // Writes go through Convert.ChangeType into the base property's type even when a conversion method
         // was supplied for reads.
-        if (value != null)
-            value = Convert.ChangeType(value, this.targetType, CultureInfo.CurrentCulture);
+        if (value != null && !_baseProperty.PropertyType.IsAssignableFrom(value.GetType()))
+            value = Convert.ChangeType(value, _baseProperty.PropertyType, CultureInfo.CurrentCulture);
         base.SetValueCore(component, value);
     }
 
