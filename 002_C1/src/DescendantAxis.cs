@@ -40,8 +40,8 @@ internal sealed class DescendantAxis<TContainer, TElement> : XAxis<TContainer, T
         else
             nodes = container.DescendantNodes();
 
-        // The cast leaves only the nodes of type TElement when TElement is XNode.
-        foreach (TElement node in nodes as IEnumerable<TElement>)
+        // OfType leaves only the nodes of type TElement.
+        foreach (TElement node in nodes.OfType<TElement>())
             yield return node;
     }
 
