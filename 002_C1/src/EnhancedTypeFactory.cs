@@ -22,6 +22,8 @@ internal class EnhancedTypeFactory
 
 	private static readonly Dictionary<TypeKey, EmittedTypeInfo> createdTypeCache = new Dictionary<TypeKey, EmittedTypeInfo>();
 
+	private static int emittedTypeCounter;
+
 	/// <summary>
 	/// Returns the cached type for an equal key, emitting it under the lock on first request so two
 	/// threads never emit the same key twice. A failing emit throws before anything is stored, so
@@ -32,10 +34,10 @@ internal class EnhancedTypeFactory
 		lock (createdTypeCache) {
 			EmittedTypeInfo info;
 			if (!createdTypeCache.TryGetValue(key, out info)) {
-				// The cache size is used as a suffix so names stay unique within the module: the
-				// first type emitted for a source type named Order is Order_Extended0, the next
-				// key of any kind gets suffix 1, and so on.
-				string typeName = string.Format("{0}_Extended{1}", key.SourceType.Name, createdTypeCache.Count);
+				// A counter that is never reused is used as a suffix so names stay unique within the
+				// module, also after a failed emit: the first type emitted for a source type named
+				// Order is Order_Extended0, the next attempt of any kind gets suffix 1, and so on.
+				string typeName = string.Format("{0}_Extended{1}", key.SourceType.Name, emittedTypeCounter++);
 				TypeEmitter emitter;
 				// Every key that is not a PropertyTypeKey, ColumnSetKey included, is handled by
 				// the column emitter.
@@ -601,7 +603,7 @@ internal class EnhancedTypeFactory
 				for (int j = 0; j < parameterInfos.Length; j++) {
 					il.Emit(OpCodes.Ldarg, j + 1);
 				}
-				il.Emit(OpCodes.Call, helper);
+				il.Emit(OpCodes.Call, getHelper.ReturnType.GetMethod(helper.Name, parameterInfos.Select(p => p.ParameterType).ToArray()));
 				il.Emit(OpCodes.Ret);
 				typeBuilder.DefineMethodOverride(method, helper);
 			}

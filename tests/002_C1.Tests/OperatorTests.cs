@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -82,11 +83,53 @@ namespace LiveLinq002.Tests
             people.Add(new Person { Name = "Aaa" });
             Assert.Equal(4, list.Count);
         }
+
+        [Fact]
+        public void EnhancedItemAnswersAttributeQueries()
+        {
+            var people = LiveViewTests.People();
+            var cities = new BindingList<City> { new City { Name = "Oslo", Country = "NO" } };
+            var gj = cities.AsLive().GroupJoin(people.AsLive(), c => c.Name, p => p.City, (c, g) => new CityCount { Name = c.Name, People = g });
+            var item = (System.Reflection.ICustomAttributeProvider)Enumerable.First(gj);
+            Assert.True(item.IsDefined(typeof(EnhancedObjectAttribute), false));
+        }
+
+        [Fact]
+        public void CurrentItemFollowsMoveOntoItsPosition()
+        {
+            var list = new System.Collections.ObjectModel.ObservableCollection<string> { "a", "b", "c", "d" };
+            var currency = new CollectionCurrencyManager<string>(list);
+            list.CollectionChanged += currency.OnSourceChanged;
+            currency.CurrentPosition = 2;
+            list.Move(0, 2);
+            Assert.Equal("c", currency.CurrentItem);
+            list.Move(3, 1);
+            Assert.Equal("c", currency.CurrentItem);
+        }
+
+        [Fact]
+        public void ChangedEventsOnTypeWithOverloadedIndexers()
+        {
+            var gadgets = new BindingList<Gadget> { new Gadget { Size = 1 }, new Gadget { Size = 5 } };
+            var big = gadgets.AsLive().Where(g => g.Size > 2);
+            Assert.Equal(1, Enumerable.Count(big));
+            gadgets[0].Size = 9;
+            Assert.Equal(2, Enumerable.Count(big));
+        }
     }
 
     public class CityCount
     {
         public virtual string Name { get; set; }
         public virtual IEnumerable<Person> People { get; set; }
+    }
+
+    public class Gadget
+    {
+        int _size;
+        public int Size { get { return _size; } set { _size = value; var h = SizeChanged; if (h != null) h(this, EventArgs.Empty); } }
+        public event EventHandler SizeChanged;
+        public int this[int i] { get { return i; } }
+        public int this[string s] { get { return s.Length; } }
     }
 }

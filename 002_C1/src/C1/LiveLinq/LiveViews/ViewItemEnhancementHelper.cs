@@ -62,6 +62,19 @@ using System.ComponentModel;
 			return row == null ? ItemType.Name : row.ToString();
 		}
 
+		// The item's ICustomAttributeProvider methods forward here; they answer for the item's type.
+		public object[] GetCustomAttributes(bool inherit) {
+			return _item.GetType().GetCustomAttributes(inherit);
+		}
+
+		public object[] GetCustomAttributes(Type attributeType, bool inherit) {
+			return _item.GetType().GetCustomAttributes(attributeType, inherit);
+		}
+
+		public bool IsDefined(Type attributeType, bool inherit) {
+			return _item.GetType().IsDefined(attributeType, inherit);
+		}
+
 		AttributeCollection ICustomTypeDescriptor.GetAttributes() {
 			return TypeDescriptor.GetAttributes(ItemType);
 		}
