@@ -38,9 +38,10 @@ internal class EventPropertyChangeListener<TBase> : PropertyChangeListener<TBase
       return;
     }
 
-    // ToDictionary throws if two public properties share a name, for example through hiding with
-    // new.
-    var properties = typeof(TBase).GetProperties().ToDictionary(p => p.Name);
+    // Public properties that share a name, for example through hiding with new or overloaded
+    // indexers, are grouped so that one is kept per name.
+    var properties = typeof(TBase).GetProperties().GroupBy(p => p.Name)
+      .ToDictionary(g => g.Key, g => g.First());
     _events = new Dictionary<PropertyInfo, EventBinding>();
 
     foreach (var e in events)
