@@ -128,9 +128,9 @@ internal abstract class AccumulatingView<TView, TValue, TSum, TResult> : Aggrega
     }
 
     /// <summary>
-    /// Full recompute: clears contributions, resets the accumulator and adds every non-null row (or
-    /// every row when IncludeNulls). Used on start-up and whenever an incremental step cannot be
-    /// applied.
+    /// Full recompute: clears contributions, resets the accumulator, records every row and adds
+    /// every non-null row (or every row when IncludeNulls). Used on start-up and whenever an
+    /// incremental step cannot be applied.
     /// </summary>
     protected override void RebuildCore()
     {
@@ -141,11 +141,11 @@ internal abstract class AccumulatingView<TView, TValue, TSum, TResult> : Aggrega
         bool wasJustRebuilt = _justRebuilt;
         _justRebuilt = true;
         foreach (Row<TView> row in Entries.View2)
+        {
+            AddEntry(row);
             if (row.Item != null || IncludeNulls)
-            {
-                AddEntry(row);
                 AccumulateItem(ref _sum, row.Item, ref _justRebuilt);
-            }
+        }
         // Lets subclasses map the empty result to their own empty value, for example null for
         // nullable aggregates.
         FinalizeAccumulator2(ref _sum, _justRebuilt);
@@ -226,7 +226,10 @@ internal abstract class AccumulatingView<TView, TValue, TSum, TResult> : Aggrega
         foreach (ListChangeRow<TView> change in log)
             if (ProcessChange(change))
             {
+                TResult oldValue = _entry.Item;
                 RebuildCore();
+                _entry.Item = oldValue;
+                _anyChange = true;
                 break;
             }
         Publish();

@@ -133,6 +133,61 @@ namespace LiveLinq002.Tests
         }
 
         [Fact]
+        public void NullableAggregatesSkipNullItems()
+        {
+            var people = LiveViewTests.People();
+            // Bob's age is projected to null: ages 30, null, 45.
+            var average = people.AsLive().LiveAverage(p => p.City == "Rome" ? (int?)null : p.Age);
+            var sum = people.AsLive().Select(p => p.City == "Rome" ? (int?)null : p.Age).LiveSum();
+            Assert.Equal(37.5, average.Value);
+            Assert.Equal(75, sum.Value);
+
+            people.RemoveAt(1);                    // the null item, present since the first build
+            Assert.Equal(37.5, average.Value);
+            Assert.Equal(75, sum.Value);
+        }
+
+        [Fact]
+        public void LiveMinReportsNewValueAfterRemovingTheMinimum()
+        {
+            var people = LiveViewTests.People();
+            var min = people.AsLive().LiveMin(p => p.Age);
+            Assert.Equal(17, min.Value);
+            int changes = 0;
+            ((INotifyPropertyChanged)min).PropertyChanged += (s, e) => changes++;
+
+            people.RemoveAt(1);                    // Bob, the minimum, forces a rebuild
+            Assert.Equal(30, min.Value);
+            Assert.Equal(1, changes);
+        }
+
+        [Fact]
+        public void IndexedComparisonWithFractionalValueIsNotTruncated()
+        {
+            var people = new IndexedCollection<Person>();
+            foreach (var p in LiveViewTests.People()) people.Add(p);
+            people.Indexes.Add(p => p.Age);
+
+            Assert.Equal(new[] { "Ann", "Cid" }, Names(people.Where(p => p.Age >= 17.5)).OrderBy(n => n));
+            Assert.Empty(people.Where(p => p.Age == 17.5));
+        }
+
+        [Fact]
+        public void IndexedQueryWithRowDependentPrefixOrRepeatedContainsList()
+        {
+            var people = new IndexedCollection<Person>();
+            foreach (var p in LiveViewTests.People()) people.Add(p);
+            people.Indexes.Add(p => p.Name);
+            people.Indexes.Add(p => p.Age);
+
+            Assert.Equal(new[] { "Ann", "Bob", "Cid" }, Names(people.Where(p => p.Name.StartsWith(p.Name))).OrderBy(n => n));
+
+            var few = new[] { 17, 45 };
+            var many = new[] { 30, 30, 30, 30 };
+            Assert.Equal(new[] { "Ann", "Bob", "Cid" }, Names(people.Where(p => many.Contains(p.Age) || few.Contains(p.Age))).OrderBy(n => n));
+        }
+
+        [Fact]
         public void IndexIsMaintainedWhenItemsChange()
         {
             var people = new IndexedCollection<Person>();
