@@ -116,12 +116,12 @@ internal class NullableAverageView<TView, TValue, TResult> : AverageView<TView, 
         return new SumAndCount<TValue?>()
         {
             Sum = !value.HasValue ? sum_.Sum : AddOperator2.Invoke(sum_.Sum.GetValueOrDefault(), value),
-            Count = sum_.Count + 1
+            Count = value.HasValue ? sum_.Count + 1 : sum_.Count
         };
     }
     protected override SumAndCount<TValue?> RemoveValue(SumAndCount<TValue?> sum_, TValue? value)
     {
-        int count = sum_.Count - 1;
+        int count = value.HasValue ? sum_.Count - 1 : sum_.Count;
         return new SumAndCount<TValue?>()
         {
             Sum = count != 0 ? (!value.HasValue ? sum_.Sum : SubtractOperator.Invoke(sum_.Sum, value)) : null,
