@@ -355,6 +355,9 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
             System.Linq.Expressions.UnaryExpression conversion = (System.Linq.Expressions.UnaryExpression)key;
             if (conversion.Method != null)
                 break;
+            // Retyping a fractional value to an integral key would truncate it.
+            if (IsFractional(conversion.Type) && !IsFractional(conversion.Operand.Type))
+                break;
             key = conversion.Operand;
             value = ExpressionExtensions.EnsureType(value, key.Type);
         }
@@ -401,6 +404,12 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
             default:
                 throw EnumValidator.InvalidValue<ExpressionType>(comparison);
         }
+    }
+
+    private static bool IsFractional(Type type)
+    {
+        Type t = Nullable.GetUnderlyingType(type) ?? type;
+        return t == typeof(double) || t == typeof(float) || t == typeof(decimal);
     }
 
     /// <summary>
@@ -543,6 +552,8 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
 
         MethodCallExpression call = condition as MethodCallExpression;
         if (call.Method.DeclaringType != typeof(string) || call.Method.Name != "StartsWith")
+            return null;
+        if (this.ContainsParameter(call.Arguments[0]))
             return null;
 
         Expression key = call.Object;
