@@ -175,14 +175,14 @@ internal abstract class GroupViewBase<TSourceRow, TKey, TItem, TGroup> : ViewImp
 
    /// <summary>
    /// Passes the group row created for the source row to the item collection.
-   /// Throws when the group is loaded.
+   /// Throws when the group is being removed.
    /// </summary>
    /// <param name="sourceRow"></param>
    /// <param name="deleted"></param>
    public void RemoveItem(Row<TSourceRow> sourceRow, bool deleted)
    {
-      // A loaded group refuses new members and throws with its key in the message.
-      if (IsLoaded)
+      // A group being removed refuses new members and throws with its key in the message.
+      if (isRemoved)
       {
          throw new InvalidOperationException(
             EMLiveViews.GroupingViewGroupIsRemoving.InvariantFormat(Key)
@@ -290,16 +290,16 @@ internal abstract class GroupViewBase<TSourceRow, TKey, TItem, TGroup> : ViewImp
 
       using (TransactionScope())
       {
-         // The row is added to the source inside a transaction scope, and the key is stamped
-         // afterwards, outside it.
+         // The row is added to the source and the key is stamped inside the same transaction
+         // scope.
          res = SourceView.AddNewOpInternal(output);
-      }
 
-      foreach (var @new in res)
-      {
-         // Each new row gets this group's key in the owner column, so it lands in this group when
-         // the source regroups.
-         @new[source.Owner] = Key;
+         foreach (var @new in res)
+         {
+            // Each new row gets this group's key in the owner column, so it lands in this group when
+            // the source regroups.
+            @new[source.Owner] = Key;
+         }
       }
 
       // When a transaction is present it is passed to the output so the add can be committed or
