@@ -433,8 +433,12 @@ internal abstract class GroupedView<TParent, TChild, TOut> : UnaryView<TParent, 
         {
             // Offered only when both the parent view and the child source of a fresh parent can
             // create items. Reading this property calls the parent's CreateNewItem once to probe.
-            if (Entries.View.CreateNewItem != null && GetSource(Entries.View.CreateNewItem()).CreateNew != null)
-                return CreateNewResultItem;
+            if (Entries.View.CreateNewItem != null)
+            {
+                var source = GetSource(Entries.View.CreateNewItem());
+                if (source != null && source.CreateNew != null)
+                    return CreateNewResultItem;
+            }
 
             return null;
         }
@@ -477,10 +481,10 @@ internal abstract class GroupedView<TParent, TChild, TOut> : UnaryView<TParent, 
         {
             get
             {
-                if (SourceRow == null)
+                if (ParentItem == null)
                     return default(TChild);
 
-                return SourceRow.ValueInternal;
+                return ParentItem.ValueInternal;
             }
         }
 
