@@ -74,6 +74,7 @@ internal sealed class IndexedContainsQuery<T, TKey> : KeyedQueryBase<T, TKey>
             chosen.Add(item);
         }
         int chooserCount = chosen.Count;
+        HashSet<TKey> uncovered = new HashSet<TKey>(chosen);
 
         // Count the number of different values
         int duplicates = 0, all = 0;
@@ -84,6 +85,7 @@ internal sealed class IndexedContainsQuery<T, TKey> : KeyedQueryBase<T, TKey>
             // or repeated in the other. For example, this {1,2} and other {2,3} give all=2,
             // duplicates=1.
             if (!chosen.Add(item)) duplicates ++;
+            uncovered.Remove(item);
         }
 
         // No shared values, so the two results do not overlap and can be concatenated.
@@ -92,7 +94,7 @@ internal sealed class IndexedContainsQuery<T, TKey> : KeyedQueryBase<T, TKey>
             // New list is distinct from old list
             return ConcatWith(other);
         }
-        if (chooserCount < duplicates)
+        if (uncovered.Count == 0)
         {
             if (all >= duplicates)
                 return other.GetEnumerator();
