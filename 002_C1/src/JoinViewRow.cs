@@ -52,8 +52,8 @@ internal class JoinViewRow<TFirst, TSecond, TResult> : Row<TResult>
 			return true;
 		}
 		JoinViewRow<TFirst, TSecond, TResult> other = row as JoinViewRow<TFirst, TSecond, TResult>;
-		// Rows count as equivalent when they share either source row, not only both.
-		return other != null && (First.IsEquivalentTo(other.First) || Second.IsEquivalentTo(other.Second));
+		// Rows count as equivalent only when they share both source rows.
+		return other != null && First.IsEquivalentTo(other.First) && Second.IsEquivalentTo(other.Second);
 	}
 
 	internal JoinViewRow(Row<TFirst> first, Row<TSecond> second, TResult value, BinaryViewImpl<TFirst, TSecond, TResult> owner)
