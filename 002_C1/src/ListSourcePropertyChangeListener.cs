@@ -90,7 +90,17 @@ internal class ListSourcePropertyChangeListener<TList> : PropertyChangeListener<
       return;
     }
 
-    Object instance = ConvertSourceToList(list, keepReference: true);
+    Object instance = list;
+
+    if (_listSources != null)
+    {
+      var entry = _listSources.FirstOrDefault(p => ReferenceEquals(p.Value, instance));
+      if (entry.Key != null)
+      {
+        _listSources.Remove(entry.Key);
+        instance = entry.Key;
+      }
+    }
 
     GetListenerForType(instance.GetType()).StopListening(instance);
   }
