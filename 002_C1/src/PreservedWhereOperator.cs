@@ -163,7 +163,7 @@ internal sealed class PreservedWhereOperator<T> : FilterViewBase<T>
         if (hint >= items.Count)
             hint = items.Count - 1;
 
-        return items.IndexOfInRange(row, hint, hint + 1);
+        return items.IndexOfNear(row, hint);
     }
 
     protected override void ProcessRemove(Row<T> row, T oldItem, int realOrdinal)

@@ -58,6 +58,18 @@ namespace LiveLinq002.Tests
         }
 
         [Fact]
+        public void FilteredRowEditedBehindHiddenRowsStaysOnce()
+        {
+            var people = LiveViewTests.People();
+            people.Add(new Person { Name = "Abe", Age = 10 });
+            var adults = people.AsLive().OrderBy(p => p.Name).Where(p => p.Age >= 18);
+            Assert.Equal(new[] { "Ann", "Cid" }, Enumerable.Select(adults, p => p.Name));
+
+            people[0].Age = 31;                          // Ann: sorted ordinal 1, shown at 0
+            Assert.Equal(new[] { "Ann", "Cid" }, Enumerable.Select(adults, p => p.Name));
+        }
+
+        [Fact]
         public void RowWriteOutsideEditGoesStraightToItem()
         {
             var people = LiveViewTests.People();
@@ -161,6 +173,34 @@ namespace LiveLinq002.Tests
         }
 
         [Fact]
+        public void XmlElementRenamedOutOfTheFilterLeavesView()
+        {
+            var doc = XDocument.Parse("<root><item/><item/></root>");
+            var items = doc.AsLive().Elements("root").Elements("item");
+            Assert.Equal(2, Enumerable.Count(items));
+
+            doc.Root.Elements().First().Name = "other";
+            Assert.Equal(1, Enumerable.Count(items));
+        }
+
+        [Fact]
+        public void ListSourceListenerStopsListeningToTheInnerList()
+        {
+            var source = new ListHolder();
+            var listener = global::PropertyChangeListener<ListHolder>.CreateDefault();
+            int changes = 0;
+            listener.PropertyChanged += (s, e) => changes++;
+
+            listener.StartListening(source);
+            source.Inner.Raise();
+            Assert.Equal(1, changes);
+
+            listener.StopListening(source);
+            source.Inner.Raise();
+            Assert.Equal(1, changes);
+        }
+
+        [Fact]
         public void XmlAttributesView()
         {
             var element = XElement.Parse("<e a='1' b='2'/>");
@@ -169,5 +209,18 @@ namespace LiveLinq002.Tests
             element.SetAttributeValue("c", "3");
             Assert.Equal(new[] { "a", "b", "c" }, Enumerable.Select(attrs, a => a.Name.LocalName));
         }
+    }
+
+    public class NotifyingList : System.Collections.Generic.List<int>, INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+        public void Raise() { PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Count")); }
+    }
+
+    public class ListHolder : IListSource
+    {
+        public readonly NotifyingList Inner = new NotifyingList();
+        public bool ContainsListCollection { get { return false; } }
+        public System.Collections.IList GetList() { return Inner; }
     }
 }
