@@ -21,6 +21,7 @@ internal class SortableBindingList<T> : BindingList<T>
         // Values of differing types are ordered by their type names rather than failing.
         IComparer<T> comparer = prop.CreateItemComparer<T>(direction == ListSortDirection.Ascending, PropertyDescriptorExtensions.DifferentTypeComparison.CompareTypeNames);
         Algorithms.QuickSort<T>(Items, comparer);
+        OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
     }
 
     /// <summary>

@@ -59,6 +59,19 @@ namespace LiveLinq002.Tests
         }
 
         [Fact]
+        public void SortingABindingListRaisesReset()
+        {
+            var people = new SortableBindingList<Person>();
+            foreach (var p in People()) people.Add(p);
+            int resets = 0;
+            people.ListChanged += (s, e) => { if (e.ListChangedType == ListChangedType.Reset) resets++; };
+
+            ((IBindingList)people).ApplySort(TypeDescriptor.GetProperties(typeof(Person))["Age"], ListSortDirection.Ascending);
+            Assert.Equal(new[] { "Bob", "Ann", "Cid" }, people.Select(p => p.Name));
+            Assert.Equal(1, resets);
+        }
+
+        [Fact]
         public void IndexedQueryUsesIndexAndFindsItems()
         {
             var people = new IndexedCollection<Person>();
