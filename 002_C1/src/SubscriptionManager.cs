@@ -41,7 +41,7 @@ internal class SubscriptionManager<T> where T : XObject
     }
 
     /// <summary>
-    /// Detaches every registration, but the dictionary entries are kept.
+    /// Detaches every registration and removes the dictionary entries.
     /// </summary>
     public void UnsubscribeAll()
     {
@@ -49,6 +49,7 @@ internal class SubscriptionManager<T> where T : XObject
         {
             foreach (Subscription subscription in this._subscriptions.Values)
                 subscription.View.Changes.Unsubscribe(subscription.Registration);
+            this._subscriptions.Clear();
         }
     }
 
