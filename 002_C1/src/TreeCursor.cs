@@ -225,11 +225,11 @@ class TreeCursor<TKey> : IEnumerator<TreeNode<TKey>>
 
 			if (cmp < 0)
 			{
-				if (this.MoveLeft())
+				if (this.MoveRight())
 					continue;
 
 			}
-			else if (this.MoveRight())
+			else if (this.MoveLeft())
 				continue;
 
 			break;
