@@ -25,7 +25,7 @@ internal class ChainedItem<TParent, T> : Row<T>
 
 		var other = obj as ChainedItem<TParent, T>;
 		// Two chained rows match when their parents are the same or related.
-		return other != null && Parent.IsSameOrChildOf(other.Parent);
+		return other != null && Parent != null && Parent.IsSameOrChildOf(other.Parent);
 	}
 
 	internal ChainedItem(Row<TParent> parent, T item, ViewImpl<T> view)
