@@ -58,7 +58,7 @@ internal abstract class XAxis<TContainer, TElement> : IIndexVisitor<TContainer>
                 return;
             case 1:
                 TElement elem = info.Node as TElement;
-                if (elem != null && Matches(elem))
+                if (elem != null && (Matches(elem) || info.Kind == ScanMode.Range))
                     OnIsSelfChanged(row, info);
                 break;
             default:
