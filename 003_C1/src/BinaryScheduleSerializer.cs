@@ -100,7 +100,31 @@ internal class BinaryScheduleSerializer : ScheduleSerializerBase
 			else
 				type = Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
 			
+			if (type == null)
+				type = Assembly.Load(assemblyName).GetType(typeName);
+			if (type == null || !IsAllowedType(type))
+				throw new SerializationException("Unexpected type in schedule data: " + typeName);
 			return type;
+		}
+
+		private static bool IsAllowedType(Type t)
+		{
+			if (t.IsArray)
+				return IsAllowedType(t.GetElementType());
+			if (t.IsGenericType && !t.IsGenericTypeDefinition)
+			{
+				foreach (Type arg in t.GetGenericArguments())
+					if (!IsAllowedType(arg))
+						return false;
+				t = t.GetGenericTypeDefinition();
+			}
+			if (t.Assembly == Assembly.GetExecutingAssembly() || t.Assembly == C1BrushFactory.C1BrushType.Assembly)
+				return true;
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime)
+				|| t == typeof(TimeSpan) || t == typeof(Guid) || t == typeof(DateTimeOffset) || t == typeof(Nullable<>)
+				|| t == typeof(System.Drawing.Color))
+				return true;
+			return t.Assembly == typeof(object).Assembly && t.Namespace == "System.Collections.Generic";
 		}
 	}
 }

@@ -84,6 +84,15 @@ namespace C1.Schedule.Tests
         }
 
         [Fact]
+        public void BinaryFileHoldingOtherTypesIsRejected()
+        {
+            var stream = new MemoryStream();
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new[] { new Version(1, 2) });
+            var loaded = NewStorage();
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => loaded.Import(new MemoryStream(stream.ToArray()), FileFormatEnum.Binary));
+        }
+
+        [Fact]
         public void XmlWithoutScheduleRootIsRejected()
         {
             var loaded = NewStorage();
