@@ -68,6 +68,20 @@ namespace C1.Schedule.Tests
             Assert.Equal(14, after[1].Start.Hour);
         }
 
+        [Fact]
+        public void SeriesOccurrencesStayInTheAskedPeriod()
+        {
+            var storage = NewStorage();
+            var appointments = storage.AppointmentStorage.Appointments;
+            var series = appointments.Add(new DateTime(2024, 3, 1, 10, 0, 0), TimeSpan.FromHours(2), "Daily");
+            var pattern = series.GetRecurrencePattern();
+            pattern.RecurrenceType = RecurrenceTypeEnum.Daily;
+
+            // The walk starts days earlier to catch long occurrences, but the earlier ones are not returned.
+            var day = Assert.Single(appointments.GetOccurrences(series, new DateTime(2024, 3, 10), new DateTime(2024, 3, 11)));
+            Assert.Equal(new DateTime(2024, 3, 10, 10, 0, 0), day.Start);
+        }
+
         internal static Appointment[] ToArray(AppointmentList list)
         {
             var result = new Appointment[list.Count];

@@ -96,7 +96,7 @@ namespace C1.Schedule
 			bool wasException = apt.IsException;
 			if (apt.IsRecurring)
 			{
-				_days.RemoveAppointment(apt);
+				_days.RemoveAppointment(apt, true);
 				// Marking the pattern dirty makes the next occurrence generation recompute it
 				// instead of reusing old results.
 				apt.GetRecurrencePattern().SetDirty();
@@ -415,8 +415,7 @@ namespace C1.Schedule
 					// The walk starts early enough to catch occurrences that begin before start
 					// but are still running inside it. For example, with a 2-hour duration and
 					// start on the 10th at 00:00, the walk begins on the 3rd.
-					start = start.Subtract(appointment.Duration).AddDays(-6); // extra 6 days for non-whole-day appointments
-					s = start.Date;
+					s = start.Subtract(appointment.Duration).AddDays(-6).Date; // extra 6 days for non-whole-day appointments
 				}
 				// if an exception has been moved backward to the past, we should calculate
 				// appointments from the beginning of this exception
