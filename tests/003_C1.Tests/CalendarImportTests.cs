@@ -69,8 +69,12 @@ namespace C1.Schedule.Tests
             apt.Body = "two\nlines";
             apt.Label = label;
             apt.Private = true;
+            apt.ReminderSet = true;
+            apt.ReminderTimeBeforeStart = TimeSpan.FromMinutes(10);
             var stream = new MemoryStream();
             source.Export(stream, FileFormatEnum.iCal);
+            // The alarm fires before the start, so its trigger is negative.
+            Assert.Contains("TRIGGER:-PT0H10M0S", Encoding.UTF8.GetString(stream.ToArray()));
 
             var loaded = new C1ScheduleStorage();
             loaded.Import(new MemoryStream(stream.ToArray()), FileFormatEnum.iCal);
@@ -81,6 +85,7 @@ namespace C1.Schedule.Tests
             Assert.Equal(apt.Start, copy.Start);
             Assert.Equal(apt.End, copy.End);
             Assert.True(copy.Private);
+            Assert.Equal(TimeSpan.FromMinutes(10), copy.ReminderTimeBeforeStart);
             Assert.Equal(label.Id, copy.Label.Id);
             Assert.Equal("Urgent", copy.Label.Text);
         }

@@ -170,7 +170,7 @@ namespace C1.Schedule
 				}
 				else
 				{
-					return changes[result];
+					break;
 				}
 			}
 
@@ -217,10 +217,9 @@ namespace C1.Schedule
 			// loop, which would invalidate an enumerator over the live collection.
 			foreach (var item in new List<TimeZonePeriod>(changes.Values))
 			{
-				// Periods built from a recurrence date have Rules left null, so reaching one ends
-				// the whole expansion, not just this item.
+				// Periods built from a recurrence date have Rules left null, so they are skipped.
 				if (item.Rules == null)
-					return;
+					continue;
 				foreach (var recur in item.Rules)
 				{
 					// One candidate per year from the rule's first date up to two years past dt,
@@ -245,7 +244,7 @@ namespace C1.Schedule
 							// start date are skipped.
 							for (DateTime monthEnd = forCheck.AddMonths(1); forCheck < monthEnd; forCheck = forCheck.AddDays(1))
 							{
-								if (forCheck >= check && recur.Contains(forCheck, _storage.Info))
+								if (forCheck >= recur.dateBeginning && recur.Contains(forCheck, _storage.Info))
 								{
 									if (!changes.ContainsKey(forCheck))
 										changes.Add(forCheck, new TimeZonePeriod(item, forCheck));
@@ -896,7 +895,7 @@ namespace C1.Schedule
 				sw.WriteLine("ACTION:DISPLAY");
 				sw.WriteLine("DESCRIPTION:" + apt.Subject);
 			}
-			sw.WriteLine("TRIGGER:" + CalendarFormat.FormatDuration(apt.ReminderTimeBeforeStart));
+			sw.WriteLine("TRIGGER:" + CalendarFormat.FormatDuration(apt.ReminderTimeBeforeStart.Negate()));
 			sw.WriteLine("END:VALARM");
 		}
 
