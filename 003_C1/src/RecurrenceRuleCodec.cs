@@ -483,7 +483,7 @@ internal class RecurrenceRuleCodec
 		}
 		// A count cannot be split across several records, so a rule that would need more than one
 		// is refused; records already added to the list are kept.
-		if (recurrences.Count > 1 && parser.count > 0)
+		if (recs2add.Count > 1 && parser.count > 0)
 		{
 			return false;
 		}

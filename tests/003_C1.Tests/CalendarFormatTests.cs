@@ -90,19 +90,31 @@ namespace C1.Schedule.Tests
         public void RuleParsingSplitsDaysAndRefusesWhatOneFrequencyCannotHold()
         {
             var rules = new List<RecurrenceRule>();
-            Assert.True(RecurrenceRuleCodec.Parse("FREQ=MONTHLY;BYDAY=1MO,-1FR;UNTIL=20240630T000000;COUNT=4", rules));
+            Assert.True(RecurrenceRuleCodec.Parse("FREQ=MONTHLY;BYDAY=1MO,-1FR;UNTIL=20240630T000000", rules));
             Assert.Equal(2, rules.Count);
             Assert.Equal(RecurrenceTypeEnum.Monthly, rules[0].type);
             Assert.Equal(WeekDaysEnum.Monday, rules[0].weekDays);
             Assert.Equal(RecurrenceTypeEnum.MonthlyNth, rules[1].type);
             Assert.Equal(WeekOfMonthEnum.Last, rules[1].weekOfMonth);
+            // A count cannot be split across the records of several days.
+            Assert.False(RecurrenceRuleCodec.Parse("FREQ=MONTHLY;BYDAY=1MO,-1FR;COUNT=4", new List<RecurrenceRule>()));
             // COUNT wins over UNTIL.
+            rules.Clear();
+            Assert.True(RecurrenceRuleCodec.Parse("FREQ=MONTHLY;BYDAY=1MO;UNTIL=20240630T000000;COUNT=4", rules));
             Assert.Equal(4, rules[0].count);
             Assert.True(rules[0].noEnd);
 
             Assert.False(RecurrenceRuleCodec.Parse("FREQ=DAILY;BYDAY=MO", new List<RecurrenceRule>()));
             Assert.False(RecurrenceRuleCodec.Parse("FREQ=WEEKLY;BYDAY=2MO", new List<RecurrenceRule>()));
             Assert.False(RecurrenceRuleCodec.Parse("FREQ=HOURLY", new List<RecurrenceRule>()));
+        }
+
+        [Fact]
+        public void PeriodListSkipsItemsWithoutSlash()
+        {
+            var periods = new List<TimePeriod>();
+            Assert.False(TimePeriod.ParseList("20240101T100000Z/PT1H,20240102T100000Z", periods, ""));
+            Assert.Equal(TimeSpan.FromHours(1), Assert.Single(periods).End - periods[0].Start);
         }
 
         [Fact]
@@ -123,6 +135,10 @@ namespace C1.Schedule.Tests
             Assert.Equal(new DateTime(2024, 7, 1, 10, 0, 0), zone.ToUtc(new DateTime(2024, 7, 1, 12, 0, 0)));
             Assert.Equal(new DateTime(2024, 12, 1, 11, 0, 0), zone.ToUtc(new DateTime(2024, 12, 1, 12, 0, 0)));
             Assert.Equal(DateTimeKind.Utc, zone.ToUtc(new DateTime(2024, 12, 1, 12, 0, 0)).Kind);
+            // In 2027 the last Sunday of March is the 28th, a day earlier in the month than in 1970.
+            Assert.Equal(new DateTime(2027, 3, 30, 10, 0, 0), zone.ToUtc(new DateTime(2027, 3, 30, 12, 0, 0)));
+            // A time before the zone's first period takes the standard offset.
+            Assert.Equal(new DateTime(1960, 1, 1, 12, 0, 0) - zone.StandardOffset, zone.ToUtc(new DateTime(1960, 1, 1, 12, 0, 0)));
 
             // A zone that ends before END:VTIMEZONE is not registered.
             CalendarTimeZone.KnownZones.Remove("Test/Cut");
