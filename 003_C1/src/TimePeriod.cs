@@ -66,7 +66,7 @@ internal class TimePeriod
 		while (tmp < items.Length)
 		{
 			string item = items[tmp];
-			TimePeriod period = TimePeriod.Parse(item, tzid);
+			TimePeriod period = item.IndexOf('/') < 0 ? null : TimePeriod.Parse(item, tzid);
 			if (period != null)
 			{
 				periods.Add(period);
