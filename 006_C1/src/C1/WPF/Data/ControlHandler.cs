@@ -111,7 +111,7 @@ namespace C1.WPF.Data
             if (HostControl != null)
             {
                 // v3 suuport: extract C1DataSource from Control.ItemsSource
-                var view = ((dynamic)HostControl).ItemsSource as ClientCollectionView;
+                var view = HostControl.GetType().GetProperty("ItemsSource") != null ? ((dynamic)HostControl).ItemsSource as ClientCollectionView : null;
                 if (view != null)
                 {
                     var ds = view.Owner.DataSourceOwner;
@@ -278,9 +278,8 @@ namespace C1.WPF.Data
         }
 
         /// <summary>
-        /// Each Loaded event disposes the previous result before calling whenLoaded again. Until
-        /// the first Loaded, the held disposable only unhooks the handler; after that, the handler
-        /// stays attached and disposal releases only the latest result.
+        /// Each Loaded event disposes the previous result before calling whenLoaded again. The
+        /// handler stays attached until disposal, which unhooks it and releases the latest result.
         /// </summary>
         static IDisposable SubscribeLoaded(FrameworkElement fe, Func<IDisposable> whenLoaded)
         {
@@ -293,8 +292,7 @@ namespace C1.WPF.Data
                 d = d ?? C1.LiveLinq.Utils.Disposable.Empty;
             };
             fe.Loaded += loaded;
-            d = AsDisposable(() => fe.Loaded -= loaded);
-            return AsDisposable(() => d.Dispose());
+            return AsDisposable(() => { fe.Loaded -= loaded; d.Dispose(); });
         }
 
         static IDisposable FindScrollBar<T>(FrameworkElement fe, Func<T, bool> f, Func<T, IDisposable> g)
