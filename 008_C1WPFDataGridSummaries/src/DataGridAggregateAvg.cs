@@ -18,7 +18,10 @@ namespace C1.WPF.DataGrid.Summaries
             {
                 try
                 {
-                    var value = Convert.ToDouble(column.GetCellValue(row));
+                    var cellValue = column.GetCellValue(row);
+                    if (cellValue == null)
+                        continue;
+                    var value = Convert.ToDouble(cellValue);
                     if (!(Double.IsNaN(value) || Double.IsInfinity(value)))
                     {
                         sum += value;
