@@ -155,7 +155,7 @@ namespace C1.WPF.Document
             }
             set
             {
-                if (_suppSpacing <= 0)
+                if (value <= 0)
                 {
                     throw new ArgumentOutOfRangeException("value", Strings.BarCodeSupplementSpacingOutOfRange);
                 }
