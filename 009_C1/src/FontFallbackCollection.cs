@@ -894,8 +894,8 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       List<string> fallbackFontFamilies = this.fallbackFamilyList;
       for (int index = 0; index < fallbackFontFamilies.Count; ++index)
       {
-        // The match flags are passed as the italic and bold arguments of FindFamilyName.
-        GrapeCity.Documents.Text.Font font4 = this.FindFamilyName(fallbackFontFamilies[index], matchPitchAndFamily, matchQuality);
+        // The target font's italic and bold style is passed to FindFamilyName.
+        GrapeCity.Documents.Text.Font font4 = this.FindFamilyName(fallbackFontFamilies[index], targetFont != null && (targetFont.Flags & FontFlags.Italic) != FontFlags.None, targetFont != null && (targetFont.Flags & FontFlags.Bold) != FontFlags.None);
         if (font4 != null)
         {
           GrapeCity.Documents.Text.Font font5 = null;
@@ -979,7 +979,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       List<string> fallbackFontFamilies = this.fallbackFamilyList;
       for (int index = 0; index < fallbackFontFamilies.Count; ++index)
       {
-        GrapeCity.Documents.Text.Font font4 = this.FindFamilyName(fallbackFontFamilies[index], matchPitchAndFamily, matchQuality);
+        GrapeCity.Documents.Text.Font font4 = this.FindFamilyName(fallbackFontFamilies[index], targetFont != null && (targetFont.Flags & FontFlags.Italic) != FontFlags.None, targetFont != null && (targetFont.Flags & FontFlags.Bold) != FontFlags.None);
         if (font4 != null)
         {
           GrapeCity.Documents.Text.Font font6 = null;
