@@ -137,6 +137,7 @@ internal abstract class StreamFilter : System.IDisposable
     {
         this.FilterKey = source.FilterKey;
         this.SubFilterKey = source.SubFilterKey;
+        this.Revision = source.Revision;
         this.Flags = source.Flags;
     }
 
