@@ -260,7 +260,7 @@ internal class KernTable : FontTable
             if (rightClass != 0)
             {
               this.pairKeys[index] = (uint)(firstRight + j) | leftKey;
-              this.pairValues[index] = BigEndianReader.l(values, leftClass + rightClass);
+              this.pairValues[index] = BigEndianReader.l(data, leftClass + rightClass);
               index += 1;
             }
           }

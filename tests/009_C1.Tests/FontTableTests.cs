@@ -85,6 +85,40 @@ public class FontTableTests
     }
 
     [Fact]
+    public unsafe void KernTableReadsClassPairsFromTheSubtableStart()
+    {
+        byte[] bytes = new byte[100];
+        Bytes(
+            0, 0, 0, 1,                    // version 0, one subtable
+            0, 0, 0, 42, 2, 1,             // subtable version, length, coverage: horizontal, format 2
+            0, 6, 0, 14, 0, 22, 0, 30,     // row width, left and right class tables, array
+            0, 5, 0, 2, 0, 30, 0, 36,      // glyphs 5-6: rows at 30 and 36 from the subtable start
+            0, 7, 0, 2, 0, 2, 0, 4,        // glyphs 7-8: columns 1 and 2
+            0, 0, 0xFF, 0xCE, 0, 20,       // row 5: -50, 20
+            0, 0, 0xFF, 0xF6, 0, 40        // row 6: -10, 40
+            ).CopyTo(bytes, 0);
+        KernTable kern;
+        fixed (byte* data = bytes)
+            kern = new KernTable(data);
+        KernTable.KernSubtable subtable = kern.Subtables[0];
+        Assert.Equal(-50, subtable.PairValues[subtable.GetKerning(5, 7)]);
+        Assert.Equal(20, subtable.PairValues[subtable.GetKerning(5, 8)]);
+        Assert.Equal(-10, subtable.PairValues[subtable.GetKerning(6, 7)]);
+        Assert.Equal(40, subtable.PairValues[subtable.GetKerning(6, 8)]);
+    }
+
+    [Fact]
+    public void FallbackFamilyIsTriedInTheTargetFontsStyle()
+    {
+        var regular = new GrapeCity.Documents.Text.Font("Fallback", "Fallback", GrapeCity.Documents.Text.FontFlags.None, "fallback.ttf", true, new[] { 0x4E00 });
+        var boldItalic = new GrapeCity.Documents.Text.Font("Fallback Bold Italic", "Fallback", GrapeCity.Documents.Text.FontFlags.StyleMask, "fallbackbi.ttf", true, new int[0]);
+        var target = new GrapeCity.Documents.Text.Font("Main", "Main", GrapeCity.Documents.Text.FontFlags.None, "main.ttf", true, new int[0]);
+        var fonts = new FontFallbackCollection(new List<GrapeCity.Documents.Text.Font> { regular, boldItalic }, new List<string> { "Fallback" });
+        // The matching switches do not ask for a bold italic face.
+        Assert.Same(regular, fonts.ChooseFallbackFont(0x4E00, target, true, true));
+    }
+
+    [Fact]
     public void SizeInfoPacketReadsItsFieldsInOrder()
     {
         var packet = new SizeInfoPacket();
