@@ -348,7 +348,7 @@ internal class PathBuilder
             else
             {
                 float denominator = px2 * ry2 + py2 * rx2;
-                float coefficient = (float)Math.Sqrt((rx2 * ry2 - denominator) / denominator);
+                float coefficient = (float)Math.Sqrt(Math.Max(0f, (rx2 * ry2 - denominator) / denominator));
                 // Picks which of the two possible centres to use, so that the large and clockwise
                 // flags select the matching arc.
                 if (isLarge == isClockwise)
