@@ -159,10 +159,11 @@ internal class StructList<T> where T : struct
       throw new ArgumentOutOfRangeException(nameof (index));
     if (this._size == this._items.Length)
       this.EnsureCapacity(this._size + 1);
+    T obj = item;
     // Shifts the tail up one slot to make room. Inserting at Count simply appends.
     if (index < this._size)
       System.Array.Copy((System.Array) this._items, index, (System.Array) this._items, index + 1, this._size - index);
-    this._items[index] = item;
+    this._items[index] = obj;
     ++this._size;
   }
 
@@ -765,9 +766,9 @@ internal class StructList<T> where T : struct
       if (match(in items[index]))
         return index;
     }
-    // Rounds the lower bound up to a multiple of 4. The block loop checks four items at a time
-    // down to it, and the last loop checks what remains.
-    int num2 = num1 + 3 & ~3;
+    // Takes the first multiple of 4 above the lower bound, plus 2, so the block loop checks four
+    // items at a time only while all four lie above the bound; the last loop checks what remains.
+    int num2 = (num1 + 4 & ~3) + 2;
     while (index > num2)
     {
       index -= 4;

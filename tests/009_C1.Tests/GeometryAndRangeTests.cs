@@ -50,6 +50,18 @@ public class GeometryAndRangeTests
         Assert.Equal(15f, curve.Points[8].X, 3);
         Assert.Equal(15f, curve.Points[8].Y, 3);
         Assert.Equal(15f, curve.Bottom, 3);
+
+        // Radii that just reach both ends give a half circle round the chord's middle, even where
+        // rounding puts the radii a hair short.
+        builder = new PathBuilder();
+        builder.StartFigure(0f, 0f);
+        float radius = (float)(System.Math.Sqrt(10) / 2);
+        builder.AddArc(new LayoutBox { Location = new PointF(1f, 3f), Size = new SizeF(radius, radius), Baseline = 15f });
+        builder.EndFigure(false);
+        IBoundedPath arc = builder.Build().Figures[0];
+        arc.Prepare();
+        Assert.True(arc.Points.Length > 2);
+        Assert.All(arc.Points, p => Assert.Equal(radius, (float)System.Math.Sqrt((p.X - 0.5f) * (p.X - 0.5f) + (p.Y - 1.5f) * (p.Y - 1.5f)), 2));
     }
 
     [Fact]
@@ -67,6 +79,21 @@ public class GeometryAndRangeTests
     private static int[] Enumerate(IntRangeSet set)
     {
         return set.Cast<int>().ToArray();
+    }
+
+    [Fact]
+    public void StructListSearchesBackInsideTheRangeAndInsertsItsOwnItem()
+    {
+        var list = new StructList<int>(10);
+        for (int i = 0; i < 8; i++)
+            list.Add(i);
+        // From index 7 back over 7 items covers indices 1-7, not 0.
+        Assert.Equal(-1, list.FindLastIndex(7, 7, (in int v) => v == 0));
+        Assert.Equal(1, list.FindLastIndex(7, 7, (in int v) => v == 1));
+
+        // With spare capacity the item is read from the list's own array before the shift.
+        list.Insert(0, in list[2]);
+        Assert.Equal(new[] { 2, 0, 1, 2, 3, 4, 5, 6, 7 }, list.Items.Take(list.Count).ToArray());
     }
 
     [Fact]
