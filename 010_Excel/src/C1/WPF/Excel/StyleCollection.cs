@@ -24,6 +24,13 @@ namespace C1.WPF.Excel
         {
 			string name = item._name;
 			base.InsertItem(index, item);
+			foreach (string key in new System.Collections.Generic.List<string>(_sdict.Keys))
+			{
+				if (_sdict[key] >= index)
+				{
+					_sdict[key] = _sdict[key] + 1;
+				}
+			}
 			if (!_sdict.ContainsKey(name))
 			{
 				// Only the first style with a given name is indexed; later styles with the same
@@ -54,6 +61,13 @@ namespace C1.WPF.Excel
 			if (_sdict.ContainsKey(name))
 			{
                 _sdict.Remove(name);
+			}
+			foreach (string key in new System.Collections.Generic.List<string>(_sdict.Keys))
+			{
+				if (_sdict[key] > index)
+				{
+					_sdict[key] = _sdict[key] - 1;
+				}
 			}
 		}
 
