@@ -350,6 +350,8 @@ internal class BiffReader
 			text.PlainText = result;
 			result = text.RtfText;
 		}
+		else if (richLen > 0)
+			ReadBytes(richLen * 4);
 		if (extRstLen > 0)
 			ReadBytes(extRstLen);
 		return result;

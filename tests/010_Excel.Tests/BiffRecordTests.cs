@@ -54,6 +54,27 @@ namespace Excel.Tests
         }
 
         [Fact]
+        public void RichStringReadWithoutBookSkipsItsRuns()
+        {
+            var output = new MemoryStream();
+            var writer = new BiffWriter(output);
+            writer.BeginRecord(RecordType.BrtSST);
+            writer.Write((short)2);                     // two characters
+            writer.Write((byte)0x08);                   // compressed, with formatting runs
+            writer.Write((short)1);                     // one run
+            writer.Write(new byte[] { (byte)'a', (byte)'b' });
+            writer.Write((ushort)1);                    // the run: from character 1, font 3
+            writer.Write((ushort)3);
+            writer.Write("next");
+            writer.EndRecord();
+
+            var reader = new BiffReader(new MemoryStream(output.ToArray()));
+            reader.ReadRecord();
+            Assert.Equal("ab", reader.ReadString());
+            Assert.Equal("next", reader.ReadString());
+        }
+
+        [Fact]
         public void LongStringFirstInItsRecordIsReadBack()
         {
             string longText = new string('x', 9000);
