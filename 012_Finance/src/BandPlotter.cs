@@ -54,10 +54,11 @@ class BandPlotter : BasePlotter
 			// offset to the original indices. For example, with OriginalLength 100 and len 80, i =
 			// 0 maps to data index 20.
 			int dataIndex = originalLen-len+i;
-			xList.Add(ax.Convert(xVals[i]));
+			double x = xVals != null ? xVals[i] : dataIndex;
+			xList.Add(ax.Convert(x));
 			yList1.Add(ay.Convert(yVals1[i]));
 
-			DataPoint dp = new DataPoint(index, dataIndex, xVals[i], yVals1[i]);
+			DataPoint dp = new DataPoint(index, dataIndex, x, yVals1[i]);
 			// The hit radius is half the stroke thickness, so each point's hit circle is as wide
 			// as the drawn line.
 			IHitArea hitArea = new CircleArea(new _Point(xList[i], yList1[i]), 0.5 * thickness);
@@ -66,14 +67,14 @@ class BandPlotter : BasePlotter
 
 			yList2.Add(ay.Convert(yVals2[i]));
 
-			dp = new DataPoint(index, dataIndex, xVals[i], yVals2[i]);
+			dp = new DataPoint(index, dataIndex, x, yVals2[i]);
 			hitArea = new CircleArea(new _Point(xList[i], yList2[i]), 0.5 * thickness);
 			hitArea.Tag = dp;
 			HitTester.Add(hitArea, index);
 
 			yList3.Add(ay.Convert(yVals3[i]));
 
-			dp = new DataPoint(index, dataIndex, xVals[i], yVals3[i]);
+			dp = new DataPoint(index, dataIndex, x, yVals3[i]);
 			hitArea = new CircleArea(new _Point(xList[i], yList3[i]), 0.5 * thickness);
 			hitArea.Tag = dp;
 			HitTester.Add(hitArea, index);
