@@ -166,7 +166,8 @@ internal class AdvancedFilterEditorViewModel : DialogViewModel
         {
             _filter.InitCustomFilter(FilterName, _conditions);
             // After saving, Save turns off until the rows change again.
-            _GV.FilterDefinition.Items.Add(_filter);
+            if (!_GV.FilterDefinition.Items.Contains(_filter))
+                _GV.FilterDefinition.Items.Add(_filter);
             IsSaveEnable = false;
             if (ApplyButtonVisibility.Equals(Visibility.Collapsed))
             {
