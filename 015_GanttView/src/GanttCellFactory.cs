@@ -139,9 +139,9 @@ internal partial class GanttCellFactory : CellFactory
         {
             var task = (grid.Rows[range.Row].DataItem as BaseTask);
             var col = grid.Columns[range.Column];
-            // This assumes every data row carries a BaseTask. A null DataItem would throw here.
-            var fieldStyles = task.FieldStyles;
-            if (fieldStyles.Count > 0)
+            // A row with no task (a blank or new row) gets no field style.
+            var fieldStyles = task?.FieldStyles;
+            if (fieldStyles != null && fieldStyles.Count > 0)
             {
                 var fieldStyle = GetFieldStyle(col.ColumnName, fieldStyles);
                 if (fieldStyle != null)
@@ -158,6 +158,8 @@ internal partial class GanttCellFactory : CellFactory
         var col = grid.Columns[range.Column];
         base.CreateCellContent(grid, cell, range);
         (cell.Child as FrameworkElement).VerticalAlignment = gantGrid.TextVerticalAlignment;
+        // A row with no task (a blank or new row) keeps the base content only.
+        if (tk == null) return;
 
         bool summaryOrGroup = tk.Summary || tk is SummaryTask2;
 

@@ -214,7 +214,7 @@ namespace C1.WPF.GanttView
                 int right = (int)Math.Round(posWidthDateMax);
 
                 // Cells that end at or before the left edge add nothing visible and are skipped;
-                // dDismax is only advanced inside this branch.
+                // dDismax still advances past them.
                 if (right > 0)
                 {
                     Border border = new Border();
@@ -231,8 +231,8 @@ namespace C1.WPF.GanttView
                     }
 
                     panel.Children.Add(border);
-                    dDismax = posWidthDateMax;
                 }
+                dDismax = posWidthDateMax;
             }
         }
 
@@ -348,7 +348,7 @@ namespace C1.WPF.GanttView
 
                 // Tasks wholly outside the override date range get no row panel at all, so later
                 // rows move up in the stacked panel.
-                if (!(task.Start >= _grid.MaxDateOverride) && !(task.Finish <= _grid.MinDateOverride))
+                if (task == null || (!(task.Start >= _grid.MaxDateOverride) && !(task.Finish <= _grid.MinDateOverride)))
                 {
                     var horizontalLineGrid = new System.Windows.Controls.Grid { Height = _grid.Rows[i].ActualHeight };
                     horizontalLineGrid.Background = new SolidColorBrush(System.Windows.Media.Colors.Transparent);
@@ -447,7 +447,7 @@ namespace C1.WPF.GanttView
                             isNonworkingDate = _grid.View.Schedule.IsNonworking(dateTimeBackup, date);
                             _grid.DirtyDates[dateTimeBackup] = isNonworkingDate;
                         }
-                        if (isNonworkingDate == true)
+                        if (isNonworkingDate == false)
                         {
                             isPaintedHasHline = false;
                         }
