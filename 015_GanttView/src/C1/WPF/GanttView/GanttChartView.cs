@@ -124,7 +124,7 @@ namespace C1.WPF.GanttView
 		{
 			get
 			{
-				return m_minAlignedDate.AddDays((ActualSize.Width - ScrollPosition.X) / m_pixelsPerDefaultUnit);
+				return m_minAlignedDate.AddDays((m_firstTierXOffset + ActualSize.Width - ScrollPosition.X) / m_pixelsPerDefaultUnit);
 			}
 		}
 
