@@ -120,7 +120,7 @@ namespace C1.WPF.GanttView.Resources {
         
         internal static string Text_Cost {
             get {
-                return Manager.GetString("Text_Cast", resourceCulture);
+                return Manager.GetString("Text_Cost", resourceCulture);
             }
         }
         
