@@ -1077,7 +1077,7 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 		DefaultCalendar calendar = _calendars[0] as DefaultCalendar;
 		// The default calendar's first work week must have working time on at least one weekday;
 		// otherwise a warning is shown and the dialog stays open.
-		if (!calendar.WorkWeeks[0].SundayTimes.HasWorkingTime() && !calendar.WorkWeeks[0].MondayTimes.HasWorkingTime() && !calendar.WorkWeeks[0].TuesdayTimes.HasWorkingTime()
+		if (calendar.WorkWeeks.Count > 0 && !calendar.WorkWeeks[0].SundayTimes.HasWorkingTime() && !calendar.WorkWeeks[0].MondayTimes.HasWorkingTime() && !calendar.WorkWeeks[0].TuesdayTimes.HasWorkingTime()
 			&& !calendar.WorkWeeks[0].WednesdayTimes.HasWorkingTime() && !calendar.WorkWeeks[0].ThursdayTimes.HasWorkingTime() && !calendar.WorkWeeks[0].FridayTimes.HasWorkingTime() && !calendar.WorkWeeks[0].SaturdayTimes.HasWorkingTime())
 		{
 			MessageBox.Show(C1Localizer.GetString("C1.WPF.GanttView.4", "WorkingTimeDialog", "Error_IncorrectWorkingTimeError", "You should select at least one working day."),
