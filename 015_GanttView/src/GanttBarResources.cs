@@ -322,9 +322,9 @@ internal static class GanttBarResources
 				pixels[i] = color.B;
 				pixels[i + 1] = color.G;
 				pixels[i + 2] = color.R;
-				// The new alpha is the tint alpha minus the old alpha. The byte cast wraps, so
-				// tint 255 with old alpha 200 gives 55, and tint 100 with old alpha 200 gives 156.
-				pixels[i + 3] = (byte)(color.A - pixels[i + 3]);
+				// The new alpha is the old alpha scaled by the tint alpha, so tint 255 with old
+				// alpha 200 gives 200, and tint 100 with old alpha 200 gives 78.
+				pixels[i + 3] = (byte)(color.A * pixels[i + 3] / 255);
 			}
 		}
 		bitmap.WritePixels(new Int32Rect(0, 0, bitmap.PixelWidth, bitmap.PixelHeight), pixels, stride, 0);
