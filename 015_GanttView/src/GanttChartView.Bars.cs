@@ -144,7 +144,7 @@ internal class TaskBar : Shape
 	internal void DrawProgressBar(GanttChartView ganttView, C1.WPF.FlexGrid.Row row, Grid gantt)
 	{
 		// A bar that got no width from DrawMainBar gets no progress fill.
-		if (this.Width <= 0.0) return;
+		if (double.IsNaN(this.Width) || this.Width <= 0.0) return;
 		// Only plain, duration-only and milestone bar types get progress; other types return.
 		switch (_barType)
 		{
@@ -198,7 +198,7 @@ internal class TaskBar : Shape
 			// Shifts the marker left by a third of its bitmap width so its point sits on the
 			// deadline date.
 			deadline.Margin = btmp != null ? new Thickness(deadlinePoint - btmp.Width / 3, 0, 0, 0) : new Thickness(deadlinePoint, 0, 0, 0);
-			deadline.Width = src.Width;
+			deadline.Width = src != null ? src.Width : 0;
 			deadline.Fill = new ImageBrush {ImageSource = src};
 			gantt.Children.Add(deadline);
 			ganttView.AddBarTexts(gantt, _bound, deadline, style);
