@@ -576,7 +576,7 @@ internal class PredecessorLinkRouter
     /// </summary>
     internal C1.GanttView.Predecessor GetPredecessorAtPoint(int index, double clickWPosition, double clickHPosition, Point pt)
     {
-        if (rowSegments == null || rowSegments[index] == null)
+        if (rowSegments == null || rowSegments.Length <= index || rowSegments[index] == null)
         {
             return null;
         }
