@@ -244,7 +244,6 @@ namespace C1.WPF.Maps
             double mapOffsetX = _map.ActualWidth / 2 - projectedCenter.X * factor;
             double mapOffsetY = _map.ActualHeight / 2 - projectedCenter.Y * factor;
 
-            List<UIElement> itemsToRemove = new List<UIElement>();
             foreach (UIElement childUIElement in this.Children)
             {
                 if (childUIElement != null)
@@ -263,8 +262,8 @@ namespace C1.WPF.Maps
                     }
 
                     // The bounds test uses the raw longitude/latitude, not the projected point.
-                    // Children outside the map's min/max range are collected here and then removed
-                    // from Children, so they do not come back when the map pans or zooms.
+                    // Children outside the map's min/max range are placed far off screen and stay
+                    // in Children, so they show again once their position is back in range.
                     if (longLat.X >= _map.MinLong && longLat.X <= _map.MaxLong && longLat.Y >= _map.MinLat && longLat.Y <= _map.MaxLat)
                     {
                         // Subtracting the pinpoint moves the element so that its pinpoint, not its
@@ -279,19 +278,10 @@ namespace C1.WPF.Maps
                     }
                     else
                     {
-                        itemsToRemove.Add(childUIElement);
+                        childUIElement.Arrange(new Rect(-32000, -32000,
+                            childUIElement.DesiredSize.Width,
+                            childUIElement.DesiredSize.Height));
                     }
-                }
-            }
-
-            // Removal happens after the loop because changing Children while enumerating it would
-            // throw.
-            foreach (UIElement item in itemsToRemove)
-            {
-                // Keep outside views from rendering by removing them...
-                if (Children.Contains(item))
-                {
-                    Children.Remove(item);
                 }
             }
 
