@@ -389,6 +389,18 @@ namespace C1.WPF.Maps
                 return;
             }
 
+            SizeChanged -= MapTilesLayer_SizeChanged;
+            SizeChanged += MapTilesLayer_SizeChanged;
+            if (ParentMaps != null)
+            {
+                ParentMaps.ZoomChanged -= OnZoomChanged;
+                ParentMaps.ZoomChanged += OnZoomChanged;
+                ParentMaps.CenterChanged -= OnCenterChanged;
+                ParentMaps.CenterChanged += OnCenterChanged;
+                SizeChanged -= ParentMaps_SizeChanged;
+                SizeChanged += ParentMaps_SizeChanged;
+            }
+
             if (multiScaleImage == null)
             {
                 OnApplyPluginTemplate();
