@@ -295,6 +295,7 @@ namespace C1.WPF.MediaPlayer
         private void DragDeltaHandler(object sender, C1DragDeltaEventArgs e)
         {
             GetValue(e);
+            UpdateParts();
         }
 
         private void DragCompletedHandler(object sender, C1DragCompletedEventArgs e)
