@@ -159,7 +159,7 @@ namespace C1.WPF.Olap
 			}
 			// NumberStyles.Any also accepts currency symbols, thousands separators and parentheses
 			// for negatives.
-			if (double.TryParse(text, NumberStyles.Any, CultureInfo.CurrentUICulture, out result))
+			if (double.TryParse(text, NumberStyles.Any, CultureInfo.CurrentCulture, out result))
 			{
 				if (isPercent) result /= 100;
 				return true;
