@@ -82,10 +82,14 @@ namespace C1.WPF.Olap
 				// Transparent stands for "no color", mapped back to null by ApplyValues.
 				_elementBackgroundPicker.SelectedColor = style.BackColor ?? Colors.Transparent;
 				_elementForegroundPicker.SelectedColor = style.ForeColor ?? Colors.Transparent;
-				// A null FontBold leaves the check box as it was, not cleared.
+				// A null FontBold clears the check box.
 				if (style.FontBold != null)
 				{
 					_elementBoldCheckBox.IsChecked = (style.FontBold.HasValue && style.FontBold.Value);
+				}
+				else
+				{
+					_elementBoldCheckBox.IsChecked = false;
 				}
 			}
 
