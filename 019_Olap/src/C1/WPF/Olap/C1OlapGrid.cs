@@ -635,7 +635,7 @@ namespace C1.WPF.Olap
                     if (Columns.Count <= c)
                         continue;
                     var item = Columns[c];
-                    if (!olapEngine.loadingData || valueField != null)
+                    if (valueField != null)
                     {
                         // set width
                         int width = valueField.Width;
