@@ -172,6 +172,10 @@ namespace C1.WPF.Olap
             if (IsEnabled && _elementBtnAnd != null && Filter != null)
             {
                 ComboBox cb = sender as ComboBox;
+                if (cb.SelectedIndex < 0)
+                {
+                    return;
+                }
                 // Casting the index back to the enum assumes the items were added in enum value
                 // order starting at 0, with no gaps, as InitCombo produces.
                 ConditionOperator op = (ConditionOperator)cb.SelectedIndex;
@@ -192,7 +196,7 @@ namespace C1.WPF.Olap
 
         /// <summary>
         /// Validates on focus loss: the text is converted to the field's underlying type using the
-        /// current UI culture, and an empty box clears the parameter to null rather than failing.
+        /// current culture, and an empty box clears the parameter to null rather than failing.
         /// </summary>
         void _elementTxtParam_LostFocus(object sender, RoutedEventArgs e)
         {
@@ -204,7 +208,7 @@ namespace C1.WPF.Olap
                 // For example, with an Int32 field, "12" becomes the integer 12, while "abc"
                 // throws FormatException and lands in the catch block.
                 object value = tbx.Text.Length > 0
-                    ? Convert.ChangeType(tbx.Text, convertedType, CultureInfo.CurrentUICulture)
+                    ? Convert.ChangeType(tbx.Text, convertedType, CultureInfo.CurrentCulture)
                     : null;
                 
                 if (tbx == _elementTxtParam1)
