@@ -64,12 +64,12 @@ namespace C1.WPF.Olap
                 Size pageSize = new Size(print.PrintableAreaWidth,
                     print.PrintableAreaHeight);
 
-                // Paginator page size is the printable area minus the enlarged margins.
-                Size documentSize = new Size(pageSize.Width - (_printMargin.Left + _printMargin.Right),
-                    pageSize.Height - (_printMargin.Top + _printMargin.Bottom));
+                // Paginator page size is the full printable area; each template applies the margins itself.
+                Size documentSize = new Size(pageSize.Width,
+                    pageSize.Height);
 
-                // Pages are built only on the first print; later calls on this instance reuse
-                // them, ignoring the new options and components.
+                // Pages are rebuilt on every print from the current options and components.
+                _pages = null;
                 if (_pages == null)
                 {
                     _pageIndex = 0;
@@ -88,8 +88,7 @@ namespace C1.WPF.Olap
                 }
 
                 // _pageIndex counts up while headers are filled, so "&[Page]" numbers each page.
-                // It is reset only when pages are first built, so a second print keeps counting
-                // from the previous total.
+                // It is reset whenever pages are built, so each print starts counting from the first page.
                 foreach (var page in _pages)
                 {
                     OffsetHeaderFooter(page);
