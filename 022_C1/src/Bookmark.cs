@@ -135,7 +135,7 @@ internal class Bookmark : IComparable
             return position;
           --position;
         }
-        if (this.Level == 0 && writer.ColorMode != PdfColorMode.Grayscale)
+        if (this.Level == 0)
           return -1;
         break;
       case OutlineRelation.First:
