@@ -130,5 +130,30 @@ namespace C1_022.Tests
             Assert.Equal("#Sheet1!A1", WriteAndRead(new HyperlinkRecord(0, 0, "#Sheet1!A1")).Location);
             Assert.Equal(@"file:///..\..\docs\a.xls", WriteAndRead(new HyperlinkRecord(0, 0, @"..\..\docs\a.xls")).Location);
         }
+
+        [Fact]
+        public void ARangeValueJoinsItsCellsWhateverTheirNumberType()
+        {
+            Worksheet sheet = NewSheet();
+            sheet[0, 0].Value = 1.5f;
+            sheet[0, 1].Value = "text";
+
+            object value = new CellRange(sheet, "A1:B1").Value;
+
+            Assert.Equal(1.5.ToString("f") + "\ntext", value);
+        }
+
+        [Fact]
+        public void HeaderAndFooterPicturesMarkTheirOwnOddAndEvenPageStrings()
+        {
+            PageSetup setup = new PageSetup();
+            setup.HeaderEvenPage = "&LEven";
+            setup.FooterOddPage = "&LOdd";
+
+            setup.CenterFooterPicture = new Bitmap(1, 1);
+
+            Assert.Equal("&LEven", setup.HeaderEvenPage);
+            Assert.Equal("&LOdd&C&G", setup.FooterOddPage);
+        }
     }
 }

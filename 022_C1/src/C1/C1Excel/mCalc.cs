@@ -669,6 +669,7 @@ namespace C1.C1Excel
 									    }
 									    else if (o is double || o is Single)
 									    {
+										    o = Convert.ToDouble(o);
 										    // The currency checks run in a fixed order: a "$" in
 										    // the format uses invariant currency, then the current
 										    // culture's symbol, then the UI culture's symbol. Any
@@ -1036,9 +1037,9 @@ namespace C1.C1Excel
 	    /// <param name="st"></param>
 	    internal void Merge(CellRange st)
 	    {
-		    // Sheet spans are widened only when both workbooks are set and differ. The rectangle
+		    // Sheet spans are widened only when both workbooks are set and the same. The rectangle
 		    // always grows to the bounding box of both ranges.
-		    if (this.Sheet != null && st.Sheet != null && this.Sheet != st.Sheet)
+		    if (this.Sheet != null && st.Sheet != null && this.Sheet == st.Sheet)
 		    {
 			    this._firstSheet = System.Math.Min(_firstSheet, st.FirstSheet);
 			    this._lastSheet = System.Math.Max(_lastSheet, st.LastSheet);
@@ -1218,6 +1219,7 @@ namespace C1.C1Excel
 		{
 			string key = item.CacheKey;
 			base.InsertItem(index, item);
+			ShiftIndices(index, 1);
 
 			// A second item with an existing key is stored in the list but not added to the map.
 			if (!this._indexByKey.ContainsKey(key))
@@ -1251,6 +1253,16 @@ namespace C1.C1Excel
 			if (this._indexByKey.ContainsKey(key))
 				this._indexByKey.Remove(key);
 
+			ShiftIndices(index + 1, -1);
+		}
+
+		private void ShiftIndices(int from, int delta)
+		{
+			foreach (string k in new List<string>(this._indexByKey.Keys))
+			{
+				if (this._indexByKey[k] >= from)
+					this._indexByKey[k] += delta;
+			}
 		}
 
 		protected override void ClearItems()
