@@ -1028,10 +1028,10 @@ namespace C1.C1Preview
 		/// <param name="count">The number of rows/columns to be inserted</param>
 		public void Insert(int position, int count)
 		{
-			// Insert accepts only a position inside the current Count. Appending past the end is
-			// rejected with ArgumentException, and on an empty table every position is rejected.
+			// Insert accepts a position from zero up to the current Count, so a position equal to
+			// Count appends. A position past Count is rejected with ArgumentException.
 			int visible = Count;
-			if (position < 0 || position >= visible)
+			if (position < 0 || position > visible)
 				throw new ArgumentException();
 
 			// adjust
