@@ -213,9 +213,8 @@ internal class DibImage
 	//
 	public override int GetHashCode()
 	{
-		// Hashes by buffer reference, while Equals compares contents; images from the same buffer
-		// share a hash.
-		return _byBuf.GetHashCode();
+		// Hashes the ranges that Equals compares, so equal images share a hash whatever their buffer.
+		return _nBiOffset ^ (_nBiSize << 8) ^ (_nBitsOffset << 16) ^ (_nBitsSize << 24);
 	}
 
 
