@@ -166,17 +166,17 @@ internal class FontSpec
     public string FontName { get { return _name; } }
     internal int ThemeIndex { get { return _ssNumber; } set { _ssNumber = value; } }
     internal string SchemeName { get { return _ssScheme; } set { _ssScheme = value; }} 
-    public float FontSize { get { return _size; } internal set { _size = value; } }
+    public float FontSize { get { return _size; } internal set { _size = value; _keyDirty = true; } }
     /// <summary/>
-    public bool IsBold { get { return ((_style & FontStyleFlags.Bold) != 0); } internal set { if (value) _style |= FontStyleFlags.Bold; else _style &= ~FontStyleFlags.Bold; } }
+    public bool IsBold { get { return ((_style & FontStyleFlags.Bold) != 0); } internal set { if (value) _style |= FontStyleFlags.Bold; else _style &= ~FontStyleFlags.Bold; _keyDirty = true; } }
     /// <summary/>
-    public bool IsItalic { get { return ((_style & FontStyleFlags.Italic) != 0); } internal set { if (value) _style |= FontStyleFlags.Italic; else _style &= ~FontStyleFlags.Italic; } }
+    public bool IsItalic { get { return ((_style & FontStyleFlags.Italic) != 0); } internal set { if (value) _style |= FontStyleFlags.Italic; else _style &= ~FontStyleFlags.Italic; _keyDirty = true; } }
     /// <summary/>
-    public bool IsStrikeout { get { return ((_style & FontStyleFlags.Strikeout) != 0); } internal set { if (value) _style |= FontStyleFlags.Strikeout; else _style &= ~FontStyleFlags.Strikeout; } }
+    public bool IsStrikeout { get { return ((_style & FontStyleFlags.Strikeout) != 0); } internal set { if (value) _style |= FontStyleFlags.Strikeout; else _style &= ~FontStyleFlags.Strikeout; _keyDirty = true; } }
     /// <summary/>
-    public FontFamilyKind Family { get { return _family; } internal set { _family = value; } }
+    public FontFamilyKind Family { get { return _family; } internal set { _family = value; _keyDirty = true; } }
     /// <summary/>
-    public UnderlineKind Underline { get { return _underline; } internal set { _underline = value; } }
+    public UnderlineKind Underline { get { return _underline; } internal set { _underline = value; _keyDirty = true; } }
 
     /// <summary/>
     public System.Drawing.Color TextColor 
