@@ -205,11 +205,6 @@ internal class Gs1128Barcode : CompositeBarcodeBase
             }
             else
             {
-                // A part whose length equals the entry's MaxLength is rejected with null.
-                if (entry.MaxLength == part.Length)
-                {
-                    return null;
-                }
                 sb.Append(string.Format("({0}){1}", entry.Prefix, part.Substring(entry.Prefix.Length)));
             }
         }

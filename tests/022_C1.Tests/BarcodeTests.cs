@@ -73,5 +73,15 @@ namespace C1_022.Tests
             // Leading bar (2 widths), 4 digits ("123" and check digit 4) of 5 bars of 2 widths, end bar.
             Assert.Equal((2 + 4 * 5 * 2 + 1) * 6.25f, size.Width, 3);
         }
+
+        [Fact]
+        public void Gs1SeparatedTextWithAFieldOfFullLengthIsMeasured()
+        {
+            // FNC1, AI 01 with its 14 digits (16 characters in all), FNC1, AI 10 with a batch.
+            TextStyle style = new TextStyle { Orientation = BarcodeSymbology.Gs1128, Text = "\u00CA0112345678901234\u00CA10ABC" };
+
+            SizeF size;
+            Assert.True(style.TryMeasure(out size));
+        }
     }
 }
