@@ -78,12 +78,12 @@ internal class ImageShape2 : GroupShape2 {
             bmpSize = size;
             break;
         case ImageScaling.Scale:
-            // Integer division gives a whole-number factor that fits both axes. For example, an
-            // area of 3000x2000 and a picture of 1000x900 give min(3, 2) = 2. A picture larger
-            // than the area on either axis gives 0.
-            int i = Math.Min(size.Width / bmpSize.Width, size.Height / bmpSize.Height);
-            bmpSize.Width = bmpSize.Width * i;
-            bmpSize.Height = bmpSize.Height * i;
+            // A fractional factor that fits both axes keeps the aspect ratio. For example, an
+            // area of 3000x2000 and a picture of 1000x900 give min(3, 2.22) = 2.22. A picture
+            // larger than the area is shrunk by a factor below 1.
+            float i = Math.Min((float)size.Width / bmpSize.Width, (float)size.Height / bmpSize.Height);
+            bmpSize.Width = (int)((bmpSize.Width * i) + 0.5f);
+            bmpSize.Height = (int)((bmpSize.Height * i) + 0.5f);
             break;
         case ImageScaling.Clip:
             // no need to do anything
@@ -91,34 +91,34 @@ internal class ImageShape2 : GroupShape2 {
         }
 
         // The rectangle starts at the origin with the picture's size. The alignment steps below
-        // change only its height and width, never X or Y.
+        // move only its X and Y, never its height or width.
         RectangleF location = new RectangleF(System.Drawing.Point.Empty, bmpSize);
         switch (align) {
         case ContentAlignment.BottomLeft:
         case ContentAlignment.BottomCenter:
         case ContentAlignment.BottomRight:
-            // For bottom alignment, the height grows by the whole leftover space. The leftover is
+            // For bottom alignment, the top moves down by the whole leftover space. The leftover is
             // negative when the picture is taller than the area.
-            location.Height += (size.Height - bmpSize.Height);
+            location.Y += (size.Height - bmpSize.Height);
             break;
         case ContentAlignment.MiddleLeft:
         case ContentAlignment.MiddleCenter:
         case ContentAlignment.MiddleRight:
             // For middle alignment, half the leftover space is added, using integer division. For
             // example, a leftover of 5 adds 2.
-            location.Height += (size.Height - bmpSize.Height) / 2;
+            location.Y += (size.Height - bmpSize.Height) / 2;
             break;
         }
         switch (align) {
         case ContentAlignment.TopRight:
         case ContentAlignment.MiddleRight:
         case ContentAlignment.BottomRight:
-            location.Width += (size.Width - bmpSize.Width);
+            location.X += (size.Width - bmpSize.Width);
             break;
         case ContentAlignment.TopCenter:
         case ContentAlignment.MiddleCenter:
         case ContentAlignment.BottomCenter:
-            location.Width += (size.Width - bmpSize.Width) / 2;
+            location.X += (size.Width - bmpSize.Width) / 2;
             break;
         }
 

@@ -35,5 +35,19 @@ namespace C1_022.Tests
             Assert.True(rectangle.Line);
             Assert.Same(box, group.AddTextBox(bounds, true));
         }
+
+        [Fact]
+        public void AnAlignedPictureIsMovedNotStretched()
+        {
+            using (Bitmap bmp = new Bitmap(10, 10))
+            {
+                bmp.SetResolution(96, 96);
+
+                // 10 pixels at 96 dpi are 150 twips; the area's width is taken at 85 percent (1700).
+                ImageShape2 shape = new ImageShape2(bmp, new Size(2000, 1000), ContentAlignment.BottomRight, ImageScaling.Clip);
+
+                Assert.Equal(new Rectangle(1550, 850, 150, 150), shape.Bounds);
+            }
+        }
     }
 }
