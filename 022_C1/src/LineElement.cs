@@ -83,8 +83,8 @@ internal class LineElement
 	public bool HitTest(float x1, float y1, float x2, float y2, float tolerance)
 	{
 		// Slopes are compared as dx/dy; for horizontal lines that is a division by zero and gives
-		// an infinity or NaN, and NaN fails the comparison.
-		if (Math.Abs((startPoint.X - endPoint.X) / (startPoint.Y - endPoint.Y) - (x2 - x1) / (y2 - y1)) <= tolerance / 10f)
+		// an infinity or NaN, and NaN fails the comparison, so two horizontal lines are matched directly.
+		if ((IsHorizontal && y1 == y2) || Math.Abs((startPoint.X - endPoint.X) / (startPoint.Y - endPoint.Y) - (x2 - x1) / (y2 - y1)) <= tolerance / 10f)
 		{
 			// The stored line's bounding box is widened by the tolerance on every side, and both
 			// given endpoints must fall inside it.
