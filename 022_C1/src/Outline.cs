@@ -52,9 +52,10 @@ internal class Outline : System.Collections.Generic.List<Bookmark>
       {
         if (bookmark.Level >= 0 && bookmark.Level < maxLevels)
           bookmark.LastAtLevel = lastAtLevel[bookmark.Level];
-        if (bookmark.Level < maxLevels)
-          lastAtLevel[bookmark.Level] = bookmark;
+        int countBefore = this.SortedOutline.Count;
         this.SortedOutline.AddUnique(bookmark);
+        if (this.SortedOutline.Count > countBefore && bookmark.Level >= 0 && bookmark.Level < maxLevels)
+          lastAtLevel[bookmark.Level] = bookmark;
       }
     }
     // With no placed bookmarks, no outline root is written at all.
