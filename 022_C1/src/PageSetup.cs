@@ -1497,15 +1497,14 @@ internal class PageSetup : ICloneable
 
         if (HeaderEvenPage.Length > 0)
         {
-            // The even-page header is resolved against the footer pictures, and the odd-page
-            // footer (1423) against the header pictures. The pairing follows the calls as written,
-            // not the property names.
-            HeaderEvenPage = ResolveFooter(HeaderEvenPage);
+            // The even-page header is resolved against the header pictures, and the odd-page
+            // footer against the footer pictures, matching the property names.
+            HeaderEvenPage = ResolveHeader(HeaderEvenPage);
         }
 
         if (FooterOddPage.Length > 0)
         {
-            FooterOddPage = ResolveHeader(FooterOddPage);
+            FooterOddPage = ResolveFooter(FooterOddPage);
         }
 
         if (FooterEvenPage.Length > 0)
