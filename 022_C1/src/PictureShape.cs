@@ -343,7 +343,7 @@ internal class PictureShape : ShapeBase {
                 case 0x0102: cropLeftRatio = (float)Math.Min(1.0f, val / 65535.0f); break;
                 case 0x0103: cropRightRatio = (float)Math.Min(1.0f, val / 65535.0f); break;
                 // 0x0104: blip record index
-                case 0x0104: if (val <= Palette.Blips.Count) image = Palette.Blips[val - 1]; break;
+                case 0x0104: if (val > 0 && val <= Palette.Blips.Count) image = Palette.Blips[val - 1]; break;
                 case 0x0107: _lineColor = Color.FromArgb(val); break;
                 case 0x0108: _contrastRatio = FromFixed(val); break;
                 // Brightness is stored as a signed offset from 0.5 in units of 1/65536. For
