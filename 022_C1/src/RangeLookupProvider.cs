@@ -57,6 +57,15 @@ internal partial class RangeLookupProvider
 					iSumOld = sum;
 				}
 
+				// A run reaching into later blocks is where a lookup in those blocks starts.
+				int iEnd = (sum + iGap) >> 8;
+				for (int iBlock = iSum + 1; iBlock <= iEnd; iBlock++)
+				{
+					BlockIndex[iBlock, 0] = (ushort)iC0;
+					BlockIndex[iBlock, 1] = (ushort)i;
+					iSumOld = sum + iGap;
+				}
+
 				sum += iGap + 1;
 			}
 		}

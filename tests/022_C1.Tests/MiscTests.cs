@@ -11,5 +11,15 @@ namespace C1_022.Tests
             Assert.Equal(SurrogateKind.ibc, SurrogateClassifier.ClassifySurrogate('\uDE00'));
             Assert.Equal(SurrogateKind.dxk, SurrogateClassifier.ClassifySurrogate('A'));
         }
+
+        [Fact]
+        public void ACodeInARunThatCrossesIntoTheNextBlockIsFound()
+        {
+            // Codes 0xF0 to 0x10F map from 100 on; the next run starts at 0x120 and maps to 500.
+            RangeLookupProvider.RangeLookup lookup = new RangeLookupProvider.RangeLookup("\uF01F" + (char)100 + "\u1000" + (char)500);
+
+            Assert.Equal(100 + 0x15, lookup.Lookup(0x105));
+            Assert.Equal(500, lookup.Lookup(0x120));
+        }
     }
 }
