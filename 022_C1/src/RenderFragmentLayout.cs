@@ -179,7 +179,7 @@ internal static class RenderFragmentLayout
                 // includes them.
                 if (!HasAutoHeight(fr))
                 {
-                    w += fr.Margins.Top - fr.Margins.Bottom;
+                    w += fr.Margins.Top + fr.Margins.Bottom;
                 }
                 return w;
             }
@@ -201,7 +201,7 @@ internal static class RenderFragmentLayout
                 var h = ts.OffsetX;
                 if (!HasAutoWidth(fr))
                 {
-                    h += fr.Margins.Left - fr.Margins.Right;
+                    h += fr.Margins.Left + fr.Margins.Right;
                 }
                 return h;
             }
@@ -229,11 +229,11 @@ internal static class RenderFragmentLayout
                 h = ts.OffsetY;
                 if (!HasAutoHeight(fr))
                 {
-                    h += fr.Margins.Top - fr.Margins.Bottom;
+                    h += fr.Margins.Top + fr.Margins.Bottom;
                 }
                 if (!HasAutoWidth(fr))
                 {
-                    w += fr.Margins.Left - fr.Margins.Right;
+                    w += fr.Margins.Left + fr.Margins.Right;
                 }
             }
         }
@@ -350,9 +350,9 @@ internal static class RenderFragmentLayout
                     return true;
                 }
             }
-            // A pending layout means the rest of the text still fits; only otherwise is the split
+            // A layout with nothing pending means the rest of the text still fits; only otherwise is the split
             // position moved to the last laid-out line.
-            spEx.RemainderFits = ts.LayoutPending;
+            spEx.RemainderFits = !ts.LayoutPending;
             spEx.BestTextLength = ts.TotalLength;
             if (!spEx.RemainderFits)
             {
@@ -403,7 +403,7 @@ internal static class RenderFragmentLayout
                     return true;
                 }
             }
-            spEx.RemainderFits = ts.LayoutPending;
+            spEx.RemainderFits = !ts.LayoutPending;
             spEx.BestTextLength = ts.TotalLength;
             if (!spEx.RemainderFits)
             {

@@ -21,5 +21,23 @@ namespace C1_022.Tests
             Assert.True(RenderFragmentLayout.IsHorizontalFlow(30f, false, false, 10, false, 10));
             Assert.False(RenderFragmentLayout.IsHorizontalFlow(30f, false, false, 100, false, 10));
         }
+
+        [Fact]
+        public void ASplitCutsAfterTheLinesThatFitAndKeepsTextThatFitsWhole()
+        {
+            C1.C1Preview.TextRenderObject text = new C1.C1Preview.TextRenderObject { Document = new C1.C1Preview.C1PrintDocument(), Text = "one\ntwo\nthree" };
+            text.Style.Orphans = 0;
+            C1.C1Preview.FragmentState fragment = new C1.C1Preview.FragmentState(text);
+
+            // Room for a single line: the rest is left over and the cut falls after that line.
+            C1.C1Preview.SplitResult tight = new C1.C1Preview.SplitResult { NonSplitDimensionContentSize = 10000, ContentRealSplitPos = 1 };
+            Assert.True(RenderFragmentLayout.TrySplitByHeight(fragment, tight));
+            Assert.False(tight.RemainderFits);
+            Assert.Equal(4, tight.BestTextLength);
+
+            C1.C1Preview.SplitResult roomy = new C1.C1Preview.SplitResult { NonSplitDimensionContentSize = 10000, ContentRealSplitPos = 100000 };
+            Assert.True(RenderFragmentLayout.TrySplitByHeight(fragment, roomy));
+            Assert.True(roomy.RemainderFits);
+        }
     }
 }

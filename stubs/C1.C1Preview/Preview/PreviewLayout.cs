@@ -141,7 +141,7 @@ namespace C1.C1Preview
             OffsetXValue = maxWidth;
             OffsetYValue = y;
             RecalcTotalLength();
-            LayoutPending = LineCountValue == LineStore.Count;
+            LayoutPending = LineCountValue < LineStore.Count;
         }
 
         private void AddRuns(PlainLine line)
