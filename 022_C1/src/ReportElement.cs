@@ -586,7 +586,7 @@ internal class ReportElement
 				return false;
 			}
 		}
-		if (text == null && other.Text != null)
+		if (text == null && other.Text.Length != 0)
 		{
 			return false;
 		}
