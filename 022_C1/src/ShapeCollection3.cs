@@ -74,13 +74,26 @@ internal class ShapeCollection3 : Collection<Shape2>
 
 	protected override void SetItem(int index, Shape2 item)
 	{
-		PrepareItem(item);
 		// The old id is dropped before the new one is added, so replacing a shape with a copy that
 		// has the same id works.
 		int oldId = Items[index].ShapeId;
-		if (_shapesById.ContainsKey(oldId))
+		Shape2 oldShape;
+		bool wasIndexed = _shapesById.TryGetValue(oldId, out oldShape);
+		if (wasIndexed)
 		{
 			_shapesById.Remove(oldId);
+		}
+		try
+		{
+			PrepareItem(item);
+		}
+		catch
+		{
+			if (wasIndexed)
+			{
+				_shapesById.Add(oldId, oldShape);
+			}
+			throw;
 		}
 		base.SetItem(index, item);
 		_shapesById.Add(item.ShapeId, item);
