@@ -34,6 +34,12 @@ internal class TextAnnotation : Annotation
     // Rect is written as left, top, right, bottom. PDF accepts any two opposite corners as a
     // rectangle.
     writer.Write("/Rect [{0} {1} {2} {3}]\r\n", (object) writer.FormatNumber((double) this.Bounds.Left), (object) writer.FormatNumber((double) this.Bounds.Top), (object) writer.FormatNumber((double) this.Bounds.Right), (object) writer.FormatNumber((double) this.Bounds.Bottom));
+    if (!string.IsNullOrEmpty(this.Text))
+      writer.WriteEntry("Contents", this.Text, true);
+    writer.WriteEntry("C", string.Format("[{0}]", (object) writer.FormatColor(this.Color)));
+    // PDF date format, written as MarkupAnnotation writes it.
+    writer.WriteEntry("CreationDate", "D:" + this.CreatedDate.ToString("yyyyMMddHHmmsszzz").Replace(':', '\'') + "'", true);
+    writer.WriteEntry("M", "D:" + this.ModifiedDate.ToString("yyyyMMddHHmmsszzz").Replace(':', '\'') + "'", true);
     writer.EndDictionary();
     writer.EndObject();
   }

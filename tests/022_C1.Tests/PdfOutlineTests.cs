@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.IO;
 using System.Text;
 using Xunit;
@@ -34,6 +35,58 @@ namespace C1_022.Tests
             int section = pdf.IndexOf("/Title (Section)");
             Assert.Contains("/Parent 2 0 R", pdf.Substring(section));
             Assert.Contains("/First 3 0 R", pdf.Substring(0, section));
+        }
+
+        private static string WriteOutline(PdfWriter writer, MemoryStream stream)
+        {
+            writer.Outline.WriteOutline();
+            return Encoding.GetEncoding(1252).GetString(stream.ToArray());
+        }
+
+        [Fact]
+        public void AGrayscaleTopLevelBookmarkStillLinksToTheRoot()
+        {
+            MemoryStream stream = new MemoryStream();
+            PdfWriter writer = new PdfWriter(stream) { ColorMode = PdfColorMode.Grayscale };
+            PdfPage page = new PdfPage(writer) { ObjectNumber = 40 };
+            writer.Pages.Add(page);
+            writer.Outline.AddUnique(new Bookmark("Chapter", 0, page, 700, true));
+
+            string pdf = WriteOutline(writer, stream);
+
+            Assert.Contains("/Parent 1 0 R", pdf.Substring(pdf.IndexOf("/Title (Chapter)")));
+        }
+
+        [Fact]
+        public void ABookmarkWithANegativeLevelDoesNotStopTheOutline()
+        {
+            MemoryStream stream = new MemoryStream();
+            PdfWriter writer = new PdfWriter(stream);
+            PdfPage page = new PdfPage(writer) { ObjectNumber = 40 };
+            writer.Pages.Add(page);
+            writer.Outline.AddUnique(new Bookmark("Chapter", 0, page, 700, true));
+            writer.Outline.AddUnique(new Bookmark("Loose", -1, page, 600, true));
+
+            string pdf = WriteOutline(writer, stream);
+
+            Assert.Contains("/Title (Chapter)", pdf);
+            Assert.Contains("/Title (Loose)", pdf);
+        }
+
+        [Fact]
+        public void ATextAnnotationWritesItsTextAndColour()
+        {
+            MemoryStream stream = new MemoryStream();
+            PdfWriter writer = new PdfWriter(stream);
+            TextAnnotation note = new TextAnnotation("Check this", default(AnnotationStyle), null, new PdfPage(writer), new RectangleF(10, 20, 30, 40));
+
+            note.WriteTextAnnotation(writer);
+            string pdf = Encoding.GetEncoding(1252).GetString(stream.ToArray());
+
+            Assert.Contains("/Contents (Check this)", pdf);
+            // The default colour is yellow.
+            Assert.Contains("/C [1 1 0]", pdf);
+            Assert.Contains("/M (D:" + note.ModifiedDate.ToString("yyyyMMddHHmmss"), pdf);
         }
     }
 }
