@@ -350,8 +350,13 @@ class FlatCellRendererBase : CellRendererBase, IDisposable
 
 	protected override void DrawTextBoxBorder(IntPtr g, GraphicsUtils.GdiDc dc, Rectangle rect, CellState state)
 	{
-		if (w_visualStyle.DrawBackgroundIsNeeded(1, (int)ToTEXTBOX(state), CLASSES.EDIT))
-			VisualStyleDrawer.FillRect(g, dc.Dc, rect);
+		if (VisualStyleDrawer.Enabled)
+		{
+			int tstate = (int)ToTEXTBOX(state);
+			w_visualStyle.DrawBackground(CLASSES.EDIT, dc.Dc, 1, tstate, rect);
+			return;
+		}
+		base.DrawTextBoxBorder(g, dc, rect, state);
 	}
 
 	protected override void DrawTextBoxFill(IntPtr g, GraphicsUtils.GdiDc dc, Rectangle rect, CellState state, Color backColor, Color textColor,
