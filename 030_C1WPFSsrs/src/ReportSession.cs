@@ -804,7 +804,7 @@ namespace C1.WPF.Ssrs
                         {
                             ExecutionID = this._executionID
                         };
-                        request.Clear = false;
+                        request.Clear = clear;
                         request.Direction = direction;
                         request.SortItem = sortID;
                         var response = reportExecution.proxy.BeginSort(request, null, null);
