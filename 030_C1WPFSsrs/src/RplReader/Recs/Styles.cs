@@ -238,7 +238,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
             s_Table.Add(c_BackgroundRepeat, EnumRec<BackgroundRepeatType>.Create<EnumRec<BackgroundRepeatType>>, BackgroundRepeatType.Repeat);
             s_Table.Add(c_NumeralLanguage, StringRec.Create<StringRec>, "");
             s_Table.Add(c_NumeralVariant, EnumRec<NumeralVariantType>.Create<EnumRec<NumeralVariantType>>, NumeralVariantType.Default);
-            s_Table.Add(c_Calendar, EnumRec<CalendarType>.Create<EnumRec<CalendarType>>, CalendarType.Julian);
+            s_Table.Add(c_Calendar, EnumRec<CalendarType>.Create<EnumRec<CalendarType>>, CalendarType.Gregorian);
             s_Table.Add(c_ImageDataProperties, ImageDataProperties.Create<ImageDataProperties>, null);
         }
 
