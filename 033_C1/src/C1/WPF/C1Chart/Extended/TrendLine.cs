@@ -207,6 +207,7 @@ namespace C1.WPF.C1Chart.Extended
 			int N = values.GetLength(1);
 			double xMin = double.MaxValue, xMax = double.MinValue, yMin = double.MaxValue, yMax = double.MinValue;
 			double xAverage = 0.0, yAverage = 0.0;
+			int xCount = 0, yCount = 0;
 			for (int i = 0; i < N; i++)
 			{
 				var x = values[1, i];
@@ -216,7 +217,11 @@ namespace C1.WPF.C1Chart.Extended
 				if (x > xMax)
 					xMax = x;
 
-				xAverage += x;
+				if (!Double.IsNaN(x))
+				{
+					xAverage += x;
+					xCount++;
+				}
 
 				var y = values[0, i];
 				if (y < yMin)
@@ -224,12 +229,16 @@ namespace C1.WPF.C1Chart.Extended
 				if (y > yMax)
 					yMax = y;
 
-				yAverage += y;
+				if (!Double.IsNaN(y))
+				{
+					yAverage += y;
+					yCount++;
+				}
 			}
 
-			// Averages divide by the full column count, and every point is included in the sums.
-			xAverage /= N;
-			yAverage /= N;
+			// Averages divide by the count of non-NaN values in each row, and NaN values are left out of the sums.
+			xAverage /= xCount;
+			yAverage /= yCount;
 			// The output is always two points, whatever the input size.
 			values = new double[2, 2]; // smazat predchozi data
 			switch (FitType)
