@@ -559,8 +559,8 @@ internal class CurveFitter
     {
         // Need to keep Symbol
         double sign = 0.0;
-        // By default the fit works on the raw data; only the transformed fit types replace u and
-        // v.
+        // By default the fit works on the raw data; the transformed fit types replace u and v, and
+        // a fixed polynomial offset replaces v.
         double[] u = x;
         double[] v = y;
 
@@ -599,6 +599,11 @@ internal class CurveFitter
         {
             // set offset
             sign = coarr[0];
+            v = new double[points];
+            for (int p = 0; p < points; p++)
+            {
+                v[p] = y[p] - sign;
+            }
             // Adjust number of terms
             terms--;
         }
@@ -784,6 +789,11 @@ internal class CurveFitter
 
                 case FitType.Power:
                     yFit[i] = sign * Math.Exp(yFit[i]);
+                    break;
+
+                case FitType.Polynom:
+                    // sign holds the fixed offset, or zero when none was given.
+                    yFit[i] += sign;
                     break;
 
                 default:

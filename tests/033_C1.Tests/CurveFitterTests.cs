@@ -75,6 +75,25 @@ public class CurveFitterTests
     }
 
     [Fact]
+    public void PolynomialFitWithAFixedOffsetFitsTheRestToYMinusTheOffset()
+    {
+        // y = 5 + 2x + 3x^2 with the offset 5 given in c[0]
+        double[] x = { -2, -1, 0, 1, 2, 3 };
+        double[] y = new double[x.Length];
+        for (int i = 0; i < x.Length; i++)
+            y[i] = 5 + 2 * x[i] + 3 * x[i] * x[i];
+        double[] c = { 5, 0, 0 };
+        double[] yc = new double[6], residuals = new double[6];
+        double stdDev = 0, residualSum = 0;
+
+        CurveFitter.Fit(6, x, y, 3, c, FitType.Polynom, yc, residuals, ref stdDev, ref residualSum, true, false);
+
+        Assert.Equal(new double[] { 5, 2, 3 }, Array.ConvertAll(c, v => Math.Round(v, 9)));
+        Assert.Equal(y[4], yc[4], 9);
+        Assert.Equal(0, residualSum, 9);
+    }
+
+    [Fact]
     public void DecompositionAndNormalEquationsGiveTheSameFit()
     {
         double[] x = { 0, 1, 2, 3, 4, 5 };
