@@ -554,12 +554,12 @@ namespace C1.WPF.C1Chart
                         if (IsStacked)
                         {
                             double val = p[0, nPoint];
-                            if (double.IsNaN(v))
-                                v = 0;
+                            if (double.IsNaN(val))
+                                val = 0;
 
                             double sy0 = val >= 0 ? crossUpPos[nPoint] : crossUpNeg[nPoint];
                             double sy1 = val >= 0 ? crossUpPos[nPoint] + val : crossUpNeg[nPoint] + val;
-                            if (IsStacked100)
+                            if (IsStacked100 && _groupInfo.Stacked[0, nPoint] != 0)
                             {
                                 sy0 = sy0 * 100.0 / _groupInfo.Stacked[0, nPoint];
                                 sy1 = sy1 * 100.0 / _groupInfo.Stacked[0, nPoint];
@@ -575,9 +575,9 @@ namespace C1.WPF.C1Chart
                                 screenX = CoordConverter.ConvertY(sy1) - screenY;
                             }
                             if (val >= 0)
-                                crossUpPos[nPoint] += p[0, nPoint];
+                                crossUpPos[nPoint] += val;
                             else
-                                crossUpNeg[nPoint] += p[0, nPoint];
+                                crossUpNeg[nPoint] += val;
                         }
 
                         // Rect3D rejects negative sizes, so a downward bar starts at its lower end
