@@ -56,13 +56,13 @@ internal class RingSegment3D : FrameworkElement3D
         // centre transform, the reverse of TransformCenter.
         var group = new Transform3DGroup();
         group.Children.Add(_rotateBack);
-        group.Children.Add(base.TransformCenter(x, y, z));
+        group.Children.Add(base.TransformCenterBack(x, y, z));
         return group;
     }
 
     protected override GeometryModel3D CreateModel()
     {
-        var mesh = CreateRingMesh(_center, _radius, _thickness, _angle, _sweep);
+        var mesh = CreateRingMesh(_center, _radius, _thickness, _sweep, _angle);
         return new GeometryModel3D(mesh, Material) { BackMaterial = Material };
     }
 
@@ -151,7 +151,7 @@ internal class RingSegment3D : FrameworkElement3D
                 }
 
                 //add top
-                else if (count == nMins - 2)
+                if (count == nMins - 2)
                 {
                     Point3D p0 = new Point3D(x2, y2, z2);
                     Point3D p1 = new Point3D(x3, y3, z3);
@@ -167,7 +167,7 @@ internal class RingSegment3D : FrameworkElement3D
             }
         }
         // Indices run 0..n-1 because positions were written triangle by triangle; one slice yields
-        // 24·6 + 24·3 = 216 positions.
+        // 24·6 + 2·24·3 = 288 positions.
         int count1 = mesh.Positions.Count;
 
         for (i = 0; i < count1; i++)
