@@ -432,7 +432,7 @@ namespace C1.WPF.FlexReport
         }
 
         /// <summary>
-        /// Compiles the global scripts and runs OnOpen, when the report's data has been opened.
+        /// Runs the global scripts and OnOpen, when the report's data has been opened.
         /// </summary>
         private void RunOpenScripts()
         {

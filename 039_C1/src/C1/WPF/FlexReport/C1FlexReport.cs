@@ -262,7 +262,6 @@ namespace C1.WPF.FlexReport
             this.DefaultStyle.Culture = this.ActualCulture;
             this.DefaultStyle.RightToLeft = this.ActualRightToLeft;
             this.DefaultStyle.ForeColor = C1Colors.Black;
-            this.DefaultStyle.Borders = new Border(15.0, C1Colors.Red, DashStyle.Dash);
             this.EmphasisStyle = new Style { Owner = this.DefaultStyle.Children };
             this.EmphasisStyle.FontSize = 12f;
             this.EmphasisStyle.Parents = this.DefaultStyle;
@@ -669,7 +668,7 @@ namespace C1.WPF.FlexReport
                     // placed whole with no further split.
                     if (DoubleExtensions.AlmostEquals(this.SecondaryRows[index - 1].Position, available))
                     {
-                        this.PlaceSection(element, this.CurrentColumn, this.CurrentColumn.MarginLeft, this.CurrentPage.BodyTop, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, this.CurrentPage.ContentBottom);
+                        this.PlaceSection(element, this.CurrentColumn, this.CurrentColumn.MarginLeft, top, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, bottom);
                         placed = true;
                         break;
                     }
