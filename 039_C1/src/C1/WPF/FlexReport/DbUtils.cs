@@ -88,9 +88,16 @@ namespace C1.WPF.FlexReport
 
                                     if (isHTMLTag)
                                     {
-                                        // Skips the whole element and its content.
-                                        xmlReaderToFilter.Skip();
-                                        xmlWriter.WriteEndElement();
+                                        // Skips the whole element and its content, stopping on its end tag
+                                        // so the next Read reaches the following sibling.
+                                        xmlReaderToFilter.MoveToElement();
+                                        if (!isEmpty)
+                                        {
+                                            int depth = xmlReaderToFilter.Depth;
+                                            while (xmlReaderToFilter.Read() && xmlReaderToFilter.Depth > depth)
+                                            {
+                                            }
+                                        }
                                     }
                                     else
                                     {
