@@ -1263,7 +1263,11 @@ namespace C1.WPF.FlexReport
 			retVal.SplitRule = SplitHorzBehavior;
 			retVal.PageSplitRule = SplitVertBehavior;
 
-			CreateValueStyle(retVal);
+			if (StyleSheets.CurrentStyle == null)
+			{
+				CreateValueStyle(retVal);
+			}
+			((DocumentObject)retVal.ValueRender).Style.Parents = StyleSheets.CurrentStyle;
 
 			return retVal;
 		}
