@@ -30,10 +30,9 @@ namespace C1.WPF.FlexReport.FlexChart
 		internal ChartTitle(FlexChartFieldBase owner)
 		{
 			Owner = owner;
-			// Both styles start from the owner's font, so a null owner throws here unless
-			// ChartStyle handles it.
-			_style = new ChartStyle(this, owner.Font);
-			_borderStyle = new ChartStyle(this, owner.Font);
+			// Both styles start from the owner's font; with a null owner they start without one.
+			_style = new ChartStyle(this, owner != null ? owner.Font : null);
+			_borderStyle = new ChartStyle(this, owner != null ? owner.Font : null);
 		}
 
 		#endregion ** ctor
