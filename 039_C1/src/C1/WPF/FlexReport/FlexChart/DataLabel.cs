@@ -74,7 +74,7 @@ namespace C1.WPF.FlexReport.FlexChart
 		/// <returns>A new <see cref="DataLabel"/> object.</returns>
 		public override object CreateSame()
 		{
-			return new DataLabel(null);
+			return new DataLabel((FlexChartField)Owner);
 		}
 
 		/// <summary>

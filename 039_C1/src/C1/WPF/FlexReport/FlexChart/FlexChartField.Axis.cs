@@ -472,7 +472,7 @@ namespace C1.WPF.FlexReport.FlexChart
         /// <returns>A new instance of the <see cref="Axis"/> class.</returns>
         public override object CreateSame()
         {
-            return new Axis(null);
+            return new Axis((FlexChartField)Owner);
         }
 
         /// <summary>
