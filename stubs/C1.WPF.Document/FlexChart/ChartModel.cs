@@ -96,6 +96,7 @@ namespace C1.WPF.Document.FlexChart
         public C1Hyperlink Hyperlink { get; set; }
         public TrendLineCalculator TrendLineCalculator { get; set; }
         public ChartStyle Style { get; } = new ChartStyle();
+        public ChartStyle AltStyle { get; } = new ChartStyle();
         public ChartStyle SymbolStyle { get; } = new ChartStyle();
         public IList<SeriesColumn> Columns { get; } = new List<SeriesColumn>();
     }

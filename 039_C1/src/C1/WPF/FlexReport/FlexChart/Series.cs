@@ -533,6 +533,7 @@ namespace C1.WPF.FlexReport.FlexChart
         {
             dst.ChartType = _chartType;
             _style.CopyTo(dst.Style);
+            _altStyle.CopyTo(dst.AltStyle);
             _symbolStyle.CopyTo(dst.SymbolStyle);
             dst.SymbolMarker = _symbolMarker;
             dst.SymbolSize = _symbolSize;
