@@ -254,6 +254,8 @@ namespace C1.WPF.FlexReport
             {
                 return;
             }
+            _blocks.Add(UnicodeBlock.BasicLatin);
+            _blocks.Add(UnicodeBlock.Latin1Supplement);
             if (_intervals == null)
             {
                 // The array is sized by the number of enum names so every block value can index
@@ -275,7 +277,7 @@ namespace C1.WPF.FlexReport
             foreach (char c in s)
             {
                 // Code points below 256 belong to BasicLatin or Latin1Supplement, which the
-                // constructor always adds, so no lookup is needed.
+                // constructor and this method always add, so no lookup is needed.
                 if (c < 256)
                     continue;
                 // The last matched block is cached; a run of characters from the same script, such
