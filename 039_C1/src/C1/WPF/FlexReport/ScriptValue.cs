@@ -252,6 +252,10 @@ namespace C1.WPF.FlexReport
                     currentValue = default(T);
                     _isValueChanged = false;
                 }
+                else
+                {
+                    _isValueChanged = true;
+                }
                 FireReferenceControlChanged();
             }
         }
@@ -270,9 +274,9 @@ namespace C1.WPF.FlexReport
             get { return _expression; }
             set
             {
-                // Setting the same text does nothing, so an already compiled expression and its
-                // value are kept.
-                if (_expression != value)
+                // Setting the same text while in expression mode does nothing, so an already
+                // compiled expression and its value are kept.
+                if (_expression != value || !_isExpression)
                 {
                     _expression = value;
                     _scriptEx = null;
