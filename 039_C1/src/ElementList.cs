@@ -70,7 +70,15 @@ internal class ElementList<T> : List<T>, IList<LayoutElement> where T : LayoutEl
     }
     void ICollection<LayoutElement>.CopyTo(LayoutElement[] array, int arrayIndex)
     {
-        CopyTo(array as T[], arrayIndex);
+        if (array is T[] typed)
+        {
+            CopyTo(typed, arrayIndex);
+            return;
+        }
+        for (int i = 0; i < Count; i++)
+        {
+            array[arrayIndex + i] = this[i];
+        }
     }
     int ICollection<LayoutElement>.Count
     {
