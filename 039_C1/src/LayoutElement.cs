@@ -166,8 +166,8 @@ internal abstract class LayoutElement
         return result;
     }
     /// <summary>
-    /// Vertical split. The new part takes this element's cell and this element moves down to a
-    /// newly added row.
+    /// Vertical split. The new part takes this element's cell and this element moves down to the
+    /// first cell of a newly added row.
     /// </summary>
     public LayoutElement AppendSplit(ValueBase split)
     {
@@ -184,6 +184,7 @@ internal abstract class LayoutElement
         result.Row = Row;
         Row += 1;
         Grid.Rows[result.Row][result.Column] = result;
+        Column = 0;
         Grid.AddRow().Add(this);
         return result;
     }
@@ -364,7 +365,8 @@ internal abstract class LayoutElement
     }
     /// <summary>
     /// The border widths count half the margin plus the padding. They return 0 on an inner edge of
-    /// a split piece unless borders are repeated. All four sides test the horizontal split mode.
+    /// a split piece unless borders are repeated. Left and right test the horizontal split mode,
+    /// top and bottom the vertical split mode.
     /// </summary>
     public double LeftBorderWidth
     {
@@ -381,7 +383,7 @@ internal abstract class LayoutElement
     {
         get
         {
-            if (!IsTopEdge && Render.BordersSplitHorzMode == BordersSplitMode.None)
+            if (!IsTopEdge && Render.BordersSplitVertMode == BordersSplitMode.None)
             {
                 return 0;
             }
@@ -403,7 +405,7 @@ internal abstract class LayoutElement
     {
         get
         {
-            if (!IsBottomEdge && Render.BordersSplitHorzMode == BordersSplitMode.None)
+            if (!IsBottomEdge && Render.BordersSplitVertMode == BordersSplitMode.None)
             {
                 return 0;
             }
