@@ -398,8 +398,8 @@ internal abstract class ReportScriptContext : ValueConverter
 
     public void RunGlobalScripts()
     {
-        // Compiles GlobalScripts without executing it; compile errors propagate.
-        RunScript(new LabeledIdentifier(Report.GlobalScripts, "Report.GlobalScripts", true));
+        // Executes GlobalScripts; errors are reported.
+        ExecuteScript(new LabeledIdentifier(Report.GlobalScripts, "Report.GlobalScripts", true), true);
     }        // Properties
 
 
