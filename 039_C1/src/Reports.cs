@@ -100,10 +100,10 @@ using Utils = C1.WPF.Document.Utils;
       if (index >= n)
         return array[n - 1];
       
-      // For a fractional position, this averages the two neighbouring ranks and ignores the
-      // fractional part. With n = 4 and position 2.3, the result is (array[1] + array[2]) / 2
-      // rather than a weighted blend.
-      return (array[index - 1] + array[index]) / 2.0;
+      // For a fractional position, this interpolates linearly between the two neighbouring ranks
+      // by the fractional part. With n = 4 and position 2.3, the result is
+      // array[1] + 0.3 * (array[2] - array[1]).
+      return array[index - 1] + (position - index) * (array[index] - array[index - 1]);
     }
 
     private bool IsNearInteger(double value, out int result)
@@ -186,8 +186,7 @@ using Utils = C1.WPF.Document.Utils;
 
 		public static string FormatValue(object value, CultureInfo culture, string format)
 		{
-			// A float ignores the format string and uses only the culture. Types not listed here
-			// fall back to ToString without the culture.
+			// Types not listed here fall back to ToString without the culture.
 			if (value == null || value == DBNull.Value)
 				return string.Empty;
 			else if (value is string)
@@ -213,7 +212,7 @@ using Utils = C1.WPF.Document.Utils;
 			else if (value is decimal)
 				return ((decimal)value).ToString(format, culture);
 			else if (value is float)
-				return ((float)value).ToString(culture);
+				return ((float)value).ToString(format, culture);
 			else if (value is double)
 				return ((double)value).ToString(format, culture);
 			else if (value is DateTime)
