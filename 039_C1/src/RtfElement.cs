@@ -116,8 +116,9 @@ internal class RtfElement : FieldElement
         }
     }
     /// <summary>
-    /// Measures line runs down to the end of the text and records a soft break after each run that
-    /// lies above clipBottom, so pages break between lines.
+    /// Measures the text from its first character in ever less height, one line fewer each time,
+    /// and records a soft break after each line end that lies above clipBottom, so pages break
+    /// between lines.
     /// </summary>
     public override void Render2(C1FlexReport report, BreakPointList breaks, double x, double y, double clipTop, double clipBottom)
     {
@@ -128,23 +129,24 @@ internal class RtfElement : FieldElement
             rt.SetRtf(RtfObject.Rtf);
             rt.DetectUrls = RtfObject.DetectUrls;
             int charIndex = RtfFragment.FirstCharIndex;
-            double height = 0;
-            while (true)
+            double height = double.PositiveInfinity;
+            while (height > 1)
             {
-                Rect rect = new Rect(0, 0, Unit.Convert(InnerWidth, UnitTypeEnum.Twip, UnitTypeEnum.Twip), double.PositiveInfinity);
+                // Just less than the height the last pass used drops that pass's last line.
+                Rect rect = new Rect(0, 0, Unit.Convert(InnerWidth, UnitTypeEnum.Twip, UnitTypeEnum.Twip), height - 1);
                 var mi = rt.DrawOrMeasure(graphics.Graphics, graphics.Graphics, rect, charIndex, -1, true);
-                // Stops when the rest fits or nothing more fits, which keeps the loop from running
-                // forever.
+                // Stops when nothing fits or the text did not get shorter, which keeps the loop from
+                // running forever.
+                if (mi.FittedCharsCount <= 0 || !DoubleExtensions.IsLessThan(mi.BoundsRectTw.Height, height))
+                {
+                    break;
+                }
+                height = mi.BoundsRectTw.Height;
+                // The end of the whole text is no break between lines.
                 if (mi.AllCharsFitted)
                 {
-                    break;
+                    continue;
                 }
-                if (mi.FittedCharsCount <= 0)
-                {
-                    break;
-                }
-                height += mi.BoundsRectTw.Height;
-                charIndex += mi.FittedCharsCount;
                 double offset = Unit.Convert(height, UnitTypeEnum.Twip, UnitTypeEnum.Twip);
                 double lineY = y + TopBorderWidth + offset;
                 if (DoubleExtensions.IsLessThan(lineY, clipBottom))
