@@ -79,7 +79,7 @@ internal class ScriptAccessor : FunctionNode
 					// the last one is kept unread.
 					if (lastProperty != null && i < ArgumentCount - 1)
 					{
-						lastObtained = lastProperty.GetValue(lastObtained, null);
+						lastObtained = lastProperty.GetValue(lastObtained, argreal);
 						lastProperty = null;
 					}
 				}
@@ -324,7 +324,7 @@ internal class ScriptAccessor : FunctionNode
 			double dblValue;
 			if (context.TryGetDouble(value, true, out dblValue))
 			{
-				var colorValue = (int)context.ToDouble(value);
+				var colorValue = unchecked((int)(long)context.ToDouble(value));
 				Color color;
 				// A number with zero in the top byte is treated as an OLE colour without alpha; a
 				// nonzero top byte is read as carrying alpha.
@@ -463,8 +463,8 @@ internal class ScriptAccessor : FunctionNode
 
 		// no need to look for properties if it's a base type value
 		var objType = obj.GetType();
-		// Strings and value types are returned directly with no member lookup.
-		if (obj is string || Utils.IsValueType(objType))
+		// Strings and value types are returned directly unless a member path follows them.
+		if ((obj is string || Utils.IsValueType(objType)) && !(ArgumentCount > 0 && arguments[0] is string))
 			return obj;
 
 		if (context.Explicit && obj is ScriptCallable)
@@ -495,7 +495,7 @@ internal class ScriptAccessor : FunctionNode
 		}
 
 		objType = obj.GetType();
-		if (obj is string || Utils.IsValueType(objType))
+		if (lastProperty == null && (obj is string || Utils.IsValueType(objType)))
 			return obj;
 
 		if (lastProperty != null)

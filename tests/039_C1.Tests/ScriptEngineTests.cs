@@ -34,6 +34,22 @@ namespace C1_039.Tests
             }
         }
 
+        /// <summary>A host whose names stand for plain .NET values, so scripts can reach their members.</summary>
+        private sealed class ValueHost : ValueConverter
+        {
+            public override object LookupValue(string name)
+            {
+                if (name == "Word") return "abcd";
+                if (name == "Codes") return new Dictionary<string, string> { { "a", "xyz12" } };
+                return null;
+            }
+
+            public override CultureInfo Culture
+            {
+                get { return CultureInfo.InvariantCulture; }
+            }
+        }
+
         private static DataTable Orders()
         {
             DataTable t = new DataTable("Orders");
@@ -104,6 +120,41 @@ namespace C1_039.Tests
                 + "Sub AddTo(v)\r\ntotal = total + v\r\nEnd Sub\r\n"
                 + "total = 0\r\nFor i = 1 To 3\r\nAddTo(Square(i))\r\nNext\r\n");
             Assert.Equal(14.0, Convert.ToDouble(e.Evaluate("total")));
+        }
+
+        [Fact]
+        public void MemberPathsReadIndexersAndPropertiesOfPlainValues()
+        {
+            ScriptEvaluator e = new ScriptEvaluator { Host = new ValueHost() };
+            e.Reset();
+            Assert.Equal(4, e.Evaluate("Word.Length"));
+            Assert.Equal(5, e.Evaluate("Codes.Item(\"a\").Length"));
+        }
+
+        [Fact]
+        public void ColonsInsideADateLiteralDoNotSplitTheStatement()
+        {
+            ScriptEvaluator e = NewEvaluator(null);
+            e.Execute("d = #2020-01-02 10:30:15#: n = 1");
+            Assert.Equal(new DateTime(2020, 1, 2, 10, 30, 15), e.Evaluate("d"));
+            Assert.Equal(1.0, Convert.ToDouble(e.Evaluate("n")));
+        }
+
+        [Fact]
+        public void FloatsFollowTheFormatString()
+        {
+            Assert.Equal("1.50", ValueConverter.FormatValue(1.5f, CultureInfo.InvariantCulture, "0.00"));
+        }
+
+        [Fact]
+        public void SettingAnExpressionAgainAfterAFixedValueTurnsItBackOn()
+        {
+            C1.WPF.FlexReport.ScriptStringValue v = new C1.WPF.FlexReport.ScriptStringValue();
+            v.Expression = "1 + 2";
+            v.Value = "fixed";
+            v.Expression = "1 + 2";
+            Assert.True(v.IsExpression);
+            Assert.Equal("=1 + 2", v.ToString());
         }
 
         [Fact]
