@@ -259,9 +259,9 @@ internal class ScriptEvaluator
 		currentName = string.Empty;
 		routinesAdded = false;
 
-		// Starts as an empty dictionary, so when reentrant is true and routines were just replaced
-		// by a locked scope, the finally block restores an empty set.
-		Dictionary<string, Routine> oldFunctions = new Dictionary<string, Routine>(StringComparer.OrdinalIgnoreCase);
+		// Holds the routine table in use before this call, so when reentrant is true and routines
+		// were replaced by a locked scope, the finally block restores the earlier set.
+		Dictionary<string, Routine> oldFunctions = routines;
 		if (isLocked)
 		{
 			// A locked scope starts with a fresh routine table, and AddRoutine registers names
@@ -312,9 +312,9 @@ internal class ScriptEvaluator
 		{
 			// convert script lines to actual lines
 			StringBuilder sb = new StringBuilder();
-			// A quote or comment state ends at each line break, so an unclosed quote cannot turn
+			// A quote, date or comment state ends at each line break, so an unclosed quote cannot turn
 			// colons on later lines into literal text.
-			bool quot = false, cmnt = false;
+			bool quot = false, cmnt = false, date = false;
 			for (int i = 0; i < script.Length; i++)
 			{
 				char c = script[i];
@@ -323,10 +323,11 @@ internal class ScriptEvaluator
 				// the next line break resets both states.
 				if (c == '\'' && !quot) cmnt = true;
 				if (c == '"') quot = !quot;
-				if (c == '\r' || c == '\n') cmnt = quot = false;
+				if (c == '#' && !quot && !cmnt) date = !date;
+				if (c == '\r' || c == '\n') cmnt = quot = date = false;
 				if (!cmnt)
 				{
-					if (c == ':' && !quot)
+					if (c == ':' && !quot && !date)
 					{
 						sb.Append("\r\n");
 					}
@@ -1668,9 +1669,9 @@ internal class ScriptEvaluator
 			{
 				string methodName = null;
 				string qualName = fc.Key;
-				// Unqualified names are always listed. Qualified names are listed only for the
-				// current scope, and only when useCompoundName is false; when it is true,
-				// qualified names are skipped.
+				// Unqualified names are always listed. When useCompoundName is false, qualified
+				// names are listed only for the current scope, without the prefix; when it is
+				// true, qualified names are listed whole.
 				if (!(qualName.Contains(".")))
 				{
 					methodName = qualName;
@@ -1682,6 +1683,10 @@ internal class ScriptEvaluator
 					{
 						methodName = qualName.Substring(pos + 1);
 					}
+				}
+				else
+				{
+					methodName = qualName;
 				}
 				if (methodName != null)
 				{
