@@ -79,7 +79,7 @@ internal class SectionElement : FlowAreaBase, FlowItem
         newBounds.Width = info.Value;
         if (RenderArea.BordersSplitHorzMode != BordersSplitMode.None)
         {
-            this.Width += LeftBorderWidth;
+            remaining += LeftBorderWidth;
             newBounds.Width += RightBorderWidth;
         }
         result.Bounds = newBounds;
