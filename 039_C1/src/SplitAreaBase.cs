@@ -289,6 +289,7 @@ abstract class SplitAreaBase : ReportAreaBase
 							else
 							{
 								heightAccumulator += targetGap - childItem.Top;
+								fragHeight = childItem.Top;
 								childIndex = childIndex - 1;
 								carry = false;
 								break;
