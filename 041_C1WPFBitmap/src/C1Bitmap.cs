@@ -2300,6 +2300,10 @@ namespace C1.WPF.Bitmap
                 throw new ArgumentException("Incorrect size of the source byte array.", nameof(bytes));
             }
             int lineWidthInBytes = (width * _bitsPerPixel[(int)pixelFormat] + 7) >> 3;
+            if (stride < lineWidthInBytes)
+            {
+                throw new ArgumentException("The stride is less than the width of an image line.", nameof(stride));
+            }
             C1.Util.DX.WIC.Bitmap bmp = _factory.CreateBitmap(width, height, PixelFormatToGuid(pixelFormat), BitmapCreateCacheOption.OnLoad);
             try
             {
