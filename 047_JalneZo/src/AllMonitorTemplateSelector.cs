@@ -33,12 +33,14 @@ namespace JalneZo
                     return DispTemplete;
                 else if (((FunctionClass)item).FunctionType == FunctionClass.FuncType.EtherWrite)
                     return EtherWriteTemplete;
+                else
+                    return EmptyTemplete;
             }
             catch (System.Exception ex)
             {
                 System.Console.WriteLine(ex.Message);
             }
-            // Null is returned for unmatched types as well; EmptyTemplete is never returned here.
+            // Unmatched types get EmptyTemplete above; null is reached only after an exception.
             return null;
         }
     }
