@@ -878,7 +878,7 @@ public partial class Common : INotifyPropertyChanged
             target.FunctionType = this.FunctionType;
             // The copy does not keep the source's GUID, so the delete and move commands will not
             // match it to the original.
-            target.FunctionGuid = new Guid();
+            target.FunctionGuid = Guid.NewGuid();
             target.IO_ONOFFClass.DropDownItemParamData.DataIn(this.IO_ONOFFClass.DropDownItemParamData);
 
             target.IO_ONOFFClass.ONOFFData = this.IO_ONOFFClass.ONOFFData;
