@@ -285,6 +285,7 @@ namespace JalneZo
                             {
                                 Console.WriteLine(ex.Message);
                                 MotoData.m_CommonData.LogOutDisp.LogOut(App.GetWord("接続先：") + MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlName + App.GetWord("メモの読み込みに失敗しました。"), LogoutClass.MessageType.Error);
+                                return;
                             }
                         }
                         else
