@@ -387,10 +387,9 @@ namespace JalneZo
                 string rData = "";
                 int n = 0;
 
-                // The digit count follows Out.Count, not Num, and Num is not read at all. With 8
-                // outputs, the result is 8 digits: the first two hold bits 0 to 7 and the last six
-                // are "0", because positions past the list count as 0.
-                for (int Loop = 0; Loop < MotoData.m_CommonData.lstCtrlData[nCtIdx].EtherOUTPUTData.Out.Count; Loop++)
+                // This produces Num/4 hex digits, like EtherCommand. Positions past the end of the
+                // Out list count as 0.
+                for (int Loop = 0; Loop < (Num / 4); Loop++)
                 {
                     int Data = 0;
 
@@ -722,12 +721,13 @@ namespace JalneZo
                                 }
 
                                 retry2++;
-                            } while (Result == "" && 5 <= retry2);
+                            } while (Result == "" && retry2 < 5);
 
-                            if (5 <= retry2)
+                            if (Result == "" && 5 <= retry2)
                             {
                                 MotoData.m_CommonData.LogOutDisp.LogOut("RecieveData:Recieve fault.", LogoutClass.MessageType.Error);
                                 MotoData.m_CommonData.lstCtrlData[nIdx].Connection = 0;
+                                return "";
                             }
                         }
                         catch (System.IO.IOException ex)
@@ -853,6 +853,10 @@ namespace JalneZo
                 }
             }
 
+            // A read that outlasted its wait is kept here and reused by the next ReceiveAsync on
+            // the same stream.
+            private static readonly Dictionary<NetworkStream, (Task<int> ReadTask, byte[] Buffer)> PendingReceiveReads = new Dictionary<NetworkStream, (Task<int> ReadTask, byte[] Buffer)>();
+
             /// <summary>
             /// This returns the received text as ASCII without its trailing CR and LF. It returns
             /// null on timeout or when 0 bytes are read, meaning the peer closed.
@@ -863,7 +867,20 @@ namespace JalneZo
                 byte[] buffer = new byte[1536];
 
                 // 非同期読み取りタスク
-                Task<int> readTask = stream.ReadAsync(buffer, 0, buffer.Length);
+                Task<int> readTask;
+                lock (PendingReceiveReads)
+                {
+                    if (PendingReceiveReads.TryGetValue(stream, out var pending))
+                    {
+                        readTask = pending.ReadTask;
+                        buffer = pending.Buffer;
+                        PendingReceiveReads.Remove(stream);
+                    }
+                    else
+                    {
+                        readTask = stream.ReadAsync(buffer, 0, buffer.Length);
+                    }
+                }
                 Task timeoutTask = Task.Delay(timeoutMs);
 
                 // 先に完了した方を取得
@@ -871,9 +888,12 @@ namespace JalneZo
 
                 // timeoutTaskが完了した場合はタイムアウト
                 if (completed == timeoutTask)
+                {
+                    lock (PendingReceiveReads) { PendingReceiveReads[stream] = (readTask, buffer); }
                     return null; // タイムアウト
+                }
 
-                int bytesRead = await readTask;
+                int bytesRead = readTask.Status == TaskStatus.RanToCompletion ? readTask.Result : 0;
                 if (bytesRead > 0)
                 {
                     // Only one read is decoded, so a reply split across packets comes back
