@@ -28,6 +28,8 @@ namespace JalneZo.Converter
                 //オブジェクトのタイプが違う場合拒否
                 if (values[0].GetType().Name != "Int32") return result;
 
+                if (!(values[1] is int) || !(values[3] is int)) return result;
+
                 //入っていない場合 は拒否
                 if ((int)values[0] == -1 || (int)values[1] == -1 || (int)values[3] == -1) return result;
 
