@@ -25,7 +25,7 @@ namespace JalneZo.Converter
             if (values[0].GetType().Name != "Int32") return result;
 
             //入っていない場合 は拒否
-            if ((int)values[0] == -1 || (int)values[2] == -1) return "";
+            if ((int)values[0] == -1 || (values[2] is int && (int)values[2] == -1)) return "";
 
             // values[2] has to be an ONOFFNo enum value. Any other type, or an enum value other
             // than ON or OFF, gives an empty string.
