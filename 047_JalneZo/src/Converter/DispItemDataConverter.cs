@@ -27,10 +27,12 @@ namespace JalneZo.Converter
             // values[1]. ControllerTime and ConditionMemo ignore the index but still need it not
             // to be -1.
             if ((int)values[0] != -1 && (int)values[1] != -1) {
+                // When no controller owns the Guid, "-" is kept.
+                if (values[2] is Guid && CommonData.FunctionToCt((Guid)values[2]) < 0) { return ret; }
                 switch ((int)values[0]) {
                     case (int)DataTypeClass.TMR:
                         // The controller comes from FunctionToCt on the Guid. An index out of
-                        // range for the controller list or the TMR list throws.
+                        // range for the TMR list throws.
                         ret = MotoData.m_CommonData.lstCtrlData[CommonData.FunctionToCt((Guid)values[2])].IOData.TMR[(int)values[1]].Value;
                         // A timer shows two parts joined with no separator: the TMR value, then
                         // the TMR_sec value at the same index.
@@ -88,6 +90,8 @@ namespace JalneZo.Converter
             string ret = "-";
             if (values[0].GetType().Name != "Int32") { return ret; }
             if ((int)values[0] != -1) {
+                // When no controller owns the Guid, "-" is kept.
+                if (values[1] is Guid && CommonData.FunctionToCt((Guid)values[1]) < 0) { return ret; }
                 switch ((int)values[0]) {
                     //バーコード１
                     case (int)DataTypeClass.Barcode1Status:
@@ -132,6 +136,8 @@ namespace JalneZo.Converter
             string ret = "-";
             if (values[0].GetType().Name != "Int32") { return ret; }
             if ((int)values[0] != -1) {
+                // When no controller owns the Guid, "-" is kept.
+                if (values[1] is Guid && CommonData.FunctionToCt((Guid)values[1]) < 0) { return ret; }
                 switch ((int)values[0]) {
                     //バーコード１
                     case (int)DataTypeClass.Barcode1Status:
@@ -305,6 +311,8 @@ namespace JalneZo.Converter
             string ret = "";
             if (values[0].GetType().Name != "Int32") { return ret; }
             if ((int)values[0] != -1 && (int)values[1] != -1) {
+                // When no controller owns the Guid, the memo stays empty.
+                if (values[2] is Guid && CommonData.FunctionToCt((Guid)values[2]) < 0) { return ret; }
                 switch ((int)values[0]) {
                     case (int)DataTypeClass.TMR:
                         ret = MotoData.m_CommonData.lstCtrlData[CommonData.FunctionToCt((Guid)values[2])].IOData.TMR[(int)values[1]].Memo;
@@ -389,7 +397,9 @@ namespace JalneZo.Converter
                         // The MiOX COM1 label is applied only when a third binding value is
                         // supplied. Without it the label is the plain SER text.
                         if (values.Count() > 2) {
-                            if (MotoData.m_CommonData.lstCtrlData[(int)values[2]].CtrlType == Common.ControllerDataClass.CtrlTypeNo.MiOX) {
+                            //コントローラno未指定時は0を使う
+                            int ctNo = (int)values[2] == -1 ? 0 : (int)values[2];
+                            if (MotoData.m_CommonData.lstCtrlData[ctNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.MiOX) {
                                 ret = "COM1-SER" + ((int)values[1] + 1).ToString();
                             }
                         }
