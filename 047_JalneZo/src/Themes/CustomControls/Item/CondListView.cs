@@ -14,12 +14,10 @@ namespace JalneZo.Themes.CustomControls.Item
 
         static CondListView()
         {
-            // This SelectedIndex hides the one inherited from ListView and is a separate property
-            // with a default of 0x30.
-            SelectedIndexProperty = DependencyProperty.Register("SelectedIndex",
-            typeof(int), typeof(CondListView), new PropertyMetadata(0x30));
+            // This SelectedIndex refers to the property inherited from ListView.
+            SelectedIndexProperty = ListView.SelectedIndexProperty;
 
-            // The object-typed ListDataContext also defaults to the integer 0x30.
+            // The object-typed ListDataContext defaults to the integer 0x30.
             ListDataContextProperty = DependencyProperty.Register("ListDataContext",
             typeof(object), typeof(CondListView), new PropertyMetadata(0x30));
 
