@@ -97,5 +97,12 @@ namespace C1WPFSsrs.Tests
             Assert.DoesNotContain("PrintDpi", ReportSession.ReportFormat.Emf.BuildDeviceInfo(2, 2, layout, 96, null));
             Assert.Contains("<StartPage>0</StartPage>", ReportSession.ReportFormat.Pdf.BuildDeviceInfo(layout, null, null));
         }
+
+        [Fact]
+        public void DeviceInfo_GivesTheColumnSpacingInInches()
+        {
+            var layout = new PageLayout { Columns = 2, PageWidth = 210, PageHeight = 297, ColumnSpacing = 12.7 };
+            Assert.Contains("<ColumnSpacing>0.50in</ColumnSpacing>", ReportSession.ReportFormat.Emf.BuildDeviceInfo(1, 1, layout, null, null));
+        }
     }
 }
