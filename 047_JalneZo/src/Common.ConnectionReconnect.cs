@@ -51,7 +51,7 @@ namespace JalneZo
 
                         using (var cts = new CancellationTokenSource())
                         {
-                            Stopwatch sendWatch = new Stopwatch();
+                            Stopwatch sendWatch = Stopwatch.StartNew();
                             // This single read is started before the first send and shared by
                             // every retry. A reply to any of the sends completes it, so a late
                             // answer to an earlier send still counts.
@@ -64,7 +64,8 @@ namespace JalneZo
                                 {
                                     // A failed write is only logged, and the loop goes on to the
                                     // next attempt. In that case sendWatch is not restarted, so the wait
-                                    // below uses the time left from the last successful send.
+                                    // below uses the time left from the last successful send, or
+                                    // from the start when no send has succeeded yet.
                                     await stream.WriteAsync(ci.Command, 0, ci.Command.Length);
                                     Console.WriteLine($"送信 {i + 1}回目: {ci.Client.Client.RemoteEndPoint}");
                                     sendWatch.Restart();
@@ -101,7 +102,7 @@ namespace JalneZo
                             var completed = await Task.WhenAny(readTask, timeoutTask);
                             if (completed == readTask)
                             {
-                                var bytesRead = await readTask;
+                                var bytesRead = readTask.Status == TaskStatus.RanToCompletion ? readTask.Result : 0;
                                 if (bytesRead > 0)
                                 {
                                     // The whole 1536-byte buffer is stored, not just bytesRead
