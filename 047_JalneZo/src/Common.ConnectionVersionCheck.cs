@@ -99,7 +99,7 @@ namespace JalneZo
                                         // fixed offsets after it.
                                         if (strAnswer.Length > 23)                       //バージョンがディジタル
                                         {
-                                            if (strAnswer.Substring(24, 1) == "S")
+                                            if (strAnswer.Length > 24 && strAnswer.Substring(24, 1) == "S")
                                             {
                                                 // NUL padding is removed before parsing.
                                                 // Version.Parse compares each part as a number, so
@@ -119,15 +119,15 @@ namespace JalneZo
                                                 {
                                                     Level = (int)CtlVerLevel.onX1_01;
                                                 }
-                                                // The version kept for display is 40 characters from
+                                                // The version kept for display is up to 40 characters from
                                                 // index 14, with CR and LF removed and trailing
                                                 // spaces trimmed.
-                                                CtVer = strAnswer.Substring(14, 40).Replace("\r", "").Replace("\n", "").TrimEnd(' ');
+                                                CtVer = strAnswer.Substring(14, Math.Min(40, strAnswer.Length - 14)).Replace("\r", "").Replace("\n", "").TrimEnd(' ');
                                             }
-                                            else if (strAnswer.Substring(24, 1) == "M")
+                                            else if (strAnswer.Length > 24 && strAnswer.Substring(24, 1) == "M")
                                             {
                                                 Level = (int)CtlVerLevel.onX3_00;
-                                                CtVer = strAnswer.Substring(14, 40).Replace("\r", "").Replace("\n", "").TrimEnd(' ');
+                                                CtVer = strAnswer.Substring(14, Math.Min(40, strAnswer.Length - 14)).Replace("\r", "").Replace("\n", "").TrimEnd(' ');
                                             }
                                         }
                                         else
@@ -239,7 +239,7 @@ namespace JalneZo
                     CtLevel = Level;
 
                     //サーチ時はConctrollerDataClassが作成されていない場合がある
-                    if (nContNo >= 0)
+                    if (nContNo >= 0 && nContNo < MotoData.m_CommonData.lstCtrlData.Count)
                     {
                         // The level is stored even when it is -1, so a failed probe overwrites any
                         // earlier level held for this controller.

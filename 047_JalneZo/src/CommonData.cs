@@ -2375,10 +2375,10 @@ namespace JalneZo
             {
                 if (retval.StartsWith("@R19"))        //ファイル名がソフト名とバージョンになっている
                 {
-                    // The version is the 40 characters from index 14, with trailing spaces
-                    // removed. A reply shorter than 14 + 40 = 54 characters throws
+                    // The version is up to 40 characters from index 14, with trailing spaces
+                    // removed. A reply shorter than 14 characters throws
                     // ArgumentOutOfRangeException to the caller.
-                    MotoData.m_CommonData.lstCtrlData[nContNo].CtVersion = retval.Substring(14, 40).TrimEnd(' ');
+                    MotoData.m_CommonData.lstCtrlData[nContNo].CtVersion = retval.Substring(14, Math.Min(40, retval.Length - 14)).TrimEnd(' ');
                     bRet = true;
                 }
             }
