@@ -671,11 +671,12 @@ namespace JalneZo
                                         if (Data10.ArgumentData[k].FixTxtData.No1 < 0 ||
                                             Data10.ArgumentData[k].FixTxtData.No2 < 0)
                                         {
-                                            // Unlike every other check in this method, this one
-                                            // marks the MtArg field and leaves ret unchanged. The
+                                            // Like every other check in this method, this one
+                                            // marks the MtArg field and sets ret to false. The
                                             // break leaves only the argument loop, after the first
                                             // bad argument, and the switch case goes on.
                                             Data10.ColorData[(int)Common.FuncClass_MacroColor.Color.MtArg].Err = true;
+                                            ret = false;
                                             break;
                                         }
                                     }
