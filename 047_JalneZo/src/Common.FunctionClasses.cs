@@ -167,6 +167,10 @@ namespace JalneZo
                         // ID_No is 1-based, and 0 means no ID group is selected. It stays 0 if
                         // nothing is checked.
                         MotoData.m_CommonData.SelItemMoveClass_OUTPUT.ID_No = 0;
+                        MotoData.m_CommonData.SelItemMoveClass_OUTPUT.EtherNo = -1;
+                        MotoData.m_CommonData.SelItemMoveClass_OUTPUT.OUTNo = -1;
+                        MotoData.m_CommonData.SelItemMoveClass_OUTPUT.MiOOutNo = -1;
+                        MotoData.m_CommonData.SelItemMoveClass_OUTPUT.Id_OUT = -1;
                         for (int i = 0; i < temp.Ether.Count; i++)
                         {
                             if (temp.Ether[i].Data == true)
@@ -246,6 +250,10 @@ namespace JalneZo
                         // Reset to "no ID group" so a value from an earlier dialog does not
                         // survive when nothing in Id_Out is checked.
                         MotoData.m_CommonData.SelItemMoveClass_OUTPUT.ID_No = 0;
+                        MotoData.m_CommonData.SelItemMoveClass_OUTPUT.EtherNo = -1;
+                        MotoData.m_CommonData.SelItemMoveClass_OUTPUT.OUTNo = -1;
+                        MotoData.m_CommonData.SelItemMoveClass_OUTPUT.MiOOutNo = -1;
+                        MotoData.m_CommonData.SelItemMoveClass_OUTPUT.Id_OUT = -1;
                         for (int i = 0; i < temp.Ether.Count; i++)
                         {
                             if (temp.Ether[i].Data == true)
