@@ -642,11 +642,10 @@ namespace JalneZo
 
             public void OKEnaChanged()
             {
-                // With no ID chosen, only an Ether or MiO-Out pick enables OK. OUTNo is not
-                // checked, so an OUTNo pick alone leaves OK off. With an ID chosen, OK needs an ID
-                // output pick. Example: ID_No 3 with Id_OUT -1 gives false, and with Id_OUT 5 it
-                // gives true.
-                if (ID_No == 0 && EtherNo == -1 && MiOOutNo == -1)
+                // With no ID chosen, an Ether, general output or MiO-Out pick enables OK. With an
+                // ID chosen, OK needs an ID output pick. Example: ID_No 3 with Id_OUT -1 gives
+                // false, and with Id_OUT 5 it gives true.
+                if (ID_No == 0 && EtherNo == -1 && OUTNo == -1 && MiOOutNo == -1)
                 {
                     OKEna = false;
                 }
