@@ -119,6 +119,7 @@ namespace JalneZo
                                 ConnectEna = true;
                                 _Connect = false;
                                 MainEnabled = true;
+                                return;
                             }
                         }
                         else
