@@ -553,7 +553,7 @@ namespace JalneZo
                                                         stringTobool(recvText.Substring(82 + i * 12, 12), Ct.IOData.MiO_ID_Data[i].FLAG);
                                                     }
                                                 }
-                                                if (recvText.StartsWith("@R20"))
+                                                else if (recvText.StartsWith("@R20"))
                                                 {
                                                     stringTobool(recvText.Substring(6, 12), Ct.IOData.MiO_GFLAG);
                                                     for (int i = 0; i < 8; i++)
@@ -1232,7 +1232,7 @@ namespace JalneZo
                                             // text.
                                             if (func.Value == 2)
                                             {
-                                                if (func.SelectNo >= 0)
+                                                if (func.SelectNo >= 0 && func.SelectNo < func.CSVData.Count)
                                                 {
                                                     func.Contents = func.CSVData[func.SelectNo].Content;
                                                     if (func.Move)
@@ -1515,9 +1515,16 @@ namespace JalneZo
                         Ct.TcpClient_data = null;
                     }
                     // The configured delay sets the polling interval. Cancelling the token ends
-                    // the wait early and leaves the loop through the exception.
+                    // the wait early and leaves the loop.
                     await Task.Delay(1);
-                    await Task.Delay(MotoData.m_CommonData.TimeoutData.Delay, token);
+                    try
+                    {
+                        await Task.Delay(MotoData.m_CommonData.TimeoutData.Delay, token);
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        break;
+                    }
                 }
                 // On exit the socket is closed and cleared on Ct, so a later start always
                 // reconnects from scratch.
