@@ -286,7 +286,7 @@ class ActionElement : FormFieldBase
 						fields.AppendFormat("({0})", fieldName);
 					writer.WriteEntry("Fields", string.Format("[{0}]", fields.ToString()));
 				}
-				writer.WriteEntry("Flags", "1");
+				writer.WriteEntry("Flags", "0");
 				writer.WriteEntry("S", "/ResetForm");
 				break;
 			case ActionKind2.Show:
