@@ -25,6 +25,7 @@ internal class NamedItemCollection : System.Collections.ObjectModel.Collection<C
     {
         string name = item.Name;
         base.InsertItem(index, item);
+        ShiftIndices(index, 1);
         // With a duplicate name, the index already in the map is kept.
         if (!indexByName.ContainsKey(name))
         {
@@ -52,6 +53,19 @@ internal class NamedItemCollection : System.Collections.ObjectModel.Collection<C
         if (indexByName.ContainsKey(name))
         {
             indexByName.Remove(name);
+        }
+
+        ShiftIndices(index + 1, -1);
+    }
+
+    private void ShiftIndices(int from, int delta)
+    {
+        foreach (string k in new System.Collections.Generic.List<string>(indexByName.Keys))
+        {
+            if (indexByName[k] >= from)
+            {
+                indexByName[k] += delta;
+            }
         }
     }
 
