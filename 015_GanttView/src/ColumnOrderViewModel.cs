@@ -16,9 +16,9 @@ internal class ColumnOrderViewModel : DialogViewModel
             // Move up is enabled only when a row exists above the selection, so MoveUp never
             // inserts at index -1.
             moveUpCommand.IsEnabled = selectedColumnIndex > 0;
-            // Move down is enabled only when a row exists below; with an empty list this is false,
-            // since -1 is not below -1.
-            moveDownCommand.IsEnabled = selectedColumnIndex < columns.Count - 1;
+            // Move down is enabled only when a row is selected and a row exists below, so MoveDown
+            // never reads index -1.
+            moveDownCommand.IsEnabled = selectedColumnIndex >= 0 && selectedColumnIndex < columns.Count - 1;
             OnPropertyChanged(nameof(SelectColumnIndex));
         }
     }
