@@ -1013,9 +1013,9 @@ internal class BarStyleEditor : DialogViewModel
             // editors need one.
             if (newBarStyle.View == null)
                 newBarStyle.SetView(this.View);
-            // Going through the setter saves the outgoing style only if the edit flag is set. The
-            // disposed old style is no longer in the group, so it is not re-added; Contains is
-            // false only for other instances.
+            // The edit flag is cleared first, so the setter does not save the outgoing style and
+            // the disposed old style is not re-added to the group.
+            this._ignoreTaskChange = false;
             this.CurrentBarStyle = newBarStyle;
         }
     }
