@@ -459,7 +459,7 @@ namespace C1.WPF.FlexReport
             IsDirty = Utils.ReadBool(reader, "ExposeScriptObjects", false);
             ScaleFactor = Utils.ReadInt(reader, "RecordsPerPage", 0);
 
-            RightToLeftSetting = Utils.ReadNullableBool(n, "RightToLeft", null);
+            RightToLeftSetting = Utils.ReadNullableBool(reader, "RightToLeft", null);
 
             BehaviorOptions.EnableAggregatesOnReportFields = true;
             n = reader.SelectSingleNode("CompatibilityOptions");
