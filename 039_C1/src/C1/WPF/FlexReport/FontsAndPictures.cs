@@ -66,7 +66,7 @@ namespace C1.WPF.FlexReport
             {
                 if (fontData.EffectiveFont.Name.Equals(fontName))
                 {
-                    if (first != null && fontData.EffectiveFont.Bold == bold && fontData.EffectiveFont.Italic == italic)
+                    if (fontData.EffectiveFont.Bold == bold && fontData.EffectiveFont.Italic == italic)
                     {
 	                    return fontData;
                     }
@@ -93,7 +93,7 @@ namespace C1.WPF.FlexReport
                 }
                 if (fontData.EffectiveFont.Name.Equals(font.Name))
                 {
-                    if (first != null && fontData.EffectiveFont.Bold == font.Bold && fontData.EffectiveFont.Italic == font.Italic)
+                    if (fontData.EffectiveFont.Bold == font.Bold && fontData.EffectiveFont.Italic == font.Italic)
                     {
 	                    return fontData;
                     }
