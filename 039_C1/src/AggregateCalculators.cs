@@ -185,8 +185,8 @@ internal abstract class AggregateCalculator
 
             // Evaluate WHERE, skip row if false.
             double v;
-            // Uses the invariant culture, unlike the other aggregates that use the report culture.
-            if (IsIncluded(where) && ScriptEvaluator.TryGetDouble(e.Evaluate(), CultureInfo.InvariantCulture, false, out v))
+            // Uses the report culture, like the other aggregates.
+            if (IsIncluded(where) && ScriptEvaluator.TryGetDouble(e.Evaluate(), node.Culture, false, out v))
             {
                 cnt++;
                 sum += v;
@@ -668,14 +668,13 @@ internal class WeightedAverageAggregate : AggregateCalculator
                 if (ScriptEvaluator.TryGetDouble(field.Evaluate(), node.Culture, false, out yValue))
                 {
                     yIsValid = true;
-                    // Weights are summed even when the value on that row does not convert, so such
-                    // rows still enlarge the divisor.
-                    sumWeight += yValue;
                 }
+                // Weights are summed only when the value on that row also converts.
                 if (xIsValid && yIsValid)
                 {
                     cnt++;
                     sum += xValue * yValue;
+                    sumWeight += yValue;
                 }
             }
             t.MoveNext();
