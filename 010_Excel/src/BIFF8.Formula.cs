@@ -602,7 +602,7 @@ internal class Area3dToken : Ref3dToken
         writer.Write((ushort)Row);
         // The end row and column are cut down to the book's last row and column, so ranges grown
         // by inserts stay within the grid.
-        writer.Write((ushort)Math.Min(this.Book.MaxRows - 1, (ushort)_lastRow));
+        writer.Write((ushort)Math.Min(this.Book.MaxRows - 1, _lastRow));
         columnWord |= (ushort)Column;
         lastColumnWord |= (ushort)Math.Min(this.Book.MaxCols - 1, (ushort)_lastCol);
 

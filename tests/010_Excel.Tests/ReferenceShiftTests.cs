@@ -54,6 +54,21 @@ namespace Excel.Tests
         }
 
         [Fact]
+        public void RangeGrownPastTheLastRowIsSavedEndingOnTheLastRow()
+        {
+            var book = new C1XLBook();
+            XLSheet sheet = book.Sheets.Add("Data");
+            var area = new Area3dToken(book, "Data!A2:A65536");
+            area.ShiftRowsOnInsert(sheet, 10, 3);
+            Assert.Equal(65538, area.LastRow);
+
+            var output = new System.IO.MemoryStream();
+            area.WriteTo(new System.IO.BinaryWriter(output));
+            // Token byte, sheet index and first row come before the last row.
+            Assert.Equal(65535, System.BitConverter.ToUInt16(output.ToArray(), 5));
+        }
+
+        [Fact]
         public void InsertedSheetMovesSheetIndexes()
         {
             var book = new C1XLBook();
