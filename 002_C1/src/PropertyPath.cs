@@ -523,10 +523,9 @@ internal sealed class PropertyPath : IEnumerable<PropertyDescriptor>
         private const string XmlExtensions = "C1.LiveLinq.Xml.XmlExtensions";
         private const string AttributeMethodName = "IndexedAttribute";
         /// <summary>
-        /// Both constants hold the same text, so in GetCast the attribute test matches first and
-        /// the element branch is never reached.
+        /// The extension method name that marks an indexed element lookup.
         /// </summary>
-        private const string ElementMethodName = "IndexedAttribute";
+        private const string ElementMethodName = "IndexedElement";
 
         /// <summary>
         /// Order matters: the XML cast test runs before the plain member test so x.Element(n).Value
@@ -690,6 +689,7 @@ internal sealed class PropertyPath : IEnumerable<PropertyDescriptor>
                 if (value == null || value.Name != "Value" || value.PropertyType != typeof(string))
                     return null;
 
+                e = (e as MemberExpression).Expression;
                 returnType = typeof(string);
             }
             else
