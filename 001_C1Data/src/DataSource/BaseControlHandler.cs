@@ -110,6 +110,7 @@ namespace C1.Data.DataSource
 				if (TypedHandler != null)
 					TypedHandler.Dispose();
 				Source = null;
+				_sourceSource = null;
 				_control = value;
 				// During initialization or design time, or while a reattach is already posted,
 				// attaching is left to EndInit's posted reattach.
