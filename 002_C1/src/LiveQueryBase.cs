@@ -571,8 +571,8 @@ internal sealed class MembershipQuery<T, TKey> : KeyedQueryBase<T, TKey>
     }
 
     /// <summary>
-    /// The set gathers this node's keys, and shared counts how many of the other node's keys were
-    /// already in it. With none shared, the two results are disjoint and can be concatenated.
+    /// The set gathers this node's keys, and shared counts how many of this node's distinct keys
+    /// the other node also holds. With none shared, the two results are disjoint and can be concatenated.
     /// </summary>
     public override IEnumerator<T> Visit(MembershipQuery<T, TKey> other)
     {
@@ -581,10 +581,13 @@ internal sealed class MembershipQuery<T, TKey> : KeyedQueryBase<T, TKey>
         {
             values.Add(key.GetValue());
         }
+        HashSet<TKey> own = new HashSet<TKey>(values);
         int shared = 0;
         foreach (KeyValue<TKey> key in other.Entries)
         {
-            if (!values.Add(key.GetValue()))
+            TKey value = key.GetValue();
+            values.Add(value);
+            if (own.Remove(value))
             {
                 shared++;
             }
@@ -615,12 +618,14 @@ internal sealed class MembershipQuery<T, TKey> : KeyedQueryBase<T, TKey>
         {
             values.Add(key.GetValue());
         }
+        HashSet<TKey> own = new HashSet<TKey>(values);
         int shared = 0;
         int otherCount = 0;
         foreach (TKey value in other.ValueSource.GetValue())
         {
             otherCount++;
-            if (!values.Add(value))
+            values.Add(value);
+            if (own.Remove(value))
             {
                 shared++;
             }
@@ -704,7 +709,7 @@ internal sealed class MembershipQuery<T, TKey> : KeyedQueryBase<T, TKey>
 
     /// <summary>
     /// Set with equality is handed to the equality side, which adds its key to this set. Set with
-    /// set appends the other's keys here, and duplicate keys are kept in the list.
+    /// set on the same index appends the other's keys here, and duplicate keys are kept in the list.
     /// </summary>
     public override IndexedQueryBase<T> TryCombine(LiveQueryBase<T> other, LoadState state)
     {
@@ -718,7 +723,7 @@ internal sealed class MembershipQuery<T, TKey> : KeyedQueryBase<T, TKey>
             return equality.TryCombine(this, state);
         }
         MembershipQuery<T, TKey> membership = other as MembershipQuery<T, TKey>;
-        if (membership != null)
+        if (membership != null && object.ReferenceEquals(membership.Source.Definition, Source.Definition))
         {
             AddAll(membership);
             return this;
@@ -948,7 +953,7 @@ internal sealed class BoundQuery<T, TKey> : KeyedQueryBase<T, TKey>, IActivatabl
     }
 
     /// <summary>
-    /// Once loaded, two opposite bounds with the same order AND into one range. The greater-than
+    /// Once loaded, two opposite bounds on the same index with the same order AND into one range. The greater-than
     /// side always supplies the lower end.
     /// </summary>
     public override IndexedQueryBase<T> TryCombine(LiveQueryBase<T> other, LoadState state)
@@ -958,7 +963,7 @@ internal sealed class BoundQuery<T, TKey> : KeyedQueryBase<T, TKey>, IActivatabl
             return base.TryCombine(other, state);
         }
         BoundQuery<T, TKey> bound = other as BoundQuery<T, TKey>;
-        if (bound != null && bound.UpperBound != UpperBound && bound.ResultOrder == ResultOrder)
+        if (bound != null && bound.UpperBound != UpperBound && bound.ResultOrder == ResultOrder && object.ReferenceEquals(bound.Source.Definition, Source.Definition))
         {
             if (UpperBound)
             {

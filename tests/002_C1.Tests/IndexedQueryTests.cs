@@ -93,5 +93,51 @@ namespace LiveLinq002.Tests
             Assert.Equal(new[] { "Bob", "Cid" },
                 people.Where(p => p.City == "Rome" || p.Age > 40).Select(p => p.Name).ToList().OrderBy(n => n));
         }
+
+        static IndexedCollection<Pair> IndexedPairs()
+        {
+            var pairs = new IndexedCollection<Pair>();
+            pairs.Add(new Pair { A = 1, B = 0 });
+            pairs.Add(new Pair { A = 2, B = 0 });
+            pairs.Add(new Pair { A = 3, B = 5 });
+            pairs.Add(new Pair { A = 4, B = 9 });
+            pairs.Indexes.Add(p => p.A);
+            pairs.Indexes.Add(p => p.B);
+            return pairs;
+        }
+
+        [Fact]
+        public void ConditionsOnTwoIndexesOfOneKeyTypeAreNotMerged()
+        {
+            var pairs = IndexedPairs();
+            Assert.Equal(new[] { 2, 3 },
+                pairs.Where(p => p.A > 1 && p.B < 6).Select(p => p.A).ToList().OrderBy(a => a));
+            Assert.Equal(new[] { 1, 2, 3 },
+                pairs.Where(p => (p.A == 1 || p.A == 2) || (p.B == 5 || p.B == 6)).Select(p => p.A).ToList().OrderBy(a => a));
+        }
+
+        [Fact]
+        public void SetOrListWithRepeatedValuesKeepsTheSetRows()
+        {
+            var pairs = IndexedPairs();
+            var list = new[] { 4, 4, 4, 4 };
+            // Distinct: a repeated list value yields its rows more than once, apart from this case.
+            Assert.Equal(new[] { 1, 2, 4 },
+                pairs.Where(p => (p.A == 1 || p.A == 2) || list.Contains(p.A)).Select(p => p.A).ToList().Distinct().OrderBy(a => a));
+        }
+
+        [Fact]
+        public void GroupByResultSelectorWithNestedLambda()
+        {
+            var people = IndexedPeople();
+            var sums = people.GroupBy(p => p.City, p => p, (city, ps) => city + ":" + ps.Sum(x => x.Age)).ToList().OrderBy(s => s);
+            Assert.Equal(new[] { "Oslo:75", "Rome:17" }, sums);
+        }
+    }
+
+    public class Pair
+    {
+        public int A { get; set; }
+        public int B { get; set; }
     }
 }
