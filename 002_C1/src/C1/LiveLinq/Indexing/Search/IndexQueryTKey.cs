@@ -90,7 +90,7 @@ namespace C1.LiveLinq.Indexing.Search {
             // Each typed key selector takes IndexedGroup<TKey, T>; it is rebuilt over a parameter
             // of the untyped group type, and the parameter is cast back to the typed group before
             // the original body runs.
-            var p = System.Linq.Expressions.Expression.Parameter(typeof(IndexedGroup<object, T>), "g");
+            var p = System.Linq.Expressions.Expression.Parameter(typeof(IndexedGroup<T>), "g");
             var cast = System.Linq.Expressions.Expression.Convert(p, typeof(IndexedGroup<TKey, T>));
 
             for (int i = 0; i < keys.Length; i++)
