@@ -261,6 +261,22 @@ namespace C1.LiveLinq.LiveViews
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				_realListenerDependency.Dispose();
+				_realListenerDependency = Disposable.Empty;
+				if (_real != null)
+				{
+					_real.ChangeEvents.Unsubscribe(_changeHandler);
+					_real.DeferredMaintenanceChanged -= _real_DeferredMaintenanceChangedHandler;
+				}
+				if (_realDeferMaintenance != null)
+				{
+					_realDeferMaintenance.Dispose();
+					_realDeferMaintenance = null;
+					_deferMaintenanceLevel = 0;
+				}
+			}
 			base.Dispose(disposing);
 		}
 		public override void EnableItemOrdinals()
