@@ -113,11 +113,11 @@ internal sealed class CompositePropertyDescriptor : PropertyDescriptorBase2, IEx
                 return true; // The leaf property cannot be set.
             }
 
-            // The loop walks from the root and stops at the first reference type; only an unbroken
-            // run of value types from the root has to be written back.
+            // The loop walks from the root and checks every intermediate; each value type in the
+            // chain has to be written back.
             for (int i = 0; i < _pds.Length - 1; i++)
             {
-                if (!_pds[i].PropertyType.IsValueType) break; // Only value types have to be written back to their owner.
+                if (!_pds[i].PropertyType.IsValueType) continue; // Only value types have to be written back to their owner.
                 if (_pds[i].IsReadOnly)
                 {
                     return true; // A value in the chain cannot be written back.
@@ -223,7 +223,7 @@ internal sealed class CompositePropertyDescriptor : PropertyDescriptorBase2, IEx
             return true;
         }
 
-        return base.Equals(obj as CompositePropertyDescriptor);
+        return Equals(obj as CompositePropertyDescriptor);
     }
 
     /// <summary>
