@@ -66,14 +66,12 @@ internal sealed class IndexedContainsQuery<T, TKey> : KeyedQueryBase<T, TKey>
 
     public override IEnumerator<T> Visit(IndexedContainsQuery<T, TKey> other)
     {
-        // Collects this query's values with duplicates removed, so chooserCount is the count of
-        // distinct values.
+        // Collects this query's values with duplicates removed.
         HashSet<TKey> chosen = new HashSet<TKey>();
         foreach (TKey item in ValueSource.Value())
         {
             chosen.Add(item);
         }
-        int chooserCount = chosen.Count;
         HashSet<TKey> uncovered = new HashSet<TKey>(chosen);
 
         // Count the number of different values

@@ -47,14 +47,8 @@ namespace C1.LiveLinq.AdoNet
 			_eventWeakListenerManager.StartListening(table, EventWeakListener.BindingListChanged, OnListChanged);
 			_eventWeakListenerManager.StartListening(Table, s_rowDeletingListener, OnRowDeleting);
 			_eventWeakListenerManager.StartListening(Table, s_rowChangingListener, OnRowDeleting);
-			SynchronizeKeeperCollection();
+			ResetRowTracking();
 			_keeperCollection.PropertyChanged += OnKeeperCollectionPropertyChanged;
-			// A Detached row at the end of the view is one that is still being added, such as an
-			// AddNew row. It is remembered so that its removal or commit can be matched later.
-			if (table.Count > 0 && table[table.Count - 1].Row.RowState == DataRowState.Detached)
-			{
-				_rowRemovedBeforeSet = (TRow)table[table.Count - 1].Row;
-			}
 		}
 
 		private int _ordinalCache;
@@ -112,19 +106,21 @@ namespace C1.LiveLinq.AdoNet
 		bool IObservableSource<TRow>.SupportsItemOrdinals { get { return true; } }
 
 		private event EventHandler<SourceChangeEventArgs<TRow>> _changed;
-		event EventHandler<SourceChangeEventArgs<TRow>> IObservableSource<TRow>.Changed { add { OnSubscribing(); _changed += value; } remove { _changed -= value; } }
+		event EventHandler<SourceChangeEventArgs<TRow>> IObservableSource<TRow>.Changed { add { ResetRowTracking(); _changed += value; } remove { _changed -= value; } }
 
 		private bool IsChangedListenerExisting { get { return _changed != null || _listChanged != null; } }
 
 		/// <summary>
-		/// Rows added or deleted while nobody listened were not tracked, so the first subscriber gets
-		/// the row listeners and the pending-row fields rebuilt from the view, as the constructor does.
+		/// Rebuilds the row listeners and the pending-row fields from the view, at construction and
+		/// for the first subscriber, since rows added or deleted while nobody listened were not tracked.
 		/// </summary>
-		private void OnSubscribing()
+		private void ResetRowTracking()
 		{
 			if (IsChangedListenerExisting) return;
 			_rowBeingAdded = null;
 			SynchronizeKeeperCollection();
+			// A Detached row at the end of the view is one that is still being added, such as an
+			// AddNew row. It is remembered so that its removal or commit can be matched later.
 			_rowRemovedBeforeSet = View.Count > 0 && View[View.Count - 1].Row.RowState == DataRowState.Detached ? (TRow)View[View.Count - 1].Row : null;
 		}
 
@@ -483,7 +479,7 @@ namespace C1.LiveLinq.AdoNet
 		private ListChangedEventHandler _listChanged;
 		event ListChangedEventHandler IBindingList.ListChanged
 		{
-			add { OnSubscribing(); _listChanged += value; }
+			add { ResetRowTracking(); _listChanged += value; }
 			remove { _listChanged -= value; }
 		}
 
