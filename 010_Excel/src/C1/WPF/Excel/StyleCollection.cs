@@ -24,13 +24,7 @@ namespace C1.WPF.Excel
         {
 			string name = item._name;
 			base.InsertItem(index, item);
-			foreach (string key in new System.Collections.Generic.List<string>(_sdict.Keys))
-			{
-				if (_sdict[key] >= index)
-				{
-					_sdict[key] = _sdict[key] + 1;
-				}
-			}
+			ShiftIndices(index, 1);
 			if (!_sdict.ContainsKey(name))
 			{
 				// Only the first style with a given name is indexed; later styles with the same
@@ -62,11 +56,16 @@ namespace C1.WPF.Excel
 			{
                 _sdict.Remove(name);
 			}
+			ShiftIndices(index + 1, -1);
+		}
+
+		private void ShiftIndices(int from, int delta)
+		{
 			foreach (string key in new System.Collections.Generic.List<string>(_sdict.Keys))
 			{
-				if (_sdict[key] > index)
+				if (_sdict[key] >= from)
 				{
-					_sdict[key] = _sdict[key] - 1;
+					_sdict[key] = _sdict[key] + delta;
 				}
 			}
 		}
