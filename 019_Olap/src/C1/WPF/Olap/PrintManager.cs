@@ -64,28 +64,20 @@ namespace C1.WPF.Olap
                 Size pageSize = new Size(print.PrintableAreaWidth,
                     print.PrintableAreaHeight);
 
-                // Paginator page size is the full printable area; each template applies the margins itself.
-                Size documentSize = new Size(pageSize.Width,
-                    pageSize.Height);
-
                 // Pages are rebuilt on every print from the current options and components.
-                _pages = null;
-                if (_pages == null)
-                {
-                    _pageIndex = 0;
-                    _pages = new List<PrintPageTemplate>();
+                _pageIndex = 0;
+                _pages = new List<PrintPageTemplate>();
 
-                    #region create pages
-                    if (_reportOptions.IncludeGrid)
-                        _pages.AddRange(CreateGridPageTemplates(pageSize));
+                #region create pages
+                if (_reportOptions.IncludeGrid)
+                    _pages.AddRange(CreateGridPageTemplates(pageSize));
 
-                    if (_reportOptions.IncludeChart && _olapChart != null)
-                        _pages.Add(CreateChartPageTemplate(pageSize));
+                if (_reportOptions.IncludeChart && _olapChart != null)
+                    _pages.Add(CreateChartPageTemplate(pageSize));
 
-                    if (_reportOptions.IncludeRawData)
-						_pages.AddRange(CreateGridPageTemplates(pageSize, true));
-                    #endregion
-                }
+                if (_reportOptions.IncludeRawData)
+					_pages.AddRange(CreateGridPageTemplates(pageSize, true));
+                #endregion
 
                 // _pageIndex counts up while headers are filled, so "&[Page]" numbers each page.
                 // It is reset whenever pages are built, so each print starts counting from the first page.
@@ -96,8 +88,9 @@ namespace C1.WPF.Olap
                 }
 
                 // Nothing is sent to the printer when no page was produced.
+                // Paginator page size is the full printable area; each template applies the margins itself.
                 if (_pages.Count != 0)
-                    print.PrintDocument(new PagePaginator(documentSize, _pages), "C1Olap");
+                    print.PrintDocument(new PagePaginator(pageSize, _pages), "C1Olap");
             }
 		}
 
