@@ -1132,7 +1132,7 @@ namespace JalneZo
                                                             byte[] data = new byte[20 * 1024];
                                                             accessor.ReadArray<byte>(0, data, 0, 20 * 1024);
                                                             string str = System.Text.Encoding.Unicode.GetString(data);
-                                                            string str2 = str.Substring(((FuncClass_ExcelToCt)FuncData).Cell * 20, 20).Replace("\0", "");
+                                                            string cellText = str.Substring(((FuncClass_ExcelToCt)FuncData).Cell * 20, 20).Replace("\0", "");
                                                             string strValue = "";
                                                             if (((FuncClass_ExcelToCt)FuncData).TxtStatus == 0)
                                                             {
@@ -1149,7 +1149,7 @@ namespace JalneZo
                                                             // The output turns on only when the cell text
                                                             // exactly equals the expected value after NULs are
                                                             // stripped.
-                                                            if (str2 == strValue)
+                                                            if (cellText == strValue)
                                                             {
                                                                 FuncData.EtherOutputData.ONOFF = true;
                                                                 ((FuncClass_ExcelToCt)FuncData).ControllerData.ItemData.ONOFF = true;
@@ -1316,10 +1316,10 @@ namespace JalneZo
                                                             {
                                                                 val[1] = val[1].Substring(0, 5);
                                                             }
-                                                            int tMp = 0;
-                                                            if(int.TryParse(val[0], out tMp))
+                                                            int parsed = 0;
+                                                            if(int.TryParse(val[0], out parsed))
                                                             {
-                                                                if(tMp > 99999)
+                                                                if(parsed > 99999)
                                                                 {
                                                                     bOK = false;
                                                                 }
@@ -1328,9 +1328,9 @@ namespace JalneZo
                                                             {
                                                                 bOK = false;
                                                             }
-                                                            if (int.TryParse(val[1], out tMp))
+                                                            if (int.TryParse(val[1], out parsed))
                                                             {
-                                                                if (tMp > 99999)
+                                                                if (parsed > 99999)
                                                                 {
                                                                     bOK = false;
                                                                 }
@@ -1359,10 +1359,10 @@ namespace JalneZo
                                                         }
                                                         else if (val.Count() > 0)
                                                         {
-                                                            int tMp = 0;
-                                                            if (int.TryParse(val[0], out tMp))
+                                                            int parsed = 0;
+                                                            if (int.TryParse(val[0], out parsed))
                                                             {
-                                                                if (tMp > 99999)
+                                                                if (parsed > 99999)
                                                                 {
                                                                     bOK = false;
                                                                 }

@@ -90,7 +90,7 @@ namespace JalneZo
                 // comments untouched.
                 StreamReader strR = null;
                 All_IO_Data m_IO_Data = new All_IO_Data();
-                bool blFlag1 = false;
+                bool blSectionRead = false;
                 try
                 {
                     // The encoding is guessed from the raw bytes before the reader is opened, so
@@ -233,13 +233,13 @@ namespace JalneZo
                                     }
                                 }
                             }
-                            blFlag1 = true;
+                            blSectionRead = true;
                         }
                     }
                     else if (MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == CtrlTypeNo.SiO)
                     {
                         // SiO sections are nested. Outputs are looked for only after inputs are
-                        // found, and flags and Ether only after outputs. blFlag1 is set only when
+                        // found, and flags and Ether only after outputs. blSectionRead is set only when
                         // the flag or Ether section is found, so a file holding inputs and outputs
                         // alone counts as unreadable.
                         if (Path.GetExtension(strFileName) == ".sio")
@@ -290,7 +290,7 @@ namespace JalneZo
                                                     m_IO_Data.SiO_Data.FLAG[i].Memo = strbuf[1];
                                             }
                                         }
-                                        blFlag1 = true;
+                                        blSectionRead = true;
                                     }
 
                                     if (SkipFile(reader, "[EtherCOMMENT DATA]"))
@@ -308,7 +308,7 @@ namespace JalneZo
                                                     m_IO_Data.SiO_Data.Ether[i].Memo = strbuf[1];
                                             }
                                         }
-                                        blFlag1 = true;
+                                        blSectionRead = true;
                                     }
                                 }
                             }
@@ -347,7 +347,7 @@ namespace JalneZo
                                         strTxt = reader.ReadLine();
                                         m_IO_Data.SiO_Data.FLAG[i].Memo = strTxt;
                                     }
-                                    blFlag1 = true;
+                                    blSectionRead = true;
                                 }
 
                                 if (SkipFile(reader, "MEMO_ETHER"))
@@ -359,7 +359,7 @@ namespace JalneZo
                                         strTxt = reader.ReadLine();
                                         m_IO_Data.SiO_Data.Ether[i].Memo = strTxt;
                                     }
-                                    blFlag1 = true;
+                                    blSectionRead = true;
                                 }
 
                                 if (SkipFile(reader, "MEMO_TIMER"))
@@ -371,7 +371,7 @@ namespace JalneZo
                                         strTxt = reader.ReadLine();
                                         m_IO_Data.TMR[i].Memo = strTxt;
                                     }
-                                    blFlag1 = true;
+                                    blSectionRead = true;
                                 }
 
                                 if (SkipFile(reader, "MEMO_COUNTER"))
@@ -383,7 +383,7 @@ namespace JalneZo
                                         strTxt = reader.ReadLine();
                                         m_IO_Data.CNT[i].Memo = strTxt;
                                     }
-                                    blFlag1 = true;
+                                    blSectionRead = true;
                                 }
 
 
@@ -399,7 +399,7 @@ namespace JalneZo
                                             m_IO_Data.SER[i].Memo = strTxt;
                                         }
                                     }
-                                    blFlag1 = true;
+                                    blSectionRead = true;
                                 }
                             }
                         }
@@ -453,7 +453,7 @@ namespace JalneZo
                         }
 
 
-                        // Node sections alone do not set blFlag1. At least one of the global
+                        // Node sections alone do not set blSectionRead. At least one of the global
                         // sections from here down must be present for the file to be accepted.
                         if (SkipFile(reader, "MEMO_GFLAG"))
                         {
@@ -464,7 +464,7 @@ namespace JalneZo
                                 strTxt = reader.ReadLine();
                                 m_IO_Data.MiOX_FLAG[i].Memo = strTxt;
                             }
-                            blFlag1 = true;
+                            blSectionRead = true;
                         }
 
                         if (SkipFile(reader, "MEMO_ETHER"))
@@ -476,7 +476,7 @@ namespace JalneZo
                                 strTxt = reader.ReadLine();
                                 m_IO_Data.SiO_Data.Ether[i].Memo = strTxt;
                             }
-                            blFlag1 = true;
+                            blSectionRead = true;
                         }
 
                         if (SkipFile(reader, "MEMO_TIMER"))
@@ -488,7 +488,7 @@ namespace JalneZo
                                 strTxt = reader.ReadLine();
                                 m_IO_Data.TMR[i].Memo = strTxt;
                             }
-                            blFlag1 = true;
+                            blSectionRead = true;
                         }
 
                         if (SkipFile(reader, "MEMO_COUNTER"))
@@ -500,7 +500,7 @@ namespace JalneZo
                                 strTxt = reader.ReadLine();
                                 m_IO_Data.CNT[i].Memo = strTxt;
                             }
-                            blFlag1 = true;
+                            blSectionRead = true;
                         }
 
 
@@ -518,7 +518,7 @@ namespace JalneZo
                                     m_IO_Data.MiOX_ID_Data[i].ID_Name.Memo = strTxt;
                                 }
                             }
-                            blFlag1 = true;
+                            blSectionRead = true;
                         }
 
                         if (SkipFile(reader, "MEMO_SERIAL1"))
@@ -533,7 +533,7 @@ namespace JalneZo
                                     m_IO_Data.SER[i].Memo = strTxt;
                                 }
                             }
-                            blFlag1 = true;
+                            blSectionRead = true;
                         }
 
                         if (SkipFile(reader, "MEMO_SERIAL2"))
@@ -548,14 +548,14 @@ namespace JalneZo
                                     m_IO_Data.SER2[i].Memo = strTxt;
                                 }
                             }
-                            blFlag1 = true;
+                            blSectionRead = true;
                         }
                     }
                 }
                 catch (Exception ex)
                 {
                     // Any parse or read error, such as a non-numeric count or a missing row, is
-                    // logged with the file name and stops parsing. blFlag1 keeps whatever value it
+                    // logged with the file name and stops parsing. blSectionRead keeps whatever value it
                     // had reached, so sections read before the error can still be offered for
                     // loading.
                     MotoData.m_CommonData.LogOutDisp.LogOut("[" + strFileName + "] " + ex.Message, Common.LogoutClass.MessageType.Error);
@@ -573,7 +573,7 @@ namespace JalneZo
                 // The confirmation names the target controller because the comments replace those
                 // of the tab currently displayed. Cancelling logs an information message and
                 // returns false.
-                if (blFlag1 == true)
+                if (blSectionRead == true)
                 {
                     if (System.Windows.MessageBox.Show("[" + MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlName + "]" + App.GetWord("にコメントデータを読み込みます。よろしいですか？"), "", MessageBoxButton.OKCancel) != MessageBoxResult.OK)
                     {
@@ -585,7 +585,7 @@ namespace JalneZo
                 }
                 else
                 {
-                    // Reached when no section that sets blFlag1 was found. This also covers an SiO
+                    // Reached when no section that sets blSectionRead was found. This also covers an SiO
                     // controller whose file has no matching sections.
                     MotoData.m_CommonData.LogOutDisp.LogOut("[" + strFileName + "] " + App.GetWord("ファイルが破損しているため、開くことができません。"), Common.LogoutClass.MessageType.Error);
                     return blResult;

@@ -903,12 +903,12 @@ namespace JalneZo
                 // The dialog edits a copy, and only Title is copied back on OK.
                 FixTextDataListClass data = new FixTextDataListClass();
                 data.DataIn( (FixTextDataListClass)parameter );
-                FixTxtNameChangeWindow Mainwindow = new FixTxtNameChangeWindow();
-                Mainwindow.DataContext = data;
+                FixTxtNameChangeWindow nameChangeWindow = new FixTxtNameChangeWindow();
+                nameChangeWindow.DataContext = data;
 
                 // Owned by the text window. With no text window it has no owner.
-                Mainwindow.Owner = MotoData.m_CommonData.TxtWindow;
-                if (Mainwindow.ShowDialog().Value)
+                nameChangeWindow.Owner = MotoData.m_CommonData.TxtWindow;
+                if (nameChangeWindow.ShowDialog().Value)
                 {
                     ((FixTextDataListClass)parameter).Title = data.Title;
                 }
@@ -1799,18 +1799,18 @@ namespace JalneZo
             }
             //更新リスト
             var filterInfoCollection = new FilterInfoCollection(FilterCategory.VideoInputDevice);
-            var errorList2 = new List<string>();
-            // errorList2 holds the current monikers in the same order as filterInfoCollection, so
+            var foundList = new List<string>();
+            // foundList holds the current monikers in the same order as filterInfoCollection, so
             // index i names the same device in both.
             for (int i = 0; i < filterInfoCollection.Count; ++i)
             {
-                errorList2.Add(filterInfoCollection[i].MonikerString );
+                foundList.Add(filterInfoCollection[i].MonikerString );
             }
 
             //Add
             for (int i = 0; i < filterInfoCollection.Count; ++i)
             {
-                if (!nowList.Contains(errorList2[i]))
+                if (!nowList.Contains(foundList[i]))
                 {
                     // A device with an empty moniker is never added.
                     if (filterInfoCollection[i].MonikerString != "")
@@ -1826,7 +1826,7 @@ namespace JalneZo
 
 
             // Adds the monikers just added, so the removal pass sees every key. They are all in
-            // errorList2 and stay.
+            // foundList and stay.
             foreach (string key in MotoData.m_CommonData.VideoCameraData.lstVideoDevice.Keys)
             {
                 if (!nowList.Contains(MotoData.m_CommonData.VideoCameraData.lstVideoDevice[key].MonikerString))
@@ -1836,19 +1836,19 @@ namespace JalneZo
             }
 
             //Remove
-            var errorList3 = new List<string>();
+            var goneList = new List<string>();
             // Entries whose moniker is absent from the current enumeration are removed by that
             // moniker, which matches because each entry's key is its own MonikerString.
             for (int i = 0; i < nowList.Count; ++i)
             {
-                if (!errorList2.Contains(nowList[i]))
+                if (!foundList.Contains(nowList[i]))
                 {
-                    errorList3.Add(nowList[i]);
+                    goneList.Add(nowList[i]);
                 }
             }
-            for (int i = 0; i < errorList3.Count; ++i)
+            for (int i = 0; i < goneList.Count; ++i)
             {
-                MotoData.m_CommonData.VideoCameraData.lstVideoDevice.Remove(errorList3[i]);
+                MotoData.m_CommonData.VideoCameraData.lstVideoDevice.Remove(goneList[i]);
             }
 
             MotoData.m_CommonData.VideoCameraData.ListUpdate();
@@ -1893,18 +1893,18 @@ namespace JalneZo
                 nowList.Add(MotoData.m_CommonData.VideoCameraData.listMikeDevice[key].Guid);
             }
             //更新リスト
-            var errorList2 = new List<string>();
-            // Wave-in device numbers run from 0 to DeviceCount − 1, and errorList2[i] matches
+            var foundList = new List<string>();
+            // Wave-in device numbers run from 0 to DeviceCount − 1, and foundList[i] matches
             // device i.
             for (int i = 0; i < WaveIn.DeviceCount; ++i)
             {
-                errorList2.Add(WaveIn.GetCapabilities(i).ProductGuid.ToString());
+                foundList.Add(WaveIn.GetCapabilities(i).ProductGuid.ToString());
             }
 
             //Add
             for (int i = 0; i < WaveIn.DeviceCount; ++i)
             {
-                if (!nowList.Contains(errorList2[i]))
+                if (!nowList.Contains(foundList[i]))
                 {
                     if (WaveIn.GetCapabilities(i).ProductGuid.ToString()!= "")
                     {
@@ -1926,17 +1926,17 @@ namespace JalneZo
             }
 
             //Remove
-            var errorList3 = new List<string>();
+            var goneList = new List<string>();
             for (int i = 0; i < nowList.Count; ++i)
             {
-                if (!errorList2.Contains(nowList[i]))
+                if (!foundList.Contains(nowList[i]))
                 {
-                    errorList3.Add(nowList[i]);
+                    goneList.Add(nowList[i]);
                 }
             }
-            for (int i = 0; i < errorList3.Count; ++i)
+            for (int i = 0; i < goneList.Count; ++i)
             {
-                MotoData.m_CommonData.VideoCameraData.listMikeDevice.Remove(errorList3[i]);
+                MotoData.m_CommonData.VideoCameraData.listMikeDevice.Remove(goneList[i]);
             }
 
             MotoData.m_CommonData.VideoCameraData.ListUpdate_Mike();

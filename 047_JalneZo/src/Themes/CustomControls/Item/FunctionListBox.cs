@@ -221,10 +221,10 @@ namespace JalneZo.Themes.CustomControls.Item
                 {
                     if (ItemsControl.ItemsControlFromItemContainer(li) is ListBox parentListBox)
                     {
-                        ControllerDataClass testt = FindAncestorDataContext<ControllerDataClass>(parentListBox);
-                        if (testt != null)
+                        ControllerDataClass controllerData = FindAncestorDataContext<ControllerDataClass>(parentListBox);
+                        if (controllerData != null)
                         {
-                            testt.FunctionCopy((FunctionClass)li.DataContext);
+                            controllerData.FunctionCopy((FunctionClass)li.DataContext);
 
                         }
                     }
@@ -376,10 +376,10 @@ namespace JalneZo.Themes.CustomControls.Item
                     // いない、LeftButtonDownイベント発火時と違うアイテムなら何もしない。
                     if (e.LeftButton == MouseButtonState.Pressed && dragGhost == null && dragItem == li)
                     {
-                        var testt = e.GetPosition(li);
+                        var currentPos = e.GetPosition(li);
                         // マウス移動距離が規定以内ならば何もしない。
-                        if (Math.Abs(testt.X - dragStartPos.X) > SystemParameters.MinimumHorizontalDragDistance
-                            || Math.Abs(testt.Y - dragStartPos.Y) > SystemParameters.MinimumVerticalDragDistance)
+                        if (Math.Abs(currentPos.X - dragStartPos.X) > SystemParameters.MinimumHorizontalDragDistance
+                            || Math.Abs(currentPos.Y - dragStartPos.Y) > SystemParameters.MinimumVerticalDragDistance)
                         {
                             // ドラッグ開始
                             listBox.AllowDrop = true;
