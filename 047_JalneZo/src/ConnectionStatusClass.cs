@@ -553,15 +553,15 @@ namespace JalneZo
                     {
                         SelItemData = MotoData.m_CommonData.lstCtrlData[Ct].IOData.MiOX_FLAG[IO_ONOFFClass.DropDownItemParamData.SignalId];
                     }
-                    else if (IO_ONOFFClass.DropDownItemParamData.Category == (int)ClsCateType.IN_A41B4IN || IO_ONOFFClass.DropDownItemParamData.Category == (int)ClsCateType.IN)
+                    else if (IO_ONOFFClass.DropDownItemParamData.Category == (int)ClsCateType.MiO_ID_IN || IO_ONOFFClass.DropDownItemParamData.Category == (int)ClsCateType.IN)
                     {
                         SelItemData = MotoData.m_CommonData.lstCtrlData[Ct].IOData.MiOX_ID_Data[IO_ONOFFClass.DropDownItemParamData.CtrlMiOID - 1].IN[IO_ONOFFClass.DropDownItemParamData.SignalId];
                     }
-                    else if (IO_ONOFFClass.DropDownItemParamData.Category == (int)ClsCateType.OUT_A42B4OUT || IO_ONOFFClass.DropDownItemParamData.Category == (int)ClsCateType.OUT)
+                    else if (IO_ONOFFClass.DropDownItemParamData.Category == (int)ClsCateType.MiO_ID_OUT || IO_ONOFFClass.DropDownItemParamData.Category == (int)ClsCateType.OUT)
                     {
                         SelItemData = MotoData.m_CommonData.lstCtrlData[Ct].IOData.MiOX_ID_Data[IO_ONOFFClass.DropDownItemParamData.CtrlMiOID - 1].OUT[IO_ONOFFClass.DropDownItemParamData.SignalId];
                     }
-                    else if (IO_ONOFFClass.DropDownItemParamData.Category == (int)ClsCateType.FLAG_A431D96FLAG || IO_ONOFFClass.DropDownItemParamData.Category == (int)ClsCateType.FLAG)
+                    else if (IO_ONOFFClass.DropDownItemParamData.Category == (int)ClsCateType.MiO_ID_FLAG || IO_ONOFFClass.DropDownItemParamData.Category == (int)ClsCateType.FLAG)
                     {
                         SelItemData = MotoData.m_CommonData.lstCtrlData[Ct].IOData.MiOX_ID_Data[IO_ONOFFClass.DropDownItemParamData.CtrlMiOID - 1].FLAG[IO_ONOFFClass.DropDownItemParamData.SignalId];
                     }
