@@ -9,7 +9,7 @@ using Xunit;
 namespace JalneZo.Tests
 {
     /// <summary>
-    /// The parts of the program's jobs that run without PresentationFramework: the exchange with a
+    /// The parts of the program's work that run without PresentationFramework: the exchange with a
     /// controller, the settings file, the saved form of the Enter command, the mail sent, the CSV log, the video, the
     /// calendar and the display selection.
     /// </summary>
