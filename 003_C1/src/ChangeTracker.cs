@@ -4,28 +4,28 @@ using C1.Schedule;
 
 internal class ChangeTracker
 {
-	public ChangeEntry AddChange(ChangeKind unit, CollectionItemRow row, BasePersistableObject item)
+	public ChangeEntry AddChange(ChangeKind kind, CollectionItemRow row, BasePersistableObject item)
 	{
-		if (unit == ChangeKind.None)
+		if (kind == ChangeKind.None)
 			return null;
 		
 		ChangeEntry val = new ChangeEntry();
 		val.IsDeferred = false;
-		val.Action = unit;
+		val.Action = kind;
 		val.Item = item;
 		val.Row = row;
 		_items.Add(val);
 		return val;
 	}
 
-	public ChangeEntry AddDeferredChange(ChangeKind unit, BasePersistableObject item, CollectionItemRow row)
+	public ChangeEntry AddDeferredChange(ChangeKind kind, BasePersistableObject item, CollectionItemRow row)
 	{
-		if (unit == ChangeKind.None)
+		if (kind == ChangeKind.None)
 			return null;
 
 		ChangeEntry val = new ChangeEntry();
 		val.IsDeferred = true;
-		val.Action = unit;
+		val.Action = kind;
 		val.Item = item;
 		val.Row = row;
 		_items.Add(val);
@@ -37,28 +37,28 @@ internal class ChangeTracker
 		if (item == null || row == null)
 			return;
 
-		int ind1 = -1;
-		int ind2 = -1;
+		int itemIndex = -1;
+		int rowIndex = -1;
 		
-		for (int i = 0; i < _items.Count && (ind1 < 0 || ind2 < 0); ++i)
+		for (int i = 0; i < _items.Count && (itemIndex < 0 || rowIndex < 0); ++i)
 		{
 			ChangeEntry val = _items[i];
-			if (ind1 < 0 && val.Item == item)
-				ind1 = i;
-			if (ind2 < 0 && val.Row == row)
-				ind2 = i;
+			if (itemIndex < 0 && val.Item == item)
+				itemIndex = i;
+			if (rowIndex < 0 && val.Row == row)
+				rowIndex = i;
 		}
 
-		if (ind1 != ind2)
+		if (itemIndex != rowIndex)
 		{
-			if (ind1 >= 0)
+			if (itemIndex >= 0)
 			{
-				_items[ind1].Row = row;
-				if (ind2 >= 0)
-					_items.RemoveAt(ind2);
+				_items[itemIndex].Row = row;
+				if (rowIndex >= 0)
+					_items.RemoveAt(rowIndex);
 			}
-			else if (ind2 >= 0)
-				_items[ind2].Item = item;
+			else if (rowIndex >= 0)
+				_items[rowIndex].Item = item;
 		}
 	}
 
@@ -88,19 +88,19 @@ internal class ChangeTracker
 
 	public void BeginBatch()
 	{
-		_incChanges++;
+		_batchDepth++;
 	}
 
 	public bool EndBatch()
 	{
-		if (_incChanges > 0)
-			_incChanges--;
-		return (_incChanges == 0);
+		if (_batchDepth > 0)
+			_batchDepth--;
+		return (_batchDepth == 0);
 	}
 
 	public bool IsBatching
 	{
-		get { return _incChanges > 0; }
+		get { return _batchDepth > 0; }
 	}
 	public void ClearChanges()
 	{
@@ -122,20 +122,20 @@ internal class ChangeTracker
 	}
 	public TrackingMode Mode 
 	{
-		get { return _mapState; }
+		get { return _trackingMode; }
 	}
 	public void ClearAndStop()
 	{
 		_items.Clear();
-		_mapState = TrackingMode.Stopped;
+		_trackingMode = TrackingMode.Stopped;
 	}
 	public void SetStarted()
 	{
-		_mapState = TrackingMode.Started;
+		_trackingMode = TrackingMode.Started;
 	}
 	public void SetIdle()
 	{
-		_mapState = TrackingMode.Idle;
+		_trackingMode = TrackingMode.Idle;
 	}
 
 	#region Private
@@ -145,8 +145,8 @@ internal class ChangeTracker
 		get { return items; }
 	}
 	private readonly List<ChangeEntry> items = new List<ChangeEntry>();
-	private TrackingMode _mapState = TrackingMode.Idle;
-	private int _incChanges;
+	private TrackingMode _trackingMode = TrackingMode.Idle;
+	private int _batchDepth;
 	#endregion
 
 	public class ChangeEntry
