@@ -116,12 +116,12 @@ internal class RecurrenceRuleCodec
 						int i = 0;
 						while (i < valuesSecond.Count)
 						{
-							parser.times.Add(parser.times[j].AddSeconds((double)valuesSecond[i]));
+							parser.times.Add(parser.times[j].AddSeconds(valuesSecond[i]));
 							i++;
 						}
 						// The original entry is shifted by the first value after the loop so the
 						// copies above are taken from the unshifted time.
-						parser.times[j] = parser.times[j].AddSeconds((double)valuesSecond[0]);
+						parser.times[j] = parser.times[j].AddSeconds(valuesSecond[0]);
 						j++;
 					}
 					break;
@@ -151,10 +151,10 @@ internal class RecurrenceRuleCodec
 						int i = 0;
 						while (i < valuesMinute.Count)
 						{
-							parser.times.Add(parser.times[k].AddMinutes((double)valuesMinute[i]));
+							parser.times.Add(parser.times[k].AddMinutes(valuesMinute[i]));
 							i++;
 						}
-						parser.times[k] = parser.times[k].AddMinutes((double)valuesMinute[0]);
+						parser.times[k] = parser.times[k].AddMinutes(valuesMinute[0]);
 						k++;
 					}
 					break;
@@ -184,10 +184,10 @@ internal class RecurrenceRuleCodec
 						int i = 0;
 						while (i < valuesHour.Count)
 						{
-							parser.times.Add(parser.times[l].AddHours((double)valuesHour[i]));
+							parser.times.Add(parser.times[l].AddHours(valuesHour[i]));
 							i++;
 						}
-						parser.times[l] = parser.times[l].AddHours((double)valuesHour[0]);
+						parser.times[l] = parser.times[l].AddHours(valuesHour[0]);
 						l++;
 					}
 					break;
@@ -197,10 +197,10 @@ internal class RecurrenceRuleCodec
 					while (tmpIndD < valuesD.Length)
 					{
 						string v = valuesD[tmpIndD];
-						WeekdayOccurrence dn = WeekdayOccurrence.Parse(v);
-						if (dn != null)
+						WeekdayOccurrence occurrence = WeekdayOccurrence.Parse(v);
+						if (occurrence != null)
 						{
-							parser.weekDays.Add(dn);
+							parser.weekDays.Add(occurrence);
 						}
 						tmpIndD++;
 					}
@@ -249,17 +249,17 @@ internal class RecurrenceRuleCodec
 	/// Rejects part combinations that one frequency cannot express, e.g. BYMONTH with MONTHLY or
 	/// any BYDAY with DAILY.
 	/// </summary>
-	private static bool Validate(RecurrenceRuleCodec arp)
+	private static bool Validate(RecurrenceRuleCodec parser)
 	{
 		{
-			switch (arp.frequency)
+			switch (parser.frequency)
 			{
 				case RecurrenceTypeEnum.Weekly:
-					if (arp.monthDays.Count > 0 || arp.months.Count > 0 || arp.setPositions.Count > 0)
+					if (parser.monthDays.Count > 0 || parser.months.Count > 0 || parser.setPositions.Count > 0)
 					{
 						return false;
 					}
-					foreach (WeekdayOccurrence day in arp.weekDays)
+					foreach (WeekdayOccurrence day in parser.weekDays)
 					{
 						// Weekly rules cannot carry an ordinal such as 2MO; an unprefixed day
 						// keeps the default ordinal 1.
@@ -270,19 +270,19 @@ internal class RecurrenceRuleCodec
 					}
 					break;
 				case RecurrenceTypeEnum.Daily:
-					if (arp.weekDays.Count > 0 || arp.monthDays.Count > 0 || arp.months.Count > 0 || arp.setPositions.Count > 0)
+					if (parser.weekDays.Count > 0 || parser.monthDays.Count > 0 || parser.months.Count > 0 || parser.setPositions.Count > 0)
 					{
 						return false;
 					}
 					break;
 				case RecurrenceTypeEnum.Monthly:
-					if (arp.months.Count > 0)
+					if (parser.months.Count > 0)
 					{
 						return false;
 					}
-					if (arp.setPositions.Count > 0)
+					if (parser.setPositions.Count > 0)
 					{
-						foreach (WeekdayOccurrence day in arp.weekDays)
+						foreach (WeekdayOccurrence day in parser.weekDays)
 						{
 							if (day.Ordinal != 1)
 							{
@@ -292,9 +292,9 @@ internal class RecurrenceRuleCodec
 					}
 					break;
 				case RecurrenceTypeEnum.Yearly:
-					if (arp.setPositions.Count > 0)
+					if (parser.setPositions.Count > 0)
 					{
-						foreach (WeekdayOccurrence day in arp.weekDays)
+						foreach (WeekdayOccurrence day in parser.weekDays)
 						{
 							if (day.Ordinal != 1)
 							{
@@ -810,9 +810,9 @@ internal class RecurrenceRuleCodec
 		public static WeekDaysEnum ToWeekDays(List<WeekdayOccurrence> list)
 		{
 			WeekDaysEnum value = WeekDaysEnum.None;
-			foreach (WeekdayOccurrence dnum in list)
+			foreach (WeekdayOccurrence occurrence in list)
 			{
-				value |= ToWeekDaysEnum(dnum.Day);
+				value |= ToWeekDaysEnum(occurrence.Day);
 			}
 			return value;
 		}
