@@ -162,7 +162,7 @@ internal class CollectionItemRow : DataRow
 		get 
 		{
 			object item = (CollectionItemTable != null ? this[CollectionItemTable.CollectionItemColumn]: this[CollectionItemTable.ColumnName]);				
-			return ((item != System.DBNull.Value) ? (BasePersistableObject)item : null);;
+			return ((item != System.DBNull.Value) ? (BasePersistableObject)item : null);
 		}
 		set 
 		{

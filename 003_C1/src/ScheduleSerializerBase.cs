@@ -17,12 +17,12 @@ internal abstract class ScheduleSerializerBase
 	public ScheduleSerializerBase(C1ScheduleStorage scheduleStorage)
 	{
 		storage = scheduleStorage;
-		categories = new List<Category>(); ;
-		labels = new List<Label>(); ;
-		resources = new List<Resource>(); ;
+		categories = new List<Category>();
+		labels = new List<Label>();
+		resources = new List<Resource>();
 		statuses = new List<Status>();
-		contacts = new List<Contact>(); ;
-		ownerContacts = new List<Contact>(); ;
+		contacts = new List<Contact>();
+		ownerContacts = new List<Contact>();
 	}
 	protected abstract void WriteStreamData(Stream stream);
 	protected abstract void ReadStreamData(Stream stream);

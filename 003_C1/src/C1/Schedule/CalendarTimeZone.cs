@@ -261,8 +261,7 @@ namespace C1.Schedule
 		{
 			sw.WriteLine("BEGIN:VTIMEZONE");//prolog
 			TimeZone local = TimeZone.CurrentTimeZone;
-			TimeZone localCopy = local;
-			DaylightTime daylightChanges = localCopy.GetDaylightChanges(DateTime.UtcNow.ToLocalTime().Year);
+			DaylightTime daylightChanges = local.GetDaylightChanges(DateTime.UtcNow.ToLocalTime().Year);
 			TimeSpan standartOffset = local.GetUtcOffset(DateTime.UtcNow.ToLocalTime());
 			DateTime start = daylightChanges.Start;
 			DateTime end;
@@ -1014,7 +1013,7 @@ namespace C1.Schedule
 			{
 				// The first node read must be the C1Schedule element; with OmitXmlDeclaration on
 				// when writing, files this class saves start with it.
-				if (rd.Read() && !(rd.Name != "C1Schedule"))
+				if (rd.Read() && rd.Name == "C1Schedule")
 				{
 					// Reading stops at the first node that is not an element, which includes the
 					// closing tag of C1Schedule.

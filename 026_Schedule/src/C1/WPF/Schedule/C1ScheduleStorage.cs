@@ -102,7 +102,7 @@ namespace C1.WPF.Schedule
 			// the clock.
 			if (this.Info.DateTimeKind == DateTimeKind.Utc)
 			{
-				((C1BindingSource)this.AppointmentStorage).ResetBindings(false);
+				this.AppointmentStorage.ResetBindings(false);
 			}
 			this.AppointmentStorage.Appointments.RefreshData(false);
 			this.Reminders.UpdateAll();
