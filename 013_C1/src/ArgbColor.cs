@@ -58,7 +58,7 @@ internal class ArgbColor
 
     public int ToInt()
     {
-        return (int)(B + (G << 8) + (R << 16) + (A << 24));
+        return B + (G << 8) + (R << 16) + (A << 24);
     }
 
     /// <summary>

@@ -94,9 +94,9 @@ internal class HeatmapRenderer
         var data = Data;
         if (data != null)
         {
-            int step = data.GetLength(0);
+            int rows = data.GetLength(0);
 
-            int length = data.GetLength(1);
+            int columns = data.GetLength(1);
             int seriesIndex = Chart.Series.IndexOf(heatmap);
             bool isRotated = Chart.IsRotated();
             double startX = heatmap.StartX;
@@ -110,9 +110,9 @@ internal class HeatmapRenderer
             // below, so neighbouring cells overlap with no seams.
             rc.Width--;
             engine.SetClipRect(rc);
-            for (int i = 0; i < step; i++)
+            for (int i = 0; i < rows; i++)
             {
-                for (int j = 0; j < length; j++)
+                for (int j = 0; j < columns; j++)
                 {
                     // Columns run along AxisX and rows along AxisY, as GetValues sizes them. A
                     // rotated chart draws AxisX vertically, so its pixels give the cell's top and bottom.
@@ -136,7 +136,7 @@ internal class HeatmapRenderer
                     // is reversed.
                     var r = new _Rect(Math.Min(left, right), Math.Min(top, bottom), Math.Abs(right - left) + 1, Math.Abs(bottom - top) + 1);
                     engine.DrawRect(r.Left, r.Top, r.Width, r.Height);
-                    (Chart as IHitTester).Add(r, seriesIndex, j * step + i, x + 0.5 * stepX, y + 0.5 * stepY);
+                    (Chart as IHitTester).Add(r, seriesIndex, j * rows + i, x + 0.5 * stepX, y + 0.5 * stepY);
                 }
             }
             engine.SetClipRect(null);
