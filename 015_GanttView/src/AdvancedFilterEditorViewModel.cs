@@ -45,14 +45,14 @@ internal class AdvancedFilterEditorViewModel : DialogViewModel
         ApplyButtonVisibility = Visibility.Visible;
         // Opened without a filter, it edits the current filter if that is an advanced one,
         // otherwise a new filter with a generated name.
-        if (_GV.FilterDefinition.CurrentFilter is AdvancedFilter)
+        if (GanttView.FilterDefinition.CurrentFilter is AdvancedFilter)
         {
-            _filter = (_GV.FilterDefinition.CurrentFilter as AdvancedFilter);
+            _filter = (GanttView.FilterDefinition.CurrentFilter as AdvancedFilter);
         }
         else
         {
             _filter = new AdvancedFilter();
-            _filter.Name = _GV.FilterDefinition.Items.GetGeneratedName();
+            _filter.Name = GanttView.FilterDefinition.Items.GetGeneratedName();
         }
         InitFilter();
     }
@@ -73,7 +73,7 @@ internal class AdvancedFilterEditorViewModel : DialogViewModel
 
         foreach (var condition in _filter.Conditions)
         {
-            _conditionsSource.Add(condition.Clone() as ConditionTaskFilter);
+            _conditionsSource.Add(condition.Clone());
         }
         // The grid always ends with one empty row for entering a new condition; validation skips
         // that last row.
@@ -148,7 +148,7 @@ internal class AdvancedFilterEditorViewModel : DialogViewModel
                     MessageBox.Show(C1Localizer.GetString("C1.WPF.GanttView.4", "FilterDialog", "Error_InvalidCondition", "This is not a valid condition.\nA valid condition must have Field Name, Test Operator, Value(s)"), "C1GanttView", MessageBoxButton.OK);
                     return false;
                 }
-                _conditions.Add(_criteria.Clone() as ConditionTaskFilter);
+                _conditions.Add(_criteria.Clone());
             }
 
         }
@@ -166,8 +166,8 @@ internal class AdvancedFilterEditorViewModel : DialogViewModel
         {
             _filter.InitCustomFilter(FilterName, _conditions);
             // After saving, Save turns off until the rows change again.
-            if (!_GV.FilterDefinition.Items.Contains(_filter))
-                _GV.FilterDefinition.Items.Add(_filter);
+            if (!GanttView.FilterDefinition.Items.Contains(_filter))
+                GanttView.FilterDefinition.Items.Add(_filter);
             IsSaveEnable = false;
             if (ApplyButtonVisibility.Equals(Visibility.Collapsed))
             {
@@ -188,10 +188,10 @@ internal class AdvancedFilterEditorViewModel : DialogViewModel
                 ExecuteSaveCommand(o);
             }
 
-            if (_filter != null && _GV.FilterDefinition.Items.Contains(_filter))
+            if (_filter != null && GanttView.FilterDefinition.Items.Contains(_filter))
             {
-                new UpdateFilterOperation(_GV, _filter, FilterName, _conditions).Execute();
-                new ApplyFilterCommand(_GV, _filter).Execute();
+                new UpdateFilterOperation(GanttView, _filter, FilterName, _conditions).Execute();
+                new ApplyFilterCommand(GanttView, _filter).Execute();
                 CloseCommand.Execute(o);
             }
         }
@@ -203,15 +203,15 @@ internal class AdvancedFilterEditorViewModel : DialogViewModel
     /// </summary>
     internal override bool CanClose(UserControl uc)
     {
-        var laytout = (uc as AdvancedFilterEditor);
-        var results = laytout.GetChildren<C1.WPF.DateTimeEditors.C1DatePicker>().Where(d => d.IsDropDownOpen);
-        var results1 = laytout.GetChildren<C1.WPF.C1ComboBox>().Where(d => d.IsDropDownOpen);
-        foreach (var picker in results)
+        var editor = (uc as AdvancedFilterEditor);
+        var datePickers = editor.GetChildren<C1.WPF.DateTimeEditors.C1DatePicker>().Where(d => d.IsDropDownOpen);
+        var comboBoxes = editor.GetChildren<C1.WPF.C1ComboBox>().Where(d => d.IsDropDownOpen);
+        foreach (var picker in datePickers)
         {
             picker.IsDropDownOpen = false;
             return false;
         }
-        foreach (var picker in results1)
+        foreach (var picker in comboBoxes)
         {
             picker.IsDropDownOpen = false;
             return false;
@@ -222,7 +222,7 @@ internal class AdvancedFilterEditorViewModel : DialogViewModel
     internal override void OnClosed()
     {
         _conditionsSource.ListChanged -= _ConditionsSource_ListChanged;
-        _GV.CleanUpAdvanceFilter();
+        GanttView.CleanUpAdvanceFilter();
         base.OnClosed();
     }
 }

@@ -36,7 +36,7 @@ internal class AdvancedFilterListViewModel : DialogViewModel
         _editorCommand = new RelayCommand(ExecuteEditFilterCommand);
         _deleteCommand = new RelayCommand(ExecuteDelFilterCommand);
         _clearCommand = new RelayCommand(ExecuteClearAllFilterCommand);
-        _filtersSource = _GV.FilterDefinition.Items;
+        _filtersSource = GanttView.FilterDefinition.Items;
 
         SelectFilterIndex();
         // Subscribed after the first selection; OnClosed unsubscribes so the shared collection
@@ -61,18 +61,18 @@ internal class AdvancedFilterListViewModel : DialogViewModel
     private void ExecuteNewCommand(object obj)
     {
         AdvancedFilter newAdvanceFilter = new AdvancedFilter();
-        newAdvanceFilter.Name = _GV.FilterDefinition.Items.GetGeneratedName();
+        newAdvanceFilter.Name = GanttView.FilterDefinition.Items.GetGeneratedName();
         // The new filter is only named here; it joins the list when the editor saves it.
-        _GV.OpenNewBaseDialog(C1Localizer.GetString("C1.WPF.GanttView.4", "Resources", "Title_Advanced", "Advanced"), new System.Windows.Size(680, 300),
-                        obj as MoreFilterEditor, new AdvancedFilterEditor(_GV, newAdvanceFilter));
+        GanttView.OpenNewBaseDialog(C1Localizer.GetString("C1.WPF.GanttView.4", "Resources", "Title_Advanced", "Advanced"), new System.Windows.Size(680, 300),
+                        obj as MoreFilterEditor, new AdvancedFilterEditor(GanttView, newAdvanceFilter));
     }
 
     private void ExecuteEditFilterCommand(object obj)
     {
         if (SelectedFilter != null)
         {
-            _GV.OpenNewBaseDialog(C1Localizer.GetString("C1.WPF.GanttView.4", "Resources", "Title_Advanced", "Advanced"), new System.Windows.Size(680, 300),
-                         obj as MoreFilterEditor, new AdvancedFilterEditor(_GV, SelectedFilter));
+            GanttView.OpenNewBaseDialog(C1Localizer.GetString("C1.WPF.GanttView.4", "Resources", "Title_Advanced", "Advanced"), new System.Windows.Size(680, 300),
+                         obj as MoreFilterEditor, new AdvancedFilterEditor(GanttView, SelectedFilter));
         }
     }
 
@@ -98,7 +98,7 @@ internal class AdvancedFilterListViewModel : DialogViewModel
     {
         if (SelectedFilter != null)
         {
-            new ApplyFilterCommand(_GV, SelectedFilter).Execute();
+            new ApplyFilterCommand(GanttView, SelectedFilter).Execute();
             CloseCommand.Execute(o);
         }
     }
@@ -106,7 +106,7 @@ internal class AdvancedFilterListViewModel : DialogViewModel
     {
         _filtersSource.ListChanged -= _FiltersSource_ListChanged;
 
-        _GV.CleanUpAdvanceFilter();
+        GanttView.CleanUpAdvanceFilter();
         base.OnClosed();
     }
 }

@@ -30,7 +30,7 @@ internal class TaskStyleGroup
         this._styles.View = styles.View;
         foreach (BarStyle item in styles)
         {
-            this._styles.Add(item.Clone() as BarStyle);
+            this._styles.Add(item.Clone());
         }
     }
 
@@ -873,12 +873,12 @@ internal class BarStyleEditor : DialogViewModel
         BarStyle style = task.BarStyles.Search(this._currentBarType);
         if (null != style)
         {
-            return style.Clone() as BarStyle;
+            return style.Clone();
         }
         style = this.View.BarStyles.Search(this._currentBarType);
         if (style != null)
         {
-            return style.Clone() as BarStyle;
+            return style.Clone();
         }
         else
         {
@@ -1006,7 +1006,7 @@ internal class BarStyleEditor : DialogViewModel
                 newBarStyle = this.View.BarStyles.Search(this._currentBarType);
                 if (newBarStyle == null)
                     newBarStyle = this.View.GetPredefinedBarStyle(this._currentBarType);
-                newBarStyle = newBarStyle.Clone() as BarStyle;
+                newBarStyle = newBarStyle.Clone();
             }
 
             // A style from GetPredefinedBarStyle may have no view attached. DrawSample and the
@@ -1052,7 +1052,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             var comboboxs = options.GetChildren<C1.WPF.C1ComboBox>().Where(c => c.IsDropDownOpen == true);
 
-            var combodoxsInS = options.GetChildren<System.Windows.Controls.ComboBox>().Where(c => c.IsDropDownOpen == true);
+            var systemComboBoxes = options.GetChildren<System.Windows.Controls.ComboBox>().Where(c => c.IsDropDownOpen == true);
 
             var colorpicks = options.GetChildren<C1.WPF.Extended.C1ColorPicker>().Where(c => c.IsDropDownOpen == true);
 
@@ -1061,7 +1061,7 @@ internal class BarStyleEditor : DialogViewModel
                 box.IsDropDownOpen = false;
                 return false;
             }
-            foreach (var box in combodoxsInS)
+            foreach (var box in systemComboBoxes)
             {
                 box.IsDropDownOpen = false;
                 return false;

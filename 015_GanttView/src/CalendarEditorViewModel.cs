@@ -692,10 +692,10 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 		CalendarException ex = _currentCalendar.HonorDefaultExceptions ? curEx : _currentException;
 		if (ex != null)
 		{
-			bool flag = true;
+			bool inException = true;
 			if (ex.LimitedBy.Equals(ExceptionLimitedBy.FinishDate))
 			{
-				flag = (_selectedDay >= ex.StartDate && _selectedDay <= ex.FinishDate);
+				inException = (_selectedDay >= ex.StartDate && _selectedDay <= ex.FinishDate);
 			}
 			else
 			{
@@ -703,9 +703,9 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 				// NumberOfOccurrences days. For example, a start of 1 March with 3 occurrences
 				// covers 1 to 4 March. The comparison uses full DateTime values, so the time of
 				// day counts.
-				flag = (_selectedDay >= ex.StartDate && _selectedDay <= ex.StartDate.AddDays(ex.NumberOfOccurrences));
+				inException = (_selectedDay >= ex.StartDate && _selectedDay <= ex.StartDate.AddDays(ex.NumberOfOccurrences));
 			}
-			if (flag)
+			if (inException)
 			{
 				Footer = string.Format(C1Localizer.GetString("C1.WPF.GanttView.4", "WorkingTimeDialog", "Text_CalendarExceptionFormat", "'{0}' calendar, '{1}' exception."), _currentCalendar.Name, ex.Name);
 				Header = ex.Workday ? string.Format(C1Localizer.GetString("C1.WPF.GanttView.4", "WorkingTimeDialog", "Text_WorkingTimesFor", "Working times for {0}:"), _selectedDay.ToLongDateString())
@@ -726,31 +726,31 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 			// DayOfWeek is passed as an int, with Sunday as 0.
 			var workings = WorkingTimeHelper.GetTimes(_currentWorkWeek, (int)_selectedDay.DayOfWeek);
 			var weekDays = WorkingTimeHelper.ToWeekDays((int)_selectedDay.DayOfWeek);
-			bool flag = true;
+			bool isWorking = true;
 			switch (workings.DayTimesKind)
 			{
 				case DayTimesKind.NonworkingTime:
-					flag = false;
+					isWorking = false;
 					break;
 				case DayTimesKind.UseDefaultTimes:
 					// Default times count as working unless every bit of this weekday is set in
 					// the view's DefaultDaysOff mask.
-					flag = (_ganttView.DefaultDaysOff & weekDays) != weekDays;
+					isWorking = (_ganttView.DefaultDaysOff & weekDays) != weekDays;
 					break;
 				case DayTimesKind.SpecificTimes:
 					// Specific times count as working only if the day actually has working time.
-					flag = workings.IsWorkingTime();
+					isWorking = workings.IsWorkingTime();
 					break;
 			}
 			Footer = string.Format(C1Localizer.GetString("C1.WPF.GanttView.4", "WorkingTimeDialog", "Text_CalendarWorkWeekFormat", "'{0}' calendar, '{1}' work week."), _currentCalendar.Name, _currentWorkWeek.Name);
-			Header = flag ? string.Format(C1Localizer.GetString("C1.WPF.GanttView.4", "WorkingTimeDialog", "Text_WorkingTimesFor", "Working times for {0}:"), _selectedDay.ToLongDateString())
+			Header = isWorking ? string.Format(C1Localizer.GetString("C1.WPF.GanttView.4", "WorkingTimeDialog", "Text_WorkingTimesFor", "Working times for {0}:"), _selectedDay.ToLongDateString())
 				: string.Format(C1Localizer.GetString("WorkingTimeDialog", "Text_NonworkingTimesHeader", "{0:D} is nonworking."), _selectedDay.ToLongDateString());
 
-			IntervalOne = flag ? (workings.Interval_1.Empty ? null : workings.Interval_1.From.ToShortTimeString() + "-" + workings.Interval_1.To.ToShortTimeString()) : null;
-			IntervalTwo = flag ? (workings.Interval_2.Empty ? null : workings.Interval_2.From.ToShortTimeString() + "-" + workings.Interval_2.To.ToShortTimeString()) : null;
-			IntervalThree = flag ? (workings.Interval_3.Empty ? null : workings.Interval_3.From.ToShortTimeString() + "-" + workings.Interval_3.To.ToShortTimeString()) : null;
-			IntervalFour = flag ? (workings.Interval_4.Empty ? null : workings.Interval_4.From.ToShortTimeString() + "-" + workings.Interval_4.To.ToShortTimeString()) : null;
-			IntervalFive = flag ? (workings.Interval_5.Empty ? null : workings.Interval_5.From.ToShortTimeString() + "-" + workings.Interval_5.To.ToShortTimeString()) : null;
+			IntervalOne = isWorking ? (workings.Interval_1.Empty ? null : workings.Interval_1.From.ToShortTimeString() + "-" + workings.Interval_1.To.ToShortTimeString()) : null;
+			IntervalTwo = isWorking ? (workings.Interval_2.Empty ? null : workings.Interval_2.From.ToShortTimeString() + "-" + workings.Interval_2.To.ToShortTimeString()) : null;
+			IntervalThree = isWorking ? (workings.Interval_3.Empty ? null : workings.Interval_3.From.ToShortTimeString() + "-" + workings.Interval_3.To.ToShortTimeString()) : null;
+			IntervalFour = isWorking ? (workings.Interval_4.Empty ? null : workings.Interval_4.From.ToShortTimeString() + "-" + workings.Interval_4.To.ToShortTimeString()) : null;
+			IntervalFive = isWorking ? (workings.Interval_5.Empty ? null : workings.Interval_5.From.ToShortTimeString() + "-" + workings.Interval_5.To.ToShortTimeString()) : null;
 			return;
 		}
 		Footer = _currentCalendar.Name;
@@ -820,7 +820,7 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 			list.Add(new DayWorkingTimesItem() { Name = C1Localizer.GetString("C1.WPF.GanttView.4", "EnumNames", "WeekDays_Friday", "Friday"), Value = _currentWorkWeek.FridayTimes });
 			list.Add(new DayWorkingTimesItem() { Name = C1Localizer.GetString("C1.WPF.GanttView.4", "EnumNames", "WeekDays_Saturday", "Saturday"), Value = _currentWorkWeek.SaturdayTimes });
 		}
-		CurrentDayWorkingTimes = _currentWorkWeek != null ? list[0].Value as DayWorkingTimes : null;
+		CurrentDayWorkingTimes = _currentWorkWeek != null ? list[0].Value : null;
 		return list;
 	}
 
@@ -870,61 +870,61 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 		{
 			foreach (WorkWeek work in calendar.WorkWeeks)
 			{
-				bool isTrue = true;
+				bool valid = true;
 				if (work.SundayTimes.DayTimesKind == DayTimesKind.SpecificTimes)
 				{
-					isTrue = UpdateCustomCalendarWorkWeek(calendar, work, work.SundayTimes);
-					if (!isTrue)
+					valid = UpdateCustomCalendarWorkWeek(calendar, work, work.SundayTimes);
+					if (!valid)
 					{
-						return isTrue;
+						return valid;
 					}
 				}
 				if (work.MondayTimes.DayTimesKind == DayTimesKind.SpecificTimes)
 				{
-					isTrue = UpdateCustomCalendarWorkWeek(calendar, work, work.MondayTimes);
-					if (!isTrue)
+					valid = UpdateCustomCalendarWorkWeek(calendar, work, work.MondayTimes);
+					if (!valid)
 					{
-						return isTrue;
+						return valid;
 					}
 				}
 				if (work.TuesdayTimes.DayTimesKind == DayTimesKind.SpecificTimes)
 				{
-					isTrue = UpdateCustomCalendarWorkWeek(calendar, work, work.TuesdayTimes);
-					if (!isTrue)
+					valid = UpdateCustomCalendarWorkWeek(calendar, work, work.TuesdayTimes);
+					if (!valid)
 					{
-						return isTrue;
+						return valid;
 					}
 				}
 				if (work.WednesdayTimes.DayTimesKind == DayTimesKind.SpecificTimes)
 				{
-					isTrue = UpdateCustomCalendarWorkWeek(calendar, work, work.WednesdayTimes);
-					if (!isTrue)
+					valid = UpdateCustomCalendarWorkWeek(calendar, work, work.WednesdayTimes);
+					if (!valid)
 					{
-						return isTrue;
+						return valid;
 					}
 				}
 				if (work.ThursdayTimes.DayTimesKind == DayTimesKind.SpecificTimes)
 				{
-					isTrue = UpdateCustomCalendarWorkWeek(calendar, work, work.ThursdayTimes);
-					if (!isTrue)
+					valid = UpdateCustomCalendarWorkWeek(calendar, work, work.ThursdayTimes);
+					if (!valid)
 					{
-						return isTrue;
+						return valid;
 					}
 				}
 				if (work.FridayTimes.DayTimesKind == DayTimesKind.SpecificTimes)
 				{
-					isTrue = UpdateCustomCalendarWorkWeek(calendar, work, work.FridayTimes);
-					if (!isTrue)
+					valid = UpdateCustomCalendarWorkWeek(calendar, work, work.FridayTimes);
+					if (!valid)
 					{
-						return isTrue;
+						return valid;
 					}
 				}
 				if (work.SaturdayTimes.DayTimesKind == DayTimesKind.SpecificTimes)
 				{
-					isTrue = UpdateCustomCalendarWorkWeek(calendar, work, work.SaturdayTimes);
-					if (!isTrue)
+					valid = UpdateCustomCalendarWorkWeek(calendar, work, work.SaturdayTimes);
+					if (!valid)
 					{
-						return isTrue;
+						return valid;
 					}
 				}
 			}
@@ -932,10 +932,10 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 			{
 				if (item.Workday)
 				{
-					bool isTrue = UpdateCustomCalendarException(calendar, item);
-					if (!isTrue)
+					bool valid = UpdateCustomCalendarException(calendar, item);
+					if (!valid)
 					{
-						return isTrue;
+						return valid;
 					}
 				}
 			}

@@ -31,7 +31,6 @@ internal class DialogViewModel : INotifyPropertyChanged
     #region Owner
     public C1GanttView GanttView { get { return _owner; } }
     internal C1GanttView Gantt { get { return _owner; } }
-    internal C1GanttView _GV { get { return _owner; } }
     internal C1GanttView _view { get { return _owner; } }
     internal C1GanttView view { get { return _owner; } }
     internal C1GanttView _ganttView { get { return _owner; } }

@@ -300,8 +300,8 @@ internal class FieldStylesViewModel : DialogViewModel
 			// A style for all fields, or one with no field name, becomes the fallback source of
 			// colours for fields that have no style of their own.
 			if (fieldStyle.Field == StyleField.All || fieldStyle.FieldName == null)
-				orginalFieldStyle = fieldStyle.Clone() as FieldStyle;
-			fieldStylesCache.Add(fieldStyle.Clone() as FieldStyle);
+				orginalFieldStyle = fieldStyle.Clone();
+			fieldStylesCache.Add(fieldStyle.Clone());
 		}
 		var selectedRange = view.Grid.Selection;
 		var selectedCols = view.Columns.Where(col => col.Visible);
@@ -387,11 +387,11 @@ internal class FieldStylesViewModel : DialogViewModel
 			orginalFieldStyle.Field = (StyleField)fieldData.Value;
 			orginalFieldStyle.FieldName = fieldData.Name;
 		}
-		var wFPGFieldStyle = fieldStylesCache.Where(fs => (fs.FieldName == null || fs.FieldName.Equals(fieldData.Name)));
-		FieldStyle cFPGFieldStyle = wFPGFieldStyle.ToArray().Count() > 0 ? wFPGFieldStyle.ToArray().Last() : orginalFieldStyle != null ? orginalFieldStyle.Clone() as FieldStyle : null;
-		if(cFPGFieldStyle == null)
+		var cachedStyles = fieldStylesCache.Where(fs => (fs.FieldName == null || fs.FieldName.Equals(fieldData.Name)));
+		FieldStyle fieldStyle = cachedStyles.ToArray().Count() > 0 ? cachedStyles.ToArray().Last() : orginalFieldStyle != null ? orginalFieldStyle.Clone() : null;
+		if(fieldStyle == null)
 		{
-			cFPGFieldStyle = FieldStyleCollection.CreateFieldStyle((StyleField)fieldData.Value, fieldData.Name);
+			fieldStyle = FieldStyleCollection.CreateFieldStyle((StyleField)fieldData.Value, fieldData.Name);
 			if (tasks.Length == 1)
 			{
 				var task = tasks[0];
@@ -399,33 +399,33 @@ internal class FieldStylesViewModel : DialogViewModel
 				// font, so the preview matches what the chart shows.
 				if (task is SummaryTask2 || task.Summary || task.Equals(view.ProjectSummary))
 				{
-					cFPGFieldStyle.FontFamily = task is SummaryTask2 ? view.GroupFontFamily : view.SummaryFontFamily;
-					cFPGFieldStyle.FontSize = task is SummaryTask2 ? view.GroupFontSize : view.SummaryFontSize;
-					cFPGFieldStyle.FontWeight = task is SummaryTask2 ? view.GroupFontWeight : view.SummaryFontWeight;
+					fieldStyle.FontFamily = task is SummaryTask2 ? view.GroupFontFamily : view.SummaryFontFamily;
+					fieldStyle.FontSize = task is SummaryTask2 ? view.GroupFontSize : view.SummaryFontSize;
+					fieldStyle.FontWeight = task is SummaryTask2 ? view.GroupFontWeight : view.SummaryFontWeight;
 				}
 			}
 		}
-		if(cFPGFieldStyle != null)
+		if(fieldStyle != null)
 		{
-			if (cFPGFieldStyle.Field.Equals(StyleField.All))
+			if (fieldStyle.Field.Equals(StyleField.All))
 			{
 				// Choosing "All" drops every per-field style. Only the all-fields style remains,
 				// and it then covers every column.
 				fieldStylesCache.Clear();
 			}
-			if (fieldStylesCache.Contains(cFPGFieldStyle))
+			if (fieldStylesCache.Contains(fieldStyle))
 			{
 				// Removing and adding again moves an existing entry to the end, which the
 				// constructor's Last() depends on.
-				fieldStylesCache.Remove(cFPGFieldStyle);
-				fieldStylesCache.Add(cFPGFieldStyle);
+				fieldStylesCache.Remove(fieldStyle);
+				fieldStylesCache.Add(fieldStyle);
 			}
 			else
 			{
-				fieldStylesCache.Add(cFPGFieldStyle);
+				fieldStylesCache.Add(fieldStyle);
 			}
 		}
-		return cFPGFieldStyle;
+		return fieldStyle;
 	}
 	private List<FontStyle> CreateFontStyles()
 	{

@@ -814,10 +814,10 @@ internal class TimescaleViewModel : DialogViewModel
             _ganttView.BeginUpdate();
             // Built from the chart before the command runs, so it holds the settings in effect
             // before this dialog's edits.
-            TimescaleState toDataData = new TimescaleState(_ganttView);
+            TimescaleState previousState = new TimescaleState(_ganttView);
             // The command gets both the chart's present state and the edited working copy, so the
             // whole change is applied through one command.
-            TimescaleChangeCommand cmd = new TimescaleChangeCommand(_ganttView, toDataData, _timeScaleData);
+            TimescaleChangeCommand cmd = new TimescaleChangeCommand(_ganttView, previousState, _timeScaleData);
             cmd.Execute();
             // Closes only after the command has run. Closing first would drop the edits.
             this.CloseCommand.Execute(obj);

@@ -14,10 +14,10 @@ namespace C1.WPF.GanttView
         /// Each instance keeps its own underline and strikethrough objects, so Contains and Remove
         /// find exactly the ones this instance added.
         /// </summary>
-        private TextDecoration undr = new TextDecoration(TextDecorationLocation.Underline, null, 0, 
+        private TextDecoration _underlineDecoration = new TextDecoration(TextDecorationLocation.Underline, null, 0, 
             TextDecorationUnit.FontRecommended, TextDecorationUnit.FontRecommended);
 
-        private TextDecoration sthrgh = new TextDecoration(TextDecorationLocation.Strikethrough, null, 0,
+        private TextDecoration _strikethroughDecoration = new TextDecoration(TextDecorationLocation.Strikethrough, null, 0,
             TextDecorationUnit.FontRecommended, TextDecorationUnit.FontRecommended);
 
         private bool _underline, _strikethrough;
@@ -171,13 +171,13 @@ namespace C1.WPF.GanttView
                 // and always raises.
                 _underline = value;
 
-                if (_underline && !_dec.Contains(undr))
+                if (_underline && !_dec.Contains(_underlineDecoration))
                 {
-                    _dec.Add(undr);
+                    _dec.Add(_underlineDecoration);
                 }
-                else if (!_underline && _dec.Contains(undr))
+                else if (!_underline && _dec.Contains(_underlineDecoration))
                 {
-                    _dec.Remove(undr);
+                    _dec.Remove(_underlineDecoration);
                 }
 
                 RaisePropertyChanged("Underline");
@@ -194,13 +194,13 @@ namespace C1.WPF.GanttView
             {
                 _strikethrough = value;
 
-                if (_strikethrough && !_dec.Contains(sthrgh))
+                if (_strikethrough && !_dec.Contains(_strikethroughDecoration))
                 {
-                    _dec.Add(sthrgh);
+                    _dec.Add(_strikethroughDecoration);
                 }
-                else if (!_strikethrough && _dec.Contains(sthrgh))
+                else if (!_strikethrough && _dec.Contains(_strikethroughDecoration))
                 {
-                    _dec.Remove(sthrgh);
+                    _dec.Remove(_strikethroughDecoration);
                 }
 
                 RaisePropertyChanged("Strikethrough");

@@ -71,7 +71,7 @@ namespace C1.WPF.GanttView
 
             var date = isStart ? start : finish;
 
-            var date2 = isStart ? Gantt.Project.StartDate : Gantt.Project.FinishDate;
+            var projectDate = isStart ? Gantt.Project.StartDate : Gantt.Project.FinishDate;
 
             _continue = isStart ? C1Localizer.GetString("C1.WPF.GanttView.4", "ProjectLimitDialog", "Text_ContinueRadioButtonStart", "Continue. Move the task to start before the project start date.")
                 : C1Localizer.GetString("C1.WPF.GanttView.4", "ProjectLimitDialog", "Text_ContinueRadioButtonFinish", "Continue. Move the task to finish after the project finish date.");
@@ -80,7 +80,7 @@ namespace C1.WPF.GanttView
                 C1Localizer.GetString("C1.WPF.GanttView.4", "ProjectLimitDialog", "Text_Finish", "You moved task {0} to finish {1:D}. This is after the project finish date ({2:D}).");
 
             // The date format of the chart's culture renders the {1:D} and {2:D} long dates.
-            _text = string.Format(Gantt.CultureInfo.DateTimeFormat, t, index, date, date2);
+            _text = string.Format(Gantt.CultureInfo.DateTimeFormat, t, index, date, projectDate);
         }
 
         internal override void OnApply(object obj)
