@@ -66,18 +66,18 @@ internal partial class GanttCellFactory : CellFactory
         }
 
         // show row number
-        var tb2 = new TextBlock();
-        tb2.VerticalAlignment = gantGrid.TextVerticalAlignment;
-        tb2.TextAlignment = TextAlignment.Center;
-        tb2.Margin = new Thickness(1);
-        int num = GetRowIndex(task, gantGrid.View);
-        tb2.Text = num != -1 ? num.ToString() : "";
+        var rowNumberBlock = new TextBlock();
+        rowNumberBlock.VerticalAlignment = gantGrid.TextVerticalAlignment;
+        rowNumberBlock.TextAlignment = TextAlignment.Center;
+        rowNumberBlock.Margin = new Thickness(1);
+        int rowNumber = GetRowIndex(task, gantGrid.View);
+        rowNumberBlock.Text = rowNumber != -1 ? rowNumber.ToString() : "";
         if (grid.RowHeaderForeground != null)
-            tb2.Foreground = grid.RowHeaderForeground;
+            rowNumberBlock.Foreground = grid.RowHeaderForeground;
         if (grid.HeaderFontWeight.HasValue)
-            tb2.FontWeight = grid.HeaderFontWeight.Value;
-        width += TimescaleHelper.MeasureTextSize(tb2.Text, tb2.FontFamily, tb2.FontSize, tb2.FontWeight).Width + 10;
-        sp.Children.Add(tb2);
+            rowNumberBlock.FontWeight = grid.HeaderFontWeight.Value;
+        width += TimescaleHelper.MeasureTextSize(rowNumberBlock.Text, rowNumberBlock.FontFamily, rowNumberBlock.FontSize, rowNumberBlock.FontWeight).Width + 10;
+        sp.Children.Add(rowNumberBlock);
 
         cell.Child = sp;
 
@@ -179,23 +179,23 @@ internal partial class GanttCellFactory : CellFactory
                 break;
 
             case "ResourceNames":
-                var button = CreateButton(cell, col);
-                button.Command = new RelayCommand(() => gantGrid.View.ShowTaskInfoDialog(TaskInfoKind.Resources));
+                var resourcesButton = CreateButton(cell, col);
+                resourcesButton.Command = new RelayCommand(() => gantGrid.View.ShowTaskInfoDialog(TaskInfoKind.Resources));
                 break;
 
             case "GridPredecessors":
-                var button2 = CreateButton(cell, col);
-                button2.Command = new RelayCommand(() => gantGrid.View.ShowTaskInfoDialog(TaskInfoKind.Predecessors));
+                var predecessorsButton = CreateButton(cell, col);
+                predecessorsButton.Command = new RelayCommand(() => gantGrid.View.ShowTaskInfoDialog(TaskInfoKind.Predecessors));
                 break;
 
             case "Calendar":
-                var button3 = CreateButton(cell, col);
-                button3.Command = new RelayCommand(() => gantGrid.View.ShowTaskInfoDialog(TaskInfoKind.Calendar));
+                var calendarButton = CreateButton(cell, col);
+                calendarButton.Command = new RelayCommand(() => gantGrid.View.ShowTaskInfoDialog(TaskInfoKind.Calendar));
                 break;
 
             case "Notes":
-                var button4 = CreateButton(cell, col);
-                button4.Command = new RelayCommand(() => gantGrid.View.ShowTaskInfoDialog(TaskInfoKind.Notes));
+                var notesButton = CreateButton(cell, col);
+                notesButton.Command = new RelayCommand(() => gantGrid.View.ShowTaskInfoDialog(TaskInfoKind.Notes));
                 break;
 
             case "Name":

@@ -71,11 +71,11 @@ internal class TaskBar : Shape
 		{
 			// Parts come with their own styles when parts is not null; otherwise every part uses
 			// the task's style.
-			BarStyle style1 = parts != null ? parts[i] : style;
-			var bar = new Rectangle { Width = 0, Height = style1.BarHeight, HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Center };
-			style1.UpdatePartBarParameters(ref bar);
+			BarStyle partStyle = parts != null ? parts[i] : style;
+			var bar = new Rectangle { Width = 0, Height = partStyle.BarHeight, HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Center };
+			partStyle.UpdatePartBarParameters(ref bar);
 
-			using (Bitmap btmp = style1.GetBarBitmap((int)tasks[i].Width, (int)tasks[i].Height))
+			using (Bitmap btmp = partStyle.GetBarBitmap((int)tasks[i].Width, (int)tasks[i].Height))
 			{
 				if (btmp != null)
 				{
@@ -104,7 +104,7 @@ internal class TaskBar : Shape
 										StrokeThickness = 2,
 										StrokeDashCap = PenLineCap.Round,
 										StrokeDashArray = new DoubleCollection(new Double[] { 0, 2 }),
-										Stroke = new SolidColorBrush(style1.BarColor)
+										Stroke = new SolidColorBrush(partStyle.BarColor)
 									};
 				connector.X1 = _leftOffset;
 				connector.X2 = bar.Margin.Left;

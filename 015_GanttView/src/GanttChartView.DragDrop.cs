@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Input;
-using System.Windows.Threading;
 using System.Timers;
 using C1.WPF.GanttView;
 using C1.WPF.Localization;
@@ -654,7 +653,7 @@ internal class TaskDragPanel : StackPanel, IDisposable
 	private void TimerTickWithScroll(object sender, ElapsedEventArgs e)
 	{
 		if (_timer != null)
-			((DispatcherObject)ChartView).Dispatcher.Invoke(new Action(AutoScroll));
+			ChartView.Dispatcher.Invoke(new Action(AutoScroll));
 	}
 
 	private void AutoScroll()

@@ -582,7 +582,7 @@ internal class PredecessorLinkRouter
         }
         // Converts the click into the row's local Y by subtracting the header height and the row
         // top. Stored Y values use the same local coordinates.
-        var num = clickHPosition - view.ColumnHeaders.ActualHeight - view.Rows[index].Top;
+        var localY = clickHPosition - view.ColumnHeaders.ActualHeight - view.Rows[index].Top;
         foreach (var item in rowSegments[index])
         {
             // Only straight lines count. A click on a corner, end cap or diagonal misses.
@@ -597,7 +597,7 @@ internal class PredecessorLinkRouter
             var top     = line.Y1 < line.Y2 ? line.Y1 - 3.0 : line.Y2 - 3.0;
             var bottom  = top + Math.Abs(line.Y2 - line.Y1) + 6.0;
             // The comparisons are strict, so a point exactly on the widened edge does not count.
-            if (clickWPosition > left && clickWPosition < right && num > top && num < bottom)
+            if (clickWPosition > left && clickWPosition < right && localY > top && localY < bottom)
             {
                 return line.Predecessor;
             }

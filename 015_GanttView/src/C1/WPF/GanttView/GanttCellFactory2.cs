@@ -77,14 +77,14 @@ namespace C1.WPF.GanttView
 
             int counter;
             int pointer = tier.GetValue(dateStart);
-            DateTime dateTime1 = tier.GetDate(pointer);
+            DateTime cellStartDate = tier.GetDate(pointer);
 
             double posStart = chartView.PixelsPerDay;
             double dateStartLeft = 0;
             // When the chart start falls exactly on a tier boundary the first cell is a full
             // tier.Count units wide; otherwise the first cell is a partial one that starts left of
             // the chart.
-            if (dateStart == dateTime1)
+            if (dateStart == cellStartDate)
             {
                 counter = pointer + tier.Count;
             }
@@ -98,24 +98,24 @@ namespace C1.WPF.GanttView
                 if (tier.Count > 1)
                 {
                     pointer = counter - tier.Count;
-                    dateTime1 = tier.GetDate(pointer);
+                    cellStartDate = tier.GetDate(pointer);
                 }
 
-                TimeSpan diff = dateStart.Subtract(dateTime1);
+                TimeSpan diff = dateStart.Subtract(cellStartDate);
                 // Negative offset: the first cell begins left of the visible area by the time
                 // between its date and the chart start, e.g. 0.5 days at 40 px per day gives -20.
                 dateStartLeft -= diff.TotalDays * posStart;
             }
 
-            DateTime dateTimeBack = dateTime1;
+            DateTime dateTimeBack = cellStartDate;
             DateTime dateTimeBackup = tier.GetDate(counter);
             double posStartBackup = dateStartLeft;
             double posWidth = chartView.Columns[0].Width.Value;
 
             while (dateStartLeft < posWidth)
             {
-                TimeSpan diff2 = dateTimeBackup.Subtract(dateTime1);
-                double posLength = diff2.TotalDays * posStart;
+                TimeSpan cellSpan = dateTimeBackup.Subtract(cellStartDate);
+                double posLength = cellSpan.TotalDays * posStart;
 
                 // Guard against endless looping when a cell has zero or negative width and the
                 // position stops advancing past the column width.
@@ -142,13 +142,13 @@ namespace C1.WPF.GanttView
 
                 if (tier.Format.Length > 0)
                 {
-                    SetLabelText(dateTime1, dateTimeBackup, tier, dateTimeBack, textBlock);
+                    SetLabelText(cellStartDate, dateTimeBackup, tier, dateTimeBack, textBlock);
                 }
 
                 panel.Children.Add(border);
 
                 pointer = counter;
-                dateTime1 = dateTimeBackup;
+                cellStartDate = dateTimeBackup;
                 counter = counter + tier.Count;
                 dateTimeBackup = tier.GetDate(counter);
                 dateStartLeft = posDismax;
@@ -207,8 +207,8 @@ namespace C1.WPF.GanttView
                         break;
                 }
 
-                TimeSpan diff2 = dateTime.Subtract(start);
-                double posWidthDate = diff2.TotalDays * posStart;
+                TimeSpan cellSpan = dateTime.Subtract(start);
+                double posWidthDate = cellSpan.TotalDays * posStart;
                 double posWidthDateMax = posWidthDate + dDismax;
                 int left = (int)Math.Round(dDismax);
                 int right = (int)Math.Round(posWidthDateMax);
@@ -330,7 +330,7 @@ namespace C1.WPF.GanttView
             DateTime date = _grid.OriginDate;
             DateTime dateBackup = date;
             DateTime dateTimeBackup = date;
-            TimescaleUnits pre = _grid.MinimumUnit;
+            TimescaleUnits minimumUnit = _grid.MinimumUnit;
             bool isPaintedHasHline = false;
             double posInitMax = 0;
 
@@ -385,16 +385,16 @@ namespace C1.WPF.GanttView
                 columnIndex++;
                 // Columns are stepped by the smallest visible unit; units above weeks use the
                 // dominant tier's dates, or the helper's when there is no dominant tier.
-                if (pre > TimescaleUnits.Weeks)
+                if (minimumUnit > TimescaleUnits.Weeks)
                 {
                     if (_grid.DominantTier != null)
                         date = _grid.DominantTier.GetDate(columnIndex);
                     else
-                        date = TimescaleHelper.getDate(pre, columnIndex);
+                        date = TimescaleHelper.getDate(minimumUnit, columnIndex);
                 }
                 else
                 {
-                    switch (pre)
+                    switch (minimumUnit)
                     {
                         case TimescaleUnits.Minutes:
                             date = dateBackup.AddDays(columnIndex / (24.0 * 60.0));
@@ -459,10 +459,10 @@ namespace C1.WPF.GanttView
                             // Between two adjacent shaded columns at day scale or finer, the
                             // shaded block is shifted right one pixel and narrowed one pixel so a
                             // gap shows at the boundary.
-                            if (isPaintedHasHline && left > 0 && pre <= TimescaleUnits.Days && (rectangleNonWorkingMir.Width > 1))
+                            if (isPaintedHasHline && left > 0 && minimumUnit <= TimescaleUnits.Days && (rectangleNonWorkingMir.Width > 1))
                             {
                                 DateTime dateClone = dateTimeBackup.AddMinutes(0.5);
-                                if (pre == TimescaleUnits.Days || (int)dateClone.TimeOfDay.TotalMinutes == 0)
+                                if (minimumUnit == TimescaleUnits.Days || (int)dateClone.TimeOfDay.TotalMinutes == 0)
                                 {
                                     rectangleNonWorkingMir.Margin = new System.Windows.Thickness(left, 0, 0, 0);
                                     rectangleNonWorkingMir.Width -= 1;

@@ -58,7 +58,7 @@ namespace C1.WPF.GanttView
 					width = (double)tier.MinWidth * 24 * 60 / tier.Count;
 					break;
 				case TimescaleUnits.Hours:
-					width = (double)tier.MinWidth * (double)24 / tier.Count;
+					width = (double)tier.MinWidth * 24 / tier.Count;
 					break;
 				case TimescaleUnits.Days:
 					width = (double)tier.MinWidth / tier.Count;
@@ -385,7 +385,7 @@ namespace C1.WPF.GanttView
 		{
 			foreach (C1.WPF.FlexGrid.Row row in Rows)
 			{
-				if ((object)row.DataItem == (object)task)
+				if (row.DataItem == task)
 				{
 					var barType = task.GetBarType();
 					return GetBar(row, task, barType, task.GetStyle(barType));
@@ -558,8 +558,8 @@ namespace C1.WPF.GanttView
 				// process all the parts
 				for (int i = 0; i < task.Parts.PartDates.Count; i += 2)
 				{
-					DateTime start = (DateTime)task.Parts.PartDates[i];
-					DateTime finish = (DateTime)task.Parts.PartDates[i + 1];
+					DateTime start = task.Parts.PartDates[i];
+					DateTime finish = task.Parts.PartDates[i + 1];
 					rect.Margin = new Thickness(GetPixelOffset(start), 0, 0, 0);
 					rect.Width = GetPixelOffset(finish) - rect.Margin.Left;
 
@@ -599,7 +599,7 @@ namespace C1.WPF.GanttView
 					var style = subtask.GetStyle(barType);
 
 					// Using a clone allows us to modify the style without changing the original style.
-					var styleCloned = (BarStyle)style.Clone();
+					var styleCloned = style.Clone();
 					// The clone's colour keeps a third of the alpha, so inherited bars show
 					// semi-transparent without changing the child's own style.
 					styleCloned.BarColor = Color.FromArgb((byte)(style.BarColor.A / 3), style.BarColor.R, style.BarColor.G, style.BarColor.B);
@@ -761,7 +761,7 @@ namespace C1.WPF.GanttView
 
 			// calculate finest timescale (and minimum width of tiers, by the way)
 			double min_width;
-			double _min_width = (double)10000;
+			double _min_width = 10000;
 			ScaleTier topTier, midTier, botTier;
 			TimescaleUnits min_width_unit = TimescaleUnits.Years;
 			TimescaleUnits min_unit = TimescaleUnits.Years;
@@ -1169,12 +1169,12 @@ namespace C1.WPF.GanttView
 
 		private string GetText(BaseTask task, int _Column1, int _Column2)
 		{
-			string t = GetFieldValue(task, _Column1);
-			string t1 = GetFieldValue(task, _Column2);
+			string primary = GetFieldValue(task, _Column1);
+			string secondary = GetFieldValue(task, _Column2);
 
 			// An empty primary field hides the whole label when the primary ID is 0 or the
 			// secondary field shows duration units, so units never appear alone.
-			if(t.Length == 0)
+			if(primary.Length == 0)
 			{
 				TaskProperty columnProperty = GetColumnProperty(_Column2);
 				if (columnProperty == TaskProperty.DurationUnits || _Column1 == 0)
@@ -1183,11 +1183,11 @@ namespace C1.WPF.GanttView
 				}
 			}
 
-			if( t1.Length == 0 )
-				return t;
+			if( secondary.Length == 0 )
+				return primary;
 
 			// The layout comes from localisation, defaulting to "primary (secondary)".
-			return string.Format(C1Localizer.GetString("BarStylesDilaog", "Text_BarTextFormat", "{0} ({1})"), t, t1);
+			return string.Format(C1Localizer.GetString("BarStylesDilaog", "Text_BarTextFormat", "{0} ({1})"), primary, secondary);
 		}
 
 		private TaskProperty GetColumnProperty(int columnPropertyId)
@@ -1264,8 +1264,8 @@ namespace C1.WPF.GanttView
 						case TaskProperty.Predecessors:
 							return task.GridPredecessors;
 						case TaskProperty.PercentComplete:
-							Stringer predStringer = new Stringer();
-							return predStringer.ConvertToString(task.PercentComplete);
+							Stringer stringer = new Stringer();
+							return stringer.ConvertToString(task.PercentComplete);
 						case TaskProperty.Mode:
 							switch (task.Mode)
 							{
@@ -1319,10 +1319,10 @@ namespace C1.WPF.GanttView
 				// Format strings apply only to IFormattable values; format must not be null.
 				if (format.Length > 0)
 				{
-					IFormattable format1 = value as IFormattable;
-					if (format1 != null)
+					IFormattable formattable = value as IFormattable;
+					if (formattable != null)
 					{
-						return format1.ToString(format, info);
+						return formattable.ToString(format, info);
 					}
 				}
 				return value.ToString();
@@ -1357,7 +1357,7 @@ namespace C1.WPF.GanttView
 			if (text.Length > 0)
 			{
 				TextBlock topText = GenerateText(text);
-				topText.Margin = new Thickness(_rect.Margin.Left - (topText.Width - _rect.Width) / (double)2, -(topText.Height) - 18, 0, 0);
+				topText.Margin = new Thickness(_rect.Margin.Left - (topText.Width - _rect.Width) / 2, -(topText.Height) - 18, 0, 0);
 				_objects.Children.Add(topText);
 			}
 
@@ -1365,7 +1365,7 @@ namespace C1.WPF.GanttView
 			if (text.Length > 0)
 			{
 				TextBlock bottomText = GenerateText(text);
-				bottomText.Margin = new Thickness(_rect.Margin.Left - (bottomText.Width - _rect.Width) / (double)2, _rect.Height + 20, 0, 0);
+				bottomText.Margin = new Thickness(_rect.Margin.Left - (bottomText.Width - _rect.Width) / 2, _rect.Height + 20, 0, 0);
 				_objects.Children.Add(bottomText);
 			}
 		}
