@@ -398,9 +398,9 @@ namespace C1.WPF.MediaPlayer
 
         private static T GetResource<T>(FrameworkElement fe, string name, bool required, ref string message) where T : class
         {
-            var resorce = fe.Resources[name];
-            ApplyTemplateHelper.VerifyTemplateChild(typeof(T), "resource", name, resorce, required, ref message);
-            return resorce as T;
+            var resource = fe.Resources[name];
+            ApplyTemplateHelper.VerifyTemplateChild(typeof(T), "resource", name, resource, required, ref message);
+            return resource as T;
         }
 
         private static System.Windows.Media.Animation.Storyboard GetResource(FrameworkElement fe, string name, bool required, ref string message)

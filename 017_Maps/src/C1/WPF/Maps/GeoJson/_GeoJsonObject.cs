@@ -88,28 +88,28 @@ namespace C1.WPF.Maps.GeoJson
                     geo = new FeatureObject() { Geometry = (TypedGeometry)geometry?.ConvertToTypedGeoJson() };
                     break;
                 case "FeatureCollection":
-                    FeatureCollectionObject type = new FeatureCollectionObject();
+                    FeatureCollectionObject featureCollection = new FeatureCollectionObject();
                     // There is no null check here, so a FeatureCollection without a "features"
                     // member throws NullReferenceException.
                     for (int i = 0; i < features.Length; i++)
                     {
                         _GeoJsonObject obj = features[i];
                         // Every entry must be a Feature; any other type makes the cast throw.
-                        type.Features.Add((FeatureObject)obj.ConvertToTypedGeoJson());
+                        featureCollection.Features.Add((FeatureObject)obj.ConvertToTypedGeoJson());
                     }
-                    geo = type;
+                    geo = featureCollection;
                     break;
                 case "GeometryCollection":
-                    GeometryCollectionGeometry type1 = new GeometryCollectionGeometry();
+                    GeometryCollectionGeometry geometryCollection = new GeometryCollectionGeometry();
                     if (geometries != null)
                     {
                         for (int i = 0; i < geometries.Length; i++)
                         {
                             _GeoJsonObject obj = geometries[i];
-                            type1.Geometries.Add((TypedGeometry)obj.ConvertToTypedGeoJson());
+                            geometryCollection.Geometries.Add((TypedGeometry)obj.ConvertToTypedGeoJson());
                         }
                     }
-                    geo = type1;
+                    geo = geometryCollection;
                     break;
                 default:
                     break;
