@@ -31,7 +31,7 @@ internal class StructList<T> where T : struct
     if (count > 0)
     {
       this._items = new T[count];
-      System.Array.Copy((System.Array) array, index, (System.Array) this._items, 0, count);
+      System.Array.Copy(array, index, this._items, 0, count);
       this._size = count;
     }
     else
@@ -90,7 +90,7 @@ internal class StructList<T> where T : struct
         if (this._size > value)
           this._size = value;
         if (this._size > 0)
-          System.Array.Copy((System.Array) this._items, 0, (System.Array) objArray, 0, this._size);
+          System.Array.Copy(this._items, 0, objArray, 0, this._size);
         this._items = objArray;
       }
       else
@@ -123,7 +123,7 @@ internal class StructList<T> where T : struct
   {
     if (this._size <= 0)
       return;
-    System.Array.Clear((System.Array) this._items, 0, this._size);
+    System.Array.Clear(this._items, 0, this._size);
     this._size = 0;
   }
 
@@ -146,7 +146,7 @@ internal class StructList<T> where T : struct
     if (count <= 0)
       return;
     this.EnsureCapacity(this._size + count);
-    System.Array.Copy((System.Array) array, index, (System.Array) this._items, this._size, count);
+    System.Array.Copy(array, index, this._items, this._size, count);
     this._size += count;
   }
 
@@ -162,7 +162,7 @@ internal class StructList<T> where T : struct
     T obj = item;
     // Shifts the tail up one slot to make room. Inserting at Count simply appends.
     if (index < this._size)
-      System.Array.Copy((System.Array) this._items, index, (System.Array) this._items, index + 1, this._size - index);
+      System.Array.Copy(this._items, index, this._items, index + 1, this._size - index);
     this._items[index] = obj;
     ++this._size;
   }
@@ -177,10 +177,10 @@ internal class StructList<T> where T : struct
       return;
     this.EnsureCapacity(this._size + count);
     if (index < this._size)
-      System.Array.Copy((System.Array) this._items, index, (System.Array) this._items, index + count, this._size - index);
+      System.Array.Copy(this._items, index, this._items, index + count, this._size - index);
     if (this._items != array)
     {
-      System.Array.Copy((System.Array) array, arrayIndex, (System.Array) this._items, index, count);
+      System.Array.Copy(array, arrayIndex, this._items, index, count);
     }
     else
     {
@@ -194,15 +194,15 @@ internal class StructList<T> where T : struct
           sourceIndex = count;
         // Copies the unmoved front part of the source into the start of the gap, capped at count
         // items.
-        System.Array.Copy((System.Array) array, arrayIndex, (System.Array) array, index, sourceIndex);
+        System.Array.Copy(array, arrayIndex, array, index, sourceIndex);
       }
       else
         sourceIndex = 0;
       // The part of the source at or after index was shifted by count, so it is read from its new
       // place to fill the end of the gap.
-      int num = count - sourceIndex;
-      if (num > 0)
-        System.Array.Copy((System.Array) array, arrayIndex + count + count - num, (System.Array) array, index + count - num, num);
+      int tailCount = count - sourceIndex;
+      if (tailCount > 0)
+        System.Array.Copy(array, arrayIndex + count + count - tailCount, array, index + count - tailCount, tailCount);
     }
     this._size += count;
   }
@@ -220,10 +220,7 @@ internal class StructList<T> where T : struct
     {
       foreach (T obj in collection)
       {
-        int index1 = index;
-        index = index1 + 1;
-        T obj1 = obj;
-        this.Insert(index1, in obj1);
+        this.Insert(index++, in obj);
       }
     }
     else
@@ -233,7 +230,7 @@ internal class StructList<T> where T : struct
         return;
       this.EnsureCapacity(this._size + count);
       if (index < this._size)
-        System.Array.Copy((System.Array) this._items, index, (System.Array) this._items, index + count, this._size - index);
+        System.Array.Copy(this._items, index, this._items, index + count, this._size - index);
       objs.CopyTo(this._items, index);
       this._size += count;
     }
@@ -263,22 +260,22 @@ internal class StructList<T> where T : struct
         items[index1++] = items[index2++];
     }
     // Clears the freed tail so the slots past the new size stay at default.
-    System.Array.Clear((System.Array) items, index1, size - index1);
+    System.Array.Clear(items, index1, size - index1);
     this._size = index1;
     return size - index1;
   }
 
   public void RemoveAt(int index)
   {
-    // On an empty list num is -1, so every index is rejected as out of range.
-    int num = this._size - 1;
-    if (index > num)
+    // On an empty list lastIndex is -1, so every index is rejected as out of range.
+    int lastIndex = this._size - 1;
+    if (index > lastIndex)
       throw new ArgumentOutOfRangeException(nameof (index));
-    this._size = num;
-    if (index < num)
-      System.Array.Copy((System.Array) this._items, index + 1, (System.Array) this._items, index, num - index);
+    this._size = lastIndex;
+    if (index < lastIndex)
+      System.Array.Copy(this._items, index + 1, this._items, index, lastIndex - index);
     // Resets the vacated last slot to default.
-    this._items[num] = default;
+    this._items[lastIndex] = default;
   }
 
   public void RemoveRange(int index, int count)
@@ -293,8 +290,8 @@ internal class StructList<T> where T : struct
     int length = this._size - count;
     this._size = length;
     if (index < length)
-      System.Array.Copy((System.Array) this._items, index + count, (System.Array) this._items, index, length - index);
-    System.Array.Clear((System.Array) this._items, length, count);
+      System.Array.Copy(this._items, index + count, this._items, index, length - index);
+    System.Array.Clear(this._items, length, count);
   }
 
   public void Reverse() => this.Reverse(0, this._size);
@@ -305,7 +302,7 @@ internal class StructList<T> where T : struct
       throw new ArgumentOutOfRangeException(nameof (index));
     if (count < 0 || this._size - index < count)
       throw new ArgumentOutOfRangeException(nameof (count));
-    System.Array.Reverse((System.Array) this._items, index, count);
+    System.Array.Reverse(this._items, index, count);
   }
 
   public int BinarySearch(int index, int count, in T item, ComparisonFunc<T> comparison)
@@ -317,24 +314,24 @@ internal class StructList<T> where T : struct
     if (count < 0 || this._size - index < count)
       throw new ArgumentOutOfRangeException(nameof (count));
     T[] items = this._items;
-    int num1 = index;
-    int num2 = index + count - 1;
-    while (num1 <= num2)
+    int low = index;
+    int high = index + count - 1;
+    while (low <= high)
     {
       // Takes the midpoint with a shift of the difference, so low plus high cannot overflow.
-      int num3 = num1 + (num2 - num1 >> 1);
-      int num4 = comparison(in items[num3], in item);
-      if (num4 == 0)
-        return num3;
-      if (num4 < 0)
-        num1 = num3 + 1;
+      int mid = low + (high - low >> 1);
+      int order = comparison(in items[mid], in item);
+      if (order == 0)
+        return mid;
+      if (order < 0)
+        low = mid + 1;
       else
-        num2 = num3 - 1;
+        high = mid - 1;
     }
     // When no item matches, returns the bitwise complement of the insertion point, which is always
     // negative. For example, ~3 is -4 and means "insert at 3". The range must already be sorted by
     // the same comparison.
-    return ~num1;
+    return ~low;
   }
 
   public int BinarySearch(int index, int count, in T item, IStructComparer<T> comparer)
@@ -346,20 +343,20 @@ internal class StructList<T> where T : struct
     if (count < 0 || this._size - index < count)
       throw new ArgumentOutOfRangeException(nameof (count));
     T[] items = this._items;
-    int num1 = index;
-    int num2 = index + count - 1;
-    while (num1 <= num2)
+    int low = index;
+    int high = index + count - 1;
+    while (low <= high)
     {
-      int num3 = num1 + (num2 - num1 >> 1);
-      int num4 = comparer.Compare(in items[num3], in item);
-      if (num4 == 0)
-        return num3;
-      if (num4 < 0)
-        num1 = num3 + 1;
+      int mid = low + (high - low >> 1);
+      int order = comparer.Compare(in items[mid], in item);
+      if (order == 0)
+        return mid;
+      if (order < 0)
+        low = mid + 1;
       else
-        num2 = num3 - 1;
+        high = mid - 1;
     }
-    return ~num1;
+    return ~low;
   }
 
   public void Sort(ComparisonFunc<T> comparison) => this.Sort(0, this._size, comparison);
@@ -387,29 +384,29 @@ internal class StructList<T> where T : struct
       int[] keys = new int[count];
       // Rounds count down to a multiple of 8 so the unrolled loop fills the keys eight at a time.
       // For example, 37 gives 32, and the tail loop fills the last five.
-      int num1 = count & ~7;
-      for (int index1 = 0; index1 < num1; index1 += 8)
+      int blockCount = count & ~7;
+      for (int index1 = 0; index1 < blockCount; index1 += 8)
       {
-        int num2 = index1 + index;
-        keys[index1] = num2;
-        keys[index1 + 1] = num2 + 1;
-        keys[index1 + 2] = num2 + 2;
-        keys[index1 + 3] = num2 + 3;
-        keys[index1 + 4] = num2 + 4;
-        keys[index1 + 5] = num2 + 5;
-        keys[index1 + 6] = num2 + 6;
-        keys[index1 + 7] = num2 + 7;
+        int firstKey = index1 + index;
+        keys[index1] = firstKey;
+        keys[index1 + 1] = firstKey + 1;
+        keys[index1 + 2] = firstKey + 2;
+        keys[index1 + 3] = firstKey + 3;
+        keys[index1 + 4] = firstKey + 4;
+        keys[index1 + 5] = firstKey + 5;
+        keys[index1 + 6] = firstKey + 6;
+        keys[index1 + 7] = firstKey + 7;
       }
-      for (int index2 = num1; index2 < count; ++index2)
+      for (int index2 = blockCount; index2 < count; ++index2)
         keys[index2] = index2 + index;
-      T[] items1 = this._items;
-      System.Array.Sort<int>(keys, 0, count, (IComparer<int>) new StructList<T>.ComparisonSorter(items1, comparison));
-      T[] items2 = new T[count];
+      T[] items = this._items;
+      System.Array.Sort<int>(keys, 0, count, new StructList<T>.ComparisonSorter(items, comparison));
+      T[] copy = new T[count];
       // Needs a copy because the write loop overwrites items that later keys still point to. Keys
       // are absolute indices, so index is taken off to read the copy.
-      System.Array.Copy((System.Array) items1, index, (System.Array) items2, 0, count);
+      System.Array.Copy(items, index, copy, 0, count);
       for (int index3 = 0; index3 < count; ++index3)
-        items1[index3 + index] = items2[keys[index3] - index];
+        items[index3 + index] = copy[keys[index3] - index];
     }
   }
 
@@ -432,27 +429,27 @@ internal class StructList<T> where T : struct
     else
     {
       int[] keys = new int[count];
-      int num1 = count & ~7;
-      for (int index1 = 0; index1 < num1; index1 += 8)
+      int blockCount = count & ~7;
+      for (int index1 = 0; index1 < blockCount; index1 += 8)
       {
-        int num2 = index1 + index;
-        keys[index1] = num2;
-        keys[index1 + 1] = num2 + 1;
-        keys[index1 + 2] = num2 + 2;
-        keys[index1 + 3] = num2 + 3;
-        keys[index1 + 4] = num2 + 4;
-        keys[index1 + 5] = num2 + 5;
-        keys[index1 + 6] = num2 + 6;
-        keys[index1 + 7] = num2 + 7;
+        int firstKey = index1 + index;
+        keys[index1] = firstKey;
+        keys[index1 + 1] = firstKey + 1;
+        keys[index1 + 2] = firstKey + 2;
+        keys[index1 + 3] = firstKey + 3;
+        keys[index1 + 4] = firstKey + 4;
+        keys[index1 + 5] = firstKey + 5;
+        keys[index1 + 6] = firstKey + 6;
+        keys[index1 + 7] = firstKey + 7;
       }
-      for (int index2 = num1; index2 < count; ++index2)
+      for (int index2 = blockCount; index2 < count; ++index2)
         keys[index2] = index2 + index;
-      T[] items1 = this._items;
-      System.Array.Sort<int>(keys, 0, count, (IComparer<int>) new StructList<T>.ComparerSorter(items1, comparer));
-      T[] items2 = new T[count];
-      System.Array.Copy((System.Array) items1, index, (System.Array) items2, 0, count);
+      T[] items = this._items;
+      System.Array.Sort<int>(keys, 0, count, new StructList<T>.ComparerSorter(items, comparer));
+      T[] copy = new T[count];
+      System.Array.Copy(items, index, copy, 0, count);
       for (int index3 = 0; index3 < count; ++index3)
-        items1[index3 + index] = items2[keys[index3] - index];
+        items[index3 + index] = copy[keys[index3] - index];
     }
   }
 
@@ -547,9 +544,9 @@ internal class StructList<T> where T : struct
     T[] items = this._items;
     // Calls the action four times per loop pass and then handles the remaining zero to three
     // items. The action gets a reference and may change items in place.
-    int num = this._size & ~3;
+    int blockEnd = this._size & ~3;
     int index = 0;
-    while (index < num)
+    while (index < blockEnd)
     {
       action(ref items[index]);
       action(ref items[index + 1]);
@@ -590,7 +587,7 @@ internal class StructList<T> where T : struct
     if (count == 0)
       return new StructList<T>();
     StructList<T> structList = new StructList<T>(count);
-    System.Array.Copy((System.Array) this._items, index, (System.Array) structList._items, 0, count);
+    System.Array.Copy(this._items, index, structList._items, 0, count);
     structList._size = count;
     return structList;
   }
@@ -603,26 +600,26 @@ internal class StructList<T> where T : struct
       throw new ArgumentNullException(nameof (match));
     T[] items = this._items;
     int index1 = 0;
-    int num1 = this._size & ~3;
-    int num2 = 0;
-    for (; index1 < num1; index1 += 4)
+    int blockEnd = this._size & ~3;
+    int matches = 0;
+    for (; index1 < blockEnd; index1 += 4)
     {
       if (match(in items[index1]))
-        ++num2;
+        ++matches;
       if (match(in items[index1 + 1]))
-        ++num2;
+        ++matches;
       if (match(in items[index1 + 2]))
-        ++num2;
+        ++matches;
       if (match(in items[index1 + 3]))
-        ++num2;
+        ++matches;
     }
     while (index1 < this._size)
     {
       if (match(in items[index1]))
-        ++num2;
+        ++matches;
       ++index1;
     }
-    return num2;
+    return matches;
   }
 
   public StructList<T> FindAll(StructPredicate<T> match)
@@ -646,8 +643,8 @@ internal class StructList<T> where T : struct
       throw new ArgumentNullException(nameof (match));
     T[] items = this._items;
     int index = 0;
-    int num = this._size & ~3;
-    while (index < num)
+    int blockEnd = this._size & ~3;
+    while (index < blockEnd)
     {
       if (match(in items[index]))
         return index;
@@ -682,17 +679,17 @@ internal class StructList<T> where T : struct
     if (match == null)
       throw new ArgumentNullException(nameof (match));
     T[] items = this._items;
-    int num1 = startIndex + count;
+    int end = startIndex + count;
     int index = startIndex;
     // Checks single items until the index is a multiple of 4, then checks blocks of four up to the
     // last multiple of 4 before the end, then the rest.
-    for (; index < num1 && (index & 3) != 0; ++index)
+    for (; index < end && (index & 3) != 0; ++index)
     {
       if (match(in items[index]))
         return index;
     }
-    int num2 = num1 & ~3;
-    for (; index < num2; index += 4)
+    int blockEnd = end & ~3;
+    for (; index < blockEnd; index += 4)
     {
       if (match(in items[index]))
         return index;
@@ -703,7 +700,7 @@ internal class StructList<T> where T : struct
       if (match(in items[index + 3]))
         return index + 3;
     }
-    for (; index < num1; ++index)
+    for (; index < end; ++index)
     {
       if (match(in items[index]))
         return index;
@@ -759,17 +756,17 @@ internal class StructList<T> where T : struct
     if (count < 0 || startIndex - count + 1 < 0)
       throw new ArgumentOutOfRangeException(nameof (count));
     T[] items = this._items;
-    int num1 = startIndex - count;
+    int bound = startIndex - count;
     int index = startIndex;
-    for (; index > num1 && (index & 3) != 3; --index)
+    for (; index > bound && (index & 3) != 3; --index)
     {
       if (match(in items[index]))
         return index;
     }
     // Takes the first multiple of 4 above the lower bound, plus 2, so the block loop checks four
     // items at a time only while all four lie above the bound; the last loop checks what remains.
-    int num2 = (num1 + 4 & ~3) + 2;
-    while (index > num2)
+    int blockBound = (bound + 4 & ~3) + 2;
+    while (index > blockBound)
     {
       index -= 4;
       if (match(in items[index + 4]))
@@ -781,7 +778,7 @@ internal class StructList<T> where T : struct
       if (match(in items[index + 1]))
         return index + 1;
     }
-    for (; index > num1; --index)
+    for (; index > bound; --index)
     {
       if (match(in items[index]))
         return index;
@@ -794,9 +791,9 @@ internal class StructList<T> where T : struct
     if (match == null)
       throw new ArgumentNullException(nameof (match));
     T[] items = this._items;
-    int num = this._size & ~3;
+    int blockEnd = this._size & ~3;
     int index = 0;
-    while (index < num)
+    while (index < blockEnd)
     {
       if (!match(in items[index]) || !match(in items[index + 1]) || !match(in items[index + 2]) || !match(in items[index + 3]))
         return false;
@@ -814,48 +811,48 @@ internal class StructList<T> where T : struct
   {
     // Shrinks only when under about 90% of capacity is used. For example, 100 slots holding 95
     // items are left alone; holding 50, the array is cut to 50.
-    int num = (int) ((double) this._items.Length * 0.899999976158142);
-    if (this._size >= num)
+    int threshold = (int) ((double) this._items.Length * 0.899999976158142);
+    if (this._size >= threshold)
       return;
     this.Capacity = this._size;
   }
 
   public StructListView<T> AsReadOnly() => new StructListView<T>(this);
 
-  public void CopyTo(T[] array, int arrayIndex) => System.Array.Copy((System.Array) this._items, 0, (System.Array) array, arrayIndex, this._size);
+  public void CopyTo(T[] array, int arrayIndex) => System.Array.Copy(this._items, 0, array, arrayIndex, this._size);
 
   public void CopyTo(int index, T[] array, int arrayIndex, int count)
   {
     // Checks only that the source range fits. The array copy checks the other arguments.
     if (this._size - index < count)
       throw new ArgumentOutOfRangeException(nameof (count));
-    System.Array.Copy((System.Array) this._items, index, (System.Array) array, arrayIndex, count);
+    System.Array.Copy(this._items, index, array, arrayIndex, count);
   }
 
   public T[] ToArray()
   {
     T[] destinationArray = new T[this._size];
-    System.Array.Copy((System.Array) this._items, 0, (System.Array) destinationArray, 0, this._size);
+    System.Array.Copy(this._items, 0, destinationArray, 0, this._size);
     return destinationArray;
   }
 
   private void EnsureCapacity(int min)
   {
-    int num = this._items.Length;
-    if (num >= min)
+    int length = this._items.Length;
+    if (length >= min)
       return;
-    uint num1 = (uint) num;
+    uint oldCapacity = (uint) length;
     // Doubles the capacity, starting at 4 from empty, and caps it at 2146435071. A larger request
     // is still met exactly, because min wins below.
-    uint num2 = num1 == 0U ? 4U : num1 << 1;
-    if (num2 > 2146435071U)
-      num2 = 2146435071U;
-    int capacity = (int) num2;
+    uint newCapacity = oldCapacity == 0U ? 4U : oldCapacity << 1;
+    if (newCapacity > 2146435071U)
+      newCapacity = 2146435071U;
+    int capacity = (int) newCapacity;
     if (capacity < min)
       capacity = min;
     T[] objArray = new T[capacity];
     if (this._size > 0)
-      System.Array.Copy((System.Array) this._items, 0, (System.Array) objArray, 0, this._size);
+      System.Array.Copy(this._items, 0, objArray, 0, this._size);
     this._items = objArray;
   }
 
