@@ -80,9 +80,9 @@ internal class IntRangeSet : IEnumerable<int>
 		/// </summary>
 		public int CountIn(int aOrigin, int aLimit)
 		{
-			int num = ((Start != int.MinValue) ? Start : aOrigin);
-			int num2 = ((End != int.MaxValue) ? End : aLimit);
-			return num2 - num + 1;
+			int start = ((Start != int.MinValue) ? Start : aOrigin);
+			int end = ((End != int.MaxValue) ? End : aLimit);
+			return end - start + 1;
 		}
 
 		public int ClampStart(int aValue)
@@ -190,43 +190,43 @@ internal class IntRangeSet : IEnumerable<int>
 					// Pick the last range whose End fits under limit. If the next range starts at
 					// or before limit, take that one too; it is clipped below. The scans treat the
 					// ranges as ordered by position.
-					int num = set.ranges.Length;
-					int num2 = num - 1;
-					while (num2 >= 0 && set.ranges[num2].End > limit)
+					int count = set.ranges.Length;
+					int last = count - 1;
+					while (last >= 0 && set.ranges[last].End > limit)
 					{
-						num2--;
+						last--;
 					}
-					if (num2 < num - 1 && set.ranges[num2 + 1].Start <= limit)
+					if (last < count - 1 && set.ranges[last + 1].Start <= limit)
 					{
-						num2++;
+						last++;
 					}
 					// The same search from the front for the first range that reaches origin.
-					int num3 = 0;
-					while (num3 < num && set.ranges[num3].Start < origin)
+					int first = 0;
+					while (first < count && set.ranges[first].Start < origin)
 					{
-						num3++;
+						first++;
 					}
-					if (num3 > 0 && set.ranges[num3 - 1].End >= origin)
+					if (first > 0 && set.ranges[first - 1].End >= origin)
 					{
-						num3--;
+						first--;
 					}
 					// No range meets [origin, limit], so the walk is empty.
-					if (num3 > num2)
+					if (first > last)
 					{
 						rangeIndex = -2;
 						return false;
 					}
-					if (num3 == -1)
+					if (first == -1)
 					{
-						num3 = 0;
+						first = 0;
 					}
-					else if (num2 == -1)
+					else if (last == -1)
 					{
-						num2 = set.ranges.Length - 1;
+						last = set.ranges.Length - 1;
 					}
-					firstRange = num3;
-					lastRange = num2;
-					rangeIndex = ((step < 0) ? num2 : num3);
+					firstRange = first;
+					lastRange = last;
+					rangeIndex = ((step < 0) ? last : first);
 					rangeStart = set.ranges[rangeIndex].ClampStart(origin);
 					rangeEnd = set.ranges[rangeIndex].ClampEnd(limit);
 				}
@@ -356,50 +356,50 @@ internal class IntRangeSet : IEnumerable<int>
 		}
 		List<IntRange> list = new List<IntRange>();
 		string[] array = aString.Split(new char[1] { ',' });
-		foreach (string text in array)
+		foreach (string entry in array)
 		{
-			string text2 = text.Trim();
-			if (string.IsNullOrEmpty(text2))
+			string trimmed = entry.Trim();
+			if (string.IsNullOrEmpty(trimmed))
 			{
 				return false;
 			}
 			// The first '-' splits the entry, so "-3" reads as "up to 3", never as a negative
 			// number.
-			int num = text2.IndexOf('-');
-			if (num < 0)
+			int dash = trimmed.IndexOf('-');
+			if (dash < 0)
 			{
-				if (!int.TryParse(text2, out var num2))
+				if (!int.TryParse(trimmed, out var single))
 				{
 					return false;
 				}
-				list.Add(new IntRange(num2, num2));
+				list.Add(new IntRange(single, single));
 				continue;
 			}
-			int num3 = int.MinValue;
-			int num4 = int.MaxValue;
-			string text3 = text2.Substring(0, num).Trim();
-			if (!string.IsNullOrEmpty(text3) && !int.TryParse(text3, out num3))
+			int low = int.MinValue;
+			int high = int.MaxValue;
+			string bound = trimmed.Substring(0, dash).Trim();
+			if (!string.IsNullOrEmpty(bound) && !int.TryParse(bound, out low))
 			{
 				return false;
 			}
-			text3 = text2.Substring(num + 1).Trim();
-			if (!string.IsNullOrEmpty(text3) && !int.TryParse(text3, out num4))
+			bound = trimmed.Substring(dash + 1).Trim();
+			if (!string.IsNullOrEmpty(bound) && !int.TryParse(bound, out high))
 			{
 				return false;
 			}
 			// "-" alone, with both sides empty, is rejected.
-			if (num3 == int.MinValue && num4 == int.MaxValue)
+			if (low == int.MinValue && high == int.MaxValue)
 			{
 				return false;
 			}
 			// Reversed bounds are swapped, so "5-2" is stored as 2-5.
-			if (num3 > num4)
+			if (low > high)
 			{
-				list.Add(new IntRange(num4, num3));
+				list.Add(new IntRange(high, low));
 			}
 			else
 			{
-				list.Add(new IntRange(num3, num4));
+				list.Add(new IntRange(low, high));
 			}
 		}
 		aEntries = list.ToArray();
@@ -410,17 +410,16 @@ internal class IntRangeSet : IEnumerable<int>
 
 	public override int GetHashCode()
 	{
-		int num = 0;
+		int hash = 0;
 		if (ranges != null)
 		{
-			IntRange[] array = ranges;
 			// XOR makes the hash ignore order. Equals still compares ranges position by position.
-			foreach (IntRange obj in array)
+			foreach (IntRange range in ranges)
 			{
-				num ^= obj.GetHashCode();
+				hash ^= range.GetHashCode();
 			}
 		}
-		return num ^ (reversed ? 1 : 0);
+		return hash ^ (reversed ? 1 : 0);
 	}
 
 	public override bool Equals(object obj)
@@ -449,12 +448,12 @@ internal class IntRangeSet : IEnumerable<int>
 		{
 			return false;
 		}
-		int num = 0;
-		while (num < ranges.Length)
+		int index = 0;
+		while (index < ranges.Length)
 		{
-			if (ranges[num].Equals(other.ranges[num]))
+			if (ranges[index].Equals(other.ranges[index]))
 			{
-				num++;
+				index++;
 				continue;
 			}
 			return false;
@@ -490,8 +489,7 @@ internal class IntRangeSet : IEnumerable<int>
 		{
 			return true;
 		}
-		IntRange[] array = ranges;
-		foreach (IntRange range in array)
+		foreach (IntRange range in ranges)
 		{
 			if (range.Contains(aIndex))
 			{
@@ -525,8 +523,7 @@ internal class IntRangeSet : IEnumerable<int>
 		{
 			return true;
 		}
-		IntRange[] array = ranges;
-		foreach (IntRange range in array)
+		foreach (IntRange range in ranges)
 		{
 			if (!range.Covers(aOrigin, aLimit))
 			{
@@ -559,13 +556,12 @@ internal class IntRangeSet : IEnumerable<int>
 		{
 			return aLimit - aOrigin + 1;
 		}
-		int num = 0;
-		IntRange[] array = ranges;
-		foreach (IntRange range in array)
+		int total = 0;
+		foreach (IntRange range in ranges)
 		{
-			num += range.CountIn(aOrigin, aLimit);
+			total += range.CountIn(aOrigin, aLimit);
 		}
-		return num;
+		return total;
 	}
 
 	public int FirstAtOrAfter(int aStart)
@@ -574,12 +570,12 @@ internal class IntRangeSet : IEnumerable<int>
 		{
 			return aStart;
 		}
-		int num = ranges[0].ClampStart(aStart);
+		int first = ranges[0].ClampStart(aStart);
 		for (int i = 1; i < ranges.Length; i++)
 		{
-			num = Math.Min(num, ranges[i].ClampStart(aStart));
+			first = Math.Min(first, ranges[i].ClampStart(aStart));
 		}
-		return num;
+		return first;
 	}
 
 	public int LastAtOrBefore(int aEnd)
@@ -588,12 +584,12 @@ internal class IntRangeSet : IEnumerable<int>
 		{
 			return aEnd;
 		}
-		int num = ranges[0].ClampEnd(aEnd);
+		int last = ranges[0].ClampEnd(aEnd);
 		for (int i = 1; i < ranges.Length; i++)
 		{
-			num = Math.Max(num, ranges[i].ClampEnd(aEnd));
+			last = Math.Max(last, ranges[i].ClampEnd(aEnd));
 		}
-		return num;
+		return last;
 	}
 
 	/// <summary>
