@@ -94,17 +94,17 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
           if (font != null)
           {
             int count = fallbackFonts.Count;
-            bool flag = false;
+            bool found = false;
             for (int index2 = 0; index2 < count; ++index2)
             {
               // Reference equality: two distinct Font objects for the same face are both kept.
               if ((object) fallbackFonts[index2] == (object) font)
               {
-                flag = true;
+                found = true;
                 break;
               }
             }
-            if (!flag)
+            if (!found)
               fallbackFonts.Add(font);
           }
         }
@@ -193,21 +193,21 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       List<string> fontFamilies = this.fallbackFamilyList;
       for (int index1 = 0; index1 < families.Length; ++index1)
       {
-        string str = families[index1];
-        if (!string.IsNullOrEmpty(str))
+        string family = families[index1];
+        if (!string.IsNullOrEmpty(family))
         {
           int count = fontFamilies.Count;
-          bool flag = false;
+          bool found = false;
           for (int index2 = 0; index2 < count; ++index2)
           {
-            if (string.Compare(fontFamilies[index2], str, StringComparison.OrdinalIgnoreCase) == 0)
+            if (string.Compare(fontFamilies[index2], family, StringComparison.OrdinalIgnoreCase) == 0)
             {
-              flag = true;
+              found = true;
               break;
             }
           }
-          if (!flag)
-            fontFamilies.Add(str);
+          if (!found)
+            fontFamilies.Add(family);
         }
       }
     }
@@ -231,10 +231,10 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       // Backwards walk so removal does not skip the following entry.
       for (int index1 = fontFamilies.Count - 1; index1 >= 0; --index1)
       {
-        string str = fontFamilies[index1];
+        string family = fontFamilies[index1];
         for (int index2 = 0; index2 < length; ++index2)
         {
-          if (string.Compare(families[index2], str, StringComparison.OrdinalIgnoreCase) == 0)
+          if (string.Compare(families[index2], family, StringComparison.OrdinalIgnoreCase) == 0)
           {
             fontFamilies.RemoveAt(index1);
             break;
@@ -296,16 +296,16 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
           if (font != null)
           {
             int count = eudcFonts.Count;
-            bool flag = false;
+            bool found = false;
             for (int index2 = 0; index2 < count; ++index2)
             {
               if ((object) eudcFonts[index2] == (object) font)
               {
-                flag = true;
+                found = true;
                 break;
               }
             }
-            if (!flag)
+            if (!found)
               eudcFonts.Add(font);
           }
         }
@@ -442,46 +442,46 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       style |= FontFlags.Italic;
     if (bold)
       style |= FontFlags.Bold;
-    GrapeCity.Documents.Text.Font font1 = null;
-    GrapeCity.Documents.Text.Font font2 = null;
-    GrapeCity.Documents.Text.Font font3 = null;
-    GrapeCity.Documents.Text.Font font4 = null;
+    GrapeCity.Documents.Text.Font regularFont = null;
+    GrapeCity.Documents.Text.Font italicFont = null;
+    GrapeCity.Documents.Text.Font boldFont = null;
+    GrapeCity.Documents.Text.Font boldItalicFont = null;
     for (int index = 0; index < fontArray.Length; ++index)
     {
-      GrapeCity.Documents.Text.Font font5 = fontArray[index];
+      GrapeCity.Documents.Text.Font candidate = fontArray[index];
       // Only the bold and italic bits take part in matching. StyleMask is treated as the
       // bold-italic case below.
-      FontFlags flags = font5.Flags & FontFlags.StyleMask;
+      FontFlags flags = candidate.Flags & FontFlags.StyleMask;
       if (flags == style)
-        return font5;
+        return candidate;
       switch (flags)
       {
         case FontFlags.None:
           // The first font of each style in collection order wins. Later duplicates are ignored.
-          if (font1 == null)
+          if (regularFont == null)
           {
-            font1 = font5;
+            regularFont = candidate;
             continue;
           }
           continue;
         case FontFlags.Italic:
-          if (font2 == null)
+          if (italicFont == null)
           {
-            font2 = font5;
+            italicFont = candidate;
             continue;
           }
           continue;
         case FontFlags.Bold:
-          if (font3 == null)
+          if (boldFont == null)
           {
-            font3 = font5;
+            boldFont = candidate;
             continue;
           }
           continue;
         case FontFlags.StyleMask:
-          if (font4 == null)
+          if (boldItalicFont == null)
           {
-            font4 = font5;
+            boldItalicFont = candidate;
             continue;
           }
           continue;
@@ -494,12 +494,12 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
     // Otherwise: regular, bold, italic, bold-italic. A bold-italic request never falls back to a
     // bold-italic candidate because that would have been an exact match.
     if (italic & bold)
-      return font2 ?? font3 ?? font1;
+      return italicFont ?? boldFont ?? regularFont;
     if (italic)
-      return font1 ?? font4 ?? font3;
+      return regularFont ?? boldItalicFont ?? boldFont;
     if (bold)
-      return font1 ?? font4 ?? font2;
-    return font1 ?? font3 ?? font2 ?? font4;
+      return regularFont ?? boldItalicFont ?? italicFont;
+    return regularFont ?? boldFont ?? italicFont ?? boldItalicFont;
   }
 
   /// <summary>
@@ -519,10 +519,10 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       style |= FontFlags.Italic;
     if (bold)
       style |= FontFlags.Bold;
-    GrapeCity.Documents.Text.Font font1 = null;
-    GrapeCity.Documents.Text.Font font2 = null;
-    GrapeCity.Documents.Text.Font font3 = null;
-    GrapeCity.Documents.Text.Font font4 = null;
+    GrapeCity.Documents.Text.Font regularFont = null;
+    GrapeCity.Documents.Text.Font italicFont = null;
+    GrapeCity.Documents.Text.Font boldFont = null;
+    GrapeCity.Documents.Text.Font boldItalicFont = null;
     lock (this.rwLock)
     {
       List<GrapeCity.Documents.Text.Font> items = (List<GrapeCity.Documents.Text.Font>) this.Items;
@@ -540,12 +540,12 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
           {
             for (int index2 = 0; index2 < count; ++index2)
             {
-              GrapeCity.Documents.Text.Font font5 = items[index2];
-              if (font5.MatchFontFamilyName(family))
+              GrapeCity.Documents.Text.Font font = items[index2];
+              if (font.MatchFontFamilyName(family))
               {
                 if (fontList == null)
                   fontList = new List<GrapeCity.Documents.Text.Font>();
-                fontList.Add(font5);
+                fontList.Add(font);
               }
             }
             if (fontList == null || fontList.Count == 0)
@@ -561,37 +561,37 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
           }
           for (int index3 = 0; index3 < fontArray.Length; ++index3)
           {
-            GrapeCity.Documents.Text.Font font6 = fontArray[index3];
-            FontFlags flags = font6.Flags & FontFlags.StyleMask;
+            GrapeCity.Documents.Text.Font candidate = fontArray[index3];
+            FontFlags flags = candidate.Flags & FontFlags.StyleMask;
             if (flags == style)
-              return font6;
+              return candidate;
             switch (flags)
             {
               case FontFlags.None:
-                if (font1 == null)
+                if (regularFont == null)
                 {
-                  font1 = font6;
+                  regularFont = candidate;
                   continue;
                 }
                 continue;
               case FontFlags.Italic:
-                if (font2 == null)
+                if (italicFont == null)
                 {
-                  font2 = font6;
+                  italicFont = candidate;
                   continue;
                 }
                 continue;
               case FontFlags.Bold:
-                if (font3 == null)
+                if (boldFont == null)
                 {
-                  font3 = font6;
+                  boldFont = candidate;
                   continue;
                 }
                 continue;
               case FontFlags.StyleMask:
-                if (font4 == null)
+                if (boldItalicFont == null)
                 {
-                  font4 = font6;
+                  boldItalicFont = candidate;
                   continue;
                 }
                 continue;
@@ -603,12 +603,12 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       }
     }
     if (italic & bold)
-      return font2 ?? font3 ?? font1;
+      return italicFont ?? boldFont ?? regularFont;
     if (italic)
-      return font1 ?? font4 ?? font3;
+      return regularFont ?? boldItalicFont ?? boldFont;
     if (bold)
-      return font1 ?? font4 ?? font2;
-    return font1 ?? font3 ?? font2 ?? font4;
+      return regularFont ?? boldItalicFont ?? italicFont;
+    return regularFont ?? boldFont ?? italicFont ?? boldItalicFont;
   }
 
   public GrapeCity.Documents.Text.Font FindFileName(string fileName)
@@ -858,35 +858,35 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
     bool onlyFontProgramNotUsed = false,
     bool selectBySystemFont = false)
   {
-    GrapeCity.Documents.Text.Font font1 = null;
+    GrapeCity.Documents.Text.Font best = null;
     this.rwLock.EnterReadLock();
     try
     {
       List<GrapeCity.Documents.Text.Font> fallbackFonts = this.fallbackFontList;
-      int num1 = int.MaxValue;
+      int bestScore = int.MaxValue;
       if (fallbackFonts != null)
       {
         for (int index = 0; index < fallbackFonts.Count; ++index)
         {
-          GrapeCity.Documents.Text.Font font2 = fallbackFonts[index];
-          GrapeCity.Documents.Text.Font font3 = null;
+          GrapeCity.Documents.Text.Font fallback = fallbackFonts[index];
+          GrapeCity.Documents.Text.Font candidate = null;
           // When onlyFontProgramNotUsed is set, non-embeddable fonts are rejected unless a linked
           // font supplies the glyph.
-          if ((font2.CanEmbed || !onlyFontProgramNotUsed) && font2.ContainsCodePoint(codePoint))
-            font3 = font2;
+          if ((fallback.CanEmbed || !onlyFontProgramNotUsed) && fallback.ContainsCodePoint(codePoint))
+            candidate = fallback;
           else if (selectBySystemFont)
           {
-            EudcLink link = font2.ChooseEudcFontLink(codePoint, onlyFontProgramNotUsed);
+            EudcLink link = fallback.ChooseEudcFontLink(codePoint, onlyFontProgramNotUsed);
             if (link != null)
-              font3 = link.c;
+              candidate = link.c;
           }
-          if (font3 != null)
+          if (candidate != null)
           {
-            int num2 = FontDataHelper.o(targetFont, font3, matchPitchAndFamily, matchQuality, avoidNotdef, false);
-            if (num2 < num1)
+            int score = FontDataHelper.o(targetFont, candidate, matchPitchAndFamily, matchQuality, avoidNotdef, false);
+            if (score < bestScore)
             {
-              font1 = font3;
-              num1 = num2;
+              best = candidate;
+              bestScore = score;
             }
           }
         }
@@ -895,25 +895,25 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       for (int index = 0; index < fallbackFontFamilies.Count; ++index)
       {
         // The target font's italic and bold style is passed to FindFamilyName.
-        GrapeCity.Documents.Text.Font font4 = this.FindFamilyName(fallbackFontFamilies[index], targetFont != null && (targetFont.Flags & FontFlags.Italic) != FontFlags.None, targetFont != null && (targetFont.Flags & FontFlags.Bold) != FontFlags.None);
-        if (font4 != null)
+        GrapeCity.Documents.Text.Font familyFont = this.FindFamilyName(fallbackFontFamilies[index], targetFont != null && (targetFont.Flags & FontFlags.Italic) != FontFlags.None, targetFont != null && (targetFont.Flags & FontFlags.Bold) != FontFlags.None);
+        if (familyFont != null)
         {
-          GrapeCity.Documents.Text.Font font5 = null;
-          if ((font4.CanEmbed || !onlyFontProgramNotUsed) && font4.ContainsCodePoint(codePoint))
-            font5 = font4;
+          GrapeCity.Documents.Text.Font candidate = null;
+          if ((familyFont.CanEmbed || !onlyFontProgramNotUsed) && familyFont.ContainsCodePoint(codePoint))
+            candidate = familyFont;
           else if (selectBySystemFont)
           {
-            EudcLink link = font4.ChooseEudcFontLink(codePoint, onlyFontProgramNotUsed);
+            EudcLink link = familyFont.ChooseEudcFontLink(codePoint, onlyFontProgramNotUsed);
             if (link != null)
-              font5 = link.c;
+              candidate = link.c;
           }
-          if (font5 != null)
+          if (candidate != null)
           {
-            int num3 = FontDataHelper.o(targetFont, font5, matchPitchAndFamily, matchQuality, avoidNotdef, false);
-            if (num3 < num1)
+            int score = FontDataHelper.o(targetFont, candidate, matchPitchAndFamily, matchQuality, avoidNotdef, false);
+            if (score < bestScore)
             {
-              font1 = font5;
-              num1 = num3;
+              best = candidate;
+              bestScore = score;
             }
           }
         }
@@ -923,7 +923,7 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
     {
       this.rwLock.ExitReadLock();
     }
-    return font1;
+    return best;
   }
 
   /// <summary>
@@ -940,18 +940,18 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
     bool avoidNotdef = false,
     bool onlyFontProgramNotUsed = false)
   {
-    GrapeCity.Documents.Text.Font font1 = null;
+    GrapeCity.Documents.Text.Font best = null;
     this.rwLock.EnterReadLock();
     try
     {
       List<GrapeCity.Documents.Text.Font> fallbackFonts = this.fallbackFontList;
-      int num1 = int.MaxValue;
+      int bestScore = int.MaxValue;
       if (fallbackFonts != null)
       {
         for (int index = 0; index < fallbackFonts.Count; ++index)
         {
           GrapeCity.Documents.Text.Font fallback = fallbackFonts[index];
-          GrapeCity.Documents.Text.Font font3 = null;
+          GrapeCity.Documents.Text.Font candidate = null;
           if (fallback.CanEmbed || !onlyFontProgramNotUsed)
           {
             // Scans from cp1 down to cp0. The candidate is nulled on the first missing code point.
@@ -963,15 +963,15 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
                 break;
               }
             }
-            font3 = fallback;
+            candidate = fallback;
           }
-          if (font3 != null)
+          if (candidate != null)
           {
-            int num2 = FontDataHelper.o(targetFont, font3, matchPitchAndFamily, matchQuality, avoidNotdef, true);
-            if (num2 < num1)
+            int score = FontDataHelper.o(targetFont, candidate, matchPitchAndFamily, matchQuality, avoidNotdef, true);
+            if (score < bestScore)
             {
-              font1 = font3;
-              num1 = num2;
+              best = candidate;
+              bestScore = score;
             }
           }
         }
@@ -979,29 +979,29 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       List<string> fallbackFontFamilies = this.fallbackFamilyList;
       for (int index = 0; index < fallbackFontFamilies.Count; ++index)
       {
-        GrapeCity.Documents.Text.Font font4 = this.FindFamilyName(fallbackFontFamilies[index], targetFont != null && (targetFont.Flags & FontFlags.Italic) != FontFlags.None, targetFont != null && (targetFont.Flags & FontFlags.Bold) != FontFlags.None);
-        if (font4 != null)
+        GrapeCity.Documents.Text.Font familyFont = this.FindFamilyName(fallbackFontFamilies[index], targetFont != null && (targetFont.Flags & FontFlags.Italic) != FontFlags.None, targetFont != null && (targetFont.Flags & FontFlags.Bold) != FontFlags.None);
+        if (familyFont != null)
         {
-          GrapeCity.Documents.Text.Font font6 = null;
-          if (font4.CanEmbed || !onlyFontProgramNotUsed)
+          GrapeCity.Documents.Text.Font candidate = null;
+          if (familyFont.CanEmbed || !onlyFontProgramNotUsed)
           {
             for (int index2 = cp1; index2 >= cp0; --index2)
             {
-              if (!font4.ContainsCodePoint(codePoints[index2]))
+              if (!familyFont.ContainsCodePoint(codePoints[index2]))
               {
-                font4 = null;
+                familyFont = null;
                 break;
               }
             }
-            font6 = font4;
+            candidate = familyFont;
           }
-          if (font6 != null)
+          if (candidate != null)
           {
-            int num3 = FontDataHelper.o(targetFont, font6, matchPitchAndFamily, matchQuality, avoidNotdef, true);
-            if (num3 < num1)
+            int score = FontDataHelper.o(targetFont, candidate, matchPitchAndFamily, matchQuality, avoidNotdef, true);
+            if (score < bestScore)
             {
-              font1 = font6;
-              num1 = num3;
+              best = candidate;
+              bestScore = score;
             }
           }
         }
@@ -1011,6 +1011,6 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
     {
       this.rwLock.ExitReadLock();
     }
-    return font1;
+    return best;
   }
 }
