@@ -23,7 +23,7 @@ internal struct CodeRange
     for (int index1 = 0; index1 < ranges.Count; ++index1)
     {
       CodeRange current = ranges[index1];
-      bool flag = false;
+      bool merged = false;
       for (int index2 = index1 + 1; index2 < ranges.Count; )
       {
         CodeRange next = ranges[index2];
@@ -31,12 +31,12 @@ internal struct CodeRange
         {
           current.End = Math.Max(next.End, current.End);
           ranges.RemoveAt(index2);
-          flag = true;
+          merged = true;
         }
         else
           break;
       }
-      if (flag)
+      if (merged)
         ranges[index1] = current;
     }
   }

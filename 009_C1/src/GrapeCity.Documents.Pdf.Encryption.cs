@@ -74,37 +74,37 @@ internal abstract class StreamFilter : System.IDisposable
     internal static StreamFilter Create(DocumentContext context, IPageContent obj)
     {
         string name = PdfObjectUtils.GetName(obj, "Filter");
-        int dest;
+        int version;
         // A missing V counts as 1. Zero or negative V also falls into the Standard_RC4 branch.
-        if (!PdfObjectUtils.GetInt32(obj, "V", out dest))
+        if (!PdfObjectUtils.GetInt32(obj, "V", out version))
         {
-            dest = 1;
+            version = 1;
         }
         StreamFilter filter = null;
         if (name == "Standard")
         {
-            if (dest <= 1)
+            if (version <= 1)
             {
                 filter = new Standard_RC4();
             }
-            else if (dest <= 3)
+            else if (version <= 3)
             {
                 filter = new Standard_RC4_Multi();
             }
-            else if (dest <= 4)
+            else if (version <= 4)
             {
                 filter = new Standard_AES128();
             }
-            else if (dest <= 5)
+            else if (version <= 5)
             {
-                int num;
+                int revision;
                 // With V of 5, a missing R counts as 6, so only an explicit R of 5 selects
                 // Standard_AES256.
-                if (!PdfObjectUtils.GetInt32(obj, "R", out num))
+                if (!PdfObjectUtils.GetInt32(obj, "R", out revision))
                 {
-                    num = 6;
+                    revision = 6;
                 }
-                if (num == 5)
+                if (revision == 5)
                 {
                     filter = new Standard_AES256();
                 }
@@ -124,7 +124,7 @@ internal abstract class StreamFilter : System.IDisposable
         // on them yet. Revision holds V, not R.
         filter.ReadParameters(context, obj);
         filter.FilterKey = name;
-        filter.Revision = dest;
+        filter.Revision = version;
         return filter;
     }
 

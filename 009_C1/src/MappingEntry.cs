@@ -20,21 +20,21 @@ internal struct MappingEntry
 
   internal void WriteTo(byte[] ptr)
   {
-    uint num1 = (uint) this.Start;
-    ptr[0] = (byte) (num1 >> 16 /*0x10*/);
-    ptr[1] = (byte) (num1 >> 8);
-    ptr[2] = (byte) num1;
-    uint num2 = (uint) this.End;
-    ptr[3] = (byte) (num2 >> 16 /*0x10*/);
-    ptr[4] = (byte) (num2 >> 8);
-    ptr[5] = (byte) num2;
+    uint start = (uint) this.Start;
+    ptr[0] = (byte) (start >> 16 /*0x10*/);
+    ptr[1] = (byte) (start >> 8);
+    ptr[2] = (byte) start;
+    uint end = (uint) this.End;
+    ptr[3] = (byte) (end >> 16 /*0x10*/);
+    ptr[4] = (byte) (end >> 8);
+    ptr[5] = (byte) end;
     // Any negative target is written as 0xFFFFFF, so it reads back as -1.
     if (this.Target >= 0)
     {
-      uint num3 = (uint) this.Target;
-      ptr[6] = (byte) (num3 >> 16 /*0x10*/);
-      ptr[7] = (byte) (num3 >> 8);
-      ptr[8] = (byte) num3;
+      uint target = (uint) this.Target;
+      ptr[6] = (byte) (target >> 16 /*0x10*/);
+      ptr[7] = (byte) (target >> 8);
+      ptr[8] = (byte) target;
     }
     else
     {

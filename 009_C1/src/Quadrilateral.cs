@@ -106,11 +106,11 @@ internal struct Quadrilateral : IEquatable<Quadrilateral>
 
 	public static Quadrilateral Translated(Quadrilateral aQuad, float distanceX, float distanceY)
 	{
-		PointF pointF = new PointF(aQuad.BottomLeft.X + distanceX, aQuad.BottomLeft.Y + distanceY);
-		PointF pointF2 = new PointF(aQuad.TopLeft.X + distanceX, aQuad.TopLeft.Y + distanceY);
-		PointF pointF3 = new PointF(aQuad.TopRight.X + distanceX, aQuad.TopRight.Y + distanceY);
-		PointF pointF4 = new PointF(aQuad.BottomRight.X + distanceX, aQuad.BottomRight.Y + distanceY);
-		return new Quadrilateral(pointF, pointF2, pointF3, pointF4);
+		PointF bottomLeft = new PointF(aQuad.BottomLeft.X + distanceX, aQuad.BottomLeft.Y + distanceY);
+		PointF topLeft = new PointF(aQuad.TopLeft.X + distanceX, aQuad.TopLeft.Y + distanceY);
+		PointF topRight = new PointF(aQuad.TopRight.X + distanceX, aQuad.TopRight.Y + distanceY);
+		PointF bottomRight = new PointF(aQuad.BottomRight.X + distanceX, aQuad.BottomRight.Y + distanceY);
+		return new Quadrilateral(bottomLeft, topLeft, topRight, bottomRight);
 	}
 
 	public static implicit operator Quadrilateral(RectangleF rect)

@@ -13,17 +13,17 @@ internal struct TableEntry
 
   internal unsafe TableEntry(byte* ptr)
   {
-    int num = (*ptr << 8) + ptr[1] << 8 | ptr[2];
-    if ((num & 8388608) == 0)
+    int word = (*ptr << 8) + ptr[1] << 8 | ptr[2];
+    if ((word & 8388608) == 0)
     {
-      this.Offset = num;
+      this.Offset = word;
       this.Length = (ushort) ((ptr[3] << 8) + ptr[4]);
       this.Kind = ptr[5];
       this.Tag = byte.MaxValue;
     }
     else
     {
-      this.Offset = num & 8388607;
+      this.Offset = word & 8388607;
       this.Length = ptr[3];
       this.Kind = ptr[4];
       this.Tag = ptr[5];
@@ -34,24 +34,24 @@ internal struct TableEntry
 
   internal void WriteTo(byte[] ptr)
   {
-    uint num = (uint) this.Offset;
+    uint offset = (uint) this.Offset;
     // A Tag of 255 selects the long form, so the long-form Tag can never be stored. In the short
     // form, a Length above 255 is truncated to its low byte.
     if (this.Tag == byte.MaxValue)
     {
-      ptr[0] = (byte) (num >> 16 /*0x10*/);
-      ptr[1] = (byte) (num >> 8);
-      ptr[2] = (byte) num;
+      ptr[0] = (byte) (offset >> 16 /*0x10*/);
+      ptr[1] = (byte) (offset >> 8);
+      ptr[2] = (byte) offset;
       ptr[3] = (byte) (this.Length >> 8);
       ptr[4] = (byte) this.Length;
       ptr[5] = this.Kind;
     }
     else
     {
-      uint num1 = num | 8388608U /*0x800000*/;
-      ptr[0] = (byte) (num1 >> 16 /*0x10*/);
-      ptr[1] = (byte) (num1 >> 8);
-      ptr[2] = (byte) num1;
+      uint markedOffset = offset | 8388608U /*0x800000*/;
+      ptr[0] = (byte) (markedOffset >> 16 /*0x10*/);
+      ptr[1] = (byte) (markedOffset >> 8);
+      ptr[2] = (byte) markedOffset;
       ptr[3] = (byte) this.Length;
       ptr[4] = this.Kind;
       ptr[5] = this.Tag;
