@@ -10,7 +10,7 @@ internal class KernTable : FontTable
       return;
     }
 
-    int count = (int)BigEndianReader.g(data + 2);
+    int count = BigEndianReader.g(data + 2);
     data += 4;
     this.subtables = new KernTable.KernSubtable[count];
     for (int i = 0; i < count; i++)
@@ -191,7 +191,7 @@ internal class KernTable : FontTable
     private unsafe void ReadFormat0(byte* data)
     {
       data += 6;
-      int count = (int)BigEndianReader.g(data);
+      int count = BigEndianReader.g(data);
       this.pairCount = count;
       this.pairKeys = new uint[count];
       this.pairValues = new short[count];
@@ -209,11 +209,11 @@ internal class KernTable : FontTable
       byte* leftTable = data + BigEndianReader.g(data + 8);
       byte* rightTable = data + BigEndianReader.g(data + 10);
       byte* values = data + BigEndianReader.g(data + 12);
-      int firstLeft = (int)BigEndianReader.g(leftTable);
-      int leftCount = (int)BigEndianReader.g(leftTable + 2);
+      int firstLeft = BigEndianReader.g(leftTable);
+      int leftCount = BigEndianReader.g(leftTable + 2);
       leftTable += 4;
-      int firstRight = (int)BigEndianReader.g(rightTable);
-      int rightCount = (int)BigEndianReader.g(rightTable + 2);
+      int firstRight = BigEndianReader.g(rightTable);
+      int rightCount = BigEndianReader.g(rightTable + 2);
       rightTable += 4;
       ushort[] leftClasses = new ushort[leftCount];
       ushort[] rightClasses = new ushort[rightCount];

@@ -5,8 +5,8 @@ internal class LinearThresholdTable : FontTable
   private readonly byte[] thresholds;
   internal unsafe LinearThresholdTable(byte* data)
   {
-    int count = (int)BigEndianReader.g(data + 2);
-    this.thresholds = FontDataHelper.j(data + 4, count);
+    int count = BigEndianReader.g(data + 2);
+    this.thresholds = FontDataHelper.WriteToBytearray(data + 4, count);
   }
 
   internal void Write(FontWriter writer, List<TableRecord> records)

@@ -43,11 +43,11 @@ internal class MergeTable : TableBlock
 
   private unsafe void Read(byte* data)
   {
-    int count = (int)BigEndianReader.g(data + 2);
+    int count = BigEndianReader.g(data + 2);
     this.classCount = count;
     count *= count;
-    this.mergeData = FontDataHelper.j(data + BigEndianReader.g(data + 4), count);
-    int recordCount = (int)BigEndianReader.g(data + 6);
+    this.mergeData = FontDataHelper.WriteToBytearray(data + BigEndianReader.g(data + 4), count);
+    int recordCount = BigEndianReader.g(data + 6);
     this.mergeRecords = new OpenTypeTags.MergeRecord[recordCount];
     byte* start = data;
     data += BigEndianReader.g(data + 8);

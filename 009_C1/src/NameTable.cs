@@ -36,9 +36,9 @@ internal class NameTable : TableBlock
 
   private unsafe void Read(byte* data)
   {
-    int format = (int)BigEndianReader.g(data);
-    int count = (int)BigEndianReader.g(data + 2);
-    int storageOffset = (int)BigEndianReader.g(data + 4);
+    int format = BigEndianReader.g(data);
+    int count = BigEndianReader.g(data + 2);
+    int storageOffset = BigEndianReader.g(data + 4);
     byte* record = data + 6;
     byte* storage = data + storageOffset;
     this.nameRecords = new NameTable.NameRecord[count];
@@ -50,13 +50,13 @@ internal class NameTable : TableBlock
 
     if (format == 1)
     {
-      count = (int)BigEndianReader.g(record);
+      count = BigEndianReader.g(record);
       this.langTagStrings = new string[count];
       record += 2;
       for (int j = 0; j < count; j++)
       {
-        int length = (int)BigEndianReader.g(record);
-        int offset = (int)BigEndianReader.g(record + 2);
+        int length = BigEndianReader.g(record);
+        int offset = BigEndianReader.g(record + 2);
         this.langTagStrings[j] = NameTable.unicode.GetString(storage + offset, length);
         record += 4;
       }
@@ -76,7 +76,7 @@ internal class NameTable : TableBlock
       this.encodingId = BigEndianReader.e(record + 2);
       this.languageId = BigEndianReader.e(record + 4);
       this.nameId = BigEndianReader.e(record + 6);
-      int length = (int)BigEndianReader.g(record + 8);
+      int length = BigEndianReader.g(record + 8);
       storage += BigEndianReader.g(record + 10);
       ushort platform = this.platformId;
       switch (platform)

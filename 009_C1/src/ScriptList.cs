@@ -4,7 +4,7 @@ internal class ScriptList : FontTable
   private readonly ScriptList.Script[] scripts;
   internal unsafe ScriptList(byte* data)
   {
-    int count = (int)BigEndianReader.g(data + 4);
+    int count = BigEndianReader.g(data + 4);
     this.scripts = new ScriptList.Script[count];
     byte* start = data;
     data += 6;
@@ -33,19 +33,19 @@ internal class ScriptList : FontTable
     internal unsafe Script(byte* data, ScriptTag tag)
     {
       this.scriptTag = tag;
-      int offset = (int)BigEndianReader.g(data);
+      int offset = BigEndianReader.g(data);
       if (offset != 0)
       {
         this.ReadFeatureIndices(data + offset);
       }
 
-      offset = (int)BigEndianReader.g(data + 2);
+      offset = BigEndianReader.g(data + 2);
       if (offset > 0)
       {
         this.defaultLangSys = new ScriptList.LangSys(data + offset, LangSysTag.Default);
       }
 
-      int count = (int)BigEndianReader.g(data + 4);
+      int count = BigEndianReader.g(data + 4);
       if (count > 0)
       {
         this.langSysRecords = new ScriptList.LangSys[count];
@@ -94,7 +94,7 @@ internal class ScriptList : FontTable
 
     private unsafe void ReadFeatureIndices(byte* data)
     {
-      int count = (int)BigEndianReader.g(data);
+      int count = BigEndianReader.g(data);
       if (count > 0)
       {
         this.defaultFeatureIndices = new ushort[count];
@@ -115,7 +115,7 @@ internal class ScriptList : FontTable
     internal unsafe LangSys(byte* data, LangSysTag tag)
     {
       this.tag = tag;
-      int count = (int)BigEndianReader.g(data);
+      int count = BigEndianReader.g(data);
       byte* start = data;
       data += 2;
       this.features = new ScriptList.FeatureTable[count];
@@ -157,61 +157,61 @@ internal class ScriptList : FontTable
     private readonly OpenTypeTags.ClassDefinition[] classSets;
     internal unsafe FeatureTable(byte* data)
     {
-      int offset = (int)BigEndianReader.g(data);
+      int offset = BigEndianReader.g(data);
       if (offset != 0)
       {
         ScriptList.FeatureTable.ReadIndices(ref this.firstIndices, data + offset);
       }
 
-      offset = (int)BigEndianReader.g(data + 2);
+      offset = BigEndianReader.g(data + 2);
       if (offset != 0)
       {
         ScriptList.FeatureTable.ReadIndices(ref this.secondIndices, data + offset);
       }
 
-      offset = (int)BigEndianReader.g(data + 4);
+      offset = BigEndianReader.g(data + 4);
       if (offset != 0)
       {
         ScriptList.FeatureTable.ReadIndices(ref this.thirdIndices, data + offset);
       }
 
-      offset = (int)BigEndianReader.g(data + 6);
+      offset = BigEndianReader.g(data + 6);
       if (offset != 0)
       {
         ScriptList.FeatureTable.ReadIndices(ref this.fourthIndices, data + offset);
       }
 
-      offset = (int)BigEndianReader.g(data + 8);
+      offset = BigEndianReader.g(data + 8);
       if (offset != 0)
       {
         this.rangeSets = ClassDefinitionReader.ReadLookups(data + offset);
       }
 
-      offset = (int)BigEndianReader.g(data + 10);
+      offset = BigEndianReader.g(data + 10);
       if (offset != 0)
       {
         ScriptList.FeatureTable.ReadIndices(ref this.fifthIndices, data + offset);
       }
 
-      offset = (int)BigEndianReader.g(data + 12);
+      offset = BigEndianReader.g(data + 12);
       if (offset != 0)
       {
         ScriptList.FeatureTable.ReadIndices(ref this.sixthIndices, data + offset);
       }
 
-      offset = (int)BigEndianReader.g(data + 14);
+      offset = BigEndianReader.g(data + 14);
       if (offset != 0)
       {
         ScriptList.FeatureTable.ReadIndices(ref this.seventhIndices, data + offset);
       }
 
-      offset = (int)BigEndianReader.g(data + 16);
+      offset = BigEndianReader.g(data + 16);
       if (offset != 0)
       {
         ScriptList.FeatureTable.ReadIndices(ref this.eighthIndices, data + offset);
       }
 
-      offset = (int)BigEndianReader.g(data + 18);
+      offset = BigEndianReader.g(data + 18);
       if (offset != 0)
       {
         this.classSets = ClassDefinitionReader.ReadLookups(data + offset);
@@ -300,7 +300,7 @@ internal class ScriptList : FontTable
 
     private static unsafe void ReadIndices(ref ushort[] indices, byte* data)
     {
-      int count = (int)BigEndianReader.g(data);
+      int count = BigEndianReader.g(data);
       indices = new ushort[count];
       data += 2;
       for (int i = 0; i < count; i++)

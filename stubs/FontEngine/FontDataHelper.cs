@@ -12,12 +12,6 @@ public static class FontDataHelper
         }
     }
 
-    /// <summary>Copies <paramref name="count"/> bytes into a new array.</summary>
-    public static unsafe byte[] j(byte* data, int count)
-    {
-        return WriteToBytearray(data, count);
-    }
-
     /// <summary>Copies <paramref name="length"/> bytes into a new array.</summary>
     public static unsafe byte[] WriteToBytearray(byte* data, int length)
     {
