@@ -155,15 +155,15 @@ internal class CMap
 			}
 			if (dictionary.TryGetValue("/CIDSystemInfo", out value))
 			{
-				Dictionary<string, object> dictionary2 = value as Dictionary<string, object>;
-				if (dictionary2 == null && value is PdfObject infoObject)
+				Dictionary<string, object> systemInfo = value as Dictionary<string, object>;
+				if (systemInfo == null && value is PdfObject infoObject)
 				{
-					dictionary2 = infoObject.Dictionary;
+					systemInfo = infoObject.Dictionary;
 				}
-				if (dictionary2 != null)
+				if (systemInfo != null)
 				{
 					this.Result.SystemInfo = new CidSystemInfo();
-					this.Result.SystemInfo.Load(dictionary2);
+					this.Result.SystemInfo.Load(systemInfo);
 				}
 			}
 			if (dictionary.TryGetValue("/WMode", out value))
