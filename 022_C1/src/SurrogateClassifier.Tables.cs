@@ -5,18 +5,17 @@ internal partial class SurrogateClassifier
 	/// data is hidden in the product and is not written here: every unit has class 0 and no pair
 	/// allows a break, so lines wrap at spaces or are cut at the line width.
 	/// </summary>
-	internal static readonly byte[] ico = new byte[65536];
+	internal static readonly byte[] CharClasses = new byte[65536];
 
-	internal static readonly BreakRule[,] icn = new BreakRule[36, 36];
+	internal static readonly BreakRule[,] BreakRules = new BreakRule[36, 36];
 }
 
 /// <summary>
-/// Whether a line may break between two character classes: never, only after a space (iaz), or
-/// always (iba).
+/// Whether a line may break between two character classes: never, only after a space, or always.
 /// </summary>
 internal enum BreakRule : byte
 {
 	None,
-	iaz,
-	iba
+	AfterSpace,
+	Always
 }

@@ -52,13 +52,13 @@ internal partial class SurrogateClassifier
             // halves.
             if (ch <= 0xdbff)
             {
-                return SurrogateKind.ibb;
+                return SurrogateKind.HighSurrogate;
             }
             else
             {
-                return SurrogateKind.ibc;
+                return SurrogateKind.LowSurrogate;
             }
         }
-        return SurrogateKind.dxk;
+        return SurrogateKind.Ordinary;
     }
 }

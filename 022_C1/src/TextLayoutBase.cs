@@ -157,12 +157,12 @@ internal abstract class TextLayoutBase : IDisposable
 		if (ch >= '\u3040' && ch < '\u30A0' && index < text.Length - 1 && text[index + 1] == '\u309A')
 		{
 			length = 2;
-			charClass = SurrogateClassifier.ico[ch];
+			charClass = SurrogateClassifier.CharClasses[ch];
 			return;
 		}
 
 		length = 1;
-		charClass = SurrogateClassifier.ico[text[index]];
+		charClass = SurrogateClassifier.CharClasses[text[index]];
 	}
 
 	/// <summary>
@@ -206,10 +206,10 @@ internal abstract class TextLayoutBase : IDisposable
 				{
 					if (lastNonSpace != -1)
 					{
-						BreakRule rule = SurrogateClassifier.icn[lastClass, charClass];
-						// A break between two non-blank classes comes from the pair table. The iaz
+						BreakRule rule = SurrogateClassifier.BreakRules[lastClass, charClass];
+						// A break between two non-blank classes comes from the pair table. The AfterSpace
 						// rule only allows the break when a blank came just before.
-						if (rule == BreakRule.iba || rule == BreakRule.iaz && pos != 0 && prevClass == 9)
+						if (rule == BreakRule.Always || rule == BreakRule.AfterSpace && pos != 0 && prevClass == 9)
 						{
 							breakAt = lastNonSpace;
 						}

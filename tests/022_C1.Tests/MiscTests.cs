@@ -7,9 +7,9 @@ namespace C1_022.Tests
         [Fact]
         public void SurrogateHalvesAreTold()
         {
-            Assert.Equal(SurrogateKind.ibb, SurrogateClassifier.ClassifySurrogate('\uD83D'));
-            Assert.Equal(SurrogateKind.ibc, SurrogateClassifier.ClassifySurrogate('\uDE00'));
-            Assert.Equal(SurrogateKind.dxk, SurrogateClassifier.ClassifySurrogate('A'));
+            Assert.Equal(SurrogateKind.HighSurrogate, SurrogateClassifier.ClassifySurrogate('\uD83D'));
+            Assert.Equal(SurrogateKind.LowSurrogate, SurrogateClassifier.ClassifySurrogate('\uDE00'));
+            Assert.Equal(SurrogateKind.Ordinary, SurrogateClassifier.ClassifySurrogate('A'));
         }
 
         [Fact]
