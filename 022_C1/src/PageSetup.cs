@@ -1116,40 +1116,40 @@ internal class PageSetup : ICloneable
     {
         switch (r.Kind)
         {
-            case RecordKind.lko:
+            case RecordKind.HEADER:
                 _header = r.ReadString(true);
                 break;
-            case RecordKind.lkp:
+            case RecordKind.FOOTER:
                 _footer = r.ReadString(true);
                 break;
-            case RecordKind.lkq:
+            case RecordKind.BlackAndWhite:
                 _blackAndWhite = (r.ReadInt16() != 0);
                 break;
-            case RecordKind.lkr:
+            case RecordKind.DraftQuality:
                 _draftQuality = (r.ReadInt16() != 0);
                 break;
-            case RecordKind.lkt:
+            case RecordKind.LEFTMARGIN:
                 dMarginLeft = r.ReadDouble();
                 break;
-            case RecordKind.lku:
+            case RecordKind.RIGHTMARGIN:
                 dMarginRight = r.ReadDouble();
                 break;
-            case RecordKind.lkv:
+            case RecordKind.TOPMARGIN:
                 dMarginTop = r.ReadDouble();
                 break;
-            case RecordKind.lkw:
+            case RecordKind.BOTTOMMARGIN:
                 dMarginBottom = r.ReadDouble();
                 break;
-            case RecordKind.lkl:
+            case RecordKind.DifferentOddEven:
                 _differentOddEven = (r.ReadInt16() != 0);
                 break;
-            case RecordKind.lkm:
+            case RecordKind.DifferentFirstPage:
                 _differentFirstPage = (r.ReadInt16() != 0);
                 break;
-            case RecordKind.lks:
+            case RecordKind.PrintOptions:
                 _printOptions = r.ReadInt16();
                 break;
-            case RecordKind.lky:
+            case RecordKind.SETUP:
                 {
                     // The fields must be read in this exact order and with these widths, because
                     // WriteRecord emits the same record in the same sequence at 1261-1271.
@@ -1174,7 +1174,7 @@ internal class PageSetup : ICloneable
                     }
                 }
                 break;
-            case RecordKind.lkx:
+            case RecordKind.HEADERFOOTER:
                 {
                     //ignore bounding rect
                     r.ReadInt16();
@@ -1229,32 +1229,32 @@ internal class PageSetup : ICloneable
     {
         RefreshHeaderFooter();
 
-        w.BeginRecord(RecordKind.lks);
+        w.BeginRecord(RecordKind.PrintOptions);
         w.Write(_printOptions);
         w.EndRecord();
 
         // only write out header/footer if necessary
         if (Header != null && Header.Length > 0)
         {
-            w.BeginRecord(RecordKind.lko);
+            w.BeginRecord(RecordKind.HEADER);
             w.WriteString(Header);
             w.EndRecord();
         }
         if (Footer != null && Footer.Length > 0)
         {
-            w.BeginRecord(RecordKind.lkp);
+            w.BeginRecord(RecordKind.FOOTER);
             w.WriteString(Footer);
             w.EndRecord();
         }
         if (BlackAndWhite)
         {
-            w.BeginRecord(RecordKind.lkq);
+            w.BeginRecord(RecordKind.BlackAndWhite);
             w.Write((short)0x0001);
             w.EndRecord();
         }
         if (DraftQuality)
         {
-            w.BeginRecord(RecordKind.lkr);
+            w.BeginRecord(RecordKind.DraftQuality);
             w.Write((short)0x0001);
             w.EndRecord();
         }
@@ -1263,28 +1263,28 @@ internal class PageSetup : ICloneable
         // rather than written.
         if (LeftMargin >= 0)
         {
-            w.BeginRecord(RecordKind.lkt);
+            w.BeginRecord(RecordKind.LEFTMARGIN);
             w.Write(LeftMargin);
             w.EndRecord();
         }
 
         if (RightMargin >= 0)
         {
-            w.BeginRecord(RecordKind.lku);
+            w.BeginRecord(RecordKind.RIGHTMARGIN);
             w.Write(RightMargin);
             w.EndRecord();
         }
 
         if (TopMargin >= 0)
         {
-            w.BeginRecord(RecordKind.lkv);
+            w.BeginRecord(RecordKind.TOPMARGIN);
             w.Write(TopMargin);
             w.EndRecord();
         }
 
         if (BottomMargin >= 0)
         {
-            w.BeginRecord(RecordKind.lkw);
+            w.BeginRecord(RecordKind.BOTTOMMARGIN);
             w.Write(BottomMargin);
             w.EndRecord();
         }
@@ -1316,7 +1316,7 @@ internal class PageSetup : ICloneable
 
         SetFlag(PageFlags.SettingsChanged, false);
 
-        w.BeginRecord(RecordKind.lky);
+        w.BeginRecord(RecordKind.SETUP);
         // Uses the clamped property getters rather than the raw fields. An unset paper kind is
         // written as A4, zoom below 10 as 10, scale below 1 as 1, negative page counts as 0, and
         // copies of 0 or less as 1.
@@ -1339,7 +1339,7 @@ internal class PageSetup : ICloneable
         if (_headerFooterFlags != 4)
         {
             Guid none = Guid.Empty;
-            w.BeginRecord(RecordKind.lkx);
+            w.BeginRecord(RecordKind.HEADERFOOTER);
             w.Write((short)0x0898);
             w.Write((short)0);
             w.Write(0);

@@ -71,7 +71,7 @@ internal class StringTable
 
     internal void Write(RecordWriter writer)
     {
-        writer.BeginRecord(RecordKind.lji);
+        writer.BeginRecord(RecordKind.SST);
         writer.Write(Revision);
         writer.Write(Count);
         for (int i = 0; i < Count; i++)

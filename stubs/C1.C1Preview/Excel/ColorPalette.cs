@@ -18,7 +18,7 @@ internal class ColorPalette
         Blips = new List<Image>();
         MaxRows = 65536;
         MaxCols = 256;
-        ReferenceStyle = ReferenceStyles.ide;
+        ReferenceStyle = ReferenceStyles.A1;
     }
 
     /// <summary>The pictures the shapes of the book show; shapes store a one-based position in it.</summary>
@@ -37,7 +37,7 @@ internal class ColorPalette
     internal ReferenceStyles ReferenceStyle { get; set; }
 
     /// <summary>Raised while a range writes cells, so cell formatting does not loop back.</summary>
-    internal bool lgc { get; set; }
+    internal bool WritingCells { get; set; }
 
     /// <summary>
     /// Index of the colour in the default palette (8 to 63): the exact entry, else the nearest one.

@@ -6,24 +6,24 @@ using System.Text;
 namespace C1.C1Excel
 {
     /// <summary>
-    /// The styles a cell address is written in: ide is "A1" ("$B$3" when absolute), lsm is "R1C1"
+    /// The styles a cell address is written in: A1 ("$B$3" when absolute) or R1C1
     /// ("R3C2" when absolute, "R[2]C[1]" when relative, counted from the first cell).
     /// </summary>
     internal enum ReferenceStyles
     {
-        ide,
-        lsm
+        A1,
+        R1C1
     }
 
     /// <summary>
-    /// How a cell range is wrapped in a formula: as written, inside INDIRECT( ) (iaz) or inside
-    /// OFFSET( ) (ixt).
+    /// How a cell range is wrapped in a formula: as written, inside INDIRECT( ) or inside
+    /// OFFSET( ).
     /// </summary>
     internal enum ReferenceKind
     {
         None,
-        iaz,
-        ixt
+        Indirect,
+        Offset
     }
 
     /// <summary>
@@ -56,7 +56,7 @@ namespace C1.C1Excel
             Style = style;
             Row = Col = -1;
             text = text.Trim().ToUpperInvariant();
-            if (style == ReferenceStyles.lsm && ParseR1C1(text))
+            if (style == ReferenceStyles.R1C1 && ParseR1C1(text))
                 return;
             if (!ParseA1(text))
                 throw new FormatException(string.Format("Invalid cell address: '{0}'.", text));
@@ -176,7 +176,7 @@ namespace C1.C1Excel
         public override string ToString()
         {
             StringBuilder sb = new StringBuilder();
-            if (Style == ReferenceStyles.lsm)
+            if (Style == ReferenceStyles.R1C1)
             {
                 if (Row >= 0)
                     sb.Append(RowType == XLReferenceType.Absolute ? string.Format("R{0}", Row + 1) : string.Format("R[{0}]", Row));

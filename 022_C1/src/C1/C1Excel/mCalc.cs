@@ -192,7 +192,7 @@ namespace C1.C1Excel
 		    {
 				// 9 is the length of "INDIRECT(". The second argument also drops the closing ')'.
 				cell = cell.Substring(9, cell.Length-10);
-			    Kind = ReferenceKind.iaz;
+			    Kind = ReferenceKind.Indirect;
 		    }
 			else if (cell.StartsWith("OFFSET(") && (cell.EndsWith(")")))
 			{
@@ -200,7 +200,7 @@ namespace C1.C1Excel
 				// Parts that are not integers are skipped. For example, "OFFSET(A1,2,x,3)" gives
 				// offsets {2, 3}.
 				cell = cell.Substring(7, cell.Length-8);
-				Kind = ReferenceKind.ixt;
+				Kind = ReferenceKind.Offset;
 				var list = new List<int>();
 				string[] p = cell.Split(new char[] { ',' });
 				for (int i = 1; i < p.Length; i++)
@@ -317,16 +317,15 @@ namespace C1.C1Excel
 					}
 				}
 				sb.Append(this.FormatRange(false));
-				ReferenceKind t= Kind;
 				// The wrapper mirrors the parsing constructor. Offsets follow the address, each
 				// preceded by a comma. For example, A1 with offsets {2, 3} becomes OFFSET(A1,2,3).
-				switch (t)
+				switch (Kind)
 				{
-					case ReferenceKind.iaz:
+					case ReferenceKind.Indirect:
 						sb.Insert(0, "INDIRECT(");
 						sb.Append(')');
 						break;
-					case ReferenceKind.ixt:
+					case ReferenceKind.Offset:
 						sb.Insert(0, "OFFSET(");
 						for (int i = 0; i < Offsets.Length; i++)
 						{
@@ -403,7 +402,7 @@ namespace C1.C1Excel
 		/// <summary>
 		/// With checkRange, row and col are clamped to 0..limit-1. For example, -1 becomes 0 and
 		/// 70000 becomes 65535 without a workbook. Without a workbook, the address style falls back
-		/// to ReferenceStyles.ide.
+		/// to ReferenceStyles.A1.
 		/// </summary>
 		static private ReferenceAddress CreateAddress(int row, int col, XLReferenceType r1, XLReferenceType r2, ColorPalette sheet = null, bool checkRange = false)
 		{
@@ -415,7 +414,7 @@ namespace C1.C1Excel
 				row = Math.Min(Math.Max(0, row), maxR);
 				col = Math.Min(Math.Max(0, col), maxC);
 			}
-			return new ReferenceAddress(row, col, r1, r2) { Style = sheet != null ? sheet.ReferenceStyle : ReferenceStyles.ide };
+			return new ReferenceAddress(row, col, r1, r2) { Style = sheet != null ? sheet.ReferenceStyle : ReferenceStyles.A1 };
 		}
 
 		    #region ** internal attributes
@@ -707,10 +706,10 @@ namespace C1.C1Excel
 				    if (this.Sheet == null)
 					    return;
 
-				    // The lgc flag stays raised while the cells are written and is lowered at the
+				    // WritingCells stays raised while the cells are written and is lowered at the
 				    // end of the loop. The early return inside the fast path leaves lowering to
 				    // code outside this setter.
-				    this.Sheet.lgc = true;    // prevent loop for cell formatting
+				    this.Sheet.WritingCells = true;    // prevent loop for cell formatting
 
 				    Worksheet[] sheets = this.Rows;
 				    int numSheets = sheets.Length;
@@ -738,7 +737,7 @@ namespace C1.C1Excel
 					    }
 				    }
 
-				    this.Sheet.lgc = false;   // clear flag
+				    this.Sheet.WritingCells = false;   // clear flag
 			    }
 		    }
 		    /// <summary>
@@ -800,7 +799,7 @@ namespace C1.C1Excel
 				    if (this.Sheet == null)
 					    return;
 
-				    this.Sheet.lgc = true;    // prevent loop for cell formatting
+				    this.Sheet.WritingCells = true;    // prevent loop for cell formatting
 
 				    Worksheet[] sheets = this.Rows;
 				    int numSheets = sheets.Length;
@@ -818,7 +817,7 @@ namespace C1.C1Excel
 					    }
 				    }
 
-				    this.Sheet.lgc = false;   // clear flag
+				    this.Sheet.WritingCells = false;   // clear flag
 			    }
 		    }
 	    #endregion
@@ -1182,9 +1181,9 @@ namespace C1.C1Excel
 		public static string FormatCellAlt(int row, int col, XLReferenceType r1 = XLReferenceType.Relative, XLReferenceType r2 = XLReferenceType.Relative)
 		{
 			ReferenceAddress address = CreateAddress(row, col, r1, r2);
-			// This is the same address as FormatCell, but written in the ReferenceStyles.lsm
+			// This is the same address as FormatCell, but written in the ReferenceStyles.R1C1
 			// style.
-			address.Style = ReferenceStyles.lsm;
+			address.Style = ReferenceStyles.R1C1;
 			return address.ToString();
 		}
 
