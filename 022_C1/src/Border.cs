@@ -428,11 +428,11 @@ abstract class RtfBorders : RtfNode2
 
 	internal void WriteBorder(RtfWriter context, float width, Color color, BorderStyle2 style)
 	{
-		context.parcel(DocumentSettings.GetBorderName(style));
-		context.param("", width);
+		context.WriteControlWord(DocumentSettings.GetBorderName(style));
+		context.WriteTwips("", width);
 		if (!ColorHelper.IsAuto(color))
 		{
-			context.param("brdrcf", ColorTable.RegisterColor(color) + 1);
+			context.WriteControlWord("brdrcf", ColorTable.RegisterColor(color) + 1);
 		}
 	}
 
@@ -476,12 +476,12 @@ abstract class RtfBorders : RtfNode2
 		}
 		if (width > 0)
 		{
-			context.parcel(key);
+			context.WriteControlWord(key);
 			WriteBorder(context, width, color, style);
 		}
 		else if (key.StartsWith("ts"))
 		{
-			context.parcel(key);
+			context.WriteControlWord(key);
 		}
 	}
 
@@ -587,7 +587,7 @@ abstract class RtfShadedBorders : RtfBorders
 				suffix = string.Empty;
 			}
 			if(from.A > 0)
-				context.param(table + "cfpat" + suffix, ColorTable.RegisterColor(from) + 1);
+				context.WriteControlWord(table + "cfpat" + suffix, ColorTable.RegisterColor(from) + 1);
 
 			suffix = string.IsNullOrEmpty(table) ? "raw" : string.Empty;
 			c = bcolor;
@@ -597,7 +597,7 @@ abstract class RtfShadedBorders : RtfBorders
 				suffix = string.Empty;
 			}
 			if(to.A > 0)
-				context.param(table + "cbpat" + suffix, ColorTable.RegisterColor(to) + 1);
+				context.WriteControlWord(table + "cbpat" + suffix, ColorTable.RegisterColor(to) + 1);
 		}
 	}
 
@@ -742,7 +742,7 @@ abstract class RtfShadedBorders : RtfBorders
 				case RtfPatternType.Automatic:
 					break;
 				case RtfPatternType.Solid:
-					context.param(name, 10000);
+					context.WriteControlWord(name, 10000);
 					break;
 				case RtfPatternType.Percent5:
 				case RtfPatternType.Percent10:
@@ -786,44 +786,44 @@ abstract class RtfShadedBorders : RtfBorders
 					{
 						string value = pattern.ToString().Substring(7).Replace('_', '.');	// Percent95
 						float val = Convert.ToSingle(value, CultureInfo.InvariantCulture);
-						context.param(name, (int)Math.Round(val * 100));
+						context.WriteControlWord(name, (int)Math.Round(val * 100));
 						break;
 					}
 				case RtfPatternType.DarkHorizontal:
-					context.parcel(table + "bgdkhoriz" + suffix);
+					context.WriteControlWord(table + "bgdkhoriz" + suffix);
 					break;
 				case RtfPatternType.DarkVertical:
-					context.parcel(table + "bgdkvert" + suffix);
+					context.WriteControlWord(table + "bgdkvert" + suffix);
 					break;
 				case RtfPatternType.DarkForwardDiagonal:
-					context.parcel(table + "bgdkfdiag" + suffix);
+					context.WriteControlWord(table + "bgdkfdiag" + suffix);
 					break;
 				case RtfPatternType.DarkBackwardDiagonal:
-					context.parcel(table + "bgdkbdiag" + suffix);
+					context.WriteControlWord(table + "bgdkbdiag" + suffix);
 					break;
 				case RtfPatternType.DarkCross:
-					context.parcel(table + "bgdkcross" + suffix);
+					context.WriteControlWord(table + "bgdkcross" + suffix);
 					break;
 				case RtfPatternType.DarkDiagonalCross:
-					context.parcel(table + "bgdkdcross" + suffix);
+					context.WriteControlWord(table + "bgdkdcross" + suffix);
 					break;
 				case RtfPatternType.Horizontal:
-					context.parcel(table + "bghoriz" + suffix);
+					context.WriteControlWord(table + "bghoriz" + suffix);
 					break;
 				case RtfPatternType.Vertical:
-					context.parcel(table + "bgvert" + suffix);
+					context.WriteControlWord(table + "bgvert" + suffix);
 					break;
 				case RtfPatternType.ForwardDiagonal:
-					context.parcel(table + "bgfdiag" + suffix);
+					context.WriteControlWord(table + "bgfdiag" + suffix);
 					break;
 				case RtfPatternType.BackwardDiagonal:
-					context.parcel(table + "bgbdiag" + suffix);
+					context.WriteControlWord(table + "bgbdiag" + suffix);
 					break;
 				case RtfPatternType.Cross:
-					context.parcel(table + "bgcross" + suffix);
+					context.WriteControlWord(table + "bgcross" + suffix);
 					break;
 				case RtfPatternType.DiagonalCross:
-					context.parcel(table + "bgdcross" + suffix);
+					context.WriteControlWord(table + "bgdcross" + suffix);
 					break;
 			}
 		}

@@ -92,18 +92,8 @@ internal class RtfWriter : IDisposable
         WriteControlWord(name, parameter);
     }
 
-    internal void parcel(string name)
-    {
-        WriteControlWord(name);
-    }
-
-    internal void param(string name, int parameter)
-    {
-        WriteControlWord(name, parameter);
-    }
-
     /// <summary>Writes a length in points as twips.</summary>
-    internal void param(string name, float value)
+    internal void WriteTwips(string name, float value)
     {
         WriteControlWord(name, (int)Math.Round(value * 20f));
     }
