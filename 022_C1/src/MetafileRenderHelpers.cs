@@ -49,58 +49,58 @@ internal static class MetafileRenderHelpers
 		PendingLink hyperlinkInfo = hyperlinksStack.Peek();
 		// A rectangle already inside one of the innermost link's regions adds nothing, so the
 		// outer links are left unchanged.
-		bool flag = false;
+		bool alreadyCovered = false;
 		foreach (RectangleF item in hyperlinkInfo.Regions)
 		{
 			if (item.Contains(rectangle))
 			{
-				flag = true;
+				alreadyCovered = true;
 				break;
 			}
 		}
-		if (flag)
+		if (alreadyCovered)
 		{
 			return;
 		}
 		// Iterates over a snapshot because the regions of outer links are replaced while looping.
-		foreach (PendingLink item2 in hyperlinksStack.ToArray())
+		foreach (PendingLink outerLink in hyperlinksStack.ToArray())
 		{
-			if (item2 == hyperlinkInfo)
+			if (outerLink == hyperlinkInfo)
 			{
 				continue;
 			}
-			foreach (RectangleF region in item2.Regions)
+			foreach (RectangleF region in outerLink.Regions)
 			{
 				// Only the first region that intersects is split; the break further down stops the
 				// scan of that link's regions, which also keeps the list from being changed while
 				// it is enumerated.
-				RectangleF rectangleF = RectangleF.Intersect(region, rectangle);
-				if (!rectangleF.IsEmpty)
+				RectangleF overlap = RectangleF.Intersect(region, rectangle);
+				if (!overlap.IsEmpty)
 				{
-					item2.Regions.Remove(region);
+					outerLink.Regions.Remove(region);
 					// The four strips left, above, right and below the overlap replace the hit
 					// region and may overlap each other. Example: region (0,0,100,50) cut by
 					// (40,10,20,20) gives (0,0,40,50), (0,0,100,10), (60,0,40,50) and
 					// (0,30,100,20).
-					RectangleF rectangleF2 = new RectangleF(region.Left, region.Top, rectangleF.Left - region.Left, region.Height);
-					if (!rectangleF2.IsEmpty)
+					RectangleF leftStrip = new RectangleF(region.Left, region.Top, overlap.Left - region.Left, region.Height);
+					if (!leftStrip.IsEmpty)
 					{
-						item2.Regions.Add(rectangleF2);
+						outerLink.Regions.Add(leftStrip);
 					}
-					RectangleF rectangleF3 = new RectangleF(region.Left, region.Top, region.Width, rectangleF.Top - region.Top);
-					if (!rectangleF3.IsEmpty)
+					RectangleF topStrip = new RectangleF(region.Left, region.Top, region.Width, overlap.Top - region.Top);
+					if (!topStrip.IsEmpty)
 					{
-						item2.Regions.Add(rectangleF3);
+						outerLink.Regions.Add(topStrip);
 					}
-					RectangleF rectangleF4 = new RectangleF(rectangleF.Right, region.Top, region.Right - rectangleF.Right, region.Height);
-					if (!rectangleF4.IsEmpty)
+					RectangleF rightStrip = new RectangleF(overlap.Right, region.Top, region.Right - overlap.Right, region.Height);
+					if (!rightStrip.IsEmpty)
 					{
-						item2.Regions.Add(rectangleF4);
+						outerLink.Regions.Add(rightStrip);
 					}
-					RectangleF rectangleF5 = new RectangleF(region.Left, rectangleF.Bottom, region.Width, region.Bottom - rectangleF.Bottom);
-					if (!rectangleF5.IsEmpty)
+					RectangleF bottomStrip = new RectangleF(region.Left, overlap.Bottom, region.Width, region.Bottom - overlap.Bottom);
+					if (!bottomStrip.IsEmpty)
 					{
-						item2.Regions.Add(rectangleF5);
+						outerLink.Regions.Add(bottomStrip);
 					}
 					break;
 				}
@@ -187,9 +187,8 @@ internal static class MetafileRenderHelpers
     /// </summary>
     private static string CreateURIFromHyperlink(C1Hyperlink c1Link, int currentPageNo, int pageCount, RenderContext r, C1PrintDocument doc)
     {
-        int num = 1;
-        int num2 = pageCount;
-        if (currentPageNo < num || currentPageNo > num2)
+        int firstPage = 1;
+        if (currentPageNo < firstPage || currentPageNo > pageCount)
         {
             // A current page number outside 1..pageCount falls back to the render context's page.
             currentPageNo = r.CurrentPageNumber + 1;
@@ -200,13 +199,13 @@ internal static class MetafileRenderHelpers
             switch (c1LinkTargetPage.PageJumpType)
             {
                 case PageJumpTypeEnum.First:
-                    return "#page" + num.ToString();
+                    return "#page" + firstPage.ToString();
                 case PageJumpTypeEnum.Last:
-                    return "#page" + num2.ToString();
+                    return "#page" + pageCount.ToString();
                 case PageJumpTypeEnum.Next:
-                    return "#page" + Math.Min(currentPageNo + c1LinkTargetPage.PageNo, num2).ToString();
+                    return "#page" + Math.Min(currentPageNo + c1LinkTargetPage.PageNo, pageCount).ToString();
                 case PageJumpTypeEnum.Previous:
-                    return "#page" + Math.Max(currentPageNo - c1LinkTargetPage.PageNo, num).ToString();
+                    return "#page" + Math.Max(currentPageNo - c1LinkTargetPage.PageNo, firstPage).ToString();
                 case PageJumpTypeEnum.Absolute:
                     // Absolute page numbers are used as given, with no clamping.
                     return "#page" + c1LinkTargetPage.PageNo.ToString();
@@ -259,15 +258,15 @@ internal static class MetafileRenderHelpers
 			{
 				// The bounds are peeked and then re-read as a device rectangle; all-zero bounds
 				// mean the link has no rectangle of its own.
-				long position3 = br.BaseStream.Position;
-				float left3 = br.ReadInt32();
-				float top5 = br.ReadInt32();
-				float right3 = br.ReadInt32();
-				float bottom3 = br.ReadInt32();
-				br.BaseStream.Position = position3;
+				long position = br.BaseStream.Position;
+				float left = br.ReadInt32();
+				float top = br.ReadInt32();
+				float right = br.ReadInt32();
+				float bottom = br.ReadInt32();
+				br.BaseStream.Position = position;
 				RectangleF deviceRect = doc.ReadDeviceRect(br);
-				int num = br.ReadInt32();
-				byte[] bytes = br.ReadBytes(2 * num);
+				int length = br.ReadInt32();
+				byte[] bytes = br.ReadBytes(2 * length);
 				string text = Encoding.Unicode.GetString(bytes);
 				C1Hyperlink c1Hyperlink = null;
 				try
@@ -286,13 +285,13 @@ internal static class MetafileRenderHelpers
 				{
 					hyperlinksStack = new Stack<PendingLink>();
 				}
-				PendingLink item3 = new PendingLink
+				PendingLink link = new PendingLink
 				{
 					Target = c1Hyperlink,
-					HasRect = (left3 != 0f || top5 != 0f || right3 != 0f || bottom3 != 0f)
+					HasRect = (left != 0f || top != 0f || right != 0f || bottom != 0f)
 				};
-				hyperlinksStack.Push(item3);
-				if (item3.HasRect)
+				hyperlinksStack.Push(link);
+				if (link.HasRect)
 				{
 					// Device coordinates are scaled from the metafile DPI to the output DPI.
 					deviceRect.X = deviceRect.X * xDpi / metafileInfo.DpiX;
@@ -314,14 +313,14 @@ internal static class MetafileRenderHelpers
 				// Ending a link pops it and adds a hyperlink for each region it kept. Links with
 				// an empty string add nothing.
 				PendingLink hyperlinkInfo = hyperlinksStack.Pop();
-				string text3 = CreateURIFromHyperlink(hyperlinkInfo.Target, currentPageNo, pageCount, r, preview);
-				if (text3 == null || text3.Length <= 0)
+				string url = CreateURIFromHyperlink(hyperlinkInfo.Target, currentPageNo, pageCount, r, preview);
+				if (url == null || url.Length <= 0)
 				{
 					break;
 				}
 				foreach (RectangleF region in hyperlinkInfo.Regions)
 				{
-					r.AddHyperlink(text3, region);
+					r.AddHyperlink(url, region);
 				}
 
 				break;
@@ -337,74 +336,74 @@ internal static class MetafileRenderHelpers
 				RectangleF rectangleF = doc.ReadDeviceRect(br);
 				// The unscaled rectangle is kept to be restored into MetafileRect and to position
 				// the label text.
-				RectangleF res4 = rectangleF;
+				RectangleF unscaledRect = rectangleF;
 				// Only the horizontal DPI ratio is applied here, to both axes.
-				float num5 = xDpi / metafileInfo.DpiX;
-				rectangleF.X = rectangleF.X * num5;
-				rectangleF.Y = rectangleF.Y * num5;
-				rectangleF.Width = rectangleF.Width * num5;
-				rectangleF.Height = rectangleF.Height * num5;
+				float scale = xDpi / metafileInfo.DpiX;
+				rectangleF.X = rectangleF.X * scale;
+				rectangleF.Y = rectangleF.Y * scale;
+				rectangleF.Width = rectangleF.Width * scale;
+				rectangleF.Height = rectangleF.Height * scale;
 				PdfFieldType widgetType = (PdfFieldType)br.ReadInt32();
 				br.ReadInt32();
 				br.ReadInt32();
 				Color.FromArgb(br.ReadInt32());
 				Color color = Color.FromArgb(br.ReadInt32());
-				string @string = Encoding.Unicode.GetString(br.ReadBytes(2 * br.ReadInt32()));
-				float single = br.ReadSingle();
+				string fontName = Encoding.Unicode.GetString(br.ReadBytes(2 * br.ReadInt32()));
+				float fontSize = br.ReadSingle();
 				FontStyle fontStyle = (FontStyle)br.ReadInt32();
 				br.ReadInt32();
-				int num6 = br.ReadInt32();
-				int num7 = br.ReadInt32();
-				string string2 = Encoding.Unicode.GetString(br.ReadBytes(2 * br.ReadInt32()));
+				int border = br.ReadInt32();
+				int groupIndex = br.ReadInt32();
+				string value = Encoding.Unicode.GetString(br.ReadBytes(2 * br.ReadInt32()));
 				// With hidden content off, the stored value is dropped, so fields start empty or
 				// unchecked.
 				if (!showHiddenContent)
 				{
-					string2 = string.Empty;
+					value = string.Empty;
 				}
-				string string3 = Encoding.Unicode.GetString(br.ReadBytes(2 * br.ReadInt32()));
-				string string4 = Encoding.Unicode.GetString(br.ReadBytes(2 * br.ReadInt32()));
-				string string5 = Encoding.Unicode.GetString(br.ReadBytes(2 * br.ReadInt32()));
-				string string6 = Encoding.Unicode.GetString(br.ReadBytes(2 * br.ReadInt32()));
+				string name = Encoding.Unicode.GetString(br.ReadBytes(2 * br.ReadInt32()));
+				string displayText = Encoding.Unicode.GetString(br.ReadBytes(2 * br.ReadInt32()));
+				string groupName = Encoding.Unicode.GetString(br.ReadBytes(2 * br.ReadInt32()));
+				string actions = Encoding.Unicode.GetString(br.ReadBytes(2 * br.ReadInt32()));
 				switch (widgetType)
 				{
 				case PdfFieldType.Button:
 				{
 					ActionElement c1UIButton = new ActionElement();
-					BuildHyperlink(c1UIButton, string6, r, ref actionsList);
+					BuildHyperlink(c1UIButton, actions, r, ref actionsList);
 					// A non-zero flag selects a beveled or inset solid border.
-					if (num6 != 0)
+					if (border != 0)
 					{
 						c1UIButton.State = FieldBorderStyle.Beveled;
 						c1UIButton.BorderValue = FieldFillMode.Solid;
 						c1UIButton.BorderColor = SystemColors.ControlDarkDark;
 					}
-					c1UIButton.Font = new System.Drawing.Font(@string, single, fontStyle);
-					c1UIButton.Name = string3;
-					if (string5 != string.Empty)
+					c1UIButton.Font = new System.Drawing.Font(fontName, fontSize, fontStyle);
+					c1UIButton.Name = name;
+					if (groupName != string.Empty)
 					{
-						c1UIButton.GroupName = string5;
+						c1UIButton.GroupName = groupName;
 					}
-					c1UIButton.RawValue = string2;
+					c1UIButton.RawValue = value;
 					r.RenderUI(c1UIButton, rectangleF);
-					doc.MetafileRect = res4;
+					doc.MetafileRect = unscaledRect;
 					return;
 				}
 				case PdfFieldType.CheckBox:
 				{
 					CheckBoxField c1UICheckBox = new CheckBoxField();
-					if (num6 != 0)
+					if (border != 0)
 					{
 						c1UICheckBox.State = FieldBorderStyle.Beveled;
 						c1UICheckBox.BorderValue = FieldFillMode.Solid;
 						c1UICheckBox.BorderColor = SystemColors.ControlDarkDark;
 					}
-					c1UICheckBox.Name = string3;
-					if (string5 != string.Empty)
+					c1UICheckBox.Name = name;
+					if (groupName != string.Empty)
 					{
-						c1UICheckBox.GroupName = string5;
+						c1UICheckBox.GroupName = groupName;
 					}
-					if (string2.ToLower().Equals("true"))
+					if (value.ToLower().Equals("true"))
 					{
 						c1UICheckBox.EffectiveValue = true;
 						c1UICheckBox.RawValue = true;
@@ -414,18 +413,17 @@ internal static class MetafileRenderHelpers
 						c1UICheckBox.EffectiveValue = false;
 						c1UICheckBox.RawValue = false;
 					}
-					float num20 = single;
 					// The box is a square with the font size as its side, centred vertically; the
 					// label is drawn after it in unscaled coordinates, 1 unit to the right.
-					float num21 = rectangleF.Top + (rectangleF.Height - num20) / 2f;
-					r.RenderUI(c1UICheckBox, new RectangleF(rectangleF.Left, num21, num20, num20));
+					float boxTop = rectangleF.Top + (rectangleF.Height - fontSize) / 2f;
+					r.RenderUI(c1UICheckBox, new RectangleF(rectangleF.Left, boxTop, fontSize, fontSize));
 					SolidBrush solidBrush = new SolidBrush(color);
 					try
 					{
-						float num22 = num20 / num5;
-						float left10 = res4.Left + num22 + 1f;
-						float top13 = res4.Top + (res4.Height - num22) / 2f;
-						r.RenderText(string4, new System.Drawing.Font(@string, single / num5, fontStyle), solidBrush, new PointF(left10, top13));
+						float unscaledBoxSize = fontSize / scale;
+						float labelLeft = unscaledRect.Left + unscaledBoxSize + 1f;
+						float labelTop = unscaledRect.Top + (unscaledRect.Height - unscaledBoxSize) / 2f;
+						r.RenderText(displayText, new System.Drawing.Font(fontName, fontSize / scale, fontStyle), solidBrush, new PointF(labelLeft, labelTop));
 					}
 					finally
 					{
@@ -434,20 +432,20 @@ internal static class MetafileRenderHelpers
 							solidBrush.Dispose();
 						}
 					}
-					doc.MetafileRect = res4;
+					doc.MetafileRect = unscaledRect;
 					return;
 				}
 				case PdfFieldType.RadioButton:
 				{
 					RadioButtonField c1UIRadioButton = new RadioButtonField();
-					c1UIRadioButton.Name = string3;
-					if (num7 >= 0)
+					c1UIRadioButton.Name = name;
+					if (groupIndex >= 0)
 					{
 						// The group index makes the group name, so buttons that share an index
 						// form one group.
-						c1UIRadioButton.GroupName = string.Format("RadioGroup{0}", num7);
+						c1UIRadioButton.GroupName = string.Format("RadioGroup{0}", groupIndex);
 					}
-					if (string2.ToLower().Equals("true"))
+					if (value.ToLower().Equals("true"))
 					{
 						c1UIRadioButton.EffectiveValue = true;
 						c1UIRadioButton.RawValue = true;
@@ -457,90 +455,88 @@ internal static class MetafileRenderHelpers
 						c1UIRadioButton.EffectiveValue = false;
 						c1UIRadioButton.RawValue = false;
 					}
-					float num14 = single;
-					float num15 = rectangleF.Top + (rectangleF.Height - num14) / 2f;
-					r.RenderUI(c1UIRadioButton, new RectangleF(rectangleF.Left, num15, num14, num14));
-					SolidBrush solidBrush2 = new SolidBrush(color);
+					float boxTop = rectangleF.Top + (rectangleF.Height - fontSize) / 2f;
+					r.RenderUI(c1UIRadioButton, new RectangleF(rectangleF.Left, boxTop, fontSize, fontSize));
+					SolidBrush solidBrush = new SolidBrush(color);
 					try
 					{
-						float num16 = num14 / num5;
-						float left6 = res4.Left + num16 + 1f;
-						float top7 = res4.Top + (res4.Height - num16) / 2f;
-						r.RenderText(string4, new System.Drawing.Font(@string, single / num5, fontStyle), solidBrush2, new PointF(left6, top7));
+						float unscaledBoxSize = fontSize / scale;
+						float labelLeft = unscaledRect.Left + unscaledBoxSize + 1f;
+						float labelTop = unscaledRect.Top + (unscaledRect.Height - unscaledBoxSize) / 2f;
+						r.RenderText(displayText, new System.Drawing.Font(fontName, fontSize / scale, fontStyle), solidBrush, new PointF(labelLeft, labelTop));
 					}
 					finally
 					{
-						if (solidBrush2 != null)
+						if (solidBrush != null)
 						{
-							solidBrush2.Dispose();
+							solidBrush.Dispose();
 						}
 					}
-					doc.MetafileRect = res4;
+					doc.MetafileRect = unscaledRect;
 					return;
 				}
 				case PdfFieldType.TextBox:
 				{
 					TextFormField c1UITextField = new TextFormField();
-					if (num6 != 0)
+					if (border != 0)
 					{
 						c1UITextField.State = FieldBorderStyle.Inset;
 						c1UITextField.BorderValue = FieldFillMode.Solid;
 						c1UITextField.BorderColor = SystemColors.ControlDarkDark;
 					}
-					c1UITextField.Font = new System.Drawing.Font(@string, single, fontStyle);
-					c1UITextField.Name = string3;
-					if (string5 != string.Empty)
+					c1UITextField.Font = new System.Drawing.Font(fontName, fontSize, fontStyle);
+					c1UITextField.Name = name;
+					if (groupName != string.Empty)
 					{
-						c1UITextField.GroupName = string5;
+						c1UITextField.GroupName = groupName;
 					}
-					c1UITextField.Text = string2;
-					c1UITextField.RawText = string2;
+					c1UITextField.Text = value;
+					c1UITextField.RawText = value;
 					r.RenderUI(c1UITextField, rectangleF);
-					doc.MetafileRect = res4;
+					doc.MetafileRect = unscaledRect;
 					return;
 				}
 				case PdfFieldType.ListBox:
 				{
 					ListBoxField c1UIListBox = new ListBoxField();
-					if (num6 != 0)
+					if (border != 0)
 					{
 						c1UIListBox.State = FieldBorderStyle.Inset;
 						c1UIListBox.BorderValue = FieldFillMode.Solid;
 						c1UIListBox.BorderColor = SystemColors.ControlDarkDark;
 					}
-					c1UIListBox.Font = new System.Drawing.Font(@string, single, fontStyle);
+					c1UIListBox.Font = new System.Drawing.Font(fontName, fontSize, fontStyle);
 					c1UIListBox.EffectiveValue = string.Empty;
 					List<string> list = new List<string>();
-					string[] array = string4.Split('\u0001');
-					foreach (string text2 in array)
+					foreach (string item in displayText.Split('\u0001'))
 					{
-						if (text2 != string.Empty)
+						if (item != string.Empty)
 						{
-							int num17 = 1 + list.Count;
-							if (text2.Equals(string2))
+							int itemNumber = 1 + list.Count;
+							if (item.Equals(value))
 							{
-								c1UIListBox.EffectiveValue = num17;
-								c1UIListBox.RawValue = num17;
+								c1UIListBox.EffectiveValue = itemNumber;
+								c1UIListBox.RawValue = itemNumber;
 							}
-							list.Add(text2);
+							list.Add(item);
 						}
 					}
 					// A value with no items becomes a single item that is selected.
-					if (string2 != string.Empty && list.Count == 0)
+					if (value != string.Empty && list.Count == 0)
 					{
-						list.Add(string2);
+						list.Add(value);
 						c1UIListBox.EffectiveValue = 1;
 						c1UIListBox.RawValue = 1;
 					}
 					c1UIListBox.Items.AddRange(list);
-					c1UIListBox.Name = string3;
-					if (string5 != string.Empty)
+					c1UIListBox.Name = name;
+					if (groupName != string.Empty)
 					{
-						c1UIListBox.GroupName = string5;
+						c1UIListBox.GroupName = groupName;
 					}
-					c1UIListBox.RawText = string2;
+					c1UIListBox.RawText = value;
 					r.RenderUI(c1UIListBox, rectangleF);
-					doc.MetafileRect = res4;
+					doc.MetafileRect = unscaledRect;
 					return;
 				}
 				}
@@ -574,9 +570,9 @@ internal static class MetafileRenderHelpers
 		case EmfPlusRecordType.EmfStretchBlt:
 		{
 			RectangleF rectangleF = doc.ReadDeviceRect(br);
-			PointF point2 = doc.ReadPoint(br);
-			SizeF size2 = doc.ReadSize(br);
-			rectangleF = new RectangleF(point2, size2);
+			PointF point = doc.ReadPoint(br);
+			SizeF size = doc.ReadSize(br);
+			rectangleF = new RectangleF(point, size);
 			rectangleF = doc.MapDeviceRect(rectangleF);
 			AddToHyperlinkRects(rectangleF, hyperlinksStack);
 			break;
@@ -584,32 +580,32 @@ internal static class MetafileRenderHelpers
 		case EmfPlusRecordType.EmfExtCreateFontIndirect:
 		{
 			br.ReadInt32();
-			Win32.LOGFONT lOGFONT = new Win32.LOGFONT();
-			lOGFONT.lfHeight = br.ReadInt32();
-			lOGFONT.lfWidth = br.ReadInt32();
-			lOGFONT.lfEscapement = br.ReadInt32();
-			lOGFONT.lfOrientation = br.ReadInt32();
-			lOGFONT.lfWeight = br.ReadInt32();
-			lOGFONT.lfItalic = br.ReadByte();
-			lOGFONT.lfUnderline = br.ReadByte();
-			lOGFONT.lfStrikeOut = br.ReadByte();
-			lOGFONT.lfCharSet = br.ReadByte();
-			lOGFONT.lfOutPrecision = br.ReadByte();
-			lOGFONT.lfClipPrecision = br.ReadByte();
-			lOGFONT.lfQuality = br.ReadByte();
-			lOGFONT.lfPitchAndFamily = br.ReadByte();
-			byte[] bytes2 = br.ReadBytes(64);
-			lOGFONT.lfFaceName = Encoding.Unicode.GetString(bytes2, 0, bytes2.Length);
+			Win32.LOGFONT logFont = new Win32.LOGFONT();
+			logFont.lfHeight = br.ReadInt32();
+			logFont.lfWidth = br.ReadInt32();
+			logFont.lfEscapement = br.ReadInt32();
+			logFont.lfOrientation = br.ReadInt32();
+			logFont.lfWeight = br.ReadInt32();
+			logFont.lfItalic = br.ReadByte();
+			logFont.lfUnderline = br.ReadByte();
+			logFont.lfStrikeOut = br.ReadByte();
+			logFont.lfCharSet = br.ReadByte();
+			logFont.lfOutPrecision = br.ReadByte();
+			logFont.lfClipPrecision = br.ReadByte();
+			logFont.lfQuality = br.ReadByte();
+			logFont.lfPitchAndFamily = br.ReadByte();
+			byte[] faceNameBytes = br.ReadBytes(64);
+			logFont.lfFaceName = Encoding.Unicode.GetString(faceNameBytes, 0, faceNameBytes.Length);
 			// The face name is cut at the first NUL. A face name that starts with NUL keeps the
 			// trimmed whole string.
-			string text4 = lOGFONT.lfFaceName.TrimEnd('\0', ' ');
-			int num4 = lOGFONT.lfFaceName.IndexOf('\0');
-			if (num4 > 0)
+			string faceName = logFont.lfFaceName.TrimEnd('\0', ' ');
+			int nulIndex = logFont.lfFaceName.IndexOf('\0');
+			if (nulIndex > 0)
 			{
-				text4 = lOGFONT.lfFaceName.Substring(0, num4);
+				faceName = logFont.lfFaceName.Substring(0, nulIndex);
 			}
 			// The stock "System" font is not registered.
-			if (text4 == "System")
+			if (faceName == "System")
 			{
 				break;
 			}
@@ -621,18 +617,18 @@ internal static class MetafileRenderHelpers
 			{
 				break;
 			}
-			float num8;
+			float fontSize;
 			try
 			{
-				System.Drawing.Font font = System.Drawing.Font.FromLogFont(lOGFONT, doc.HdcXform);
+				System.Drawing.Font font = System.Drawing.Font.FromLogFont(logFont, doc.HdcXform);
 				try
 				{
 					// Returns without registering when GDI+ resolves the face to the same name.
-					if (font.Name == text4)
+					if (font.Name == faceName)
 					{
 						return;
 					}
-					num8 = doc.ConvertSize(font.Size);
+					fontSize = doc.ConvertSize(font.Size);
 				}
 				finally
 				{
@@ -645,14 +641,14 @@ internal static class MetafileRenderHelpers
 			catch
 			{
 				// Fallback when GDI+ cannot build the font: the absolute LOGFONT height is used.
-				num8 = doc.ConvertSize(Math.Abs(lOGFONT.lfHeight));
+				fontSize = doc.ConvertSize(Math.Abs(logFont.lfHeight));
 			}
 			// A weight of 500 or more is treated as bold.
-			bool bold = lOGFONT.lfWeight >= 500;
-			bool italic = lOGFONT.lfItalic != 0;
-			bool underline = lOGFONT.lfUnderline != 0;
-			bool strikeout = lOGFONT.lfStrikeOut != 0;
-			System.Drawing.Font cachedFont = fontCreator.CreateFont(text4, num8, bold, italic, underline, strikeout);
+			bool bold = logFont.lfWeight >= 500;
+			bool italic = logFont.lfItalic != 0;
+			bool underline = logFont.lfUnderline != 0;
+			bool strikeout = logFont.lfStrikeOut != 0;
+			System.Drawing.Font cachedFont = fontCreator.CreateFont(faceName, fontSize, bold, italic, underline, strikeout);
 			doc.SetKnownFont(cachedFont);
 			break;
 		}
