@@ -188,7 +188,7 @@ internal class ClassicCellRenderer : CellRendererBase
     protected override void DrawCheckBox(IntPtr hdc, GdiDc dc,
         Rectangle rect, CellState st)
     {
-        Drawing.Color c1, c2;
+        Drawing.Color fillColor, checkColor;
 
         // The one-pixel frame is drawn first and the fill then covers only the inside.
         dc.FrameRect(rect, SystemColors.WindowFrame);
@@ -197,31 +197,31 @@ internal class ClassicCellRenderer : CellRendererBase
         // shadow colors whatever its check state.
         if ((st & CellState.Disabled) != 0)
         {
-            c1 = SystemColors.ButtonFace;
-            c2 = SystemColors.ButtonShadow;
+            fillColor = SystemColors.ButtonFace;
+            checkColor = SystemColors.ButtonShadow;
         }
         else if ((st & CellState.Checked3) != 0)
         {
-            c1 = SystemColors.ButtonHighlight;
-            c2 = SystemColors.ButtonShadow;
+            fillColor = SystemColors.ButtonHighlight;
+            checkColor = SystemColors.ButtonShadow;
         }
         else if ((st & CellState.Pressed) != 0)
         {
-            c1 = SystemColors.ButtonFace;
-            c2 = SystemColors.WindowText;
+            fillColor = SystemColors.ButtonFace;
+            checkColor = SystemColors.WindowText;
         }
         else
         {
-            c1 = SystemColors.Window;
-            c2 = SystemColors.WindowText;
+            fillColor = SystemColors.Window;
+            checkColor = SystemColors.WindowText;
         }
 
-        dc.FillRect(rect, c1);
+        dc.FillRect(rect, fillColor);
 
         // The indeterminate state also draws a check mark, only in the shadow color set above.
         if (((st & CellState.Checked) != 0) || ((st & CellState.Checked3) != 0))
         {
-            dc.DrawCheck(rect, c2);
+            dc.DrawCheck(rect, checkColor);
         }
     }
 
@@ -248,25 +248,25 @@ internal class ClassicCellRenderer : CellRendererBase
     protected override void DrawRadioButton(IntPtr hdc, GdiDc dc,
         Rectangle rect, CellState st)
     {
-        Drawing.Color c1;
+        Drawing.Color fillColor;
 
         // The outer ellipse is inset one pixel from the cell.
         rect.Inflate(-1, -1);
 
         if ((st & CellState.Disabled) != 0)
         {
-            c1 = SystemColors.ButtonFace;
+            fillColor = SystemColors.ButtonFace;
         }
         else if ((st & CellState.Pressed) != 0)
         {
-            c1 = SystemColors.ButtonFace;
+            fillColor = SystemColors.ButtonFace;
         }
         else
         {
-            c1 = SystemColors.Window;
+            fillColor = SystemColors.Window;
         }
 
-        dc.Ellipse(rect, SystemColors.WindowText, c1);
+        dc.Ellipse(rect, SystemColors.WindowText, fillColor);
         // The check dot is inset three more pixels from the outer ellipse, so a 14-pixel cell
         // gives a 12-pixel ring and a 6-pixel dot.
         rect.Inflate(-3, -3);

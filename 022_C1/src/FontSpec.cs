@@ -411,10 +411,10 @@ internal class FontSpec
         xLFont.TextColor = color;
         return xLFont;
     }
-    internal FontSpec CloneWithName(string ssi) {
+    internal FontSpec CloneWithName(string fontName) {
         // Charset and theme settings are not carried over; the new font starts with charset 0 and
         // no theme index.
-        return new FontSpec(ssi, FontSize, IsBold, IsItalic, IsStrikeout, Family, Underline, TextColor);
+        return new FontSpec(fontName, FontSize, IsBold, IsItalic, IsStrikeout, Family, Underline, TextColor);
     }
 
     /// <summary>

@@ -19,18 +19,18 @@ internal static class FragmentLayoutHelpers
                 // Measures run after run at unbounded height (-1) until the rest fits or no
                 // progress is made, which prevents an endless loop.
                 int requestedRenderContentIndex = renderContent.StartIndex;
-                double num2 = 0.0;
+                double height = 0.0;
                 while (true)
                 {
                     FragmentMeasurer.MeasureResult measureSize = rs.measureContent(f.Document.CreationGraphics, new RectangleD(0.0, 0.0, nWidth, -1.0), f.Document.ResolvedUnit, requestedRenderContentIndex, -1);
-                    num2 += measureSize.rect.Height;
+                    height += measureSize.rect.Height;
                     if (measureSize.isEntire || measureSize.breakPos <= 0)
                     {
                         break;
                     }
                     requestedRenderContentIndex += measureSize.breakPos;
                 }
-                return num2;
+                return height;
             }
         }
         return 0.0;

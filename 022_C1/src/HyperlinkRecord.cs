@@ -340,13 +340,13 @@ internal class HyperlinkRecord
         // extension.
         if (link == null || link.Length == 0) return false;
 
-        string link1 = link.ToLower();
-        if (link1.StartsWith("http:") || link1.StartsWith("https:") ||
-            link1.StartsWith("mailto:") || link1.StartsWith("ftp:") ||
-            link1.StartsWith("file:"))
+        string lowerLink = link.ToLower();
+        if (lowerLink.StartsWith("http:") || lowerLink.StartsWith("https:") ||
+            lowerLink.StartsWith("mailto:") || lowerLink.StartsWith("ftp:") ||
+            lowerLink.StartsWith("file:"))
             return true;
-        if (link1.EndsWith("/") || link1.EndsWith(".htm") || link1.EndsWith(".html") ||
-            link1.EndsWith(".asp") || link1.EndsWith(".aspx"))
+        if (lowerLink.EndsWith("/") || lowerLink.EndsWith(".htm") || lowerLink.EndsWith(".html") ||
+            lowerLink.EndsWith(".asp") || lowerLink.EndsWith(".aspx"))
             return true;
 
         return false;

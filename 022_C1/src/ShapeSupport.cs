@@ -26,8 +26,8 @@ internal class FreeformShape : Shape
 
 	public void AddPoint(double x, double y)
 	{
-		int num = this.points.Count - 1;
-		if (num >= 0 && (this.points[num].X == (float)x && this.points[num].Y == (float)y))
+		int lastIndex = this.points.Count - 1;
+		if (lastIndex >= 0 && (this.points[lastIndex].X == (float)x && this.points[lastIndex].Y == (float)y))
 		{
 			return;
 		}
@@ -36,8 +36,8 @@ internal class FreeformShape : Shape
 
 	public void AddCurvePoint(double x, double y)
 	{
-		int num = this.points.Count - 1;
-		if (num >= 0 && (this.points[num].X == (float)x && this.points[num].Y == (float)y))
+		int lastIndex = this.points.Count - 1;
+		if (lastIndex >= 0 && (this.points[lastIndex].X == (float)x && this.points[lastIndex].Y == (float)y))
 		{
 			return;
 		}
@@ -58,21 +58,21 @@ internal class FreeformShape : Shape
 		{
 			return false;
 		}
-		double num = double.MaxValue;
-		double num2 = double.MaxValue;
-		double num3 = double.MinValue;
-		double num4 = double.MinValue;
+		double minX = double.MaxValue;
+		double minY = double.MaxValue;
+		double maxX = double.MinValue;
+		double maxY = double.MinValue;
 		for (int i = 0; i < shapePoints.Length; i++)
 		{
-			num = Math.Min((double)shapePoints[i].X, num);
-			num3 = Math.Max((double)shapePoints[i].X, num3);
-			num2 = Math.Min((double)shapePoints[i].Y, num2);
-			num4 = Math.Max((double)shapePoints[i].Y, num4);
+			minX = Math.Min(shapePoints[i].X, minX);
+			maxX = Math.Max(shapePoints[i].X, maxX);
+			minY = Math.Min(shapePoints[i].Y, minY);
+			maxY = Math.Max(shapePoints[i].Y, maxY);
 		}
-		float num5 = this.LineWidth / 9525f;
-		num5 = (float)Math.Max((double)num5, 1.0);
-		num5 *= (float)(this.hasCurves ? 10 : 1);
-		if (num - (double)num5 <= (double)this.Left && num2 - (double)num5 <= (double)this.Top && num3 + (double)num5 >= (double)this.Right && num4 + (double)num5 >= (double)this.Bottom)
+		float tolerance = this.LineWidth / 9525f;
+		tolerance = (float)Math.Max(tolerance, 1.0);
+		tolerance *= this.hasCurves ? 10 : 1;
+		if (minX - tolerance <= this.Left && minY - tolerance <= this.Top && maxX + tolerance >= this.Right && maxY + tolerance >= this.Bottom)
 		{
 			return true;
 		}
@@ -609,16 +609,16 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 							}
 						case ShapeKind.RoundRectangle:
 							{
-								float num = shape.AdjustValue;
+								float cornerSize = shape.AdjustValue;
 								PointF[] points = new PointF[8];
-								points[0] = new PointF(shape.Left + num, shape.Top);
-								points[1] = new PointF(shape.Right - num, shape.Top);
-								points[2] = new PointF(shape.Right, shape.Top + num);
-								points[3] = new PointF(shape.Right, shape.Bottom - num);
-								points[4] = new PointF(shape.Right - num, shape.Bottom);
-								points[5] = new PointF(shape.Left + num, shape.Bottom);
-								points[6] = new PointF(shape.Left, shape.Bottom - num);
-								points[7] = new PointF(shape.Left, shape.Top + num);
+								points[0] = new PointF(shape.Left + cornerSize, shape.Top);
+								points[1] = new PointF(shape.Right - cornerSize, shape.Top);
+								points[2] = new PointF(shape.Right, shape.Top + cornerSize);
+								points[3] = new PointF(shape.Right, shape.Bottom - cornerSize);
+								points[4] = new PointF(shape.Right - cornerSize, shape.Bottom);
+								points[5] = new PointF(shape.Left + cornerSize, shape.Bottom);
+								points[6] = new PointF(shape.Left, shape.Bottom - cornerSize);
+								points[7] = new PointF(shape.Left, shape.Top + cornerSize);
 								var path1 = new System.Drawing.Drawing2D.GraphicsPath();
 								path1.AddClosedCurve(points);
 								if (shape.Filled)

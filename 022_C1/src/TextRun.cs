@@ -26,9 +26,9 @@ class TextRun
 		CharWidths = charWidths;
 		Spacing = spacing;
 		Font = font;
-		// Text holds what RenderContext.kkp returns for the argument, which need not be the string
+		// Text holds what RenderContext.ToSingleLine returns for the argument, which need not be the string
 		// passed in.
-		Text = RenderContext.kkp(text);
+		Text = RenderContext.ToSingleLine(text);
 	} 
 	public String Text
 	{

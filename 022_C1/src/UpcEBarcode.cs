@@ -102,9 +102,9 @@ internal class UpcEBarcode : UpcABarcode
             return null;
         }
 
-        StringBuilder text1 = new System.Text.StringBuilder();
-        text1.Append("sssssssss");
-        text1.Append("nsn");
+        StringBuilder sb = new System.Text.StringBuilder();
+        sb.Append("sssssssss");
+        sb.Append("nsn");
 
         int check = checkDigit - '0';
         // The check digit and number system together choose the parity of the six digits. UPC-E
@@ -113,16 +113,16 @@ internal class UpcEBarcode : UpcABarcode
 
         for (int i = 0; i < 6; ++i)
         {
-            text1.Append(EncodeDigit(text[i], parity[i]));
+            sb.Append(EncodeDigit(text[i], parity[i]));
         }
 
         // The closing guard "snsns" plus the final "n" replace the EAN-style centre and end
         // guards.
-        text1.Append("snsns");
-        text1.Append("n");
-        text1.Append("sssssssss");
+        sb.Append("snsns");
+        sb.Append("n");
+        sb.Append("sssssssss");
 
-        return text1.ToString();
+        return sb.ToString();
     }
 
     protected override void DrawText(Graphics g, Brush brush, float offsetX, float offsetY, SizeF clientSize, string text)

@@ -46,7 +46,7 @@ internal class RenderContext : PdfWriter
     }
 
     /// <summary>The text a run keeps: line breaks and tabs become spaces, null becomes empty.</summary>
-    internal static string kkp(string text)
+    internal static string ToSingleLine(string text)
     {
         return text == null ? string.Empty : text.Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' ').Replace('\t', ' ');
     }

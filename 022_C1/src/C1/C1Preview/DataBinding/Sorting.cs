@@ -24,7 +24,7 @@ namespace C1.C1Preview.DataBinding
     private SortExpressionCollection _expressions;
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal const int box=1;
+    internal const int ExpressionsPropId=1;
 
 
     /// <summary>
@@ -43,7 +43,7 @@ namespace C1.C1Preview.DataBinding
     {
       // Writes the whole expression collection under property id 1, which NS_DeserializeProp reads
       // back.
-      writer.WriteCollection (box, _expressions, CollectionSerializer.Instance, false);
+      writer.WriteCollection (ExpressionsPropId, _expressions, CollectionSerializer.Instance, false);
     }
     internal virtual void NS_Deserialize (SerializationReader reader)
     {
@@ -56,9 +56,9 @@ namespace C1.C1Preview.DataBinding
     }
     internal virtual void NS_DeserializeProp (SerializationReader reader)
     {
-      // Ids other than box are ignored, so unknown properties in the stream are skipped.
+      // Ids other than ExpressionsPropId are ignored, so unknown properties in the stream are skipped.
       switch (reader.PropId) {
-        case box:
+        case ExpressionsPropId:
           reader.ReadObj (_expressions, CollectionSerializer.Instance, null);
           break;
       }
