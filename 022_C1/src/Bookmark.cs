@@ -83,7 +83,7 @@ internal class Bookmark : IComparable
     writer.WriteEntry("Title", this.Title, true);
     int pageObject = this.Page.ObjectNumber;
     // With XYZ, null left and zoom keep the viewer's current values; only the top is set.
-    writer.Write("/Dest [ {0} /XYZ null {1} null ]\r\n", (object) writer.FormatReference(pageObject), (object) writer.FormatNumber(this.Top));
+    writer.Write("/Dest [ {0} /XYZ null {1} null ]\r\n", writer.FormatReference(pageObject), writer.FormatNumber(this.Top));
     this.WriteLink(writer, "Parent", OutlineRelation.Parent);
     this.WriteLink(writer, "First", OutlineRelation.First);
     this.WriteLink(writer, "Prev", OutlineRelation.Previous);

@@ -30,7 +30,7 @@ internal class ElementCollection : ICollection, IEnumerable
 
 	public void CopyToArray(ReportElement[] array, int index)
 	{
-		((ICollection)this).CopyTo((Array)array, index);
+		((ICollection)this).CopyTo(array, index);
 	}
 
 	IEnumerator IEnumerable.GetEnumerator()

@@ -119,8 +119,7 @@ static class EraExtensions
         PropertyInfo pi = dtfi.GetType().GetProperty("AbbreviatedEnglishEraNames", BindingFlags.NonPublic | BindingFlags.Instance);
         if (pi != null)
         {
-            var ret =(string[]) pi.GetValue(dtfi, null);
-            return ret;
+            return (string[]) pi.GetValue(dtfi, null);
         }
 
         var l = Enumerable.Repeat("?", count).ToArray();

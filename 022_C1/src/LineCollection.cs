@@ -27,7 +27,7 @@ internal class LineCollection : ICollection, IEnumerable
 
 	public void CopyToArray(LineElement[] array, int index)
 	{
-		((ICollection)this).CopyTo((Array)array, index);
+		((ICollection)this).CopyTo(array, index);
 	}
 
 	IEnumerator IEnumerable.GetEnumerator()

@@ -39,28 +39,28 @@ internal class MarkupAnnotation : Annotation
     // Only the first markup written for a page emits the references array. Writing it marks every
     // markup on that page as referenced.
     bool writeReferences = !this.IsReferenced;
-    this.ObjectNumber = writer.BeginObject(string.Format("{0} annotation", (object) this.Data.SubtypeName));
+    this.ObjectNumber = writer.BeginObject(string.Format("{0} annotation", this.Data.SubtypeName));
     writer.BeginDictionary();
     // PDF date format: zzz yields "+02:00", and swapping ':' for an apostrophe plus a trailing one
     // gives "+02'00'".
     writer.WriteEntry("CreationDate", "D:" + this.CreatedDate.ToString("yyyyMMddHHmmsszzz").Replace(':', '\'') + "'", true);
-    writer.Write("/Rect [{0} {1} {2} {3}]\r\n", (object) writer.FormatNumber((double) this.Bounds.Left), (object) writer.FormatNumber((double) this.Bounds.Top), (object) writer.FormatNumber((double) this.Bounds.Right), (object) writer.FormatNumber((double) this.Bounds.Bottom));
+    writer.Write("/Rect [{0} {1} {2} {3}]\r\n", writer.FormatNumber(this.Bounds.Left), writer.FormatNumber(this.Bounds.Top), writer.FormatNumber(this.Bounds.Right), writer.FormatNumber(this.Bounds.Bottom));
     // A fresh GUID is generated on every export, so NM differs between runs.
     writer.WriteEntry("NM", System.Guid.NewGuid().ToString("D"), true);
-    writer.WriteEntry("Subtype", string.Format("/{0}", (object) this.Data.SubtypeName));
+    writer.WriteEntry("Subtype", string.Format("/{0}", this.Data.SubtypeName));
     // The border-style object is last in the run: +4 with the references array (annotation,
     // references, popup, appearance), otherwise +3.
     if (this.Data.LineWidth > 1)
       writer.WriteEntry("BS", writer.FormatReference(this.ObjectNumber + (writeReferences ? 4 : 3)));
-    if ((double) this.Data.Opacity != 100.0)
-      writer.WriteEntry("CA", writer.FormatNumber((double) (this.Data.Opacity / 100f)));
+    if (this.Data.Opacity != 100.0)
+      writer.WriteEntry("CA", writer.FormatNumber(this.Data.Opacity / 100f));
     // Free-text data is excluded here; its fill colour is written as C below instead.
     if (this.Data is SquareAnnotationData && !(this.Data is FreeTextAnnotationData))
-      writer.WriteEntry("IC", string.Format("[{0}]", (object) writer.FormatColor(((SquareAnnotationData) this.Data).FillColor)));
+      writer.WriteEntry("IC", string.Format("[{0}]", writer.FormatColor(((SquareAnnotationData) this.Data).FillColor)));
     if (this.Data is FreeTextAnnotationData)
-      writer.WriteEntry("C", string.Format("[{0}]", (object) writer.FormatColor(((FreeTextAnnotationData) this.Data).FillColor)));
+      writer.WriteEntry("C", string.Format("[{0}]", writer.FormatColor(((FreeTextAnnotationData) this.Data).FillColor)));
     else
-      writer.WriteEntry("C", string.Format("[{0}]", (object) writer.FormatColor(this.Data.Color)));
+      writer.WriteEntry("C", string.Format("[{0}]", writer.FormatColor(this.Data.Color)));
     // Annotation flag 4 is Print.
     writer.WriteEntry("F", "4");
     if (!string.IsNullOrEmpty(this.Data.Contents))
@@ -71,7 +71,7 @@ internal class MarkupAnnotation : Annotation
     {
       System.Drawing.PointF startPoint = ((RenderContext) writer).ToPdfPoint(((LineAnnotationData) this.Data).StartPoint);
       System.Drawing.PointF endPoint = ((RenderContext) writer).ToPdfPoint(((LineAnnotationData) this.Data).EndPoint);
-      writer.Write("/L [{0} {1} {2} {3}]\r\n", (object) writer.FormatNumber((double) startPoint.X), (object) writer.FormatNumber((double) startPoint.Y), (object) writer.FormatNumber((double) endPoint.X), (object) writer.FormatNumber((double) endPoint.Y));
+      writer.Write("/L [{0} {1} {2} {3}]\r\n", writer.FormatNumber(startPoint.X), writer.FormatNumber(startPoint.Y), writer.FormatNumber(endPoint.X), writer.FormatNumber(endPoint.Y));
     }
     writer.WriteEntry("M", "D:" + this.ModifiedDate.ToString("yyyyMMddHHmmsszzz").Replace(':', '\'') + "'", true);
     writer.WriteEntry("T", System.Environment.UserName, true);
@@ -83,7 +83,7 @@ internal class MarkupAnnotation : Annotation
       // Without a font, falls back to Helv at 12 pt.
       string fontName = font != null ? font.Name : "Helv";
       float fontSize = font != null ? font.Size : 12f;
-      writer.WriteEntry("DA", string.Format("{0}/{1} {2} Tf", (object) writer.FormatColorOperator(freeText.TextColor, false), (object) fontName, (object) writer.FormatNumber((double) fontSize)), true);
+      writer.WriteEntry("DA", string.Format("{0}/{1} {2} Tf", writer.FormatColorOperator(freeText.TextColor, false), fontName, writer.FormatNumber(fontSize)), true);
       string textAlign;
       switch (freeText.Alignment)
       {
@@ -98,24 +98,24 @@ internal class MarkupAnnotation : Annotation
           break;
       }
       StringBuilder stringBuilder = new StringBuilder();
-      stringBuilder.AppendFormat("font: {0} {1}pt; ", (object) fontName, (object) fontSize.ToString("F01", (IFormatProvider) CultureInfo.InvariantCulture));
+      stringBuilder.AppendFormat("font: {0} {1}pt; ", fontName, fontSize.ToString("F01", CultureInfo.InvariantCulture));
       // ToArgb gives AARRGGBB; dropping two hex digits leaves RRGGBB, e.g. opaque red gives
       // FF0000.
-      stringBuilder.AppendFormat("text-align:{0}; color:#{1} ", (object) textAlign, (object) freeText.Color.ToArgb().ToString("X8").Substring(2));
+      stringBuilder.AppendFormat("text-align:{0}; color:#{1} ", textAlign, freeText.Color.ToArgb().ToString("X8").Substring(2));
       writer.WriteEntry("DS", stringBuilder.ToString(), true);
     }
     if (this.Data is SquareAnnotationData)
-      writer.Write("/RD [{0} {0} {0} {0}]\r\n", (object) writer.FormatNumber(0.5001530051231384));
+      writer.Write("/RD [{0} {0} {0} {0}]\r\n", writer.FormatNumber(0.5001530051231384));
     writer.WriteEntry("Type", "/Annot");
     // The popup follows the annotation, or the references array when present. The appearance is
     // one object further.
     writer.WriteEntry("Popup", writer.FormatReference(this.ObjectNumber + (writeReferences ? 2 : 1)));
-    writer.WriteEntry("AP", string.Format("<</N {0}>>", (object) writer.FormatReference(this.ObjectNumber + (writeReferences ? 3 : 2))));
+    writer.WriteEntry("AP", string.Format("<</N {0}>>", writer.FormatReference(this.ObjectNumber + (writeReferences ? 3 : 2))));
     writer.EndDictionary();
     writer.EndObject();
     if (writeReferences)
     {
-      int objectNumber = writer.BeginObject(string.Format("{0} page annotation references", (object) this.PageIndex));
+      int objectNumber = writer.BeginObject(string.Format("{0} page annotation references", this.PageIndex));
       List<MarkupAnnotation> pageAnnotations = new List<MarkupAnnotation>();
       foreach (MarkupAnnotation annotation in writer.Annotations)
       {
@@ -143,7 +143,7 @@ internal class MarkupAnnotation : Annotation
       writer.Write(stringBuilder.ToString());
       writer.EndObject();
     }
-    writer.BeginObject(string.Format("{0} annotation popup", (object) this.Data.SubtypeName));
+    writer.BeginObject(string.Format("{0} annotation popup", this.Data.SubtypeName));
     writer.BeginDictionary();
     System.Drawing.RectangleF pageBounds = writer.PageBounds;
     float right = pageBounds.Right;
@@ -152,7 +152,7 @@ internal class MarkupAnnotation : Annotation
     // 792 gives 207.75.
     float top = System.Math.Min(this.Bounds.Top - 92.25f, pageBounds.Bottom - 120f);
     System.Drawing.RectangleF popupBounds = new System.Drawing.RectangleF(right, top, 180f, 120f);
-    writer.Write("/Rect [{0} {1} {2} {3}]\r\n", (object) writer.FormatNumber((double) popupBounds.Left), (object) writer.FormatNumber((double) popupBounds.Top), (object) writer.FormatNumber((double) popupBounds.Right), (object) writer.FormatNumber((double) popupBounds.Bottom));
+    writer.Write("/Rect [{0} {1} {2} {3}]\r\n", writer.FormatNumber(popupBounds.Left), writer.FormatNumber(popupBounds.Top), writer.FormatNumber(popupBounds.Right), writer.FormatNumber(popupBounds.Bottom));
     writer.WriteEntry("Subtype", "/Popup");
     writer.WriteEntry("Parent", writer.FormatReference(this.ObjectNumber));
     // 28 = Print + NoZoom + NoRotate (4 + 8 + 16).
@@ -167,9 +167,9 @@ internal class MarkupAnnotation : Annotation
     // over.
     if (this.Data.LineWidth <= 1)
       return;
-    writer.BeginObject(string.Format("{0} annotation thickness", (object) this.Data.SubtypeName));
+    writer.BeginObject(string.Format("{0} annotation thickness", this.Data.SubtypeName));
     writer.BeginDictionary();
-    writer.WriteEntry("W", writer.FormatNumber((double) this.Data.LineWidth));
+    writer.WriteEntry("W", writer.FormatNumber(this.Data.LineWidth));
     writer.EndDictionary();
     writer.EndObject();
   }
@@ -187,24 +187,24 @@ internal class MarkupAnnotation : Annotation
       writer.WriteEntry("Filter", "/FlateDecode");
     // Translates by the negated bounds corner so the drawing lines up with the BBox given in page
     // coordinates.
-    writer.WriteEntry("Matrix", string.Format("[1.0 0.0 0.0 1.0 {0} {1}]", (object) writer.FormatNumber((double) -this.Bounds.Left), (object) writer.FormatNumber((double) -this.Bounds.Top)));
+    writer.WriteEntry("Matrix", string.Format("[1.0 0.0 0.0 1.0 {0} {1}]", writer.FormatNumber(-this.Bounds.Left), writer.FormatNumber(-this.Bounds.Top)));
     StringBuilder stringBuilder = new StringBuilder();
     if (this.Data is FreeTextAnnotationData)
-      stringBuilder.AppendFormat("/Font<</F{0} {1}>>/ProcSet[/PDF/Text]", (object) writer.FontFields.IndexOf(this.Field), (object) writer.FormatReference(this.Field.ObjectNumber));
+      stringBuilder.AppendFormat("/Font<</F{0} {1}>>/ProcSet[/PDF/Text]", writer.FontFields.IndexOf(this.Field), writer.FormatReference(this.Field.ObjectNumber));
     else
       stringBuilder.Append("/ProcSet[/PDF]");
     stringBuilder.Append("/ExtGState<<");
-    if ((double) this.Data.Opacity != 100.0)
-      stringBuilder.AppendFormat("/R0<</CA {0}/ca {0}/AIS false/Type/ExtGState>>", (object) writer.FormatNumber((double) ((float) this.Data.FillOpacity / 100f)));
+    if (this.Data.Opacity != 100.0)
+      stringBuilder.AppendFormat("/R0<</CA {0}/ca {0}/AIS false/Type/ExtGState>>", writer.FormatNumber(this.Data.FillOpacity / 100f));
     int colorSpaceObject;
     stringBuilder.Append(writer.GraphicsStates.GetResources(out colorSpaceObject)).Append(">>");
     if (colorSpaceObject > 0 && writer.ColorMode != PdfColorMode.Grayscale)
-      stringBuilder.AppendFormat("/ColorSpace<</DevRGBCS {0}>>", (object) writer.FormatReference(colorSpaceObject + 1));
+      stringBuilder.AppendFormat("/ColorSpace<</DevRGBCS {0}>>", writer.FormatReference(colorSpaceObject + 1));
     // Wrapped in << >> only after all resource parts are appended.
     stringBuilder.Insert(0, "<<").Append(">>");
     writer.WriteEntry("Resources", stringBuilder.ToString());
     writer.WriteEntry("Type", "/XObject");
-    writer.WriteEntry("BBox", string.Format("[{0} {1} {2} {3}]", (object) writer.FormatNumber((double) this.Bounds.Left), (object) writer.FormatNumber((double) this.Bounds.Top), (object) writer.FormatNumber((double) this.Bounds.Right), (object) writer.FormatNumber((double) this.Bounds.Bottom)));
+    writer.WriteEntry("BBox", string.Format("[{0} {1} {2} {3}]", writer.FormatNumber(this.Bounds.Left), writer.FormatNumber(this.Bounds.Top), writer.FormatNumber(this.Bounds.Right), writer.FormatNumber(this.Bounds.Bottom)));
     writer.WriteEntry("FormType", 1L);
     writer.EndDictionary();
     writer.WriteStream(objectNumber, bytes);
@@ -338,7 +338,7 @@ internal class MarkupAnnotation : Annotation
       {
         System.String character = line.Substring(index, 1);
         glyphs.Add(lineWidth, line.Substring(index, 1));
-        lineWidth += context.MeasureString(string.Format("[{0}]", (object) character), font).Width - bracketWidth;
+        lineWidth += context.MeasureString(string.Format("[{0}]", character), font).Width - bracketWidth;
       }
       if (format.Alignment != StringAlignment.Near)
       {
@@ -380,11 +380,11 @@ internal class MarkupAnnotation : Annotation
       return;
     glyph = RenderContext.EscapeText(glyph);
     position.Y -= baseline;
-    System.String moveText = string.Format("{0} {1} Td\r\n", (object) writer.FormatNumber((double) position.X), (object) writer.FormatNumber((double) position.Y));
+    System.String moveText = string.Format("{0} {1} Td\r\n", writer.FormatNumber(position.X), writer.FormatNumber(position.Y));
     System.String showText = " Tj\r\n";
     writer.Write(moveText);
     byte[] encoded = writer.EncodeText(glyph, false);
-    writer.Write(string.Format("<{0}{1}>", (object) encoded[0].ToString("X2"), (object) (encoded.Length > 1 ? encoded[1].ToString("X2") : "00")));
+    writer.Write(string.Format("<{0}{1}>", encoded[0].ToString("X2"), encoded.Length > 1 ? encoded[1].ToString("X2") : "00"));
     writer.Write(showText);
   }
 

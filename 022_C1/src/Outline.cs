@@ -20,7 +20,7 @@ internal class Outline : System.Collections.Generic.List<Bookmark>
   {
     // The key joins page index, title, level and Top/4 rounded, so tops 100 and 101 (25 and 25.25)
     // collapse into one entry.
-    System.String key = string.Format("{0}{1}{2}{3}", (object) bookmark.PageIndex, (object) bookmark.Title, (object) bookmark.Level, (object) System.Math.Round(bookmark.Top / 4.0));
+    System.String key = string.Format("{0}{1}{2}{3}", bookmark.PageIndex, bookmark.Title, bookmark.Level, System.Math.Round(bookmark.Top / 4.0));
     if (this.indexByKey.ContainsKey(key))
       return;
     this.indexByKey.Add(key, this.Count);
@@ -29,7 +29,7 @@ internal class Outline : System.Collections.Generic.List<Bookmark>
 
   public Bookmark FindByKey(System.String title, int pageIndex, int level, double top)
   {
-    System.String key = string.Format("{0}{1}{2}{3}", (object) pageIndex, (object) title, (object) level, (object) System.Math.Round(top / 4.0));
+    System.String key = string.Format("{0}{1}{2}{3}", pageIndex, title, level, System.Math.Round(top / 4.0));
     if (this.indexByKey.ContainsKey(key))
     {
       int index = this.indexByKey[key];
@@ -66,10 +66,10 @@ internal class Outline : System.Collections.Generic.List<Bookmark>
     this.ObjectNumber = this.writer.BeginObject("Outline object");
     this.writer.BeginDictionary();
     this.writer.WriteEntry("Count", (long) this.SortedOutline.Count);
-    this.writer.Write("/First {0}", (object) this.writer.FormatReference(this.ObjectNumber + 1));
+    this.writer.Write("/First {0}", this.writer.FormatReference(this.ObjectNumber + 1));
     // Last is the last top-level bookmark; the bookmarks are written right after the root, in
     // sorted order.
-    this.writer.Write("/Last {0}", (object) this.writer.FormatReference(this.ObjectNumber + 1 + this.SortedOutline.FindLastIndex(b => b.Level == 0)));
+    this.writer.Write("/Last {0}", this.writer.FormatReference(this.ObjectNumber + 1 + this.SortedOutline.FindLastIndex(b => b.Level == 0)));
     this.writer.EndDictionary();
     this.writer.EndObject();
     foreach (Bookmark bookmark in this.SortedOutline)

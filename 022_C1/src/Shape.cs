@@ -1476,110 +1476,110 @@ internal class Shape : RtfNode2, Canvas2
         {
           Point start = this.ShapeData.StartPoint;
           Point end = this.ShapeData.EndPoint;
-          properties["relLeft"] = (object) ((double) groupLeft + (double) start.X / 20.0);
-          properties["relTop"] = (object) ((double) groupTop + (double) start.Y / 20.0);
-          properties["relRight"] = (object) ((double) groupLeft + (double) end.X / 20.0);
-          properties["relBottom"] = (object) ((double) groupTop + (double) end.Y / 20.0);
+          properties["relLeft"] = (double) groupLeft + (double) start.X / 20.0;
+          properties["relTop"] = (double) groupTop + (double) start.Y / 20.0;
+          properties["relRight"] = (double) groupLeft + (double) end.X / 20.0;
+          properties["relBottom"] = (double) groupTop + (double) end.Y / 20.0;
         }
         else
         {
-          properties["relLeft"] = (object) ((double) groupLeft + (double) this.Left);
-          properties["relTop"] = (object) ((double) groupTop + (double) this.Top);
-          properties["relRight"] = (object) ((double) groupLeft + (double) this.Right);
-          properties["relBottom"] = (object) ((double) groupTop + (double) this.Bottom);
+          properties["relLeft"] = (double) groupLeft + (double) this.Left;
+          properties["relTop"] = (double) groupTop + (double) this.Top;
+          properties["relRight"] = (double) groupLeft + (double) this.Right;
+          properties["relBottom"] = (double) groupTop + (double) this.Bottom;
         }
       }
-      properties["fRelFlipH"] = (object) this.FlipH;
-      properties["fRelFlipV"] = (object) this.FlipV;
+      properties["fRelFlipH"] = this.FlipH;
+      properties["fRelFlipV"] = this.FlipV;
       int kindIndex = Array.IndexOf(RtfShapeKinds, this.ShapeType);
-      properties["shapeType"] = (object) (kindIndex < 0 ? 0 : RtfShapeTypes[kindIndex]);
+      properties["shapeType"] = kindIndex < 0 ? 0 : RtfShapeTypes[kindIndex];
       if ((double) this.GeoRight > 0.0)
-        properties["geoRight"] = (object) this.GeoRight;
+        properties["geoRight"] = this.GeoRight;
       if ((double) this.GeoBottom > 0.0)
-        properties["geoBottom"] = (object) this.GeoBottom;
+        properties["geoBottom"] = this.GeoBottom;
       if (this.ShapePath > 0)
-        properties["shapePath"] = (object) this.ShapePath;
+        properties["shapePath"] = this.ShapePath;
       if ((double) this.Rotation > 0.0)
-        properties["rotation"] = (object) this.Rotation;
+        properties["rotation"] = this.Rotation;
       if (this.TextId > (int) ushort.MaxValue || this.ShapeType == ShapeKind.Text2)
       {
         if (this.TextId > (int) ushort.MaxValue)
-          properties["lTxid"] = (object) this.TextId;
+          properties["lTxid"] = this.TextId;
         if (this.TextFlow != TextDirection.Horizontal)
-          properties["txflTextFlow"] = (object) (int) this.TextFlow;
+          properties["txflTextFlow"] = (int) this.TextFlow;
         if (this.LockText)
-          properties["fLockText"] = (object) this.LockText;
+          properties["fLockText"] = this.LockText;
         if ((double) this.TextLeftInset != 4500.0)
-          properties["dxTextLeft"] = (object) (20 * this.TextLeftInset);
+          properties["dxTextLeft"] = 20 * this.TextLeftInset;
         if ((double) this.TextTopInset != 2340.0)
-          properties["dyTextTop"] = (object) (20 * this.TextTopInset);
+          properties["dyTextTop"] = 20 * this.TextTopInset;
         if ((double) this.TextRightInset != 4500.0)
-          properties["dxTextRight"] = (object) (20 * this.TextRightInset);
+          properties["dxTextRight"] = 20 * this.TextRightInset;
         if ((double) this.TextBottomInset != 2340.0)
-          properties["dyTextBottom"] = (object) (20 * this.TextBottomInset);
+          properties["dyTextBottom"] = 20 * this.TextBottomInset;
         if (!this.AutoFit)
-          properties["WrapText"] = (object) (int) (byte) (this.FitShapeToText ? AnchorMode.FitShape : this.WrapStyle);
+          properties["WrapText"] = (int) (byte) (this.FitShapeToText ? AnchorMode.FitShape : this.WrapStyle);
         if (this.AutoFit || this.FitShapeToText)
-          properties["fFitShapeToText"] = (object) this.FitShapeToText;
+          properties["fFitShapeToText"] = this.FitShapeToText;
       }
       if (this.ShapeType == ShapeKind.DelayedPair && (double) this.AdjustValue != 200.0)
-        properties["adjustValue"] = (object) this.AdjustValue;
+        properties["adjustValue"] = this.AdjustValue;
       if (this.ShapeType == ShapeKind.Image2)
-        properties["cxk"] = (object) 0;
+        properties["cxk"] = 0;
       if (this.Picture != null)
       {
         this.Picture.RegisterColors(this.ColorTable);
-        properties["pib"] = (object) this.Picture;
-        properties["pibFlags"] = (object) 2;
+        properties["pib"] = this.Picture;
+        properties["pibFlags"] = 2;
       }
       if (this.FillImage != null)
       {
         ShapeBlip fillBlip = new ShapeBlip(this.FillImage);
         fillBlip.RegisterColors(this.ColorTable);
-        properties["fillBlip"] = (object) fillBlip;
+        properties["fillBlip"] = fillBlip;
       }
       if (this.Vertices != null)
-        properties["pVerticies"] = (object) this.Vertices;
+        properties["pVerticies"] = this.Vertices;
       if (this.SegmentInfo != null)
-        properties["pSegmentInfo"] = (object) this.SegmentInfo;
+        properties["pSegmentInfo"] = this.SegmentInfo;
       if (this.ShadowOk)
-        properties["fShadowOK"] = (object) this.ShadowOk;
+        properties["fShadowOK"] = this.ShadowOk;
       if (this.ThreeDOk)
-        properties["f3DOK"] = (object) this.ThreeDOk;
+        properties["f3DOK"] = this.ThreeDOk;
       if (this.LineOk)
-        properties["fLineOK"] = (object) this.LineOk;
+        properties["fLineOK"] = this.LineOk;
       if (this.Filled)
-        properties["fillColor"] = (object) this.FillColor;
+        properties["fillColor"] = this.FillColor;
       if (this.FillOpacity != 65536)
-        properties["fillOpacity"] = (object) this.FillOpacity;
+        properties["fillOpacity"] = this.FillOpacity;
       if (this.FillOpacity != 65536 || this.ShapeType == ShapeKind.Text2)
-        properties["fRecolorFillAsPicture"] = (object) this.RecolorFillAsPicture;
+        properties["fRecolorFillAsPicture"] = this.RecolorFillAsPicture;
       if (this.UseShapeAnchor || this.ShapeType == ShapeKind.Text2 && this.AutoFit)
-        properties["fUseShapeAnchor"] = (object) this.UseShapeAnchor;
+        properties["fUseShapeAnchor"] = this.UseShapeAnchor;
       if (this.FillOk)
-        properties["fFillOK"] = (object) this.FillOk;
-      properties["fFilled"] = (object) this.Filled;
+        properties["fFillOK"] = this.FillOk;
+      properties["fFilled"] = this.Filled;
       if (this.Filled && ((GroupShape2) this.shapeData).Fill != null)
-        properties["fillType"] = (object) ((int) (byte) ((GroupShape2) this.shapeData).Fill.Pattern).ToString();
+        properties["fillType"] = ((int) (byte) ((GroupShape2) this.shapeData).Fill.Pattern).ToString();
       bool hasLine = this.Line && !ColorHelper.IsTransparent(this.LineColor);
       if (hasLine)
       {
         if (!ColorHelper.IsBlack(this.LineColor))
-          properties["lineColor"] = (object) this.LineColor;
+          properties["lineColor"] = this.LineColor;
         if (this.LineEndArrowhead)
-          properties["lineEndArrowhead"] = (object) this.LineEndArrowhead;
+          properties["lineEndArrowhead"] = this.LineEndArrowhead;
         if (!this.ArrowheadsOk)
-          properties["fArrowheadsOK"] = (object) this.ArrowheadsOk;
+          properties["fArrowheadsOK"] = this.ArrowheadsOk;
         if (this.LineWidth != 9525)
-          properties["lineWidth"] = (object) this.LineWidth;
+          properties["lineWidth"] = this.LineWidth;
         if (this.LineDashing != 0)
-          properties["lineDashing"] = (object) this.LineDashing;
+          properties["lineDashing"] = this.LineDashing;
       }
       if (this.NoFillHitTest)
-        properties["fNoFillHitTest"] = (object) this.NoFillHitTest;
-      properties["fLine"] = (object) hasLine;
+        properties["fNoFillHitTest"] = this.NoFillHitTest;
+      properties["fLine"] = hasLine;
       if (!this.PreferRelativeResize)
-        properties["fPreferRelativeResize"] = (object) this.PreferRelativeResize;
+        properties["fPreferRelativeResize"] = this.PreferRelativeResize;
       if (this.HyperlinkTarget.Length > 0)
       {
         using (MemoryStream memoryStream = new MemoryStream())
@@ -1601,16 +1601,16 @@ internal class Shape : RtfNode2, Canvas2
             writer.WriteText(path, true, false);
             writer.CloseGroup();
             writer.CloseGroup();
-            properties["pihlShape"] = (object) memoryStream.ToArray();
-            properties["fIsButton"] = (object) 1;
+            properties["pihlShape"] = memoryStream.ToArray();
+            properties["fIsButton"] = 1;
           }
         }
       }
       if (this.RowHeightRule != LayoutRule.None)
-        properties["dhgt"] = (object) (long) (int) this.RowHeightRule;
+        properties["dhgt"] = (long) (int) this.RowHeightRule;
       if (this.Hidden)
-        properties["fHidden"] = (object) this.Hidden;
-      properties["fLayoutInCell"] = (object) this.LayoutInCell;
+        properties["fHidden"] = this.Hidden;
+      properties["fLayoutInCell"] = this.LayoutInCell;
       return properties;
     }
     set

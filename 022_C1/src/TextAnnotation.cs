@@ -33,10 +33,10 @@ internal class TextAnnotation : Annotation
     writer.WriteEntry("Subtype", "/Text");
     // Rect is written as left, top, right, bottom. PDF accepts any two opposite corners as a
     // rectangle.
-    writer.Write("/Rect [{0} {1} {2} {3}]\r\n", (object) writer.FormatNumber((double) this.Bounds.Left), (object) writer.FormatNumber((double) this.Bounds.Top), (object) writer.FormatNumber((double) this.Bounds.Right), (object) writer.FormatNumber((double) this.Bounds.Bottom));
+    writer.Write("/Rect [{0} {1} {2} {3}]\r\n", writer.FormatNumber(this.Bounds.Left), writer.FormatNumber(this.Bounds.Top), writer.FormatNumber(this.Bounds.Right), writer.FormatNumber(this.Bounds.Bottom));
     if (!string.IsNullOrEmpty(this.Text))
       writer.WriteEntry("Contents", this.Text, true);
-    writer.WriteEntry("C", string.Format("[{0}]", (object) writer.FormatColor(this.Color)));
+    writer.WriteEntry("C", string.Format("[{0}]", writer.FormatColor(this.Color)));
     // PDF date format, written as MarkupAnnotation writes it.
     writer.WriteEntry("CreationDate", "D:" + this.CreatedDate.ToString("yyyyMMddHHmmsszzz").Replace(':', '\'') + "'", true);
     writer.WriteEntry("M", "D:" + this.ModifiedDate.ToString("yyyyMMddHHmmsszzz").Replace(':', '\'') + "'", true);
