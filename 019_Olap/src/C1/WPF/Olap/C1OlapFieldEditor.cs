@@ -144,20 +144,20 @@ namespace C1.WPF.Olap
         // handler. updateData then copies the current property values into the radio buttons.
         private void bindEventListeners()
         {
-            _elementChartSingle.Click += C1OlapContentOptions_Click;
-            _elementChartWidth.Click += C1OlapContentOptions_Click;
-            _elementGridActual.Click += C1OlapContentOptions_Click1;
-            _elementGridSingle.Click += C1OlapContentOptions_Click1;
-            _elementGridWidth.Click += C1OlapContentOptions_Click1;
-            _elementRawActual.Click += C1OlapContentOptions_Click2;
-            _elementRawSingle.Click += C1OlapContentOptions_Click2;
-            _elementRawWidth.Click += C1OlapContentOptions_Click2;
+            _elementChartSingle.Click += ChartScale_Click;
+            _elementChartWidth.Click += ChartScale_Click;
+            _elementGridActual.Click += GridScale_Click;
+            _elementGridSingle.Click += GridScale_Click;
+            _elementGridWidth.Click += GridScale_Click;
+            _elementRawActual.Click += RawScale_Click;
+            _elementRawSingle.Click += RawScale_Click;
+            _elementRawWidth.Click += RawScale_Click;
             updateData();
         }
 
         // Raw-data scale handler. Radio buttons in a group leave at most one checked, so at most
         // one branch assigns RawScale. If none is checked, the value stays as it was.
-        private void C1OlapContentOptions_Click2(object sender, System.Windows.RoutedEventArgs e)
+        private void RawScale_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             if (_elementRawActual.IsChecked.Value)
             {
@@ -175,7 +175,7 @@ namespace C1.WPF.Olap
 
         // Grid scale handler. It works the same way as the raw-data handler, with the same three
         // modes.
-        private void C1OlapContentOptions_Click1(object sender, System.Windows.RoutedEventArgs e)
+        private void GridScale_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             if (_elementGridActual.IsChecked.Value)
             {
@@ -193,7 +193,7 @@ namespace C1.WPF.Olap
 
         // Chart scale handler. The chart offers only single-page and page-width, with no
         // actual-size option.
-        private void C1OlapContentOptions_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void ChartScale_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             if (_elementChartSingle.IsChecked.Value)
             {
@@ -539,8 +539,8 @@ namespace C1.WPF.Olap
         private void c1OlapEditor_btnOk(object sender, System.Windows.RoutedEventArgs e)
         { 
             UiHelpers.FindAncestor<C1Window>(sender as System.Windows.FrameworkElement).Close();
-            C1.Olap.C1OlapEngine egn = _field.OlapEngine;
-            egn.BeginUpdate();
+            C1.Olap.C1OlapEngine engine = _field.OlapEngine;
+            engine.BeginUpdate();
 
             _field.Filter.Copy(_elementFilterEditor.Filter);
             // The format is written even when the format tab was removed. In that case it is
@@ -558,8 +558,8 @@ namespace C1.WPF.Olap
             }
             // The "none" entry's key is not a field name, so IndexOf returns -1 and the weight
             // field is cleared.
-            int index = egn.Fields.IndexOf(_elementCmbWeight.SelectedValue.ToString());
-            _field.WeightField = index > -1 ? egn.Fields[index] : null;
+            int index = engine.Fields.IndexOf(_elementCmbWeight.SelectedValue.ToString());
+            _field.WeightField = index > -1 ? engine.Fields[index] : null;
 
             string caption = _elementCaptionBox.Text;
             // An empty caption, or one identical to the field name, is stored as null, so the
@@ -570,7 +570,7 @@ namespace C1.WPF.Olap
             _elementHighStyleEditor.ApplyValues(_field.StyleHigh);
             _elementLowStyleEditor.ApplyValues(_field.StyleLow);
 
-            egn.EndUpdate();
+            engine.EndUpdate();
         }
 
         private void c1OlapEditor_btnCancel(object sender, System.Windows.RoutedEventArgs e)

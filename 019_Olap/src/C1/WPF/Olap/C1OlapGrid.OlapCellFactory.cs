@@ -193,8 +193,7 @@ namespace C1.WPF.Olap
                     if (os.ForeColor != null) cs.Foreground = new SolidColorBrush(os.ForeColor.Value);
                     if (os.FontBold != null)
                     {
-                        var b = os.FontBold.Value;
-                        if (b) cs.FontWeight = FontWeights.Bold;
+                        if (os.FontBold.Value) cs.FontWeight = FontWeights.Bold;
                     }
                     _styles[os] = cs;
                 }

@@ -153,8 +153,8 @@ namespace C1.WPF.Olap
                     if (valueField == null) 
                         return;
 
-                    foreach (var valueField2 in (engine.ValueFields))
-                        valueField2.Width = width;
+                    foreach (var field in (engine.ValueFields))
+                        field.Width = width;
 
                     using (Columns.DeferNotifications())
                     {

@@ -270,15 +270,15 @@ namespace C1.WPF.Olap
         {
             // All six text boxes share one focus handler so the menu can target whichever box was
             // focused last.
-            _elementHeaderLeft.GotFocus += _element_GotFocus;
-            _elementHeaderCenter.GotFocus += _element_GotFocus;
-            _elementHeaderRight.GotFocus += _element_GotFocus;
-            _elementFooterLeft.GotFocus += _element_GotFocus;
-            _elementFooterCenter.GotFocus += _element_GotFocus;
-            _elementFooterRight.GotFocus += _element_GotFocus;
+            _elementHeaderLeft.GotFocus += TextBox_GotFocus;
+            _elementHeaderCenter.GotFocus += TextBox_GotFocus;
+            _elementHeaderRight.GotFocus += TextBox_GotFocus;
+            _elementFooterLeft.GotFocus += TextBox_GotFocus;
+            _elementFooterCenter.GotFocus += TextBox_GotFocus;
+            _elementFooterRight.GotFocus += TextBox_GotFocus;
             // Clicks arrive from the whole presets menu, and the clicked item is identified from
             // the event source.
-            _elementPresetsMenu.ItemClick += _element_ItemClick;
+            _elementPresetsMenu.ItemClick += PresetsMenu_ItemClick;
         }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace C1.WPF.Olap
         /// example, a box holding "Page " becomes "Page &amp;[Page]" after the page-number item is
         /// clicked.
         /// </summary>
-        private void _element_ItemClick(object sender, SourcedEventArgs e)
+        private void PresetsMenu_ItemClick(object sender, SourcedEventArgs e)
         {
             // The menu can be used before any box has taken focus, and then the click is ignored.
             if (_focusedTextBox != null)
@@ -327,7 +327,7 @@ namespace C1.WPF.Olap
         /// Clicking the presets menu can move focus off the text box. The target is therefore
         /// recorded here on focus rather than looked up at click time.
         /// </summary>
-        private void _element_GotFocus(object sender, RoutedEventArgs e)
+        private void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
             // This handler is attached only to the six text boxes, so sender is always one of
             // them.

@@ -165,10 +165,10 @@ namespace C1.WPF.Olap
         /// </summary>
         public C1OlapPanel()
         {
-            _OlapEngine_Events();
+            AttachEngineEvents();
         }
 
-        private void _OlapEngine_Events()
+        private void AttachEngineEvents()
         {
             _olapEngine.Updating += OlapEngine_Updating;
             _olapEngine.Updated += OlapEngine_Updated;
@@ -750,9 +750,9 @@ namespace C1.WPF.Olap
 
         private bool ContainsElement(UIElement parent, UIElement child)
         {
-            for (var child2 = child as DependencyObject; child2 != null; child2 = VisualTreeHelper.GetParent(child2))
+            for (var element = child as DependencyObject; element != null; element = VisualTreeHelper.GetParent(element))
             {
-                if (object.Equals(child2, parent))
+                if (object.Equals(element, parent))
                 {
                     return true;
                 }

@@ -30,9 +30,9 @@ namespace C1.WPF.Olap
 
       if (value is Visibility && targetType.GetNonNullableType() == typeof(bool))
       {
-        var b = (Visibility)value;
+        var visibility = (Visibility)value;
         // Both Hidden and Collapsed give false.
-        return b == Visibility.Visible;
+        return visibility == Visibility.Visible;
       }
 
       // Any other combination of value and target type is returned unchanged.
