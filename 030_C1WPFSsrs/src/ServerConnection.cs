@@ -153,7 +153,7 @@ internal static class ImportStrings
   public static string KeyNotSupportedVersion { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_NotSupportedVersion;} }
   public static string KeyNotExistChild { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_NotExistChild;} }
   public static string KeyWrongSize { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_WrongSize;} }
-  public static string KeyUnknownRec1 { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_UnknownRec;} }
+  public static string KeyUnknownRec { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_UnknownRec;} }
   public static string KeyUnknownRecord { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_UnknownRecord;} }
   public static string KeyNotValidRpl { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_NotValidRpl;} }
   public static string KeyNotValidRplFile { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_NotValidRplFile;} }
@@ -166,7 +166,7 @@ internal static class RplStrings
   public static string KeyNotSupportedVersion { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_NotSupportedVersion;} }
   public static string KeyNotExistChild { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_NotExistChild;} }
   public static string KeyWrongSize { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_WrongSize;} }
-  public static string KeyUnknownRec1 { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_UnknownRec;} }
+  public static string KeyUnknownRec { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_UnknownRec;} }
   public static string KeyUnknownRecord { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_UnknownRecord;} }
   public static string KeyNotValidRpl { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_NotValidRpl;} }
   public static string KeyNotValidRplFile { get {return C1.Silverlight.ImportServices.Resources.C1_ImportServices_DevStrings.Import_Rpl_NotValidRplFile;} }
@@ -415,36 +415,36 @@ namespace C1.WPF.Ssrs.RplReader
         // The offset is captured after the tag byte, before the page body is read, and is recorded
         // only if the page parses successfully.
         long offset = Offset;
-        Recs.PageContentBase b;
+        Recs.PageContentBase page;
         if (m_RplVersion == VersionV10_3)
         {
-          b = new Recs.PageContent_10_3();
+          page = new Recs.PageContent_10_3();
         }
         else if (m_RplVersion == VersionV10_6)
         {
-          b = new Recs.PageContent_10_6();
+          page = new Recs.PageContent_10_6();
         }
         else
         {
           throw new RplParsingException(RplStrings.KeyNotSupportedVersion, new object[] { m_RplVersion });
         }
-        b.ReadRec(this);
+        page.ReadRec(this);
         m_PageContentOffsets.Add(offset);
         // After each page, every item's ToggleItem name is looked up in the whole collection, and
         // a matching RichTextBox is marked as a toggle. Items from earlier pages are therefore
         // reprocessed on each call.
         foreach (var item in m_ReportItems)
         {
-          Recs.ReportItem txt;
+          Recs.ReportItem toggleTarget;
           if (item.Properties != null && !string.IsNullOrEmpty(item.Properties.ToggleItem))
-            if (m_ReportItems.TryGetValue(item.Properties.ToggleItem, out txt))
+            if (m_ReportItems.TryGetValue(item.Properties.ToggleItem, out toggleTarget))
             {
-              var rt2 = txt as Recs.RichTextBox;
-              if (rt2 != null)
-                rt2.IsToggle = true;
+              var richTextBox = toggleTarget as Recs.RichTextBox;
+              if (richTextBox != null)
+                richTextBox.IsToggle = true;
             }
         }
-        return b;
+        return page;
       }
       if (rt == c_ReportState)
       {
@@ -603,7 +603,7 @@ namespace C1.WPF.Ssrs.RplReader.Recs
         RecTableItem item;
         if (!table.TryGetValue(rtype, out item))
         {
-          throw new RplParsingException(RplStrings.KeyUnknownRec1, new object[] { rtype });
+          throw new RplParsingException(RplStrings.KeyUnknownRec, new object[] { rtype });
         }
         RplRec rec = item.CreateMethod.Invoke();
         // RecType is set before ReadRec so that the log lines and later FindByRecType lookups see
@@ -703,19 +703,19 @@ namespace C1.WPF.Ssrs.RplReader.Recs
     }
 
     /// <typeparam name="T">Type of the value.</typeparam>
-    /// <param name="rcr2">Default values.</param>
+    /// <param name="defaults">Default values.</param>
     /// <returns>Value of the given record type.</returns>
-    /// <param name="rcr1">Container rec where values are stoted.</param>
+    /// <param name="container">Container rec where values are stoted.</param>
     /// <param name="childRecType">Rec type of searching record.</param>
     /// <param name="defValue">Value if no one record found.</param>
-    public static T GetValue<T>(RplContainerRec rcr1, RplContainerRec rcr2, byte childRecType, T defValue)
+    public static T GetValue<T>(RplContainerRec container, RplContainerRec defaults, byte childRecType, T defValue)
     {
       T ret;
       // The first container takes precedence, so an element's own value overrides the shared one.
       // Both containers may be null.
-      if (rcr1 != null && rcr1.TryGetValue(childRecType, out ret))
+      if (container != null && container.TryGetValue(childRecType, out ret))
         return ret;
-      if (rcr2 != null && rcr2.TryGetValue(childRecType, out ret))
+      if (defaults != null && defaults.TryGetValue(childRecType, out ret))
         return ret;
       return defValue;
     }

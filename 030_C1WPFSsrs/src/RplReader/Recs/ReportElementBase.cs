@@ -28,8 +28,8 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 					break;
 
 				RecTableItem rti;
-				if (!Table.TryGetValue((byte)type, out rti))
-					throw new RplParsingException(RplStrings.KeyUnknownRec1, type);
+				if (!Table.TryGetValue(type, out rti))
+					throw new RplParsingException(RplStrings.KeyUnknownRec, type);
 
 				RplRec r = rti.CreateMethod();
 				r.RecType = type;
