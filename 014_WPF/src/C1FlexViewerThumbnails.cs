@@ -314,7 +314,7 @@ internal class ThumbnailItem : ItemBase
 				C1.Util.DX.DirectWrite.Factory1 factory = paneBase.TextFactory;
 				CultureInfo culture = CultureInfo.CurrentUICulture;
 				// Converts points to DIPs at 96 per 72. For example, 10 pt becomes 13.33.
-				TextFormat textFormat = factory.CreateTextFormat("Segoe UI", (FontCollection)null, FontWeight.Bold, FontStyle.Normal, FontStretch.Normal, (float)pane.ThumbnailLabelFontSize * 96f / 72f, culture.Name);
+				TextFormat textFormat = factory.CreateTextFormat("Segoe UI", null, FontWeight.Bold, FontStyle.Normal, FontStretch.Normal, (float)pane.ThumbnailLabelFontSize * 96f / 72f, culture.Name);
 				// Page numbers are shown 1-based. The layout is built once and cached until
 				// DisposeTextLayout runs.
 				this.textLayout = TextLayout1.Create(factory, (this.owner.Model.Index + 1).ToString(culture), textFormat, this.InnerWidth, this.InnerHeight);

@@ -108,9 +108,8 @@ internal abstract class PageSettingRow
     /// </summary>
     protected void ShowError(string text)
     {
-        var err = _err;
-        err.Visibility = System.Windows.Visibility.Visible;
-        err.Text = text;
+        _err.Visibility = System.Windows.Visibility.Visible;
+        _err.Text = text;
         SettingsModel.SetChangedFlag(_mask);
     }
 
@@ -119,9 +118,8 @@ internal abstract class PageSettingRow
     /// </summary>
     protected void ClearError()
     {
-        var err = _err;
-        err.Visibility = System.Windows.Visibility.Collapsed;
-        err.Text = string.Empty;
+        _err.Visibility = System.Windows.Visibility.Collapsed;
+        _err.Text = string.Empty;
         SettingsModel.ClearChangedFlag(_mask);
     }
 

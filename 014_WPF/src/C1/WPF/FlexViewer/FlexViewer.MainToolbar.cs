@@ -466,13 +466,11 @@ namespace C1.WPF.FlexViewer
         {
             if (_updateQueued)
             {
-                var owner = _owner;
+                var documentListVisible = _owner.DocumentListVisible;
+                var openVisible = _owner.OpenButtonVisible;
+                var closeVisible = _owner.CloseButtonVisible;
 
-                var documentListVisible = owner.DocumentListVisible;
-                var openVisible = owner.OpenButtonVisible;
-                var closeVisible = owner.CloseButtonVisible;
-
-                owner.DocumentListCombo.Visibility = documentListVisible ? Visibility.Visible : Visibility.Collapsed;
+                _owner.DocumentListCombo.Visibility = documentListVisible ? Visibility.Visible : Visibility.Collapsed;
                 // The indent is needed only when the document list is followed by an Open or Close
                 // button.
                 _customButtonIndent.Visibility = documentListVisible && (openVisible || closeVisible) ? Visibility.Visible : Visibility.Collapsed;
@@ -771,13 +769,13 @@ namespace C1.WPF.FlexViewer
         // Configures the bindings for the toolbar controls.
         private void ConfigureDataBindings()
         {
-            var owner = _owner.Pane;
+            var pane = _owner.Pane;
 
             // These are TwoWay bindings, so the user's clicks write ThumbViewMode, SelectMouseMode
             // and WideLayout straight to the pane, with no handler and no _isTransientState guard.
             _thumbnailsButton.SetBinding(ToggleButton.IsCheckedProperty, new Binding()
             {
-                Source = owner,
+                Source = pane,
                 Path = new PropertyPath("ThumbViewMode"),
                 Mode = BindingMode.TwoWay
             });
@@ -786,14 +784,14 @@ namespace C1.WPF.FlexViewer
             // the handlers above.
             _pageNumberTextBox.SetBinding(TextBox.TextProperty, new Binding()
             {
-                Source = owner,
+                Source = pane,
                 Path = new PropertyPath("PageNumber"),
                 Mode = BindingMode.OneWay
             });
 
             _pageCountText.SetBinding(TextBlock.TextProperty, new Binding()
             {
-                Source = owner,
+                Source = pane,
                 Path = new PropertyPath("PageCount")
             });
 
@@ -801,21 +799,21 @@ namespace C1.WPF.FlexViewer
 
             _stopOperationButton.SetBinding(VisibilityProperty, new Binding()
             {
-                Source = owner,
+                Source = pane,
                 Path = new PropertyPath("IsBusy"),
                 Converter = new VisibilityConverter()
             });
 
             _selectToolButton.SetBinding(ToggleButton.IsCheckedProperty, new Binding()
             {
-                Source = owner,
+                Source = pane,
                 Path = new PropertyPath("SelectMouseMode"),
                 Mode = BindingMode.TwoWay
             });
 
             _menuWideLayout.SetBinding(MenuItem.IsCheckedProperty, new Binding()
             {
-                Source = owner,
+                Source = pane,
                 Path = new PropertyPath("WideLayout"),
                 Mode = BindingMode.TwoWay
             });
