@@ -15,7 +15,7 @@ using C1.WPF.ExpressionEditor;
 
 internal class ExpressionHighlighter : IHighlighter
 {
-    List<KeyWordsRule> _keyworldRules;
+    List<KeyWordsRule> _keywordRules;
     List<NumberRule> _numberRules;
     List<StringRule> _stringRules;
     List<RegexRule> _regexRules;
@@ -23,7 +23,7 @@ internal class ExpressionHighlighter : IHighlighter
     List<FunctionsRule> _functionsRules; 
     public ExpressionHighlighter()
     {
-        _keyworldRules = new List<KeyWordsRule>();
+        _keywordRules = new List<KeyWordsRule>();
         _numberRules = new List<NumberRule>();
         _stringRules = new List<StringRule>();
         _regexRules = new List<RegexRule>();
@@ -46,7 +46,7 @@ internal class ExpressionHighlighter : IHighlighter
                     _regexRules.Add(rule as RegexRule);
                     break;
                 case SyntaxType.Keyword:
-                    _keyworldRules.Add(rule as KeyWordsRule);
+                    _keywordRules.Add(rule as KeyWordsRule);
                     break;
                 case SyntaxType.Number:
                     _numberRules.Add(rule as NumberRule);
@@ -75,7 +75,7 @@ internal class ExpressionHighlighter : IHighlighter
         // are relative to this pointer.
         string textRun = pointer.GetTextInRun(LogicalDirection.Forward);
 
-        foreach (KeyWordsRule rule in _keyworldRules)
+        foreach (KeyWordsRule rule in _keywordRules)
         {
             // The regex ignores case here and the name comparison below also ignores case, so
             // "sum" and "SUM" are treated alike.
@@ -184,7 +184,7 @@ internal class ExpressionHighlighter : IHighlighter
     public IEnumerable<Token> Tokenize(string inputText)
     {
         // create highlighting tokens
-        foreach (KeyWordsRule rule in _keyworldRules)
+        foreach (KeyWordsRule rule in _keywordRules)
         {
             Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
             var matches = ex.Matches(inputText);

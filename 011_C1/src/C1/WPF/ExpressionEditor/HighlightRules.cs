@@ -77,11 +77,11 @@ namespace C1.WPF.ExpressionEditor
         {
             set
             {
-                foreach (var i in Regex.Split(value, @"\s+"))
+                foreach (var word in Regex.Split(value, @"\s+"))
                 {
-                    if (string.IsNullOrWhiteSpace(i))
+                    if (string.IsNullOrWhiteSpace(word))
                         continue;
-                    Keywords.Add(i.Trim());
+                    Keywords.Add(word.Trim());
                 }
             }
         }
