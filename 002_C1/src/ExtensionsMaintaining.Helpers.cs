@@ -148,7 +148,7 @@ internal abstract class AccumulatingView<TView, TValue, TSum, TResult> : Aggrega
         }
         // Lets subclasses map the empty result to their own empty value, for example null for
         // nullable aggregates.
-        FinalizeAccumulator2(ref _sum, _justRebuilt);
+        FinalizeAccumulator(ref _sum, _justRebuilt);
         if (_justRebuilt != wasJustRebuilt)
             _anyChange = true;
 
@@ -156,64 +156,64 @@ internal abstract class AccumulatingView<TView, TValue, TSum, TResult> : Aggrega
         UpdateResult(false);
     }
     protected virtual bool EmptyIsValid { get { return true; } }
-    protected virtual void ResetAccumulator(ref TSum sum_) { }
-    protected virtual void AccumulateItem(ref TSum sum_, TView value, ref bool __helper_st_justRebuilded)
+    protected virtual void ResetAccumulator(ref TSum sum) { }
+    protected virtual void AccumulateItem(ref TSum sum, TView value, ref bool justRebuilt)
     {
-        sum_ = AddItem(sum_, value, ref __helper_st_justRebuilded);
+        sum = AddItem(sum, value, ref justRebuilt);
     }
-    protected virtual void FinalizeAccumulator2(ref TSum sum_, bool __helper_st_justRebuilded) { }
+    protected virtual void FinalizeAccumulator(ref TSum sum, bool justRebuilt) { }
 
-    protected virtual TSum AddItem(TSum sum_, TView value, ref bool __helper_st_justRebuilded)
-    {
-        if (value == null && !IncludeNulls)
-            return sum_;
-
-        TValue tValue = ValueSelector.Invoke(value);
-        return AddValue22222222(sum_, tValue, ref __helper_st_justRebuilded);
-    }
-    protected virtual TSum RemoveItem(TSum sum_, TView value)
+    protected virtual TSum AddItem(TSum sum, TView value, ref bool justRebuilt)
     {
         if (value == null && !IncludeNulls)
-            return sum_;
+            return sum;
 
         TValue tValue = ValueSelector.Invoke(value);
-        return RemoveValue(sum_, tValue);
+        return AddValue(sum, tValue, ref justRebuilt);
     }
-    protected virtual bool CanRemoveItem(TSum sum_, TView value)
+    protected virtual TSum RemoveItem(TSum sum, TView value)
+    {
+        if (value == null && !IncludeNulls)
+            return sum;
+
+        TValue tValue = ValueSelector.Invoke(value);
+        return RemoveValue(sum, tValue);
+    }
+    protected virtual bool CanRemoveItem(TSum sum, TView value)
     {
         if (value == null && !IncludeNulls)
             return true;
 
         TValue tValue = ValueSelector.Invoke(value);
-        return CanRemoveValue2(sum_, tValue);
+        return CanRemoveValue(sum, tValue);
     }
-    protected virtual TSum AddValue22222222(TSum sum_, TValue tValue, ref bool __helper_st_justRebuilded)
+    protected virtual TSum AddValue(TSum sum, TValue tValue, ref bool justRebuilt)
     {
         if (tValue == null && !IncludeNulls)
-            return sum_;
+            return sum;
 
         // Any non-null value counts as content, so the view is no longer in its just-rebuilt
         // state.
-        __helper_st_justRebuilded = false;
-        return _add.Invoke(sum_, tValue);
+        justRebuilt = false;
+        return _add.Invoke(sum, tValue);
     }
-    protected virtual TSum RemoveValue(TSum sum_, TValue tValue)
+    protected virtual TSum RemoveValue(TSum sum, TValue tValue)
     {
         if (tValue == null && !IncludeNulls)
-            return sum_;
+            return sum;
 
-        return _subtract.Invoke(sum_, tValue);
+        return _subtract.Invoke(sum, tValue);
     }
-    protected virtual bool CanRemoveValue2(TSum sum_, TValue tValue)
+    protected virtual bool CanRemoveValue(TSum sum, TValue tValue)
     {
         if (tValue == null && !IncludeNulls)
             return true;
 
-        return RemovalTest.Invoke(sum_, tValue);
+        return RemovalTest.Invoke(sum, tValue);
     }
-    protected virtual TResult ComputeResult(TSum sum_)
+    protected virtual TResult ComputeResult(TSum sum)
     {
-        return ResultSelector.Invoke(sum_);
+        return ResultSelector.Invoke(sum);
     }
 
     /// <summary>
@@ -338,7 +338,7 @@ internal abstract class AccumulatingView<TView, TValue, TSum, TResult> : Aggrega
         if (value == null)
             return false;
 
-        if (!CanRemoveValue2(_sum, value))
+        if (!CanRemoveValue(_sum, value))
             return true;
 
         _sum = RemoveValue(_sum, value);
@@ -423,9 +423,9 @@ internal class SeededView<TView, TValue, TSum, TResult> : AccumulatingView<TView
     {
         return new SeededView<TView, TValue, TSum, TResult>(source, Seed, AddOperator, RemoveOperator, RemovalTest, ValueSelector, ResultSelector);
     }
-    protected override void ResetAccumulator(ref TSum sum_)
+    protected override void ResetAccumulator(ref TSum sum)
     {
-        sum_ = Seed;
+        sum = Seed;
     }
 }
 
@@ -449,18 +449,18 @@ internal class FirstValueView<TView, TSum, TResult> : AccumulatingView<TView, TS
     {
         return new FirstValueView<TView, TSum, TResult>(source, AddOperator, RemoveOperator, RemovalTest, ValueSelector, ResultSelector);
     }
-    protected override TSum AddValue22222222(TSum sum_, TSum tValue, ref bool __helper_st_justRebuilded)
+    protected override TSum AddValue(TSum sum, TSum tValue, ref bool justRebuilt)
     {
         // Null values are ignored here even where IncludeNulls is true.
         if (tValue == null)
-            return sum_;
+            return sum;
 
-        if (__helper_st_justRebuilded)
+        if (justRebuilt)
         {
-            __helper_st_justRebuilded = false;
+            justRebuilt = false;
             return tValue;
         }
-        return base.AddValue22222222(sum_, tValue, ref __helper_st_justRebuilded);
+        return base.AddValue(sum, tValue, ref justRebuilt);
     }
     protected override bool EmptyIsValid { get { return false; } }
 }

@@ -37,23 +37,23 @@ internal class NullableCombineView<T> : LastValueView<T?> where T : struct
     {
         return new NullableCombineView<T>(source, _add);
     }
-    protected override void FinalizeAccumulator2(ref T? sum_, bool __helper_st_justRebuilded)
+    protected override void FinalizeAccumulator(ref T? sum, bool justRebuilt)
     {
-        if (__helper_st_justRebuilded)
-            sum_ = null;
+        if (justRebuilt)
+            sum = null;
     }
-    protected override T? AddValue22222222(T? sum_, T? tSum, ref bool __helper_st_justRebuilded)
+    protected override T? AddValue(T? sum, T? value, ref bool justRebuilt)
     {
-        if (!tSum.HasValue)
-            return sum_;
+        if (!value.HasValue)
+            return sum;
         // After a rebuild the accumulator is discarded so the first non-null value becomes the
         // result.
-        if (__helper_st_justRebuilded)
-            sum_ = null;
-        __helper_st_justRebuilded = false;
-        if (!sum_.HasValue)
-            return tSum;
-        return _add.Invoke(sum_.Value, tSum.Value);
+        if (justRebuilt)
+            sum = null;
+        justRebuilt = false;
+        if (!sum.HasValue)
+            return value;
+        return _add.Invoke(sum.Value, value.Value);
     }
     protected override bool EmptyIsValid { get { return true; } }
 }
@@ -87,21 +87,21 @@ internal class NullableExtremeView<TView, TValue> : ExtremeView<TView, TValue?> 
     {
         return new NullableExtremeView<TView, TValue>(source, _add, ValueSelector);
     }
-    protected override void FinalizeAccumulator2(ref TValue? sum_, bool __helper_st_justRebuilded)
+    protected override void FinalizeAccumulator(ref TValue? sum, bool justRebuilt)
     {
-        if (__helper_st_justRebuilded)
-            sum_ = null;
+        if (justRebuilt)
+            sum = null;
     }
-    protected override TValue? AddValue22222222(TValue? sum_, TValue? tSum, ref bool __helper_st_justRebuilded)
+    protected override TValue? AddValue(TValue? sum, TValue? value, ref bool justRebuilt)
     {
-        if (!tSum.HasValue)
-            return sum_;
-        if (__helper_st_justRebuilded)
-            sum_ = null;
-        __helper_st_justRebuilded = false;
-        if (!sum_.HasValue)
-            return tSum;
-        return _add.Invoke(sum_.Value, tSum.Value);
+        if (!value.HasValue)
+            return sum;
+        if (justRebuilt)
+            sum = null;
+        justRebuilt = false;
+        if (!sum.HasValue)
+            return value;
+        return _add.Invoke(sum.Value, value.Value);
     }
     protected override bool EmptyIsValid { get { return true; } }
 }
@@ -120,36 +120,36 @@ internal class MinMaxView<TView, TValue> : ExtremeView<TView, TValue>
     {
         return new MinMaxView<TView, TValue>(source, ValueSelector, _isMin);
     }
-    protected override void FinalizeAccumulator2(ref TValue sum_, bool __helper_st_justRebuilded)
+    protected override void FinalizeAccumulator(ref TValue sum, bool justRebuilt)
     {
-        if (__helper_st_justRebuilded)
-            sum_ = default(TValue);
+        if (justRebuilt)
+            sum = default(TValue);
     }
-    protected override TValue AddValue22222222(TValue sum_, TValue tSum, ref bool __helper_st_justRebuilded)
+    protected override TValue AddValue(TValue sum, TValue value, ref bool justRebuilt)
     {
-        if (tSum == null)
-            return sum_;
+        if (value == null)
+            return sum;
         // The non-short-circuit | evaluates both sides; either way the first value after a
         // rebuild, or after a null accumulator, becomes the current extreme.
-        if (sum_ == null | __helper_st_justRebuilded)
+        if (sum == null | justRebuilt)
         {
-            __helper_st_justRebuilded = false;
-            return tSum;
+            justRebuilt = false;
+            return value;
         }
-        int comparison = _comparer.Compare(tSum, sum_);
+        int comparison = _comparer.Compare(value, sum);
         if (comparison < 0 && _isMin || comparison > 0 && !_isMin)
-            return tSum;
-        return sum_;
+            return value;
+        return sum;
     }
-    protected override bool CanRemoveValue2(TValue sum_, TValue tSum)
+    protected override bool CanRemoveValue(TValue sum, TValue value)
     {
-        if (tSum == null)
+        if (value == null)
             return true;
-        if (sum_ == null)
+        if (sum == null)
             return true;
         // Only a value equal to the current extreme cannot be removed incrementally; with max 7,
         // removing 7 rebuilds, removing 5 keeps 7.
-        return _comparer.Compare(tSum, sum_) != 0;
+        return _comparer.Compare(value, sum) != 0;
     }
     protected override bool EmptyIsValid { get { return true; } }
 }

@@ -46,35 +46,35 @@ internal class AverageView<TView, TValue, TResult> : AccumulatingView<TView, TVa
     {
         return new AverageView<TView, TValue, TResult>(source, AddOperator2, SubtractOperator, ResultOperator, ValueSelector);
     }
-    protected override SumAndCount<TValue> AddValue22222222(SumAndCount<TValue> sum_, TValue value, ref bool __helper_st_justRebuilded)
+    protected override SumAndCount<TValue> AddValue(SumAndCount<TValue> sum, TValue value, ref bool justRebuilt)
     {
         SumAndCount<TValue> ret = new SumAndCount<TValue>()
         {
-            Sum = value == null ? sum_.Sum : __helper_st_justRebuilded ? value : AddOperator2.Invoke(sum_.Sum, value),
-            Count = __helper_st_justRebuilded ? 1 : sum_.Count + 1
+            Sum = value == null ? sum.Sum : justRebuilt ? value : AddOperator2.Invoke(sum.Sum, value),
+            Count = justRebuilt ? 1 : sum.Count + 1
         };
         if (value != null)
-            __helper_st_justRebuilded = false;
+            justRebuilt = false;
         return ret;
     }
-    protected override SumAndCount<TValue> RemoveValue(SumAndCount<TValue> sum_, TValue value)
+    protected override SumAndCount<TValue> RemoveValue(SumAndCount<TValue> sum, TValue value)
     {
         return new SumAndCount<TValue>()
         {
-            Sum = value == null ? sum_.Sum : SubtractOperator.Invoke(sum_.Sum, value),
-            Count = sum_.Count - 1
+            Sum = value == null ? sum.Sum : SubtractOperator.Invoke(sum.Sum, value),
+            Count = sum.Count - 1
         };
     }
     /// <summary>
     /// Subtraction is always possible for a sum, so removal never forces a rebuild.
     /// </summary>
-    protected override bool CanRemoveValue2(SumAndCount<TValue> sum_, TValue value)
+    protected override bool CanRemoveValue(SumAndCount<TValue> sum, TValue value)
     {
         return true;
     }
-    protected override TResult ComputeResult(SumAndCount<TValue> sum_)
+    protected override TResult ComputeResult(SumAndCount<TValue> sum)
     {
-        return ResultOperator.Invoke(sum_.Sum, sum_.Count);
+        return ResultOperator.Invoke(sum.Sum, sum.Count);
     }
     protected override bool EmptyIsValid { get { return false; } }
 }
@@ -99,39 +99,39 @@ internal class NullableAverageView<TView, TValue, TResult> : AverageView<TView, 
     {
         return new NullableAverageView<TView, TValue, TResult>(source, AddOperator2, SubtractOperator, ResultOperator, ValueSelector);
     }
-    protected override void FinalizeAccumulator2(ref SumAndCount<TValue?> sum_, bool __helper_st_justRebuilded)
+    protected override void FinalizeAccumulator(ref SumAndCount<TValue?> sum, bool justRebuilt)
     {
-        if (__helper_st_justRebuilded)
-            sum_.Sum = null;
+        if (justRebuilt)
+            sum.Sum = null;
     }
-    protected override void ResetAccumulator(ref SumAndCount<TValue?> sum_)
+    protected override void ResetAccumulator(ref SumAndCount<TValue?> sum)
     {
-        sum_.Sum = null;
-        sum_.Count = 0;
+        sum.Sum = null;
+        sum.Count = 0;
     }
-    protected override SumAndCount<TValue?> AddValue22222222(SumAndCount<TValue?> sum_, TValue? value, ref bool __helper_st_justRebuilded)
+    protected override SumAndCount<TValue?> AddValue(SumAndCount<TValue?> sum, TValue? value, ref bool justRebuilt)
     {
         if (value.HasValue)
-            __helper_st_justRebuilded = false;
+            justRebuilt = false;
         return new SumAndCount<TValue?>()
         {
-            Sum = !value.HasValue ? sum_.Sum : AddOperator2.Invoke(sum_.Sum.GetValueOrDefault(), value),
-            Count = value.HasValue ? sum_.Count + 1 : sum_.Count
+            Sum = !value.HasValue ? sum.Sum : AddOperator2.Invoke(sum.Sum.GetValueOrDefault(), value),
+            Count = value.HasValue ? sum.Count + 1 : sum.Count
         };
     }
-    protected override SumAndCount<TValue?> RemoveValue(SumAndCount<TValue?> sum_, TValue? value)
+    protected override SumAndCount<TValue?> RemoveValue(SumAndCount<TValue?> sum, TValue? value)
     {
-        int count = value.HasValue ? sum_.Count - 1 : sum_.Count;
+        int count = value.HasValue ? sum.Count - 1 : sum.Count;
         return new SumAndCount<TValue?>()
         {
-            Sum = count != 0 ? (!value.HasValue ? sum_.Sum : SubtractOperator.Invoke(sum_.Sum, value)) : null,
+            Sum = count != 0 ? (!value.HasValue ? sum.Sum : SubtractOperator.Invoke(sum.Sum, value)) : null,
             Count = count
         };
     }
-    protected override TResult? ComputeResult(SumAndCount<TValue?> sum_)
+    protected override TResult? ComputeResult(SumAndCount<TValue?> sum)
     {
-        if (sum_.Sum.HasValue)
-            return ResultOperator.Invoke(sum_.Sum, sum_.Count);
+        if (sum.Sum.HasValue)
+            return ResultOperator.Invoke(sum.Sum, sum.Count);
         return null;
     }
     protected override bool EmptyIsValid { get { return true; } }
@@ -170,16 +170,16 @@ internal class ConditionalCountView<TView> : CountView<TView>
         return new ConditionalCountView<TView>(source, _predicate);
     }
 
-    protected override void AccumulateItem(ref int sum_, TView value, ref bool __helper_st_justRebuilded)
+    protected override void AccumulateItem(ref int sum, TView value, ref bool justRebuilt)
     {
         if (_predicate.Invoke(value))
-            base.AccumulateItem(ref sum_, value, ref __helper_st_justRebuilded);
+            base.AccumulateItem(ref sum, value, ref justRebuilt);
     }
-    protected override int AddItem(int sum_, TView value, ref bool __helper_st_justRebuilded)
+    protected override int AddItem(int sum, TView value, ref bool justRebuilt)
     {
         if (!_predicate.Invoke(value))
-            return sum_;
-        return base.AddItem(sum_, value, ref __helper_st_justRebuilded);
+            return sum;
+        return base.AddItem(sum, value, ref justRebuilt);
     }
     protected override void AddEntry(Row<TView> row)
     {

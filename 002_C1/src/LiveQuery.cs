@@ -91,16 +91,16 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
         }
     }
 
-    public bool TryAdd(Row<TResult> row, int index, bool flag)
+    public bool TryAdd(Row<TResult> row, int index, bool notify)
     {
         // Adding checks against IsUnique (index flag 0) while removing checks against IsSorted
         // (index flag 1); keep the two pairings if either flag's meaning changes.
-        return ReplaceItem(row, IsUnique, index, flag);
+        return ReplaceItem(row, IsUnique, index, notify);
     }
 
-    public bool TryRemove(Row<TResult> row, int index, bool flag)
+    public bool TryRemove(Row<TResult> row, int index, bool notify)
     {
-        return ReplaceItem(row, IsSorted, index, flag);
+        return ReplaceItem(row, IsSorted, index, notify);
     }
 
     public override TResult ComputeItem(Row<TResult> row)
@@ -112,8 +112,8 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
     {
         get
         {
-            // The created flag, not a null check, guards the cache, because gg may return null and
-            // that null result must also be remembered, so gg is called at most once.
+            // The created flag, not a null check, guards the cache, because InvertFirst may return null and
+            // that null result must also be remembered, so InvertFirst is called at most once.
             if (!firstKeySelectorCreated)
             {
                 Function<TResult, TFirst> lambda = Lookup.InvertFirst();
@@ -133,7 +133,7 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
     {
         get
         {
-            // Same caching rule as FirstKeySelector: a null from gh is stored and never retried.
+            // Same caching rule as FirstKeySelector: a null from InvertSecond is stored and never retried.
             if (!secondKeySelectorCreated)
             {
                 Function<TResult, TSecond> lambda = Lookup.InvertSecond();
@@ -227,22 +227,21 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
     {
         // Descending maps to 1 and Ascending to 0; any other direction maps to -1, so only rows
         // the predicate reports as -1 are kept.
-        int num;
+        int side;
         switch (direction)
         {
             case SortDirection2.Descending:
-                num = 1;
+                side = 1;
                 break;
             case SortDirection2.Ascending:
-                num = 0;
+                side = 0;
                 break;
             default:
-                num = -1;
+                side = -1;
                 break;
         }
 
-        int num2 = num;
-        return ProcessRows(bindings, new RowPredicate(i => i == num2));
+        return ProcessRows(bindings, new RowPredicate(i => i == side));
     }
 
     public void InitializeWith(IIndexInitializer initializer, SortDirection2 direction, PropertyBinding[] bindings)
@@ -354,7 +353,7 @@ internal static class IdentityProvider<TFirst, TSecond>
     /// A shared query that ignores the first input and returns the second; both operands are null,
     /// so GetJoinSource yields null for either index.
     /// </summary>
-    public static readonly LiveQuery<TFirst, TSecond, TSecond> Instance = new LiveQuery<TFirst, TSecond, TSecond>(new BinaryFunction<TFirst, TSecond, TSecond>((Expression<Func<TFirst, TSecond, TSecond>>)((first, second) => second)), null, null);
+    public static readonly LiveQuery<TFirst, TSecond, TSecond> Instance = new LiveQuery<TFirst, TSecond, TSecond>(new BinaryFunction<TFirst, TSecond, TSecond>((first, second) => second), null, null);
 }
 
 internal abstract class ExpressionBase

@@ -33,14 +33,14 @@ internal class SwappedViewAdapter<TFirst, TSecond, TResult> : IViewSource<TFirst
     /// TryRemove forwards to the inner TryAdd and TryAdd to TryRemove; callers see the inner
     /// source's behaviour under the opposite name.
     /// </summary>
-    public bool TryRemove(Row<TResult> row, int index, bool flag)
+    public bool TryRemove(Row<TResult> row, int index, bool notify)
     {
-        return this.inner.TryAdd(row, index, flag);
+        return this.inner.TryAdd(row, index, notify);
     }
 
-    public bool TryAdd(Row<TResult> row, int index, bool flag)
+    public bool TryAdd(Row<TResult> row, int index, bool notify)
     {
-        return this.inner.TryRemove(row, index, flag);
+        return this.inner.TryRemove(row, index, notify);
     }
 
     /// <summary>

@@ -191,7 +191,7 @@ internal sealed class ViewRowPropertyDescriptor : PropertyDescriptor, IPropertyD
 		get { return descriptor.IsPublic(); }
 	}
 
-	PropertyChangeListener<object> IListenerProvider.CreateListener2()
+	PropertyChangeListener<object> IListenerProvider.CreateListener()
 	{
 		return PropertyChangeListener.CreateDefault(typeof(ViewRow));
 	}

@@ -204,7 +204,7 @@ namespace C1.LiveLinq
     /// </summary>
     internal void RouteChange(Row<TSource> item, GroupRow<TSource, TKey, TElement> row, int ordinal)
     {
-      // Rows flagged ax_ on either side are not moved.
+      // Rows flagged IsReplacingItem on either side are not moved.
       if (item.IsReplacingItem || row.IsReplacingItem)
       {
         return;
@@ -253,7 +253,7 @@ namespace C1.LiveLinq
               var oldRow = this.FindRow(change.Source, out oldOrdinal);
               var newValue = change.ChangeType == ChangeKind.Changed ? change.TypedValue : default(TSource);
               oldRow.Container.AddItem(change.Source, change.ChangeType == ChangeKind.Changed, newValue);
-              // When the group is unchanged, or either row is flagged ax_, the item stays where it
+              // When the group is unchanged, or either row is flagged IsReplacingItem, the item stays where it
               // is and only a change notice is raised for its group.
               if (!ReferenceEquals(row, oldRow) && !change.Source.IsReplacingItem && !oldRow.IsReplacingItem)
               {
@@ -424,7 +424,7 @@ namespace C1.LiveLinq
     {
       if (base.SkipValidationFor(row))
         return true;
-      // A group is skipped when all of its element rows are flagged ax_.
+      // A group is skipped when all of its element rows are flagged IsReplacingItem.
       return !row.Item.AsJoinOp<TSource>().AsRowSequence().Cast<Row<TElement>>().Any(item => !item.IsReplacingItem);
     }
 

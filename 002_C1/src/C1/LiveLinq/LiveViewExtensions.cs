@@ -103,10 +103,10 @@ namespace C1.LiveLinq
         /// <returns>The updatable equivalent to the target view.</returns>
         public static View<T> AsUpdatable<T>(this View<T> view)
         {
-            // A null view throws before ba_ or RootOp is read.
+            // A null view throws before IsUpdateTarget or RootOp is read.
             Argument.NotNull(view, "view");
 
-            // When ba_ is set no clone is made, so the caller gets back the very instance it
+            // When IsUpdateTarget is set no clone is made, so the caller gets back the very instance it
             // passed in.
             if (view.IsUpdateTarget)
                 return view;
@@ -132,10 +132,10 @@ namespace C1.LiveLinq
         /// <returns>The non-updatable equivalent to the target view.</returns>
         public static View<T> AsNonUpdatable<T>(this View<T> view)
         {
-            // A null view throws before ba_ is read.
+            // A null view throws before IsUpdateTarget is read.
             Argument.NotNull(view, "view");
 
-            // Only views with ba_ set are cloned, using the flag false. Other views come back as
+            // Only views with IsUpdateTarget set are cloned, using the flag false. Other views come back as
             // the same instance. Unlike AsUpdatable there is no IViewOwner check on this path, so
             // it never throws for group roots.
             if (view.IsUpdateTarget)
@@ -177,13 +177,13 @@ namespace C1.LiveLinq
         /// The same flag and ordinal go to either TryRemove or TryAdd, so one call site serves both
         /// directions of a change.
         /// </summary>
-        internal static bool DispatchCheck<TFirst, TSecond, TResult>(this IViewSource<TFirst, TSecond, TResult> source, Row<TResult> row, int ordinal, bool flag, bool remove)
+        internal static bool DispatchCheck<TFirst, TSecond, TResult>(this IViewSource<TFirst, TSecond, TResult> source, Row<TResult> row, int ordinal, bool notify, bool remove)
         {
             if (remove)
             {
-                return source.TryRemove(row, ordinal, flag);
+                return source.TryRemove(row, ordinal, notify);
             }
-            return source.TryAdd(row, ordinal, flag);
+            return source.TryAdd(row, ordinal, notify);
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace C1.LiveLinq
             // The view kind and all three lambdas together form the ViewKey, so aggregates that
             // differ in any lambda get separate keys. The delegate that builds the IdentityView is
             // handed to GetOrCreateView rather than run here.
-            return ViewKey.GetOrCreateView<TSource, TSource>(source, new ViewKey(ExpressionNodeKind.a, new LambdaExpression[] { funcAdd, funcRemove, funcRemoveDefined }), 
+            return ViewKey.GetOrCreateView<TSource, TSource>(source, new ViewKey(ExpressionNodeKind.AggregateItems, new LambdaExpression[] { funcAdd, funcRemove, funcRemoveDefined }), 
                 delegate
                     {
                         return new IdentityView<TSource>(source.GetArgument(), Lambda.ToFunc(funcAdd), Lambda.ToFunc(funcRemove), Lambda.ToFunc(funcRemoveDefined));
@@ -343,7 +343,7 @@ namespace C1.LiveLinq
         {
             // The seed is not part of the ViewKey; only the four lambdas are. It reaches the view
             // through the closure of the delegate.
-            return ViewKey.GetOrCreateView<TSource, TResult>(source, new ViewKey(ExpressionNodeKind.b, new LambdaExpression[] { funcAdd, funcRemove, funcRemoveDefined, resultSelector }), 
+            return ViewKey.GetOrCreateView<TSource, TResult>(source, new ViewKey(ExpressionNodeKind.AggregateWithResultSelector, new LambdaExpression[] { funcAdd, funcRemove, funcRemoveDefined, resultSelector }), 
                 delegate
                     {
                         // IdentitySelector passes each source item straight to the accumulators,
@@ -364,7 +364,7 @@ namespace C1.LiveLinq
 			// maintained without rescanning the view. The sum is cast to double before dividing,
 			// so a sum of 7 over 2 items gives 3.5 rather than 3.
 			return
-            ViewKey.GetOrCreateViewForSource<int, double>(source, ExpressionNodeKind.bq, delegate { return new AverageView<int, int, double>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => a + x), new BinaryFunction<int, int, int>((a, x) => a - x), new BinaryFunction<int, int, double>((a, x) => a / (double)x), IdentitySelector<int>.Instance); });
+            ViewKey.GetOrCreateViewForSource<int, double>(source, ExpressionNodeKind.AverageInt, delegate { return new AverageView<int, int, double>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => a + x), new BinaryFunction<int, int, int>((a, x) => a - x), new BinaryFunction<int, int, double>((a, x) => a / (double)x), IdentitySelector<int>.Instance); });
 		}
         
         public static AggregationView<int?, double?> LiveAverage(this View<int?> source)
@@ -372,7 +372,7 @@ namespace C1.LiveLinq
 			// Lifted int? arithmetic makes the sum null whenever either operand is null. A zero
 			// count yields a null average instead of a division, so an empty view reports null.
 			return
-            ViewKey.GetOrCreateViewForSource<int?, double?>(source, ExpressionNodeKind.br, delegate { return new NullableAverageView<int?, int, double>(source.GetArgument(), new BinaryFunction<int?, int?, int?>((a, x) => a + x), new BinaryFunction<int?, int?, int?>((a, x) => a - x), new BinaryFunction<int?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), IdentitySelector<int?>.Instance); });
+            ViewKey.GetOrCreateViewForSource<int?, double?>(source, ExpressionNodeKind.AverageNullableInt, delegate { return new NullableAverageView<int?, int, double>(source.GetArgument(), new BinaryFunction<int?, int?, int?>((a, x) => a + x), new BinaryFunction<int?, int?, int?>((a, x) => a - x), new BinaryFunction<int?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), IdentitySelector<int?>.Instance); });
 		}
         
         /// <summary>
@@ -382,7 +382,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, double> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, int>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.bs, new LambdaExpression[] { selector }), delegate { return new AverageView<TSource, int, double>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => a + x), new BinaryFunction<int, int, int>((a, x) => a - x), new BinaryFunction<int, int, double>((a, x) => a / (double)x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.AverageIntBy, new LambdaExpression[] { selector }), delegate { return new AverageView<TSource, int, double>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => a + x), new BinaryFunction<int, int, int>((a, x) => a - x), new BinaryFunction<int, int, double>((a, x) => a / (double)x), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -392,7 +392,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, double?> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, int?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.bt, new LambdaExpression[] { selector }), delegate { return new NullableAverageView<TSource, int, double>(source.GetArgument(), new BinaryFunction<int?, int?, int?>((a, x) => a + x), new BinaryFunction<int?, int?, int?>((a, x) => a - x), new BinaryFunction<int?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.AverageNullableIntBy, new LambdaExpression[] { selector }), delegate { return new NullableAverageView<TSource, int, double>(source.GetArgument(), new BinaryFunction<int?, int?, int?>((a, x) => a + x), new BinaryFunction<int?, int?, int?>((a, x) => a - x), new BinaryFunction<int?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -402,7 +402,7 @@ namespace C1.LiveLinq
         public static AggregationView<long, double> LiveAverage(this View<long> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<long, double>(source, ExpressionNodeKind.by, delegate { return new AverageView<long, long, double>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => a + x), new BinaryFunction<long, long, long>((a, x) => a - x), new BinaryFunction<long, int, double>((a, x) => a / (double)x), IdentitySelector<long>.Instance); });
+            ViewKey.GetOrCreateViewForSource<long, double>(source, ExpressionNodeKind.AverageLong, delegate { return new AverageView<long, long, double>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => a + x), new BinaryFunction<long, long, long>((a, x) => a - x), new BinaryFunction<long, int, double>((a, x) => a / (double)x), IdentitySelector<long>.Instance); });
 		}
         
         /// <summary>
@@ -411,19 +411,19 @@ namespace C1.LiveLinq
         public static AggregationView<long?, double?> LiveAverage(this View<long?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<long?, double?>(source, ExpressionNodeKind.bz, delegate { return new NullableAverageView<long?, long, double>(source.GetArgument(), new BinaryFunction<long?, long?, long?>((a, x) => a + x), new BinaryFunction<long?, long?, long?>((a, x) => a - x), new BinaryFunction<long?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), IdentitySelector<long?>.Instance); });
+            ViewKey.GetOrCreateViewForSource<long?, double?>(source, ExpressionNodeKind.AverageNullableLong, delegate { return new NullableAverageView<long?, long, double>(source.GetArgument(), new BinaryFunction<long?, long?, long?>((a, x) => a + x), new BinaryFunction<long?, long?, long?>((a, x) => a - x), new BinaryFunction<long?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), IdentitySelector<long?>.Instance); });
 		}
         
         public static AggregationView<TSource, double> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, long>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.ca, new LambdaExpression[] { selector }), delegate { return new AverageView<TSource, long, double>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => a + x), new BinaryFunction<long, long, long>((a, x) => a - x), new BinaryFunction<long, int, double>((a, x) => a / (double)x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.AverageLongBy, new LambdaExpression[] { selector }), delegate { return new AverageView<TSource, long, double>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => a + x), new BinaryFunction<long, long, long>((a, x) => a - x), new BinaryFunction<long, int, double>((a, x) => a / (double)x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, double?> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, long?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.cb, new LambdaExpression[] { selector }), delegate { return new NullableAverageView<TSource, long, double>(source.GetArgument(), new BinaryFunction<long?, long?, long?>((a, x) => a + x), new BinaryFunction<long?, long?, long?>((a, x) => a - x), new BinaryFunction<long?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.AverageNullableLongBy, new LambdaExpression[] { selector }), delegate { return new NullableAverageView<TSource, long, double>(source.GetArgument(), new BinaryFunction<long?, long?, long?>((a, x) => a + x), new BinaryFunction<long?, long?, long?>((a, x) => a - x), new BinaryFunction<long?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -433,7 +433,7 @@ namespace C1.LiveLinq
         public static AggregationView<decimal, decimal> LiveAverage(this View<decimal> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<decimal, decimal>(source, ExpressionNodeKind.bu, delegate { return new AverageView<decimal, decimal, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => a + x), new BinaryFunction<decimal, decimal, decimal>((a, x) => a - x), new BinaryFunction<decimal, int, decimal>((a, x) => a / x), IdentitySelector<decimal>.Instance); });
+            ViewKey.GetOrCreateViewForSource<decimal, decimal>(source, ExpressionNodeKind.AverageDecimal, delegate { return new AverageView<decimal, decimal, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => a + x), new BinaryFunction<decimal, decimal, decimal>((a, x) => a - x), new BinaryFunction<decimal, int, decimal>((a, x) => a / x), IdentitySelector<decimal>.Instance); });
 		}
         
         /// <summary>
@@ -443,19 +443,19 @@ namespace C1.LiveLinq
         public static AggregationView<decimal?, decimal?> LiveAverage(this View<decimal?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<decimal?, decimal?>(source, ExpressionNodeKind.bv, delegate { return new NullableAverageView<decimal?, decimal, decimal>(source.GetArgument(), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a + x), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a - x), new BinaryFunction<decimal?, int, decimal?>((a, x) => x == 0 ? null : a / (decimal)x), IdentitySelector<decimal?>.Instance); });
+            ViewKey.GetOrCreateViewForSource<decimal?, decimal?>(source, ExpressionNodeKind.AverageNullableDecimal, delegate { return new NullableAverageView<decimal?, decimal, decimal>(source.GetArgument(), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a + x), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a - x), new BinaryFunction<decimal?, int, decimal?>((a, x) => x == 0 ? null : a / (decimal)x), IdentitySelector<decimal?>.Instance); });
 		}
         
         public static AggregationView<TSource, decimal> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, decimal>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, decimal>(source, new ViewKey(ExpressionNodeKind.bw, new LambdaExpression[] { selector }), delegate { return new AverageView<TSource, decimal, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => a + x), new BinaryFunction<decimal, decimal, decimal>((a, x) => a - x), new BinaryFunction<decimal, int, decimal>((a, x) => a / x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal>(source, new ViewKey(ExpressionNodeKind.AverageDecimalBy, new LambdaExpression[] { selector }), delegate { return new AverageView<TSource, decimal, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => a + x), new BinaryFunction<decimal, decimal, decimal>((a, x) => a - x), new BinaryFunction<decimal, int, decimal>((a, x) => a / x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, decimal?> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, decimal?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, decimal?>(source, new ViewKey(ExpressionNodeKind.bx, new LambdaExpression[] { selector }), delegate { return new NullableAverageView<TSource, decimal, decimal>(source.GetArgument(), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a + x), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a - x), new BinaryFunction<decimal?, int, decimal?>((a, x) => x == 0 ? null : a / (decimal)x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal?>(source, new ViewKey(ExpressionNodeKind.AverageNullableDecimalBy, new LambdaExpression[] { selector }), delegate { return new NullableAverageView<TSource, decimal, decimal>(source.GetArgument(), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a + x), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a - x), new BinaryFunction<decimal?, int, decimal?>((a, x) => x == 0 ? null : a / (decimal)x), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -465,7 +465,7 @@ namespace C1.LiveLinq
         public static AggregationView<double, double> LiveAverage(this View<double> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<double, double>(source, ExpressionNodeKind.cc, delegate { return new AverageView<double, double, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => a + x), new BinaryFunction<double, double, double>((a, x) => a - x), new BinaryFunction<double, int, double>((a, x) => a / x), IdentitySelector<double>.Instance); });
+            ViewKey.GetOrCreateViewForSource<double, double>(source, ExpressionNodeKind.AverageDouble, delegate { return new AverageView<double, double, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => a + x), new BinaryFunction<double, double, double>((a, x) => a - x), new BinaryFunction<double, int, double>((a, x) => a / x), IdentitySelector<double>.Instance); });
 		}
         
         /// <summary>
@@ -474,19 +474,19 @@ namespace C1.LiveLinq
         public static AggregationView<double?, double?> LiveAverage(this View<double?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<double?, double?>(source, ExpressionNodeKind.cd, delegate { return new NullableAverageView<double?, double, double>(source.GetArgument(), new BinaryFunction<double?, double?, double?>((a, x) => a + x), new BinaryFunction<double?, double?, double?>((a, x) => a - x), new BinaryFunction<double?, int, double?>((a, x) => x == 0 ? null : a / (double)x), IdentitySelector<double?>.Instance); });
+            ViewKey.GetOrCreateViewForSource<double?, double?>(source, ExpressionNodeKind.AverageNullableDouble, delegate { return new NullableAverageView<double?, double, double>(source.GetArgument(), new BinaryFunction<double?, double?, double?>((a, x) => a + x), new BinaryFunction<double?, double?, double?>((a, x) => a - x), new BinaryFunction<double?, int, double?>((a, x) => x == 0 ? null : a / (double)x), IdentitySelector<double?>.Instance); });
 		}
         
         public static AggregationView<TSource, double> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, double>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.ce, new LambdaExpression[] { selector }), delegate { return new AverageView<TSource, double, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => a + x), new BinaryFunction<double, double, double>((a, x) => a - x), new BinaryFunction<double, int, double>((a, x) => a / x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.AverageDoubleBy, new LambdaExpression[] { selector }), delegate { return new AverageView<TSource, double, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => a + x), new BinaryFunction<double, double, double>((a, x) => a - x), new BinaryFunction<double, int, double>((a, x) => a / x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, double?> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, double?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.cf, new LambdaExpression[] { selector }), delegate { return new NullableAverageView<TSource, double, double>(source.GetArgument(), new BinaryFunction<double?, double?, double?>((a, x) => a + x), new BinaryFunction<double?, double?, double?>((a, x) => a - x), new BinaryFunction<double?, int, double?>((a, x) => x == 0 ? null : a / (double)x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.AverageNullableDoubleBy, new LambdaExpression[] { selector }), delegate { return new NullableAverageView<TSource, double, double>(source.GetArgument(), new BinaryFunction<double?, double?, double?>((a, x) => a + x), new BinaryFunction<double?, double?, double?>((a, x) => a - x), new BinaryFunction<double?, int, double?>((a, x) => x == 0 ? null : a / (double)x), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -496,7 +496,7 @@ namespace C1.LiveLinq
         public static AggregationView<float, double> LiveAverage(this View<float> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<float, double>(source, ExpressionNodeKind.cg, delegate { return new AverageView<float, float, double>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => a + x), new BinaryFunction<float, float, float>((a, x) => a - x), new BinaryFunction<float, int, double>((a, x) => a / (double)x), IdentitySelector<float>.Instance); });
+            ViewKey.GetOrCreateViewForSource<float, double>(source, ExpressionNodeKind.AverageFloat, delegate { return new AverageView<float, float, double>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => a + x), new BinaryFunction<float, float, float>((a, x) => a - x), new BinaryFunction<float, int, double>((a, x) => a / (double)x), IdentitySelector<float>.Instance); });
 		}
         
         /// <summary>
@@ -506,19 +506,19 @@ namespace C1.LiveLinq
         public static AggregationView<float?, double?> LiveAverage(this View<float?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<float?, double?>(source, ExpressionNodeKind.ch, delegate { return new NullableAverageView<float?, float, double>(source.GetArgument(), new BinaryFunction<float?, float?, float?>((a, x) => a + x), new BinaryFunction<float?, float?, float?>((a, x) => a - x), new BinaryFunction<float?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), IdentitySelector<float?>.Instance); });
+            ViewKey.GetOrCreateViewForSource<float?, double?>(source, ExpressionNodeKind.AverageNullableFloat, delegate { return new NullableAverageView<float?, float, double>(source.GetArgument(), new BinaryFunction<float?, float?, float?>((a, x) => a + x), new BinaryFunction<float?, float?, float?>((a, x) => a - x), new BinaryFunction<float?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), IdentitySelector<float?>.Instance); });
 		}
         
         public static AggregationView<TSource, double> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, float>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.ci, new LambdaExpression[] { selector }), delegate { return new AverageView<TSource, float, double>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => a + x), new BinaryFunction<float, float, float>((a, x) => a - x), new BinaryFunction<float, int, double>((a, x) => a / (double)x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.AverageFloatBy, new LambdaExpression[] { selector }), delegate { return new AverageView<TSource, float, double>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => a + x), new BinaryFunction<float, float, float>((a, x) => a - x), new BinaryFunction<float, int, double>((a, x) => a / (double)x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, double?> LiveAverage<TSource>(this View<TSource> source, Expression<Func<TSource, float?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.cj, new LambdaExpression[] { selector }), delegate { return new NullableAverageView<TSource, float, double>(source.GetArgument(), new BinaryFunction<float?, float?, float?>((a, x) => a + x), new BinaryFunction<float?, float?, float?>((a, x) => a - x), new BinaryFunction<float?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.AverageNullableFloatBy, new LambdaExpression[] { selector }), delegate { return new NullableAverageView<TSource, float, double>(source.GetArgument(), new BinaryFunction<float?, float?, float?>((a, x) => a + x), new BinaryFunction<float?, float?, float?>((a, x) => a - x), new BinaryFunction<float?, int, double?>((a, x) => x == 0 ? null : (double?)a / (double)x), Lambda.ToFunc(selector)); });
 		}
         #endregion
 
@@ -540,7 +540,7 @@ namespace C1.LiveLinq
         {
             // The key holds only the view kind and the source, since a plain count has no lambda
             // to tell views apart.
-            return ViewKey.GetOrCreateViewForSource<T, int>(source, ExpressionNodeKind.c, delegate { return new CountView<T>(source.GetArgument()); });
+            return ViewKey.GetOrCreateViewForSource<T, int>(source, ExpressionNodeKind.CountAll, delegate { return new CountView<T>(source.GetArgument()); });
         }
         /// <summary>
         /// LINQ extension function for counting the elements of a live view.
@@ -553,7 +553,7 @@ namespace C1.LiveLinq
         {
             // The predicate is compiled once into a Func, which is handed to ConditionalCountView
             // with the source.
-            return ViewKey.GetOrCreateView<T, int>(source, new ViewKey(ExpressionNodeKind.d, new LambdaExpression[] { predicate }), delegate { return new ConditionalCountView<T>(source.GetArgument(), Lambda.ToFunc(predicate)); });
+            return ViewKey.GetOrCreateView<T, int>(source, new ViewKey(ExpressionNodeKind.CountWhere, new LambdaExpression[] { predicate }), delegate { return new ConditionalCountView<T>(source.GetArgument(), Lambda.ToFunc(predicate)); });
         }
         #endregion
         #endregion
@@ -570,7 +570,7 @@ namespace C1.LiveLinq
         public static AggregationView<int, int> LiveMin(this View<int> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<int, int>(source, ExpressionNodeKind.y, delegate { return new LastValueView<int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Min(a, x))); });
+            ViewKey.GetOrCreateViewForSource<int, int>(source, ExpressionNodeKind.MinInt, delegate { return new LastValueView<int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Min(a, x))); });
 		}
         
         public static AggregationView<int?, int?> LiveMin(this View<int?> source)
@@ -578,7 +578,7 @@ namespace C1.LiveLinq
 			// The combiner works on the underlying non-nullable type, so NullableCombineView
 			// unwraps the values before folding.
 			return
-            ViewKey.GetOrCreateViewForSource<int?, int?>(source, ExpressionNodeKind.aa, delegate { return new NullableCombineView<int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Min(a, x))); });
+            ViewKey.GetOrCreateViewForSource<int?, int?>(source, ExpressionNodeKind.MinNullableInt, delegate { return new NullableCombineView<int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Min(a, x))); });
 		}
         
         /// <summary>
@@ -587,7 +587,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, int> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, int>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, int>(source, new ViewKey(ExpressionNodeKind.z, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, int>(source, new ViewKey(ExpressionNodeKind.MinIntBy, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -597,223 +597,223 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, int?> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, int?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, int?>(source, new ViewKey(ExpressionNodeKind.ab, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, int?>(source, new ViewKey(ExpressionNodeKind.MinNullableIntBy, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<int, int> LiveMax(this View<int> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<int, int>(source, ExpressionNodeKind.ac, delegate { return new LastValueView<int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Max(a, x))); });
+            ViewKey.GetOrCreateViewForSource<int, int>(source, ExpressionNodeKind.MaxInt, delegate { return new LastValueView<int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Max(a, x))); });
 		}
         
         public static AggregationView<int?, int?> LiveMax(this View<int?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<int?, int?>(source, ExpressionNodeKind.ae, delegate { return new NullableCombineView<int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Max(a, x))); });
+            ViewKey.GetOrCreateViewForSource<int?, int?>(source, ExpressionNodeKind.MaxNullableInt, delegate { return new NullableCombineView<int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Max(a, x))); });
 		}
         
         public static AggregationView<TSource, int> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, int>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, int>(source, new ViewKey(ExpressionNodeKind.ad, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, int>(source, new ViewKey(ExpressionNodeKind.MaxIntBy, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, int?> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, int?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, int?>(source, new ViewKey(ExpressionNodeKind.af, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, int?>(source, new ViewKey(ExpressionNodeKind.MaxNullableIntBy, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<decimal, decimal> LiveMin(this View<decimal> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<decimal, decimal>(source, ExpressionNodeKind.ag, delegate { return new LastValueView<decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Min(a, x))); });
+            ViewKey.GetOrCreateViewForSource<decimal, decimal>(source, ExpressionNodeKind.MinDecimal, delegate { return new LastValueView<decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Min(a, x))); });
 		}
         
         public static AggregationView<decimal?, decimal?> LiveMin(this View<decimal?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<decimal?, decimal?>(source, ExpressionNodeKind.ai, delegate { return new NullableCombineView<decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Min(a, x))); });
+            ViewKey.GetOrCreateViewForSource<decimal?, decimal?>(source, ExpressionNodeKind.MinNullableDecimal, delegate { return new NullableCombineView<decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Min(a, x))); });
 		}
         
         public static AggregationView<TSource, decimal> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, decimal>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, decimal>(source, new ViewKey(ExpressionNodeKind.ah, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal>(source, new ViewKey(ExpressionNodeKind.MinDecimalBy, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, decimal?> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, decimal?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, decimal?>(source, new ViewKey(ExpressionNodeKind.aj, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal?>(source, new ViewKey(ExpressionNodeKind.MinNullableDecimalBy, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<decimal, decimal> LiveMax(this View<decimal> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<decimal, decimal>(source, ExpressionNodeKind.ak, delegate { return new LastValueView<decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Max(a, x))); });
+            ViewKey.GetOrCreateViewForSource<decimal, decimal>(source, ExpressionNodeKind.MaxDecimal, delegate { return new LastValueView<decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Max(a, x))); });
 		}
         
         public static AggregationView<decimal?, decimal?> LiveMax(this View<decimal?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<decimal?, decimal?>(source, ExpressionNodeKind.am, delegate { return new NullableCombineView<decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Max(a, x))); });
+            ViewKey.GetOrCreateViewForSource<decimal?, decimal?>(source, ExpressionNodeKind.MaxNullableDecimal, delegate { return new NullableCombineView<decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Max(a, x))); });
 		}
         
         public static AggregationView<TSource, decimal> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, decimal>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, decimal>(source, new ViewKey(ExpressionNodeKind.al, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal>(source, new ViewKey(ExpressionNodeKind.MaxDecimalBy, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, decimal?> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, decimal?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, decimal?>(source, new ViewKey(ExpressionNodeKind.an, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal?>(source, new ViewKey(ExpressionNodeKind.MaxNullableDecimalBy, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<long, long> LiveMin(this View<long> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<long, long>(source, ExpressionNodeKind.ao, delegate { return new LastValueView<long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Min(a, x))); });
+            ViewKey.GetOrCreateViewForSource<long, long>(source, ExpressionNodeKind.MinLong, delegate { return new LastValueView<long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Min(a, x))); });
 		}
         
         public static AggregationView<long?, long?> LiveMin(this View<long?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<long?, long?>(source, ExpressionNodeKind.aq, delegate { return new NullableCombineView<long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Min(a, x))); });
+            ViewKey.GetOrCreateViewForSource<long?, long?>(source, ExpressionNodeKind.MinNullableLong, delegate { return new NullableCombineView<long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Min(a, x))); });
 		}
         
         public static AggregationView<TSource, long> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, long>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, long>(source, new ViewKey(ExpressionNodeKind.ap, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, long>(source, new ViewKey(ExpressionNodeKind.MinLongBy, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, long?> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, long?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, long?>(source, new ViewKey(ExpressionNodeKind.ar, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, long?>(source, new ViewKey(ExpressionNodeKind.MinNullableLongBy, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<long, long> LiveMax(this View<long> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<long, long>(source, ExpressionNodeKind.@as, delegate { return new LastValueView<long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Max(a, x))); });
+            ViewKey.GetOrCreateViewForSource<long, long>(source, ExpressionNodeKind.MaxLong, delegate { return new LastValueView<long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Max(a, x))); });
 		}
         
         public static AggregationView<long?, long?> LiveMax(this View<long?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<long?, long?>(source, ExpressionNodeKind.au, delegate { return new NullableCombineView<long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Max(a, x))); });
+            ViewKey.GetOrCreateViewForSource<long?, long?>(source, ExpressionNodeKind.MaxNullableLong, delegate { return new NullableCombineView<long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Max(a, x))); });
 		}
         
         public static AggregationView<TSource, long> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, long>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, long>(source, new ViewKey(ExpressionNodeKind.at, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, long>(source, new ViewKey(ExpressionNodeKind.MaxLongBy, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, long?> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, long?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, long?>(source, new ViewKey(ExpressionNodeKind.av, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, long?>(source, new ViewKey(ExpressionNodeKind.MaxNullableLongBy, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<double, double> LiveMin(this View<double> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<double, double>(source, ExpressionNodeKind.aw, delegate { return new LastValueView<double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Min(a, x))); });
+            ViewKey.GetOrCreateViewForSource<double, double>(source, ExpressionNodeKind.MinDouble, delegate { return new LastValueView<double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Min(a, x))); });
 		}
         
         public static AggregationView<double?, double?> LiveMin(this View<double?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<double?, double?>(source, ExpressionNodeKind.ay, delegate { return new NullableCombineView<double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Min(a, x))); });
+            ViewKey.GetOrCreateViewForSource<double?, double?>(source, ExpressionNodeKind.MinNullableDouble, delegate { return new NullableCombineView<double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Min(a, x))); });
 		}
         
         public static AggregationView<TSource, double> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, double>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.ax, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.MinDoubleBy, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, double?> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, double?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.az, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.MinNullableDoubleBy, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<double, double> LiveMax(this View<double> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<double, double>(source, ExpressionNodeKind.ba, delegate { return new LastValueView<double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Max(a, x))); });
+            ViewKey.GetOrCreateViewForSource<double, double>(source, ExpressionNodeKind.MaxDouble, delegate { return new LastValueView<double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Max(a, x))); });
 		}
         
         public static AggregationView<double?, double?> LiveMax(this View<double?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<double?, double?>(source, ExpressionNodeKind.bc, delegate { return new NullableCombineView<double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Max(a, x))); });
+            ViewKey.GetOrCreateViewForSource<double?, double?>(source, ExpressionNodeKind.MaxNullableDouble, delegate { return new NullableCombineView<double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Max(a, x))); });
 		}
         
         public static AggregationView<TSource, double> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, double>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.bb, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.MaxDoubleBy, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, double?> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, double?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.bd, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.MaxNullableDoubleBy, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<float, float> LiveMin(this View<float> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<float, float>(source, ExpressionNodeKind.be, delegate { return new LastValueView<float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Min(a, x))); });
+            ViewKey.GetOrCreateViewForSource<float, float>(source, ExpressionNodeKind.MinFloat, delegate { return new LastValueView<float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Min(a, x))); });
 		}
         
         public static AggregationView<float?, float?> LiveMin(this View<float?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<float?, float?>(source, ExpressionNodeKind.bg, delegate { return new NullableCombineView<float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Min(a, x))); });
+            ViewKey.GetOrCreateViewForSource<float?, float?>(source, ExpressionNodeKind.MinNullableFloat, delegate { return new NullableCombineView<float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Min(a, x))); });
 		}
         
         public static AggregationView<TSource, float> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, float>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, float>(source, new ViewKey(ExpressionNodeKind.bf, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, float>(source, new ViewKey(ExpressionNodeKind.MinFloatBy, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, float?> LiveMin<TSource>(this View<TSource> source, Expression<Func<TSource, float?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, float?>(source, new ViewKey(ExpressionNodeKind.bh, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, float?>(source, new ViewKey(ExpressionNodeKind.MinNullableFloatBy, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Min(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<float, float> LiveMax(this View<float> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<float, float>(source, ExpressionNodeKind.bi, delegate { return new LastValueView<float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Max(a, x))); });
+            ViewKey.GetOrCreateViewForSource<float, float>(source, ExpressionNodeKind.MaxFloat, delegate { return new LastValueView<float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Max(a, x))); });
 		}
         
         public static AggregationView<float?, float?> LiveMax(this View<float?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<float?, float?>(source, ExpressionNodeKind.bk, delegate { return new NullableCombineView<float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Max(a, x))); });
+            ViewKey.GetOrCreateViewForSource<float?, float?>(source, ExpressionNodeKind.MaxNullableFloat, delegate { return new NullableCombineView<float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Max(a, x))); });
 		}
         
         public static AggregationView<TSource, float> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, float>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, float>(source, new ViewKey(ExpressionNodeKind.bj, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, float>(source, new ViewKey(ExpressionNodeKind.MaxFloatBy, new LambdaExpression[] { selector }), delegate { return new ExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, float?> LiveMax<TSource>(this View<TSource> source, Expression<Func<TSource, float?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, float?>(source, new ViewKey(ExpressionNodeKind.bl, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, float?>(source, new ViewKey(ExpressionNodeKind.MaxNullableFloatBy, new LambdaExpression[] { selector }), delegate { return new NullableExtremeView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => Math.Max(a, x)), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -824,7 +824,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, TResult> LiveMin<TSource, TResult>(this View<TSource> source, Expression<Func<TSource, TResult>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, TResult>(source, new ViewKey(ExpressionNodeKind.bn, new LambdaExpression[] { selector }), delegate { return new MinMaxView<TSource, TResult>(source.GetArgument(), Lambda.ToFunc(selector), true); });
+            ViewKey.GetOrCreateView<TSource, TResult>(source, new ViewKey(ExpressionNodeKind.MinGenericBy, new LambdaExpression[] { selector }), delegate { return new MinMaxView<TSource, TResult>(source.GetArgument(), Lambda.ToFunc(selector), true); });
 		}
         
         /// <summary>
@@ -834,7 +834,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, TSource> LiveMin<TSource>(this View<TSource> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, TSource>(source, ExpressionNodeKind.bm, delegate { return new MinMaxView<TSource, TSource>(source.GetArgument(), IdentitySelector<TSource>.Instance, true); });
+            ViewKey.GetOrCreateViewForSource<TSource, TSource>(source, ExpressionNodeKind.MinGeneric, delegate { return new MinMaxView<TSource, TSource>(source.GetArgument(), IdentitySelector<TSource>.Instance, true); });
 		}
         
         /// <summary>
@@ -843,13 +843,13 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, TResult> LiveMax<TSource, TResult>(this View<TSource> source, Expression<Func<TSource, TResult>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, TResult>(source, new ViewKey(ExpressionNodeKind.bp, new LambdaExpression[] { selector }), delegate { return new MinMaxView<TSource, TResult>(source.GetArgument(), Lambda.ToFunc(selector), false); });
+            ViewKey.GetOrCreateView<TSource, TResult>(source, new ViewKey(ExpressionNodeKind.MaxGenericBy, new LambdaExpression[] { selector }), delegate { return new MinMaxView<TSource, TResult>(source.GetArgument(), Lambda.ToFunc(selector), false); });
 		}
         
         public static AggregationView<TSource, TSource> LiveMax<TSource>(this View<TSource> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<TSource, TSource>(source, ExpressionNodeKind.bo, delegate { return new MinMaxView<TSource, TSource>(source.GetArgument(), IdentitySelector<TSource>.Instance, false); });
+            ViewKey.GetOrCreateViewForSource<TSource, TSource>(source, ExpressionNodeKind.MaxGeneric, delegate { return new MinMaxView<TSource, TSource>(source.GetArgument(), IdentitySelector<TSource>.Instance, false); });
 		}
         #endregion
 
@@ -870,7 +870,7 @@ namespace C1.LiveLinq
         public static AggregationView<int, int> LiveSum(this View<int> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<int, int>(source, ExpressionNodeKind.e, delegate { return new DefaultSeedView<int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => a + x), new BinaryFunction<int, int, int>((a, x) => a - x)); });
+            ViewKey.GetOrCreateViewForSource<int, int>(source, ExpressionNodeKind.SumInt, delegate { return new DefaultSeedView<int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => a + x), new BinaryFunction<int, int, int>((a, x) => a - x)); });
 		}
         
         /// <summary>
@@ -879,7 +879,7 @@ namespace C1.LiveLinq
         public static AggregationView<int?, int?> LiveSum(this View<int?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<int?, int?>(source, ExpressionNodeKind.f, delegate { return new NullableDefaultSeedView<int>(source.GetArgument(), new BinaryFunction<int?, int?, int?>((a, x) => a + x), new BinaryFunction<int?, int?, int?>((a, x) => a - x)); });
+            ViewKey.GetOrCreateViewForSource<int?, int?>(source, ExpressionNodeKind.SumNullableInt, delegate { return new NullableDefaultSeedView<int>(source.GetArgument(), new BinaryFunction<int?, int?, int?>((a, x) => a + x), new BinaryFunction<int?, int?, int?>((a, x) => a - x)); });
 		}
         
         /// <summary>
@@ -889,7 +889,7 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, int> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, int>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, int>(source, new ViewKey(ExpressionNodeKind.g, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => a + x), new BinaryFunction<int, int, int>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, int>(source, new ViewKey(ExpressionNodeKind.SumIntBy, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, int>(source.GetArgument(), new BinaryFunction<int, int, int>((a, x) => a + x), new BinaryFunction<int, int, int>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -899,55 +899,55 @@ namespace C1.LiveLinq
         public static AggregationView<TSource, int?> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, int?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, int?>(source, new ViewKey(ExpressionNodeKind.h, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, int>(source.GetArgument(), new BinaryFunction<int?, int?, int?>((a, x) => a + x), new BinaryFunction<int?, int?, int?>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, int?>(source, new ViewKey(ExpressionNodeKind.SumNullableIntBy, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, int>(source.GetArgument(), new BinaryFunction<int?, int?, int?>((a, x) => a + x), new BinaryFunction<int?, int?, int?>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<decimal, decimal> LiveSum(this View<decimal> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<decimal, decimal>(source, ExpressionNodeKind.i, delegate { return new DefaultSeedView<decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => a + x), new BinaryFunction<decimal, decimal, decimal>((a, x) => a - x)); });
+            ViewKey.GetOrCreateViewForSource<decimal, decimal>(source, ExpressionNodeKind.SumDecimal, delegate { return new DefaultSeedView<decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => a + x), new BinaryFunction<decimal, decimal, decimal>((a, x) => a - x)); });
 		}
         
         public static AggregationView<decimal?, decimal?> LiveSum(this View<decimal?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<decimal?, decimal?>(source, ExpressionNodeKind.j, delegate { return new NullableDefaultSeedView<decimal>(source.GetArgument(), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a + x), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a - x)); });
+            ViewKey.GetOrCreateViewForSource<decimal?, decimal?>(source, ExpressionNodeKind.SumNullableDecimal, delegate { return new NullableDefaultSeedView<decimal>(source.GetArgument(), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a + x), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a - x)); });
 		}
         
         public static AggregationView<TSource, decimal> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, decimal>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, decimal>(source, new ViewKey(ExpressionNodeKind.k, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => a + x), new BinaryFunction<decimal, decimal, decimal>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal>(source, new ViewKey(ExpressionNodeKind.SumDecimalBy, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal, decimal, decimal>((a, x) => a + x), new BinaryFunction<decimal, decimal, decimal>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, decimal?> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, decimal?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, decimal?>(source, new ViewKey(ExpressionNodeKind.l, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a + x), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, decimal?>(source, new ViewKey(ExpressionNodeKind.SumNullableDecimalBy, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, decimal>(source.GetArgument(), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a + x), new BinaryFunction<decimal?, decimal?, decimal?>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<long, long> LiveSum(this View<long> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<long, long>(source, ExpressionNodeKind.m, delegate { return new DefaultSeedView<long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => a + x), new BinaryFunction<long, long, long>((a, x) => a - x)); });
+            ViewKey.GetOrCreateViewForSource<long, long>(source, ExpressionNodeKind.SumLong, delegate { return new DefaultSeedView<long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => a + x), new BinaryFunction<long, long, long>((a, x) => a - x)); });
 		}
         
         public static AggregationView<long?, long?> LiveSum(this View<long?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<long?, long?>(source, ExpressionNodeKind.n, delegate { return new NullableDefaultSeedView<long>(source.GetArgument(), new BinaryFunction<long?, long?, long?>((a, x) => a + x), new BinaryFunction<long?, long?, long?>((a, x) => a - x)); });
+            ViewKey.GetOrCreateViewForSource<long?, long?>(source, ExpressionNodeKind.SumNullableLong, delegate { return new NullableDefaultSeedView<long>(source.GetArgument(), new BinaryFunction<long?, long?, long?>((a, x) => a + x), new BinaryFunction<long?, long?, long?>((a, x) => a - x)); });
 		}
         
         public static AggregationView<TSource, long> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, long>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, long>(source, new ViewKey(ExpressionNodeKind.o, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => a + x), new BinaryFunction<long, long, long>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, long>(source, new ViewKey(ExpressionNodeKind.SumLongBy, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, long>(source.GetArgument(), new BinaryFunction<long, long, long>((a, x) => a + x), new BinaryFunction<long, long, long>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, long?> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, long?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, long?>(source, new ViewKey(ExpressionNodeKind.p, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, long>(source.GetArgument(), new BinaryFunction<long?, long?, long?>((a, x) => a + x), new BinaryFunction<long?, long?, long?>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, long?>(source, new ViewKey(ExpressionNodeKind.SumNullableLongBy, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, long>(source.GetArgument(), new BinaryFunction<long?, long?, long?>((a, x) => a + x), new BinaryFunction<long?, long?, long?>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -957,25 +957,25 @@ namespace C1.LiveLinq
         public static AggregationView<double, double> LiveSum(this View<double> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<double, double>(source, ExpressionNodeKind.q, delegate { return new DefaultSeedView<double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => a + x), new BinaryFunction<double, double, double>((a, x) => a - x)); });
+            ViewKey.GetOrCreateViewForSource<double, double>(source, ExpressionNodeKind.SumDouble, delegate { return new DefaultSeedView<double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => a + x), new BinaryFunction<double, double, double>((a, x) => a - x)); });
 		}
         
         public static AggregationView<double?, double?> LiveSum(this View<double?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<double?, double?>(source, ExpressionNodeKind.r, delegate { return new NullableDefaultSeedView<double>(source.GetArgument(), new BinaryFunction<double?, double?, double?>((a, x) => a + x), new BinaryFunction<double?, double?, double?>((a, x) => a - x)); });
+            ViewKey.GetOrCreateViewForSource<double?, double?>(source, ExpressionNodeKind.SumNullableDouble, delegate { return new NullableDefaultSeedView<double>(source.GetArgument(), new BinaryFunction<double?, double?, double?>((a, x) => a + x), new BinaryFunction<double?, double?, double?>((a, x) => a - x)); });
 		}
         
         public static AggregationView<TSource, double> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, double>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.s, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => a + x), new BinaryFunction<double, double, double>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double>(source, new ViewKey(ExpressionNodeKind.SumDoubleBy, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, double>(source.GetArgument(), new BinaryFunction<double, double, double>((a, x) => a + x), new BinaryFunction<double, double, double>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, double?> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, double?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.t, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, double>(source.GetArgument(), new BinaryFunction<double?, double?, double?>((a, x) => a + x), new BinaryFunction<double?, double?, double?>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, double?>(source, new ViewKey(ExpressionNodeKind.SumNullableDoubleBy, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, double>(source.GetArgument(), new BinaryFunction<double?, double?, double?>((a, x) => a + x), new BinaryFunction<double?, double?, double?>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         /// <summary>
@@ -984,25 +984,25 @@ namespace C1.LiveLinq
         public static AggregationView<float, float> LiveSum(this View<float> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<float, float>(source, ExpressionNodeKind.u, delegate { return new DefaultSeedView<float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => a + x), new BinaryFunction<float, float, float>((a, x) => a - x)); });
+            ViewKey.GetOrCreateViewForSource<float, float>(source, ExpressionNodeKind.SumFloat, delegate { return new DefaultSeedView<float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => a + x), new BinaryFunction<float, float, float>((a, x) => a - x)); });
 		}
         
         public static AggregationView<float?, float?> LiveSum(this View<float?> source)
         {
 			return
-            ViewKey.GetOrCreateViewForSource<float?, float?>(source, ExpressionNodeKind.v, delegate { return new NullableDefaultSeedView<float>(source.GetArgument(), new BinaryFunction<float?, float?, float?>((a, x) => a + x), new BinaryFunction<float?, float?, float?>((a, x) => a - x)); });
+            ViewKey.GetOrCreateViewForSource<float?, float?>(source, ExpressionNodeKind.SumNullableFloat, delegate { return new NullableDefaultSeedView<float>(source.GetArgument(), new BinaryFunction<float?, float?, float?>((a, x) => a + x), new BinaryFunction<float?, float?, float?>((a, x) => a - x)); });
 		}
         
         public static AggregationView<TSource, float> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, float>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, float>(source, new ViewKey(ExpressionNodeKind.w, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => a + x), new BinaryFunction<float, float, float>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, float>(source, new ViewKey(ExpressionNodeKind.SumFloatBy, new LambdaExpression[] { selector }), delegate { return new ReduceView<TSource, float>(source.GetArgument(), new BinaryFunction<float, float, float>((a, x) => a + x), new BinaryFunction<float, float, float>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         
         public static AggregationView<TSource, float?> LiveSum<TSource>(this View<TSource> source, Expression<Func<TSource, float?>> selector)
         {
 			return
-            ViewKey.GetOrCreateView<TSource, float?>(source, new ViewKey(ExpressionNodeKind.x, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, float>(source.GetArgument(), new BinaryFunction<float?, float?, float?>((a, x) => a + x), new BinaryFunction<float?, float?, float?>((a, x) => a - x), Lambda.ToFunc(selector)); });
+            ViewKey.GetOrCreateView<TSource, float?>(source, new ViewKey(ExpressionNodeKind.SumNullableFloatBy, new LambdaExpression[] { selector }), delegate { return new NullableReduceView<TSource, float>(source.GetArgument(), new BinaryFunction<float?, float?, float?>((a, x) => a + x), new BinaryFunction<float?, float?, float?>((a, x) => a - x), Lambda.ToFunc(selector)); });
 		}
         #endregion
         #endregion

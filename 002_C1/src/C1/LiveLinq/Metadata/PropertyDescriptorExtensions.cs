@@ -465,7 +465,7 @@ namespace C1.LiveLinq.Metadata
             var listenerProvider = propertyDescriptor as IListenerProvider;
             if (listenerProvider != null)
             {
-                return listenerProvider.CreateListener2();
+                return listenerProvider.CreateListener();
             }
             return PropertyChangeListener.CreateDefault(propertyDescriptor.ComponentType);
         }

@@ -102,7 +102,7 @@ abstract class PropertyDescriptorBase2 : System.ComponentModel.PropertyDescripto
     /// <summary>
     /// Listener choice depends only on ComponentType, not on this property.
     /// </summary>
-    public virtual PropertyChangeListener<object> CreateListener2()
+    public virtual PropertyChangeListener<object> CreateListener()
     {
         return PropertyChangeListener.CreateDefault(this.ComponentType);
     }
