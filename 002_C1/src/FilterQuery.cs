@@ -21,7 +21,7 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
 {
     /// <summary>
     /// The prepared predicate.
-    /// See <see cref="Predicate2"/> for more information.
+    /// See <see cref="PreparedPredicate"/> for more information.
     /// </summary>
     private Function<T, bool> preparedPredicate;
     /// <summary>
@@ -41,7 +41,7 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
     /// <summary>
     /// Gets the prepared predicate that performs the actual where.
     /// </summary>
-    public Function<T, bool> Predicate2
+    public Function<T, bool> PreparedPredicate
     {
         get { return this.preparedPredicate; }
         private set { this.preparedPredicate = value; }
@@ -52,7 +52,7 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
     /// </summary>
     LambdaExpression IWhereNode.Predicate
     {
-        get { return this.Predicate2.Expression; }
+        get { return this.PreparedPredicate.Expression; }
     }
 
     /// <summary>
@@ -88,7 +88,7 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
     {
         Argument.NotNull(preparedPredicate, "preparedPredicate");
 
-        this.Predicate2 = preparedPredicate;
+        this.PreparedPredicate = preparedPredicate;
         this.Ordering = ordering;
         this.IsScan = isScan;
     }
@@ -146,12 +146,12 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
     /// <returns>True if the expression contains the lambda parameter.</returns>
     private bool ContainsParameter(Expression expression)
     {
-        return ExpressionExtensions.Contains(expression, this.Predicate2.Parameter);
+        return ExpressionExtensions.Contains(expression, this.PreparedPredicate.Parameter);
     }
 
     private QueryOptimizationException GetException(Expression innerExpression)
     {
-        return Hints.GetException(innerExpression, this.Predicate2.Expression);
+        return Hints.GetException(innerExpression, this.PreparedPredicate.Expression);
     }
 
     /// <summary>
@@ -168,10 +168,10 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
 
         FilteredSequence<T> filtered = source as FilteredSequence<T>;
         if (filtered == null)
-            return new FilteredSequence<T>(source, new Function<T, bool>(expressionToAppend, this.Predicate2.Parameter));
+            return new FilteredSequence<T>(source, new Function<T, bool>(expressionToAppend, this.PreparedPredicate.Parameter));
 
         BinaryExpression body = Expression.AndAlso(filtered.Filter.Body, expressionToAppend);
-        return new FilteredSequence<T>(filtered.Source, new Function<T, bool>(body, this.Predicate2.Parameter));
+        return new FilteredSequence<T>(filtered.Source, new Function<T, bool>(body, this.PreparedPredicate.Parameter));
     }
 
     /// <summary>
@@ -263,7 +263,7 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
         if (this.IsScan)
         {
             if (this.plan == null)
-                this.plan = this.Prepend(this.Source, this.Predicate2.Body);
+                this.plan = this.Prepend(this.Source, this.PreparedPredicate.Body);
             return;
         }
 
@@ -280,7 +280,7 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
     private LiveQueryBase<T> BuildPlan()
     {
         IndexedSequence<T> sequence = new IndexedSequence<T>(this.Source);
-        return this.Plan(sequence, this.Predicate2.Body, 0);
+        return this.Plan(sequence, this.PreparedPredicate.Body, 0);
     }
 
     /// <summary>
@@ -680,10 +680,10 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
     {
         // The existing predicate object is reused when the lambda is unchanged, so the identity
         // check below can return this node.
-        Function<T, bool> newExpression = newPredicate == this.Predicate2.Expression
-            ? this.Predicate2 : new Function<T, bool>(newPredicate);
+        Function<T, bool> newExpression = newPredicate == this.PreparedPredicate.Expression
+            ? this.PreparedPredicate : new Function<T, bool>(newPredicate);
 
-        if ((object)newSource == this.Source && newExpression == this.Predicate2)
+        if ((object)newSource == this.Source && newExpression == this.PreparedPredicate)
             return this;
 
         return new FilterQuery<T>(newSource as QuerySource<T>, newExpression, this.IsScan, this.Ordering);
@@ -698,7 +698,7 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
                 return this;
 
             // Clearing the order also turns off scanning, so indexes may be used again.
-            return new FilterQuery<T>(this.Source, this.Predicate2, false, null);
+            return new FilterQuery<T>(this.Source, this.PreparedPredicate, false, null);
         }
 
         if (order == ViewOrderMode.Preserved)
@@ -709,14 +709,14 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
 
             // Preserving the source order requires a scan, since an index lookup could reorder the
             // rows.
-            return new FilterQuery<T>(this.Source, this.Predicate2, true, null);
+            return new FilterQuery<T>(this.Source, this.PreparedPredicate, true, null);
         }
 
         OrderSpec<T> newOrdering = new OrderSpec<T>((order as OrderDescriptor).Keys);
         if (this.Ordering == newOrdering)
             return this;
 
-        return new FilterQuery<T>(this.Source, this.Predicate2, false, newOrdering);
+        return new FilterQuery<T>(this.Source, this.PreparedPredicate, false, newOrdering);
     }
 
     /// <summary>
@@ -728,6 +728,6 @@ internal class FilterQuery<T> : QueryBase<T, T>, IWhereNode, ISingleSourceNode, 
     {
         Argument.NotNull(newSource, "newSource");
 
-        return new FilterQuery<T>(newSource, this.Predicate2, this.IsScan, this.Ordering);
+        return new FilterQuery<T>(newSource, this.PreparedPredicate, this.IsScan, this.Ordering);
     }
 }

@@ -18,7 +18,7 @@ internal abstract class FilterViewBase<T> : UnaryView<T, T>, IWhereNode, ISingle
 
 	protected readonly Function<T, bool> OriginalPredicate;
 
-	protected readonly Function<T, bool> Predicate3;
+	protected readonly Function<T, bool> Predicate;
 
 	protected abstract ICollection<Row<T>> Rows { get; }
 
@@ -35,7 +35,7 @@ internal abstract class FilterViewBase<T> : UnaryView<T, T>, IWhereNode, ISingle
 	protected FilterViewBase(UnaryViewArguments<T> args, Function<T, bool> predicate)
 		: base(args)
 	{
-		Predicate3 = predicate;
+		Predicate = predicate;
 		OriginalPredicate = predicate;
 	}
 
@@ -55,7 +55,7 @@ internal abstract class FilterViewBase<T> : UnaryView<T, T>, IWhereNode, ISingle
 	{
 		try
 		{
-			return Predicate3.Invoke(item);
+			return Predicate.Invoke(item);
 		}
 		catch (Exception ex)
 		{
@@ -76,25 +76,25 @@ internal abstract class FilterViewBase<T> : UnaryView<T, T>, IWhereNode, ISingle
 
 	protected sealed override UnaryView<T, T> Clone(UnaryViewArguments<T> args)
 	{
-		return Clone(args, Predicate3);
+		return Clone(args, Predicate);
 	}
 
 	protected override IEnumerable<T> CreateQuery()
 	{
-		return Entries.Source.AsItems().Where(Predicate3.AsDelegate());
+		return Entries.Source.AsItems().Where(Predicate.AsDelegate());
 	}
 
 	LambdaExpression IWhereNode.Predicate
 	{
-		get { return Predicate3.Expression; }
+		get { return Predicate.Expression; }
 	}
 
 	IWhereNode IWhereNode.Clone(IOperatorNode view, LambdaExpression predicate)
 	{
 		// Reuses the existing predicate when the same expression object comes back, so an
 		// unchanged predicate is not wrapped again.
-		var newPredicate = ReferenceEquals(predicate, Predicate3.Expression)
-			? Predicate3
+		var newPredicate = ReferenceEquals(predicate, Predicate.Expression)
+			? Predicate
 			: new Function<T, bool>(predicate);
 		var newArgs = Arguments.Clone((ViewImpl<T>)view);
 		return Clone(newArgs, newPredicate);
@@ -117,7 +117,7 @@ internal abstract class FilterViewBase<T> : UnaryView<T, T>, IWhereNode, ISingle
 		// An unordered view already meets the request and is returned as is.
 		if (Order == ViewOrder.Unordered) { return this; }
 		var args = Arguments.Clone();
-		return Type != Visibility.Hidden ? (IWhereNode)new SelectionSetView<T>(args, Predicate3) : new PartialWhereOperator<T>(args, Predicate3, false);
+		return Type != Visibility.Hidden ? new SelectionSetView<T>(args, Predicate) : new PartialWhereOperator<T>(args, Predicate, false);
 	}
 
 	protected override void RebuildCore()
@@ -213,7 +213,7 @@ internal abstract class FilterViewBase<T> : UnaryView<T, T>, IWhereNode, ISingle
 	protected override List<KeyValuePair<int?, LambdaExpression>> GetUsedExpressions()
 	{
 		var result = base.GetUsedExpressions();
-		result.Add(0, Predicate3.Expression);
+		result.Add(0, Predicate.Expression);
 		return result;
 	}
 

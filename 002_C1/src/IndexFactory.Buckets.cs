@@ -45,7 +45,7 @@ internal partial class IndexFactory<T>
 				Func<TOuter, TKey> keyOf = keyFunction.AsDelegate();
 				foreach (TOuter item in source)
 				{
-					IndexBucket bucket = (IndexBucket)indexScan.Find2(keyOf(item));
+					IndexBucket bucket = (IndexBucket)indexScan.FindNode(keyOf(item));
 					yield return Project(bucket, item);
 				}
 			}
@@ -116,7 +116,7 @@ internal partial class IndexFactory<T>
 				get { return groupView.ParentIndex.ParentRoot; }
 			}
 
-			public bool IsEmpty2
+			public bool IsEmpty
 			{
 				get { return ItemCount == 0; }
 			}
@@ -256,7 +256,7 @@ internal partial class IndexFactory<T>
 
 			public override IEnumerator<T> GetEnumerator()
 			{
-				IndexBucket bucket = Index.Find2(key) as IndexBucket;
+				IndexBucket bucket = Index.FindNode(key) as IndexBucket;
 				// An absent key yields an empty sequence, not an error.
 				if (bucket == null)
 					return EmptyEnumerator<T>.Instance;
@@ -292,7 +292,7 @@ internal partial class IndexFactory<T>
 			{
 				// No bucket for the key means there are no scanners to merge, so the merged result
 				// is empty.
-				IndexBucket bucket = (IndexBucket)Index.Find2(key);
+				IndexBucket bucket = (IndexBucket)Index.FindNode(key);
 				if (bucket == null)
 					yield break;
 
@@ -339,7 +339,7 @@ internal partial class IndexFactory<T>
 				{
 					// Yields at most one group: one when the key is present, none when it is
 					// absent.
-					IndexBucket bucket = index.Index.Find2(index.key) as IndexBucket;
+					IndexBucket bucket = index.Index.FindNode(index.key) as IndexBucket;
 					if (bucket != null)
 					{
 						yield return bucket.GetGroup();

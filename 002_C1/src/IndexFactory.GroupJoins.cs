@@ -175,9 +175,9 @@ internal partial class IndexFactory<T>
                 IEnumerable<TInner> matches = null;
                 if (leftBucket.Key4 != null)
                 {
-                    // Find2 looks up the left key in the right index; a missing bucket leaves
+                    // FindNode looks up the left key in the right index; a missing bucket leaves
                     // matches null, which Project turns into an empty sequence.
-                    IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket rightBucket = rightIndex.Find2(leftBucket.Key4) as IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket;
+                    IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket rightBucket = rightIndex.FindNode(leftBucket.Key4) as IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket;
                     if (rightBucket != null)
                     {
                         matches = rightBucket;

@@ -28,8 +28,7 @@ internal partial class IndexFactory<T> {
 
                 [DebuggerHidden]
                 void IDisposable.Dispose() {
-                    var currentState = this.state;
-                    if (currentState == -3 || currentState == 1) {
+                    if (this.state == -3 || this.state == 1) {
                         this.ReleaseSource();
                     }
                 }
@@ -144,13 +143,12 @@ internal partial class IndexFactory<T> {
 
                 [DebuggerHidden]
                 void IDisposable.Dispose() {
-                    var currentState = this.state;
                     // States -4 and 2 mean an inner bucket enumerator is open, and it is released
                     // first; -3 and 1 mean only the outer node enumerator is open. The finally
                     // block releases the outer one even if the inner release throws.
-                    if (currentState == -4 || currentState == -3 || currentState == 1 || currentState == 2) {
+                    if (this.state == -4 || this.state == -3 || this.state == 1 || this.state == 2) {
                         try {
-                            if (currentState == -4 || currentState == 2) {
+                            if (this.state == -4 || this.state == 2) {
                                 this.ReleaseInner();
                             }
                         }
@@ -300,14 +298,14 @@ internal partial class IndexFactory<T> {
                 // removed from this bucket; the return value reports whether the bucket became
                 // empty, so the caller can drop the node.
                 if (!bucket.HasSubindexes) {
-                    return bucket.IsEmpty2;
+                    return bucket.IsEmpty;
                 }
 
                 foreach (IIndexListener listener in bucket.Subindexes) {
                     listener.ApplyChange(this.key, SourceChangeType.Remove);
                 }
 
-                return bucket.IsEmpty2;
+                return bucket.IsEmpty;
             }
         }
 
@@ -324,12 +322,11 @@ internal partial class IndexFactory<T> {
 
             [DebuggerHidden]
             void IDisposable.Dispose() {
-                var currentState = this.state;
                 // Same release rule as the bucket scan: the inner enumerator goes first when open,
                 // and the outer one is always released in the finally block.
-                if (currentState == -4 || currentState == -3 || currentState == 1 || currentState == 2) {
+                if (this.state == -4 || this.state == -3 || this.state == 1 || this.state == 2) {
                     try {
-                        if (currentState == -4 || currentState == 2) {
+                        if (this.state == -4 || this.state == 2) {
                             this.ReleaseInner();
                         }
                     }
@@ -456,8 +453,7 @@ internal partial class IndexFactory<T> {
 
             [DebuggerHidden]
             void IDisposable.Dispose() {
-                var currentState = this.state;
-                if (currentState == -3 || currentState == 1) {
+                if (this.state == -3 || this.state == 1) {
                     this.ReleaseSource();
                 }
             }
@@ -572,8 +568,7 @@ internal partial class IndexFactory<T> {
 
             [DebuggerHidden]
             void IDisposable.Dispose() {
-                var currentState = this.state;
-                if (currentState == -3 || currentState == 1) {
+                if (this.state == -3 || this.state == 1) {
                     this.ReleaseSource();
                 }
             }
@@ -705,8 +700,7 @@ internal partial class IndexFactory<T> {
 
             [DebuggerHidden]
             void IDisposable.Dispose() {
-                var currentState = this.state;
-                if (currentState == -3 || currentState == 1) {
+                if (this.state == -3 || this.state == 1) {
                     this.ReleaseSource();
                 }
             }
@@ -1014,7 +1008,7 @@ internal partial class IndexFactory<T> {
 
                 if (this.order == Order.Descending) {
                     for (; this.index >= 0; this.index--) {
-                        var node = owner.Find2(this.buffer.Items[this.index]);
+                        var node = owner.FindNode(this.buffer.Items[this.index]);
                         // Keys with no node in the tree are skipped silently, so the sequence can
                         // be shorter than the key list.
                         if (node != null) {
@@ -1026,7 +1020,7 @@ internal partial class IndexFactory<T> {
                 }
                 else {
                     for (; this.index < this.buffer.Count; this.index++) {
-                        var node = owner.Find2(this.buffer.Items[this.index]);
+                        var node = owner.FindNode(this.buffer.Items[this.index]);
                         if (node != null) {
                             this.current = node;
                             this.state = 2;

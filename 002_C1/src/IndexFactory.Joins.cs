@@ -238,7 +238,7 @@ internal partial class IndexFactory<T>
                 if (rightBucket.Key4 == null)
                     yield break;
                 // A missing match in this index ends the enumeration with no results.
-                var leftBucket = indexScan.Find2(rightBucket.Key4) as IndexBucket;
+                var leftBucket = indexScan.FindNode(rightBucket.Key4) as IndexBucket;
                 if (leftBucket == null)
                     yield break;
                 if (leftBucket.ItemCount == 1)
@@ -283,7 +283,7 @@ internal partial class IndexFactory<T>
                 // Same null-key rule as the backward scan, applied to this side's root bucket.
                 if (leftBucket.Key4 == null)
                     yield break;
-                var rightBucket = otherScan.Find2(leftBucket.Key4) as IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket;
+                var rightBucket = otherScan.FindNode(leftBucket.Key4) as IndexFactory<TInner>.IndexScanBase<TKey>.IndexBucket;
                 if (rightBucket == null)
                     yield break;
                 if (leftBucket.ItemCount == 1)

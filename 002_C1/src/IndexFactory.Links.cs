@@ -215,7 +215,7 @@ internal partial class IndexFactory<T>
 			{
 			}
 
-			protected override TreeNode<T1> CreateNode22(T1 key, T item)
+			protected override TreeNode<T1> CreateNode(T1 key, T item)
 			{
 				return new SingleBucket(key, this);
 			}
@@ -322,12 +322,11 @@ internal partial class IndexFactory<T>
 
 				void IDisposable.Dispose()
 				{
-					int num = state;
-					if (num == -4 || num == -3 || num == 1 || num == 2)
+					if (state == -4 || state == -3 || state == 1 || state == 2)
 					{
 						try
 						{
-							if (num == -4 || num == 2)
+							if (state == -4 || state == 2)
 								DisposeInnerEnumerator();
 						}
 						finally

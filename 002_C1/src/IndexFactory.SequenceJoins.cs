@@ -32,7 +32,7 @@ partial class IndexFactory<T>
                                 Func<TInner, TKey> func = scan.keyFunction.AsDelegate();
                                 foreach (TInner value in scan.source)
                                 {
-                                    EntryNode<TKey, List<TInner>> entry = groups.Find3(func(value)) as EntryNode<TKey, List<TInner>>;
+                                    EntryNode<TKey, List<TInner>> entry = groups.FindOrAdd(func(value)) as EntryNode<TKey, List<TInner>>;
                                     if (entry.Value == null)
                                     {
                                         entry.Value = new List<TInner>();
@@ -205,12 +205,11 @@ partial class IndexFactory<T>
                 [DebuggerHidden]
                 void IDisposable.Dispose()
                 {
-                    int num = state;
-                    if (num == -4 || num == -3 || num == 1 || num == 2)
+                    if (state == -4 || state == -3 || state == 1 || state == 2)
                     {
                         try
                         {
-                            if (num == -4 || num == 2)
+                            if (state == -4 || state == 2)
                             {
                                 DisposeInnerEnumerator();
                             }
@@ -537,7 +536,7 @@ partial class IndexFactory<T>
                         continue;
                     }
 
-                    IndexBucket bucket = (IndexBucket)indexScan.Find2(key);
+                    IndexBucket bucket = (IndexBucket)indexScan.FindNode(key);
                     if (bucket == null)
                     {
                         continue;

@@ -100,7 +100,7 @@ internal partial class IndexFactory<T>
 			{
 			}
 
-			protected override TreeNode<T1> CreateNode22(T1 key, T item)
+			protected override TreeNode<T1> CreateNode(T1 key, T item)
 			{
 				return new HashBucket(key, this);
 			}
@@ -213,7 +213,7 @@ internal partial class IndexFactory<T>
 				this.keyResolver = keyResolver;
 			}
 
-			protected override TreeNode<T1> CreateNode22(T1 key, T item)
+			protected override TreeNode<T1> CreateNode(T1 key, T item)
 			{
 				return new DictionaryBucket(key, this);
 			}
@@ -552,7 +552,7 @@ internal partial class IndexFactory<T>
 
 		bool IIndexScanner<T>.ContainsKey(object key)
 		{
-			return Find2(IndexedQueryExtensions.ConvertTo<TKey>(key)) != null;
+			return FindNode(IndexedQueryExtensions.ConvertTo<TKey>(key)) != null;
 		}
 		#endregion
 
@@ -595,7 +595,7 @@ internal partial class IndexFactory<T>
 
 		public T GetItem(TKey key)
 		{
-			var bucket = Find2(key) as IndexBucket;
+			var bucket = FindNode(key) as IndexBucket;
 			return bucket == null ? default(T) : bucket.GetSingleItem();
 		}
 

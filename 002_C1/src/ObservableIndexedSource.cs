@@ -7,19 +7,19 @@ internal class ObservableIndexedSource<T> : IIndexedSource<T>, IEnumerable<T>
 {
 	private IndexCollection<T> _indexes;
 
-	public IndexCollection<T> Indexes2
+	public IndexCollection<T> Indexes
 	{
 		get { return _indexes; }
 		private set { _indexes = value; }
 	}
 
-	ScannerCollection<T> IIndexedSource<T>.Indexes { get { return Indexes2; } }
+	ScannerCollection<T> IIndexedSource<T>.Indexes { get { return Indexes; } }
 
 	public ObservableIndexedSource(IObservableSource<T> source)
 	{
 		// The indexes watch the observable source, while enumeration goes to the same source as a
 		// plain sequence.
-		this.Indexes2 = new IndexCollection<T>(source);
+		this.Indexes = new IndexCollection<T>(source);
 		_source = source;
 	}
 

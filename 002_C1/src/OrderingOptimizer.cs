@@ -102,7 +102,7 @@ internal class OrderingOptimizer : QueryRewriterBase<bool>
             return result;
         if (newF != op.Entries)
             return op.Clone(newF);
-        return VisitDefault222(op, orderIsRemoved);
+        return VisitDefault(op, orderIsRemoved);
     }
 
     protected override IOperatorNode VisitOrdering(IOrderByNode op, bool orderIsRemoved)
@@ -234,7 +234,7 @@ internal class OrderingOptimizer : QueryRewriterBase<bool>
         {
             IOperatorNode newF = Visit(op.Entries, true);
             if (newF != op.Entries)
-                op = ((ISingleSourceNode)op).Clone(newF) as IWhereNode;
+                op = op.Clone(newF) as IWhereNode;
         }
         return VisitSingleSource(op, orderIsRemoved);
     }
@@ -265,7 +265,7 @@ internal class OrderingOptimizer : QueryRewriterBase<bool>
             return Visit(source, parent);
         }
 
-        protected override IOperatorNode VisitDefault222(IOperatorNode source, IOperatorNode parent)
+        protected override IOperatorNode VisitDefault(IOperatorNode source, IOperatorNode parent)
         {
             // Default case: nothing can be pushed, so the parent is returned unchanged. Callers
             // test for this by reference.
@@ -383,7 +383,7 @@ internal class OrderingOptimizer : QueryRewriterBase<bool>
             if (inverse == null)
                 return false;
             LambdaExpression translated = Lambda.InvertSubstitution(orderKey, inverse);
-            return translated != null && ExpressionExtensions.DeepEquals((Expression)translated, (Expression)joinKey, ExpressionComparisonOptions.ParametersByIndex);
+            return translated != null && ExpressionExtensions.DeepEquals(translated, joinKey, ExpressionComparisonOptions.ParametersByIndex);
         }
 
         protected override IOperatorNode VisitCartesianProduct(IPredicateNode op, IOperatorNode parent)

@@ -23,7 +23,7 @@ internal sealed class PreservedWhereOperator<T> : FilterViewBase<T>
     internal override ViewImpl<T> DestroyOrder()
     {
         // Dropping the order turns this into the unordered set filter.
-        return new SelectionSetView<T>(base.Arguments.DestroyOrder(), Predicate3);
+        return new SelectionSetView<T>(base.Arguments.DestroyOrder(), Predicate);
     }
 
     public override Visibility Type { get { return Visibility.Group; } }

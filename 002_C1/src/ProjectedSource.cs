@@ -14,7 +14,7 @@ internal sealed class ProjectedSource<TSource, TResult> : QueryBase<TResult, TSo
 {
   private Function<TSource, TResult> selector;
 
-  public Function<TSource, TResult> Selector2
+  public Function<TSource, TResult> Selector
   {
     get { return this.selector; }
     private set { this.selector = value; }
@@ -22,27 +22,27 @@ internal sealed class ProjectedSource<TSource, TResult> : QueryBase<TResult, TSo
 
   LambdaExpression ISelectNode.Selector
   {
-    get { return this.Selector2.Expression; }
+    get { return this.Selector.Expression; }
   }
 
   public ProjectedSource(IEnumerable<TSource> source, Expression<Func<TSource, TResult>> selector)
     : base(OperatorType.Projection, IndexedQueryExtensions.AsIndexedSequence<TSource>(source))
   {
     Argument.NotNull<Expression<Func<TSource, TResult>>>(selector, "selector");
-    this.Selector2 = new Function<TSource, TResult>(selector);
+    this.Selector = new Function<TSource, TResult>(selector);
   }
 
   public ProjectedSource(QuerySource<TSource> source, Function<TSource, TResult> selector)
     : base(OperatorType.Projection, source)
   {
     Argument.NotNull<Function<TSource, TResult>>(selector, "selector");
-    this.Selector2 = selector;
+    this.Selector = selector;
   }
 
   public override IEnumerator<TResult> GetEnumerator()
   {
     // Converted to a delegate once per enumeration rather than once per item.
-    var selectorDelegate = this.Selector2.AsDelegate();
+    var selectorDelegate = this.Selector.AsDelegate();
     foreach (var item in this.Source)
     {
       yield return selectorDelegate(item);
@@ -52,7 +52,7 @@ internal sealed class ProjectedSource<TSource, TResult> : QueryBase<TResult, TSo
   protected override QuerySource<TResult> Clone(QuerySource<TSource> newSource)
   {
     Argument.NotNull<QuerySource<TSource>>(newSource, "newSource");
-    return new ProjectedSource<TSource, TResult>(newSource, this.Selector2);
+    return new ProjectedSource<TSource, TResult>(newSource, this.Selector);
   }
 
   OrderSpec<TResult> orderX;
@@ -70,7 +70,7 @@ internal sealed class ProjectedSource<TSource, TResult> : QueryBase<TResult, TSo
                   // With no source order, orderX stays null and the projection reports no order.
                   if (this.Source.Order != null)
                   {
-                      this.orderX = this.Source.Order.PushThrough<TResult>(this.Selector2.Invert());
+                      this.orderX = this.Source.Order.PushThrough<TResult>(this.Selector.Invert());
                   }
 
                   this.recalculationRequired = false;

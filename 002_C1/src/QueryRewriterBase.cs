@@ -6,7 +6,7 @@ internal class QueryRewriterBase<TArg> : QueryVisitor<TArg, IOperatorNode>
     /// <summary>
     /// Unhandled kinds are returned unchanged, so a rewriter touches only the kinds it overrides.
     /// </summary>
-    protected override IOperatorNode VisitDefault222(IOperatorNode op, TArg arg)
+    protected override IOperatorNode VisitDefault(IOperatorNode op, TArg arg)
     {
         return op;
     }

@@ -9,7 +9,7 @@ internal class QueryVisitor<TArg, TResult>
     /// <summary>
     /// Every kind without an override ends here, so a visitor that does not handle a kind throws.
     /// </summary>
-    protected virtual TResult VisitDefault222(IOperatorNode op, TArg arg)
+    protected virtual TResult VisitDefault(IOperatorNode op, TArg arg)
     {
         throw new NotSupportedException();
     }
@@ -54,66 +54,66 @@ internal class QueryVisitor<TArg, TResult>
 
     protected virtual TResult VisitUnion(IBinaryNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 
     protected virtual TResult VisitConcat(IBinaryNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 
     protected virtual TResult VisitAggregation(ISingleSourceNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 
     protected virtual TResult VisitGrouping(IKeyedNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 
     protected virtual TResult VisitOrdering(IOrderByNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 
     protected virtual TResult VisitExpansion(IProjectionNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 
     protected virtual TResult VisitGroupJoin(IOrderNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 
     protected virtual TResult VisitSelection(IWhereNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 
     protected virtual TResult VisitRelation(IOperatorNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 
     protected virtual TResult VisitCartesianProduct(IPredicateNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 
     protected virtual TResult VisitJoin(IOrderNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 
     protected virtual TResult VisitProjection(ISelectNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 
     protected virtual TResult VisitOther(IOperatorNode op, TArg arg)
     {
-        return VisitDefault222(op, arg);
+        return VisitDefault(op, arg);
     }
 }

@@ -11,7 +11,7 @@ internal class QueryXmlWriter : QueryVisitor<int, XElement>
 {
     public class SerializedOperatorAttribute : Attribute { }
 
-    protected override XElement VisitDefault222(IOperatorNode op, int indent)
+    protected override XElement VisitDefault(IOperatorNode op, int indent)
     {
         // Fallback for kinds that have no writer of their own: an empty element named after the
         // operator kind.

@@ -674,7 +674,7 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 	/// <returns>True if the key maps to a node in the tree; false otherwise.</returns>
 	public bool ContainsKey(TKey key)
 	{
-		return Find2(key) != null;
+		return FindNode(key) != null;
 	}
 
 	/// <summary>
@@ -702,14 +702,14 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 	/// </summary>
 	/// <param name="key">The key to locate.</param>
 	/// <returns>The node whose key is the key provided. Otherwise null.</returns>
-	public TreeNode<TKey> Find2(TKey key)
+	public TreeNode<TKey> FindNode(TKey key)
 	{
 		if (Root == null)
 		{
 			return null;
 		}
 
-		return Root.Find4(key, KeyComparer);
+		return Root.FindNode(key, KeyComparer);
 	}
 
 	/// <summary>
@@ -1124,7 +1124,7 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 		}
 
 		var builder = new StringWriter();
-		using (var writer = new TreeDumpWriter((TextWriter)builder))
+		using (var writer = new TreeDumpWriter(builder))
 		{
 			Root.Dump(writer, null);
 		}
@@ -1482,7 +1482,7 @@ internal abstract class RedBlackTree2<TKey> : TreeTraversal<TKey>.ITreeRoot
 				return Empty;
 			}
 
-			TreeNode<TKey> node = Tree.Find2(Lower);
+			TreeNode<TKey> node = Tree.FindNode(Lower);
 			if (node == null)
 			{
 				return Empty;

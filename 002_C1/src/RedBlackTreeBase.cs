@@ -13,7 +13,7 @@ abstract class RedBlackTreeBase<TKey, TValue> : RedBlackTree2<TKey>
 	/// <summary>
 	/// Copies key and value to a new leaf.
 	/// </summary>
-	protected abstract TreeNode<TKey> CreateNode22(TKey key, TValue value);
+	protected abstract TreeNode<TKey> CreateNode(TKey key, TValue value);
 
 	#region Alg. 8.4
 
@@ -42,7 +42,7 @@ abstract class RedBlackTreeBase<TKey, TValue> : RedBlackTree2<TKey>
 		if (tree == null)
 		{
 			added = true;
-			return newNode = this.CreateNode22(key, value);
+			return newNode = this.CreateNode(key, value);
 		}
 
 		// The step is negative when the node's key is less than the new key. That makes direction
@@ -168,17 +168,6 @@ abstract class RedBlackTreeBase<TKey, TValue> : RedBlackTree2<TKey>
 		}
 
 		return result;
-	}
-	/// <summary>
-	/// Gets the node which corresponds to a given key.
-	/// If the key is not found then a node with the default value is added.
-	/// </summary>
-	/// <param name="key">The key of the item</param>
-	/// <returns>Returns the node corresponding to the given key</returns>
-	public TreeNode<TKey> Find3(TKey key)
-	{
-		bool added;
-		return this.FindOrAdd(key, out added);
 	}
 
 	#endregion

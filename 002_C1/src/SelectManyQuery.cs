@@ -11,18 +11,18 @@ internal sealed class SelectManyQuery<TSource, TCollection, TResult> : QueryBase
     private OrderSpec<TResult> order;
     private bool orderComputed;
 
-    public Function<TSource, IEnumerable<TCollection>> CollectionSelector2 { get; private set; }
+    public Function<TSource, IEnumerable<TCollection>> CollectionSelector { get; private set; }
 
-    public BinaryFunction<TSource, TCollection, TResult> ResultSelector2 { get; private set; }
+    public BinaryFunction<TSource, TCollection, TResult> ResultSelector { get; private set; }
 
     LambdaExpression IProjectionNode.Projection
     {
-        get { return CollectionSelector2.Expression; }
+        get { return CollectionSelector.Expression; }
     }
 
     LambdaExpression IProjectionNode.Selector
     {
-        get { return ResultSelector2.Expression; }
+        get { return ResultSelector.Expression; }
     }
 
     public SelectManyQuery(QuerySource<TSource> source, Function<TSource, IEnumerable<TCollection>> collectionSelector, BinaryFunction<TSource, TCollection, TResult> resultSelector)
@@ -30,8 +30,8 @@ internal sealed class SelectManyQuery<TSource, TCollection, TResult> : QueryBase
     {
         Argument.NotNull(collectionSelector, "collectionSelector");
         Argument.NotNull(resultSelector, "resultSelector");
-        CollectionSelector2 = collectionSelector;
-        ResultSelector2 = resultSelector;
+        CollectionSelector = collectionSelector;
+        ResultSelector = resultSelector;
     }
 
     public SelectManyQuery(IEnumerable<TSource> source, Expression<Func<TSource, IEnumerable<TCollection>>> collectionSelector, Expression<Func<TSource, TCollection, TResult>> resultSelector)
@@ -39,15 +39,15 @@ internal sealed class SelectManyQuery<TSource, TCollection, TResult> : QueryBase
     {
         Argument.NotNull(collectionSelector, "collectionSelector");
         Argument.NotNull(resultSelector, "resultSelector");
-        CollectionSelector2 = new Function<TSource, IEnumerable<TCollection>>(collectionSelector);
-        ResultSelector2 = new BinaryFunction<TSource, TCollection, TResult>(resultSelector);
+        CollectionSelector = new Function<TSource, IEnumerable<TCollection>>(collectionSelector);
+        ResultSelector = new BinaryFunction<TSource, TCollection, TResult>(resultSelector);
     }
 
     public override IEnumerator<TResult> GetEnumerator()
     {
         // Delegates are fetched once per enumeration, not once per item.
-        var collectionSelector = CollectionSelector2.AsDelegate();
-        var resultSelector = ResultSelector2.AsDelegate();
+        var collectionSelector = CollectionSelector.AsDelegate();
+        var resultSelector = ResultSelector.AsDelegate();
         foreach (var item in Source)
         {
             // Each source item yields one result per element of its collection, in source order;
@@ -61,7 +61,7 @@ internal sealed class SelectManyQuery<TSource, TCollection, TResult> : QueryBase
     {
         Argument.NotNull(newSource, "newSource");
         // The selectors are reused unchanged over the new source.
-        return new SelectManyQuery<TSource, TCollection, TResult>(newSource, CollectionSelector2, ResultSelector2);
+        return new SelectManyQuery<TSource, TCollection, TResult>(newSource, CollectionSelector, ResultSelector);
     }
 
     public override OrderSpec<TResult> Order
@@ -73,7 +73,7 @@ internal sealed class SelectManyQuery<TSource, TCollection, TResult> : QueryBase
                 // Without a source order the result order stays null; the flag still records that
                 // this was decided so it is not recomputed.
                 if (Source.Order != null)
-                    order = Source.Order.ApplyOrder<TResult>(ResultSelector2.InvertFirst());
+                    order = Source.Order.ApplyOrder<TResult>(ResultSelector.InvertFirst());
                 orderComputed = true;
             }
             return order;

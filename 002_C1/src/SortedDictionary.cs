@@ -167,7 +167,7 @@ class TreeNode<TKey> : TreeTraversal<TKey>.ITreeRoot
 	/// Plain binary search using the sign of Compare(key, nodeKey). Returns null when no node
 	/// compares equal.
 	/// </summary>
-	internal TreeNode<TKey> Find4(TKey key, IComparer<TKey> comparer)
+	internal TreeNode<TKey> FindNode(TKey key, IComparer<TKey> comparer)
 	{
 		TreeNode<TKey> subtree = this;
 
@@ -267,7 +267,7 @@ sealed class TreeDictionary<TKey, TValue> : RedBlackTreeBase<TKey, TValue>, IEnu
 	/// <summary>
 	/// Every node is created here, so each node in this tree can be cast to EntryNode.
 	/// </summary>
-	protected override TreeNode<TKey> CreateNode22(TKey key, TValue value)
+	protected override TreeNode<TKey> CreateNode(TKey key, TValue value)
 	{
 		return new EntryNode<TKey, TValue>(key, value);
 	}
@@ -289,7 +289,7 @@ sealed class TreeDictionary<TKey, TValue> : RedBlackTreeBase<TKey, TValue>, IEnu
 		// parameter.
 		value = default(TValue);
 
-		EntryNode<TKey, TValue> result = (EntryNode<TKey, TValue>)this.Find2(key);
+		EntryNode<TKey, TValue> result = (EntryNode<TKey, TValue>)this.FindNode(key);
 		if (result == null)
 			return false;
 
@@ -353,7 +353,7 @@ sealed class TreeDictionary<TKey, TValue> : RedBlackTreeBase<TKey, TValue>, IEnu
 	#region Class Operations
 
 	/// <summary>
-	/// The cast in foreach assumes every node is an EntryNode, which CreateNode22 guarantees.
+	/// The cast in foreach assumes every node is an EntryNode, which CreateNode guarantees.
 	/// </summary>
 	static IEnumerable<TValue> SelectValues(IEnumerable<TreeNode<TKey>> nodes)
 	{

@@ -146,13 +146,13 @@ internal sealed class UnionView<T> : UnionViewBase<T>
 
 	private RowEntry Find(T value)
 	{
-		Nullable<RowEntry> group = Find2(value);
+		Nullable<RowEntry> group = FindOrNull(value);
 		if (group.HasValue)
 			return group.Value;
 		throw ErrorFactory.Create(value);
 	}
 
-	private Nullable<RowEntry> Find2(T value)
+	private Nullable<RowEntry> FindOrNull(T value)
 	{
 		RowEntry group;
 		if (_grouping.TryGetValue(value, out group))
@@ -225,7 +225,7 @@ internal sealed class UnionView<T> : UnionViewBase<T>
 		T newValue = row.Item;
 		// A sole row moving to an unused value keeps its group under the new key and raises one
 		// replace instead of a remove and add.
-		if (groupOld.RefCount == 1 && !Find2(newValue).HasValue)
+		if (groupOld.RefCount == 1 && !FindOrNull(newValue).HasValue)
 		{
 			_grouping.Remove(oldValue);
 			_grouping.Add(newValue, groupOld);

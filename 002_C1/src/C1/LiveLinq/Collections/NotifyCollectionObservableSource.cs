@@ -113,7 +113,7 @@ namespace C1.LiveLinq.Collections
 		   get { return true; }
 	   }
 
-	   public Func<T> CreateNew2
+	   public Func<T> CreateNew
 	   {
 		   get { return _initOverride; }
 		   set { _initOverride = value; }
@@ -121,7 +121,7 @@ namespace C1.LiveLinq.Collections
 
 	   Func<T> IObservableSource<T>.CreateNew
 	   {
-		   get { return CreateNew2; }
+		   get { return CreateNew; }
 	   }
 	   #endregion
 

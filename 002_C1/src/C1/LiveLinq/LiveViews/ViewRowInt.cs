@@ -206,7 +206,7 @@ namespace C1.LiveLinq.LiveViews
                     }
                 }
 
-                protected object Value2
+                protected object Value
                 {
                     get
                     {
@@ -238,20 +238,20 @@ namespace C1.LiveLinq.LiveViews
                     : base(target, property)
                 {
                     if (IsWritable)
-                        _value = Value2;
+                        _value = Value;
                     
                 }
 
                 public override object EditedValue
                 {
                     get { return base.EditedValue; }
-                    set { Value2 = value; }
+                    set { Value = value; }
                 }
 
                 public override void ApplyEdit(bool cancel)
                 {
-                    if (cancel && !Equals(Value2, _value))
-                        Value2 = _value;
+                    if (cancel && !Equals(Value, _value))
+                        Value = _value;
                 }
             }
 
@@ -284,7 +284,7 @@ namespace C1.LiveLinq.LiveViews
 
                 public override void ApplyEdit(bool cancel)
                 {
-                    if (!cancel && _changed) Value2 = _new;
+                    if (!cancel && _changed) Value = _new;
                 }
             }
 
