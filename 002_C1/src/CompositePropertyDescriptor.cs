@@ -232,13 +232,13 @@ internal sealed class CompositePropertyDescriptor : PropertyDescriptorBase2, IEx
     /// </summary>
     public override int GetHashCode()
     {
-        int num = 0;
+        int hash = 0;
 
         for (int i = 0; i < _pds.Length; i++)
         {
-            num ^= _pds[i].GetHashCode();
+            hash ^= _pds[i].GetHashCode();
         }
 
-        return num;
+        return hash;
     }
 }

@@ -109,13 +109,13 @@ internal sealed class DescendantAxis<TContainer, TElement> : XAxis<TContainer, T
             int index = 0;
             foreach (NodeRow<TContainer, TElement> currentItem in this.GetMatches(row))
             {
-                int num;
-                if(EscapedFrameworkElements.TryGetValue(currentItem.Item, out num))
+                int position;
+                if(EscapedFrameworkElements.TryGetValue(currentItem.Item, out position))
                 {
                     // Rebases the change relative to the matched row. For a path of 4 and a match
                     // at position 1, the depth is 3.
-                    int relativeIndex = info.Path.Length - num;
-                    this.Editor.RaiseChange(currentItem, info.Rebase(relativeIndex), new int?(index));
+                    int relativeIndex = info.Path.Length - position;
+                    this.Editor.RaiseChange(currentItem, info.Rebase(relativeIndex), index);
                 }
                 index++;
             }

@@ -101,8 +101,8 @@ internal abstract class JoinViewBase<X, I, K, Y> : BinaryViewImpl<X, I, Y>, IOrd
 		List<KeyValuePair<int?, LambdaExpression>> expressions = base.GetUsedExpressions();
 		// Index 0 is the outer key expression and index 1 the inner one; GroupJoinView filters by
 		// these numbers.
-		expressions.Add(new int?(0), OuterView.Function.Expression);
-		expressions.Add(new int?(1), InnerView.Function.Expression);
+		expressions.Add(0, OuterView.Function.Expression);
+		expressions.Add(1, InnerView.Function.Expression);
 		return expressions;
 	}
 }

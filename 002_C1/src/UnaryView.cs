@@ -136,11 +136,10 @@ internal abstract class UnaryView<TSource, TResult> : ViewImpl<TResult>, ISingle
 	/// </summary>
 	internal override bool MaintainFromLogs()
 	{
-		var batchOpt =
+		var batch =
 			Entries.GetLog(Order == ViewOrder.Preserved);
-		if (batchOpt == null)
+		if (batch == null)
 			return false;
-		var batch = batchOpt;
 
 		// A reset flag in the batch means incremental changes cannot be applied, so the whole view
 		// is rebuilt.

@@ -146,7 +146,7 @@ internal abstract class XAxis<TContainer, TElement> : IIndexVisitor<TContainer>
     {
         int index;
         NodeRow<TContainer, TElement> item = this.Editor.FindRow(row, element, out index);
-        this.Editor.RaiseChange(item, info.Rebase(depth), new int?(index));
+        this.Editor.RaiseChange(item, info.Rebase(depth), index);
     }
 
     protected bool RemoveMatch(Row<TContainer> row, TElement element)

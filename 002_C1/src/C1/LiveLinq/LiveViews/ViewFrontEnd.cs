@@ -108,9 +108,9 @@ namespace C1.LiveLinq.LiveViews
 		internal event EventHandler RowCollectionInitialized;
 		protected virtual void OnRowCollectionInitialized(EventArgs e)
 		{
-			var e2 = RowCollectionInitialized;
-			if (e2 != null)
-				e2(this, e);
+			var handler = RowCollectionInitialized;
+			if (handler != null)
+				handler(this, e);
 		}
 
 		internal bool RowCollectionIsInitialized { get { return _rowCollection != null; } }

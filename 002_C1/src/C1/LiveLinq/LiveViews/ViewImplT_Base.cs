@@ -57,7 +57,7 @@ namespace C1.LiveLinq.LiveViews
 			// A view that produces new rows describes its results by its transformation; otherwise
 			// it reuses the first argument's description, or none without one.
 			get { return ProducesNewRows 
-						? (IPropertyProvider)Transformation
+						? Transformation
 						: ArgView1 == null 
 							? null
 							: ArgView1.View.ResultInfo; }
@@ -295,7 +295,6 @@ namespace C1.LiveLinq.LiveViews
 			if (_building || IsDisposedOrDisposing)
 				return false;
 
-			var self = this;
 			lock (_maintenanceLock)
 			{
 				// A view that only now gets initialized is built from scratch, which already
@@ -307,16 +306,15 @@ namespace C1.LiveLinq.LiveViews
 				// Without force, maintenance only runs for deferred views whose source logs hold
 				// changes.
 				if (!force)
-					if (!self.DeferredMaintenance || !self.SourceLogsHasChanges)
+					if (!DeferredMaintenance || !SourceLogsHasChanges)
 						return false;
 
-				var qq = Trampoline.Current;
 				// Log replay runs through the current trampoline so nested maintenance requests
 				// are queued rather than recursing deeply.
-				return qq.EnsureRunning(() =>
+				return Trampoline.Current.EnsureRunning(() =>
 				{
-					bool changed = self.MaintainFromLogs();
-					self.TimeLastMaintained = Clock.CurrentTicks;
+					bool changed = MaintainFromLogs();
+					TimeLastMaintained = Clock.CurrentTicks;
 					return changed;
 				});
 			}
@@ -519,7 +517,7 @@ namespace C1.LiveLinq.LiveViews
 			}
 			else if (change.ChangeType == ChangeKind.Added2 && _addNewHandler != null)
 			{
-				_addNewHandler((ViewRow)change.Source);
+				_addNewHandler(change.Source);
 			}
 			#endregion
 
@@ -594,7 +592,7 @@ namespace C1.LiveLinq.LiveViews
 			if (ProducesNewRows && change.ChangeType == ChangeKind.Removed2)
 			{
 				// Restore the expected item of the removed row
-				change = (ChangeRecord<T>)change.WithValue(change.Source.Item);
+				change = change.WithValue(change.Source.Item);
 			}
 		}
 
@@ -647,8 +645,8 @@ namespace C1.LiveLinq.LiveViews
 		internal void MarkRowsAsDetached()
 		{
 			// Rows are copied first because detaching may change the collection being enumerated.
-			var rowEnumerator = (this as IEnumerable<Row<T>>).ToList();
-			foreach (Row<T> row in rowEnumerator)
+			var rows = this.ToList();
+			foreach (Row<T> row in rows)
 			{
 				row.Detach();
 			}

@@ -160,8 +160,7 @@ namespace C1.LiveLinq.LiveViews
 		#region UpdateTarget
 		internal ViewArgument<T> ToArg()
 		{
-			var ret = new ViewArgument<T>(this);
-			return ret;
+			return new ViewArgument<T>(this);
 		}
 
 		internal UnaryViewArguments<T> MakeUnaryViewArgs()
