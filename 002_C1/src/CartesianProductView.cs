@@ -295,7 +295,7 @@ internal class CartesianProductView<TFirst, TSecond, TResult> : CartesianProduct
         Row<TResult> CreateResult(Row<TFirst> first, Row<TSecond> second)
         {
             return isFirst
-                       ? (Row<TResult>) new CartesianProductViewBase<TFirst, TSecond, TResult>.ProductPairItem(first, second, source.Combine(first.Item, second.Item), (CartesianProductViewBase<TFirst, TSecond, TResult>) view)
+                       ? new CartesianProductViewBase<TFirst, TSecond, TResult>.ProductPairItem(first, second, source.Combine(first.Item, second.Item), (CartesianProductViewBase<TFirst, TSecond, TResult>) view)
                        : new CartesianProductViewBase<TSecond, TFirst, TResult>.ProductPairItem(second, first, source.Combine(first.Item, second.Item), (CartesianProductViewBase<TSecond, TFirst, TResult>) view);
         }
     }

@@ -626,7 +626,7 @@ internal class EnhancedTypeFactory
 			// through the base accessors and needs no storage.
 			if (baseClassProperty != null && !baseClassProperty.GetGetMethod(true).IsVirtual) {
 				if (!ExemptTypes.Contains(ret.BaseType) && !ExemptTypes.Contains(baseClassProperty.DeclaringType)) {
-					throw new PropertyIsNotVirtualException(baseClassProperty, (LambdaExpression)null, ret.BaseType);
+					throw new PropertyIsNotVirtualException(baseClassProperty, null, ret.BaseType);
 				}
 				mustHaveStorage = false;
 			}

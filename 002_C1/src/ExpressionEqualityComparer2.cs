@@ -79,8 +79,8 @@ internal class ExpressionEqualityComparer2<T> : IEqualityComparer<T>
 		ParameterExpression second = Expression.Parameter(typeof(T), "a2");
 		MemberExpression firstValue = Expression.Property(first, "Value");
 		// Aggregation views compare and hash only their Value property.
-		equalsFunction = Lambda.Function<T, T, bool>(Expression.Call(comparer, "Equals", (Type[])null, firstValue, Expression.Property(second, "Value")), first, second).Compile();
-		hashFunction = Lambda.Function<T, int>(Expression.Call(comparer, "GetHashCode", (Type[])null, firstValue), first).Compile();
+		equalsFunction = Lambda.Function<T, T, bool>(Expression.Call(comparer, "Equals", null, firstValue, Expression.Property(second, "Value")), first, second).Compile();
+		hashFunction = Lambda.Function<T, int>(Expression.Call(comparer, "GetHashCode", null, firstValue), first).Compile();
 	}
 
 	private void InitForAnonymousType()
@@ -104,7 +104,7 @@ internal class ExpressionEqualityComparer2<T> : IEqualityComparer<T>
 		{
 			// Each property is compared with the comparer for its own type, so nested anonymous
 			// types and views compare by value too.
-			equals = ExpressionExtensions.SafeAndAlso(equals, Expression.Call(comparers[i], "Equals", (Type[])null, leftProperties[i], rightProperties[i]));
+			equals = ExpressionExtensions.SafeAndAlso(equals, Expression.Call(comparers[i], "Equals", null, leftProperties[i], rightProperties[i]));
 		}
 		equalsFunction = Lambda.Function<T, T, bool>(equals, left, right).Compile();
 
@@ -112,7 +112,7 @@ internal class ExpressionEqualityComparer2<T> : IEqualityComparer<T>
 		for (int i = 0; i < leftProperties.Length; i++)
 		{
 			Expression property = leftProperties[i];
-			Expression propertyHash = Expression.Call(InstanceField(property.Type), "GetHashCode", (Type[])null, property);
+			Expression propertyHash = Expression.Call(InstanceField(property.Type), "GetHashCode", null, property);
 			if (!property.Type.IsValueType)
 			{
 				// Null reference properties contribute 0 to the hash instead of calling

@@ -231,7 +231,7 @@ internal abstract class GroupViewBase<TSourceRow, TKey, TItem, TGroup> : ViewImp
    /// </summary>
    public void Refresh()
    {
-      OnChanged((Row<TItem>)null, ChangeKind.Reset2);
+      OnChanged(null, ChangeKind.Reset2);
    }
 
    /// <summary>
@@ -338,7 +338,7 @@ internal abstract class GroupViewBase<TSourceRow, TKey, TItem, TGroup> : ViewImp
    {
       // The items are copied to a list first because each delete changes the live collection being
       // enumerated.
-      foreach (TGroup row in ((IEnumerable<TGroup>)items).ToList())
+      foreach (TGroup row in items.ToList())
          base.Delete(ToGroupItem(row));
    }
 }

@@ -152,7 +152,7 @@ internal sealed class IndexedContainsQuery<T, TKey> : KeyedQueryBase<T, TKey>
             return greaterMatcher.GetEnumerator();
         }
 
-        return Sequence.Concat<T>((IEnumerable<T>)GetScanner().FindKeys(keysNotInNew, MergeOrder(greaterMatcher)), greaterMatcher.GetEnumerator());
+        return Sequence.Concat<T>(GetScanner().FindKeys(keysNotInNew, MergeOrder(greaterMatcher)), greaterMatcher.GetEnumerator());
     }
 
     public override IEnumerator<T> Visit(RangeQuery<T, TKey> betweenMatcher)
@@ -179,6 +179,6 @@ internal sealed class IndexedContainsQuery<T, TKey> : KeyedQueryBase<T, TKey>
             return betweenMatcher.GetEnumerator();
         }
         
-        return Sequence.Concat<T>((IEnumerable<T>)GetScanner().FindKeys(keysNotInNew, MergeOrder(betweenMatcher)), betweenMatcher.GetEnumerator());
+        return Sequence.Concat<T>(GetScanner().FindKeys(keysNotInNew, MergeOrder(betweenMatcher)), betweenMatcher.GetEnumerator());
     }
 }

@@ -107,7 +107,7 @@ internal sealed class ListGroupView<TSourceRow, TKey, TItem> : GroupingView<TSou
       // used.
       if (ordinal < 0 || ordinal >= Groups.Count)
       {
-         ordinal = IndexOf((Row<GroupView<TKey, TItem>>)row);
+         ordinal = IndexOf(row);
          return;
       }
 
@@ -197,7 +197,7 @@ internal sealed class ListGroupView<TSourceRow, TKey, TItem> : GroupingView<TSou
          if (raiseEvents)
          {
             // No add notification is raised when raiseEvents is false, as during a rebuild.
-            OnChanged((Row<GroupView<TKey, TItem>>)g, ChangeKind.Added2, ordinal);
+            OnChanged(g, ChangeKind.Added2, ordinal);
          }
       }
       return g;
@@ -210,12 +210,12 @@ internal sealed class ListGroupView<TSourceRow, TKey, TItem> : GroupingView<TSou
       if (view.IsDirty) return false;
 
       // An ordinal of -1 is resolved by searching for the row.
-      if (ordinal == -1) ordinal = IndexOf((Row<GroupView<TKey, TItem>>)row);
+      if (ordinal == -1) ordinal = IndexOf(row);
 
       Groups.RemoveAt(ordinal);
       view.IsDirty = true; // Avoid double removal - this is really an error, but be a little robust.
 
-      OnChanged((Row<GroupView<TKey, TItem>>)row, ChangeKind.Removed2, ordinal);
+      OnChanged(row, ChangeKind.Removed2, ordinal);
 
       return true;
    }

@@ -254,7 +254,7 @@ internal abstract class KeyedQueryBase<T, TKey> : IndexedQueryBase<T>
         {
             return base.TryCombine(other, state);
         }
-        LambdaExpression filter = Lambda.InvertSubstitution((LambdaExpression)other.Predicate.Expression, Source.Definition.KeySelector);
+        LambdaExpression filter = Lambda.InvertSubstitution(other.Predicate.Expression, Source.Definition.KeySelector);
         if (filter == null)
         {
             return base.TryCombine(other, state);

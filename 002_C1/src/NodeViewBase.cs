@@ -267,7 +267,7 @@ internal abstract class NodeViewBase<TParent, TChild> : UnaryView<TParent, TChil
   private TParent GetLastParent()
   {
     // Null rows are skipped, so a trailing null source row does not hide an earlier parent.
-    Row<TParent> last = ((IEnumerable<Row<TParent>>)Entries.Source).LastOrDefault(row => row != null);
+    Row<TParent> last = Entries.Source.LastOrDefault(row => row != null);
     if (last == null)
       return default(TParent);
     return last.Item;

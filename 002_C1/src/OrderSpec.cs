@@ -190,12 +190,12 @@ internal sealed class OrderSpec<T>
 
 	public OrderSpec<TResult> PushThrough<TResult>(Lambda<Func<TResult, T>> inverse)
 	{
-		return inverse == null ? null : PushThrough<TResult>((LambdaExpression)inverse.Expression);
+		return inverse == null ? null : PushThrough<TResult>(inverse.Expression);
 	}
 
 	public OrderSpec<TResult> ApplyOrder<TResult>(Function<TResult, T> inverse)
 	{
-		return inverse == null ? null : PushThrough<TResult>((LambdaExpression)inverse.Expression);
+		return inverse == null ? null : PushThrough<TResult>(inverse.Expression);
 	}
 
 	public int Count

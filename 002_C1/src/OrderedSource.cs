@@ -128,7 +128,7 @@ internal sealed class OrderedSource<T> : QueryBase<T, T>, IOrderByNode, ISingleS
 
   bool isOrderPreserved(OrderSpec<T> candidate)
   {
-    if (candidate == (OrderSpec<T>)null)
+    if (candidate == null)
     {
       return false;
     }
@@ -161,7 +161,7 @@ internal sealed class OrderedSource<T> : QueryBase<T, T>, IOrderByNode, ISingleS
   {
     get
     {
-      if (this.order == (OrderSpec<T>)null)
+      if (this.order == null)
       {
         // Created lazily once and cached, so the same OrderSpec instance is returned each time.
         this.order = new OrderSpec<T>(this);

@@ -92,7 +92,7 @@ internal sealed class SortedViewImpl<T> : UnaryView<T, T>, IOrderByNode, ISingle
 
     protected override UnaryView<T, T> Clone(UnaryViewArguments<T> args)
     {
-        return new SortedViewImpl<T>(args, (IEnumerable<IKeyComparer<T>>)KeyComponents);
+        return new SortedViewImpl<T>(args, KeyComponents);
     }
 
     internal override View<T> CreateWrapper()
@@ -472,7 +472,7 @@ internal sealed class SortedViewImpl<T> : UnaryView<T, T>, IOrderByNode, ISingle
     {
         get
         {
-            if (keys == null) keys = new ListAdapter<IKeyComponent>((System.Collections.IList)KeyComponents);
+            if (keys == null) keys = new ListAdapter<IKeyComponent>(KeyComponents);
             return keys;
         }
     }

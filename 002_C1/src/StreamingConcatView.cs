@@ -42,13 +42,13 @@ internal class StreamingConcatView<T> : ConcatViewBase<T>
 		if (a != null)
 		{
 			foreach (ListChangeRow<T> log in a.EnumerateRows())
-				OnChanged((ChangeRecord<T>)log);
+				OnChanged(log);
 		}
 
 		if (b != null)
 		{
 			foreach (ListChangeRow<T> log in b.EnumerateRows())
-				OnChanged((ChangeRecord<T>)log);
+				OnChanged(log);
 		}
 	}
 }

@@ -99,7 +99,7 @@ internal class UnorderedProjectionView<TSource, TProjectedElement> : ProjectionV
     {
       throw new InvalidOperationException(EMLiveViews.LiveViewsDuplicatesNotSupported.InvariantFormat(row));
     }
-		OnChanged((Row<TProjectedElement>)resultRow, ChangeKind.None);
+		OnChanged(resultRow, ChangeKind.None);
   }
 
   private void ProcessEdit(Row<TSource> row, bool wasReplaced)
@@ -126,7 +126,7 @@ internal class UnorderedProjectionView<TSource, TProjectedElement> : ProjectionV
     }
 
     _items.Remove(row);
-		OnChanged((Row<TProjectedElement>)resultRow, ChangeKind.Removed);
+		OnChanged(resultRow, ChangeKind.Removed);
   }
 
   protected override void RebuildCore()

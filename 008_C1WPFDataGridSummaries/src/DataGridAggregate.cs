@@ -190,7 +190,7 @@ namespace C1.WPF.DataGrid.Summaries
             var result = Compute(rows, column, recursive);
             // Falls back to a numeric converter when the column is unbound or its binding has no
             // converter.
-            var converter = column is DataGridBoundColumn && ((column as DataGridBoundColumn).Binding.Converter != null) ? (column as DataGridBoundColumn).Binding.Converter : (IValueConverter)new DataGridNumericConverter();
+            var converter = column is DataGridBoundColumn && ((column as DataGridBoundColumn).Binding.Converter != null) ? (column as DataGridBoundColumn).Binding.Converter : new DataGridNumericConverter();
             var format = column is DataGridBoundColumn ? (column as DataGridBoundColumn).Format : null;
             var culture = column is DataGridBoundColumn && (column as DataGridBoundColumn).Binding.ConverterCulture != null ? (column as DataGridBoundColumn).Binding.ConverterCulture : System.Globalization.CultureInfo.CurrentCulture;
             contentpresenter.ContentTemplate = ResultTemplate ?? GetDataTemplateFromString(ResultFormat);

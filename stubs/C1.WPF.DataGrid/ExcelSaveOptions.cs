@@ -59,7 +59,7 @@ namespace C1.WPF.DataGrid.Import
         /// </summary>
         public void Save(Stream stream)
         {
-            IWorkbook book = _options.FileFormat == ExcelFileFormat.Xls ? (IWorkbook)new HSSFWorkbook() : new XSSFWorkbook();
+            IWorkbook book = _options.FileFormat == ExcelFileFormat.Xls ? new HSSFWorkbook() : new XSSFWorkbook();
             ISheet sheet = book.CreateSheet("Sheet1");
             PropertyDescriptorCollection columns = null;
             int rowIndex = 1;

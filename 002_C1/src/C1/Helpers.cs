@@ -129,7 +129,7 @@ namespace C1
 		/// </summary>
 		public static Exception NotSupported(bool supported)
 		{
-			return supported ? (Exception)new InvalidOperationException(EMCommon.InternalError) : new NotSupportedException();
+			return supported ? new InvalidOperationException(EMCommon.InternalError) : new NotSupportedException();
 		}
 
 		public static Exception Throw(bool supported)

@@ -448,7 +448,7 @@ namespace C1.LiveLinq
             var selector = new Function<IGrouping<TKey, TElement>, TResult>(
                 ExpressionExtensions.Replace(resultSelector.Body,
                     p => p == resultSelector.Parameters[0] || p == resultSelector.Parameters[1],
-                    p => p == resultSelector.Parameters[0] ? (Expression)keyAccess : groupParameter),
+                    p => p == resultSelector.Parameters[0] ? keyAccess : groupParameter),
                 groupParameter);
 
             return new ProjectedSource<IGrouping<TKey, TElement>, TResult>(results, selector).Snapshot();

@@ -781,7 +781,7 @@ namespace C1.LiveLinq
 					return true;
 				}
 				IPropertyProvider source = GetJoinSource(index);
-				return source != null && ((IFilterCheck)source).Accepts(columnMap.Key.Path);
+				return source != null && source.Accepts(columnMap.Key.Path);
 			}
 			return columnMap.Values.Where((ExpressionNode column) => column.SortOrder == index).Any(IsColumnSatisfied);
 		}
@@ -1069,7 +1069,7 @@ namespace C1.LiveLinq
 				{
 					// The inverse is built once and cached, including a null result, which is
 					// remembered through the separate flag.
-					inverse = (Func<T, TSource>)(Expressions.Lambda<Func<T, TSource>>)Function.Invert();
+					inverse = (Func<T, TSource>)Function.Invert();
 					inverseCreated = true;
 				}
 				return inverse;

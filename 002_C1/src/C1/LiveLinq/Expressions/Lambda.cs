@@ -184,7 +184,7 @@ namespace C1.LiveLinq.Expressions
 			var result = Expression.Parameter(pattern.Type, "k");
 			var body = ExpressionExtensions.Replace(expression.Body,
 				e => ExpressionExtensions.DeepEquals(ExpressionExtensions.StripConversion(e), pattern, ExpressionComparisonOptions.None),
-				(Expression)result);
+				result);
 			if (ExpressionExtensions.Contains(body, source))
 				return null;
 			return Expression.Lambda(body, result);

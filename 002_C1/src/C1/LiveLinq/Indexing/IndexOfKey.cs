@@ -91,7 +91,7 @@ namespace C1.LiveLinq.Indexing
 
 		internal override IndexQuery<T, string> FindStartingWithCore(string value, Func<string, bool> keyPredicate, Order order)
 		{
-			return ((IIndexScanner<T>)RootScanner).FindStartingWith(value, keyPredicate, order);
+			return RootScanner.FindStartingWith(value, keyPredicate, order);
 		}
 
 		internal override IEnumerable<TResult> JoinCore<T2, TResult>(IEnumerable<T2> source, Func<T2, object> keySelector, Func<T, T2, TResult> resultSelector, JoinOperator op)
@@ -104,7 +104,7 @@ namespace C1.LiveLinq.Indexing
 			var typed = source as IIndexScanner<T2, TKey>;
 			if (typed != null)
 				return RootScanner.Join(typed, resultSelector, op);
-			return ((IIndexScanner<T>)RootScanner).Join(source, resultSelector, op);
+			return RootScanner.Join(source, resultSelector, op);
 		}
 
 		internal override IEnumerable<TResult> GroupJoinCore<T2, TResult>(IIndexScanner<T2> source, Func<T, IEnumerable<T2>, TResult> resultSelector)
@@ -112,7 +112,7 @@ namespace C1.LiveLinq.Indexing
 			var typed = source as IIndexScanner<T2, TKey>;
 			if (typed != null)
 				return RootScanner.GroupJoin(typed, resultSelector);
-			return ((IIndexScanner<T>)RootScanner).GroupJoin(source, resultSelector);
+			return RootScanner.GroupJoin(source, resultSelector);
 		}
 
 		internal override IEnumerable<TResult> GroupJoinCore<T2, TResult>(IEnumerable<T2> source, Func<T2, object> keySelector, Func<IEnumerable<T>, T2, TResult> resultSelector)

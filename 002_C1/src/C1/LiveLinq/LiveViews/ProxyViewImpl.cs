@@ -61,7 +61,7 @@ namespace C1.LiveLinq.LiveViews
 				if (old != null && old.State != ViewState.Created)
 				{
 					_real.EnsureInitialized(old.State == ViewState.Built);
-					OnChanged((Row<T>)null, ChangeKind.Moved);
+					OnChanged(null, ChangeKind.Moved);
 				}
 			}
 		}

@@ -712,7 +712,7 @@ namespace C1.LiveLinq.LiveViews
       // WPF binding receives a collection-view proxy, while other binding modes get the row
       // collection directly.
       return GetDataBindingMode() == DataBindingMode.WPF
-        ? (IList)new CollectionViewProxy(this)
+        ? new CollectionViewProxy(this)
         : TypedRows;
     }
 

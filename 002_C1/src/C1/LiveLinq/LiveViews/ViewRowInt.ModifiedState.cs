@@ -36,7 +36,7 @@ namespace C1.LiveLinq.LiveViews
                     if (info == null || _properties.ContainsKey(info))
                         continue;
                     PropertyEditEntry entry = immediate
-                        ? (PropertyEditEntry)new ValueSnapshotEntry(row, info)
+                        ? new ValueSnapshotEntry(row, info)
                         : new DeferredValueEntry(row, info);
                     _properties.Add(info, entry);
                 }

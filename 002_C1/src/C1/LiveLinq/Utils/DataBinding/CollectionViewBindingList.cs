@@ -29,7 +29,7 @@ namespace C1.LiveLinq.Utils.DataBinding
 			_propertyReader = propertyReader;
 			_list = list;
 			_filterState = new FilterState(propertyReader);
-			((INotifyCollectionChanged)view).CollectionChanged += OnCollectionChanged;
+			view.CollectionChanged += OnCollectionChanged;
 		}
 
 		private IEditableCollectionView EditableView
