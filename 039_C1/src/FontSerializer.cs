@@ -126,13 +126,13 @@ internal class FontSerializer : C1Serializer
 		set { fontEmbedType = value; }
 	}
 
-	public bool IncludeMetadata2
+	public bool IncludeMetadata
 	{
 		get { return includeMetadata; }
 		set { includeMetadata = value; }
 	}
 
-	public bool WriteFullReport2
+	public bool WriteFullReport
 	{
 		get { return writeFullReport; }
 		set { writeFullReport = value; }
@@ -153,7 +153,7 @@ internal class FontSerializer : C1Serializer
 	/// <summary>
 	/// Gets the report being written, whose own font is written in full.
 	/// </summary>
-	internal C1FlexReport _document
+	internal C1FlexReport WrittenReport
 	{
 		get { return RootObject as C1FlexReport; }
 	}
@@ -180,17 +180,17 @@ internal class FontSerializer : C1Serializer
 
 		internal abstract C1.WPF.Document.Line.PropsTable GetPropsTable();
 
-		public void Serialize(C1WriterBase a)
+		public void Serialize(C1WriterBase writer)
 		{
-			GetPropsTable().Serialize(a, LineItem);
+			GetPropsTable().Serialize(writer, LineItem);
 		}
 
-		public void Deserialize(C1ReaderBase a)
+		public void Deserialize(C1ReaderBase reader)
 		{
-			GetPropsTable().Deserialize(a, LineItem);
+			GetPropsTable().Deserialize(reader, LineItem);
 		}
 
-		public void ReadProp(C1ReaderBase a)
+		public void ReadProp(C1ReaderBase reader)
 		{
 		}
 

@@ -7,7 +7,7 @@ partial class FontSerializer2
 {
 	/// <summary>
 	/// A null report writes nothing. Otherwise the whole report is written, or only its name,
-	/// depending on WriteFullReport2.
+	/// depending on WriteFullReport.
 	/// </summary>
 	public static void WriteReport(this C1WriterBase _this, string name, C1FlexReport report)
 	{
@@ -15,7 +15,7 @@ partial class FontSerializer2
 			return;
 
 		FontSerializer serializer = (FontSerializer)_this.Serializer;
-		if (serializer.WriteFullReport2)
+		if (serializer.WriteFullReport)
 		{
 			_this.WriteObject(name, report, false, true);
 		}

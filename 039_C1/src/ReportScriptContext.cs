@@ -116,7 +116,7 @@ internal abstract class ReportScriptContext : ValueConverter
         }
         // The evaluator is shared with other contexts, so the previous host is restored in finally
         // even when parsing throws.
-        ValueConverter previousScriptObjectNode = Converter.Host;
+        ValueConverter previousHost = Converter.Host;
         try
         {
             Converter.Host = this;
@@ -129,37 +129,37 @@ internal abstract class ReportScriptContext : ValueConverter
             // Reflection-invoked script members wrap the real exception; the inner one gives the
             // user a readable message.
             if (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
-            Report.ReportError2(new ArgumentException(string.Format(Strings.ScriptEngineExceptionParseExpression, se, ex.Message), ex), ShouldReportScriptErrors());
+            Report.OnReportError(new ArgumentException(string.Format(Strings.ScriptEngineExceptionParseExpression, se, ex.Message), ex), ShouldReportScriptErrors());
         }
         finally
         {
-            Converter.Host = previousScriptObjectNode;
+            Converter.Host = previousHost;
         }
         return null;
     }        // Executes expression tree 'e' and returns result into V.
 
     /// <summary>
-    /// Despite the name, the out string receives the formatted value; it stays null when evaluation
+    /// The out string receives the formatted value; it stays null when evaluation
     /// fails, since that failure is swallowed.
     /// </summary>
-    public bool TryEvaluateToString(ScriptNode e, object V, ScriptEvaluator ownerParser, out string execceptionStr)
+    public bool TryEvaluateToString(ScriptNode e, object V, ScriptEvaluator ownerParser, out string formattedValue)
     {
-        execceptionStr = null;
-        ValueConverter previousScriptObjectNode = Converter.Host;
+        formattedValue = null;
+        ValueConverter previousHost = Converter.Host;
         try
         {
             Converter.Host = this;
             // Explicit mode is forced only for the preview evaluation and restored in finally, so
             // the caller's setting survives any exception.
-            bool disableImplicitFields = Converter.Explicit;
+            bool wasExplicit = Converter.Explicit;
             try
             {
                 Converter.Explicit = true;
                 object value = e.Evaluate();
-                execceptionStr = FormatValue(value);
+                formattedValue = FormatValue(value);
             }
             catch { }
-            finally { Converter.Explicit = disableImplicitFields; }
+            finally { Converter.Explicit = wasExplicit; }
             // Binding the node to its owner runs even when the preview evaluation failed; only an
             // exception here returns false.
             e.SetContext(V, ownerParser);
@@ -168,11 +168,11 @@ internal abstract class ReportScriptContext : ValueConverter
         catch (Exception ex)
         {
             if (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
-            Report.ReportError2(new ArgumentException(string.Format(Strings.ScriptEngineExceptionEvaluateExpression, e.Label, ex.Message), ex), ShouldReportScriptErrors());
+            Report.OnReportError(new ArgumentException(string.Format(Strings.ScriptEngineExceptionEvaluateExpression, e.Label, ex.Message), ex), ShouldReportScriptErrors());
         }
         finally
         {
-            Converter.Host = previousScriptObjectNode;
+            Converter.Host = previousHost;
         }
         return false;
     }        // Evaluates expression tree 'e' into vobj; on failure vobj is set to V.
@@ -182,7 +182,7 @@ internal abstract class ReportScriptContext : ValueConverter
     /// </summary>
     public bool TryEvaluate(ScriptNode e, object V, out object vobj)
     {
-        ValueConverter previousScriptObjectNode = Converter.Host;
+        ValueConverter previousHost = Converter.Host;
         try
         {
             Converter.Host = this;
@@ -192,11 +192,11 @@ internal abstract class ReportScriptContext : ValueConverter
         catch (Exception ex)
         {
             if (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
-            Report.ReportError2(new ArgumentException(string.Format(Strings.ScriptEngineExceptionEvaluateExpression, e.Label, ex.Message), ex), ShouldReportScriptErrors());
+            Report.OnReportError(new ArgumentException(string.Format(Strings.ScriptEngineExceptionEvaluateExpression, e.Label, ex.Message), ex), ShouldReportScriptErrors());
         }
         finally
         {
-            Converter.Host = previousScriptObjectNode;
+            Converter.Host = previousHost;
         }
         vobj = V;
         return false;
@@ -232,7 +232,7 @@ internal abstract class ReportScriptContext : ValueConverter
             return true;
         }
 
-        ValueConverter previousScriptObjectNode = Converter.Host;
+        ValueConverter previousHost = Converter.Host;
         try
         {
             Converter.Host = this;
@@ -242,11 +242,11 @@ internal abstract class ReportScriptContext : ValueConverter
         catch (Exception ex)
         {
             if (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
-            this.Report.ReportError2(new ArgumentException(string.Format(Strings.ScriptEngineExceptionExpression, e, ex.Message), ex), ShouldReportScriptErrors());
+            this.Report.OnReportError(new ArgumentException(string.Format(Strings.ScriptEngineExceptionExpression, e, ex.Message), ex), ShouldReportScriptErrors());
         }
         finally
         {
-            Converter.Host = previousScriptObjectNode;
+            Converter.Host = previousHost;
         }
         vobj = V;
         return false;
@@ -278,7 +278,7 @@ internal abstract class ReportScriptContext : ValueConverter
         {
             return;
         }
-        ValueConverter previousScriptObjectNode = Converter.Host;
+        ValueConverter previousHost = Converter.Host;
         try
         {
             Converter.Host = this;
@@ -300,12 +300,12 @@ internal abstract class ReportScriptContext : ValueConverter
                 {
                     exceptionMessage = string.Format(Strings.ScriptEngineScriptFailedToExecute, e.Id, ex.Message);
                 }
-                this.Report.ReportError2(new ArgumentException(exceptionMessage, ex), ShouldReportScriptErrors());
+                this.Report.OnReportError(new ArgumentException(exceptionMessage, ex), ShouldReportScriptErrors());
             }
         }
         finally
         {
-            Converter.Host = previousScriptObjectNode;
+            Converter.Host = previousHost;
         }
     }        // Executes code represented by the string 'se'. If safe is true, errors are reported.
 
@@ -318,7 +318,7 @@ internal abstract class ReportScriptContext : ValueConverter
         {
             return;
         }
-        ValueConverter previousScriptObjectNode = Converter.Host;
+        ValueConverter previousHost = Converter.Host;
         try
         {
             Converter.Host = this;
@@ -339,12 +339,12 @@ internal abstract class ReportScriptContext : ValueConverter
                 {
                     exceptionMessage = string.Format(Strings.ScriptEngineScriptFailedToExecute, scriptName, ex.Message);
                 }
-                this.Report.ReportError2(new ArgumentException(exceptionMessage, ex), ShouldReportScriptErrors());
+                this.Report.OnReportError(new ArgumentException(exceptionMessage, ex), ShouldReportScriptErrors());
             }
         }
         finally
         {
-            Converter.Host = previousScriptObjectNode;
+            Converter.Host = previousHost;
         }
     }        // Looks up IDEN in this ScriptObject
 
@@ -381,7 +381,7 @@ internal abstract class ReportScriptContext : ValueConverter
                     // their results are not cached here.
                     if (current.ExposeScriptObjects)
                     {
-                        object o = current.Painter.LookupValue(iden);
+                        object o = current.ScriptContext.LookupValue(iden);
                         if (o != null) return o;
                     }
                 }

@@ -75,7 +75,7 @@ internal class RtfElement : FieldElement
             rt.SetRtf(RtfObject.Rtf);
             rt.DetectUrls = RtfObject.DetectUrls;
             System.Windows.Rect bounds = new Rect(0, 0, Unit.Convert(InnerWidth, UnitTypeEnum.Twip, UnitTypeEnum.Twip), Unit.Convert(available, UnitTypeEnum.Twip, UnitTypeEnum.Twip));
-            var mi = rt.DrawOrMeasure(tracker.Report.Graphics2.Graphics, tracker.Report.Graphics2.Graphics, bounds, RtfFragment.FirstCharIndex, RtfFragment.Length, true);
+            var mi = rt.DrawOrMeasure(tracker.Report.Graphics.Graphics, tracker.Report.Graphics.Graphics, bounds, RtfFragment.FirstCharIndex, RtfFragment.Length, true);
             // Nothing fits, so there is no split at this height.
             if (mi.FittedCharsCount <= 0)
             {
@@ -123,7 +123,7 @@ internal class RtfElement : FieldElement
     public override void Render2(C1FlexReport report, BreakPointList breaks, double x, double y, double clipTop, double clipBottom)
     {
         base.Render2(report, breaks, x, y, clipTop, clipBottom);
-        var graphics = report.Graphics2;
+        var graphics = report.Graphics;
         using (var rt = new C1RichText())
         {
             rt.SetRtf(RtfObject.Rtf);

@@ -63,7 +63,7 @@ namespace C1_039.Tests
         public void FontMarkedAfterAResetStillCoversLatinText()
         {
             FontData font = new FontData();
-            font.Reset2();
+            font.ResetForExport();
             font.MarkUnicodeBlocks("Ab\u0416");
             Assert.Contains(UnicodeBlock.BasicLatin, font.UnicodeBlocks);
             Assert.Contains(UnicodeBlock.Cyrillic, font.UnicodeBlocks);

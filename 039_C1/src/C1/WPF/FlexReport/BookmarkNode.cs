@@ -279,7 +279,7 @@ namespace C1.WPF.FlexReport
 
         if (node.Parent.OutlineNode == null)
         {
-          Report.Document2.Outlines.Add(outline);
+          Report.Document.Outlines.Add(outline);
         }
         else
         {

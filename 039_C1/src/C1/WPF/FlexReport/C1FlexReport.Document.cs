@@ -21,7 +21,7 @@ namespace C1.WPF.FlexReport
         /// <summary>
         /// Gets the document the report generates.
         /// </summary>
-        internal C1Document Document2
+        internal C1Document Document
         {
             get { return OutputDocument.Document; }
         }
@@ -46,9 +46,9 @@ namespace C1.WPF.FlexReport
         }
 
         /// <summary>Gets the graphics the report measures with.</summary>
-        internal GraphicsHolder Graphics2
+        internal GraphicsHolder Graphics
         {
-            get { return Graphics; }
+            get { return graphics; }
         }
 
         /// <summary>Gets the context that measures the report's text.</summary>
@@ -78,7 +78,7 @@ namespace C1.WPF.FlexReport
             {
                 return;
             }
-            FontData data = Fonts2.FindFont(font.EffectiveFont);
+            FontData data = fonts.FindFont(font.EffectiveFont);
             if (data != null)
             {
                 data.MarkUnicodeBlocks(text);
@@ -148,7 +148,7 @@ namespace C1.WPF.FlexReport
         /// </summary>
         internal void GenerateReport(IExecutionContext context, string filter, object state)
         {
-            DataSource ds = DataSources.FindByName(LocalizationKey);
+            DataSource ds = DataSources.FindByName(dataSourceName);
             string saved = ds == null ? null : ds.Filter;
             if (ds != null && !string.IsNullOrEmpty(filter))
             {
@@ -175,7 +175,7 @@ namespace C1.WPF.FlexReport
         /// </summary>
         internal bool CheckHasData(string filter, object state)
         {
-            DataSource ds = DataSources.FindByName(LocalizationKey);
+            DataSource ds = DataSources.FindByName(dataSourceName);
             if (ds == null)
             {
                 return false;
@@ -338,8 +338,8 @@ namespace C1.WPF.FlexReport
         public void Save(Stream stream, bool includeMetadata, bool writeFullReport, bool closeStream, FontEmbedType embedFonts)
         {
             FontSerializer serializer = new FontSerializer();
-            serializer.IncludeMetadata2 = includeMetadata;
-            serializer.WriteFullReport2 = writeFullReport;
+            serializer.IncludeMetadata = includeMetadata;
+            serializer.WriteFullReport = writeFullReport;
             serializer.FontEmbedType = embedFonts;
             serializer.BasePath = basePath;
             using (XmlWriter xml = XmlWriter.Create(stream, new XmlWriterSettings { Indent = true, CloseOutput = closeStream }))
@@ -368,17 +368,17 @@ namespace C1.WPF.FlexReport
         {
             private static void WriteSections(C1WriterBase writer, T report)
             {
-                writer.WriteCollection(Sections3, report.Sections2, false, false, false, true);
+                writer.WriteCollection(Sections, report.sections, false, false, false, true);
             }
 
             private static void ReadSections(C1ReaderBase reader, T report)
             {
-                reader.ReadCollection(report.Sections2);
+                reader.ReadCollection(report.sections);
             }
 
             private static void WriteFields(C1WriterBase writer, T report)
             {
-                writer.WriteCollection(Fields2, report.ReportStore, false, false, false, true);
+                writer.WriteCollection(Fields, report.ReportStore, false, false, false, true);
             }
 
             private static void ReadFields(C1ReaderBase reader, T report)

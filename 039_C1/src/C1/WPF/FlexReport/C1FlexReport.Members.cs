@@ -25,10 +25,10 @@ namespace C1.WPF.FlexReport
         private void InitializeReport()
         {
             ReportStore = new FieldCollection2(this);
-            Sections2 = new SectionCollection(this);
-            Groups2 = new GroupCollection(this);
+            sections = new SectionCollection(this);
+            groups = new GroupCollection(this);
             DataSources = new DataSourceCollection(this);
-            Fonts2 = new FontDataCollection(this);
+            fonts = new FontDataCollection(this);
             ParameterList = new ReportParameterCollection { Owner = this };
             PageLayout = new Layout();
             PageLayout.PropertyChanged += OnLayoutPropertyChanged;
@@ -39,8 +39,8 @@ namespace C1.WPF.FlexReport
             SyncLock = new object();
             OutputDocument = new PageBuffer();
             reportFont = new FontHolder(null);
-            Sections2.AddDefaultSections(0);
-            Renderer = ExecutionState;
+            sections.AddDefaultSections(0);
+            scriptEvaluator = ExecutionState;
         }
 
         #region ** report definition
@@ -50,8 +50,8 @@ namespace C1.WPF.FlexReport
         /// </summary>
         public string ReportName
         {
-            get { return Description; }
-            set { Description = value; }
+            get { return reportName; }
+            set { reportName = value; }
         }
 
         /// <summary>
@@ -73,13 +73,13 @@ namespace C1.WPF.FlexReport
         /// <summary>Gets the sections of the report.</summary>
         public SectionCollection Sections
         {
-            get { return Sections2; }
+            get { return sections; }
         }
 
         /// <summary>Gets the groups of the report.</summary>
         public GroupCollection Groups
         {
-            get { return Groups2; }
+            get { return groups; }
         }
 
         /// <summary>Gets the page layout of the report.</summary>
@@ -103,7 +103,7 @@ namespace C1.WPF.FlexReport
         /// <summary>Gets the fonts the report embeds.</summary>
         public FontDataCollection Fonts
         {
-            get { return Fonts2; }
+            get { return fonts; }
         }
 
         /// <summary>Gets the parameters of the report.</summary>
@@ -115,15 +115,15 @@ namespace C1.WPF.FlexReport
         /// <summary>Gets or sets the name of the data source the report's records come from.</summary>
         public string DataSourceName
         {
-            get { return LocalizationKey; }
-            set { LocalizationKey = value; }
+            get { return dataSourceName; }
+            set { dataSourceName = value; }
         }
 
         /// <summary>Gets or sets the largest number of pages to generate (0: no limit).</summary>
         public int MaxPages
         {
-            get { return PageNumberStart; }
-            set { PageNumberStart = value; }
+            get { return maxPages; }
+            set { maxPages = value; }
         }
 
         /// <summary>Gets or sets whether script errors are ignored while the report is generated.</summary>
@@ -136,78 +136,78 @@ namespace C1.WPF.FlexReport
         /// <summary>Gets or sets whether the report's script objects are seen by its sub-reports.</summary>
         public bool ExposeScriptObjects
         {
-            get { return IsDirty; }
-            set { IsDirty = value; }
+            get { return exposeScriptObjects; }
+            set { exposeScriptObjects = value; }
         }
 
         /// <summary>Gets or sets the script run when the report starts.</summary>
         public string OnOpen
         {
-            get { return TitleText; }
-            set { TitleText = value; }
+            get { return onOpenScript; }
+            set { onOpenScript = value; }
         }
 
         /// <summary>Gets or sets the script run when the report finishes.</summary>
         public string OnClose
         {
-            get { return SubjectText; }
-            set { SubjectText = value; }
+            get { return onCloseScript; }
+            set { onCloseScript = value; }
         }
 
         /// <summary>Gets or sets the script run when the report has no data.</summary>
         public string OnNoData
         {
-            get { return AuthorText; }
-            set { AuthorText = value; }
+            get { return onNoDataScript; }
+            set { onNoDataScript = value; }
         }
 
         /// <summary>Gets or sets the script run when a page starts.</summary>
         public string OnPage
         {
-            get { return KeywordsText; }
-            set { KeywordsText = value; }
+            get { return onPageScript; }
+            set { onPageScript = value; }
         }
 
         /// <summary>Gets or sets the script run when an error occurs.</summary>
         public string OnError
         {
-            get { return CommentsText; }
-            set { CommentsText = value; }
+            get { return onErrorScript; }
+            set { onErrorScript = value; }
         }
 
         /// <summary>Gets or sets the functions and subs shared by the report's scripts.</summary>
         public string GlobalScripts
         {
-            get { return CompanyText; }
-            set { CompanyText = value; }
+            get { return globalScripts; }
+            set { globalScripts = value; }
         }
 
         /// <summary>Gets or sets an object stored with the report.</summary>
         public object Tag
         {
-            get { return ExtraData; }
-            set { ExtraData = value; }
+            get { return tag; }
+            set { tag = value; }
         }
 
         /// <summary>Gets or sets the number of labels to skip on the first page of a label report.</summary>
         public int LabelOffset
         {
-            get { return ZoomLevel; }
-            set { ZoomLevel = value; }
+            get { return labelOffset; }
+            set { labelOffset = value; }
         }
 
         /// <summary>Gets or sets how grown and shrunk fields move the fields around them.</summary>
         public GrowShrinkModeEnum GrowShrinkMode
         {
-            get { return GrowShrinkMode2; }
-            set { GrowShrinkMode2 = value; }
+            get { return growShrinkMode; }
+            set { growShrinkMode = value; }
         }
 
         /// <summary>Gets or sets the number of detail records on a page (0: as many as fit).</summary>
         public int RecordsPerPage
         {
-            get { return ScaleFactor; }
-            set { ScaleFactor = value; }
+            get { return recordsPerPage; }
+            set { recordsPerPage = value; }
         }
 
         /// <summary>Gets or sets the culture the report formats values in (null: the current culture).</summary>
@@ -350,20 +350,20 @@ namespace C1.WPF.FlexReport
         {
             get
             {
-                if (Renderer == null)
+                if (scriptEvaluator == null)
                 {
-                    Renderer = new ScriptEvaluator();
-                    Renderer.Host = Painter;
-                    Renderer.Reset();
+                    scriptEvaluator = new ScriptEvaluator();
+                    scriptEvaluator.Host = ScriptContext;
+                    scriptEvaluator.Reset();
                 }
-                return Renderer;
+                return scriptEvaluator;
             }
         }
 
         /// <summary>
         /// Gets the script context that resolves the report's names.
         /// </summary>
-        internal ExpressionCompiler Painter
+        internal ExpressionCompiler ScriptContext
         {
             get
             {
@@ -380,19 +380,19 @@ namespace C1.WPF.FlexReport
         /// </summary>
         internal DataScope CurrentDataScope
         {
-            get { return Painter.CurrentScope; }
+            get { return ScriptContext.CurrentScope; }
         }
 
         /// <summary>Makes a data scope current, on top of the current one.</summary>
         internal void PushDataScope(DataScope scope)
         {
-            Painter.PushScope(scope);
+            ScriptContext.PushScope(scope);
         }
 
         /// <summary>Returns to the data scope below the current one.</summary>
         internal void PopDataScope()
         {
-            Painter.PopScope();
+            ScriptContext.PopScope();
         }
 
         /// <summary>
@@ -413,7 +413,7 @@ namespace C1.WPF.FlexReport
         /// Reports an error of the report's scripts or data: runs OnError and the ReportError handlers, and
         /// throws the error when it is to be reported and nothing handled it.
         /// </summary>
-        internal void ReportError2(Exception ex, bool report)
+        internal void OnReportError(Exception ex, bool report)
         {
             if (!report)
             {
@@ -423,7 +423,7 @@ namespace C1.WPF.FlexReport
             ErrorHandler?.Invoke(this, e);
             if (!string.IsNullOrEmpty(OnError))
             {
-                Painter.ExecuteScript(OnError, c_ScriptNameReportOnError, false);
+                ScriptContext.ExecuteScript(OnError, c_ScriptNameReportOnError, false);
             }
             if (!e.Handled && !ignoreScriptErrors)
             {
@@ -436,15 +436,15 @@ namespace C1.WPF.FlexReport
         /// </summary>
         private void RunOpenScripts()
         {
-            Painter.RunGlobalScripts();
-            Painter.ExecuteScript(OnOpen, c_ScriptNameReportOnOpen, true);
+            ScriptContext.RunGlobalScripts();
+            ScriptContext.ExecuteScript(OnOpen, c_ScriptNameReportOnOpen, true);
         }
 
         /// <summary>Runs OnNoData and the NoData handlers.</summary>
         private void RunNoDataScripts()
         {
             NoDataHandler?.Invoke(this, EventArgs.Empty);
-            Painter.ExecuteScript(OnNoData, c_ScriptNameReportOnNoData, true);
+            ScriptContext.ExecuteScript(OnNoData, c_ScriptNameReportOnNoData, true);
         }
 
         /// <summary>Raises StartReport when the report starts rendering.</summary>
@@ -456,7 +456,7 @@ namespace C1.WPF.FlexReport
         /// <summary>Runs OnClose and raises EndReport when the report has been rendered.</summary>
         private void RunEndScripts()
         {
-            Painter.ExecuteScript(OnClose, c_ScriptNameOnClose, true);
+            ScriptContext.ExecuteScript(OnClose, c_ScriptNameOnClose, true);
             DataChangedHandler?.Invoke(this, EventArgs.Empty);
         }
 
@@ -464,7 +464,7 @@ namespace C1.WPF.FlexReport
         private void RunPageScripts()
         {
             SectionFormatHandler?.Invoke(this, new ReportEventArgs(null));
-            Painter.ExecuteScript(OnPage, c_ScriptNameReportOnPage, true);
+            ScriptContext.ExecuteScript(OnPage, c_ScriptNameReportOnPage, true);
         }
 
         /// <summary>Raises EndPage when a page is finished.</summary>
@@ -477,14 +477,14 @@ namespace C1.WPF.FlexReport
         internal void RunSectionFormatScripts(Section section)
         {
             PageStartHandler?.Invoke(this, new ReportEventArgs(section));
-            Painter.ExecuteScript(section.OnFormat, section.Name + ".OnFormat", true);
+            ScriptContext.ExecuteScript(section.OnFormat, section.Name + ".OnFormat", true);
         }
 
         /// <summary>Runs a section's OnPrint and raises PrintSection when it is placed on a page.</summary>
         private void RunSectionPrintScripts(Section section)
         {
             PageEndHandler?.Invoke(this, new ReportEventArgs(section));
-            Painter.ExecuteScript(section.OnPrint, section.Name + ".OnPrint", true);
+            ScriptContext.ExecuteScript(section.OnPrint, section.Name + ".OnPrint", true);
         }
 
         #endregion

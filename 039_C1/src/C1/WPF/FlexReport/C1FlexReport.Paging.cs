@@ -132,7 +132,7 @@ namespace C1.WPF.FlexReport
         {
             private readonly C1FlexReport _report;
 
-            public DataScopeAdapter(C1FlexReport report) : base(report.LocalizationKey, report.ActiveDataSource)
+            public DataScopeAdapter(C1FlexReport report) : base(report.dataSourceName, report.ActiveDataSource)
             {
                 _report = report;
             }

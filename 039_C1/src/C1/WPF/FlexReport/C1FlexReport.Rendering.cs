@@ -136,7 +136,7 @@ namespace C1.WPF.FlexReport
       var tracker = new RenderTracker(this);
       // The flag makes sure the print scripts, style and data-scope capture run only once per
       // section, however many pages it is split across.
-      bool flag = true;
+      bool isFirstPiece = true;
       while (true)
       {
         double height = CurrentPage.Bottom - CursorY;
@@ -155,11 +155,11 @@ namespace C1.WPF.FlexReport
           }
           if (split != null)
           {
-            if (flag)
+            if (isFirstPiece)
             {
               RunSectionPrintScripts(section.Section);
               section.Section.ApplyStyle(section);
-              flag = false;
+              isFirstPiece = false;
               PageDataScope = CurrentDataScope;
               BookmarkIndex = DataCursor.GetBookmark();
             }
@@ -182,11 +182,11 @@ namespace C1.WPF.FlexReport
           {
             if (IsPageEnded)
             {
-              if (flag)
+              if (isFirstPiece)
               {
                 RunSectionPrintScripts(section.Section);
                 section.Section.ApplyStyle(section);
-                flag = false;
+                isFirstPiece = false;
                 PageDataScope = CurrentDataScope;
                 BookmarkIndex = DataCursor.GetBookmark();
               }
@@ -200,11 +200,11 @@ namespace C1.WPF.FlexReport
         // With no usable break point, the whole section is placed when it fits in the space left.
         if (section.FitsHeight(height))
         {
-          if (flag)
+          if (isFirstPiece)
           {
             RunSectionPrintScripts(section.Section);
             section.Section.ApplyStyle(section);
-            flag = false;
+            isFirstPiece = false;
             PageDataScope = CurrentDataScope;
             BookmarkIndex = DataCursor.GetBookmark();
           }
@@ -215,11 +215,11 @@ namespace C1.WPF.FlexReport
         ValueBase remainder = section.Split(new SplitRequest(height, 0.0), tracker);
         if (remainder != null)
         {
-          if (flag)
+          if (isFirstPiece)
           {
             RunSectionPrintScripts(section.Section);
             section.Section.ApplyStyle(section);
-            flag = false;
+            isFirstPiece = false;
             PageDataScope = CurrentDataScope;
             BookmarkIndex = DataCursor.GetBookmark();
           }
@@ -247,11 +247,11 @@ namespace C1.WPF.FlexReport
           StartNewPage(true);
         }
       }
-      if (flag)
+      if (isFirstPiece)
       {
         RunSectionPrintScripts(section.Section);
         section.Section.ApplyStyle(section);
-        flag = false;
+        isFirstPiece = false;
         PageDataScope = CurrentDataScope;
         BookmarkIndex = DataCursor.GetBookmark();
       }
@@ -361,7 +361,7 @@ namespace C1.WPF.FlexReport
     /// </summary>
     private void OpenDataSource(string state)
     {
-      if (string.IsNullOrEmpty(LocalizationKey))
+      if (string.IsNullOrEmpty(dataSourceName))
       {
         ActiveDataSource = null;
         DataCursor = DataHandlers.Empty;
@@ -372,10 +372,10 @@ namespace C1.WPF.FlexReport
       }
       else
       {
-        ActiveDataSource = DataSources.FindByName(LocalizationKey);
+        ActiveDataSource = DataSources.FindByName(dataSourceName);
         if (ActiveDataSource == null)
         {
-          ReportError2(new DataAccessException(string.Format(Strings.DataSourceNotFound, LocalizationKey)), true);
+          OnReportError(new DataAccessException(string.Format(Strings.DataSourceNotFound, dataSourceName)), true);
           DataCursor = DataHandlers.Empty;
           DataContext = null;
           RootDataScope = new DataScopeAdapter(this);
@@ -392,11 +392,11 @@ namespace C1.WPF.FlexReport
             ScopeManager.ReplaceScope(RootDataScope);
             RunOpenScripts();
             // Groups are created only after the open scripts have run.
-            if (Groups2.Count > 0)
+            if (groups.Count > 0)
             {
               try
               {
-                DataContext = DataCursor.CreateGroups(Groups2.GetGroupDefinitions(), ScopeManager);
+                DataContext = DataCursor.CreateGroups(groups.GetGroupDefinitions(), ScopeManager);
               }
               catch (DataAccessException)
               {
@@ -412,7 +412,7 @@ namespace C1.WPF.FlexReport
           }
           catch (Exception ex)
           {
-            ReportError2(new DataAccessException(string.Format(Strings.DataSourceCanNotOpen, LocalizationKey, ex.Message), ex), true);
+            OnReportError(new DataAccessException(string.Format(Strings.DataSourceCanNotOpen, dataSourceName, ex.Message), ex), true);
             DataCursor = DataHandlers.Empty;
             DataContext = null;
             RootDataScope = new DataScopeAdapter(this);
@@ -423,7 +423,7 @@ namespace C1.WPF.FlexReport
       // Runs on every path, including the empty fallbacks, so the cursor always starts on the
       // first record before rendering.
       MoveToFirstRecord();
-      Sections2.Footer.ResetFieldLayouts();
+      sections.Footer.ResetFieldLayouts();
       if (!DataCursor.Empty)
         return;
       RunNoDataScripts();
@@ -468,10 +468,10 @@ namespace C1.WPF.FlexReport
         dataSource.ResetData();
       foreach (FieldBase field in ReportStore)
       {
-        if (field is Field field1 && field1.Subreport != null)
-          field1.Subreport.ResetSubreports();
-        else if (field is SubreportField field2 && field2.Subreport != null)
-          field2.Subreport.ResetSubreports();
+        if (field is Field reportField && reportField.Subreport != null)
+          reportField.Subreport.ResetSubreports();
+        else if (field is SubreportField subreportField && subreportField.Subreport != null)
+          subreportField.Subreport.ResetSubreports();
       }
     }
 
@@ -484,15 +484,15 @@ namespace C1.WPF.FlexReport
       lock (SyncLock)
         OutputDocument.Clear();
       IsRendering = false;
-      MeasurementDevice md = default(MeasurementDevice);
-      string mpn = null;
-      Graphics = GraphicsHolder.FromDevice(DefaultMeasurementDevice, DefaultDocumentTitle, ref md, ref mpn);
-      Document2.MeasurementDevice = md;
-      Document2.MeasurementPrinterName = mpn;
+      MeasurementDevice actualDevice = default(MeasurementDevice);
+      string printerName = null;
+      graphics = GraphicsHolder.FromDevice(DefaultMeasurementDevice, DefaultDocumentTitle, ref actualDevice, ref printerName);
+      Document.MeasurementDevice = actualDevice;
+      Document.MeasurementPrinterName = printerName;
       TextMeasurer = new C1DXTextMeasurementContext();
       PageSerial = 0;
       ResetSubreports();
-      Renderer.Reset();
+      scriptEvaluator.Reset();
       ScopeManager.ResetState();
       ContentBuilder = new OutlineBookmarkBuilder { Report = this };
       RunStartScripts();
@@ -504,16 +504,16 @@ namespace C1.WPF.FlexReport
       SortFields();
       HeaderWatermark.AttachStyle();
       OverlayWatermark.AttachStyle();
-      foreach (Section section in Sections2)
+      foreach (Section section in sections)
         section.InitializeChildren();
-      foreach (Group group in Groups2)
+      foreach (Group group in groups)
         group.InitializeChildren();
       foreach (DataSource dataSource in DataSources)
         dataSource.InitializeChildren();
       foreach (Parameter parameter in (Collection<Parameter>) Parameters)
         ((ReportParameter) parameter).ResetState();
       OpenDataSource(null);
-      Painter.Initialize();
+      ScriptContext.Initialize();
       context.LongOperationThrowIfCancelled(0.01);
     }
 
@@ -524,23 +524,23 @@ namespace C1.WPF.FlexReport
     private void ReleaseRenderResources()
     {
       ScopeManager.ResetState();
-      Renderer.Reset();
+      scriptEvaluator.Reset();
       CloseDataSource();
       ContentBuilder = new OutlineBookmarkBuilder { Report = this };
       HeaderWatermark.DetachStyle();
       OverlayWatermark.DetachStyle();
-      foreach (Section section in Sections2)
+      foreach (Section section in sections)
         section.Release();
-      foreach (Group group in Groups2)
+      foreach (Group group in groups)
         group.Release();
       foreach (DataSource dataSource in DataSources)
         dataSource.Release();
       foreach (Parameter parameter in (Collection<Parameter>) Parameters)
         ((ReportParameter) parameter).RefreshValues();
-      if (Graphics != null)
+      if (graphics != null)
       {
-        Graphics.Dispose();
-        Graphics = null;
+        graphics.Dispose();
+        graphics = null;
       }
       if (TextMeasurer == null)
         return;
@@ -685,10 +685,10 @@ namespace C1.WPF.FlexReport
       // Section type values from groupIndex*2+6 upward, together with details, belong to this
       // group level and deeper. Their group sums are reset after the group's body is rendered.
       // Example: at group 1 the threshold is 8.
-      int num = groupIndex * 2 + 6;
+      int resetThreshold = groupIndex * 2 + 6;
       foreach (FieldBase field in ReportStore)
       {
-        if ((int) field.Section >= num || field.Section == SectionTypeEnum.Detail)
+        if ((int) field.Section >= resetThreshold || field.Section == SectionTypeEnum.Detail)
           field.ResetGroupSum();
       }
       // The cursor is moved to the group's last record so the footer evaluates against it.
@@ -704,7 +704,7 @@ namespace C1.WPF.FlexReport
     {
       int renderedCount = 0;
       int recordsPerPage = RecordsPerPage;
-      Section detail = Sections2.Detail;
+      Section detail = sections.Detail;
       dataHandler.MoveFirst();
       // Keeps rendering detail blocks after EOF until recordsPerPage of them have been emitted,
       // which pads the output with blank records.
@@ -736,7 +736,7 @@ namespace C1.WPF.FlexReport
         // The page and its body section are created the first time. Later calls reuse page 0.
         if (OutputDocument.Pages.Count <= 0)
         {
-          page = new C1Page(Document2);
+          page = new C1Page(Document);
           page.Owner = (IC1PageOwner) this;
           page.PageIndex = 0;
           page.X = 0;
@@ -767,9 +767,9 @@ namespace C1.WPF.FlexReport
             else if (element.SectionType == SectionTypeEnum.PageFooter)
               body.PageLayouts.Default.PageFooter = element.Render;
             else
-              body.ChildObjects.Add((RenderObject) element.Render);
+              body.ChildObjects.Add(element.Render);
           }
-          sectionFragment.ChildFragments.Add((RenderFragment) element.Fragment);
+          sectionFragment.ChildFragments.Add(element.Fragment);
         }
         RenderFragment renderFragment = HeaderWatermark.CreateRenderFragment(page, "Watermark");
         if (renderFragment != null)
@@ -819,14 +819,14 @@ namespace C1.WPF.FlexReport
         ColumnX = CurrentColumn.Left;
         MoveToFirstRecord();
         bool show_footer = false;
-        bool show_header = RenderSectionBlock(Sections2.Header);
+        bool show_header = RenderSectionBlock(sections.Header);
         context.LongOperationThrowIfCancelled(0.05);
-        RenderPageHeaderFooter(Sections2.PageHeader, PageLayout.PageHeader, show_header, show_footer);
+        RenderPageHeaderFooter(sections.PageHeader, PageLayout.PageHeader, show_header, show_footer);
         context.LongOperationThrowIfCancelled(0.1);
         // With an empty cursor the detail section is rendered once.
         if (DataCursor == DataHandlers.Empty)
         {
-          RenderSectionBlock(Sections2.Detail);
+          RenderSectionBlock(sections.Detail);
         }
         else
         {
@@ -836,20 +836,20 @@ namespace C1.WPF.FlexReport
           if (DataContext != null)
           {
             for (int index = 0; index < DataContext.Count - 1; ++index)
-              RenderGroupLevel(context, Groups2, 0, DataContext[index], false, state);
-            RenderGroupLevel(context, Groups2, 0, DataContext[DataContext.Count - 1], true, state);
+              RenderGroupLevel(context, groups, 0, DataContext[index], false, state);
+            RenderGroupLevel(context, groups, 0, DataContext[DataContext.Count - 1], true, state);
           }
           else
             RenderDetailRecords(context, DataCursor, state);
         }
         MoveToLastRecord();
-        show_footer = RenderSectionBlock(Sections2.Footer);
-        RenderPageHeaderFooter(Sections2.PageFooter, PageLayout.PageFooter, show_header, show_footer);
+        show_footer = RenderSectionBlock(sections.Footer);
+        RenderPageHeaderFooter(sections.PageFooter, PageLayout.PageFooter, show_header, show_footer);
         BuildRenderedPage();
         OnEndPage(1);
         foreach (GroupEntry entry in PendingGroups)
           entry.Complete(this);
-        Document2.DocumentInfo = Info.ToDocumentInfo();
+        Document.DocumentInfo = Info.ToDocumentInfo();
       }
       finally
       {
@@ -1052,10 +1052,10 @@ namespace C1.WPF.FlexReport
       }
       else
         page_changing = RenderDetailDeferred(context, groupScope.DataHandler, state);
-      int num = groupIndex * 2 + 6;
+      int resetThreshold = groupIndex * 2 + 6;
       foreach (FieldBase field in ReportStore)
       {
-        if ((int) field.Section >= num || field.Section == SectionTypeEnum.Detail)
+        if ((int) field.Section >= resetThreshold || field.Section == SectionTypeEnum.Detail)
           field.ResetGroupSum();
       }
       // Gives back the room reserved by CreateGroupPagingInfo before the footer itself is placed.
@@ -1091,7 +1091,7 @@ namespace C1.WPF.FlexReport
     {
       int recordsOnPage = 0;
       int recordsPerPage = RecordsPerPage;
-      Section detail = Sections2.Detail;
+      Section detail = sections.Detail;
       dataHandler.MoveFirst();
       while (!dataHandler.EOF())
       {
@@ -1152,11 +1152,11 @@ namespace C1.WPF.FlexReport
         // The report footer is laid out on the last record before rendering begins, so its height
         // is known.
         MoveToLastRecord();
-        Sections2.Footer.LayoutSection(false, true);
+        sections.Footer.LayoutSection(false, true);
         MoveToFirstRecord();
         StartNewPage(false);
         LayoutMode = ColumnMode.None;
-        bool headerRendered = TryRenderSection(Sections2.Header);
+        bool headerRendered = TryRenderSection(sections.Header);
         if (PageState != BreakKind.None)
         {
           StartNewPage(PageState == BreakKind.NewPage);
@@ -1172,19 +1172,19 @@ namespace C1.WPF.FlexReport
           for (int index = 0; index < CurrentPage.Pages.Count; ++index)
           {
             CurrentColumn = CurrentPage.Pages[index];
-            Sections2.PageHeader.LayoutSection(false, true);
-            if (Sections2.PageHeader.Visible)
+            sections.PageHeader.LayoutSection(false, true);
+            if (sections.PageHeader.Visible)
             {
-              double height = Sections2.PageHeader.RenderHeight;
+              double height = sections.PageHeader.RenderHeight;
               if (index == 0 && DoubleExtensions.IsLessThan(CurrentPage.Bottom - CursorY, height))
               {
                 pageHeaderFits = false;
                 break;
               }
               if (this.BehaviorOptions.AllowHorizontalSplitting)
-                RenderSectionAt(Sections2.PageHeader, CurrentColumn.Left, CursorY, CurrentColumn.Width - CurrentColumn.MarginRight, CursorY + height);
+                RenderSectionAt(sections.PageHeader, CurrentColumn.Left, CursorY, CurrentColumn.Width - CurrentColumn.MarginRight, CursorY + height);
               else
-                RenderSectionAt(Sections2.PageHeader, CurrentColumn.Left, CursorY, CurrentColumn.Left + CurrentPage.ColumnWidth * CurrentPage.ColumnCount, CursorY + height);
+                RenderSectionAt(sections.PageHeader, CurrentColumn.Left, CursorY, CurrentColumn.Left + CurrentPage.ColumnWidth * CurrentPage.ColumnCount, CursorY + height);
               headerHeight = Math.Max(headerHeight, height);
             }
           }
@@ -1201,7 +1201,7 @@ namespace C1.WPF.FlexReport
         IsPageEnded = pageHeaderFits;
         if (DataCursor == DataHandlers.Empty)
         {
-          TryRenderSection(Sections2.Detail);
+          TryRenderSection(sections.Detail);
         }
         else
         {
@@ -1211,8 +1211,8 @@ namespace C1.WPF.FlexReport
           if (DataContext != null)
           {
             for (int index = 0; index < DataContext.Count - 1; ++index)
-              RenderGroupDeferred(context, Groups2, 0, DataContext[index], false, state);
-            RenderGroupDeferred(context, Groups2, 0, DataContext[DataContext.Count - 1], true, state);
+              RenderGroupDeferred(context, groups, 0, DataContext[index], false, state);
+            RenderGroupDeferred(context, groups, 0, DataContext[DataContext.Count - 1], true, state);
           }
           else
           {
@@ -1223,10 +1223,10 @@ namespace C1.WPF.FlexReport
         MoveToLastRecord();
         // A repeating report footer is handled by the page layout, so only a footer that does not
         // repeat is rendered here.
-        if (!Sections2.Footer.Repeat)
+        if (!sections.Footer.Repeat)
         {
           SuppressReportHeaders = true;
-          TryRenderSection(Sections2.Footer);
+          TryRenderSection(sections.Footer);
           SuppressReportHeaders = false;
         }
         RenderPageFooter(CursorY);
@@ -1234,7 +1234,7 @@ namespace C1.WPF.FlexReport
         OnEndPage(CurrentPage.Pages[CurrentPage.Pages.Count - 1].PageNo);
         foreach (GroupEntry entry in PendingGroups)
           entry.Complete(this);
-        Document2.DocumentInfo = Info.ToDocumentInfo();
+        Document.DocumentInfo = Info.ToDocumentInfo();
       }
       catch (RenderAbortException)
       {

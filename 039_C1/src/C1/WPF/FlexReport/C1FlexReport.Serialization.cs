@@ -35,7 +35,7 @@ namespace C1.WPF.FlexReport
 
         void IC1Serializable.Deserialize(C1ReaderBase reader)
         {
-            Sections2.ClearItems();
+            sections.ClearItems();
             DataSources.ClearItems();
             GetPropsTable().Deserialize(reader, this);
         }
@@ -50,7 +50,7 @@ namespace C1.WPF.FlexReport
 
         Section IFlexReportSource.FooterSection
         {
-            get { return Sections2.Footer; }
+            get { return sections.Footer; }
         }
         DataScope IFlexReportSource.DataScopeSource
         {
@@ -422,7 +422,7 @@ namespace C1.WPF.FlexReport
         #region Document reading/writing
         internal void ReadReport(XmlNodeWrapperBase reader)
         {
-            Description = Utils.ReadString(reader, "Name", null);
+            reportName = Utils.ReadString(reader, "Name", null);
 
             XmlNodeWrapperBase n = reader.SelectSingleNode("ReportInfo");
             if (n != null)
@@ -441,23 +441,23 @@ namespace C1.WPF.FlexReport
                 {
                     FontData fd = new FontData(new FontHolder(null), FontEmbedType.None);
                     fd.LoadFromNode(nl[i]);
-                    Fonts2.Add(fd);
+                    fonts.Add(fd);
                 }
             }
 
-            TitleText = Utils.ReadString(reader, "OnOpen", null);
-            SubjectText = Utils.ReadString(reader, "OnClose", null);
-            AuthorText = Utils.ReadString(reader, "OnNoData", null);
-            KeywordsText = Utils.ReadString(reader, "OnPage", null);
-            CommentsText = Utils.ReadString(reader, "OnError", null);
-            CompanyText = Utils.ReadString(reader, "GlobalScripts", null);
-            PageNumberStart = Utils.ReadInt(reader, "MaxPages", 0);
+            onOpenScript = Utils.ReadString(reader, "OnOpen", null);
+            onCloseScript = Utils.ReadString(reader, "OnClose", null);
+            onNoDataScript = Utils.ReadString(reader, "OnNoData", null);
+            onPageScript = Utils.ReadString(reader, "OnPage", null);
+            onErrorScript = Utils.ReadString(reader, "OnError", null);
+            globalScripts = Utils.ReadString(reader, "GlobalScripts", null);
+            maxPages = Utils.ReadInt(reader, "MaxPages", 0);
             doEvents = Utils.ReadBool(reader, "DoEvents", true);
-            ExtraData = Utils.ReadTag(reader, "Tag", null);
-            GrowShrinkMode2 = Utils.ReadEnum<GrowShrinkModeEnum>(reader, "GrowShrinkMode", GrowShrinkModeEnum.C1Report);
+            tag = Utils.ReadTag(reader, "Tag", null);
+            growShrinkMode = Utils.ReadEnum<GrowShrinkModeEnum>(reader, "GrowShrinkMode", GrowShrinkModeEnum.C1Report);
             ignoreScriptErrors = Utils.ReadBool(reader, "IgnoreScriptErrors", true);
-            IsDirty = Utils.ReadBool(reader, "ExposeScriptObjects", false);
-            ScaleFactor = Utils.ReadInt(reader, "RecordsPerPage", 0);
+            exposeScriptObjects = Utils.ReadBool(reader, "ExposeScriptObjects", false);
+            recordsPerPage = Utils.ReadInt(reader, "RecordsPerPage", 0);
 
             RightToLeftSetting = Utils.ReadNullableBool(reader, "RightToLeft", null);
 
@@ -477,7 +477,7 @@ namespace C1.WPF.FlexReport
                     Group g = new Group();
                     g.ParentReport = this;
                     g.LoadLegacy(nl[i]);
-                    Groups2.Items.Add(g);
+                    groups.Items.Add(g);
                 }
             }
 
@@ -497,14 +497,14 @@ namespace C1.WPF.FlexReport
                         st = i;
 
                     Section section;
-                    if (st < 0 || st >= Sections2.Count)
+                    if (st < 0 || st >= sections.Count)
                     {
                         section = new Section(this, (SectionTypeEnum)st, null, true);
-                        Sections2.Items.Add(section);
+                        sections.Items.Add(section);
                     }
                     else
                     {
-                        section = Sections2[st];
+                        section = sections[st];
                     }
 
                     section.LoadLegacy(nl[i]);
@@ -550,19 +550,19 @@ namespace C1.WPF.FlexReport
             }
 
             // create the two extra ones for every nesting level of grouping
-            Sections2.AddDefaultSections(Groups2.Count);
+            sections.AddDefaultSections(groups.Count);
 
             if (PageLayout.Columns > 1)
             {
                 var groupLayout = PageLayout.ColumnLayout == ColumnLayoutEnum.Down;
-                foreach (var s in Sections2)
+                foreach (var s in sections)
                 {
                     if (s.Type >= SectionTypeEnum.GroupHeader1)
                         s.SetFlag(Section.UseColumnLayoutFlag, groupLayout);
                 }
             }
 
-            foreach (var g in Groups2)
+            foreach (var g in groups)
             {
                 var h = g.SectionHeader;
 
@@ -580,34 +580,34 @@ namespace C1.WPF.FlexReport
         internal partial class FlexReportPropsTable<T> : C1PropsTable<T> where T : C1FlexReport
         {
             private const string Name = "Name";
-            private const string MaxPages2 = "MaxPages";
-            private const string IgnoreScriptErrors2 = "IgnoreScriptErrors";
-            private const string ExposeScriptObjects2 = "ExposeScriptObjects";
-            private const string OnOpen2 = "OnOpen";
-            private const string OnClose2 = "OnClose";
-            private const string OnNoData2 = "OnNoData";
-            private const string OnPage2 = "OnPage";
-            private const string OnError2 = "OnError";
-            private const string GlobalScripts2 = "GlobalScripts";
-            private const string Tag2 = "Tag";
+            private const string MaxPages = "MaxPages";
+            private const string IgnoreScriptErrors = "IgnoreScriptErrors";
+            private const string ExposeScriptObjects = "ExposeScriptObjects";
+            private const string OnOpen = "OnOpen";
+            private const string OnClose = "OnClose";
+            private const string OnNoData = "OnNoData";
+            private const string OnPage = "OnPage";
+            private const string OnError = "OnError";
+            private const string GlobalScripts = "GlobalScripts";
+            private const string Tag = "Tag";
             private const string LabelOffset = "LabelOffset";
-            private const string GrowShrinkMode3 = "GrowShrinkMode";
-            private const string RecordsPerPage2 = "RecordsPerPage";
-            private const string ReportInfo2 = "ReportInfo";
-            private const string BehaviorOptions2 = "BehaviorOptions";
-            private const string Layout2 = "Layout";
-            private const string Font2 = "Font";
-            private const string Fonts3 = "Fonts";
-            private const string Groups3 = "Groups";
-            private const string Sections3 = "Sections";
+            private const string GrowShrinkMode = "GrowShrinkMode";
+            private const string RecordsPerPage = "RecordsPerPage";
+            private const string ReportInfo = "ReportInfo";
+            private const string BehaviorOptions = "BehaviorOptions";
+            private const string Layout = "Layout";
+            private const string Font = "Font";
+            private const string Fonts = "Fonts";
+            private const string Groups = "Groups";
+            private const string Sections = "Sections";
             private const string DataSources = "DataSources";
             private const string ReportParameters = "ReportParameters";
-            private const string Fields2 = "Fields";
-            private const string Culture2 = "Culture";
-            private const string Watermark2 = "Watermark";
-            private const string Overlay2 = "Overlay";
+            private const string Fields = "Fields";
+            private const string Culture = "Culture";
+            private const string Watermark = "Watermark";
+            private const string Overlay = "Overlay";
             private const string DataSourceName = "DataSourceName";
-            private const string RightToLeft2 = "RightToLeft";
+            private const string RightToLeft = "RightToLeft";
         }
     }
 }

@@ -51,39 +51,39 @@ namespace C1.WPF.FlexReport
         private static string DefaultCultureName;
         private static MeasurementDevice DefaultMeasurementDevice;
         private static string DefaultDocumentTitle;
-        private bool IsDirty;
+        private bool exposeScriptObjects;
         private FieldCollection2 ReportStore;
-        private SectionCollection Sections2;
-        private GroupCollection Groups2;
+        private SectionCollection sections;
+        private GroupCollection groups;
         internal DataSourceCollection DataSources;
-        private FontDataCollection Fonts2;
+        private FontDataCollection fonts;
         private Layout PageLayout;
         private BehaviorOptions Behavior;
         private ReportInfo Info;
-        private string Description;
-        internal int PageNumberStart;
-        internal string TitleText;
-        internal string SubjectText;
-        internal string AuthorText;
-        internal string KeywordsText;
-        internal string CommentsText;
-        internal string CompanyText;
-        private object ExtraData;
-        private int ZoomLevel;
-        private GrowShrinkModeEnum GrowShrinkMode2;
-        private int ScaleFactor;
+        private string reportName;
+        internal int maxPages;
+        internal string onOpenScript;
+        internal string onCloseScript;
+        internal string onNoDataScript;
+        internal string onPageScript;
+        internal string onErrorScript;
+        internal string globalScripts;
+        private object tag;
+        private int labelOffset;
+        private GrowShrinkModeEnum growShrinkMode;
+        private int recordsPerPage;
         private NetworkCredential ProxyCredential;
-        private string LocalizationKey;
+        private string dataSourceName;
         private CultureInfo CurrentCulture;
         private Watermark HeaderWatermark;
         private Watermark OverlayWatermark;
         private bool? RightToLeftSetting;
         private int TabWidth;
-        private ScriptEvaluator Renderer;
+        private ScriptEvaluator scriptEvaluator;
         private ExpressionCompiler ScopeManager;
         private string DefaultPrinterName;
         private string DefaultPaperName;
-        private GraphicsHolder Graphics;
+        private GraphicsHolder graphics;
         private IC1TextMeasurementContext TextMeasurer;
         private bool IsRendering;
         private bool IsIncrementalLoad;
@@ -220,12 +220,12 @@ namespace C1.WPF.FlexReport
 
         private bool ShouldSerializeFont()
         {
-            return this.Fonts2.ShouldSerialize();
+            return this.fonts.ShouldSerialize();
         }
 
         private void ResetFonts()
         {
-            this.Fonts2.Reset();
+            this.fonts.Reset();
         }
 
         private object CreateUnsupportedField(C1ReaderBase reader, string className)
@@ -256,7 +256,7 @@ namespace C1.WPF.FlexReport
             {
                 return;
             }
-            this.DefaultStyle = new Style { Owner = this.Document2.Style.Children };
+            this.DefaultStyle = new Style { Owner = this.Document.Style.Children };
             this.DefaultStyle.FontName = "Arial";
             this.DefaultStyle.FontSize = 10f;
             this.DefaultStyle.Culture = this.ActualCulture;
@@ -297,8 +297,8 @@ namespace C1.WPF.FlexReport
 
         internal DictionaryImage AddDictionaryImage(string name)
         {
-            DictionaryImage image = new DictionaryImage(this.Document2.Dictionary.GetUniqueName(name));
-            this.Document2.Dictionary.Add(image);
+            DictionaryImage image = new DictionaryImage(this.Document.Dictionary.GetUniqueName(name));
+            this.Document.Dictionary.Add(image);
             return image;
         }
 
@@ -472,7 +472,7 @@ namespace C1.WPF.FlexReport
                 // Each column of the paging state becomes a separate physical page.
                 foreach (PageInfo info in paging.Columns)
                 {
-                    C1Page page = new C1Page(this.Document2) {
+                    C1Page page = new C1Page(this.Document) {
                         Owner = this,
                         PageIndex = this.OutputDocument.Pages.Count,
                         X = info.Index,
@@ -546,7 +546,7 @@ namespace C1.WPF.FlexReport
         /// </summary>
         private void RenderPageFooters()
         {
-            bool flag = false;
+            bool anyAtPageBottom = false;
             double bottom = this.CurrentPage.FooterBottom;
             // Walks from the innermost entry outwards; the first footer that does not print at the
             // page bottom stops this loop, and i then marks the last entry left for the second
@@ -562,7 +562,7 @@ namespace C1.WPF.FlexReport
                     {
                         break;
                     }
-                    flag = true;
+                    anyAtPageBottom = true;
                     DataScope backup = this.ScopeManager.ReplaceScope(data.DataScope);
                     if (this.Behavior.FireOnFormatForEachInstanceOfRepeatedGroupSection)
                     {
@@ -587,30 +587,30 @@ namespace C1.WPF.FlexReport
             // space taken by bottom-anchored footers.
             for (int j = 0; (j <= i) && DoubleExtensions.IsLessThan(this.CursorY, bottom); j++)
             {
-                GroupPagingInfo data2 = this.SectionList[j];
-                if (data2.Placement == PlacementMode.Footer)
+                GroupPagingInfo data = this.SectionList[j];
+                if (data.Placement == PlacementMode.Footer)
                 {
-                    Section footer2 = data2.Group.SectionFooter;
-                    DataScope scope2 = this.ScopeManager.ReplaceScope(data2.DataScope);
+                    Section footer = data.Group.SectionFooter;
+                    DataScope scope = this.ScopeManager.ReplaceScope(data.DataScope);
                     if (this.Behavior.FireOnFormatForEachInstanceOfRepeatedGroupSection)
                     {
-                        footer2.LayoutSection(false, true);
+                        footer.LayoutSection(false, true);
                     }
-                    if (footer2.Visible)
+                    if (footer.Visible)
                     {
-                        this.RunSectionPrintScripts(footer2);
-                        SectionElement element2 = footer2.CreateRenderInfo();
-                        footer2.ApplyStyle(element2);
-                        this.PlaceSection(element2, this.CurrentColumn, this.ColumnX, this.CursorY, this.ColumnX + this.CurrentPage.ColumnWidth, this.CursorY + footer2.RenderHeight);
-                        this.CursorY = element2.Bottom;
-                        this.ApplyRenderOffsets(element2);
+                        this.RunSectionPrintScripts(footer);
+                        SectionElement element = footer.CreateRenderInfo();
+                        footer.ApplyStyle(element);
+                        this.PlaceSection(element, this.CurrentColumn, this.ColumnX, this.CursorY, this.ColumnX + this.CurrentPage.ColumnWidth, this.CursorY + footer.RenderHeight);
+                        this.CursorY = element.Bottom;
+                        this.ApplyRenderOffsets(element);
                     }
-                    this.ScopeManager.ReplaceScope(scope2);
+                    this.ScopeManager.ReplaceScope(scope);
                 }
             }
             // If any footer is anchored to the page bottom the page content is taken to reach
             // FooterBottom; otherwise it reaches only the cursor.
-            if (flag)
+            if (anyAtPageBottom)
             {
                 this.MaxCursorY = Math.Max(this.MaxCursorY, this.CurrentPage.FooterBottom);
                 return;
@@ -744,24 +744,24 @@ namespace C1.WPF.FlexReport
             }
             for (int j = 0; (j <= i) && DoubleExtensions.IsLessThan(top, bottom); j++)
             {
-                IFlexReportSource provider2 = sources[j];
-                Section section2 = provider2.FooterSection;
-                DataScope scope2 = this.ScopeManager.ReplaceScope(provider2.DataScopeSource);
+                IFlexReportSource provider = sources[j];
+                Section section = provider.FooterSection;
+                DataScope scope = this.ScopeManager.ReplaceScope(provider.DataScopeSource);
                 if (this.Behavior.FireOnFormatForEachInstanceOfRepeatedGroupSection)
                 {
-                    section2.LayoutSection(false, true);
+                    section.LayoutSection(false, true);
                 }
-                if (section2.Visible)
+                if (section.Visible)
                 {
-                    this.RunSectionPrintScripts(section2);
-                    section2.ClearOutlines();
-                    SectionElement element2 = section2.CreateRenderInfo();
-                    section2.ApplyStyle(element2);
-                    this.RenderSectionSplit(element2, top, bottom);
-                    top = element2.Bottom;
-                    this.ApplyRenderOffsets(element2);
+                    this.RunSectionPrintScripts(section);
+                    section.ClearOutlines();
+                    SectionElement element = section.CreateRenderInfo();
+                    section.ApplyStyle(element);
+                    this.RenderSectionSplit(element, top, bottom);
+                    top = element.Bottom;
+                    this.ApplyRenderOffsets(element);
                 }
-                this.ScopeManager.ReplaceScope(scope2);
+                this.ScopeManager.ReplaceScope(scope);
             }
         }
 
@@ -783,17 +783,17 @@ namespace C1.WPF.FlexReport
                     // same record as the page header.
                     this.DataCursor.SetBookmark(this.BookmarkIndex);
                     this.CurrentColumn = this.CurrentPage.Columns[0];
-                    Section pageFooter = this.Sections2.PageFooter;
+                    Section pageFooter = this.sections.PageFooter;
                     pageFooter.LayoutSection(false, true);
                     if (pageFooter.Visible)
                     {
                         if (this.BehaviorOptions.AllowHorizontalSplitting)
                         {
-                            this.RenderSectionAt(pageFooter, this.CurrentColumn.MarginLeft, bottom - this.Sections2.PageFooter.RenderHeight, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, bottom);
+                            this.RenderSectionAt(pageFooter, this.CurrentColumn.MarginLeft, bottom - this.sections.PageFooter.RenderHeight, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, bottom);
                         }
                         else
                         {
-                            this.RenderSectionAt(pageFooter, this.CurrentColumn.MarginLeft, bottom - this.Sections2.PageFooter.RenderHeight, this.CurrentColumn.MarginLeft + (this.CurrentPage.ColumnWidth * this.CurrentPage.ColumnCount), bottom);
+                            this.RenderSectionAt(pageFooter, this.CurrentColumn.MarginLeft, bottom - this.sections.PageFooter.RenderHeight, this.CurrentColumn.MarginLeft + (this.CurrentPage.ColumnWidth * this.CurrentPage.ColumnCount), bottom);
                         }
                         bottom -= pageFooter.RenderHeight;
                     }
@@ -831,13 +831,13 @@ namespace C1.WPF.FlexReport
                     for (int k = 1; k < this.CurrentPage.Columns.Count; k++)
                     {
                         this.CurrentColumn = this.CurrentPage.Columns[k];
-                        this.Sections2.PageFooter.LayoutSection(false, true);
-                        if (this.Sections2.PageFooter.Visible)
+                        this.sections.PageFooter.LayoutSection(false, true);
+                        if (this.sections.PageFooter.Visible)
                         {
                             // Top is measured from the page bottom margin, not from bottom, so
                             // every column's footer sits at the same height.
-                            this.RenderSectionAt(this.Sections2.PageFooter, this.CurrentColumn.MarginLeft, (this.CurrentPage.Height - this.CurrentPage.MarginBottom) - this.Sections2.PageFooter.RenderHeight, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, bottom);
-                            bottom -= this.Sections2.PageFooter.RenderHeight;
+                            this.RenderSectionAt(this.sections.PageFooter, this.CurrentColumn.MarginLeft, (this.CurrentPage.Height - this.CurrentPage.MarginBottom) - this.sections.PageFooter.RenderHeight, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, bottom);
+                            bottom -= this.sections.PageFooter.RenderHeight;
                         }
                     }
                 }
@@ -986,17 +986,17 @@ namespace C1.WPF.FlexReport
             {
                 if (!this.SuppressReportHeaders || (this.PageLayout.PageHeader == HdrFtrEnum.AllPages) || (this.PageLayout.PageHeader == HdrFtrEnum.NotWithReportHdr))
                 {
-                    this.Sections2.PageHeader.LayoutSection(false, true);
-                    if (this.Sections2.PageHeader.Visible)
+                    this.sections.PageHeader.LayoutSection(false, true);
+                    if (this.sections.PageHeader.Visible)
                     {
-                        double height = this.Sections2.PageHeader.RenderHeight;
+                        double height = this.sections.PageHeader.RenderHeight;
                         if (this.BehaviorOptions.AllowHorizontalSplitting)
                         {
-                            this.RenderSectionAt(this.Sections2.PageHeader, this.CurrentColumn.MarginLeft, this.CurrentPage.MarginTop, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, height);
+                            this.RenderSectionAt(this.sections.PageHeader, this.CurrentColumn.MarginLeft, this.CurrentPage.MarginTop, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, height);
                         }
                         else
                         {
-                            this.RenderSectionAt(this.Sections2.PageHeader, this.CurrentColumn.MarginLeft, this.CurrentPage.MarginTop, this.CurrentColumn.MarginLeft + (this.CurrentPage.ColumnWidth * this.CurrentPage.ColumnCount), height);
+                            this.RenderSectionAt(this.sections.PageHeader, this.CurrentColumn.MarginLeft, this.CurrentPage.MarginTop, this.CurrentColumn.MarginLeft + (this.CurrentPage.ColumnWidth * this.CurrentPage.ColumnCount), height);
                         }
                         this.CursorY += height;
                         this.PreviousCursorY = this.CursorY;
@@ -1007,8 +1007,8 @@ namespace C1.WPF.FlexReport
             // Repeated headers go below the page header, since the page header moved CursorY and
             // BodyTop.
             this.RenderRepeatedHeaders(true);
-            pageFooter = this.Sections2.PageFooter;
-            reportFooter = this.Sections2.Footer;
+            pageFooter = this.sections.PageFooter;
+            reportFooter = this.sections.Footer;
             // The page footer is laid out against the root data scope only to learn its visibility
             // and height.
             scope = this.ScopeManager.ReplaceScope(this.RootDataScope);
@@ -1082,11 +1082,11 @@ namespace C1.WPF.FlexReport
             {
                 if (!this.SuppressReportHeaders || (this.PageLayout.PageHeader == HdrFtrEnum.AllPages) || (this.PageLayout.PageHeader == HdrFtrEnum.NotWithReportHdr))
                 {
-                    this.Sections2.PageHeader.LayoutSection(false, true);
-                    if (this.Sections2.PageHeader.Visible)
+                    this.sections.PageHeader.LayoutSection(false, true);
+                    if (this.sections.PageHeader.Visible)
                     {
-                        double height = this.Sections2.PageHeader.RenderHeight;
-                        this.RenderSectionAt(this.Sections2.PageHeader, this.CurrentColumn.MarginLeft, this.CurrentPage.MarginTop, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, height);
+                        double height = this.sections.PageHeader.RenderHeight;
+                        this.RenderSectionAt(this.sections.PageHeader, this.CurrentColumn.MarginLeft, this.CurrentPage.MarginTop, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, height);
                     }
                 }
             }

@@ -232,7 +232,7 @@ namespace C1.WPF.FlexReport
                 // A value that does not evaluate to a number, including null, gives Indeterminate
                 // only when ThreeState is on and Unchecked otherwise. Any nonzero number counts as
                 // checked, so 0.5 and -3 both give Checked, and only 0 gives Unchecked.
-                if (!ParentReport.Painter.TryToNumber(Value.Value, false, out val))
+                if (!ParentReport.ScriptContext.TryToNumber(Value.Value, false, out val))
                 {
                     ret = threeState ? IndeterminateValue : UncheckedValue;
                 }
@@ -253,7 +253,7 @@ namespace C1.WPF.FlexReport
             var context = ParentReport.TextMeasurement;
             // Both measurements receive the same width and height limits. When a limit is given,
             // each part reports that limit as its size, rather than its natural size.
-            MeasureCheckMark(context, CheckState, width, height, ParentReport.Document2.Dictionary, ref picSize);
+            MeasureCheckMark(context, CheckState, width, height, ParentReport.Document.Dictionary, ref picSize);
             measureText(context, width, height, ref valSize, TextAngle, LineSpacing);
 
             var bounds = Utils.ZeroSize;
@@ -370,15 +370,15 @@ namespace C1.WPF.FlexReport
             }
             mRet.Image.Style.Parents = checkStyle.CurrentStyle;
 
-            CheckImageInfo img = ResolveImage(CheckState, ParentReport.Document2.Dictionary);
+            CheckImageInfo img = ResolveImage(CheckState, ParentReport.Document.Dictionary);
             if (img != null)
             {
                 // The report dictionary must hold the image under its name before the render image
                 // can reference it by ImageName. An existing entry with the same name is kept and
                 // never replaced.
-                if (ParentReport.Document2.Dictionary[img.Name] == null)
+                if (ParentReport.Document.Dictionary[img.Name] == null)
                 {
-                    ParentReport.Document2.Dictionary.Add(new DictionaryImage(img.Name, img.Image));
+                    ParentReport.Document.Dictionary.Add(new DictionaryImage(img.Name, img.Image));
                 }
                 mRet.Image.ImageName = img.Name;
             }
@@ -595,8 +595,8 @@ namespace C1.WPF.FlexReport
             // Both caches hang off the report's root style children. They must exist before
             // CreateChkBoxImg, CreateChkBoxSymbol or CreateText run, because those methods
             // dereference the caches without a null check.
-            checkStyle = new StyleCache(ParentReport.Document2.Style.Children);
-            textStyle = new StyleCache(ParentReport.Document2.Style.Children);
+            checkStyle = new StyleCache(ParentReport.Document.Style.Children);
+            textStyle = new StyleCache(ParentReport.Document.Style.Children);
         }
 
         internal override void ClearRenderState()
@@ -717,7 +717,7 @@ namespace C1.WPF.FlexReport
             Size measureSz = Utils.ZeroSize;
             // The mark is measured at its natural size, with no limits. ArrangeCheckMark then
             // clips it to the content area.
-            MeasureCheckMark(ParentReport.TextMeasurement, CheckState, null, null, ParentReport.Document2.Dictionary, ref measureSz);
+            MeasureCheckMark(ParentReport.TextMeasurement, CheckState, null, null, ParentReport.Document.Dictionary, ref measureSz);
 
             Rect picRect = new Rect();
             Rect txtRect = new Rect();

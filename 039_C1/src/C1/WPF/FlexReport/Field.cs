@@ -1210,8 +1210,8 @@ namespace C1.WPF.FlexReport
 			var retVal = new BarCodeSection(this);
 			retVal.BarCodeRender = new RenderBarCode();
 			retVal.BarCodeFragment = new RenderBarCodeFragment(retVal.BarCodeRender);
-			((RenderObject)parent.Render).ChildObjects.Add(retVal.BarCodeRender);
-			((RenderFragment)parent.Fragment).ChildFragments.Add(retVal.BarCodeFragment);
+			parent.Render.ChildObjects.Add(retVal.BarCodeRender);
+			parent.Fragment.ChildFragments.Add(retVal.BarCodeFragment);
 
 			// The style is created once and shared by every fragment until StyleSheets is reset.
 			if (StyleSheets.CurrentStyle == null)
@@ -1257,8 +1257,8 @@ namespace C1.WPF.FlexReport
 			var retVal = new ValueSection(this);
 			retVal.ValueRender = new RenderValue();
 			retVal.ValueFragment = new RenderValueFragment(retVal.ValueRender);
-			((RenderObject)parent.Render).ChildObjects.Add(retVal.ValueRender);
-			((RenderFragment)parent.Fragment).ChildFragments.Add(retVal.ValueFragment);
+			parent.Render.ChildObjects.Add(retVal.ValueRender);
+			parent.Fragment.ChildFragments.Add(retVal.ValueFragment);
 
 			retVal.SplitRule = SplitHorzBehavior;
 			retVal.PageSplitRule = SplitVertBehavior;
@@ -1345,8 +1345,8 @@ namespace C1.WPF.FlexReport
 			retVal.RenderText = new RenderValue();
 			// The cast through object is needed because RenderText is not typed as RenderValue.
 			retVal.TextFragment = new RenderValueFragment((RenderValue)(object)retVal.RenderText);
-			((RenderObject)parent.Render).ChildObjects.Add((RenderObject)retVal.RenderText);
-			((RenderFragment)parent.Fragment).ChildFragments.Add((RenderFragment)retVal.TextFragment);
+			parent.Render.ChildObjects.Add((RenderObject)retVal.RenderText);
+			parent.Fragment.ChildFragments.Add((RenderFragment)retVal.TextFragment);
 
 			retVal.SplitRule = SplitHorzBehavior;
 			retVal.PageSplitRule = SplitVertBehavior;
@@ -1383,8 +1383,8 @@ namespace C1.WPF.FlexReport
 			var retVal = new RtfElement(this);
 			retVal.RtfObject = new RenderRtf();
 			retVal.RtfFragment = new RenderRtfFragment(retVal.RtfObject);
-			((RenderObject)parent.Render).ChildObjects.Add(retVal.RtfObject);
-			((RenderFragment)parent.Fragment).ChildFragments.Add(retVal.RtfFragment);
+			parent.Render.ChildObjects.Add(retVal.RtfObject);
+			parent.Fragment.ChildFragments.Add(retVal.RtfFragment);
 
 			if (StyleSheets.CurrentStyle == null)
 			{
@@ -1424,8 +1424,8 @@ namespace C1.WPF.FlexReport
 			var retVal = new PictureElement(this);
 			retVal.Image = new RenderImage();
 			retVal.ImageFragment = new RenderImageFragment(retVal.Image);
-			((RenderObject)parent.Render).ChildObjects.Add(retVal.Image);
-			((RenderFragment)parent.Fragment).ChildFragments.Add(retVal.ImageFragment);
+			parent.Render.ChildObjects.Add(retVal.Image);
+			parent.Fragment.ChildFragments.Add(retVal.ImageFragment);
 
 			if (StyleSheets.CurrentStyle == null)
 			{
@@ -1473,8 +1473,8 @@ namespace C1.WPF.FlexReport
 
 		private FrameElement AttachSubreportFrame(SubSectionFragment parent)
 		{
-			((RenderObject)parent.Render).ChildObjects.Add(subreportFrame.Render);
-			((RenderFragment)parent.Fragment).ChildFragments.Add(subreportFrame.Fragment);
+			parent.Render.ChildObjects.Add(subreportFrame.Render);
+			parent.Fragment.ChildFragments.Add(subreportFrame.Fragment);
 
 			subreportFrame.SplitRule = SplitHorzBehavior;
 			subreportFrame.PageSplitRule = SplitVertBehavior;
@@ -1530,8 +1530,8 @@ namespace C1.WPF.FlexReport
 			var retVal = new ShapeElement(this);
 			retVal.Shape = new RenderShape();
 			retVal.ShapeFragment = new RenderShapeFragment(retVal.Shape);
-			((RenderObject)parent.Render).ChildObjects.Add(retVal.Shape);
-			((RenderFragment)parent.Fragment).ChildFragments.Add(retVal.ShapeFragment);
+			parent.Render.ChildObjects.Add(retVal.Shape);
+			parent.Fragment.ChildFragments.Add(retVal.ShapeFragment);
 
 			if (StyleSheets.CurrentStyle == null)
 			{
@@ -1576,11 +1576,11 @@ namespace C1.WPF.FlexReport
 					// string.
 					return DocumentUtils.FormatValueC1Report(format, ParentReport.ActualCulture, value);
 				}
-				return DocumentUtils.IsNull(value) ? string.Empty : ParentReport.Painter.FormatValue(value);
+				return DocumentUtils.IsNull(value) ? string.Empty : ParentReport.ScriptContext.FormatValue(value);
 			}
 			// else
 			double number;
-			if (ParentReport.Painter.TryToNumber(value, false, out number))
+			if (ParentReport.ScriptContext.TryToNumber(value, false, out number))
 			{
 				// Any nonzero number counts as checked, for example 1 or -1. A value that is not
 				// numeric gives null text.
@@ -1756,7 +1756,7 @@ namespace C1.WPF.FlexReport
 
 		private double MeasureRtfHeight(string text, double width)
 		{
-			return RtfField.GetRequiredHeight(text, width, ParentReport.Graphics2, true, Font.EffectiveFont, ForeColor, Align);
+			return RtfField.GetRequiredHeight(text, width, ParentReport.Graphics, true, Font.EffectiveFont, ForeColor, Align);
 		}
 
 		private void MeasureContent(double? width, double? height, out double requiredWidth, out double requiredHeight)
@@ -1927,7 +1927,7 @@ namespace C1.WPF.FlexReport
 			CompiledExpression expression;
 			if (Calculated && !string.IsNullOrEmpty(text))
 			{
-				expression = ParentReport.Painter.ParseExpression(text);
+				expression = ParentReport.ScriptContext.ParseExpression(text);
 				if (expression == null)
 				{
 					// Text that does not compile is shown as it is.
@@ -1935,7 +1935,7 @@ namespace C1.WPF.FlexReport
 				}
 				else
 				{
-					ParentReport.Painter.TryEvaluate(expression.Operand, (object)text, out this.value);
+					ParentReport.ScriptContext.TryEvaluate(expression.Operand, (object)text, out this.value);
 					if (expression.IsFlagged)
 					{
 						// Deferred expressions such as page numbers are bound again after
@@ -1973,7 +1973,7 @@ namespace C1.WPF.FlexReport
 
 			if (picture != null)
 			{
-				picture.ResolveImage(ParentReport, ParentReport.Document2.Dictionary);
+				picture.ResolveImage(ParentReport, ParentReport.Document.Dictionary);
 			}
 
 			if (subReport != null)
@@ -2025,7 +2025,7 @@ namespace C1.WPF.FlexReport
 					// When the deferred expression binds, a page number action is queued so the
 					// text is filled in once pagination is known.
 					if (deferredNode != null
-						&& ParentReport.Painter.BindDeferred(
+						&& ParentReport.ScriptContext.BindDeferred(
 							deferredNode,
 							new PageBinding(retVal.Fragment, ParentReport.CurrentSectionContext),
 							ParentReport.RootReport.ExecutionState,
@@ -2401,7 +2401,7 @@ namespace C1.WPF.FlexReport
 			public override void Complete(C1FlexReport report)
 			{
 				object value;
-				if (!report.Painter.TryEvaluate(bindingSource, (object)null, out value))
+				if (!report.ScriptContext.TryEvaluate(bindingSource, (object)null, out value))
 				{
 					return;
 				}

@@ -32,7 +32,7 @@ namespace C1.WPF.FlexReport
 
 		private class SeriesEntry
 		{
-			public FlexChart.Series Series2;
+			public FlexChart.Series Series;
 			public List<SeriesRow> Rows = new List<SeriesRow>();
 		}
 
@@ -207,7 +207,7 @@ namespace C1.WPF.FlexReport
 			{
 				dataHandler.MoveFirst();
 
-				var bindings = chart.ParentReport.Painter;
+				var bindings = chart.ParentReport.ScriptContext;
 				// Only the builder that owns the X axis passes the label expression; the others
 				// pass null so they never append to XItems a second time.
 				var labelbinding = new ExpressionSet(bindings, SeriesList, updateXValues ? chart.XLabelExpression : null);
@@ -220,7 +220,7 @@ namespace C1.WPF.FlexReport
 					var expressions = labelbinding.Expressions[i];
 
 					var groupData = new SeriesEntry();
-					groupData.Series2 = series;
+					groupData.Series = series;
 
 					var groupItemData = new SeriesRow();
 					groupItemData.ChartSeries = new C1.WPF.Document.FlexChart.Series();
@@ -441,10 +441,10 @@ namespace C1.WPF.FlexReport
 						{
 							var series = SeriesList[i];
 
-							var seriesdata = _data.SeriesEntries.Find(x => x.Series2 == series);
+							var seriesdata = _data.SeriesEntries.Find(x => x.Series == series);
 							if (seriesdata == null)
 							{
-								seriesdata = new SeriesEntry() { Series2 = series };
+								seriesdata = new SeriesEntry() { Series = series };
 								_data.SeriesEntries.Add(seriesdata);
 							}
 							// Series are detached while the chart is built; OnBeforeSerialize
@@ -558,7 +558,7 @@ namespace C1.WPF.FlexReport
 					}
 					try
 					{
-						_bindings = _report.Painter;
+						_bindings = _report.ScriptContext;
 						_dataHandler = _report.CurrentDataScope.DataHandler;
 
 						var allgroups = BuildDataGroups();
@@ -975,7 +975,7 @@ namespace C1.WPF.FlexReport
 			chart.Series.Clear();
 			foreach (var series in Series)
 			{
-				var groupdata = coldata.SeriesEntries.Find(x => x.Series2 == series);
+				var groupdata = coldata.SeriesEntries.Find(x => x.Series == series);
 				if (groupdata != null)
 				{
 					foreach (var group in groupdata.Rows)

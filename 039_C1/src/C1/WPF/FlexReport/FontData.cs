@@ -96,7 +96,7 @@ namespace C1.WPF.FlexReport
             if (ser != null)
             {
                 // save Font from Document only
-                var doc = ser._document;
+                var doc = ser.WrittenReport;
                 if (doc?.Font == this)
                 {
                     base.SerializeExtendedProperties(writer);
@@ -121,7 +121,7 @@ namespace C1.WPF.FlexReport
                     {
                         HashSet<ushort> characters = null;
                         // The constructor seeds the two Latin blocks, so the set is empty only
-                        // after Reset2 and before any marking; in that case characters stays null
+                        // after ResetForExport and before any marking; in that case characters stays null
                         // and is passed to the subsetter as null.
                         if (UnicodeBlocks.Count > 0)
                         {
@@ -147,7 +147,7 @@ namespace C1.WPF.FlexReport
 
 
         // clear to reset the font between export calls
-        internal void Reset2()
+        internal void ResetForExport()
         {
             _embedType = FontEmbedType.None;
             if (CurrentFont != null)

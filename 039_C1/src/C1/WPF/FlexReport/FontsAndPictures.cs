@@ -32,7 +32,7 @@ namespace C1.WPF.FlexReport
         {
             foreach (var font in this)
             {
-                font.Reset2();
+                font.ResetForExport();
             }
             this.Clear();
         }
@@ -289,7 +289,7 @@ namespace C1.WPF.FlexReport
                 _img = null;
                 _picId = null;
                 object obj;
-                if (!report.Painter.TryEvaluateText(_value, null, out obj))
+                if (!report.ScriptContext.TryEvaluateText(_value, null, out obj))
                 {
                     return;
                 }

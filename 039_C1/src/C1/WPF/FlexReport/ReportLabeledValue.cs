@@ -53,7 +53,7 @@ namespace C1.WPF.FlexReport
           {
             if (ParentReport != null)
             {
-              return ParentReport.Painter;
+              return ParentReport.ScriptContext;
             }
             return null;
           }
@@ -447,7 +447,7 @@ namespace C1.WPF.FlexReport
             }
             // Uses the report painter, so the parameter must belong to a report when it is not
             // multi-value and its value is not empty.
-            if ((param.DataType == ParameterType.String) && (!param.AllowBlank) && string.IsNullOrEmpty(param.ParentReport.Painter.FormatValue(value)))
+            if ((param.DataType == ParameterType.String) && (!param.AllowBlank) && string.IsNullOrEmpty(param.ParentReport.ScriptContext.FormatValue(value)))
             {
                 return false;
             }
@@ -500,7 +500,7 @@ namespace C1.WPF.FlexReport
                     {
                         return new LabeledValue[0];
                     }
-                    ReportScriptContext rt = Owner.ParentReport.Painter;
+                    ReportScriptContext rt = Owner.ParentReport.ScriptContext;
                     // The data scope is pushed so that the value and label expressions resolve
                     // field names against the current row of the handler; PopScope in the finally
                     // block keeps the script context balanced even when evaluation throws.

@@ -70,7 +70,7 @@ namespace C1.WPF.FlexReport
 			OnValueChanged();
 		}
 
-		ReportScriptContext IChartBinding.ActiveReport => ParentReport?.Painter;
+		ReportScriptContext IChartBinding.ActiveReport => ParentReport?.ScriptContext;
 
 		void IChartBinding.OnObjectChanged(object sender)
 		{

@@ -286,17 +286,17 @@ namespace C1.WPF.FlexReport
     internal void ApplyStyle(SectionElement rb)
     {
       // Is there any style object to assign at section area? If not create a new one.
-      if (childCollection.CurrentStyle == null)
+      if (styleCache.CurrentStyle == null)
       {
         // Create.
         BorderBrushStyle style = new BorderBrushStyle();
         style.Border = Border;
         style.Brush = Background;
-        childCollection.Resolve(style);
+        styleCache.Resolve(style);
       }
 
       // Assign section background and border.
-      rb.RenderArea.Style.Parents = childCollection.CurrentStyle;
+      rb.RenderArea.Style.Parents = styleCache.CurrentStyle;
 
       foreach (SubSectionFragment ss in rb.Rows)
       {
@@ -459,7 +459,7 @@ namespace C1.WPF.FlexReport
         if (value)
           AutoHeight |= AutoSizeBehavior.CanGrow;
         else
-          AutoHeight &= (AutoSizeBehavior)(~AutoSizeBehavior.CanGrow);
+          AutoHeight &= ~AutoSizeBehavior.CanGrow;
       }
     }
 
@@ -476,7 +476,7 @@ namespace C1.WPF.FlexReport
         if (value)
           AutoHeight |= AutoSizeBehavior.CanShrink;
         else
-          AutoHeight &= (AutoSizeBehavior)(~AutoSizeBehavior.CanShrink);
+          AutoHeight &= ~AutoSizeBehavior.CanShrink;
       }
     }
 

@@ -7,7 +7,7 @@ namespace C1.WPF.FlexReport
         /// </summary>
         internal StyleCache StyleSheets
         {
-            get { return childCollection; }
+            get { return styleCache; }
         }
     }
 }

@@ -23,7 +23,7 @@ namespace C1.WPF.FlexReport
         private ScriptStringValue _outlineLabel;
         private string _outlineParent;
         private ScriptStringValue _bookmark;
-        internal StyleCache childCollection;
+        internal StyleCache styleCache;
 
         /// <summary>
         /// Initiliaze instance of <see cref="VisualReportObject"/> class.
@@ -92,20 +92,20 @@ namespace C1.WPF.FlexReport
 
         internal virtual void InitializeChildren()
         {
-            childCollection = new StyleCache(this.ParentReport.Document2.Style.Children);
+            styleCache = new StyleCache(this.ParentReport.Document.Style.Children);
         }
 
         internal virtual void Release()
         {
-            childCollection = null;
+            styleCache = null;
             this._outlineLabel.ResetEvaluation();
             this._bookmark.ResetEvaluation();
         }
 
         internal virtual void NotifyChildrenChanged()
         {
-            if (childCollection != null)
-                childCollection.Reset();
+            if (styleCache != null)
+                styleCache.Reset();
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace C1.WPF.FlexReport
 
         ReportScriptContext IChartBinding.ActiveReport
         {
-            get { return ParentReport.Painter; }
+            get { return ParentReport.ScriptContext; }
         }
 
         void IChartBinding.OnObjectChanged(object sernder)

@@ -112,7 +112,7 @@ namespace C1.WPF.FlexReport
 		{
 			// A fresh cache bound to the document's style collection is created, and the image is
 			// cleared so it is re-added to the new document.
-			styleBinding = new StyleCache(_owner.Document2.Style.Children);
+			styleBinding = new StyleCache(_owner.Document.Style.Children);
 			imageObject = null;
 		}
 

@@ -436,7 +436,7 @@ namespace C1.WPF.FlexReport.FlexChart
 
         ReportScriptContext IChartBinding.ActiveReport
         {
-            get { return ParentReport?.Painter; }
+            get { return ParentReport?.ScriptContext; }
         }
 
         #region serialization
