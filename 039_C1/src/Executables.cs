@@ -38,7 +38,7 @@ class AssignStatement : ScriptStatement
 		// A null Target means an expression statement: the source is still evaluated for its side
 		// effects and the result is dropped.
 		if (Target != null)
-			Target.SetValue2(Source.Evaluate());
+			Target.SetValue(Source.Evaluate());
 		else
 			Source.Evaluate();
 
@@ -112,7 +112,7 @@ class ForStatement : ScriptStatement
 			double i = se.ToDouble(Initializer.Target.Evaluate());  // get i
 			if (step > 0 && i > limit || step < 0 && i < limit) break;
 			Body.Execute(se);
-			Initializer.Target.SetValue2(i + step);  // i += step
+			Initializer.Target.SetValue(i + step);  // i += step
 		}
 		base.Execute(se);
 	}
@@ -173,7 +173,7 @@ class FunctionCall : ScriptStatement
 			// Every actual argument is evaluated before the body runs, and parameters are bound by
 			// position, so Arguments needs at least as many entries as argSrcs.
 			object obj = (argSrcs[i] as ScriptNode).Evaluate();
-			(Arguments[i] as ScriptAccessor).SetValue2(obj);	// assigning value to variable
+			(Arguments[i] as ScriptAccessor).SetValue(obj);	// assigning value to variable
 		}
 		Body.Execute(se);	// execute function body
 		// After the body runs, values are copied back only for actual arguments that are
@@ -187,7 +187,7 @@ class FunctionCall : ScriptStatement
 				if (expr.Position == 0 || expr.Position == 1)
 				{ 
 					object obj = expr.Evaluate(); // get the return value of variable by the index 'i'
-					(argSrcs[i] as ScriptAccessor).SetValue2(obj);
+					(argSrcs[i] as ScriptAccessor).SetValue(obj);
 				}
 			}
 		}

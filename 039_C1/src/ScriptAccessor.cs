@@ -527,7 +527,7 @@ internal class ScriptAccessor : FunctionNode
 	/// <summary>
 	/// Assigns value to the target referenced by the expression.
 	/// </summary>
-	public void SetValue2(object value)
+	public void SetValue(object value)
 	{
 		object obj = CurrentObject;
 		// The order matters: routine results, script properties and IScriptValue objects take the

@@ -129,7 +129,7 @@ internal class ScriptEvaluator
 	/// </summary>
 	public virtual void SetValue(ScriptAccessor accessor, object value)
 	{
-		accessor.SetValue2(value);
+		accessor.SetValue(value);
 	}
 
 
@@ -677,17 +677,17 @@ internal class ScriptEvaluator
 	/// <summary>
 	/// Compares two enum by converting them to double values. 
 	/// </summary>
-	private bool CompareAsEnums(object a, object b, Type t1, Type t2, out int Compare)
+	private bool CompareAsEnums(object a, object b, Type t1, Type t2, out int compare)
 	{
 		if (Utils.IsEnum(t1) && Utils.IsEnum(t2))
 		{
 			double x1 = Convert.ToDouble(a, Culture);
 			double x2 = Convert.ToDouble(b, Culture);
-			Compare = Math.Sign(x1 - x2);
+			compare = Math.Sign(x1 - x2);
 			return true;
 		}
 
-		Compare = -1;
+		compare = -1;
 		return false;
 	}
 
