@@ -231,15 +231,15 @@ abstract class FlowAreaBase : ReportAreaBase
 		}
 	}
 
-	public override void Render2(C1.WPF.FlexReport.C1FlexReport prn, BreakPointList prevBookmarkLocations, double x, double y, double rightMargin, double bottomMargin)
+	public override void Render2(C1.WPF.FlexReport.C1FlexReport report, BreakPointList breaks, double x, double y, double clipTop, double clipBottom)
 	{
-		base.Render2(prn, prevBookmarkLocations, x, y, rightMargin, bottomMargin);
+		base.Render2(report, breaks, x, y, clipTop, clipBottom);
 
 		if (HasChildren)
 		{
 			foreach (var child in Children)
 			{
-				child.Render2(prn, prevBookmarkLocations, x, y + TopBorderWidth + child.Top, rightMargin + TopBorderWidth, bottomMargin - BottomBorderWidth);
+				child.Render2(report, breaks, x, y + TopBorderWidth + child.Top, clipTop + TopBorderWidth, clipBottom - BottomBorderWidth);
 			}
 		}
 	}

@@ -29,9 +29,9 @@ class ListArea : FlowAreaBase
 		}
 	}
 
-	public override void Render2(C1.WPF.FlexReport.C1FlexReport prn, BreakPointList prevBookmarkLocations, double x, double y, double rightMargin, double bottomMargin)
+	public override void Render2(C1.WPF.FlexReport.C1FlexReport report, BreakPointList breaks, double x, double y, double clipTop, double clipBottom)
 	{
-		base.Render2(prn, prevBookmarkLocations, x, y, rightMargin, bottomMargin);
+		base.Render2(report, breaks, x, y, clipTop, clipBottom);
 
 		if (HasChildren)
 		{
@@ -39,7 +39,7 @@ class ListArea : FlowAreaBase
 			{
 				// The offsets include the top border, so children are placed inside the area's
 				// frame.
-				child.Render2(prn, prevBookmarkLocations, x, y + TopBorderWidth + child.Top, rightMargin + TopBorderWidth, bottomMargin - BottomBorderWidth);
+				child.Render2(report, breaks, x, y + TopBorderWidth + child.Top, clipTop + TopBorderWidth, clipBottom - BottomBorderWidth);
 			}
 		}
 	}

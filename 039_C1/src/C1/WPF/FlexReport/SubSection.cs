@@ -442,7 +442,7 @@ namespace C1.WPF.FlexReport
 
             layout.Render.Style.Parents = StyleSheets.SubSectionStyle;
 
-            foreach (FieldElement field in layout.Children2)
+            foreach (FieldElement field in layout.Fields)
             {
                 field.Field.ClearLayoutCache(field);
             }

@@ -65,7 +65,7 @@ namespace C1.WPF.FlexReport
 
       double shift = 0;
       double nearest = splitPos;
-      if (HasChildren2)
+      if (HasFields)
       {
         childSplits = new Dictionary<FieldElement, FieldElement.FieldLayoutInfo>();
 
@@ -80,7 +80,7 @@ namespace C1.WPF.FlexReport
           containsUnsplit = false;
 
           {
-            var list = Children2;
+            var list = Fields;
             int count = list.Count;
             for (int i = 0; i < count; i++)
             {
@@ -214,7 +214,7 @@ namespace C1.WPF.FlexReport
           if (maxEnd != null && DoubleExtensions.IsLessThan(maxEnd.Value, splitPos))
           {
             {
-              var list = Children2;
+              var list = Fields;
               int count = list.Count;
               for (int i = 0; i < count; i++)
               {
@@ -248,7 +248,7 @@ namespace C1.WPF.FlexReport
         bool grow = false;
 
         {
-          var list = Children2;
+          var list = Fields;
           int count = list.Count;
           for (int i = 0; i < count; i++)
           {
@@ -338,7 +338,7 @@ namespace C1.WPF.FlexReport
         axis.SetLength(this, axis.GetRemainderOffset(this, value));
       }
 
-      if (HasChildren2)
+      if (HasFields)
       {
         List<FieldElement> anchored = new List<FieldElement>();
 
@@ -355,16 +355,16 @@ namespace C1.WPF.FlexReport
           predecessors = new Dictionary<FieldElement, List<ChildSplit>>();
           trailing = new List<ChildSplit>();
 
-          for (int i = 0; i < Children2.Count; i++)
+          for (int i = 0; i < Fields.Count; i++)
           {
-            FieldElement field = Children2[i];
+            FieldElement field = Fields[i];
             List<ChildSplit> before = new List<ChildSplit>();
             predecessors.Add(field, before);
 
             {
-              for (int j = 0; j < Children2.Count; j++)
+              for (int j = 0; j < Fields.Count; j++)
               {
-                FieldElement other = Children2[j];
+                FieldElement other = Fields[j];
 
                 if (!ReferenceEquals(field, other))
                 {
@@ -419,7 +419,7 @@ namespace C1.WPF.FlexReport
             // rendering would still draw it under the remainder.
             child.Fragment.ParentFragment.ChildFragments.Remove(child.Fragment);
 
-            part.Children2.Add(child);
+            part.Fields.Add(child);
             child.Parent = part;
             part.Fragment2.ChildFragments.Add(child.Fragment);
           }
@@ -438,7 +438,7 @@ namespace C1.WPF.FlexReport
             {
               FieldElement childPart = (FieldElement)axis.CloneForPart(child, childSplit);
 
-              part.Children2.Add(childPart);
+              part.Fields.Add(childPart);
               childPart.Parent = part;
               part.Fragment2.ChildFragments.Add(childPart.Fragment);
 
@@ -463,7 +463,7 @@ namespace C1.WPF.FlexReport
         if (result.ContainsUnsplit)
         {
           {
-            var list = Children2;
+            var list = Fields;
             int count = list.Count;
             for (int i = 0; i < count; i++)
             {
@@ -582,22 +582,22 @@ namespace C1.WPF.FlexReport
     /// Children are drawn offset by the top border and their own top, within the border-reduced
     /// height.
     /// </summary>
-    public override void Render2(C1FlexReport report, BreakPointList breaks, double x, double y, double width, double height)
+    public override void Render2(C1FlexReport report, BreakPointList breaks, double x, double y, double clipTop, double clipBottom)
     {
       if (PageBreak != ForcePageBreakEnum.None)
       {
-        breaks.ApplyForcePageBreak(PageBreak, x, y, width, height, Height);
+        breaks.ApplyForcePageBreak(PageBreak, x, y, clipTop, clipBottom, Height);
       }
 
-      if (HasChildren2)
+      if (HasFields)
       {
-        var list = Children2;
+        var list = Fields;
         int count = list.Count;
         for (int i = 0; i < count; i++)
         {
           FieldElement child = list[i];
 
-          child.Render2(report, breaks, x, y + TopBorderWidth + child.Top, width + TopBorderWidth, height - BottomBorderWidth);
+          child.Render2(report, breaks, x, y + TopBorderWidth + child.Top, clipTop + TopBorderWidth, clipBottom - BottomBorderWidth);
         }
       }
     }
@@ -613,9 +613,9 @@ namespace C1.WPF.FlexReport
     }
 
     /// <summary>
-    /// Tests the field directly so that the lazy Children2 getter does not allocate an empty list.
+    /// Tests the field directly so that the lazy Fields getter does not allocate an empty list.
     /// </summary>
-    public bool HasChildren2
+    public bool HasFields
     {
       get
       {
@@ -623,7 +623,7 @@ namespace C1.WPF.FlexReport
       }
     }
 
-    public ElementList<FieldElement> Children2
+    public ElementList<FieldElement> Fields
     {
       get
       {
@@ -640,7 +640,7 @@ namespace C1.WPF.FlexReport
     {
       get
       {
-        return HasChildren2;
+        return HasFields;
       }
     }
 
@@ -648,7 +648,7 @@ namespace C1.WPF.FlexReport
     {
       get
       {
-        return Children2;
+        return Fields;
       }
     }
 
