@@ -526,7 +526,7 @@ internal class GroupScope : DataScope
     }
 
     /// <summary>Gets the group record.</summary>
-    public new DataRecord Lookup
+    public DataRecord Record
     {
         get { return _record; }
     }

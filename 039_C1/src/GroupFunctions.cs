@@ -66,7 +66,7 @@ internal abstract class GroupFunctionBase
             // Row functions only make sense inside a group, so a plain data scope is an error.
             throw new ScriptException(Strings.ScriptEngineNotGroupDataScope, new object[] { currentScope });
         }
-        return ComputeFromItem(groupScope.Lookup);
+        return ComputeFromItem(groupScope.Record);
     }
 
     protected abstract object ComputeFromItem(DataRecord record);
