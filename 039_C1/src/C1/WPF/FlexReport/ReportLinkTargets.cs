@@ -126,13 +126,13 @@ namespace C1.WPF.FlexReport
 
     public class ReportLinkTargetBookmark : ReportLinkTargetBase, IReportParameterValuesOwner
     {
-        private ScriptStringValue _tag;
+        private ScriptStringValue _bookmark;
         private C1FlexReport _reportDefinition;
         private ReportParameterValues _parameterValues;
 
         public ReportLinkTargetBookmark()
         {
-            _tag = new ScriptStringValue { Owner = this };
+            _bookmark = new ScriptStringValue { Owner = this };
             this._parameterValues = new ReportParameterValues() { Owner = this };
         }
 
@@ -146,11 +146,11 @@ namespace C1.WPF.FlexReport
         }
         private bool ShouldSerializeBookmark()
         {
-            return _tag.ShouldSerialize(null);
+            return _bookmark.ShouldSerialize(null);
         }
         private void ResetBookmark()
         {
-            _tag.ResetAll();
+            _bookmark.ResetAll();
         }
         private bool ShouldSerializeParameterValues()
         {
@@ -167,7 +167,7 @@ namespace C1.WPF.FlexReport
         }
         internal override void PrepareForSave()
         {
-            _tag.InvalidateValue();
+            _bookmark.InvalidateValue();
             // Parameter values hold script values of their own, so they must also be prepared, not
             // just the bookmark text.
             this._parameterValues.PrepareScriptValues();
@@ -178,11 +178,11 @@ namespace C1.WPF.FlexReport
         /// </summary>
         internal override void RefreshState()
         {
-            _tag.ResetEvaluation();
+            _bookmark.ResetEvaluation();
         }
         internal override void RefreshAll()
         {
-            _tag.ResetEvaluation();
+            _bookmark.ResetEvaluation();
             // The parameter values release their script values only on a full refresh.
             this._parameterValues.ReleaseScriptValues();
         }
@@ -199,9 +199,9 @@ namespace C1.WPF.FlexReport
             if (ShouldSerializeBookmark())
             {
                 if (string.IsNullOrEmpty(result))
-                    result = this._tag.ToString();
+                    result = this._bookmark.ToString();
                 else
-                    result += "\\" + this._tag.ToString();
+                    result += "\\" + this._bookmark.ToString();
             }
             return string.IsNullOrEmpty(result) ? Strings.GetNoneInBrackets() : result;
         }
@@ -211,7 +211,7 @@ namespace C1.WPF.FlexReport
             ReportLinkTargetBookmark another = source as ReportLinkTargetBookmark;
             if (another == null)
                 return;
-            _tag.AssignFrom(another._tag);
+            _bookmark.AssignFrom(another._bookmark);
             this._parameterValues.AssignFrom(another._parameterValues);
             // The report definition is shared by reference, not copied.
             this._reportDefinition = another._reportDefinition;
@@ -232,10 +232,10 @@ namespace C1.WPF.FlexReport
         }
         public ScriptStringValue Bookmark
         {
-            get { return _tag; }
+            get { return _bookmark; }
             set
             {
-                if (_tag.TryAssignFrom(value))
+                if (_bookmark.TryAssignFrom(value))
                     NotifyChanged();
             }
         }
@@ -272,11 +272,11 @@ namespace C1.WPF.FlexReport
                     delegate(C1WriterBase writer, ReportLinkTargetBookmark owner)
                     {
                         if (owner.ShouldSerializeBookmark())
-                            writer.WriteObject(_PropName_Bookmark, owner._tag, false, false);
+                            writer.WriteObject(_PropName_Bookmark, owner._bookmark, false, false);
                     },
                     delegate(C1ReaderBase reader, ReportLinkTargetBookmark owner)
                     {
-                        reader.ReadObject(owner._tag);
+                        reader.ReadObject(owner._bookmark);
                     }
                 );
                 RegisterProp(_PropName_Report,
