@@ -476,7 +476,7 @@ internal class AverageAggregate : AggregateCalculator
 
         Accumulate(node, t, e, where, out cnt, out sum, out sumsq);
         // Empty input gives 0.0 instead of null. Example: 2, 4, 9 gives 15 / 3 = 5.
-        return (cnt == 0 ? 0.0 : sum / (double)cnt);
+        return (cnt == 0 ? 0.0 : sum / cnt);
     }
 
     public override AggregateFunctionInfo Descriptor
@@ -590,7 +590,7 @@ internal class VarianceAggregate : AggregateCalculator
         {
             // Sample variance with n - 1. Example: 2, 4, 6 gives (56 - 144 / 3) / 2 = 4. Needs at
             // least two values, otherwise null.
-            return ((sumsq - (sum * sum) / (double)cnt) / (double)(cnt - 1));
+            return ((sumsq - (sum * sum) / cnt) / (cnt - 1));
         }
         return null;
     }
@@ -611,7 +611,7 @@ internal class VariancePopulationAggregate : AggregateCalculator
         if (cnt != 0)
         {
             // Population variance over n. Example: 2, 4, 6 gives (56 - 48) / 3, about 2.67.
-            return ((sumsq - (sum * sum) / (double)cnt) / (double)(cnt));
+            return ((sumsq - (sum * sum) / cnt) / cnt);
         }
         return null;
     }
@@ -729,7 +729,7 @@ internal class StandardDeviationAggregate : AggregateCalculator
         if (cnt > 1)
         {
             // Sample standard deviation; 2, 4, 6 gives sqrt(4) = 2.
-            return Math.Sqrt((sumsq - (sum * sum) / (double)(cnt)) / (double)(cnt - 1));
+            return Math.Sqrt((sumsq - (sum * sum) / cnt) / (cnt - 1));
         }
         return null;
     }
@@ -750,7 +750,7 @@ internal class StandardDeviationPopulationAggregate : AggregateCalculator
         if (cnt != 0)
         {
             // Population standard deviation; 2, 4, 6 gives sqrt(8 / 3), about 1.63.
-            return Math.Sqrt((sumsq - ((sum * sum) / (double)(cnt))) / (double)cnt);
+            return Math.Sqrt((sumsq - ((sum * sum) / cnt)) / cnt);
         }
         return null;
     }
@@ -925,7 +925,7 @@ internal class NthLargestAggregate : ListAggregateBase
             return null;
         }
         Array.Sort(valuesArray, DoubleDirectionComparer.Descending);
-        return (double)(valuesArray[n - 1]);
+        return valuesArray[n - 1];
     }
 
     public override AggregateFunctionInfo Descriptor

@@ -62,13 +62,13 @@ static partial class FontSerializer2
 						break;
 
 					case ValueSerializeId:
-						Size.Value = Size.Value = _this.ReadDouble();
+						Size.Value = _this.ReadDouble();
 						break;
 				}
 			}
 		}
 
-		public void ReadProp(C1ReaderBase a)
+		public void ReadProp(C1ReaderBase reader)
 		{
 		}
 

@@ -13,8 +13,7 @@ internal static class ReportConverter
 {
     public static C1ImageHelper LoadEmbeddedImage(string path)
     {
-        C1ImageHelper ret = C1.WPF.Document.Utils.GetImageEmbeddedResource(typeof(C1FlexReport).Assembly, "C1.WPF.FlexReport.Resources." + path);
-        return ret;
+        return C1.WPF.Document.Utils.GetImageEmbeddedResource(typeof(C1FlexReport).Assembly, "C1.WPF.FlexReport.Resources." + path);
     }
 
     /// <summary>

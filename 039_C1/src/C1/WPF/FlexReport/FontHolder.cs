@@ -332,7 +332,7 @@ namespace C1.WPF.FlexReport
             // the same defaults and the same style bits.
             var reader = new C1XmlNodeReader(new global::FontSerializer(), xr);
             string name = DefaultFontName;
-            float size = 9.0f;
+            float size = DefaultFontSize;
             byte gdiCharSet = 1;
             byte[] data = null;
 
@@ -434,7 +434,7 @@ namespace C1.WPF.FlexReport
             // The reader returns Data as raw bytes here, unlike the base64 string in LoadFromNode.
             byte[] data = null;
             string name = DefaultFontName;
-            float size = 9.0f;
+            float size = DefaultFontSize;
             FontStyle style = 0;
             byte gdiCharSet = 1;
 

@@ -81,8 +81,8 @@ namespace C1.WPF.FlexReport
             TextFieldFragment element = new TextFieldFragment(this);
             element.RenderText = new RenderValue();
             element.TextFragment = new RenderValueFragment(element.RenderText);
-            ((RenderObject)parent.Render).ChildObjects.Add(element.RenderText);
-            ((RenderFragment)parent.Fragment).ChildFragments.Add(element.TextFragment);
+            parent.Render.ChildObjects.Add(element.RenderText);
+            parent.Fragment.ChildFragments.Add(element.TextFragment);
             element.SetHorizontalAlign(Align, FlipHorz, WritingMode);
             element.SetVerticalAlign(Align, FlipVert, WritingMode);
             if (StyleSheets.CurrentStyle == null)
