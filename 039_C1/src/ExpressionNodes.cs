@@ -259,12 +259,12 @@ internal class FunctionNode : ScriptNode {
     /// Returns a double when the argument converts to one, otherwise the original value unchanged.
     /// </summary>
     public object GetNumeric(int index) {
-        object obj = GetArgument(index);
-        double num;
-        if(this.context.TryGetDouble(obj, true, out num)) {
-            return num;
+        object argument = GetArgument(index);
+        double number;
+        if(this.context.TryGetDouble(argument, true, out number)) {
+            return number;
         }
-        return obj;
+        return argument;
     }
     public int GetInteger(int index) {
         return this.context.ToInt(GetArgument(index));
@@ -808,8 +808,7 @@ internal class FunctionNode : ScriptNode {
                 if(!ScriptEvaluator.TryGetDouble(value, CultureInfo.InvariantCulture, true, out number)) {
                     throw new Exception(string.Format(Strings.ScriptEngineInvalidValueNotNumber, ScriptEvaluator.DescribeValue(value)));
                 }
-                TKID tokenId2 = token.TokenId;
-                switch(tokenId2) {
+                switch(tokenId) {
                     case TKID.CBYTEINVARIANT: {
                         return (byte)number;
                     }
@@ -825,11 +824,11 @@ internal class FunctionNode : ScriptNode {
             }
             case TKID.CDATEINVARIANT: {
                 object value = GetArgument(0);
-                DateTime dateTime2;
-                if(!ValueConverter.TryToDateTime(value, CultureInfo.InvariantCulture, out dateTime2)) {
+                DateTime dateTime;
+                if(!ValueConverter.TryToDateTime(value, CultureInfo.InvariantCulture, out dateTime)) {
                     throw new Exception(string.Format(Strings.ScriptEngineInvalidValueNotDateTime, ScriptEvaluator.DescribeValue(value)));
                 }
-                return dateTime2;
+                return dateTime;
             }
             case TKID.CSTRINVARIANT: {
                 return ValueConverter.FormatValue(GetArgument(0), CultureInfo.InvariantCulture);

@@ -21,7 +21,7 @@ partial class FontSerializer2
 		}
 		else
 		{
-			_this.WriteObject(name, (object)report.ReportName, false, true, true);
+			_this.WriteObject(name, report.ReportName, false, true, true);
 		}
 	}
 

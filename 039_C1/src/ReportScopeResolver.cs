@@ -4,12 +4,12 @@ using C1.WPF.Document;
 internal class ReportScopeResolver : ReportScriptContext
 {
 	private ExpressionCompiler baseContext;
-	private IReportScriptContext sc;
+	private IReportScriptContext scriptContext;
 
 	public ReportScopeResolver(ExpressionCompiler baseContext, IReportScriptContext reportScriptContext)
 	{
 		this.baseContext = baseContext;
-		sc = reportScriptContext;
+		scriptContext = reportScriptContext;
 	}
 
 	/// <summary>
@@ -18,9 +18,9 @@ internal class ReportScopeResolver : ReportScriptContext
 	/// </summary>
 	public override object LookupValue(string variableName)
 	{
-		if (sc != null && sc.IsNameDefined(variableName))
+		if (scriptContext != null && scriptContext.IsNameDefined(variableName))
 		{
-			object o = sc.GetObjectByName(variableName);
+			object o = scriptContext.GetObjectByName(variableName);
 			if (o != null)
 				return o;
 		}

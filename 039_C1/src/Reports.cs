@@ -75,7 +75,7 @@ using Utils = C1.WPF.Document.Utils;
       
       // Position uses the (n + 1) rank rule. Example: n = 4, percent = 50 gives 0.5 * 5 = 2.5, so
       // the result averages array[1] and array[2].
-      double position = ((double)percent / 100.0) * (n + 1);
+      double position = (percent / 100.0) * (n + 1);
       int index;
       
       // Positions within 1E-10 of a whole number are taken as exact ranks. This keeps rounding

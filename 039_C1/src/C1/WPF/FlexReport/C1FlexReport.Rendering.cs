@@ -18,7 +18,7 @@ namespace C1.WPF.FlexReport
     private void PlaceSection(SectionElement section, PageInfo column, double left, double top, double right, double bottom)
     {
       double limitedHeight;
-      double height1;
+      double anchoredOffset;
       int breakIndex;
       if (section.IsPageBreakAfter)
       {
@@ -26,8 +26,8 @@ namespace C1.WPF.FlexReport
         // top. Example: top 100, bottom 700, height 900 gives a 600-high band starting at 100.
         limitedHeight = Math.Min(bottom - top, section.Height);
         section.Bounds = new Rect(left, bottom - limitedHeight, right - left, limitedHeight);
-        height1 = 0.0;
-        SetFragmentBounds(section, 0, section.Rows.Count, ref height1);
+        anchoredOffset = 0.0;
+        SetFragmentBounds(section, 0, section.Rows.Count, ref anchoredOffset);
       }
       else
       {
@@ -39,8 +39,8 @@ namespace C1.WPF.FlexReport
         if (breakIndex >= section.Rows.Count)
         {
           section.Bounds = new Rect(left, top, right - left, section.Height);
-          double height2 = 0.0;
-          SetFragmentBounds(section, 0, section.Rows.Count, ref height2);
+          double offset = 0.0;
+          SetFragmentBounds(section, 0, section.Rows.Count, ref offset);
         }
         else
         {
@@ -165,8 +165,8 @@ namespace C1.WPF.FlexReport
             }
             // AppendSplit gives the part that fits. It is committed here, and the remainder stays
             // in the section and is rendered again on the next page to rebuild its break points.
-            SectionElement section1 = (SectionElement) section.AppendSplit(split);
-            CommitSection(section1, CursorY, CurrentPage.Bottom);
+            SectionElement fittingPart = (SectionElement) section.AppendSplit(split);
+            CommitSection(fittingPart, CursorY, CurrentPage.Bottom);
             // The new page is a full page break only when the break point asks for one. Otherwise
             // only a new column is started.
             StartNewPage(PrimaryRows[breakIndex].Kind == BreakKind.NewPage);
@@ -223,8 +223,8 @@ namespace C1.WPF.FlexReport
             PageDataScope = CurrentDataScope;
             BookmarkIndex = DataCursor.GetBookmark();
           }
-          SectionElement section2 = (SectionElement) section.AppendSplit(remainder);
-          CommitSection(section2, CursorY, CurrentPage.Bottom);
+          SectionElement fittingPart = (SectionElement) section.AppendSplit(remainder);
+          CommitSection(fittingPart, CursorY, CurrentPage.Bottom);
           StartNewPage(true);
           PrimaryRows.Clear();
           section.Render2(this, PrimaryRows, section.Height, 0.0, 0.0, section.Height);
@@ -623,12 +623,12 @@ namespace C1.WPF.FlexReport
 
     private bool RenderSectionBlock(Section section)
     {
-      SectionElement section1 = CreateSectionInstance(section);
-      if (section1 == null)
+      SectionElement element = CreateSectionInstance(section);
+      if (element == null)
         return false;
       RunSectionPrintScripts(section);
-      section.ApplyStyle(section1);
-      return AddSectionToFlow(section1);
+      section.ApplyStyle(element);
+      return AddSectionToFlow(element);
     }
 
     /// <summary>
@@ -646,11 +646,11 @@ namespace C1.WPF.FlexReport
         return false;
       if (not_last && (hf == HdrFtrEnum.NotWithReportFtr || hf == HdrFtrEnum.NotWithReportHdrFtr))
         return false;
-      SectionElement section1 = section.CreateRenderInfo();
-      if (section1 == null)
+      SectionElement element = section.CreateRenderInfo();
+      if (element == null)
         return false;
-      section.ApplyStyle(section1);
-      return AddSectionToFlow(section1);
+      section.ApplyStyle(element);
+      return AddSectionToFlow(element);
     }
 
     /// <summary>
@@ -910,7 +910,7 @@ namespace C1.WPF.FlexReport
     /// </summary>
     private void FlushDeferredSections(DeferredSections state)
     {
-      int bookmark1 = ScopeManager.CurrentScope.DataHandler.GetBookmark();
+      int savedBookmark = ScopeManager.CurrentScope.DataHandler.GetBookmark();
       foreach (DeferredSections.DeferredSection item in state.Items)
       {
         ScopeManager.ReplaceScope(item.Scope);
@@ -926,7 +926,7 @@ namespace C1.WPF.FlexReport
       }
       state.Items.Clear();
       state.KeepUntil = SectionTypeEnum.Undefined;
-      ScopeManager.CurrentScope.DataHandler.SetBookmark(bookmark1);
+      ScopeManager.CurrentScope.DataHandler.SetBookmark(savedBookmark);
     }
 
     /// <summary>

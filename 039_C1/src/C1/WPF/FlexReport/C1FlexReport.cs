@@ -374,7 +374,7 @@ namespace C1.WPF.FlexReport
             double contentOffsetY = 0.0;
             for (int k = 0; k < grid.Rows.Count; k++)
             {
-                SectionGroup.SectionRow row2 = grid.Rows[k];
+                SectionGroup.SectionRow row = grid.Rows[k];
                 Thickness backgroundOffset = new Thickness {
                     Top = offsetY
                 };
@@ -396,17 +396,17 @@ namespace C1.WPF.FlexReport
                 contentOffsetY -= contentHeights[k];
                 double offsetX = 0.0;
                 double contentOffsetX = 0.0;
-                for (int m = 0; m < row2.Count; m++)
+                for (int m = 0; m < row.Count; m++)
                 {
-                    RenderFragment renderFragment2 = row2[m].Fragment;
-                    double width = renderFragment2.Bounds.Width;
-                    double contentWidth = renderFragment2.Bounds.Width;
+                    RenderFragment renderFragment = row[m].Fragment;
+                    double width = renderFragment.Bounds.Width;
+                    double contentWidth = renderFragment.Bounds.Width;
                     if ((m == 0) || (owner.BordersSplitHorzMode != BordersSplitMode.None))
                     {
                         width -= thickness.Left;
                         contentWidth -= thickness.Left + padding.Left;
                     }
-                    if ((m == (row2.Count - 1)) || (owner.BordersSplitHorzMode != BordersSplitMode.None))
+                    if ((m == (row.Count - 1)) || (owner.BordersSplitHorzMode != BordersSplitMode.None))
                     {
                         width -= thickness.Right;
                         contentWidth -= thickness.Right + padding.Right;
@@ -423,13 +423,13 @@ namespace C1.WPF.FlexReport
                     contentOffsetX -= contentWidth;
                     // The same Thickness value is assigned to every fragment in the row, each call
                     // with that fragment's left and right filled in.
-                    renderFragment2.BackgroundOffset = backgroundOffset;
-                    renderFragment2.ContentOffset = contentOffset;
+                    renderFragment.BackgroundOffset = backgroundOffset;
+                    renderFragment.ContentOffset = contentOffset;
                 }
             }
-            foreach (SectionGroup.SectionRow row3 in grid.Rows)
+            foreach (SectionGroup.SectionRow row in grid.Rows)
             {
-                foreach (LayoutElement cell in row3)
+                foreach (LayoutElement cell in row)
                 {
                     // Clearing Grid makes a repeated call on this cell return at once.
                     cell.Grid = null;
@@ -489,11 +489,11 @@ namespace C1.WPF.FlexReport
                     page.Fragments.Add(item);
                     // Drawing order is watermark first, then sections, then overlay, so the
                     // overlay paints on top of the content.
-                    RenderFragment fragment2 = this.HeaderWatermark.CreateRenderFragment(page, "Watermark");
-                    if (fragment2 != null)
+                    RenderFragment watermark = this.HeaderWatermark.CreateRenderFragment(page, "Watermark");
+                    if (watermark != null)
                     {
-                        renderSection.ChildObjects.Add(fragment2.RenderObject);
-                        item.ChildFragments.Add(fragment2);
+                        renderSection.ChildObjects.Add(watermark.RenderObject);
+                        item.ChildFragments.Add(watermark);
                     }
                     foreach (SectionElement section in info.Sections)
                     {
@@ -505,11 +505,11 @@ namespace C1.WPF.FlexReport
                         }
                         item.ChildFragments.Add(section.Fragment);
                     }
-                    fragment2 = this.OverlayWatermark.CreateRenderFragment(page, "Overlay");
-                    if (fragment2 != null)
+                    watermark = this.OverlayWatermark.CreateRenderFragment(page, "Overlay");
+                    if (watermark != null)
                     {
-                        renderSection.ChildObjects.Add(fragment2.RenderObject);
-                        item.ChildFragments.Add(fragment2);
+                        renderSection.ChildObjects.Add(watermark.RenderObject);
+                        item.ChildFragments.Add(watermark);
                     }
                     this.OutputDocument.Pages.Add(page);
                 }
@@ -684,8 +684,8 @@ namespace C1.WPF.FlexReport
                 split = element.SplitInner(new SplitRequest(available, 0.0), tracker);
                 if (split != null)
                 {
-                    SectionElement part2 = (SectionElement)element.AppendVerticalSplit(split);
-                    this.PlaceSection(part2, this.CurrentColumn, this.CurrentColumn.MarginLeft, top, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, bottom);
+                    SectionElement part = (SectionElement)element.AppendVerticalSplit(split);
+                    this.PlaceSection(part, this.CurrentColumn, this.CurrentColumn.MarginLeft, top, this.CurrentColumn.Width - this.CurrentColumn.MarginRight, bottom);
                     this.AdvanceColumn();
                     this.SecondaryRows.Clear();
                     element.RenderOverflow(this, this.SecondaryRows, element.Width, 0.0, 0.0, element.Width);
@@ -1037,20 +1037,20 @@ namespace C1.WPF.FlexReport
             }
             // Header entries reserve space for their repeated footers, moving both limits up;
             // footer entries reduce only the content area.
-            foreach (GroupPagingInfo data2 in this.SectionList)
+            foreach (GroupPagingInfo info in this.SectionList)
             {
-                PlacementMode placement = data2.Placement;
+                PlacementMode placement = info.Placement;
                 if (placement != PlacementMode.Header)
                 {
                     if (placement == PlacementMode.Footer)
                     {
-                        this.CurrentPage.ContentBottom -= data2.Height;
+                        this.CurrentPage.ContentBottom -= info.Height;
                     }
                 }
                 else
                 {
-                    this.CurrentPage.ContentBottom -= data2.Height;
-                    this.CurrentPage.FooterBottom -= data2.Height;
+                    this.CurrentPage.ContentBottom -= info.Height;
+                    this.CurrentPage.FooterBottom -= info.Height;
                 }
             }
             this.IsPageEnded = true;

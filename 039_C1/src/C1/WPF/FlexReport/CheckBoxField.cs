@@ -762,18 +762,18 @@ namespace C1.WPF.FlexReport
 
         internal override double MeasureHeight(double width)
         {
-            double sz1;
-            double sz2;
-            MeasureContent(width, null, out sz1, out sz2);
-            return sz2;
+            double newWidth;
+            double newHeight;
+            MeasureContent(width, null, out newWidth, out newHeight);
+            return newHeight;
         }
 
         internal override double MeasureWidth(double height)
         {
-            double sz1;
-            double sz2;
-            MeasureContent(null, height, out sz1, out sz2);
-            return sz1;
+            double newWidth;
+            double newHeight;
+            MeasureContent(null, height, out newWidth, out newHeight);
+            return newWidth;
         }
 
         internal override void MeasureContent(out double width, out double height)

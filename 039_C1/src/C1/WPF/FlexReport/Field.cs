@@ -38,7 +38,7 @@ namespace C1.WPF.FlexReport
 		private const PictureScaleEnum	PictureScaleDef		= PictureScaleEnum.Clip;
 		private const RunningSumEnum	RunningSumDef		= RunningSumEnum.NoRunningSum;
 		private const WritingMode		WritingModeDef		= default(WritingMode);
-		private const string			ForeColorDef1		= "Black";
+		private const string			ForeColorDefName	= "Black";
 		private const float				TextAngleDef		= 0f;
 		internal const double			DefaultLineSpacing	= 100;
 		private const bool				HideDuplicatesDef	= false;
@@ -309,16 +309,16 @@ namespace C1.WPF.FlexReport
 			var pie = shape as PieShape;
 			if (pie != null)
 			{
-				pie.StartAngle = (float)Utils.ReadFloat(node, "StartAngle", pie.StartAngle);
-				pie.SweepAngle = (float)Utils.ReadFloat(node, "SweepAngle", pie.SweepAngle);
+				pie.StartAngle = Utils.ReadFloat(node, "StartAngle", pie.StartAngle);
+				pie.SweepAngle = Utils.ReadFloat(node, "SweepAngle", pie.SweepAngle);
 				return;
 			}
 			var arc = shape as ArcShape;
 			if (arc != null)
 			{
 				arc.Closed = Utils.ReadBool(node, "Closed", arc.Closed);
-				arc.StartAngle = (float)Utils.ReadFloat(node, "StartAngle", arc.StartAngle);
-				arc.SweepAngle = (float)Utils.ReadFloat(node, "SweepAngle", arc.SweepAngle);
+				arc.StartAngle = Utils.ReadFloat(node, "StartAngle", arc.StartAngle);
+				arc.SweepAngle = Utils.ReadFloat(node, "SweepAngle", arc.SweepAngle);
 			}
 		}
 
@@ -832,7 +832,7 @@ namespace C1.WPF.FlexReport
 		/// <summary>
 		/// Foreground color of text of this field.
 		/// </summary>
-		[DefaultValue(typeof(Color), ForeColorDef1)]
+		[DefaultValue(typeof(Color), ForeColorDefName)]
 		public Color ForeColor
 		{
 			set
@@ -934,7 +934,7 @@ namespace C1.WPF.FlexReport
 		/// <summary>
 		/// Color of border line (border of this value, not of the section)
 		/// </summary>
-		[DefaultValue(typeof(Color), ForeColorDef1)]
+		[DefaultValue(typeof(Color), ForeColorDefName)]
 		[Obsolete("Use Border instead.")]
 		public Color BorderColor
 		{
@@ -1935,7 +1935,7 @@ namespace C1.WPF.FlexReport
 				}
 				else
 				{
-					ParentReport.ScriptContext.TryEvaluate(expression.Operand, (object)text, out this.value);
+					ParentReport.ScriptContext.TryEvaluate(expression.Operand, text, out this.value);
 					if (expression.IsFlagged)
 					{
 						// Deferred expressions such as page numbers are bound again after
@@ -2339,7 +2339,7 @@ namespace C1.WPF.FlexReport
 							writer.WriteObject(ShapeProp, field.shape, false, true);
 						}
 					},
-					(reader, field) => field.SetShape(reader.ReadObject((object)null, (Type)null) as ShapeBase));
+					(reader, field) => field.SetShape(reader.ReadObject(null, null) as ShapeBase));
 				RegisterProp(SubreportProp,
 					(writer, field) => FontSerializer2.WriteReport(writer, SubreportProp, field.subReport),
 					(reader, field) => field.subReport = FontSerializer2.ReadReport(reader));
@@ -2356,7 +2356,7 @@ namespace C1.WPF.FlexReport
 						// A fresh holder is created for each read, so an earlier picture does not
 						// survive the load.
 						field.picture = new PictureHolder();
-						reader.ReadObject((object)field.picture, (Type)null);
+						reader.ReadObject(field.picture, null);
 					});
 				RegisterProp(WritingModeProp,
 					(writer, field) => writer.WriteEnum(WritingModeProp, field.writingMode, WritingModeDef),
@@ -2381,7 +2381,7 @@ namespace C1.WPF.FlexReport
 							field.barcodeOptions = new BarcodeOptions();
 							field.barcodeOptions.Notify = field;
 						}
-						reader.ReadObject((object)field.barcodeOptions, (Type)null);
+						reader.ReadObject(field.barcodeOptions, null);
 					});
 			}
 		}
@@ -2401,7 +2401,7 @@ namespace C1.WPF.FlexReport
 			public override void Complete(C1FlexReport report)
 			{
 				object value;
-				if (!report.ScriptContext.TryEvaluate(bindingSource, (object)null, out value))
+				if (!report.ScriptContext.TryEvaluate(bindingSource, null, out value))
 				{
 					return;
 				}

@@ -460,14 +460,14 @@ namespace C1.WPF.FlexReport
 							{
 								row = new SeriesRow();
 								object[] values = new object[_chart.SeriesGroups.Count];
-								SeriesRow.SortKey[] values1 = new SeriesRow.SortKey[_chart.SeriesGroups.Count];
+								SeriesRow.SortKey[] sortKeys = new SeriesRow.SortKey[_chart.SeriesGroups.Count];
 								for (int jj = 0; jj < values.Length; jj++)
 								{
 									values[jj] = arrValues[jj + _chart.CategoryGroups.Count];
-									values1[jj] = arrSortValues[jj + _chart.CategoryGroups.Count];
+									sortKeys[jj] = arrSortValues[jj + _chart.CategoryGroups.Count];
 								}
 								row.Keys = values;
-								row.SortKeys = values1;
+								row.SortKeys = sortKeys;
 								row.ChartSeries = new C1.WPF.Document.FlexChart.Series();
 								row.ChartSeries.TrendLineCalculator = (series as FlexChart.TrendLine)?.Calculator;
 
@@ -951,16 +951,16 @@ namespace C1.WPF.FlexReport
 		{
 			base.CopyChartSettings(chart);
 
-			var chart1 = (C1.WPF.Document.FlexChart.Chart)chart;
-			m_axisX.CopyTo(chart1.AxisX);
-			m_axisY.CopyTo(chart1.AxisY);
-			m_options.CopyTo(chart1.Options);
-			m_dataLabel.CopyTo(chart1.DataLabel);
+			var flexChart = (C1.WPF.Document.FlexChart.Chart)chart;
+			m_axisX.CopyTo(flexChart.AxisX);
+			m_axisY.CopyTo(flexChart.AxisY);
+			m_options.CopyTo(flexChart.Options);
+			m_dataLabel.CopyTo(flexChart.DataLabel);
 
-			chart1.PlotMargin = m_PlotMargin;
-			chart1.Stacking = _stacking;
-			chart1.Rotated = _bRotated;
-			chart1.ChartType = _type;
+			flexChart.PlotMargin = m_PlotMargin;
+			flexChart.Stacking = _stacking;
+			flexChart.Rotated = _bRotated;
+			flexChart.ChartType = _type;
 		}
 
 		protected override ChartBase BuildFlexChart()

@@ -90,8 +90,8 @@ namespace C1.WPF.FlexReport
                 // current document. An empty bookmark then gives no link at all.
                 if (bmLink.Report == null && bmLink.ParameterValues.Count <= 0)
                 {
-                    string bookmaek = bmLink.Bookmark.Value;
-                    return string.IsNullOrEmpty(bookmaek) ? null : new C1.WPF.Document.C1Hyperlink(new C1LinkTarget(null, bookmaek), _statusText.Value);
+                    string bookmark = bmLink.Bookmark.Value;
+                    return string.IsNullOrEmpty(bookmark) ? null : new C1.WPF.Document.C1Hyperlink(new C1LinkTarget(null, bookmark), _statusText.Value);
                 }
                 else
                 {

@@ -776,7 +776,7 @@ namespace C1.WPF.FlexReport
             public ReportParameterPropsTable()
             {
                 RegisterProp(PropNameAllowedValuesDefinition, 
-                    (writer, obj) => writer.WriteObject(PropNameAllowedValuesDefinition, (object)obj.AllowedValuesDefinition, false, false, false), 
+                    (writer, obj) => writer.WriteObject(PropNameAllowedValuesDefinition, obj.AllowedValuesDefinition, false, false, false), 
                     (reader, obj) => reader.ReadObject(obj.AllowedValuesDefinition));
             }
         }

@@ -120,7 +120,7 @@ namespace C1.WPF.FlexReport
             {
                 throw new ArgumentException();
             }
-            else if (Equals((object)value))
+            else if (Equals(value))
             {
                 return false;
             }

@@ -174,8 +174,8 @@ namespace C1.WPF.FlexReport
 					if (styleBinding.CurrentStyle == null)
 					{
 						PictureAlignStyle picStyle = new PictureAlignStyle();
-						picStyle.PictureAlign3 = this.PictureAlign;
-						picStyle.PictureScale3 = this.PictureScale;
+						picStyle.PictureAlign = this.PictureAlign;
+						picStyle.PictureScale = this.PictureScale;
 
 						styleBinding.Resolve(picStyle);
 					}
@@ -196,7 +196,7 @@ namespace C1.WPF.FlexReport
 					ReportConverter.SplitFieldAlign(this.alignValue, null, out textStyle.HorzAlign, out textStyle.VertAlign);
 					// Opacity is applied here by changing the color's alpha, so for text it is
 					// baked into the cached style rather than applied to the fragment.
-					textStyle.ForeColor3 = GetForeColor(this.ForeColor);
+					textStyle.ForeColor = GetForeColor(this.ForeColor);
 
 					// resolve font
 					_owner?.InitializeKinsoku(this.Font, this.Text);
@@ -204,10 +204,10 @@ namespace C1.WPF.FlexReport
 					textStyle.FontInfo = this.Font.EffectiveFont;
 
 					textStyle.Angle = this.TextAngle;
-					textStyle.LineSpacing3 = this.LineSpacing;
-					textStyle.WordWrap3 = this.WordWrap;
-					textStyle.WritingMode3 = this.WritingMode;
-					textStyle.TextFitMode2 = _textFitMode;
+					textStyle.LineSpacing = this.LineSpacing;
+					textStyle.WordWrap = this.WordWrap;
+					textStyle.WritingMode = this.WritingMode;
+					textStyle.TextFitMode = _textFitMode;
 
 					styleBinding.Resolve(textStyle);
 				}
@@ -337,12 +337,12 @@ namespace C1.WPF.FlexReport
 
 		private class PictureAlignStyle : StyleApplier
 		{
-			public PictureAlignEnum PictureAlign3;
-			public PictureScaleEnum PictureScale3;
+			public PictureAlignEnum PictureAlign;
+			public PictureScaleEnum PictureScale;
 
 			public override void Apply(C1.WPF.Document.Style style)
 			{
-				C1.WPF.Document.ImageAlign imageAlign = ReportConverter.CreateImageAlign(PictureScale3, PictureAlign3);
+				C1.WPF.Document.ImageAlign imageAlign = ReportConverter.CreateImageAlign(PictureScale, PictureAlign);
 				style.ImageAlign = imageAlign;
 			}
 
@@ -354,14 +354,14 @@ namespace C1.WPF.FlexReport
 					return false;
 				}
 
-				return PictureAlign3 == other.PictureAlign3 && PictureScale3 == other.PictureScale3;
+				return PictureAlign == other.PictureAlign && PictureScale == other.PictureScale;
 			}
 
 			public override int GetHashCode()
 			{
 				// The hash is combined with XOR, so equal pairs hash equally; it is used together
 				// with Equals when the style cache matches styles.
-				return (int)PictureAlign3 ^ (int)PictureScale3;
+				return (int)PictureAlign ^ (int)PictureScale;
 			}
 		}
 
@@ -370,11 +370,11 @@ namespace C1.WPF.FlexReport
 			public AlignHorzEnum HorzAlign;
 			public AlignVertEnum VertAlign;
 			public float Angle;
-			public double LineSpacing3;
-			public bool WordWrap3;
-			public WritingMode WritingMode3;
-			public TextFitMode TextFitMode2;
-			public System.Windows.Media.Color ForeColor3;
+			public double LineSpacing;
+			public bool WordWrap;
+			public WritingMode WritingMode;
+			public TextFitMode TextFitMode;
+			public System.Windows.Media.Color ForeColor;
 			public byte[] FontData;
 			public C1.WPF.Document.Util.Font FontInfo;
 
@@ -382,12 +382,12 @@ namespace C1.WPF.FlexReport
 			{
 				style.TextAlignHorz = HorzAlign;
 				style.TextAlignVert = VertAlign;
-				style.WritingMode = WritingMode3;
-				style.WordWrap = WordWrap3;
-				style.LineSpacing = (float)LineSpacing3;
+				style.WritingMode = WritingMode;
+				style.WordWrap = WordWrap;
+				style.LineSpacing = (float)LineSpacing;
 				style.TextAngle = Angle;
-				style.TextFitMode = TextFitMode2;
-				style.ForeColor = ForeColor3;
+				style.TextFitMode = TextFitMode;
+				style.ForeColor = ForeColor;
 				StyleApplier.ApplyFont(FontInfo, style, FontData);
 			}
 
@@ -405,11 +405,11 @@ namespace C1.WPF.FlexReport
 					&& HorzAlign == other.HorzAlign
 					&& VertAlign == other.VertAlign
 					&& Angle == other.Angle
-					&& LineSpacing3 == other.LineSpacing3
-					&& WordWrap3 == other.WordWrap3
-					&& WritingMode3 == other.WritingMode3
-					&& TextFitMode2 == other.TextFitMode2
-					&& C1Colors.AreColorsEqual(ForeColor3, other.ForeColor3)
+					&& LineSpacing == other.LineSpacing
+					&& WordWrap == other.WordWrap
+					&& WritingMode == other.WritingMode
+					&& TextFitMode == other.TextFitMode
+					&& C1Colors.AreColorsEqual(ForeColor, other.ForeColor)
 					&& FontInfo.Equals(other.FontInfo);
 			}
 
@@ -421,11 +421,11 @@ namespace C1.WPF.FlexReport
 					^ (int)HorzAlign
 					^ (int)VertAlign
 					^ (int)Angle
-					^ (int)LineSpacing3
-					^ (WordWrap3 ? 1 : 0)
-					^ (int)WritingMode3
-					^ (int)TextFitMode2
-					^ C1Colors.ToArgb(ForeColor3)
+					^ (int)LineSpacing
+					^ (WordWrap ? 1 : 0)
+					^ (int)WritingMode
+					^ (int)TextFitMode
+					^ C1Colors.ToArgb(ForeColor)
 					^ FontInfo.GetHashCode();
 			}
 		}

@@ -256,26 +256,26 @@ namespace C1.WPF.FlexReport.FlexChart
             set { SetYExpression(3, value); }
         }
 
-        private string GetYExpression(int num)
+        private string GetYExpression(int index)
         {
             // An index past the end returns null rather than throwing, so Y3Expression reads as
             // null when only two Y expressions exist.
-            return _yExpressions != null && _yExpressions.Length > num ? _yExpressions[num] : null;
+            return _yExpressions != null && _yExpressions.Length > index ? _yExpressions[index] : null;
         }
 
         /// <summary>
-        /// Grows the array to exactly num + 1 slots and keeps the existing entries, so setting
+        /// Grows the array to exactly index + 1 slots and keeps the existing entries, so setting
         /// Y2Expression on a null array gives a length of 3 with slots 0 and 1 left null.
         /// </summary>
-        private void SetYExpression(int num, string value)
+        private void SetYExpression(int index, string value)
         {
             if (_yExpressions == null)
             {
-                _yExpressions = new string[num + 1];
+                _yExpressions = new string[index + 1];
             }
-            else if (num >= _yExpressions.Length)
+            else if (index >= _yExpressions.Length)
             {
-                string[] tmp = new string[num + 1];
+                string[] tmp = new string[index + 1];
                 for (int i = 0; i < _yExpressions.Length; i++)
                 {
                     tmp[i] = _yExpressions[i];
@@ -284,9 +284,9 @@ namespace C1.WPF.FlexReport.FlexChart
             }
             // A change is raised only when the slot's value actually differs. Growing the array
             // alone raises nothing, although the longer array is kept.
-            if (_yExpressions[num] != value)
+            if (_yExpressions[index] != value)
             {
-                _yExpressions[num] = value;
+                _yExpressions[index] = value;
                 OnPropertyChanged();
             }
         }
