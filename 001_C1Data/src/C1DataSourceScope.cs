@@ -248,8 +248,7 @@ namespace C1.Data
                     if (ev.IsEditingItem)
                         ev.CancelEdit();
 
-                    var cv = vs.DataView;
-                    disp.Add(cv.DeferRefresh());
+                    disp.Add(ev.DeferRefresh());
                 }
 
                 ClientCache.RejectChanges();

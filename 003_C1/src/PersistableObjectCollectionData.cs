@@ -60,10 +60,9 @@ internal class ScheduleRowSync
 				{
 					if (e.NewIndex != e.OldIndex)
 					{
-						CollectionItemRow tempRow;
-						tempRow = (CollectionItemRow)_dataTable.Rows[e.OldIndex];
-						object[] itemArray = tempRow.ItemArray;
-						_dataTable.Rows.Remove(tempRow);
+						CollectionItemRow oldRow = (CollectionItemRow)_dataTable.Rows[e.OldIndex];
+						object[] itemArray = oldRow.ItemArray;
+						_dataTable.Rows.Remove(oldRow);
 						row = _dataTable.NewCollectionItemRow();
 						row.ItemArray = itemArray;
 						_dataTable.Rows.InsertAt(row, e.NewIndex);

@@ -91,27 +91,27 @@ internal class RecurrenceRuleCodec
 				// the number of values per existing entry. Starting from an empty list nothing is
 				// produced.
 				case "BYSECOND":
-					string[] valuesS = patternBits[1].Split(new char[] { ',' });
+					string[] secondTexts = patternBits[1].Split(new char[] { ',' });
 					int valueS = 0;
 					List<int> valuesSecond = new List<int>();
-					int tmpInd = 0;
-					while (tmpInd < valuesS.Length)
+					int secondIndex = 0;
+					while (secondIndex < secondTexts.Length)
 					{
-						string v = valuesS[tmpInd];
+						string v = secondTexts[secondIndex];
 						if (!TryParseNumber(v, 0, 59, false, out valueS))
 						{
 							return false;
 						}
 						valuesSecond.Add(valueS);
-						tmpInd++;
+						secondIndex++;
 					}
 					if (valuesSecond.Count <= 0)
 					{
 						break;
 					}
-					int seconds = parser.times.Count;
+					int timesBeforeSeconds = parser.times.Count;
 					int j = 0;
-					while (j < seconds)
+					while (j < timesBeforeSeconds)
 					{
 						int i = 0;
 						while (i < valuesSecond.Count)
@@ -126,27 +126,27 @@ internal class RecurrenceRuleCodec
 					}
 					break;
 				case "BYMINUTE":
-					string[] valuesM = patternBits[1].Split(new char[] { ',' });
+					string[] minuteTexts = patternBits[1].Split(new char[] { ',' });
 					int valueM = 0;
 					List<int> valuesMinute = new List<int>();
-					int tmpIndM = 0;
-					while (tmpIndM < valuesM.Length)
+					int minuteIndex = 0;
+					while (minuteIndex < minuteTexts.Length)
 					{
-						string v = valuesM[tmpIndM];
+						string v = minuteTexts[minuteIndex];
 						if (!TryParseNumber(v, 0, 59, false, out valueM))
 						{
 							return false;
 						}
 						valuesMinute.Add(valueM);
-						tmpIndM++;
+						minuteIndex++;
 					}
 					if (valuesMinute.Count <= 0)
 					{
 						break;
 					}
-					int minutes = parser.times.Count;
+					int timesBeforeMinutes = parser.times.Count;
 					int k = 0;
-					while (k < minutes)
+					while (k < timesBeforeMinutes)
 					{
 						int i = 0;
 						while (i < valuesMinute.Count)
@@ -159,27 +159,27 @@ internal class RecurrenceRuleCodec
 					}
 					break;
 				case "BYHOUR":
-					string[] valuesH = patternBits[1].Split(new char[] { ',' });
+					string[] hourTexts = patternBits[1].Split(new char[] { ',' });
 					int valueH = 0;
 					List<int> valuesHour = new List<int>();
-					int tmpIndH = 0;
-					while (tmpIndH < valuesH.Length)
+					int hourIndex = 0;
+					while (hourIndex < hourTexts.Length)
 					{
-						string v = valuesH[tmpIndH];
+						string v = hourTexts[hourIndex];
 						if (!TryParseNumber(v, 0, 23, false, out valueH))
 						{
 							return false;
 						}
 						valuesHour.Add(valueH);
-						tmpIndH++;
+						hourIndex++;
 					}
 					if (valuesHour.Count <= 0)
 					{
 						break;
 					}
-					int hours = parser.times.Count;
+					int timesBeforeHours = parser.times.Count;
 					int l = 0;
-					while (l < hours)
+					while (l < timesBeforeHours)
 					{
 						int i = 0;
 						while (i < valuesHour.Count)
@@ -192,17 +192,17 @@ internal class RecurrenceRuleCodec
 					}
 					break;
 				case "BYDAY":
-					string[] valuesD = patternBits[1].Split(new char[] { ',' });
-					int tmpIndD = 0;
-					while (tmpIndD < valuesD.Length)
+					string[] dayTexts = patternBits[1].Split(new char[] { ',' });
+					int dayIndex = 0;
+					while (dayIndex < dayTexts.Length)
 					{
-						string v = valuesD[tmpIndD];
+						string v = dayTexts[dayIndex];
 						WeekdayOccurrence occurrence = WeekdayOccurrence.Parse(v);
 						if (occurrence != null)
 						{
 							parser.weekDays.Add(occurrence);
 						}
-						tmpIndD++;
+						dayIndex++;
 					}
 					break;
 				case "BYMONTHDAY":
@@ -318,9 +318,9 @@ internal class RecurrenceRuleCodec
 		{
 			return false;
 		}
-		var recs2add = new List<RecurrenceRule>();
+		var newRules = new List<RecurrenceRule>();
 		RecurrenceRule rule = new RecurrenceRule();
-		recs2add.Add(rule);
+		newRules.Add(rule);
 		// COUNT wins over UNTIL: an end date is only kept when no count was given.
 		if (parser.count == 0)
 		{
@@ -372,7 +372,7 @@ internal class RecurrenceRuleCodec
 							{
 								copy.type = RecurrenceTypeEnum.MonthlyNth;
 							}
-							recs2add.Add(copy);
+							newRules.Add(copy);
 							parser.weekDays.RemoveAt(0);
 						}
 					}
@@ -386,7 +386,7 @@ internal class RecurrenceRuleCodec
 							{
 								var copy = new RecurrenceRule(rule);
 								copy.dayOfMonth = parser.monthDays[0];
-								recs2add.Add(copy);
+								newRules.Add(copy);
 								parser.monthDays.RemoveAt(0);
 							}
 						}
@@ -420,7 +420,7 @@ internal class RecurrenceRuleCodec
 							{
 								copy.type = RecurrenceTypeEnum.YearlyNth;
 							}
-							recs2add.Add(copy);
+							newRules.Add(copy);
 							parser.weekDays.RemoveAt(0);
 						}
 					}
@@ -435,7 +435,7 @@ internal class RecurrenceRuleCodec
 					{
 						var copy = new RecurrenceRule(rule);
 						copy.dayOfMonth = parser.monthDays[0];
-						recs2add.Add(copy);
+						newRules.Add(copy);
 						parser.monthDays.RemoveAt(0);
 					}
 				}
@@ -447,7 +447,7 @@ internal class RecurrenceRuleCodec
 					{
 						var copy = new RecurrenceRule(rule);
 						copy.month = parser.months[0];
-						recs2add.Add(copy);
+						newRules.Add(copy);
 						parser.months.RemoveAt(0);
 					}
 				}
@@ -466,12 +466,12 @@ internal class RecurrenceRuleCodec
 		{
 			// Every extra time multiplies the existing records: with 2 records and 3 times the
 			// list ends with 6.
-			int tmpCount = recurrences.Count;
+			int existingCount = recurrences.Count;
 			int i = 1;
 			while (i < parser.times.Count)
 			{
 				int j = 0;
-				while (j < tmpCount)
+				while (j < existingCount)
 				{
 					RecurrenceRule copy = new RecurrenceRule(recurrences[j]);
 					copy.timeOfDay = parser.times[i];
@@ -483,11 +483,11 @@ internal class RecurrenceRuleCodec
 		}
 		// A count cannot be split across several records, so a rule that would need more than one
 		// is refused; records already added to the list are kept.
-		if (recs2add.Count > 1 && parser.count > 0)
+		if (newRules.Count > 1 && parser.count > 0)
 		{
 			return false;
 		}
-		recurrences.AddRange(recs2add);
+		recurrences.AddRange(newRules);
 		return true;
 	}
 
@@ -538,10 +538,10 @@ internal class RecurrenceRuleCodec
 	{
 		int value = 0;
 		string[] strings = text.Split(new char[] { ',' });
-		int tmp = 0;
-		while (tmp < strings.Length)
+		int index = 0;
+		while (index < strings.Length)
 		{
-			string s = strings[tmp];
+			string s = strings[index];
 			if (TryParseNumber(s, min, max, allowLast, out value))
 			{
 				list.Add(value);
@@ -550,7 +550,7 @@ internal class RecurrenceRuleCodec
 			{
 				return false;
 			}
-			tmp++;
+			index++;
 		}
 		return true;
 	}
@@ -787,10 +787,10 @@ internal class RecurrenceRuleCodec
 			// ordinal must be 1 to 4 or -1.
 			if (s.Length > 2)
 			{
-				int num = 0;
-				if (TryParseNumber(s.Substring(0, s.Length - 2), 1, 4, true, out num))
+				int ordinal = 0;
+				if (TryParseNumber(s.Substring(0, s.Length - 2), 1, 4, true, out ordinal))
 				{
-					occurrence.ordinal = num;
+					occurrence.ordinal = ordinal;
 				}
 				else
 				{

@@ -62,10 +62,10 @@ internal class TimePeriod
 	{
 		bool result = true;
 		string[] items = text.Split(new char[] { ',' });
-		int tmp = 0;
-		while (tmp < items.Length)
+		int index = 0;
+		while (index < items.Length)
 		{
-			string item = items[tmp];
+			string item = items[index];
 			TimePeriod period = item.IndexOf('/') < 0 ? null : TimePeriod.Parse(item, tzid);
 			if (period != null)
 			{
@@ -75,7 +75,7 @@ internal class TimePeriod
 			{
 				result = false;
 			}
-			tmp++;
+			index++;
 		}
 		return result;
 	}

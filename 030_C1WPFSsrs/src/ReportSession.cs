@@ -86,12 +86,12 @@ namespace C1.WPF.Ssrs
             this._executionID = reportExecutionInfo.ExecutionID;
             // The parameters are copied into a new list, so the session owns its list and
             // RefreshParameters can update entries in place.
-            List<ReportParameter> l = new List<ReportParameter>();
+            List<ReportParameter> parameters = new List<ReportParameter>();
             foreach (ReportParameter reportExecutionParameter in reportExecutionInfo.Parameters)
             {
-                l.Add(reportExecutionParameter);
+                parameters.Add(reportExecutionParameter);
             }
-            this._parameters = l;
+            this._parameters = parameters;
 
             // The margins and paper size are kept in the server's units. ToInches later divides
             // them by 25.4, so a width of 215.9 becomes "8.50".

@@ -428,10 +428,9 @@ namespace C1.Schedule
 				if (!patt.NoEndDate)
 				{
 					// calculating real end date/time of recurring event
-					DateTime e = end;
 					// Past the pattern end, the walk stops at the last day of the pattern, or at
 					// the latest exception start if one was moved later, plus one day.
-					if (e > patt.PatternEndDate.Date.AddDays(1))
+					if (end > patt.PatternEndDate.Date.AddDays(1))
 					{
 						end = patt.PatternEndDate;
 						// if an exception has been moved forward to the future, use its start for calculations

@@ -193,8 +193,7 @@ namespace C1.Schedule
 
 		internal DateTime ToLocal(DateTime dt)
 		{
-			DateTime result = ToUtc(dt).ToLocalTime();
-			return result;
+			return ToUtc(dt).ToLocalTime();
 		}
 
 		private void ExtendCollection(DateTime dt, CalendarInfo info)

@@ -415,13 +415,13 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 				throw new RplParsingException(RplStrings.KeyUnexpectedRec, new object[]{15});
 			Properties = new ParagraphProperties();
 			Properties.ReadRec(rr);
-			var c = rr.ReadInt32();
-			if (c < 0)
+			var count = rr.ReadInt32();
+			if (count < 0)
 				throw new RplParsingException();
 			// The list is not presized from the count, so a corrupt count such as 2,000,000,000
 			// allocates only as far as bytes actually arrive. The Eof check then fails the read.
 			var offsets = new System.Collections.Generic.List<long>();
-			for (var j = 0; j < c; j++)
+			for (var j = 0; j < count; j++)
 			{
 				if (rr.Eof)
 					throw new RplParsingException();
@@ -445,11 +445,11 @@ namespace C1.WPF.Ssrs.RplReader.Recs
 		protected override void Read(RplReader rr)
 		{
 			Offset = rr.ReadInt64();
-			var c = rr.ReadInt32();
-			if (c < 0)
+			var count = rr.ReadInt32();
+			if (count < 0)
 				throw new RplParsingException();
 			var offsets = new System.Collections.Generic.List<long>();
-			for (var j = 0; j < c; j++)
+			for (var j = 0; j < count; j++)
 			{
 				if (rr.Eof)
 					throw new RplParsingException();

@@ -39,7 +39,7 @@ namespace C1.WPF.Olap
             {
                 // The series Tag carries the number format string. A Tag that is not a string
                 // makes the cast throw. A null format gives the default numeric formatting.
-                string fmt = (string)(dp.Series).Tag;
+                string fmt = (string)dp.Series.Tag;
                 // The format string is passed to double.ToString, so any standard or custom
                 // numeric format works here.
                 return string.Format("{0}\r\n{1}", dp.Series.Label, dp.Value.ToString(fmt));
@@ -66,7 +66,7 @@ namespace C1.WPF.Olap
             {
                 // The format still comes from the series Tag, so every slice in one series shares
                 // a single number format.
-                string fmt = (string)(dp.Series).Tag;
+                string fmt = (string)dp.Series.Tag;
                 return string.Format("{0}\r\n{1}", dp.Name, dp.Value.ToString(fmt));
             }
             return o;

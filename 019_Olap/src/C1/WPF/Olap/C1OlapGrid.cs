@@ -153,7 +153,7 @@ namespace C1.WPF.Olap
                     if (valueField == null) 
                         return;
 
-                    foreach (var field in (engine.ValueFields))
+                    foreach (var field in engine.ValueFields)
                         field.Width = width;
 
                     using (Columns.DeferNotifications())
@@ -539,7 +539,7 @@ namespace C1.WPF.Olap
         {
             UpdateMergedHeaders();
             UpdateMergedCells();
-            UpdateMergedMergedHeaders();
+            UpdateMergedHeaderRanges();
         }
 
         /// <summary>
@@ -718,7 +718,7 @@ namespace C1.WPF.Olap
             return SubtotalBackground;
         }
 
-        private void UpdateMergedMergedHeaders()
+        private void UpdateMergedHeaderRanges()
         {
             var engine = DataSource.OlapEngine;
             // get subtotal dictionaries
@@ -825,7 +825,7 @@ namespace C1.WPF.Olap
             {
                 Columns.Add(columns[c]);
             }
-            UpdateMergedMergedHeaders();
+            UpdateMergedHeaderRanges();
         }
 
         /// <summary>
@@ -852,7 +852,7 @@ namespace C1.WPF.Olap
             {
                 Rows.Add(rows[r]);
             }
-            UpdateMergedMergedHeaders();
+            UpdateMergedHeaderRanges();
         }
 
         /// <summary>

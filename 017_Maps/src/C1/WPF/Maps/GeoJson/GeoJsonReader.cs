@@ -11,18 +11,18 @@ namespace C1.WPF.Maps.GeoJson
         /// </summary>
         public static List<C1VectorItemBase> Read(System.IO.Stream stream)
         {
-            List<C1VectorItemBase> l = null;
+            List<C1VectorItemBase> items = null;
             // UseSimpleDictionaryFormat makes "properties" read as a plain JSON object keyed by
             // name instead of a list of key/value pairs.
-            var d = new DataContractJsonSerializer(typeof(_GeoJsonObject), new DataContractJsonSerializerSettings() { UseSimpleDictionaryFormat = true });
-            _GeoJsonObject o = d.ReadObject(stream) as _GeoJsonObject;
-            if (o != null)
+            var serializer = new DataContractJsonSerializer(typeof(_GeoJsonObject), new DataContractJsonSerializerSettings() { UseSimpleDictionaryFormat = true });
+            _GeoJsonObject geoJson = serializer.ReadObject(stream) as _GeoJsonObject;
+            if (geoJson != null)
             {
-                l = new List<C1VectorItemBase>();
-                TypedGeoJsonObject root = o.ConvertToTypedGeoJson();
-                ReadConvertedGeoJson(l, root);
+                items = new List<C1VectorItemBase>();
+                TypedGeoJsonObject root = geoJson.ConvertToTypedGeoJson();
+                ReadConvertedGeoJson(items, root);
             }
-            return l;
+            return items;
         }
 
         /// <summary>
