@@ -10,7 +10,7 @@ internal class AnnotationList : System.Collections.Generic.List<Annotation>
 
   internal void UpdateIndices()
   {
-    foreach (Annotation annotation in (System.Collections.Generic.List<Annotation>) this)
+    foreach (Annotation annotation in this)
     {
       if (this.writer.Pages.Contains(annotation.Page))
         annotation.PageIndex = this.writer.Pages.IndexOf(annotation.Page);

@@ -1,5 +1,5 @@
 /// <summary>
-/// Why the latest measure or draw of a barcode failed (TextStyle.Stage).
+/// Why the latest measure or draw of a barcode failed (TextStyle.ErrorCode).
 /// </summary>
 internal enum BarcodeErrorCode
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// The barcode symbologies TextStyle.Orientation picks a renderer for.
+/// The barcode symbologies TextStyle.Symbology picks a renderer for.
 /// </summary>
 internal enum BarcodeSymbology
 {

@@ -99,7 +99,7 @@ abstract class RtfNode2 : ICloneable
 
 	[Browsable(false)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public Shape EnclosingFont
+	public Shape EnclosingShape
 	{
 		get
 		{
@@ -114,7 +114,7 @@ abstract class RtfNode2 : ICloneable
 
 	[Browsable(false)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public Paragraph EnclosingCharacterFormat
+	public Paragraph EnclosingParagraph
 	{
 		get
 		{
@@ -131,7 +131,7 @@ abstract class RtfNode2 : ICloneable
 
 	[Browsable(false)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-	public Section EnclosingTable
+	public Section EnclosingSection
 	{
 		get
 		{

@@ -131,7 +131,7 @@ internal class CodabarBarcode : WidthScaleRendererBase
             {
                 // The reported index counts from the guarded text. When an "A" was prepended, it
                 // sits one position past the matching character in the caller's Text.
-                SetStage(BarcodeErrorCode.InvalidChar, i);
+                SetError(BarcodeErrorCode.InvalidChar, i);
                 return null;
             }
             sb.Append(bits);

@@ -35,7 +35,7 @@ internal class Code39Barcode : WidthScaleRendererBase
       // '*' is only valid as the frame.
       if (index < 0 || (text[i] == '*' && i > 0 && i < text.Length - 1))
       {
-        SetStage (BarcodeErrorCode.InvalidChar, i - 1);
+        SetError (BarcodeErrorCode.InvalidChar, i - 1);
         return null;
       }
       if (i > 0)

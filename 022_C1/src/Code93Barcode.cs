@@ -48,7 +48,7 @@ internal class Code93Barcode : HeightRendererBase
       int index = Alphabet.IndexOf (text[i]);
       if (index < 0)
       {
-        SetStage (BarcodeErrorCode.InvalidChar, i);
+        SetError (BarcodeErrorCode.InvalidChar, i);
         return null;
       }
       values.Add (index);

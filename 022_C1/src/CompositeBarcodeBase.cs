@@ -148,7 +148,7 @@ internal class CompositeBarcodeBase : HeightRendererBase
     string data = GetEncodedData (Text);
     if (string.IsNullOrEmpty (data))
     {
-      SetStage (BarcodeErrorCode.InvalidChar, 0);
+      SetError (BarcodeErrorCode.InvalidChar, 0);
       return null;
     }
 
@@ -156,7 +156,7 @@ internal class CompositeBarcodeBase : HeightRendererBase
     System.Collections.Generic.List<int> values = Encode (data, out invalidIndex);
     if (values == null)
     {
-      SetStage (BarcodeErrorCode.InvalidChar, invalidIndex);
+      SetError (BarcodeErrorCode.InvalidChar, invalidIndex);
       return null;
     }
 

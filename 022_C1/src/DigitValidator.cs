@@ -89,9 +89,9 @@ internal abstract class DigitValidator
     }
   }
 
-  protected void SetStage (BarcodeErrorCode stage, int index)
+  protected void SetError (BarcodeErrorCode error, int index)
   {
-    _owner.SetStage (stage, index);
+    _owner.SetError (error, index);
   }
 
   public BarcodeSettings Style

@@ -120,7 +120,7 @@ internal class Ean13Barcode : HeightRendererBase
         string text = ValidateData(Text);
         if (text == null)
         {
-            SetStage(BarcodeErrorCode.InvalidChar, 0);
+            SetError(BarcodeErrorCode.InvalidChar, 0);
             return null;
         }
 

@@ -18,7 +18,7 @@ internal abstract class GroupShape2 : Shape2, IElementWriter, IEnumerable
 	{
 		// Children record the owner as parent only when the owner is an RtfNode2. Otherwise the
 		// parent stays null.
-		_children = new ChildList((object)owner as RtfNode2);
+		_children = new ChildList(owner as RtfNode2);
 		_background = Color.FromArgb(0, 255, 255, 255);
 	}
 
@@ -47,9 +47,9 @@ internal abstract class GroupShape2 : Shape2, IElementWriter, IEnumerable
 		get
 		{
 			// Fixes the parent lazily, for an owner that was set or changed after construction.
-			if (_children.Parent == null && (object)Owner is RtfNode2)
+			if (_children.Parent == null && Owner is RtfNode2)
 			{
-				_children.Parent = (RtfNode2)(object)Owner;
+				_children.Parent = (RtfNode2)Owner;
 			}
 			return _children;
 		}

@@ -25,7 +25,7 @@ internal class Interleaved2Of5Barcode : WidthScaleRendererBase
     {
       if (Text[i] < '0' || Text[i] > '9')
       {
-        SetStage (BarcodeErrorCode.InvalidChar, i);
+        SetError (BarcodeErrorCode.InvalidChar, i);
         return null;
       }
     }

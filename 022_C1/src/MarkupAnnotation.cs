@@ -218,7 +218,7 @@ internal class MarkupAnnotation : Annotation
     {
       using (MemoryStream memoryStream = new MemoryStream())
       {
-        using (C1ZStreamWriter zipWriter = new C1ZStreamWriter((Stream) memoryStream))
+        using (C1ZStreamWriter zipWriter = new C1ZStreamWriter(memoryStream))
         {
           ((Stream) zipWriter).Write(defaultBytes, 0, defaultBytes.Length);
           ((Stream) zipWriter).Flush();
@@ -236,7 +236,7 @@ internal class MarkupAnnotation : Annotation
     StreamWriter output = context.Output;
     // Output is redirected so DrawAppearance writes into memory. The finally block restores the
     // original writer even if drawing throws.
-    context.Output = new StreamWriter((Stream) memoryStream);
+    context.Output = new StreamWriter(memoryStream);
     try
     {
       this.Data.DrawAppearance(context, this);
@@ -247,7 +247,7 @@ internal class MarkupAnnotation : Annotation
     {
       context.Output.Dispose();
       context.Output = output;
-      ((Stream) memoryStream).Dispose();
+      memoryStream.Dispose();
     }
   }
 

@@ -17,7 +17,7 @@ internal class NamedAnnotationList : AnnotationList
     if (this.indexByName.ContainsKey(item.Name))
       return;
     this.indexByName.Add(item.Name, this.Count);
-    this.Add((Annotation) item);
+    this.Add(item);
   }
 
   internal NamedItem FindByName(string name)
@@ -29,6 +29,6 @@ internal class NamedAnnotationList : AnnotationList
       if (index >= 0 && index < this.Count)
         return (NamedItem) this[index];
     }
-    return (NamedItem) null;
+    return null;
   }
 }

@@ -36,7 +36,7 @@ internal class Outline : System.Collections.Generic.List<Bookmark>
       if (index >= 0 && index < this.Count)
         return this[index];
     }
-    return (Bookmark) null;
+    return null;
   }
 
   internal void WriteOutline()
@@ -46,7 +46,7 @@ internal class Outline : System.Collections.Generic.List<Bookmark>
     int maxLevels = 12;
     Bookmark[] lastAtLevel = new Bookmark[maxLevels];
     this.SortedOutline = new Outline(this.writer);
-    foreach (Bookmark bookmark in (System.Collections.Generic.List<Bookmark>) this)
+    foreach (Bookmark bookmark in this)
     {
       if (bookmark.PageIndex > -1)
       {

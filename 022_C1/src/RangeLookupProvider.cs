@@ -10,7 +10,7 @@ internal partial class RangeLookupProvider
 			{
 				if (theInstance == null)
 				{
-					theInstance = new b();
+					theInstance = new DefaultRangeLookup();
 				}
 			}
 

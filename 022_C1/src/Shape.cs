@@ -68,7 +68,7 @@ internal class Shape : RtfNode2, Canvas2
     this.arrowheadsOk = true;
     this.line = true;
     this.preferRelativeResize = true;
-    this.textId = (int) ushort.MaxValue;
+    this.textId = ushort.MaxValue;
     this.AutoFit = false;
   }
 
@@ -82,7 +82,7 @@ internal class Shape : RtfNode2, Canvas2
     {
       if (this.shapeData != null && this.shapeData.Kind == value)
         return;
-      Shape2 shape = (Shape2) null;
+      Shape2 shape = null;
       switch (value)
       {
         case ShapeKind.Table:
@@ -745,7 +745,7 @@ internal class Shape : RtfNode2, Canvas2
   {
     get
     {
-      return !(this.Parent is ShapeCollection2) || !(((ShapeCollection2) this.Parent).Parent is ShapeGroup group) ? (ShapeGroup) null : group;
+      return !(this.Parent is ShapeCollection2) || !(((ShapeCollection2) this.Parent).Parent is ShapeGroup group) ? null : group;
     }
   }
 
@@ -763,10 +763,10 @@ internal class Shape : RtfNode2, Canvas2
     get
     {
       if (!(this.shapeData is GroupShape2))
-        return (IElementWriter) null;
+        return null;
       ChildList children = ((GroupShape2) this.shapeData).Children;
-      children.Parent = (RtfNode2) this;
-      return (IElementWriter) children;
+      children.Parent = this;
+      return children;
     }
   }
 
@@ -892,7 +892,7 @@ internal class Shape : RtfNode2, Canvas2
     get
     {
       if (this.picture == null && this.shapeData is ImageShape2 && ((ImageShape2) this.shapeData).Picture != null)
-        this.picture = new ShapeBlip((RtfNode2) this, ((ImageShape2) this.shapeData).Picture);
+        this.picture = new ShapeBlip(this, ((ImageShape2) this.shapeData).Picture);
       return this.picture;
     }
     set => this.picture = value;
@@ -986,7 +986,7 @@ internal class Shape : RtfNode2, Canvas2
   {
     get
     {
-      return this.shapeData is GroupShape2 && ((GroupShape2) this.shapeData).HasFill ? ((GroupShape2) this.shapeData).Fill.Color : Color.FromArgb(0, (int) byte.MaxValue, (int) byte.MaxValue, (int) byte.MaxValue);
+      return this.shapeData is GroupShape2 && ((GroupShape2) this.shapeData).HasFill ? ((GroupShape2) this.shapeData).Fill.Color : Color.FromArgb(0, byte.MaxValue, byte.MaxValue, byte.MaxValue);
     }
     set
     {
@@ -1119,12 +1119,12 @@ internal class Shape : RtfNode2, Canvas2
   /// </summary>
   internal int TextLeftInset
   {
-    get => !(this.shapeData is TextShape2) ? 4500 : ((TextShape2) this.shapeData).Width2;
+    get => !(this.shapeData is TextShape2) ? 4500 : ((TextShape2) this.shapeData).LeftInset;
     set
     {
       if (!(this.shapeData is TextShape2) || this.TextLeftInset == value)
         return;
-      ((TextShape2) this.shapeData).Width2 = value;
+      ((TextShape2) this.shapeData).LeftInset = value;
     }
   }
 
@@ -1133,12 +1133,12 @@ internal class Shape : RtfNode2, Canvas2
   /// </summary>
   internal int TextTopInset
   {
-    get => !(this.shapeData is TextShape2) ? 2340 : ((TextShape2) this.shapeData).Height2;
+    get => !(this.shapeData is TextShape2) ? 2340 : ((TextShape2) this.shapeData).TopInset;
     set
     {
       if (!(this.shapeData is TextShape2) || this.TextTopInset == value)
         return;
-      ((TextShape2) this.shapeData).Height2 = value;
+      ((TextShape2) this.shapeData).TopInset = value;
     }
   }
 
@@ -1147,12 +1147,12 @@ internal class Shape : RtfNode2, Canvas2
   /// </summary>
   internal int TextRightInset
   {
-    get => !(this.shapeData is TextShape2) ? 4500 : ((TextShape2) this.shapeData).PreferredWidth;
+    get => !(this.shapeData is TextShape2) ? 4500 : ((TextShape2) this.shapeData).RightInset;
     set
     {
       if (!(this.shapeData is TextShape2) || this.TextRightInset == value)
         return;
-      ((TextShape2) this.shapeData).PreferredWidth = value;
+      ((TextShape2) this.shapeData).RightInset = value;
     }
   }
 
@@ -1161,12 +1161,12 @@ internal class Shape : RtfNode2, Canvas2
   /// </summary>
   internal int TextBottomInset
   {
-    get => !(this.shapeData is TextShape2) ? 2340 : ((TextShape2) this.shapeData).PreferredHeight;
+    get => !(this.shapeData is TextShape2) ? 2340 : ((TextShape2) this.shapeData).BottomInset;
     set
     {
       if (!(this.shapeData is TextShape2) || this.TextBottomInset == value)
         return;
-      ((TextShape2) this.shapeData).PreferredHeight = value;
+      ((TextShape2) this.shapeData).BottomInset = value;
     }
   }
 
@@ -1312,7 +1312,7 @@ internal class Shape : RtfNode2, Canvas2
   {
     get
     {
-      return !(this.shapeData is GroupShape2) || !((GroupShape2) this.shapeData).HasFill ? (Image) null : ((GroupShape2) this.shapeData).Fill.Picture;
+      return !(this.shapeData is GroupShape2) || !((GroupShape2) this.shapeData).HasFill ? null : ((GroupShape2) this.shapeData).Fill.Picture;
     }
     set
     {
@@ -1356,7 +1356,7 @@ internal class Shape : RtfNode2, Canvas2
             if (!(this.TextBody is ChildList textBody))
               continue;
             textBody.Clear();
-            if (ShapeTextParser.Parse(reader, (IElementWriter) textBody))
+            if (ShapeTextParser.Parse(reader, textBody))
               continue;
             DocumentRoot.SkipGroup(reader);
             continue;
@@ -1365,7 +1365,7 @@ internal class Shape : RtfNode2, Canvas2
           {
             if (!(this.TextBody is ChildList paragraphBody))
               continue;
-            Paragraph paragraph = new Paragraph((RtfNode2) this);
+            Paragraph paragraph = new Paragraph(this);
             paragraph.ReadRtf(reader);
             if (paragraph.IsEmpty)
               continue;
@@ -1411,7 +1411,7 @@ internal class Shape : RtfNode2, Canvas2
     if (this.shapeData is GroupShape2)
     {
       ChildList textBody = this.TextBody as ChildList;
-      if ((textBody != null ? (textBody.Length > 0 ? 1 : 0) : 0) != 0)
+      if (textBody != null && textBody.Length > 0)
       {
         writer.OpenGroup();
         writer.WriteControlWord("");
@@ -1501,9 +1501,9 @@ internal class Shape : RtfNode2, Canvas2
         properties["shapePath"] = this.ShapePath;
       if ((double) this.Rotation > 0.0)
         properties["rotation"] = this.Rotation;
-      if (this.TextId > (int) ushort.MaxValue || this.ShapeType == ShapeKind.Text2)
+      if (this.TextId > ushort.MaxValue || this.ShapeType == ShapeKind.Text2)
       {
-        if (this.TextId > (int) ushort.MaxValue)
+        if (this.TextId > ushort.MaxValue)
           properties["lTxid"] = this.TextId;
         if (this.TextFlow != TextDirection.Horizontal)
           properties["txflTextFlow"] = (int) this.TextFlow;
@@ -1584,7 +1584,7 @@ internal class Shape : RtfNode2, Canvas2
       {
         using (MemoryStream memoryStream = new MemoryStream())
         {
-          using (RtfWriter writer = new RtfWriter(this.ColorTable, (Stream) memoryStream))
+          using (RtfWriter writer = new RtfWriter(this.ColorTable, memoryStream))
           {
             string path = this.HyperlinkTarget;
             bool isAbsolute = UriUtil.IsAbsoluteUri(path);
@@ -1666,7 +1666,7 @@ internal class Shape : RtfNode2, Canvas2
           this.TextRightInset = Convert.ToInt32(value["dxTextRight"]) / 20;
         if (value.Contains("dyTextBottom"))
           this.TextBottomInset = Convert.ToInt32(value["dyTextBottom"]) / 20;
-        if (value.Contains("WrapText") && (int) value["WrapText"] == 2)
+        if (value.Contains("WrapText") && (int) value["WrapText"] == (int) AnchorMode.None)
           this.AutoFit = false;
         if (value.Contains("fFitShapeToText"))
           this.FitShapeToText = (bool) value["fFitShapeToText"];
@@ -1715,7 +1715,7 @@ internal class Shape : RtfNode2, Canvas2
       {
         using (MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes((string) value["pihlShape"])))
         {
-          using (RtfReader reader = new RtfReader(this.ColorTable, (Stream) memoryStream))
+          using (RtfReader reader = new RtfReader(this.ColorTable, memoryStream))
           {
             while (reader.Read(false, false))
             {

@@ -71,7 +71,7 @@ internal abstract class Shape2
 			// When the owner is a grouped shape, the group is widened to take in the new point.
 			// Coordinates are divided by 20, so a point at X = 400 moves the group's Left to at
 			// most 20.
-			Shape ownerShape = (object)_owner as Shape;
+			Shape ownerShape = _owner as Shape;
 			if (ownerShape != null && ownerShape.ParentGroup != null)
 			{
 				ShapeGroup group = ownerShape.ParentGroup;
@@ -88,7 +88,7 @@ internal abstract class Shape2
 		get { return _endPoint; }
 		set
 		{
-			Shape ownerShape = (object)_owner as Shape;
+			Shape ownerShape = _owner as Shape;
 			if (ownerShape != null && ownerShape.ParentGroup != null)
 			{
 				ShapeGroup group = ownerShape.ParentGroup;

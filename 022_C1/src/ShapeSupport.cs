@@ -1218,7 +1218,7 @@ internal class ShapeGroup : ElementBase, IReadable, IElementStore
 			{
 				if (disposeAfterDrawing)
 				{
-					((TextShape2)(object)shape.ShapeData).Children.Clear();
+					((TextShape2)shape.ShapeData).Children.Clear();
 				}
 				return shape;
 			}

@@ -15,7 +15,7 @@ internal class TextAnnotation : Annotation
   {
     this.CreatedDate = this.ModifiedDate = System.DateTime.Now;
     // Alpha 255, red 255, green 255, blue 0 gives opaque yellow as the default colour.
-    this.Color = System.Drawing.Color.FromArgb((int) byte.MaxValue, (int) byte.MaxValue, (int) byte.MaxValue, 0);
+    this.Color = System.Drawing.Color.FromArgb(byte.MaxValue, byte.MaxValue, byte.MaxValue, 0);
     this.Text = text;
     this.Style = style;
     this.Data = data;

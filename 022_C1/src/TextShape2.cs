@@ -5,10 +5,10 @@ using System.Drawing;
 /// Represents a custom text.
 /// </summary>
 internal class TextShape2 : GroupShape2 {
-    private int width;
-    private int height;
-    private int preferredWidth;
-    private int preferredHeight;
+    private int leftInset;
+    private int topInset;
+    private int rightInset;
+    private int bottomInset;
     private TextDirection alignment;
     private TextShape2 linkedText;
 
@@ -56,17 +56,17 @@ internal class TextShape2 : GroupShape2 {
             }
         }
         Bounds = new System.Drawing.Rectangle(locX, locY, offX, offY);
-        // These starting values must match the DefaultValue attributes on Width2, Height2,
-        // PreferredWidth and PreferredHeight, or the attributes will report the wrong defaults.
-        width = 4500;
-        height = 2340;
-        preferredWidth = 4500;
-        preferredHeight = 2340;
+        // These starting values must match the DefaultValue attributes on LeftInset, TopInset,
+        // RightInset and BottomInset, or the attributes will report the wrong defaults.
+        leftInset = 4500;
+        topInset = 2340;
+        rightInset = 4500;
+        bottomInset = 2340;
         alignment = TextDirection.Default;
     }
 
     /// <summary>
-    /// This constructor sets no bounds or size fields. Width2, Height2 and both preferred sizes
+    /// This constructor sets no bounds or inset fields. The four text insets
     /// stay 0, not the attribute defaults, and Alignment keeps its type default.
     /// </summary>
     internal TextShape2(Canvas2 contentSection)
@@ -93,42 +93,42 @@ internal class TextShape2 : GroupShape2 {
     }
 
     [System.ComponentModel.DefaultValue(4500)]
-    public int Width2 {
+    public int LeftInset {
         get {
-            return width;
+            return leftInset;
         }
         set {
-            width = value;
+            leftInset = value;
         }
     }
 
     [System.ComponentModel.DefaultValue(2340)]
-    public int Height2 {
+    public int TopInset {
         get {
-            return height;
+            return topInset;
         }
         set {
-            height = value;
+            topInset = value;
         }
     }
 
     [System.ComponentModel.DefaultValue(4500)]
-    public int PreferredWidth {
+    public int RightInset {
         get {
-            return preferredWidth;
+            return rightInset;
         }
         set {
-            preferredWidth = value;
+            rightInset = value;
         }
     }
 
     [System.ComponentModel.DefaultValue(2340)]
-    public int PreferredHeight {
+    public int BottomInset {
         get {
-            return preferredHeight;
+            return bottomInset;
         }
         set {
-            preferredHeight = value;
+            bottomInset = value;
         }
     }
 

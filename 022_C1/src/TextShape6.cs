@@ -1,7 +1,7 @@
 internal class TextShape6 : TextShape2 {
     /// <summary>
-    /// This calls the base constructor that sets only the section, so Width2, Height2 and the
-    /// preferred sizes stay 0. Only the start and end points are set here.
+    /// This calls the base constructor that sets only the section, so the four text insets
+    /// stay 0. Only the start and end points are set here.
     /// </summary>
     public TextShape6()
         : this(null, 0, 0, -1, -1) {

@@ -6,12 +6,12 @@ using System.Drawing.Imaging;
 
 /// <summary>
 /// Holds the caption, colours, angle and symbology for one barcode and forwards measuring and
-/// drawing to the renderer picked by Orientation.
+/// drawing to the renderer picked by Symbology.
 /// </summary>
 internal class TextStyle
 {
   internal const float DefaultAngle = 0.0f;
-  internal const BarcodeSymbology DefaultOrientation = BarcodeSymbology.Composite;
+  internal const BarcodeSymbology DefaultSymbology = BarcodeSymbology.Composite;
   internal const bool DefaultShowText = false;
 
   internal const string DefaultFontName = "Courier New";
@@ -20,27 +20,27 @@ internal class TextStyle
   private string _text;
   private float _angle;
   private bool _showText;
-  private BarcodeErrorCode _stage;
-  private int _stageIndex;
+  private BarcodeErrorCode _errorCode;
+  private int _errorIndex;
   private BarcodeSettings _style;
   private DigitValidator _renderer;
   private Color _foreColor = DefaultForeColor;
   private Color _backColor = DefaultBackColor;
-  private BarcodeSymbology _orientation = BarcodeSymbology.Composite;
+  private BarcodeSymbology _symbology = BarcodeSymbology.Composite;
   private Font _font = DefaultFont;
 
   public TextStyle ()
   {
     // Sets an impossible value first so the setter below sees a change and creates the renderer
     // and style.
-    _orientation = (BarcodeSymbology)(-1);
-    Orientation = BarcodeSymbology.Composite;
+    _symbology = (BarcodeSymbology)(-1);
+    Symbology = BarcodeSymbology.Composite;
   }
 
-  protected internal void SetStage (BarcodeErrorCode pos, int index)
+  protected internal void SetError (BarcodeErrorCode error, int index)
   {
-    _stage = pos;
-    _stageIndex = index;
+    _errorCode = error;
+    _errorIndex = index;
   }
 
   internal bool SupportsMeasure
@@ -81,19 +81,19 @@ internal class TextStyle
   }
 
   /// <summary>
-  /// Stage and StageIndex are reset on every call so they only describe the latest measure or draw.
+  /// ErrorCode and ErrorIndex are reset on every call so they only describe the latest measure or draw.
   /// </summary>
   public bool TryMeasure (out SizeF size)
   {
-    _stage = BarcodeErrorCode.None;
-    _stageIndex = -1;
+    _errorCode = BarcodeErrorCode.None;
+    _errorIndex = -1;
     return _renderer.TryMeasure (out size);
   }
 
   public bool TryDraw (Graphics g, float x, float y)
   {
-    _stage = BarcodeErrorCode.None;
-    _stageIndex = -1;
+    _errorCode = BarcodeErrorCode.None;
+    _errorIndex = -1;
 
     // convert position - we use 300 dpi internally
     x = x / g.DpiX * 300;
@@ -144,19 +144,19 @@ internal class TextStyle
     }
   }
 
-  public BarcodeErrorCode Stage
+  public BarcodeErrorCode ErrorCode
   {
     get
     {
-      return _stage;
+      return _errorCode;
     }
   }
 
-  public int StageIndex
+  public int ErrorIndex
   {
     get
     {
-      return _stageIndex;
+      return _errorIndex;
     }
   }
 
@@ -217,21 +217,21 @@ internal class TextStyle
     }
   }
 
-  public BarcodeSymbology Orientation
+  public BarcodeSymbology Symbology
   {
     get
     {
-      return _orientation;
+      return _symbology;
     }
     set
     {
-      if (_orientation != value)
+      if (_symbology != value)
       {
-        _orientation = value;
+        _symbology = value;
 
         // Each symbology gets a new renderer and a new style, so style settings are lost when
-        // Orientation changes.
-        switch (_orientation)
+        // Symbology changes.
+        switch (_symbology)
         {
           case BarcodeSymbology.Composite:
             _renderer = new CompositeBarcodeBase (this);

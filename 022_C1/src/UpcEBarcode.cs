@@ -87,7 +87,7 @@ internal class UpcEBarcode : UpcABarcode
 
         if (!DigitValidator.Is_Numeric_Text(text, 0, 11) || text[0] != '0' && text[0] != '1')
         {
-            SetStage(BarcodeErrorCode.InvalidChar, 0);
+            SetError(BarcodeErrorCode.InvalidChar, 0);
             return null;
         }
 
@@ -98,7 +98,7 @@ internal class UpcEBarcode : UpcABarcode
 
         if (!TrySplit(ref text, out systemDigit, out manufacturer, out product, out checkDigit))
         {
-            SetStage(BarcodeErrorCode.InvalidChar, 0);
+            SetError(BarcodeErrorCode.InvalidChar, 0);
             return null;
         }
 

@@ -13,7 +13,7 @@ namespace C1_022.Tests
         [Fact]
         public void Ean13IsMeasuredAndDrawnModuleByModule()
         {
-            TextStyle style = new TextStyle { Orientation = BarcodeSymbology.Ean13, Text = "400638133393" };
+            TextStyle style = new TextStyle { Symbology = BarcodeSymbology.Ean13, Text = "400638133393" };
 
             SizeF size;
             Assert.True(style.TryMeasure(out size));
@@ -52,20 +52,20 @@ namespace C1_022.Tests
         [InlineData("4006381333931")]
         public void Ean13RejectsTextThatIsNotTwelveDigits(string text)
         {
-            TextStyle style = new TextStyle { Orientation = BarcodeSymbology.Ean13, Text = text };
+            TextStyle style = new TextStyle { Symbology = BarcodeSymbology.Ean13, Text = text };
 
             SizeF size;
             Assert.False(style.TryMeasure(out size));
-            Assert.Equal(BarcodeErrorCode.InvalidChar, style.Stage);
+            Assert.Equal(BarcodeErrorCode.InvalidChar, style.ErrorCode);
         }
 
         [Fact]
         public void ChangingTheSymbologyReplacesTheRendererAndStyle()
         {
             TextStyle style = new TextStyle { Text = "123" };
-            Assert.Equal(BarcodeSymbology.Composite, style.Orientation);
+            Assert.Equal(BarcodeSymbology.Composite, style.Symbology);
 
-            style.Orientation = BarcodeSymbology.Standard2Of5;
+            style.Symbology = BarcodeSymbology.Standard2Of5;
 
             Assert.IsType<Standard2Of5Settings>(style.Style);
             SizeF size;
@@ -78,7 +78,7 @@ namespace C1_022.Tests
         public void Gs1SeparatedTextWithAFieldOfFullLengthIsMeasured()
         {
             // FNC1, AI 01 with its 14 digits (16 characters in all), FNC1, AI 10 with a batch.
-            TextStyle style = new TextStyle { Orientation = BarcodeSymbology.Gs1128, Text = "\u00CA0112345678901234\u00CA10ABC" };
+            TextStyle style = new TextStyle { Symbology = BarcodeSymbology.Gs1128, Text = "\u00CA0112345678901234\u00CA10ABC" };
 
             SizeF size;
             Assert.True(style.TryMeasure(out size));

@@ -4,9 +4,9 @@ internal partial class RangeLookupProvider
 	/// The lookup that Instance creates. Its range data is hidden in the product and is not written
 	/// here, so it maps no character (Lookup returns 0).
 	/// </summary>
-	private class b : RangeLookupProvider.RangeLookup
+	private class DefaultRangeLookup : RangeLookupProvider.RangeLookup
 	{
-		internal b()
+		internal DefaultRangeLookup()
 			: base(string.Empty)
 		{
 		}
