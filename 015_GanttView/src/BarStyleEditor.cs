@@ -88,7 +88,7 @@ internal class TaskStyleGroup
 
 internal class BarStyleEditor : DialogViewModel
 {
-    bool _ignoreTaskChange;
+    bool _styleEdited;
     List<TaskStyleGroup> _taskItems;
     System.Windows.Media.Imaging.WriteableBitmap _sampleImageSource;
 
@@ -185,7 +185,7 @@ internal class BarStyleEditor : DialogViewModel
                 // Changing task discards the style being edited: if it was never saved into the
                 // old group (no edit flag set), it is removed so the untouched clone does not
                 // linger. The default group (TaskId -1) is never trimmed this way.
-                if (!this._ignoreTaskChange && this._currentBarStyle != null)
+                if (!this._styleEdited && this._currentBarStyle != null)
                 {
                     // This reads _currentTask without a null check, so a current task must already
                     // be set whenever a bar style exists.
@@ -255,7 +255,7 @@ internal class BarStyleEditor : DialogViewModel
                 // The edit flag is cleared only after the previous style has been saved. Style
                 // setters set it again on the next edit, so a style joins its group only once the
                 // user has changed something.
-                this._ignoreTaskChange = false;
+                this._styleEdited = false;
             }
         }
     }
@@ -289,7 +289,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.StartShape != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.StartShape = value;
                 this.DrawSample();
                 this.RaisePropertyChanged();
@@ -307,7 +307,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.EndShape != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.EndShape = value;
                 this.DrawSample();
                 this.RaisePropertyChanged();
@@ -325,7 +325,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if ((int)this._currentBarStyle.BarShape != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.BarShape = (C1.WPF.GanttView.BarShape)value;
                 this.DrawSample();
                 this.RaisePropertyChanged();
@@ -343,7 +343,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.StartPattern != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.StartPattern = value;
                 this.DrawSample();
                 this.RaisePropertyChanged();
@@ -361,7 +361,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.EndPattern != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.EndPattern = value;
                 this.DrawSample();
                 this.RaisePropertyChanged("EndHatchPattern");
@@ -379,7 +379,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.BarPattern != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.BarPattern = value;
                 this.DrawSample();
                 this.RaisePropertyChanged("BarHatchPattern");
@@ -397,7 +397,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.StartColor != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.StartColor = value;
                 this.DrawSample();
                 this.RaisePropertyChanged();
@@ -415,7 +415,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.EndColor != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.EndColor = value;
                 this.DrawSample();
                 this.RaisePropertyChanged();
@@ -433,7 +433,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.BarColor != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.BarColor = value;
                 this.DrawSample();
                 this.RaisePropertyChanged();
@@ -451,7 +451,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.AdaptiveBarHeight != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.AdaptiveBarHeight = value;
                 this.RaisePropertyChanged("AdaptiveBarHeight");
                 this.RaisePropertyChanged("CurrentBarHeight");
@@ -469,7 +469,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.UseCommonBarHeightSettings != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.UseCommonBarHeightSettings = value;
                 this.RaisePropertyChanged("UseCommonHeight");
                 this.RaisePropertyChanged("CurrentBarHeight");
@@ -490,7 +490,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.BarHeight != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.BarHeight = value;
                 this.RaisePropertyChanged();
             }
@@ -507,7 +507,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.LeftText1 != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.LeftText1 = value;
                 this.RaisePropertyChanged();
                 this.RaisePropertyChanged("BarLeftText");
@@ -525,7 +525,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.LeftText2 != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.LeftText2 = value;
                 this.RaisePropertyChanged();
                 this.RaisePropertyChanged("BarLeftText");
@@ -543,7 +543,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.RightText1 != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.RightText1 = value;
                 this.RaisePropertyChanged();
                 this.RaisePropertyChanged("BarRightText");
@@ -561,7 +561,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.RightText2 != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.RightText2 = value;
                 this.RaisePropertyChanged();
                 this.RaisePropertyChanged("BarRightText");
@@ -579,7 +579,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.TopText1 != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.TopText1 = value;
                 this.RaisePropertyChanged();
                 this.RaisePropertyChanged("BarTopText");
@@ -597,7 +597,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.TopText2 != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.TopText2 = value;
                 this.RaisePropertyChanged();
                 this.RaisePropertyChanged("BarTopText");
@@ -615,7 +615,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.BottomText1 != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.BottomText1 = value;
                 this.RaisePropertyChanged();
                 this.RaisePropertyChanged("BarBottomText");
@@ -633,7 +633,7 @@ internal class BarStyleEditor : DialogViewModel
         {
             if (this._currentBarStyle.BottomText2 != value)
             {
-                this._ignoreTaskChange = true;
+                this._styleEdited = true;
                 this._currentBarStyle.BottomText2 = value;
                 this.RaisePropertyChanged();
                 this.RaisePropertyChanged("BarBottomText");
@@ -733,7 +733,7 @@ internal class BarStyleEditor : DialogViewModel
 
     private void Initialize(bool showMilestone)
     {
-        this._ignoreTaskChange = false;
+        this._styleEdited = false;
         this._taskItems = new List<TaskStyleGroup>();
 
         // The default group uses ID -1. The lookup, reset and save paths all treat -1 as
@@ -785,7 +785,7 @@ internal class BarStyleEditor : DialogViewModel
     {
         // A style is added to the group only if it was edited. Contains stops the same instance
         // being added twice when the user flips between bar types.
-        if (this._ignoreTaskChange && this._currentBarStyle != null)
+        if (this._styleEdited && this._currentBarStyle != null)
         {
             if (!this._currentTask.Styles.Contains(this._currentBarStyle))
             {
@@ -961,8 +961,8 @@ internal class BarStyleEditor : DialogViewModel
             // loop index as Value, so the value stored in a style is i while the picture comes
             // from the other slot. Every other index maps to itself; for example i = 23 shows
             // shapes[24] and stores 23.
-            int m = i.Equals(23) || i.Equals(24) ? (i.Equals(23) ? 24 : 23) : i;
-            var bmp = TimescaleHelper.ToShapePicture(shapes[m], Colors.Black);
+            int shapeIndex = i.Equals(23) || i.Equals(24) ? (i.Equals(23) ? 24 : 23) : i;
+            var bmp = TimescaleHelper.ColorizeBitmap(shapes[shapeIndex], Colors.Black);
             System.Windows.Controls.Image img = new System.Windows.Controls.Image()
             {
                 Stretch = System.Windows.Media.Stretch.Uniform,
@@ -1015,12 +1015,12 @@ internal class BarStyleEditor : DialogViewModel
                 newBarStyle.SetView(this.View);
             // The edit flag is cleared first, so the setter does not save the outgoing style and
             // the disposed old style is not re-added to the group.
-            this._ignoreTaskChange = false;
+            this._styleEdited = false;
             this.CurrentBarStyle = newBarStyle;
         }
     }
 
-    internal override void Apply(object wnd)
+    internal override void Apply(object parameter)
     {
         // Commits the style being edited before the snapshot is taken; otherwise the last edit
         // would be lost.
@@ -1039,12 +1039,12 @@ internal class BarStyleEditor : DialogViewModel
         cmd.Execute();
 
         // Closes only after the command has run.
-        this.CloseCommand.Execute(wnd);
+        this.CloseCommand.Execute(parameter);
     }
 
-    internal override bool CanClose(System.Windows.Controls.UserControl o)
+    internal override bool CanClose(System.Windows.Controls.UserControl content)
     {
-        BarStyleOptions options = o as BarStyleOptions;
+        BarStyleOptions options = content as BarStyleOptions;
         // A first close request only collapses the first open drop-down found and refuses. Each
         // return inside a foreach leaves after one item, so the dialog closes only when nothing is
         // open.
@@ -1073,6 +1073,6 @@ internal class BarStyleEditor : DialogViewModel
             }
             return true;
         }
-        return base.CanClose(o);
+        return base.CanClose(content);
     }
 }

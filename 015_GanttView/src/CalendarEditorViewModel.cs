@@ -626,17 +626,17 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 	/// </summary>
 	public CalendarEditorViewModel(C1GanttView ganttView, DateTime min, DateTime max) : base(ganttView)
 	{
-		_moveWorkWeekUpCommand = new RelayCommand(new Action(MoveWorkWeekUp));
-		_moveWorkWeekDownCommand = new RelayCommand(new Action(MoveWorkWeekDown));
-		_addWorkWeekCommand = new RelayCommand(new Action(AddWorkWeek));
-		_removeWorkWeekCommand = new RelayCommand(new Action(RemoveWorkWeek));
-		_moveCalendarExceptionUpCommand = new RelayCommand(new Action(MoveCalendarExceptionUp));
-		_moveCalendarExceptionDownCommand = new RelayCommand(new Action(MoveCalendarExceptionDown));
-		_addCalendarExceptionCommand = new RelayCommand(new Action(AddCalendarException));
-		_removeCalendarExceptionCommand = new RelayCommand(new Action(RemoveCalendarException));
-		_showNewCalendarDialogCommand = new RelayCommand(new Action<object>(ShowNewCalendarDialog));
-		_showManagerCalendarDialogCommand = new RelayCommand(new Action<object>(ShowManagerCalendarDialog));
-		_showRecurrenceDialogCommand = new RelayCommand(new Action<object>(ShowRecurrenceDialog));
+		_moveWorkWeekUpCommand = new RelayCommand(MoveWorkWeekUp);
+		_moveWorkWeekDownCommand = new RelayCommand(MoveWorkWeekDown);
+		_addWorkWeekCommand = new RelayCommand(AddWorkWeek);
+		_removeWorkWeekCommand = new RelayCommand(RemoveWorkWeek);
+		_moveCalendarExceptionUpCommand = new RelayCommand(MoveCalendarExceptionUp);
+		_moveCalendarExceptionDownCommand = new RelayCommand(MoveCalendarExceptionDown);
+		_addCalendarExceptionCommand = new RelayCommand(AddCalendarException);
+		_removeCalendarExceptionCommand = new RelayCommand(RemoveCalendarException);
+		_showNewCalendarDialogCommand = new RelayCommand(ShowNewCalendarDialog);
+		_showManagerCalendarDialogCommand = new RelayCommand(ShowManagerCalendarDialog);
+		_showRecurrenceDialogCommand = new RelayCommand(ShowRecurrenceDialog);
 		_proj = new CalendarSource(ganttView);
 		_calendars = new BindingList<CustomCalendar>();
 
@@ -686,10 +686,10 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 	private void ChangeText()
 	{
 		DefaultCalendar calendar = _calendars[0] as DefaultCalendar;
-		CalendarException curEx = calendar.CalendarExceptions.Count > 0 ? calendar.CalendarExceptions[0] : null;
+		CalendarException defaultException = calendar.CalendarExceptions.Count > 0 ? calendar.CalendarExceptions[0] : null;
 		// When the calendar honors default exceptions, only the default calendar's first exception
 		// is checked. Otherwise the selected exception is checked. Either may be null.
-		CalendarException ex = _currentCalendar.HonorDefaultExceptions ? curEx : _currentException;
+		CalendarException ex = _currentCalendar.HonorDefaultExceptions ? defaultException : _currentException;
 		if (ex != null)
 		{
 			bool inException = true;
@@ -1101,7 +1101,7 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 			}
 			// This new source is built from the view's current state and is passed with _proj to
 			// the save action.
-			CalendarSource proj = new CalendarSource(_ganttView);
+			CalendarSource oldSource = new CalendarSource(_ganttView);
 			// Project-level exceptions are replaced by the default calendar's exceptions.
 			_proj.Exceptions.Clear();
 			foreach (var item in calendar.CalendarExceptions)
@@ -1118,7 +1118,7 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 					_proj.CustomCalendars.Add(item);
 				}
 			}
-			new CalendarSaveAction(_ganttView, proj, _proj).Execute();
+			new CalendarSaveAction(_ganttView, oldSource, _proj).Execute();
 
 			CloseCommand.Execute(obj);
 		}
@@ -1131,9 +1131,9 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 	internal override bool TryCloseDropDowns(UserControl control)
 	{
 		WorkingTimeOptions options = control as WorkingTimeOptions;
-		IEnumerable<C1.WPF.DateTimeEditors.C1DatePicker> pickers = (control as WorkingTimeOptions).GetChildren<C1.WPF.DateTimeEditors.C1DatePicker>()
+		IEnumerable<C1.WPF.DateTimeEditors.C1DatePicker> pickers = options.GetChildren<C1.WPF.DateTimeEditors.C1DatePicker>()
 						.Where(item => item.IsDropDownOpen);
-		IEnumerable<C1ComboBox> combs = options.GetChildren<C1ComboBox>()
+		IEnumerable<C1ComboBox> comboBoxes = options.GetChildren<C1ComboBox>()
 						.Where(item => item.IsDropDownOpen);
 
 		foreach (var item in pickers)
@@ -1141,7 +1141,7 @@ internal class CalendarEditorViewModel : EditorViewModelBase
 			item.IsDropDownOpen = false;
 			return false;
 		}
-		foreach (var item in combs)
+		foreach (var item in comboBoxes)
 		{
 			item.IsDropDownOpen = false;
 			return false;

@@ -17,8 +17,8 @@ using C1.WPF.FlexGrid;
 /// </summary>
 internal class FieldStylesViewModel : DialogViewModel
 {
-	private bool isCalendar;
-	private bool isColorChange;
+	private bool usesFieldComboBox;
+	private bool isStyleChanged;
 	private bool isSelectedAllChecked;
 	private string mulitTaskNames;
 	private ComboItem mCurrentFieldStyleData;
@@ -33,7 +33,7 @@ internal class FieldStylesViewModel : DialogViewModel
 	{
 		get
 		{
-			if (isCalendar)
+			if (usesFieldComboBox)
 			{
 				return C1Localizer.GetString("C1.WPF.GanttView.4", "FieldStylesDialog", "Text_Field", "Field:");
 			}
@@ -51,19 +51,19 @@ internal class FieldStylesViewModel : DialogViewModel
 	{
 		get { return mData; }
 	}
-	public Visibility ComboBoxVisibility => isCalendar ? Visibility.Visible : Visibility.Collapsed;
+	public Visibility ComboBoxVisibility => usesFieldComboBox ? Visibility.Visible : Visibility.Collapsed;
 
-	public Visibility TextBlockVisibility => isCalendar ? Visibility.Collapsed : Visibility.Visible;
+	public Visibility TextBlockVisibility => usesFieldComboBox ? Visibility.Collapsed : Visibility.Visible;
 
 	public bool SelectedAllEnable
 	{
-		get { return !isColorChange; }
+		get { return !isStyleChanged; }
 	}
 	public bool SelectedAllChecked
 	{
 		// Once any style value has been edited, the box reads as checked and cannot be turned off,
 		// because SelectedAllEnable is then false.
-		get { return isSelectedAllChecked || isColorChange; }
+		get { return isSelectedAllChecked || isStyleChanged; }
 		set
 		{
 			isSelectedAllChecked = value;
@@ -308,7 +308,7 @@ internal class FieldStylesViewModel : DialogViewModel
 		// Three cases depend on the selected column span. All visible columns picks "All". One
 		// column picks that field in the combo box. Several columns show their names as text and
 		// edit the style that was touched last.
-		isCalendar = true;
+		usesFieldComboBox = true;
 		if (selectedRange.ColumnSpan.Equals(selectedCols.Count()))
 		{
 			CurrentField = mData[0];
@@ -322,7 +322,7 @@ internal class FieldStylesViewModel : DialogViewModel
 		}
 		else
 		{
-			isCalendar = false;
+			usesFieldComboBox = false;
 			List<string> fieldNames = new List<string>();
 			for (int i = selectedRange.LeftColumn; i <= selectedRange.RightColumn; i++)
 			{
@@ -343,20 +343,20 @@ internal class FieldStylesViewModel : DialogViewModel
 
 	private ComboItem getCurrentCSFieldStyle(BaseColumn column)
 	{
-		foreach (var fName in mData)
+		foreach (var item in mData)
 		{
 
 			// Task property columns are matched by comparing the StyleField number with the
 			// TaskPropertyColumn.Property number. This relies on the two enums sharing values.
 			// Custom columns are matched by name.
-			if (column is TaskPropertyColumn && ((int)(StyleField)fName.Value).Equals((int)(column as TaskPropertyColumn).Property))
+			if (column is TaskPropertyColumn && ((int)(StyleField)item.Value).Equals((int)(column as TaskPropertyColumn).Property))
 			{
-				return fName;
+				return item;
 
 			}
-			else if (column is CustomFieldColumn && fName.Name.Equals((column as CustomFieldColumn).Name))
+			else if (column is CustomFieldColumn && item.Name.Equals((column as CustomFieldColumn).Name))
 			{
-				return fName;
+				return item;
 			}
 		}
 		// If no column matches, the "All" entry is returned.
@@ -476,20 +476,20 @@ internal class FieldStylesViewModel : DialogViewModel
 		mData.Add(new ComboItem { Value = StyleField.Calendar, Name = C1Localizer.GetString("C1.WPF.GanttView.4", "EnumNames", "TaskProperty_Calendar", "Calendar") });
 		mData.Add(new ComboItem { Value = StyleField.ResourceNames, Name = C1Localizer.GetString("C1.WPF.GanttView.4", "EnumNames", "TaskProperty_ResourceNames", "Resource Names") });
 		mData.Add(new ComboItem { Value = StyleField.Notes, Name = C1Localizer.GetString("C1.WPF.GanttView.4", "EnumNames", "TaskProperty_Notes", "Notes") });
-		foreach (var columns in view.Columns)
+		foreach (var column in view.Columns)
 		{
-			if(columns is CustomFieldColumn)
+			if(column is CustomFieldColumn)
 			{
-				var colNames = columns as CustomFieldColumn;
-				mData.Add(new ComboItem { Value = StyleField.CustomField, Name = colNames.Name });
+				var customColumn = column as CustomFieldColumn;
+				mData.Add(new ComboItem { Value = StyleField.CustomField, Name = customColumn.Name });
 			}
 		}
 	}
 	private void intChange()
 	{
-		if (!isColorChange)
+		if (!isStyleChanged)
 		{
-			isColorChange = true;
+			isStyleChanged = true;
 			OnPropertyChanged("SelectedAllEnable");
 			OnPropertyChanged("SelectedAllChecked");
 		}
@@ -513,23 +513,23 @@ internal class FieldStylesViewModel : DialogViewModel
 			}
 		}
 	}
-	internal override void Confirm(object a)
+	internal override void Confirm(object parameter)
 	{
-		if (isColorChange || isSelectedAllChecked)
+		if (isStyleChanged || isSelectedAllChecked)
 		{
 			// Copying to all fields applies only to selections of several columns. A single field
 			// is already the style being edited.
-			if (currentFieldStyle != null && !isCalendar && SelectedAllChecked)
+			if (currentFieldStyle != null && !usesFieldComboBox && SelectedAllChecked)
 			{
 				updateNotSelectedStyle();
 			}
 			new ApplyFieldStylesCommand(view, tasks, fieldStylesCache).Execute();
 		}
-		CloseCommand.Execute(a);
+		CloseCommand.Execute(parameter);
 	}
-	internal override bool TryCloseDropDowns(UserControl a)
+	internal override bool TryCloseDropDowns(UserControl content)
 	{
-		FieldStylesOptions editor = a as FieldStylesOptions;
+		FieldStylesOptions editor = content as FieldStylesOptions;
 		if (editor != null)
 		{
 			var colorPickers = editor.GetChildren<C1.WPF.Extended.C1ColorPicker>().Where(cp => cp.IsDropDownOpen);
@@ -549,6 +549,6 @@ internal class FieldStylesViewModel : DialogViewModel
 			}
 			return true;
 		}
-		return base.TryCloseDropDowns(a);
+		return base.TryCloseDropDowns(content);
 	}
 }

@@ -130,7 +130,6 @@ internal class GanttBarHitTest
 		BarType barType = _task.GetBarType();
 		_barRectangle = view.GetBar(_row, _task, barType, _task.GetStyle(barType));
 		Rectangle[] bars = view.LayoutBars(_row, _task, barType, _task.GetStyle(barType), out BarStyle[] barStyles);
-		_ = bars.Length;
 		if ((!_task.Start.HasValue || !_task.Finish.HasValue) && !(_task.Duration >= 0.0))
 		{
 			return;
@@ -140,14 +139,14 @@ internal class GanttBarHitTest
 		// a shape object, so this also resizes the stored bar.
 		rectangle.Width += 3.0;
 		rectangle.Height += 3.0;
-		List<BaseTask> list = new List<BaseTask>();
+		List<BaseTask> reflectedSubtasks = new List<BaseTask>();
 		if (barStyles != null)
 		{
 			foreach (BaseTask item in _task.Subtasks)
 			{
 				if (item.ReflectOnSummary || item.ReflectOnGroup)
 				{
-					list.Add(item);
+					reflectedSubtasks.Add(item);
 				}
 			}
 		}
@@ -155,20 +154,19 @@ internal class GanttBarHitTest
 		{
 			return;
 		}
-		_ = view.View.Project.ScheduleFrom;
-		bool flag = barType == BarType.AutoTask || barType == BarType.ManualTask || barType == BarType.DurationOnly || barType == BarType.InactiveTask;
+		bool isTaskBar = barType == BarType.AutoTask || barType == BarType.ManualTask || barType == BarType.DurationOnly || barType == BarType.InactiveTask;
 		_progressWidth = view.GetCompletedWidth(_row, _task, barType);
 		// The progress handle is tested first, so on a bar no wider than 4 pixels the finish and
 		// start handles win instead.
-		if (flag && _barRectangle.Width > 4.0 && Math.Abs(x - _barRectangle.Margin.Left - _progressWidth) < 6.0)
+		if (isTaskBar && _barRectangle.Width > 4.0 && Math.Abs(x - _barRectangle.Margin.Left - _progressWidth) < 6.0)
 		{
 			_hitArea = BarHitArea.Inner;
 		}
-		else if (flag && Math.Abs(x - _barRectangle.Margin.Left - _barRectangle.Width) < 6.0)
+		else if (isTaskBar && Math.Abs(x - _barRectangle.Margin.Left - _barRectangle.Width) < 6.0)
 		{
 			_hitArea = BarHitArea.TaskFinish;
 		}
-		else if (flag && Math.Abs(x - _barRectangle.Margin.Left) < 6.0)
+		else if (isTaskBar && Math.Abs(x - _barRectangle.Margin.Left) < 6.0)
 		{
 			_hitArea = BarHitArea.TaskStart;
 		}
@@ -196,19 +194,19 @@ internal class GanttBarHitTest
 			{
 				continue;
 			}
-			if (list.Count > 0)
+			if (reflectedSubtasks.Count > 0)
 			{
 				// Reflected tasks map to segments one place later, so a hit on segment i records
 				// task i - 1 and segment 0 has no task.
 				if (i > 0)
 				{
-					_reflectedTasks.Add(list[i - 1]);
+					_reflectedTasks.Add(reflectedSubtasks[i - 1]);
 				}
 			}
 			else
 			{
 				// The gap after the last segment is never reported, because no segment follows it.
-				if (flag && Math.Abs(x - (bars[i].Margin.Left + bars[i].Width)) < 6.0 && i < bars.Length - 1)
+				if (isTaskBar && Math.Abs(x - (bars[i].Margin.Left + bars[i].Width)) < 6.0 && i < bars.Length - 1)
 				{
 					_hitArea = BarHitArea.PartFinish;
 					_barRectangle = bars[i];

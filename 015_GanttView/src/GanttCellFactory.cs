@@ -117,8 +117,8 @@ internal partial class GanttCellFactory : CellFactory
     {
         base.CreateCellContentEditor(grid, cell, range);
 
-        var g = grid as GridView;
-        (cell.Child as FrameworkElement).VerticalAlignment = g.TextVerticalAlignment;
+        var gridView = grid as GridView;
+        (cell.Child as FrameworkElement).VerticalAlignment = gridView.TextVerticalAlignment;
         var col = grid.Columns[range.Column];
         // Nullable date columns replace the base editor with a date picker bound to the same
         // binding. Non-nullable DateTime columns keep the base editor.
@@ -236,12 +236,12 @@ internal partial class GanttCellFactory : CellFactory
                     nameGrid.ColumnDefinitions.Add(column2);
                     // The child must be detached from the border before it is added to nameGrid,
                     // because a WPF element can have only one visual parent.
-                    var ch = cell.Child;
+                    var child = cell.Child;
                     cell.Child = null;
-                    nameGrid.Children.Add(ch);
+                    nameGrid.Children.Add(child);
                     nameGrid.Children.Add(collapseTextBlock);
                     Grid.SetColumn(collapseTextBlock, 0);
-                    Grid.SetColumn(ch, 2);
+                    Grid.SetColumn(child, 2);
                     cell.Child = nameGrid;
                 }
                 // Without the project summary row and with no sort, level-1 tasks get no indent,
@@ -261,13 +261,13 @@ internal partial class GanttCellFactory : CellFactory
         }
     }
 
-    private FieldStyle GetFieldStyle(string fieldName, FieldStyleCollection c)
+    private FieldStyle GetFieldStyle(string fieldName, FieldStyleCollection styles)
     {
         // The search runs from the end, so the most recently added matching style wins. A style
         // whose Field is None matches every column.
-        for (int i = c.Count - 1; i >= 0; i--)
-            if (c[i].Field == TaskField.None || c[i].FieldName.Equals(fieldName))
-                return c[i];
+        for (int i = styles.Count - 1; i >= 0; i--)
+            if (styles[i].Field == TaskField.None || styles[i].FieldName.Equals(fieldName))
+                return styles[i];
         return null;
     }
 
@@ -301,15 +301,15 @@ internal partial class GanttCellFactory : CellFactory
     {
         // Only the first TextBlock found under the cell is styled. In the Name and button layouts
         // that may not be the value text.
-        var textBox = (TextBlock)VTreeHelper.GetChildOfType(cell, typeof(TextBlock));
-        if (textBox != null)
+        var textBlock = (TextBlock)VTreeHelper.GetChildOfType(cell, typeof(TextBlock));
+        if (textBlock != null)
         {
-            textBox.Foreground = new SolidColorBrush(fieldStyle.ForegroundColor);
-            textBox.FontFamily = fieldStyle.FontFamily;
-            textBox.FontStyle = fieldStyle.FontStyle;
-            textBox.FontWeight = fieldStyle.FontWeight;
-            textBox.FontSize = fieldStyle.FontSize;
-            textBox.TextDecorations = fieldStyle.TextDecorations;
+            textBlock.Foreground = new SolidColorBrush(fieldStyle.ForegroundColor);
+            textBlock.FontFamily = fieldStyle.FontFamily;
+            textBlock.FontStyle = fieldStyle.FontStyle;
+            textBlock.FontWeight = fieldStyle.FontWeight;
+            textBlock.FontSize = fieldStyle.FontSize;
+            textBlock.TextDecorations = fieldStyle.TextDecorations;
         }
     }
 }

@@ -38,65 +38,65 @@ internal class TaskBar : Shape
 		ToolTip = grouping ? null : task.GetDesignTimeText();
 	}
 
-	private void DrawMainBar(GanttChartView ganttView, Rectangle task, BarStyle style, Grid gantt)
+	private void DrawMainBar(GanttChartView ganttView, Rectangle barRect, BarStyle style, Grid gantt)
 	{
 		// Draw visible bar.
-		ganttView.AddBarTexts(gantt, _bound, task, style);
-		using (Bitmap btmp = style.GetBarBitmap((int)task.Width, (int)task.Height))
+		ganttView.AddBarTexts(gantt, _bound, barRect, style);
+		using (Bitmap btmp = style.GetBarBitmap((int)barRect.Width, (int)barRect.Height))
 		{
 			if (btmp != null)
 			{
 				var src = TimescaleHelper.ToImageSource(btmp);
 				// The bar keeps at least the bitmap's width, so a zero-width rectangle such as a
 				// milestone still shows its whole image.
-				this.Width = Math.Max(task.Width, src.Width);
-				this.Height = task.Height;
+				this.Width = Math.Max(barRect.Width, src.Width);
+				this.Height = barRect.Height;
 
 				this.Fill = new ImageBrush { ImageSource = src };
 			}
 		}
-		this.Margin = task.Margin;
+		this.Margin = barRect.Margin;
 		// Sets the start point for the first connector: the right edge of the main bar.
-		_leftOffset = task.Margin.Left + this.Width;
+		_leftOffset = barRect.Margin.Left + this.Width;
 		gantt.Children.Add(this);
 	}
 
 	/// <summary>
-	/// Parts from index 1 on are drawn here; tasks[0] is the main bar drawn by DrawMainBar.
+	/// Parts from index 1 on are drawn here; barRects[0] is the main bar drawn by DrawMainBar.
 	/// </summary>
-	private void DrawConnectors(GanttChartView ganttView, Rectangle[] tasks, BarStyle[] parts, BarStyle style, Grid gantt)
+	private void DrawConnectors(GanttChartView ganttView, Rectangle[] barRects, BarStyle[] partStyles, BarStyle style, Grid gantt)
 	{
 		var names = GetChildTaskNames();
-		for (var i = 1; i < tasks.Length; i++)
+		for (var i = 1; i < barRects.Length; i++)
 		{
-			// Parts come with their own styles when parts is not null; otherwise every part uses
+			// Parts come with their own styles when partStyles is not null; otherwise every part uses
 			// the task's style.
-			BarStyle partStyle = parts != null ? parts[i] : style;
+			BarStyle partStyle = partStyles != null ? partStyles[i] : style;
 			var bar = new Rectangle { Width = 0, Height = partStyle.BarHeight, HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Center };
 			partStyle.UpdatePartBarParameters(ref bar);
 
-			using (Bitmap btmp = partStyle.GetBarBitmap((int)tasks[i].Width, (int)tasks[i].Height))
+			using (Bitmap btmp = partStyle.GetBarBitmap((int)barRects[i].Width, (int)barRects[i].Height))
 			{
 				if (btmp != null)
 				{
 					var src = TimescaleHelper.ToImageSource(btmp);
-					bar.Width = tasks[i].Width;
-					bar.Height = tasks[i].Height;
+					bar.Width = barRects[i].Width;
+					bar.Height = barRects[i].Height;
 
 					bar.Fill = new ImageBrush { ImageSource = src };
 				}
 			}
 
 			bar.Tag = _bound;
-			bar.Margin = tasks[i].Margin;
+			bar.Margin = barRects[i].Margin;
 			// Child names line up with parts, so part i shows child i-1; names must have at least
-			// tasks.Length-1 entries.
+			// barRects.Length-1 entries.
 			if (names.Count > 0 && this.ToolTip != null)
 			    bar.ToolTip = (string)this.ToolTip + "\r\n\r\n" + names[i - 1];
 			gantt.Children.Add(bar);
 			// Each connector runs from the previous bar's right edge to this part's left edge, and
 			// then the edge moves on to this part.
-			if (_leftOffset > -1 && parts == null)   // leave connector ony for the base-styled task
+			if (_leftOffset > -1 && partStyles == null)   // leave connector ony for the base-styled task
 			{
 				Line connector = new Line
 									{
@@ -134,11 +134,11 @@ internal class TaskBar : Shape
 		if (_barType == BarType.None) return;
 
 		var style = _bound.GetStyle(_barType);
-		BarStyle[] parts;
-		var tasks = ganttView.LayoutBars(row, _bound, _barType, style, out parts);
+		BarStyle[] partStyles;
+		var barRects = ganttView.LayoutBars(row, _bound, _barType, style, out partStyles);
 
-		DrawMainBar(ganttView, tasks[0], style, gantt);
-		DrawConnectors(ganttView, tasks, parts, style, gantt);
+		DrawMainBar(ganttView, barRects[0], style, gantt);
+		DrawConnectors(ganttView, barRects, partStyles, style, gantt);
 	}
 
 	internal void DrawProgressBar(GanttChartView ganttView, C1.WPF.FlexGrid.Row row, Grid gantt)

@@ -382,7 +382,7 @@ internal class TaskDragPanel : StackPanel, IDisposable
 				{
 					// Progress drag: pointer X in days from the start sets a finish, then its
 					// duration is capped at the task's full duration.
-					var newDate = _start.AddDays(mousePos.X / (double)ChartView.PixelsPerDay);
+					var newDate = _start.AddDays(mousePos.X / ChartView.PixelsPerDay);
 					_finish = task.SetToTaskGranularity(newDate, TimescaleHelper.ToEnumDurationUnit(ChartView.MinUnit)); 
 
 					var newDuration= TimescaleHelper.GetDuration(task.Calendar, ChartView.View.Schedule, task.DurationUnits, _start, _finish);
@@ -396,7 +396,7 @@ internal class TaskDragPanel : StackPanel, IDisposable
 			case DragMode.DeadLine:
 				{
 					var unit = TimescaleHelper.ToEnumDurationUnit(ChartView.MinUnit);
-					var deadline = ((DateTime) task.Deadline).AddDays(mousePos.X / (double)ChartView.PixelsPerDay);
+					var deadline = ((DateTime) task.Deadline).AddDays(mousePos.X / ChartView.PixelsPerDay);
 					_deadline = task.SetToTaskGranularity(deadline, unit);
 					_notification.UpdateDeadline(_deadline);
 
@@ -408,26 +408,26 @@ internal class TaskDragPanel : StackPanel, IDisposable
 					var taskDelta = current.X - _downPoint.X;
 					// Uses the calendar of the dragged element's own task, as the line's comment
 					// explains.
-					var bar = ((args.DragStartObject as FrameworkElement).Tag) as BaseTask; // not do just: Task.calendar because dragging nonworking reschedule parts case to the working time
+					var draggedTask = ((args.DragStartObject as FrameworkElement).Tag) as BaseTask; // not do just: Task.calendar because dragging nonworking reschedule parts case to the working time
 					if (_curHit != null && _curHit.Type == BarHitArea.Part)
 					{
 						// Dates in a move are measured from MinDate by the pointer's shift in the
 						// container.
 						var newStart = ChartView.MinDate.AddDays(taskDelta / ChartView.PixelsPerDay);
-						newStart = bar.SetToTaskGranularity(newStart, bar.DurationUnits);
-						var duration = TimescaleHelper.GetDuration(bar.Calendar, ChartView.View.Schedule, bar.DurationUnits, _start, _finish);
+						newStart = draggedTask.SetToTaskGranularity(newStart, draggedTask.DurationUnits);
+						var duration = TimescaleHelper.GetDuration(draggedTask.Calendar, ChartView.View.Schedule, draggedTask.DurationUnits, _start, _finish);
 						_start = newStart;
-						_finish = TimescaleHelper.GetFinish(bar.Calendar, ChartView.View.Schedule, _start, duration, bar.DurationUnits);
+						_finish = TimescaleHelper.GetFinish(draggedTask.Calendar, ChartView.View.Schedule, _start, duration, draggedTask.DurationUnits);
 					}
 					else
 					{
 						_start = ChartView.MinDate.AddDays(taskDelta / ChartView.PixelsPerDay);
-						_start = bar.SetToTaskGranularity(_start, bar.DurationUnits);
-						_finish = TimescaleHelper.GetFinish(bar.Calendar, ChartView.View.Schedule, _start, bar.Duration, bar.DurationUnits);
+						_start = draggedTask.SetToTaskGranularity(_start, draggedTask.DurationUnits);
+						_finish = TimescaleHelper.GetFinish(draggedTask.Calendar, ChartView.View.Schedule, _start, draggedTask.Duration, draggedTask.DurationUnits);
 
 					}
 
-					_notification.UpdateMove(_start, _finish, bar.Duration, bar.DurationUnits);
+					_notification.UpdateMove(_start, _finish, draggedTask.Duration, draggedTask.DurationUnits);
 					// A move counts as a drop only after 3px sideways; smaller shifts leave the
 					// linking check open.
 					if (Math.Abs(mousePos.X - _downPoint.X) >= 3)
@@ -438,7 +438,7 @@ internal class TaskDragPanel : StackPanel, IDisposable
 				{
 					// Offset past the bar's width, added to the finish, gives the new start.
 					var offset = (mousePos.X - dragBar.Width);
-					var newDate = _finish.AddDays(offset / (double)ChartView.PixelsPerDay);
+					var newDate = _finish.AddDays(offset / ChartView.PixelsPerDay);
 					_start = task.SetToTaskGranularity(newDate, task.DurationUnits); 
 					var duration = TimescaleHelper.GetDuration(task.Calendar, ChartView.View.Schedule, task.DurationUnits, _start, _finish);
 					_notification.UpdateMove(_start, _finish, duration, task.DurationUnits);
@@ -459,7 +459,7 @@ internal class TaskDragPanel : StackPanel, IDisposable
 				{
 					Cursor = GanttBarResources.CreateTaskCursor;
 					var offset = mousePos.X - _downPoint.X;
-					var newDate = _original.AddDays(offset / (double)ChartView.PixelsPerDay);
+					var newDate = _original.AddDays(offset / ChartView.PixelsPerDay);
 					// Dragging right from the anchor extends the finish; dragging left moves the
 					// start earlier.
 					if (mousePos.X > _downPoint.X)
@@ -565,8 +565,7 @@ internal class TaskDragPanel : StackPanel, IDisposable
 				}
 				else
 				{
-					CalendarException newException = null;
-					new CreateTaskCommand(ChartView.View, task, _start, _finish, newException)
+					new CreateTaskCommand(ChartView.View, task, _start, _finish, null)
 						.Execute();
 				}
 				break;
@@ -591,8 +590,7 @@ internal class TaskDragPanel : StackPanel, IDisposable
 	internal void ResolveStartConflict(DateTime date, int days)
 	{
 		CalendarException calException = null;
-		 var resolveConflict = ChartView.View.Options.HowToResolveStartConflict;
-		switch (resolveConflict)
+		switch (ChartView.View.Options.HowToResolveStartConflict)
 		{
 			case C1.WPF.GanttView.ResolveStartConflict.MoveToNextWorking:
 				var duration = TimescaleHelper.GetDuration(task.Calendar, ChartView.View.Schedule, DurationUnits.Days, _start, _finish);
@@ -607,7 +605,6 @@ internal class TaskDragPanel : StackPanel, IDisposable
 					StartDate = _start,
 					Workday = true
 				};
-				calException.Workday = true;
 				// The new exception copies the default working intervals, so the day gets normal
 				// working hours.
 				ChartView.View.DefaultWorkingTimes.Interval_1.Copy(calException.Interval_1);

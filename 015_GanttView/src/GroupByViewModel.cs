@@ -14,13 +14,13 @@ using System.Windows.Controls;
 internal class GroupByViewModel : DialogViewModel
 {
 	private bool isMaintain;
-	private BindingList<GroupItem> group;
+	private BindingList<GroupItem> groupItems;
 
 	public BindingList<GroupItem> GroupItemsSource
 	{
 		get
 		{
-			return group;
+			return groupItems;
 		}
 	}
 
@@ -41,8 +41,8 @@ internal class GroupByViewModel : DialogViewModel
 	}
 	public GroupByViewModel(C1GanttView gView) : base(gView)
 	{
-		group = new BindingList<GroupItem>();
-		group.Add(new GroupItem());
+		groupItems = new BindingList<GroupItem>();
+		groupItems.Add(new GroupItem());
 		isMaintain = gView.GroupDefinition.MaintainHierarchy;
 	}
 	private BaseGroup getBaseGroup(GroupItem gData)
@@ -72,10 +72,10 @@ internal class GroupByViewModel : DialogViewModel
 				return null;
 		}
 	}
-	internal override void Confirm(object a)
+	internal override void Confirm(object parameter)
 	{
 		List<BaseGroup> baseGroups = new List<BaseGroup>();
-		foreach(var data in group)
+		foreach(var data in groupItems)
 		{
 			// Rows still set to None are skipped, so an empty or untouched dialog applies an empty
 			// group list.
@@ -87,11 +87,11 @@ internal class GroupByViewModel : DialogViewModel
 		var command = new ApplyGroupsCommand(view);
 		command.showEditGroupDefinition(baseGroups, isMaintain);
 		command.Execute();
-		CloseCommand.Execute(a);
+		CloseCommand.Execute(parameter);
 	}
-	internal override bool TryCloseDropDowns(UserControl ce)
+	internal override bool TryCloseDropDowns(UserControl content)
 	{
-		GroupByEditor editor = ce as GroupByEditor;
+		GroupByEditor editor = content as GroupByEditor;
 		// This assumes the control is a GroupByEditor. Any other type gives null and throws here.
 		var comboxs = editor.GetChildren<C1.WPF.C1ComboBox>().Where(c => c.IsDropDownOpen);
 		if (comboxs.Count() > 0)

@@ -194,7 +194,7 @@ internal class ProgressLineOptionsViewModel : DialogViewModel
         ProgressLineState previousState = new ProgressLineState(GanttView.ProgressLine);
         // Status date rule: if the date box is enabled, keep the chosen date or fall back to
         // today; if disabled, store null so no status date is applied.
-        nextState.StatusDate = IsDateEnable ? nextState.StatusDate ?? System.DateTime.Today : new System.DateTime?();
+        nextState.StatusDate = IsDateEnable ? nextState.StatusDate ?? System.DateTime.Today : null;
         new ProgressLineChangeAction(GanttView, previousState, nextState).Execute();
         CloseCommand.Execute(parameter);
     }

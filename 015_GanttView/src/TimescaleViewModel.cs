@@ -237,7 +237,7 @@ internal class TimescaleViewModel : DialogViewModel
         // tier, or against Years.
         if (_timeScaleData.MiddleTier.Visible)
         {
-            if ((int)_timeScaleData.MiddleTier.Units > (int)top)
+            if (_timeScaleData.MiddleTier.Units > top)
             {
                 return false;
             }
@@ -245,7 +245,7 @@ internal class TimescaleViewModel : DialogViewModel
             // visible.
             top = _timeScaleData.MiddleTier.Units;
         }
-        if ((_timeScaleData.BottomTier.Visible) && ((int)_timeScaleData.BottomTier.Units > (int)top))
+        if ((_timeScaleData.BottomTier.Visible) && (_timeScaleData.BottomTier.Units > top))
         {
             return false;
         }
@@ -837,8 +837,8 @@ internal class TimescaleViewModel : DialogViewModel
     internal override bool TryCloseDropDowns(UserControl target)
     {
         TimescaleOptions options = target as TimescaleOptions;
-        var comboBoxes = ((target as TimescaleOptions)).GetChildren<C1ComboBox>().Where(c => c.IsDropDownOpen);
-        var ColorPickers = options.GetChildren<C1ColorPicker>().Where(c => c.IsDropDownOpen);
+        var comboBoxes = options.GetChildren<C1ComboBox>().Where(c => c.IsDropDownOpen);
+        var colorPickers = options.GetChildren<C1ColorPicker>().Where(c => c.IsDropDownOpen);
         // Leaves on the first open combo box, so color pickers are checked only when no combo box
         // is open.
         foreach (var box in comboBoxes)
@@ -846,7 +846,7 @@ internal class TimescaleViewModel : DialogViewModel
             box.IsDropDownOpen = false;
             return false;
         }
-        foreach (var box in ColorPickers)
+        foreach (var box in colorPickers)
         {
             box.IsDropDownOpen = false;
             return false;

@@ -87,15 +87,15 @@ namespace C1.WPF.GanttView
                     _rewritingTiers = true;
                     // The integer part selects the preset scale, and the fractional part
                     // interpolates toward the next preset.
-                    int ind = (int)Math.Floor(value);
+                    int presetIndex = (int)Math.Floor(value);
                     TimescaleLevel[] presets = TimescaleHelper.GetPresetScaleTiers(Timescale.GetTierLevel(tier), CultureInfo);
                     // get the current scale
-                    TimescaleLevel option = presets[ind];
+                    TimescaleLevel option = presets[presetIndex];
                     double minWidth = TimescaleHelper.GetMinTierWidth(option.Format, this, CultureInfo);
 
                     // At the last preset there is no next preset, so interpolation is against
                     // itself, which gives a constant width.
-                    TimescaleLevel nextOption = ind < presets.Length - 1 ? presets[ind + 1] : option;
+                    TimescaleLevel nextOption = presetIndex < presets.Length - 1 ? presets[presetIndex + 1] : option;
 
 
                     double minUnitWidth = TimescaleHelper.GetUnitWidth(nextOption.Units, nextOption.Count, nextOption.Format, this, CultureInfo);
@@ -114,7 +114,7 @@ namespace C1.WPF.GanttView
                     if (newMinWidth > 2 * minWidth)
                     {
                         option = nextOption;
-                        ind++;
+                        presetIndex++;
                         minWidth = TimescaleHelper.GetMinTierWidth(option.Format, this, CultureInfo);
                         newMinWidth = (int)(runUnitWidth * TimescaleHelper.GetUnitSpan(option.Units, option.Count).TotalDays);
                         // After switching presets, the unit count is raised until the tier is at
@@ -139,26 +139,26 @@ namespace C1.WPF.GanttView
                     // cell is fitted under in the loop below.
                     double chartWidth = Chart.ComputeTierWidth(tier);
 
-                    ScaleTier stParent;
+                    ScaleTier smallerTier;
                     // Each smaller tier below the top one takes the preset at the same index. The
                     // index may have been advanced above, so the lower tiers follow the top tier's
                     // preset.
-                    for (stParent = Timescale.GetSmaller(tier); stParent != null; stParent = Timescale.GetSmaller(stParent))
+                    for (smallerTier = Timescale.GetSmaller(tier); smallerTier != null; smallerTier = Timescale.GetSmaller(smallerTier))
                     {
-                        presets = TimescaleHelper.GetPresetScaleTiers(Timescale.GetTierLevel(stParent), CultureInfo);
+                        presets = TimescaleHelper.GetPresetScaleTiers(Timescale.GetTierLevel(smallerTier), CultureInfo);
                         // This assumes every tier level's preset array has at least as many
                         // entries as the top tier's, because the index can reach presets.Length -
                         // 1 of the top tier.
-                        option = presets[ind];
-                        stParent.Units = option.Units;
-                        stParent.Count = option.Count;
-                        stParent.Format = option.Format;
-                        stParent.MinWidth = TimescaleHelper.GetMinTierWidth(option.Format, this, CultureInfo);
+                        option = presets[presetIndex];
+                        smallerTier.Units = option.Units;
+                        smallerTier.Count = option.Count;
+                        smallerTier.Format = option.Format;
+                        smallerTier.MinWidth = TimescaleHelper.GetMinTierWidth(option.Format, this, CultureInfo);
 
                         // The count is widened until a lower-tier cell is no wider than one
                         // top-tier cell. The cap of 50 keeps the loop bounded.
-                        while (Chart.ComputeTierWidth(stParent) > chartWidth && stParent.Count < 50)
-                            stParent.Count++;
+                        while (Chart.ComputeTierWidth(smallerTier) > chartWidth && smallerTier.Count < 50)
+                            smallerTier.Count++;
                     }
                     _rewritingTiers = false;
                     // The value is committed only after all tiers have been rewritten, so the

@@ -124,19 +124,19 @@ namespace C1.WPF.GanttView
         {
             // Expects obj to be the FontEditor hosted in a DialogWindow whose owner is also a
             // DialogWindow. Any other caller throws a null reference here.
-            var bar = ((obj as C1.WPF.GanttView.FontEditor).GetParentOfType(typeof(DialogWindow)) as DialogWindow);
+            var window = ((obj as C1.WPF.GanttView.FontEditor).GetParentOfType(typeof(DialogWindow)) as DialogWindow);
 
-            var options = (bar.Owner as DialogWindow).Content as PrintOptions;
+            var options = (window.Owner as DialogWindow).Content as PrintOptions;
 
             if (options != null)
             {
-                var m = options.DataContext as PrintOptionsDataContext;
+                var printContext = options.DataContext as PrintOptionsDataContext;
 
-                if (m != null)
+                if (printContext != null)
                 {
                     // The new font is handed over only when the owner window shows PrintOptions;
                     // the dialog closes either way.
-                    m.UpdateDialogFont(_font);
+                    printContext.UpdateDialogFont(_font);
                 }
             }
             CloseCommand.Execute(obj);

@@ -172,7 +172,7 @@ namespace C1.WPF.GanttView
                     dateBackup = dateTime.Date;
                     break;
                 case TimescaleUnits.Weeks:
-                    dateBackup = TimescaleHelper.getFirstDayOfWeek(dateTime, (int)chartView.View.CultureInfo.DateTimeFormat.FirstDayOfWeek);
+                    dateBackup = TimescaleHelper.GetFirstDayOfWeek(dateTime, (int)chartView.View.CultureInfo.DateTimeFormat.FirstDayOfWeek);
                     break;
             }
 
@@ -318,13 +318,13 @@ namespace C1.WPF.GanttView
             _grid = grid as GanttChartView;
             var cellGrid = new System.Windows.Controls.Grid();
             double columnLeft = 0;
-            double cellactml_height = 0;
+            double rowsHeight = 0;
             // Nothing is drawn for a hidden chart; the empty grid is not attached to the cell.
             if (_grid.Visibility != System.Windows.Visibility.Visible) return;
 
             for (int i = 0; i < _grid.Rows.Count; i++)
             {
-                cellactml_height += _grid.Rows[i].ActualHeight;
+                rowsHeight += _grid.Rows[i].ActualHeight;
             }
             int columnIndex = _grid.TimescaleStartIndex;
             DateTime date = _grid.OriginDate;
@@ -390,7 +390,7 @@ namespace C1.WPF.GanttView
                     if (_grid.DominantTier != null)
                         date = _grid.DominantTier.GetDate(columnIndex);
                     else
-                        date = TimescaleHelper.getDate(minimumUnit, columnIndex);
+                        date = TimescaleHelper.GetTierItem(minimumUnit, columnIndex);
                 }
                 else
                 {
@@ -431,7 +431,7 @@ namespace C1.WPF.GanttView
                 _grid.View.OnPaintDay(e);       // OnPaintDay Event
 
                 if (e.BackColor.HasValue)
-                    cellGrid.Children.Add(createMirBorder((right - left), cellactml_height, new System.Windows.Thickness(left - 1, 0, 0, 0), e.BackColor.Value));
+                    cellGrid.Children.Add(createMirBorder((right - left), rowsHeight, new System.Windows.Thickness(left - 1, 0, 0, 0), e.BackColor.Value));
                 #endregion
 
                 if (right > 0)
@@ -453,8 +453,8 @@ namespace C1.WPF.GanttView
                         }
                         else
                         {
-                            var mir = e.BackColor.HasValue ? e.BackColor.Value : _grid.View.NonworkingTimeColor;
-                            var rectangleNonWorkingMir = createMirBorder((right - left), cellactml_height, new System.Windows.Thickness(left - 1, 0, 0, 0), mir);
+                            var shadeColor = e.BackColor.HasValue ? e.BackColor.Value : _grid.View.NonworkingTimeColor;
+                            var rectangleNonWorkingMir = createMirBorder((right - left), rowsHeight, new System.Windows.Thickness(left - 1, 0, 0, 0), shadeColor);
                             cellGrid.Children.Add(rectangleNonWorkingMir);
                             // Between two adjacent shaded columns at day scale or finer, the
                             // shaded block is shifted right one pixel and narrowed one pixel so a
@@ -481,7 +481,7 @@ namespace C1.WPF.GanttView
                         today_line.Stroke = new SolidColorBrush(_grid.View.TodayLineColor);
                         today_line.X1 = today_line.X2 = left - 1;
                         today_line.Y1 = 0;
-                        today_line.Y2 = cellactml_height;
+                        today_line.Y2 = rowsHeight;
                         today_line.StrokeThickness = 0.5;
                         cellGrid.Children.Add(today_line);
                     }
@@ -496,7 +496,7 @@ namespace C1.WPF.GanttView
                             startFinish_line.Stroke = new SolidColorBrush(_grid.View.StartFinishLineColor);
                             startFinish_line.X1 = startFinish_line.X2 = left - 1;
                             startFinish_line.Y1 = 0;
-                            startFinish_line.Y2 = cellactml_height;
+                            startFinish_line.Y2 = rowsHeight;
                             startFinish_line.StrokeThickness = 0.5;
                             startFinish_line.StrokeDashArray = new System.Windows.Media.DoubleCollection(new List<double> { 4, 4 });
                             cellGrid.Children.Add(startFinish_line);
@@ -617,7 +617,7 @@ namespace C1.WPF.GanttView
                         otherPart.IsHitTestVisible = false;
                         grid.Children.Add(otherPart);
 
-                        WriteableBitmap target_img = TimescaleHelper.CreateImageByMarker(GanttBarResources.ShapeBitmaps[progressLine.PointShape], pointColor);
+                        WriteableBitmap target_img = TimescaleHelper.ColorizeBitmap(GanttBarResources.ShapeBitmaps[progressLine.PointShape], pointColor);
 
                         Image img = new Image();
                         img.Stretch = System.Windows.Media.Stretch.Uniform;

@@ -842,53 +842,53 @@ namespace C1.WPF.GanttView
 			// Padding is 25 finest-tier items on each side of the project range, and the initial
 			// scroll target sits 5 items before the earliest date. Example: a day tier with count
 			// 2 pads by 50 days and scrolls to 10 days before the start.
-			DateTime loss = minDate;
+			DateTime scrollDate = minDate;
 			switch (min_width_unit)
 			{
 				case TimescaleUnits.Minutes:
 					minDate = minDate.AddMinutes(-25 * min_count);
 					maxDate = maxDate.AddMinutes(25 * (double)min_count);
-					loss = loss.AddMinutes(-5 * min_count);
+					scrollDate = scrollDate.AddMinutes(-5 * min_count);
 					break;
 				case TimescaleUnits.Hours:
 					minDate = minDate.AddHours(-25 * min_count);
 					maxDate = maxDate.AddHours(25 * (double)min_count);
-					loss = loss.AddHours(-5 * min_count);
+					scrollDate = scrollDate.AddHours(-5 * min_count);
 					break;
 				case TimescaleUnits.Days:
 					minDate = minDate.AddDays(-25 * min_count);
 					maxDate = maxDate.AddDays(25 * (double)min_count);
-					loss = loss.AddDays(-5 * min_count);
+					scrollDate = scrollDate.AddDays(-5 * min_count);
 					break;
 				case TimescaleUnits.Weeks:
 					minDate = minDate.AddDays(-175 * min_count);
 					maxDate = maxDate.AddDays(175 * (double)min_count);
-					loss = loss.AddDays(-35 * min_count);
+					scrollDate = scrollDate.AddDays(-35 * min_count);
 					break;
 				case TimescaleUnits.ThirdsOfMonths:
 					minDate = minDate.AddDays(-250 * min_count);
 					maxDate = maxDate.AddDays(250 * (double)min_count);
-					loss = loss.AddDays(-51 * min_count);
+					scrollDate = scrollDate.AddDays(-51 * min_count);
 					break;
 				case TimescaleUnits.Months:
 					minDate = minDate.AddMonths(-25 * min_count);
 					maxDate = maxDate.AddMonths(25 * min_count);
-					loss = loss.AddMonths(-5 * min_count);
+					scrollDate = scrollDate.AddMonths(-5 * min_count);
 					break;
 				case TimescaleUnits.Quarters:
 					minDate = minDate.AddMonths(-25 * 3 * min_count);
 					maxDate = maxDate.AddMonths(25 * 3 * min_count);
-					loss = loss.AddMonths(-5 * 3 * min_count);
+					scrollDate = scrollDate.AddMonths(-5 * 3 * min_count);
 					break;
 				case TimescaleUnits.HalfYears:
 					minDate = minDate.AddMonths(-25 * 6 * min_count);
 					maxDate = maxDate.AddMonths(25 * 6 * min_count);
-					loss = loss.AddMonths(-5 * 6 * min_count);
+					scrollDate = scrollDate.AddMonths(-5 * 6 * min_count);
 					break;
 				case TimescaleUnits.Years:
 					minDate = minDate.AddYears(-25 * min_count);
 					maxDate = maxDate.AddYears(25 * min_count);
-					loss = loss.AddYears(-5 * min_count);
+					scrollDate = scrollDate.AddYears(-5 * min_count);
 					break;
 			}
 
@@ -973,7 +973,7 @@ namespace C1.WPF.GanttView
 						minAlignedDate = minAlignedDate.Date;
 						break;
 					case TimescaleUnits.Weeks:
-						minAlignedDate = TimescaleHelper.GetWeek(minAlignedDate, (int)view.CultureInfo.DateTimeFormat.FirstDayOfWeek);
+						minAlignedDate = TimescaleHelper.GetFirstDayOfWeek(minAlignedDate, (int)view.CultureInfo.DateTimeFormat.FirstDayOfWeek);
 						break;
 				}
 			}
@@ -996,7 +996,7 @@ namespace C1.WPF.GanttView
 
 			if (m_internalMinDate < DateTime.MaxValue)
 			{
-				loss = m_internalMinDate;
+				scrollDate = m_internalMinDate;
 				m_internalMinDate = DateTime.MaxValue;
 			}
 
@@ -1021,7 +1021,7 @@ namespace C1.WPF.GanttView
 				PendingScrollReset = false;
 				// Scroll positions are negative in this grid, so the target date's pixel offset is
 				// negated.
-				ScrPos.X = -GetPixelOffset(loss);
+				ScrPos.X = -GetPixelOffset(scrollDate);
 				ScrollPosition = ScrPos;
 			}
 		}
@@ -1069,7 +1069,7 @@ namespace C1.WPF.GanttView
 							date = date.Date.AddDays(1);
 							break;
 						case TimescaleUnits.Weeks:
-							date = TimescaleHelper.GetWeek(date, (int)View.CultureInfo.DateTimeFormat.FirstDayOfWeek).AddDays(7);
+							date = TimescaleHelper.GetFirstDayOfWeek(date, (int)View.CultureInfo.DateTimeFormat.FirstDayOfWeek).AddDays(7);
 							break;
 					}
 				}
@@ -1102,15 +1102,15 @@ namespace C1.WPF.GanttView
 			{
 				if (DominantTier != null)
 				{
-					var tierSize = DominantTier.GetTierItemIndex(date);
-					start = DominantTier.GetTierItem(tierSize);
-					end = DominantTier.GetTierItem(tierSize + 1);
+					var itemIndex = DominantTier.GetTierItemIndex(date);
+					start = DominantTier.GetTierItem(itemIndex);
+					end = DominantTier.GetTierItem(itemIndex + 1);
 				}
 				else
 				{
-					int tierSize = TimescaleHelper.GetTierItemIndex(timescaleUnit, date);
-					start = TimescaleHelper.GetTierItem(timescaleUnit, tierSize);
-					end = TimescaleHelper.GetTierItem(timescaleUnit, tierSize + 1);
+					int itemIndex = TimescaleHelper.GetTierItemIndex(timescaleUnit, date);
+					start = TimescaleHelper.GetTierItem(timescaleUnit, itemIndex);
+					end = TimescaleHelper.GetTierItem(timescaleUnit, itemIndex + 1);
 				}
 			}
 			else
@@ -1130,7 +1130,7 @@ namespace C1.WPF.GanttView
 						end = start.AddDays(1);
 						break;
 					case TimescaleUnits.Weeks:
-						start = TimescaleHelper.GetWeek(date, (int)view.CultureInfo.DateTimeFormat.FirstDayOfWeek);
+						start = TimescaleHelper.GetFirstDayOfWeek(date, (int)view.CultureInfo.DateTimeFormat.FirstDayOfWeek);
 						end = start.AddDays(7);
 						break;
 				}
@@ -1305,7 +1305,7 @@ namespace C1.WPF.GanttView
 				FontWeight = View.BarTextFontWeight
 			};
 
-			Size size = TimescaleHelper.GetStringSize(text, View.BarTextFontFamily, View.BarTextFontSize, View.BarTextFontWeight);
+			Size size = TimescaleHelper.MeasureTextSize(text, View.BarTextFontFamily, View.BarTextFontSize, View.BarTextFontWeight);
 			textBlock.Width = size.Width;
 			textBlock.Height = size.Height;
 
