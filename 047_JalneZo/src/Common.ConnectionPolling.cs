@@ -147,12 +147,12 @@ namespace JalneZo
                                     // SndCom again, 3 sends the next serial request.
                                     if ((SerialSend % 2) > 0)
                                     {
-                                        string comS = SndCom.Substring(0, 4);
+                                        string prefix = SndCom.Substring(0, 4);
                                         // Keeps the first four characters of the base command and
                                         // appends the current list entry as two hex digits. For
                                         // example, "@R99" with entry 5 becomes "@R9905" and with
                                         // entry 16 becomes "@R9910".
-                                        SndCom = comS + Ct.SerialReadData.lstSerialCommand[Ct.SerialReadData.NowCount].ToString("X2");
+                                        SndCom = prefix + Ct.SerialReadData.lstSerialCommand[Ct.SerialReadData.NowCount].ToString("X2");
                                         // An entry of 888 is treated as a marker and sends the
                                         // @R39 text request instead of a hex-suffixed read.
                                         if (Ct.SerialReadData.lstSerialCommand[Ct.SerialReadData.NowCount] == 888)
@@ -387,14 +387,14 @@ namespace JalneZo
                                                                 // becomes "200.1".
                                                                 if (recvText.Substring(1256 + i, 1) != "3")
                                                                 {
-                                                                    string tmp = "";
+                                                                    string number = "";
                                                                     if (Ct.IOData.SER[No + i].Value.Substring(0, 1) != "1")
                                                                     {
-                                                                        tmp += "-";
+                                                                        number += "-";
                                                                     }
-                                                                    tmp += Convert.ToInt32(Ct.IOData.SER[No + i].Value.Substring(1, 5), 16) +
+                                                                    number += Convert.ToInt32(Ct.IOData.SER[No + i].Value.Substring(1, 5), 16) +
                                                                         "." + Convert.ToInt32(Ct.IOData.SER[No + i].Value.Substring(6, 5), 16);
-                                                                    Ct.IOData.SER[No + i].Value = tmp;
+                                                                    Ct.IOData.SER[No + i].Value = number;
                                                                 }
                                                                 // BARCODE_lst is reused as scratch space to turn
                                                                 // each serial's 200 flag characters into its index
@@ -429,19 +429,19 @@ namespace JalneZo
                                                         // fields. They hold a sign character ("1" means +),
                                                         // a 5-digit hex integer part and a 5-digit hex
                                                         // fraction.
-                                                        string tmp = recvText.Substring(326 + 11 * i, 11).Replace("\0", "");
-                                                        string tmp2 = "";
-                                                        if (tmp.Substring(0, 1) == "1")
+                                                        string field = recvText.Substring(326 + 11 * i, 11).Replace("\0", "");
+                                                        string decimalText = "";
+                                                        if (field.Substring(0, 1) == "1")
                                                         {
-                                                            tmp2 += "+";
+                                                            decimalText += "+";
                                                         }
                                                         else
                                                         {
-                                                            tmp2 += "-";
+                                                            decimalText += "-";
                                                         }
-                                                        tmp2 += Convert.ToInt32(tmp.Substring(1, 5), 16) + "."
-                                                            + Convert.ToInt32(tmp.Substring(6, 5), 16).ToString().PadLeft(5, '0');
-                                                        Ct.IOData.EtherShosu[i].Value = tmp2;
+                                                        decimalText += Convert.ToInt32(field.Substring(1, 5), 16) + "."
+                                                            + Convert.ToInt32(field.Substring(6, 5), 16).ToString().PadLeft(5, '0');
+                                                        Ct.IOData.EtherShosu[i].Value = decimalText;
                                                     }
                                                 }
                                                 else if (recvText.StartsWith("@R9911"))
@@ -496,9 +496,9 @@ namespace JalneZo
                                                         // which gives 16 characters. It is copied from
                                                         // recvBuffer, not recvText, because the ASCII decode
                                                         // would damage non-ASCII characters.
-                                                        byte[] btmp = new byte[32];
-                                                        Array.Copy(recvBuffer, 1326, btmp, 0, 32);
-                                                        Ct.IOData.ConditionMemo.Value = System.Text.Encoding.Unicode.GetString(btmp).Replace("\r\n", "").Replace("\0", "");
+                                                        byte[] memoBytes = new byte[32];
+                                                        Array.Copy(recvBuffer, 1326, memoBytes, 0, 32);
+                                                        Ct.IOData.ConditionMemo.Value = System.Text.Encoding.Unicode.GetString(memoBytes).Replace("\r\n", "").Replace("\0", "");
                                                     }
                                                     catch (Exception ex)
                                                     {
@@ -647,14 +647,14 @@ namespace JalneZo
                                                         SER[No + i].Value = recvText.Substring(6 + SER_NUM * i, SER_NUM).Replace("\0", "").Replace("\r", "").Replace("\n", "");
                                                         if (recvText.Substring(1256 + i, 1) != "3")
                                                         {
-                                                            string tmp = "";
+                                                            string number = "";
                                                             if (SER[No + i].Value.Substring(0, 1) != "1")
                                                             {
-                                                                tmp += "-";
+                                                                number += "-";
                                                             }
-                                                            tmp += Convert.ToInt32(SER[No + i].Value.Substring(1, 5), 16) +
+                                                            number += Convert.ToInt32(SER[No + i].Value.Substring(1, 5), 16) +
                                                                 "." + Convert.ToInt32(SER[No + i].Value.Substring(6, 5), 16);
-                                                            SER[No + i].Value = tmp;
+                                                            SER[No + i].Value = number;
                                                         }
                                                         ObservableCollection<SelItemData> SER_Index;
                                                         if (Convert.ToInt32(recvText.Substring(4, 2), 16) < 11)
@@ -685,19 +685,19 @@ namespace JalneZo
                                                     }
                                                     for (int i = 0; i < 64; i++)
                                                     {
-                                                        string tmp = recvText.Substring(326 + 11 * i, 11).Replace("\0", "");
-                                                        string tmp2 = "";
-                                                        if (tmp.Substring(0, 1) == "1")
+                                                        string field = recvText.Substring(326 + 11 * i, 11).Replace("\0", "");
+                                                        string decimalText = "";
+                                                        if (field.Substring(0, 1) == "1")
                                                         {
-                                                            tmp2 += "+";
+                                                            decimalText += "+";
                                                         }
                                                         else
                                                         {
-                                                            tmp2 += "-";
+                                                            decimalText += "-";
                                                         }
-                                                        tmp2 += Convert.ToInt32(tmp.Substring(1, 5), 16) + "."
-                                                            + Convert.ToInt32(tmp.Substring(6, 5), 16).ToString().PadLeft(5, '0');
-                                                        Ct.IOData.EtherShosu[i].Value = tmp2;
+                                                        decimalText += Convert.ToInt32(field.Substring(1, 5), 16) + "."
+                                                            + Convert.ToInt32(field.Substring(6, 5), 16).ToString().PadLeft(5, '0');
+                                                        Ct.IOData.EtherShosu[i].Value = decimalText;
                                                     }
                                                 }
                                                 else if (recvText.StartsWith("@R8816"))
@@ -712,9 +712,9 @@ namespace JalneZo
                                                     {
                                                         Ct.IOData.EtherBarcode[i].Value = recvText.Substring(715 + SER_NUM * i, SER_NUM).Replace("\0", "");
                                                     }
-                                                    byte[] btmp = new byte[32];
-                                                    Array.Copy(recvBuffer, 1215, btmp, 0, 32);
-                                                    Ct.IOData.ConditionMemo.Value = System.Text.Encoding.Unicode.GetString(btmp).Replace("\r\n", "").Replace("\0", "");
+                                                    byte[] memoBytes = new byte[32];
+                                                    Array.Copy(recvBuffer, 1215, memoBytes, 0, 32);
+                                                    Ct.IOData.ConditionMemo.Value = System.Text.Encoding.Unicode.GetString(memoBytes).Replace("\r\n", "").Replace("\0", "");
                                                 }
                                                 else if (recvText.StartsWith("@R8817"))
                                                 {
@@ -924,20 +924,20 @@ namespace JalneZo
                                                             try
                                                             {
                                                                 // データをワイド文字のバイト配列に変換
-                                                                byte[] data1 = System.Text.Encoding.Unicode.GetBytes(strValue.ToString());
+                                                                byte[] valueBytes = System.Text.Encoding.Unicode.GetBytes(strValue.ToString());
                                                                 // Each cell slot is 40 bytes of UTF-16, which is 20
                                                                 // characters. Longer values are cut and shorter ones
                                                                 // are zero-filled. For example, Cell 3 writes bytes
                                                                 // 120–159.
-                                                                byte[] data2 = new byte[40];
-                                                                for (int i = 0; i < data1.Length; i++)
+                                                                byte[] cellBytes = new byte[40];
+                                                                for (int i = 0; i < valueBytes.Length; i++)
                                                                 {
-                                                                    if (data2.Length > i)
+                                                                    if (cellBytes.Length > i)
                                                                     {
-                                                                        data2[i] = data1[i];
+                                                                        cellBytes[i] = valueBytes[i];
                                                                     }
                                                                 }
-                                                                accessor.WriteArray<byte>(((FuncClass_CtToExcel)FuncData).Cell * 40, data2, 0, 40);
+                                                                accessor.WriteArray<byte>(((FuncClass_CtToExcel)FuncData).Cell * 40, cellBytes, 0, 40);
                                                             }
                                                             catch (Exception ex)
                                                             {
@@ -1247,7 +1247,7 @@ namespace JalneZo
                                             }
                                             switch (func.DispItem.DropDownItemParamData.Category)
                                             {
-                                                case 10:    // Etherバーコード
+                                                case (int)DropDownItemParam.IOType.EtherBarcode:    // Etherバーコード
                                                     // The Ether barcode write uses one hex digit for the
                                                     // slot and the text padded with NULs to SER_NUM, so
                                                     // slots above 15 do not fit the field.
@@ -1255,7 +1255,7 @@ namespace JalneZo
                                                     strCommand += func.Contents.PadRight(SER_NUM, '\0');
                                                     Msg = App.GetWord("Etherバーコード") + (func.DispItem.DropDownItemParamData.SignalId + 1).ToString();
                                                     break;
-                                                case 11:    // Ether整数
+                                                case (int)DropDownItemParam.IOType.EtherSeisu:    // Ether整数
                                                     strCommand = "@W19" + func.DispItem.DropDownItemParamData.SignalId.ToString("X3");
                                                     Int32 n = 0;
                                                     // Ether integers must parse as non-negative values.
@@ -1280,7 +1280,7 @@ namespace JalneZo
                                                         strCommand = "";
                                                     }
                                                     break;
-                                                case 12:    // Ether小数
+                                                case (int)DropDownItemParam.IOType.EtherShosu:    // Ether小数
                                                     strCommand = "@W20" + func.DispItem.DropDownItemParamData.SignalId.ToString("X3");
                                                     double b = 0;
                                                     if (double.TryParse(func.Contents, out b))

@@ -173,7 +173,7 @@ namespace JalneZo
                 // Category 5 maps SignalId in blocks of five onto commands 1 to 10. For example,
                 // SignalId 12 falls in 10..14 and gives 3. SignalId outside 0..49 leaves -1, so
                 // nothing is queued.
-                if (param.Category == 5)
+                if (param.Category == (int)DropDownItemParam.IOType.SER)
                 {
                     if (param.SignalId >= 0 && param.SignalId <= 4)
                     {
@@ -216,7 +216,7 @@ namespace JalneZo
                         nRet = 10;
                     }
                 }
-                else if (param.Category == 20)
+                else if (param.Category == (int)DropDownItemParam.IOType.SER2)
                 {
                     if (param.SignalId >= 0 && param.SignalId <= 4)
                     {
@@ -259,7 +259,7 @@ namespace JalneZo
                         nRet = 20;
                     }
                 }
-                else if (param.Category == 3 || param.Category == 4)
+                else if (param.Category == (int)DropDownItemParam.IOType.TMR || param.Category == (int)DropDownItemParam.IOType.CNT)
                 {
                     // nCtrl must be a valid index into lstCtrlData. Otherwise this throws, and
                     // nothing is caught here.
@@ -268,7 +268,7 @@ namespace JalneZo
                         nRet = 22;
                     }
                 }
-                else if (param.Category == 11 || param.Category == 12)
+                else if (param.Category == (int)DropDownItemParam.IOType.EtherSeisu || param.Category == (int)DropDownItemParam.IOType.EtherShosu)
                 {
                     if (MotoData.m_CommonData.lstCtrlData[nCtrl].CtrlType == ControllerDataClass.CtrlTypeNo.EldaRa)
                     {
@@ -279,7 +279,7 @@ namespace JalneZo
                         nRet = 21;
                     }
                 }
-                else if (param.Category == 10)
+                else if (param.Category == (int)DropDownItemParam.IOType.EtherBarcode)
                 {
                     if (MotoData.m_CommonData.lstCtrlData[nCtrl].CtrlType == ControllerDataClass.CtrlTypeNo.EldaRa)
                     {
@@ -290,14 +290,14 @@ namespace JalneZo
                         nRet = 22;
                     }
                 }
-                else if (param.Category == 7 || param.Category == 26 || param.Category == 25 || param.Category == 28 || param.Category == 27)
+                else if (param.Category == (int)DropDownItemParam.IOType.Barcode || param.Category == (int)DropDownItemParam.IOType.Barcode1No || param.Category == (int)DropDownItemParam.IOType.Barcode1Value || param.Category == (int)DropDownItemParam.IOType.Barcode2No || param.Category == (int)DropDownItemParam.IOType.Barcode2Value)
                 {
                     if (MotoData.m_CommonData.lstCtrlData[nCtrl].CtrlType == ControllerDataClass.CtrlTypeNo.MiOX)
                     {
                         nRet = 24;
                     }
                 }
-                else if (param.Category == 23)
+                else if (param.Category == (int)DropDownItemParam.IOType.Txt)
                 {
                     // For EldaRa, CtrlLevel 15 or below selects command 888 and level 16 or above
                     // selects 19. For example, level 15 gives 888 and level 16 gives 19.
@@ -319,7 +319,7 @@ namespace JalneZo
                         nRet = 23;
                     }
                 }
-                else if (param.Category == 24)
+                else if (param.Category == (int)DropDownItemParam.IOType.Master)
                 {
                     if (MotoData.m_CommonData.lstCtrlData[nCtrl].CtrlType == ControllerDataClass.CtrlTypeNo.EldaRa)
                     {
@@ -334,7 +334,7 @@ namespace JalneZo
                         nRet = 23;
                     }
                 }
-                else if (param.Category == 29)
+                else if (param.Category == (int)DropDownItemParam.IOType.CondMemo)
                 {
                     if (MotoData.m_CommonData.lstCtrlData[nCtrl].CtrlType == ControllerDataClass.CtrlTypeNo.EldaRa)
                     {
@@ -378,12 +378,12 @@ namespace JalneZo
                     for (int i = 0; i < str.Length; i++)
                     {
                         //1文字ずつ文字列を16進数に変換する
-                        int num = Convert.ToInt32(str[i].ToString(), 16);
+                        int nibble = Convert.ToInt32(str[i].ToString(), 16);
                         //ビット数分繰り返す
                         for (int j = 0; j < 4; j++)
                         {
                             //最下位ビットから順に判定して、論理値に変換後boolAryに追加する。
-                            boolAry.Add(Convert.ToBoolean(num & (1 << j)));
+                            boolAry.Add(Convert.ToBoolean(nibble & (1 << j)));
                         }
                     }
                     //ビット列とIOONOFFコレクションの個数チェック（少ない方でループする）
@@ -420,7 +420,6 @@ namespace JalneZo
             {
                 try
                 {
-                    List<bool> boolAry = new List<bool>();
                     for (int i = 0; i < str.Length; i++)
                     {
                         // The check is that field i ends within the string: nCount * (i + 1) <=
@@ -447,7 +446,6 @@ namespace JalneZo
             {
                 try
                 {
-                    List<bool> boolAry = new List<bool>();
                     for (int i = 0; i < str.Length; i++)
                     {
                         if (str.Length >= nCount + (nCount * i))
@@ -473,12 +471,11 @@ namespace JalneZo
             {
                 try
                 {
-                    List<bool> boolAry = new List<bool>();
                     for (int i = 0; i < str.Length; i++)
                     {
                         if (str.Length >= nCount + (nCount * i))
                         {
-                            RetData[i].Value = ((double)(Convert.ToInt32(str.Substring(nCount * i, nCount), 16) / 10.0)).ToString("N1");
+                            RetData[i].Value = (Convert.ToInt32(str.Substring(nCount * i, nCount), 16) / 10.0).ToString("N1");
                         }
                     }
                 }
@@ -499,7 +496,6 @@ namespace JalneZo
             {
                 try
                 {
-                    List<bool> boolAry = new List<bool>();
                     for (int i = 0; i < str.Length; i++)
                     {
                         if (str[i].ToString() == "0")
@@ -765,20 +761,20 @@ namespace JalneZo
 
                                 for (int nCt = 0; nCt < lstNetwork.Count; nCt++)
                                 {
-                                    int nloop = 0;
+                                    int nPingSent = 0;
                                     // Hosts 2 to 254 are probed. Addresses held by a connected
-                                    // controller are skipped and not counted in nloop.
+                                    // controller are skipped and not counted in nPingSent.
                                     for (int i = 2; i <= 254; i++)
                                     {
                                         //接続してたら行かない
-                                        bool flg = false;
+                                        bool bInUse = false;
                                         for (int n = 0; n < MotoData.m_CommonData.lstCtrlData.Count; n++)
                                         {
                                             if (MotoData.m_CommonData.lstCtrlData[n].GetConnect() == true)
                                             {
                                                 if (MotoData.m_CommonData.lstCtrlData[n].CtrlIPAdress == lstNetwork[nCt] + i.ToString())
                                                 {
-                                                    flg = true;
+                                                    bInUse = true;
                                                 }
                                             }
                                         }
@@ -790,9 +786,9 @@ namespace JalneZo
                                         await Task.Delay(1000);
 
 
-                                        if (flg == false)
+                                        if (bInUse == false)
                                         {
-                                            nloop++;
+                                            nPingSent++;
                                             // The ping is asynchronous. Its result only shows up
                                             // later through lstPingReply and PingDoneCount.
                                             PingSimpleTest(lstNetwork[nCt] + i.ToString(), MotoData.m_CommonData.TimeoutData.Timeout);
@@ -810,7 +806,7 @@ namespace JalneZo
                                     // This waits until every sent ping has reported completion, or
                                     // until 5 s have passed. The loop spins without yielding while
                                     // it waits.
-                                    while (ConnectionStatusClass.PingDoneCount != nloop)
+                                    while (ConnectionStatusClass.PingDoneCount != nPingSent)
                                     {
                                         if (stopWatch.ElapsedMilliseconds > 5000)
                                         {
@@ -961,8 +957,7 @@ namespace JalneZo
                     }
                     catch (Exception ee)
                     {
-                        Exception es = ee;
-                        Console.WriteLine(es.Message);
+                        Console.WriteLine(ee.Message);
                     }
                 }
             }

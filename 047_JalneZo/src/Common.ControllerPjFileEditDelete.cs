@@ -671,16 +671,16 @@ namespace JalneZo
 
                 foreach (var cp in cps) // エンコードフォールバック判定ループ
                 {
-                    var _enc = GetEnc(cp);  // フォールバック有効化したEncodingクラスを取得
-                    var srcS = _enc.GetString(bytes);  // 一旦文字列に変換
+                    var candidate = GetEnc(cp);  // フォールバック有効化したEncodingクラスを取得
+                    var decoded = candidate.GetString(bytes);  // 一旦文字列に変換
 
                     //-------尤度判定-------
-                    var destBytes = Encoding.UTF8.GetByteCount(srcS);
+                    var destBytes = Encoding.UTF8.GetByteCount(decoded);
                     if (destBytes < minCodeLen)
                     {
                         minCodeLen = destBytes;
-                        minCodeResult = srcS;
-                        enc = _enc;
+                        minCodeResult = decoded;
+                        enc = candidate;
                     }
                 }
 

@@ -358,17 +358,17 @@ namespace JalneZo
             /// </summary>
             public void DataIn_Disp(SelItemMoveClass_Disp data)
             {
-                int[] otherCategory = { 7, 8, 9, 25, 26, 27, 28, 29 };
-                if (data.TMRNo >= 0) { Category = 3; SignalId = data.TMRNo; }
-                else if (data.CNTNo >= 0) { Category = 4; SignalId = data.CNTNo; }
-                else if (data.SERNo >= 0) { Category = 5; SignalId = data.SERNo; }
-                else if (data.EbarNo >= 0) { Category = 10; SignalId = data.EbarNo; }
-                else if (data.EseNo >= 0) { Category = 11; SignalId = data.EseNo; }
-                else if (data.EshNo >= 0) { Category = 12; SignalId = data.EshNo; }
+                int[] otherCategory = { (int)IOType.Barcode, (int)IOType.Ct_Clock, (int)IOType.SD, (int)IOType.Barcode1Value, (int)IOType.Barcode1No, (int)IOType.Barcode2Value, (int)IOType.Barcode2No, (int)IOType.CondMemo };
+                if (data.TMRNo >= 0) { Category = (int)IOType.TMR; SignalId = data.TMRNo; }
+                else if (data.CNTNo >= 0) { Category = (int)IOType.CNT; SignalId = data.CNTNo; }
+                else if (data.SERNo >= 0) { Category = (int)IOType.SER; SignalId = data.SERNo; }
+                else if (data.EbarNo >= 0) { Category = (int)IOType.EtherBarcode; SignalId = data.EbarNo; }
+                else if (data.EseNo >= 0) { Category = (int)IOType.EtherSeisu; SignalId = data.EseNo; }
+                else if (data.EshNo >= 0) { Category = (int)IOType.EtherShosu; SignalId = data.EshNo; }
                 else if (data.OtherNo >= 0 && data.OtherNo < otherCategory.Length) { Category = otherCategory[data.OtherNo]; SignalId = 0; }
-                else if (data.SERNo2 >= 0) { Category = 20; SignalId = data.SERNo2; }
-                else if (data.TxtNo >= 0) { Category = 23; SignalId = data.TxtNo; }
-                else if (data.MasterNo >= 0) { Category = 24; SignalId = data.MasterNo; }
+                else if (data.SERNo2 >= 0) { Category = (int)IOType.SER2; SignalId = data.SERNo2; }
+                else if (data.TxtNo >= 0) { Category = (int)IOType.Txt; SignalId = data.TxtNo; }
+                else if (data.MasterNo >= 0) { Category = (int)IOType.Master; SignalId = data.MasterNo; }
                 else { Category = -1; SignalId = -1; }
             }
 

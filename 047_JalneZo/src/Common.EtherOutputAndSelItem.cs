@@ -41,12 +41,12 @@ namespace JalneZo
                 }                           
                 for (int d = 0; d < 8; d++)                                                       
                 {
-                    ObservableCollection<EtherOutputClass> work1 = new ObservableCollection<EtherOutputClass>();
+                    ObservableCollection<EtherOutputClass> unit = new ObservableCollection<EtherOutputClass>();
                     for (int e = 0; e < 16; e++)
                     {
-                        work1.Add(new EtherOutputClass { No = ((ushort)(d + 1)) });
+                        unit.Add(new EtherOutputClass { No = ((ushort)(d + 1)) });
                     }
-                    this._Id_Out.Add(work1);
+                    this._Id_Out.Add(unit);
                 }
                 for (int f = 0; f < 2; f++)
                 {
@@ -54,12 +54,12 @@ namespace JalneZo
                 }
                 for (int d = 0; d < 16; d++)
                 {
-                    ObservableCollection<EtherOutputClass> work1 = new ObservableCollection<EtherOutputClass>();
+                    ObservableCollection<EtherOutputClass> unit = new ObservableCollection<EtherOutputClass>();
                     for (int e = 0; e < 16; e++)
                     {
-                        work1.Add(new EtherOutputClass { No = ((ushort)(d + 1)) });
+                        unit.Add(new EtherOutputClass { No = ((ushort)(d + 1)) });
                     }
-                    this._MiOX_Id_Out.Add(work1);
+                    this._MiOX_Id_Out.Add(unit);
                 }
             }           
             /// <summary>
@@ -496,7 +496,7 @@ namespace JalneZo
             public void SaveValue(StreamWriter writer, bool Last)
             {
                 //SiteOutputデータ圧縮
-                ulong tmp = 0;
+                ulong etherMask = 0;
 
                 for (int a = 0; a < Ether.Count; a++)
                 {
@@ -505,57 +505,57 @@ namespace JalneZo
                     // mask is 5, which is written as the decimal text "5". Ether has exactly 64
                     // entries, so the mask is full; a 65th entry would shift by 64, which C# masks
                     // to a shift of 0, and it would collide with bit 0.
-                    tmp = tmp | (Convert.ToUInt64(Ether[a].Data) << a);
+                    etherMask = etherMask | (Convert.ToUInt64(Ether[a].Data) << a);
                 }
-                writer.Write(tmp.ToString() + "\t");
+                writer.Write(etherMask.ToString() + "\t");
 
                 //SiteOutputデータ圧縮
-                ulong tmp2 = 0;
+                ulong outMask = 0;
 
                 for (int a = 0; a < Out.Count; a++)
                 {
-                    tmp2 = tmp2 | (Convert.ToUInt64(Out[a].Data) << a);
+                    outMask = outMask | (Convert.ToUInt64(Out[a].Data) << a);
                 }
-                writer.Write(tmp2.ToString() + "\t");
+                writer.Write(outMask.ToString() + "\t");
 
                 //SiteOutputデータ圧縮
-                ulong tmp3 = 0;
+                ulong mioOutMask = 0;
 
                 for (int a = 0; a < MiO_Out.Count; a++)
                 {
-                    tmp3 = tmp3 | (Convert.ToUInt64(MiO_Out[a].Data) << a);
+                    mioOutMask = mioOutMask | (Convert.ToUInt64(MiO_Out[a].Data) << a);
                 }
-                writer.Write(tmp3.ToString() + "\t");
+                writer.Write(mioOutMask.ToString() + "\t");
 
                 //SiteIDOutputデータ圧縮
                 for (int a = 0; a < Id_Out.Count; a++)
                 {
-                    ulong tmp4 = 0;
+                    ulong idOutMask = 0;
 
                     for (int b = 0; b < Id_Out[a].Count; b++)
                     {
-                        tmp4 = tmp4 | (Convert.ToUInt64(Id_Out[a][b].Data) << b);
+                        idOutMask = idOutMask | (Convert.ToUInt64(Id_Out[a][b].Data) << b);
                     }
-                    writer.Write(tmp4.ToString() + "\t");
+                    writer.Write(idOutMask.ToString() + "\t");
                 }
                 for (int a = 0; a < MiOX_Id_Out.Count; a++)
                 {
-                    ulong tmp5 = 0;
+                    ulong mioxOutMask = 0;
 
                     for (int b = 0; b < MiOX_Id_Out[a].Count; b++)
                     {
-                        tmp5 = tmp5 | (Convert.ToUInt64(MiOX_Id_Out[a][b].Data) << b);
+                        mioxOutMask = mioxOutMask | (Convert.ToUInt64(MiOX_Id_Out[a][b].Data) << b);
                     }
                     // The last MiOX group ends the record with CRLF only when the caller marks
                     // this block as the last one on the line. Otherwise every field, including
                     // this one, ends with a tab, so the caller can append more fields after it.
                     if (Last == true && a == (MiOX_Id_Out.Count - 1))
                     {
-                        writer.Write(tmp5.ToString() + "\r\n");
+                        writer.Write(mioxOutMask.ToString() + "\r\n");
                     }
                     else
                     {
-                        writer.Write(tmp5.ToString() + "\t");
+                        writer.Write(mioxOutMask.ToString() + "\t");
                     }
                 }
             }
@@ -571,31 +571,31 @@ namespace JalneZo
             public void ReadValue(string[] tmp, int StartNo, bool Ver110)
             {
                 //データをSiteOutput変数に代入
-                ulong hensu = Convert.ToUInt64(tmp[StartNo]);
+                ulong etherMask = Convert.ToUInt64(tmp[StartNo]);
 
                 for (int a = 0; a < Ether.Count; a++)
                 {
                     // A nonzero AND result becomes true, so only bit a decides element a. Bits
                     // above the collection's Count are ignored.
-                    Ether[a].Data = Convert.ToBoolean(hensu & (1ul << a));
+                    Ether[a].Data = Convert.ToBoolean(etherMask & (1ul << a));
                 }
 
                 //データをSiteOutput変数に代入
-                ulong hensu2 = Convert.ToUInt64(tmp[StartNo + 1]);
+                ulong outMask = Convert.ToUInt64(tmp[StartNo + 1]);
 
                 for (int a = 0; a < Out.Count; a++)
                 {
-                    Out[a].Data = Convert.ToBoolean(hensu2 & (1ul << a));
+                    Out[a].Data = Convert.ToBoolean(outMask & (1ul << a));
                 }
 
                 if (Ver110 == true)
                 {
                     //データをSiteOutput変数に代入
-                    ulong hensu3 = Convert.ToUInt64(tmp[StartNo + 2]);
+                    ulong mioOutMask = Convert.ToUInt64(tmp[StartNo + 2]);
 
                     for (int a = 0; a < MiO_Out.Count; a++)
                     {
-                        MiO_Out[a].Data = Convert.ToBoolean(hensu3 & (1ul << a));
+                        MiO_Out[a].Data = Convert.ToBoolean(mioOutMask & (1ul << a));
                     }
 
                     //データをSiteOutputID変数に代入
@@ -603,11 +603,11 @@ namespace JalneZo
                     {
                         // Id_Out group a is read from StartNo+3+a. With StartNo 0, group 0 is at
                         // index 3 and group 7 is at index 10.
-                        ulong hensu4 = Convert.ToUInt64(tmp[StartNo + 2 + (a + 1)]);
+                        ulong idOutMask = Convert.ToUInt64(tmp[StartNo + 2 + (a + 1)]);
 
                         for (int b = 0; b < Id_Out[a].Count; b++)
                         {
-                            Id_Out[a][b].Data = Convert.ToBoolean(hensu4 & (1ul << b));
+                            Id_Out[a][b].Data = Convert.ToBoolean(idOutMask & (1ul << b));
                         }
                     }
 
@@ -618,12 +618,12 @@ namespace JalneZo
                         // groups, then the MiOX groups. With StartNo 0 the Id_Out groups sit at
                         // indexes 3..10 and the MiOX groups at 11..26. For example, MiOX group a =
                         // 0 is at 0+2+8+1 = 11.
-                        ulong hensu5 = Convert.ToUInt64(tmp[StartNo + 2 + Id_Out.Count + (a + 1)]);
+                        ulong mioxOutMask = Convert.ToUInt64(tmp[StartNo + 2 + Id_Out.Count + (a + 1)]);
                         Console.WriteLine(StartNo + 2 + Id_Out.Count + (a + 1));
 
                         for (int b = 0; b < MiOX_Id_Out[a].Count; b++)
                         {
-                            MiOX_Id_Out[a][b].Data = Convert.ToBoolean(hensu5 & (1ul << b));
+                            MiOX_Id_Out[a][b].Data = Convert.ToBoolean(mioxOutMask & (1ul << b));
                         }
                     }
                 }

@@ -64,76 +64,76 @@ public partial class Common : INotifyPropertyChanged
                             // extend that list. A number with no case adds nothing.
                             switch (addWin.FuncNo)
                             {
-                                case 7:   //音声入力条件
+                                case EM_FUNCTION_SOUND:   //音声入力条件
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Sound());
                                     break;
-                                case 5:   //ランプ出力条件
+                                case EM_FUNCTION_LAMP:   //ランプ出力条件
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Lamp());
                                     break;
-                                case 1:   //ログアウト実行
+                                case EM_FUNCTION_LOGOUT:   //ログアウト実行
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_LogOut());
                                     break;
-                                case 2:   //アラーム実行
+                                case EM_FUNCTION_ALARM:   //アラーム実行
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Alarm());
                                     break;
-                                case 19:   //Safie実行
+                                case EM_FUNCTION_SAFIE:   //Safie実行
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Safie());
                                     break;
-                                case 0:   //メール送信
+                                case EM_FUNCTION_MAIL:   //メール送信
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Mail());
                                     break;
-                                case 9:   //写真実行
+                                case EM_FUNCTION_PICTURE:   //写真実行
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Photo());
                                     break;
-                                case 8:   //録画指示
+                                case EM_FUNCTION_VIDEO:   //録画指示
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Video());
                                     break;
-                                case 16:   //Exec実行
+                                case EM_FUNCTION_EXE:   //Exec実行
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Exe());
                                     break;
-                                case 12:   //PowerPoint出力条件
+                                case EM_FUNCTION_POWERPOINT:   //PowerPoint出力条件
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_PowerPoint());
                                     break;
-                                case 13:   //マクロ実行
+                                case EM_FUNCTION_MACRO:   //マクロ実行
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Macro());
                                     break;
-                                case 17:   //Controllerをexcel出力する
+                                case EM_FUNCTION_CTTOEXCEL:   //Controllerをexcel出力する
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_CtToExcel());
                                     break;
-                                case 14:    //ControllerをSiO2形式に送信
+                                case EM_FUNCTION_CTTOMEMORY:    //ControllerをSiO2形式に送信
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_CtToMemory());
                                     break;
-                                case 3:   //カレンダー実行
+                                case EM_FUNCTION_CLOCK:   //カレンダー実行
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Calender());
                                     break;
-                                case 4:   //ボタン条件
+                                case EM_FUNCTION_BUTTON:   //ボタン条件
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Button());
                                     break;
-                                case 6:   //トグルボタン条件
+                                case EM_FUNCTION_TOGGLE:   //トグルボタン条件
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Toggle());
                                     break;
-                                case 10:    //バーコード条件
+                                case EM_FUNCTION_BARCODE:    //バーコード条件
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Barcode());
                                     break;
-                                case 11:    //パルス出力条件
+                                case EM_FUNCTION_SIGNALOUT:    //パルス出力条件
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_SignalOut());
                                     break;
-                                case 18:    //ExcelファイルからControllerに取り込み
+                                case EM_FUNCTION_EXCELTOCT:    //ExcelファイルからControllerに取り込み
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_ExcelToCt());
                                     break;
-                                case 15:    //SiO2形式ファイルからControllerに取り込み
+                                case EM_FUNCTION_MEMORYTOCT:    //SiO2形式ファイルからControllerに取り込み
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_MemoryToCt());
                                     break;
-                                case 20:    //画面切替実行
+                                case EM_FUNCTION_IO:    //画面切替実行
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Display());
                                     break;
-                                case 21:    //イーサ出力実行
+                                case EM_FUNCTION_ETHERWRITE:    //イーサ出力実行
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_EtherWrite());
                                     break;
-                                case 22:   //PDF表示実行
+                                case EM_FUNCTION_PDF:   //PDF表示実行
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Pdf());
                                     break;
-                                case 23:     //エンター送出
+                                case EM_FUNCTION_ENTER:     //エンター送出
                                     ((ControllerDataClass)parameter).FunctionData.Add(new FuncClass_Enter());
                                     break;
                             }
@@ -263,10 +263,10 @@ public partial class Common : INotifyPropertyChanged
                                 // The two items are swapped through the indexer and
                                 // FunctionDataRefresh is then called. When the item is already
                                 // first, nothing changes and no refresh happens.
-                                FunctionClass dummy = MotoData.m_CommonData.lstCtrlData[n].FunctionData[i];
-                                FunctionClass dummy2 = MotoData.m_CommonData.lstCtrlData[n].FunctionData[i - 1];
-                                MotoData.m_CommonData.lstCtrlData[n].FunctionData[i] = dummy2;
-                                MotoData.m_CommonData.lstCtrlData[n].FunctionData[i - 1] = dummy;
+                                FunctionClass moving = MotoData.m_CommonData.lstCtrlData[n].FunctionData[i];
+                                FunctionClass above = MotoData.m_CommonData.lstCtrlData[n].FunctionData[i - 1];
+                                MotoData.m_CommonData.lstCtrlData[n].FunctionData[i] = above;
+                                MotoData.m_CommonData.lstCtrlData[n].FunctionData[i - 1] = moving;
                                 //更新
                                 MotoData.m_CommonData.lstCtrlData[n].FunctionDataRefresh();
                             }
@@ -302,10 +302,10 @@ public partial class Common : INotifyPropertyChanged
                             {
                                 // This mirrors the upward move. The last item stays where it is,
                                 // and only a real swap triggers FunctionDataRefresh.
-                                FunctionClass dummy = MotoData.m_CommonData.lstCtrlData[n].FunctionData[i];
-                                FunctionClass dummy2 = MotoData.m_CommonData.lstCtrlData[n].FunctionData[i + 1];
-                                MotoData.m_CommonData.lstCtrlData[n].FunctionData[i] = dummy2;
-                                MotoData.m_CommonData.lstCtrlData[n].FunctionData[i + 1] = dummy;
+                                FunctionClass moving = MotoData.m_CommonData.lstCtrlData[n].FunctionData[i];
+                                FunctionClass below = MotoData.m_CommonData.lstCtrlData[n].FunctionData[i + 1];
+                                MotoData.m_CommonData.lstCtrlData[n].FunctionData[i] = below;
+                                MotoData.m_CommonData.lstCtrlData[n].FunctionData[i + 1] = moving;
                                 //更新
                                 MotoData.m_CommonData.lstCtrlData[n].FunctionDataRefresh();
                             }
@@ -757,12 +757,12 @@ public partial class Common : INotifyPropertyChanged
                 MotoData.m_CommonData.SelItemSelected.IO_ONOFFClass = (IO_ONOFFClass)parameter;
                 MotoData.m_CommonData.SelItemSelected.DataToIndex();
                 MotoData.m_CommonData.SelItemSelected.Update_ToMove();
-                SelItemWindow selwin2 = new SelItemWindow(MotoData.m_CommonData.TabDisplayData.DisplayNo);
-                selwin2.DataContext = MotoData.m_CommonData.SelItemSelected;
-                selwin2.ShowDialog();
+                SelItemWindow selItemWindow = new SelItemWindow(MotoData.m_CommonData.TabDisplayData.DisplayNo);
+                selItemWindow.DataContext = MotoData.m_CommonData.SelItemSelected;
+                selItemWindow.ShowDialog();
 
                 //入出力選択　入出力の条件とandorを更新する
-                if ((bool)selwin2.DialogResult)
+                if ((bool)selItemWindow.DialogResult)
                 {
                     // The selection is written back only when the dialog returns true, and
                     // IndexToData turns the chosen indexes back into the condition data.

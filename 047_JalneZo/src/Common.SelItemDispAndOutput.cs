@@ -425,23 +425,23 @@ namespace JalneZo
                 // The category numbers here belong to the status list and differ from the output
                 // list in SelItemMoveClass_OUTPUT.DataIn. Category 3 means a timer here but an ID
                 // output there.
-                if (tmp.Category == 3) { TMRNo = tmp.SignalId; }
-                else if (tmp.Category == 4) { CNTNo = tmp.SignalId; }
-                else if (tmp.Category == 5) { SERNo = tmp.SignalId; }
-                else if (tmp.Category == 10) { EbarNo = tmp.SignalId; }
-                else if (tmp.Category == 11) { EseNo = tmp.SignalId; }
-                else if (tmp.Category == 12) { EshNo = tmp.SignalId; }
-                else if (tmp.Category == 7) { OtherNo = 0; }
-                else if (tmp.Category == 8) { OtherNo = 1; }
-                else if (tmp.Category == 9) { OtherNo = 2; }
-                else if (tmp.Category == 25) { OtherNo = 3; }
-                else if (tmp.Category == 26) { OtherNo = 4; }
-                else if (tmp.Category == 27) { OtherNo = 5; }
-                else if (tmp.Category == 28) { OtherNo = 6; }
-                else if (tmp.Category == 29) { OtherNo = 7; }
-                else if (tmp.Category == 20) { SERNo2 = tmp.SignalId; }
-                else if (tmp.Category == 23) { TxtNo = tmp.SignalId; }
-                else if (tmp.Category == 24) { MasterNo = tmp.SignalId; }
+                if (tmp.Category == (int)DropDownItemParam.IOType.TMR) { TMRNo = tmp.SignalId; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.CNT) { CNTNo = tmp.SignalId; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.SER) { SERNo = tmp.SignalId; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.EtherBarcode) { EbarNo = tmp.SignalId; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.EtherSeisu) { EseNo = tmp.SignalId; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.EtherShosu) { EshNo = tmp.SignalId; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.Barcode) { OtherNo = 0; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.Ct_Clock) { OtherNo = 1; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.SD) { OtherNo = 2; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.Barcode1Value) { OtherNo = 3; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.Barcode1No) { OtherNo = 4; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.Barcode2Value) { OtherNo = 5; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.Barcode2No) { OtherNo = 6; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.CondMemo) { OtherNo = 7; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.SER2) { SERNo2 = tmp.SignalId; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.Txt) { TxtNo = tmp.SignalId; }
+                else if (tmp.Category == (int)DropDownItemParam.IOType.Master) { MasterNo = tmp.SignalId; }
             }
             /// <summary>
             /// PropertyChanged通知

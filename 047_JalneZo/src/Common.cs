@@ -159,14 +159,14 @@ namespace JalneZo
                                                     // of the last page are ignored.
                                                     if (c < TmpMemoList.Count)
                                                     {
-                                                        byte[] TmpBytes2 = new byte[32];
+                                                        byte[] memoBytes = new byte[32];
                                                         // Each 32-byte slice after the 8-byte header decodes
                                                         // as UTF-16 into one label of at most 16 characters.
                                                         // Slot i starts at byte 8 + i*32, so for example
                                                         // slot 3 starts at byte 104. CR/LF and NUL padding
                                                         // are stripped before the label is compared.
-                                                        Array.Copy(SendBytes, 8 + (i * 32), TmpBytes2, 0, 32);
-                                                        TmpMemoList[c].Memo = System.Text.Encoding.Unicode.GetString(TmpBytes2).Replace("\r\n", "").Replace("\0", "");
+                                                        Array.Copy(SendBytes, 8 + (i * 32), memoBytes, 0, 32);
+                                                        TmpMemoList[c].Memo = System.Text.Encoding.Unicode.GetString(memoBytes).Replace("\r\n", "").Replace("\0", "");
                                                         // A single difference from the stored settings is
                                                         // enough to ask the operator later whether to apply
                                                         // the new labels.
@@ -216,7 +216,7 @@ namespace JalneZo
                                         // request is sent for them.
                                         if (Num != 0)
                                         {
-                                            int k3 = 0;
+                                            int memoIndex = 0;
                                             // Groups 1 and 2 start at k = 0 and cover IDs 0 to 15,
                                             // with each ID holding its own list. The other groups
                                             // start at k = 1 and request EndNo pages, so the page
@@ -224,20 +224,20 @@ namespace JalneZo
                                             for (int k = Step; k <= EndNo; k++)
                                             {
                                                 // For groups 1 and 2, every k switches to the next
-                                                // ID's IN or OUT list and resets k3. Groups 3 and up
-                                                // keep k3 across pages, the same way c is kept in
+                                                // ID's IN or OUT list and resets memoIndex. Groups 3 and up
+                                                // keep memoIndex across pages, the same way c is kept in
                                                 // the EldaRa loop.
                                                 if (CntTypeNo == 1)
                                                 {
                                                     TmpMemoList = TmpIOData.MiOX_ID_Data[k].IN;
                                                     TmpMemoList_All = TmpIOData_All.MiOX_ID_Data[k].IN;
-                                                    k3 = 0;
+                                                    memoIndex = 0;
                                                 }
                                                 else if (CntTypeNo == 2)
                                                 {
                                                     TmpMemoList = TmpIOData.MiOX_ID_Data[k].OUT;
                                                     TmpMemoList_All = TmpIOData_All.MiOX_ID_Data[k].OUT;
-                                                    k3 = 0;
+                                                    memoIndex = 0;
                                                 }
                                                 // For MiOX, the second hex byte is either the ID
                                                 // (groups 1 and 2) or the page number (other
@@ -255,14 +255,14 @@ namespace JalneZo
                                                     //Memoに書き込み
                                                     for (int i = 0; i < 32; i++)
                                                     {
-                                                        if (k3 < TmpMemoList.Count)
+                                                        if (memoIndex < TmpMemoList.Count)
                                                         {
-                                                            byte[] TmpBytes2 = new byte[32];
-                                                            Array.Copy(SendBytes, 8 + (i * 32), TmpBytes2, 0, 32);
-                                                            TmpMemoList[k3].Memo = System.Text.Encoding.Unicode.GetString(TmpBytes2).Replace("\r\n", "").Replace("\0", "");
-                                                            if (TmpMemoList_All[k3].Memo != TmpMemoList[k3].Memo)
+                                                            byte[] memoBytes = new byte[32];
+                                                            Array.Copy(SendBytes, 8 + (i * 32), memoBytes, 0, 32);
+                                                            TmpMemoList[memoIndex].Memo = System.Text.Encoding.Unicode.GetString(memoBytes).Replace("\r\n", "").Replace("\0", "");
+                                                            if (TmpMemoList_All[memoIndex].Memo != TmpMemoList[memoIndex].Memo)
                                                                 MemoChkFlag = true;
-                                                            k3++;
+                                                            memoIndex++;
                                                         }
                                                     }
 

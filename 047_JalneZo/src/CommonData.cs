@@ -1221,8 +1221,7 @@ namespace JalneZo
                 }
                 else
                 {
-                    SaveAsCommander cmn = new SaveAsCommander();
-                    cmn.Execute(null);
+                    new SaveAsCommander().Execute(null);
                 }
             }
         }
@@ -1661,7 +1660,7 @@ namespace JalneZo
             int nTmp = 0;
 
             DateTime dt = DateTime.Today;
-            int ntsuki = dt.Day;
+            int nDay = dt.Day;
             switch ((int)dt.DayOfWeek)
             {
                 case 0:
@@ -1693,7 +1692,7 @@ namespace JalneZo
             // 6th gives 12/7 → 1, and Saturday the 7th gives 19/7 = 2.71 → 2. For a month that
             // starts on a Saturday, the 1st stays in week 1: 13/7 → 1. The smallest numerator is 7
             // (the 1st on a Friday), so the result is never below 1.
-            double a = (double)(ntsuki - nTmp + 12) / (double)7;
+            double a = (double)(nDay - nTmp + 12) / 7;
             nNumber = (int)Math.Floor(a);
             return nNumber;
         }
@@ -1723,39 +1722,38 @@ namespace JalneZo
             catch (System.Exception ex)
             {
                 Console.WriteLine(ex.Message + ":stringToDateTime()");
-                string txt = str;
                 // Each part is tried alone with the current culture. The first part that yields a
                 // date other than the default date supplies the date. The first part that yields a
                 // time other than midnight supplies the time. They are joined as "date time" and
                 // parsed once more, so an exact 00:00:00 is never taken from the parts.
-                string[] txtss = txt.Split(' ');
-                string txts = "";
+                string[] parts = str.Split(' ');
+                string joined = "";
 
                 bool bNoDayAdd = false, bNoMinAdd = false;
-                for (int n = 0; n < txtss.Length; n++)
+                for (int n = 0; n < parts.Length; n++)
                 {
                     DateTime dateTimeData;
-                    System.DateTime.TryParse(txtss[n], out dateTimeData);
-                    System.DateTime nulldate = new System.DateTime();
-                    if (nulldate.Date.ToShortDateString() != dateTimeData.Date.ToShortDateString())
+                    System.DateTime.TryParse(parts[n], out dateTimeData);
+                    System.DateTime defaultDate = new System.DateTime();
+                    if (defaultDate.Date.ToShortDateString() != dateTimeData.Date.ToShortDateString())
                     {
                         if (!bNoDayAdd)
                         {
-                            txts += dateTimeData.ToShortDateString() + " ";
+                            joined += dateTimeData.ToShortDateString() + " ";
                             bNoDayAdd = true;
                         }
                     }
-                    if (nulldate.TimeOfDay != dateTimeData.TimeOfDay)
+                    if (defaultDate.TimeOfDay != dateTimeData.TimeOfDay)
                     {
                         if (!bNoMinAdd)
                         {
-                            txts += dateTimeData.TimeOfDay.ToString();
+                            joined += dateTimeData.TimeOfDay.ToString();
                             bNoMinAdd = true;
                         }
                     }
                 }
                 // This TryParse uses the current culture, not info.
-                System.DateTime.TryParse(txts, out dt);
+                System.DateTime.TryParse(joined, out dt);
             }
             return dt;
         }
@@ -3068,21 +3066,21 @@ namespace JalneZo
 
                                         data_Button.Title = strData[1];
                                         data_Button.Index = Convert.ToInt32(strData[2]);
-                                        bool bEtherWrite3 = false;
-                                        int nWin3 = 5;
+                                        bool bEtherWrite_Button = false;
+                                        int nWin_Button = 5;
                                         if (strData.Count<string>() > 10)
                                         {
-                                            bEtherWrite3 = true;
-                                            nWin3 = 30;
+                                            bEtherWrite_Button = true;
+                                            nWin_Button = 30;
                                         }
-                                        data_Button.EtherOutputData.ReadValue(strData, 3, bEtherWrite3);
+                                        data_Button.EtherOutputData.ReadValue(strData, 3, bEtherWrite_Button);
 
-                                        data_Button.WinLocation.Left = Convert.ToDouble(strData[nWin3 + 1]);
-                                        data_Button.WinLocation.Top = Convert.ToDouble(strData[nWin3 + 2]);
-                                        data_Button.WinLocation.Width = Convert.ToDouble(strData[nWin3 + 3]);
-                                        data_Button.WinLocation.Height = Convert.ToDouble(strData[nWin3 + 4]);
+                                        data_Button.WinLocation.Left = Convert.ToDouble(strData[nWin_Button + 1]);
+                                        data_Button.WinLocation.Top = Convert.ToDouble(strData[nWin_Button + 2]);
+                                        data_Button.WinLocation.Width = Convert.ToDouble(strData[nWin_Button + 3]);
+                                        data_Button.WinLocation.Height = Convert.ToDouble(strData[nWin_Button + 4]);
 
-                                        if (Convert.ToInt32(strData[nWin3]) == 1)
+                                        if (Convert.ToInt32(strData[nWin_Button]) == 1)
                                         {
                                             LampMonitorWinFunctionList.Add(nData);
                                         }
@@ -3096,21 +3094,21 @@ namespace JalneZo
                                         // more than 9 fields.
                                         FuncClass_Toggle data_Toggle = new FuncClass_Toggle();
                                         data_Toggle.Title = strData[1];
-                                        bool bEtherWrite2 = false;
-                                        int nWin2 = 4;
+                                        bool bEtherWrite_Toggle = false;
+                                        int nWin_Toggle = 4;
                                         if (strData.Count<string>() > 9)
                                         {
-                                            bEtherWrite2 = true;
-                                            nWin2 = 29;
+                                            bEtherWrite_Toggle = true;
+                                            nWin_Toggle = 29;
                                         }
-                                        data_Toggle.EtherOutputData.ReadValue(strData, 2, bEtherWrite2);
+                                        data_Toggle.EtherOutputData.ReadValue(strData, 2, bEtherWrite_Toggle);
 
-                                        data_Toggle.WinLocation.Left = Convert.ToDouble(strData[nWin2 + 1]);
-                                        data_Toggle.WinLocation.Top = Convert.ToDouble(strData[nWin2 + 2]);
-                                        data_Toggle.WinLocation.Width = Convert.ToDouble(strData[nWin2 + 3]);
-                                        data_Toggle.WinLocation.Height = Convert.ToDouble(strData[nWin2 + 4]);
+                                        data_Toggle.WinLocation.Left = Convert.ToDouble(strData[nWin_Toggle + 1]);
+                                        data_Toggle.WinLocation.Top = Convert.ToDouble(strData[nWin_Toggle + 2]);
+                                        data_Toggle.WinLocation.Width = Convert.ToDouble(strData[nWin_Toggle + 3]);
+                                        data_Toggle.WinLocation.Height = Convert.ToDouble(strData[nWin_Toggle + 4]);
 
-                                        if (Convert.ToInt32(strData[nWin2]) == 1)
+                                        if (Convert.ToInt32(strData[nWin_Toggle]) == 1)
                                         {
                                             LampMonitorWinFunctionList.Add(nData);
                                         }
@@ -3184,17 +3182,17 @@ namespace JalneZo
                                         data_Barcode.BarcodeContent = strData[2];
                                         data_Barcode.Match = Convert.ToInt32(strData[3]);
 
-                                        bool bEtherWrite4 = false;
+                                        bool bEtherWrite_Barcode = false;
                                         // nIOtemp is the first field after the Ether block. It is
                                         // 31 when the line has more than 13 fields and the long
                                         // layout is used, and 4 otherwise.
                                         int nIOtemp = 4;
                                         if (strData.Count<string>() > 13)
                                         {
-                                            bEtherWrite4 = true;
+                                            bEtherWrite_Barcode = true;
                                         }
-                                        data_Barcode.EtherOutputData.ReadValue(strData, 4, bEtherWrite4);
-                                        if(bEtherWrite4)
+                                        data_Barcode.EtherOutputData.ReadValue(strData, 4, bEtherWrite_Barcode);
+                                        if(bEtherWrite_Barcode)
                                         {
                                             nIOtemp = 31;
                                         }
@@ -3213,7 +3211,7 @@ namespace JalneZo
                                         }
 
                                         data_Barcode.ScanOutputOK = Convert.ToInt32(strData[nIOtemp + 4]);
-                                        data_Barcode.ScanAlert.ReadValue(strData, nIOtemp + 5, bEtherWrite4);
+                                        data_Barcode.ScanAlert.ReadValue(strData, nIOtemp + 5, bEtherWrite_Barcode);
                                         
                                         data_Barcode.TxtStatus = Convert.ToInt32(strData[nIOtemp + 32]);
                                         data_Barcode.FixTxtData_Value.ReadValue(strData, nIOtemp + 33);
@@ -3236,12 +3234,12 @@ namespace JalneZo
                                         // with more than 10 fields.
                                         data_SignalOut.CtrlNo = Convert.ToInt32(strData[7]);
                                         data_SignalOut.IO_ONOFFClass.ReadValue(strData, 1);
-                                        bool bEtherWrite5 = false;
+                                        bool bEtherWrite_SignalOut = false;
                                         if (strData.Count<string>() > 10)
                                         {
-                                            bEtherWrite5 = true;
+                                            bEtherWrite_SignalOut = true;
                                         }
-                                        data_SignalOut.EtherOutputData.ReadValue(strData, 8, bEtherWrite5);
+                                        data_SignalOut.EtherOutputData.ReadValue(strData, 8, bEtherWrite_SignalOut);
                                         data = data_SignalOut;
                                         break;
                                     case Common.EM_FUNCTION_POWERPOINT:
@@ -3352,12 +3350,12 @@ namespace JalneZo
                                         data_memoryToCt.MemoryName = strData[1];
                                         data_memoryToCt.Index = Convert.ToInt32(strData[2]);
                                         data_memoryToCt.ONOFF = Convert.ToInt32(strData[3]);
-                                        bool bEtherWrite6 = false;
+                                        bool bEtherWrite_MemoryToCt = false;
                                         if (strData.Count<string>() > 6)
                                         {
-                                            bEtherWrite6 = true;
+                                            bEtherWrite_MemoryToCt = true;
                                         }
-                                        data_memoryToCt.EtherOutputData.ReadValue(strData, 4, bEtherWrite6);
+                                        data_memoryToCt.EtherOutputData.ReadValue(strData, 4, bEtherWrite_MemoryToCt);
                                         data = data_memoryToCt;
                                         break;
                                     case Common.EM_FUNCTION_EXE:
@@ -3405,12 +3403,12 @@ namespace JalneZo
                                         data_ExcelToCt.FixTxtData.ReadValue(strData, 5);
                                         data_ExcelToCt.FixTxtData.Guid = data_ExcelToCt.FunctionGuid;
                                         data_ExcelToCt.DirectValue = strData[7];
-                                        bool bEtherWrite7 = false;
+                                        bool bEtherWrite_ExcelToCt = false;
                                         if (strData.Count<string>() > 10)
                                         {
-                                            bEtherWrite7 = true;
+                                            bEtherWrite_ExcelToCt = true;
                                         }
-                                        data_ExcelToCt.EtherOutputData.ReadValue(strData, 8, bEtherWrite7);
+                                        data_ExcelToCt.EtherOutputData.ReadValue(strData, 8, bEtherWrite_ExcelToCt);
 
                                         if (strData.Count<string>() > 35)
                                         {
@@ -3648,45 +3646,45 @@ namespace JalneZo
                                     // its list throws and fails the load.
                                     switch (Convert.ToInt32(strComment[1]))
                                     {
-                                        case 0://Sio IN
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_IN://Sio IN
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SiO_Data.IN[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
-                                        case 1://Sio OUT
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_OUT://Sio OUT
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SiO_Data.OUT[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
-                                        case 2://Sio FLAG
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_FLAG://Sio FLAG
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SiO_Data.FLAG[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
-                                        case 19://Sio ETHER
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_ETHER://Sio ETHER
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SiO_Data.Ether[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
-                                        case 3://Sio TMR
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_TMR://Sio TMR
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.TMR[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
-                                        case 4://Sio CNT
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_CNT://Sio CNT
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.CNT[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
-                                        case 5://Sio SER/Ser2
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_SER://Sio SER/Ser2
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.SER[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
-                                        case 13://Gl MO_IN
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_MiO_IN://Gl MO_IN
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_IN[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
-                                        case 14://Gl MO_OUT
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_MiO_OUT://Gl MO_OUT
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_OUT[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
-                                        case 15://Gl CHO_FLAG
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_MiO_GFLAG://Gl CHO_FLAG
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_GFLAG[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
-                                        case 16://Loc MO_IN
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_MiO_ID_IN://Loc MO_IN
                                             // For the three local types, field 3 picks the
                                             // MiO_ID_Data block.
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_ID_Data[Convert.ToInt32(strComment[3])].IN[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
-                                        case 17://Loc MO_OUT
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_MiO_ID_OUT://Loc MO_OUT
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_ID_Data[Convert.ToInt32(strComment[3])].OUT[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
-                                        case 18://Loc LO_FLAG
+                                        case (int)Common.EM_ADDRESS_TYPE.EldaRa_STATUS_MiO_ID_FLAG://Loc LO_FLAG
                                             MotoData.m_CommonData.lstCtrlData[Convert.ToInt32(strComment[0])].IOData.MiO_ID_Data[Convert.ToInt32(strComment[3])].FLAG[Convert.ToInt32(strComment[2])].Memo = strComment[4];
                                             break;
                                         case 20://Sio SER2
@@ -4615,11 +4613,11 @@ namespace JalneZo
         {
             // The dialog edits the object GetData returns. It is copied back with DataIn only on
             // OK, and nNo must be a valid index.
-            var Mainwindow = new JalneZo.Wins.FileGenerateWindow();
+            var window = new JalneZo.Wins.FileGenerateWindow();
             FileGenerateClass data = MotoData.m_CommonData.FileGenerateData[nNo].GetData();
-            Mainwindow.DataContext = data;
+            window.DataContext = data;
 
-            if (Mainwindow.ShowDialog().Value == true)
+            if (window.ShowDialog().Value == true)
             {
                 MotoData.m_CommonData.FileGenerateData[nNo].DataIn(data);
             }

@@ -40,16 +40,16 @@ namespace JalneZo
                 bool[] ConnectCheck = new bool[MotoData.m_CommonData.lstCtrlData.Count];
                 try
                 {
-                    List<ControllerSearchClass> temps = new List<ControllerSearchClass>();
+                    List<ControllerSearchClass> stored = new List<ControllerSearchClass>();
                     bool bMacSearch = false;
                     for (int i = 0; i < MotoData.m_CommonData.lstCtrlData.Count; i++)
                     {
-                        ControllerSearchClass temp = new ControllerSearchClass();
-                        temp.IpAdress = MotoData.m_CommonData.lstCtrlData[i].CtrlIPAdress;
-                        temp.Port = MotoData.m_CommonData.lstCtrlData[i].CtrlPort.ToString();
+                        ControllerSearchClass entry = new ControllerSearchClass();
+                        entry.IpAdress = MotoData.m_CommonData.lstCtrlData[i].CtrlIPAdress;
+                        entry.Port = MotoData.m_CommonData.lstCtrlData[i].CtrlPort.ToString();
                         // int.Parse cannot fail here because Port was just produced from
                         // CtrlPort.ToString().
-                        if (!ConnectOnce(temp.IpAdress, int.Parse(temp.Port)))
+                        if (!ConnectOnce(entry.IpAdress, int.Parse(entry.Port)))
                         {
                             bMacSearch = true;
                             // Only a controller with a usable stored hardware address can be found
@@ -64,9 +64,9 @@ namespace JalneZo
                         {
                             ConnectCheck[i] = true;
                         }
-                        // temps gets one entry for every controller, reachable or not, so temps[i]
+                        // stored gets one entry for every controller, reachable or not, so stored[i]
                         // lines up with MacList[i] in the search below.
-                        temps.Add(temp);
+                        stored.Add(entry);
                     }
                     await Task.Delay(200);
                     if (bMacSearch)
@@ -81,8 +81,8 @@ namespace JalneZo
                             {
                                 if (MacList[i] != null)
                                 {
-                                    string[] tmp = temps[i].IpAdress.Split('.');
-                                    string ip = tmp[0] + "." + tmp[1] + "." + tmp[2] + ".0";
+                                    string[] octets = stored[i].IpAdress.Split('.');
+                                    string ip = octets[0] + "." + octets[1] + "." + octets[2] + ".0";
                                     bool bCheck = false;
 
                                     // This finds an existing entry for the subnet. If that entry
@@ -93,7 +93,7 @@ namespace JalneZo
                                     {
                                         if (arpClampSearchlist[a].IpAdress == (ip))
                                         {
-                                            if (!arpClampSearchlist[a].Port.Contains(temps[i].Port))
+                                            if (!arpClampSearchlist[a].Port.Contains(stored[i].Port))
                                             {
                                                 break;
                                             }
@@ -110,7 +110,7 @@ namespace JalneZo
                                         {
                                             if (arpClampSearchlist[a].IpAdress == ip)
                                             {
-                                                arpClampSearchlist[a].AddPort(temps[i].Port);
+                                                arpClampSearchlist[a].AddPort(stored[i].Port);
                                                 bCheck = true;
                                             }
                                         }
@@ -119,38 +119,37 @@ namespace JalneZo
                                             ControllerSearchClass_PortTest cpt = new ControllerSearchClass_PortTest
                                             {
                                                 IpAdress = ip,
-                                                Port = new List<string>() { temps[i].Port }
+                                                Port = new List<string>() { stored[i].Port }
                                             };
                                             arpClampSearchlist.Add(cpt);
                                         }
                                     }
                                 }
                             }
-                            List<ControllerSearchClass> srtIP = new List<ControllerSearchClass>();
+                            List<ControllerSearchClass> found = new List<ControllerSearchClass>();
                             // The search runs once over every subnet and port collected above,
                             // with the whole MacList. The loop only checks that at least one
-                            // address exists and then breaks. If none exists, srtIP stays empty
+                            // address exists and then breaks. If none exists, found stays empty
                             // and no address is updated.
                             for (int i = 0; i < MacList.Count(); i++)
                             {
                                 if (MacList[i] != null)
                                 {
-                                    CTSearchClass cTSearchClass = new CTSearchClass();
-                                    srtIP = cTSearchClass.Search(arpClampSearchlist, MacList);
+                                    found = new CTSearchClass().Search(arpClampSearchlist, MacList);
                                     break;
                                 }
                             }
                             for (int i = 0; i < MotoData.m_CommonData.lstCtrlData.Count; i++)
                             {
-                                for (int l = 0; l < srtIP.Count; l++)
+                                for (int l = 0; l < found.Count; l++)
                                 {
                                     // Search results are normalised by MACMake before comparing,
                                     // so they must match the stored CtrlMacAdress format exactly.
                                     // The first match wins. The controller's IP is then replaced
                                     // and it is marked for connection.
-                                    if (ControllerSearchClass.MACMake(srtIP[l].MacAdress) == MotoData.m_CommonData.lstCtrlData[i].CtrlMacAdress)
+                                    if (ControllerSearchClass.MACMake(found[l].MacAdress) == MotoData.m_CommonData.lstCtrlData[i].CtrlMacAdress)
                                     {
-                                        MotoData.m_CommonData.lstCtrlData[i].CtrlIPAdress = srtIP[l].IpAdress;
+                                        MotoData.m_CommonData.lstCtrlData[i].CtrlIPAdress = found[l].IpAdress;
                                         ConnectCheck[i] = true;
                                         // Assigning DisplayNo to itself has an effect only if the
                                         // setter does something, such as raising a change
@@ -343,11 +342,11 @@ namespace JalneZo
                                             // row 3, column 2. Anything that is not a string, or
                                             // an empty string, counts as a failed share and is
                                             // logged.
-                                            object temp = cExcelMacro.DataRead(((FuncClass_CtToExcel)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc]).FilePath, 1, 3, 2);
+                                            object cell = cExcelMacro.DataRead(((FuncClass_CtToExcel)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc]).FilePath, 1, 3, 2);
                                             string _MemoryName = "";
-                                            if (temp != null)
+                                            if (cell != null)
                                             {
-                                                if (temp.GetType().Name == "String") _MemoryName = (string)temp;
+                                                if (cell.GetType().Name == "String") _MemoryName = (string)cell;
                                             }
                                             if (_MemoryName != null && _MemoryName != "")
                                             {
@@ -431,11 +430,11 @@ namespace JalneZo
                                         {
                                             cExcelMacro = CExcelMacro.GetInstance();
                                             cExcelMacro.Create();
-                                            object temp = cExcelMacro.DataRead(((FuncClass_ExcelToCt)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc]).FilePath, 1, 3, 2);
+                                            object cell = cExcelMacro.DataRead(((FuncClass_ExcelToCt)MotoData.m_CommonData.lstCtrlData[nCtrl].FunctionData[nFunc]).FilePath, 1, 3, 2);
                                             string _MemoryName = "";
-                                            if (temp != null)
+                                            if (cell != null)
                                             {
-                                                if (temp.GetType().Name == "String") _MemoryName = (string)temp;
+                                                if (cell.GetType().Name == "String") _MemoryName = (string)cell;
                                             }
                                             if (_MemoryName != null && _MemoryName != "")
                                             {

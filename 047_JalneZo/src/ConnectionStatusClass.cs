@@ -655,7 +655,7 @@ namespace JalneZo
                         {
                             ASCIIEncoding objEncoding = new ASCIIEncoding();
 
-                            int retry2 = 0;
+                            int retry = 0;
                             do
                             {
                                 try
@@ -720,10 +720,10 @@ namespace JalneZo
                                     return "";
                                 }
 
-                                retry2++;
-                            } while (Result == "" && retry2 < 5);
+                                retry++;
+                            } while (Result == "" && retry < 5);
 
-                            if (Result == "" && 5 <= retry2)
+                            if (Result == "" && 5 <= retry)
                             {
                                 MotoData.m_CommonData.LogOutDisp.LogOut("RecieveData:Recieve fault.", LogoutClass.MessageType.Error);
                                 MotoData.m_CommonData.lstCtrlData[nIdx].Connection = 0;

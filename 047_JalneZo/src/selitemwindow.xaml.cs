@@ -11,7 +11,7 @@ namespace JalneZo
     public partial class SelItemWindow : Window
     {
         // 一時格納用バッファ
-        private object m_tmp;
+        private object m_panel;
 
         // コントローラタイプ格納
         private Common.ControllerDataClass.CtrlTypeNo m_type;
@@ -31,24 +31,24 @@ namespace JalneZo
             {
                 SelItemControl_SiO sio = new SelItemControl_SiO(nCtNo);
                 // MiO/SiOユーザーコントロールセット
-                m_tmp = sio;
+                m_panel = sio;
                 // The chosen panel is always the only child of grd, which Window_ContentRendered
                 // relies on when it reads Children[0].
-                grd.Children.Add((SelItemControl_SiO)m_tmp);
+                grd.Children.Add((SelItemControl_SiO)m_panel);
             }
             // SiOXの場合
             else if (m_type == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
             {
                 SelItemControl_EldaRa eldara = new SelItemControl_EldaRa(nCtNo);
-                m_tmp = eldara;
-                grd.Children.Add((SelItemControl_EldaRa)m_tmp);
+                m_panel = eldara;
+                grd.Children.Add((SelItemControl_EldaRa)m_panel);
             }
             // MiOXの場合
             else if (m_type == Common.ControllerDataClass.CtrlTypeNo.MiOX)
             {
                 SelItemControl_MiOX miox = new SelItemControl_MiOX(nCtNo);
-                m_tmp = miox;
-                grd.Children.Add((SelItemControl_MiOX)m_tmp);
+                m_panel = miox;
+                grd.Children.Add((SelItemControl_MiOX)m_panel);
                 // The MiOX panel needs a larger window than the size set in XAML.
                 Width = 500;
                 Height = 550;
@@ -58,8 +58,8 @@ namespace JalneZo
             {
                 SelItemControl_MiO mio = new SelItemControl_MiO(nCtNo);
                 // MiO/SiOユーザーコントロールセット
-                m_tmp = mio;
-                grd.Children.Add((SelItemControl_MiO)m_tmp);
+                m_panel = mio;
+                grd.Children.Add((SelItemControl_MiO)m_panel);
             }
         }
 

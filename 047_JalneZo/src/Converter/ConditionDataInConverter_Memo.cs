@@ -36,10 +36,10 @@ namespace JalneZo.Converter
             // yields an empty string.
             switch ((int)values[0])
             {
-                case 0 :
-                    // A CtrlType of 0 is handled the same as EldaRa. Both read SiO_Data by signal
+                case (int)Common.DataTypeClass.Input :
+                    // A SiO controller is handled the same as EldaRa. Both read SiO_Data by signal
                     // index alone and ignore values[2].
-                    if (MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == 0 || MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
+                    if (MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.SiO || MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
                     {
                         if (0 <= (int)values[1] && (int)values[1] < MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].IOData.SiO_Data.IN.Count)
                         {
@@ -62,7 +62,7 @@ namespace JalneZo.Converter
                     }
                     else 
                     {
-                        // Every type other than 0, EldaRa or MiOX reads MiO_ID_Data, using the same
+                        // Every type other than SiO, EldaRa or MiOX reads MiO_ID_Data, using the same
                         // one-based ID rule.
                         if ((int)values[2] > 0)
                         {
@@ -76,8 +76,8 @@ namespace JalneZo.Converter
                     break;
                 // Output signals use the same three-way branching as inputs, but read the OUT
                 // lists.
-                case 1:
-                    if (MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == 0 || MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
+                case (int)Common.DataTypeClass.Output:
+                    if (MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.SiO || MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
                     {
                         if (0 <= (int)values[1] && (int)values[1] < MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].IOData.SiO_Data.OUT.Count)
                         {
@@ -106,8 +106,8 @@ namespace JalneZo.Converter
                     }
                     break;
                 // Flags use the same branching again, reading the FLAG lists.
-                case 2:
-                    if (MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == 0 || MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
+                case (int)Common.DataTypeClass.Flag:
+                    if (MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.SiO || MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
                     {
                         if (0 <= (int)values[1] && (int)values[1] < MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].IOData.SiO_Data.FLAG.Count)
                         {
@@ -137,25 +137,25 @@ namespace JalneZo.Converter
                     break;
                 // Kinds 15, 13, 14 and 21 are indexed by the signal number only. values[2] is not
                 // used for them.
-                case 15:
+                case (int)Common.DataTypeClass.GFlag:
                     if (0 <= (int)values[1] && (int)values[1] < MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].IOData.MiO_GFLAG.Count)
                     {
                         result = MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].IOData.MiO_GFLAG[(int)values[1]].Memo;
                     }
                     break;
-                case 13:
+                case (int)Common.DataTypeClass.MiO_Input:
                     if (0 <= (int)values[1] && (int)values[1] < MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].IOData.MiO_IN.Count)
                     {
                         result = MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].IOData.MiO_IN[(int)values[1]].Memo;
                     }
                     break;
-                case 14:
+                case (int)Common.DataTypeClass.MiO_Output:
                     if (0 <= (int)values[1] && (int)values[1] < MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].IOData.MiO_OUT.Count)
                     {
                         result = MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].IOData.MiO_OUT[(int)values[1]].Memo;
                     }
                     break;
-                case 21:
+                case (int)Common.DataTypeClass.GFlag2:
                     if (0 <= (int)values[1] && (int)values[1] < MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].IOData.MiOX_FLAG.Count)
                     {
                         result = MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].IOData.MiOX_FLAG[(int)values[1]].Memo;

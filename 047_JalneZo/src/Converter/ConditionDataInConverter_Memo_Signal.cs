@@ -43,8 +43,8 @@ namespace JalneZo.Converter
                 {
                     // values[2] is a one-based ID for the MiOX and MiO branches. For example, ID 3
                     // reads position 2 of the ID data list.
-                    case 0:
-                        if (MotoData.m_CommonData.lstCtrlData[ctrlNo].CtrlType == 0 || MotoData.m_CommonData.lstCtrlData[ctrlNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
+                    case (int)Common.DataTypeClass.Input:
+                        if (MotoData.m_CommonData.lstCtrlData[ctrlNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.SiO || MotoData.m_CommonData.lstCtrlData[ctrlNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
                         {
                             if (0 <= signalNo && signalNo < MotoData.m_CommonData.lstCtrlData[ctrlNo].IOData.SiO_Data.IN.Count)
                             {
@@ -75,8 +75,8 @@ namespace JalneZo.Converter
                             }
                         }
                         break;
-                    case 1:
-                        if (MotoData.m_CommonData.lstCtrlData[ctrlNo].CtrlType == 0 || MotoData.m_CommonData.lstCtrlData[ctrlNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
+                    case (int)Common.DataTypeClass.Output:
+                        if (MotoData.m_CommonData.lstCtrlData[ctrlNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.SiO || MotoData.m_CommonData.lstCtrlData[ctrlNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
                         {
                             if (0 <= signalNo && signalNo < MotoData.m_CommonData.lstCtrlData[ctrlNo].IOData.SiO_Data.OUT.Count)
                             {
@@ -105,9 +105,9 @@ namespace JalneZo.Converter
                         }
                         break;
                     // Unlike the current-tab converter, flags here have no separate MiOX branch.
-                    // Every type other than 0 or EldaRa reads MiO_ID_Data.
-                    case 2:
-                        if (MotoData.m_CommonData.lstCtrlData[ctrlNo].CtrlType == 0 || MotoData.m_CommonData.lstCtrlData[ctrlNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
+                    // Every type other than SiO or EldaRa reads MiO_ID_Data.
+                    case (int)Common.DataTypeClass.Flag:
+                        if (MotoData.m_CommonData.lstCtrlData[ctrlNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.SiO || MotoData.m_CommonData.lstCtrlData[ctrlNo].CtrlType == Common.ControllerDataClass.CtrlTypeNo.EldaRa)
                         {
                             if (0 <= signalNo && signalNo < MotoData.m_CommonData.lstCtrlData[ctrlNo].IOData.SiO_Data.FLAG.Count)
                             {
@@ -126,25 +126,25 @@ namespace JalneZo.Converter
                         }
                         break;
                     // Kinds 15, 13, 14 and 21 read the per-controller lists by signal number only.
-                    case 15:
+                    case (int)Common.DataTypeClass.GFlag:
                         if (0 <= signalNo && signalNo < MotoData.m_CommonData.lstCtrlData[ctrlNo].IOData.MiO_GFLAG.Count)
                         {
                             result = MotoData.m_CommonData.lstCtrlData[ctrlNo].IOData.MiO_GFLAG[signalNo].Memo;
                         }
                         break;
-                    case 13:
+                    case (int)Common.DataTypeClass.MiO_Input:
                         if (0 <= signalNo && signalNo < MotoData.m_CommonData.lstCtrlData[ctrlNo].IOData.MiO_IN.Count)
                         {
                             result = MotoData.m_CommonData.lstCtrlData[ctrlNo].IOData.MiO_IN[signalNo].Memo;
                         }
                         break;
-                    case 14:
+                    case (int)Common.DataTypeClass.MiO_Output:
                         if (0 <= signalNo && signalNo < MotoData.m_CommonData.lstCtrlData[ctrlNo].IOData.MiO_OUT.Count)
                         {
                             result = MotoData.m_CommonData.lstCtrlData[ctrlNo].IOData.MiO_OUT[signalNo].Memo;
                         }
                         break;
-                    case 21:
+                    case (int)Common.DataTypeClass.GFlag2:
                         if (0 <= signalNo && signalNo < MotoData.m_CommonData.lstCtrlData[ctrlNo].IOData.MiOX_FLAG.Count)
                         {
                             result = MotoData.m_CommonData.lstCtrlData[ctrlNo].IOData.MiOX_FLAG[signalNo].Memo;

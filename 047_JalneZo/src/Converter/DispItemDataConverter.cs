@@ -67,8 +67,7 @@ namespace JalneZo.Converter
         }
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            var strlist = value.ToString().Split(':');
-            return strlist;
+            return value.ToString().Split(':');
         }
         #endregion
     }
@@ -113,8 +112,7 @@ namespace JalneZo.Converter
         }
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            var strlist = value.ToString().Split(':');
-            return strlist;
+            return value.ToString().Split(':');
         }
         #endregion
     }
@@ -159,8 +157,7 @@ namespace JalneZo.Converter
         }
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            var strlist = value.ToString().Split(':');
-            return strlist;
+            return value.ToString().Split(':');
         }
         #endregion
     }
@@ -289,8 +286,7 @@ namespace JalneZo.Converter
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            var strlist = value.ToString().Split(':');
-            return strlist;
+            return value.ToString().Split(':');
         }
 
         #endregion
@@ -359,8 +355,7 @@ namespace JalneZo.Converter
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            var strlist = value.ToString().Split(':');
-            return strlist;
+            return value.ToString().Split(':');
         }
 
         #endregion
@@ -459,8 +454,7 @@ namespace JalneZo.Converter
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            var strlist = value.ToString().Split(':');
-            return strlist;
+            return value.ToString().Split(':');
         }
 
         #endregion
@@ -533,8 +527,7 @@ namespace JalneZo.Converter
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            var strlist = value.ToString().Split(':');
-            return strlist;
+            return value.ToString().Split(':');
         }
 
         #endregion

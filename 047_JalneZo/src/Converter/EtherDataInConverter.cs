@@ -55,8 +55,7 @@ namespace JalneZo.Converter
         /// </summary>
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            var strlist = value.ToString().Split(':');
-            return strlist;
+            return value.ToString().Split(':');
         }
 
         #endregion
@@ -98,8 +97,7 @@ namespace JalneZo.Converter
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            var strlist = value.ToString().Split(':');
-            return strlist;
+            return value.ToString().Split(':');
         }
 
         #endregion

@@ -69,8 +69,7 @@ namespace JalneZo.Converter
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            var strlist = value.ToString().Split(':');
-            return strlist;
+            return value.ToString().Split(':');
         }
 
         #endregion
@@ -138,8 +137,7 @@ namespace JalneZo.Converter
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
-            var strlist = value.ToString().Split(':');
-            return strlist;
+            return value.ToString().Split(':');
         }
 
         #endregion

@@ -61,33 +61,26 @@ namespace JalneZo.Themes.CustomControls.Function_Window
             
             base.OnApplyTemplate();
 
-            var button1 = GetTemplateChild("btnUpdateAll") as Button;
-            button1.Click += button1_Click;
-            btnAll = button1;
+            btnAll = GetTemplateChild("btnUpdateAll") as Button;
+            btnAll.Click += BtnUpdateAll_Click;
 
-            var button2 = GetTemplateChild("btnUpdate") as Button;
-            button2.Click += button2_Click;
-            btnOnly = button2;
+            btnOnly = GetTemplateChild("btnUpdate") as Button;
+            btnOnly.Click += BtnUpdate_Click;
 
-            var button3 = GetTemplateChild("btnUpdateCancel") as Button;
-            button3.Click += button3_Click;
-            btnCancel = button3;
+            btnCancel = GetTemplateChild("btnUpdateCancel") as Button;
+            btnCancel.Click += BtnUpdateCancel_Click;
 
-            var lblbyte = GetTemplateChild("byte") as Label;
-            this.lblbyte = lblbyte;
+            lblbyte = GetTemplateChild("byte") as Label;
 
-            var button5 = GetTemplateChild("btnClear") as Button;
-            button5.Click += Btn_Click;
-            btnDelete = button5;
+            btnDelete = GetTemplateChild("btnClear") as Button;
+            btnDelete.Click += BtnClear_Click;
 
 
-            var button8 = GetTemplateChild("btnNew") as Button;
-            button8.Click += button4_Click;
-            btnClaer = button8;
+            btnClaer = GetTemplateChild("btnNew") as Button;
+            btnClaer.Click += BtnNew_Click;
 
-            var button6 = GetTemplateChild("btnSave") as Button;
-            button6.Click += button5_Click;
-            btnSave = button6;
+            btnSave = GetTemplateChild("btnSave") as Button;
+            btnSave.Click += BtnSave_Click;
             dataGrid = GetTemplateChild("GridData") as UserDataGrid;
             // The grid's DataContext must be a FuncClass_Display; its CtNo picks the controller
             // entry used by every later read.
@@ -96,7 +89,7 @@ namespace JalneZo.Themes.CustomControls.Function_Window
             datacontext = (Common.FuncClass_Display)lblbyte.DataContext;
         }
 
-        private void Btn_Click(object sender, RoutedEventArgs e)
+        private void BtnClear_Click(object sender, RoutedEventArgs e)
         {
             if (MessageBox.Show(App.GetWord("SDカードのデータを初期化します。よろしいですか？") + "\r\n" + App.GetWord("コントローラのRUNがSTOPし、他のすべての通信が停止します。"), "", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation, MessageBoxResult.Cancel) == MessageBoxResult.OK)
             {
@@ -114,7 +107,7 @@ namespace JalneZo.Themes.CustomControls.Function_Window
         /// <summary>
         /// Full read: starts at record 0 with a fresh list, so rows already loaded are dropped.
         /// </summary>
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void BtnUpdateAll_Click(object sender, RoutedEventArgs e)
         {
             nRow = 0;
             strReceiveData = new List<string>();
@@ -125,7 +118,7 @@ namespace JalneZo.Themes.CustomControls.Function_Window
         /// Resume: starts at the grid's row count and appends to the grid's own list, so rows
         /// already loaded are kept.
         /// </summary>
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void BtnUpdate_Click(object sender, RoutedEventArgs e)
         {
             nRow = dataGrid.DataRows();
             strReceiveData = dataGrid.strReceiveData;
@@ -136,12 +129,12 @@ namespace JalneZo.Themes.CustomControls.Function_Window
         /// Only raises the flag; the read loop sees it before the next part request and returns
         /// what it has so far.
         /// </summary>
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void BtnUpdateCancel_Click(object sender, RoutedEventArgs e)
         {
             bRead = false;
         }
 
-        private void button4_Click(object sender, RoutedEventArgs e)
+        private void BtnNew_Click(object sender, RoutedEventArgs e)
         {
             if (MessageBox.Show(App.GetWord("読込んだデータを初期化します。よろしいですか？"), "", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation, MessageBoxResult.Cancel) == MessageBoxResult.OK)
             {
@@ -151,7 +144,7 @@ namespace JalneZo.Themes.CustomControls.Function_Window
             }
         }
 
-        private void button5_Click(object sender, RoutedEventArgs e)
+        private void BtnSave_Click(object sender, RoutedEventArgs e)
         {
             // Saving is refused when nothing has been read, so no empty file is written.
             if (strReceiveData.Count == 0)
@@ -833,8 +826,7 @@ namespace JalneZo.Themes.CustomControls.Function_Window
                                 
                                 if ( RecvData.Count() > 0 &&  RecvData[0] != 0)
                                 {
-                                    var utf = new UTF8Encoding();
-                                    cmdreceive = utf.GetString(RecvData);
+                                    cmdreceive = new UTF8Encoding().GetString(RecvData);
                                 }
 
                             }
@@ -868,15 +860,15 @@ namespace JalneZo.Themes.CustomControls.Function_Window
                                         continue;
                                     }
 
-                                    string s2 = cmdreceive.Substring(4, nNull - 4);
+                                    string partText = cmdreceive.Substring(4, nNull - 4);
 
-                                    stb.Append(s2);
+                                    stb.Append(partText);
 
-                                    int nn = cmdreceive.IndexOf('\r');
+                                    int nCr = cmdreceive.IndexOf('\r');
                                     // The character just before the CR is the "more parts follow"
                                     // flag: "1" means read the next part, anything else ends the
                                     // record.
-                                    if (cmdreceive.Substring(nn - 1, 1) == "1")
+                                    if (cmdreceive.Substring(nCr - 1, 1) == "1")
                                     {
                                         Part++;
                                         continue;

@@ -18,8 +18,8 @@ namespace JalneZo.Themes.CustomControls.Function_Window
 
             // The template must contain parts named "txt" and "grd". If either is missing, the
             // as-cast gives null and wiring the handler throws.
-            TextBox TxtPort = this.GetTemplateChild("txt") as TextBox;
-            TxtPort.PreviewKeyDown += Txtxt_KeyDown;
+            TextBox txt = this.GetTemplateChild("txt") as TextBox;
+            txt.PreviewKeyDown += Txt_KeyDown;
 
             DataGrid grd = this.GetTemplateChild("grd") as DataGrid;
             grd.SelectionChanged += Data_SelectionChanged;
@@ -36,7 +36,7 @@ namespace JalneZo.Themes.CustomControls.Function_Window
 
             grd.ScrollIntoView(grd.SelectedItem);
         }
-        private void Txtxt_KeyDown(object sender, KeyEventArgs e)
+        private void Txt_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Enter || e.Key == Key.Tab)
             {
@@ -46,7 +46,7 @@ namespace JalneZo.Themes.CustomControls.Function_Window
                     e.Handled = true;
                 }
 
-                ((FuncClass_EtherWrite)this.DataContext).CommandEtherParaUpdate.Execute((FuncClass_EtherWrite)this.DataContext);
+                ((FuncClass_EtherWrite)this.DataContext).CommandEtherParaUpdate.Execute(this.DataContext);
 
                 ((TextBox)sender).Focus();
                 ((TextBox)sender).SelectAll();

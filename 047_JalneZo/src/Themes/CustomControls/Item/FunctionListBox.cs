@@ -177,7 +177,7 @@ namespace JalneZo.Themes.CustomControls.Item
         /// Set only when a press starts on a DragBorder while disconnected; every drag and drop
         /// step checks it.
         /// </summary>
-        bool bOK = false;
+        bool bDragReady = false;
         private DragAdorner dragGhost;
 
         static FunctionListBox()
@@ -204,9 +204,9 @@ namespace JalneZo.Themes.CustomControls.Item
             // Item-level mouse handlers and the context menu are installed through a new container
             // style, which replaces any ItemContainerStyle set earlier.
             Style style = new Style(typeof(ListBoxItem));
-            style.Setters.Add(new EventSetter(ListBoxItem.PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(FunctionListBox_PreviewMouseLeftButtonDown1)));
+            style.Setters.Add(new EventSetter(ListBoxItem.PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(FunctionListBox_PreviewMouseLeftButtonDown)));
             style.Setters.Add(new EventSetter(ListBoxItem.PreviewMouseLeftButtonUpEvent, new MouseButtonEventHandler(FunctionListBox_PreviewMouseLeftButtonUp)));
-            style.Setters.Add(new EventSetter(ListBoxItem.PreviewMouseMoveEvent, new MouseEventHandler(FunctionListBox_PreviewMouseMove1)));
+            style.Setters.Add(new EventSetter(ListBoxItem.PreviewMouseMoveEvent, new MouseEventHandler(FunctionListBox_PreviewMouseMove)));
             style.Setters.Add(new EventSetter(ListBoxItem.QueryContinueDragEvent, new QueryContinueDragEventHandler(FunctionListBox_QueryContinueDrag)));
 
             // リストアイテムのコンテキストメニュー
@@ -287,13 +287,13 @@ namespace JalneZo.Themes.CustomControls.Item
         /// </summary>
         private void FunctionListBox_Drop(object sender, DragEventArgs e)
         {
-            if (bOK == true)
+            if (bDragReady == true)
             {
                 var sourcePoint = e.GetPosition(listBox);
                 var droppedData = e.Data.GetData(typeof(ListBoxItem)) as ListBoxItem;
                 if (droppedData == null)
                 {
-                    bOK = false;
+                    bDragReady = false;
                     return;
                 }
                 // ドラッグ元のアイテムを削除してドロップした位置への挿入は、
@@ -322,7 +322,7 @@ namespace JalneZo.Themes.CustomControls.Item
                             // 挿入indexを、求めたドラッグ先のindexと同じにするか1減らすかを分け、
                             // ドラッグ先のアイテムの前に、ドラッグ元のアイテムを挿入する
                             MotoData.m_CommonData.lstCtrlData[MotoData.m_CommonData.TabDisplayData.DisplayNo].FunctionData.Move(oldIndex, oldIndex < i ? i - 1 : i);
-                            bOK = false;
+                            bDragReady = false;
                             return;
                         }
                     }
@@ -335,7 +335,7 @@ namespace JalneZo.Themes.CustomControls.Item
             }
             // Clears the flag on every path so the next drag must start from a fresh press on a
             // DragBorder.
-            bOK = false;
+            bDragReady = false;
             Console.WriteLine(false);
         }
 
@@ -346,7 +346,7 @@ namespace JalneZo.Themes.CustomControls.Item
             // the list's top-left.
             if (dragGhost != null)
             {
-                if(bOK == true)
+                if(bDragReady == true)
                 {
                     // カーソルの位置を取得して、dragGhostの位置を再設定
                     Point mosPos = CursorInfo.GetNowPosition(Window.GetWindow(this));
@@ -363,11 +363,11 @@ namespace JalneZo.Themes.CustomControls.Item
         /// Starts the drag after the pointer has moved past the system drag distance while the
         /// button is still held on the same item.
         /// </summary>
-        private void FunctionListBox_PreviewMouseMove1(object sender, MouseEventArgs e)
+        private void FunctionListBox_PreviewMouseMove(object sender, MouseEventArgs e)
         {
             try
             {
-                if (bOK == true)
+                if (bDragReady == true)
                 {
                     var li = sender as ListBoxItem;
                     // ドラッグ中にゴースト作成。
@@ -409,12 +409,12 @@ namespace JalneZo.Themes.CustomControls.Item
         /// The press point and item are always recorded; only the flag depends on the DragBorder
         /// and connection checks.
         /// </summary>
-        private void FunctionListBox_PreviewMouseLeftButtonDown1(object sender, MouseButtonEventArgs e)
+        private void FunctionListBox_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // ドラッグ中のゴースト作成に必要な情報を取得
             if (e.OriginalSource.GetType().Name == "DragBorder" && MotoData.m_CommonData.ConnectionStatusData.Connect == false)
             {
-                bOK = true;
+                bDragReady = true;
                 Console.WriteLine(true);
             }
             dragItem = sender as ListBoxItem;
@@ -423,7 +423,7 @@ namespace JalneZo.Themes.CustomControls.Item
 
         private void FunctionListBox_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            bOK = false;
+            bDragReady = false;
             Console.WriteLine(false);
         }
     }
