@@ -73,9 +73,9 @@ internal abstract class BinaryViewBase<T> : BinaryViewImpl<T, T, T>
 		get { return true; }
 	}
 
-	private IEnumerable<TItem> Join<TItem, TKey>(PropertyDescriptorCollection a, PropertyDescriptorCollection b, Func<TItem, TKey> func, Func<TItem, TItem, TItem> c2)
+	private IEnumerable<TItem> Join<TItem, TKey>(PropertyDescriptorCollection first, PropertyDescriptorCollection second, Func<TItem, TKey> keySelector, Func<TItem, TItem, TItem> resultSelector)
 	{
-		return a.Cast<TItem>().Join(b.Cast<TItem>(), func, func, c2);
+		return first.Cast<TItem>().Join(second.Cast<TItem>(), keySelector, keySelector, resultSelector);
 	}
 
 	/// <summary>
@@ -102,9 +102,9 @@ internal abstract class BinaryViewBase<T> : BinaryViewImpl<T, T, T>
 		get { return FirstArg.View.ItemsAreEnhanced && SecondArg.View.ItemsAreEnhanced; }
 	}
 
-	public override void InitUpdaterProperties(PropertyBinding[] r)
+	public override void InitUpdaterProperties(PropertyBinding[] properties)
 	{
-		FirstArg.View.InitUpdaterProperties(r);
+		FirstArg.View.InitUpdaterProperties(properties);
 	}
 
 	public override Func<T> CreateNewItem

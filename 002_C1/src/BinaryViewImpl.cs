@@ -212,11 +212,11 @@ internal abstract class BinaryViewImpl<TFirst, TSecond, TResult> : ViewImpl<TRes
 		}
 	}
 
-	internal override void ValidateAnyway(bool force)
+	internal override void ValidateAnyway(bool suppressItemValidation)
 	{
-		FirstArg.View2.ValidateAnyway(force);
-		SecondArg.View2.ValidateAnyway(force);
-		base.ValidateAnyway(force);
+		FirstArg.View2.ValidateAnyway(suppressItemValidation);
+		SecondArg.View2.ValidateAnyway(suppressItemValidation);
+		base.ValidateAnyway(suppressItemValidation);
 	}
 
 	internal override void TraceSources()
@@ -224,16 +224,16 @@ internal abstract class BinaryViewImpl<TFirst, TSecond, TResult> : ViewImpl<TRes
 		base.TraceSources();
 	}
 
-	public override void InitUpdaterProperties(PropertyBinding[] related)
+	public override void InitUpdaterProperties(PropertyBinding[] properties)
 	{
 		// With no update-target side, edits cannot be routed to a source, so the bound properties
 		// are made read-only.
 		if (Side == SortDirection2.Unsorted)
 		{
-			ViewImpl.MakeNonUpdatable(related);
+			ViewImpl.MakeNonUpdatable(properties);
 			return;
 		}
-		(Transformation as LiveQuery<TFirst, TSecond, TResult>).InitializeWith(UpdateTarget, Side, related);
+		(Transformation as LiveQuery<TFirst, TSecond, TResult>).InitializeWith(UpdateTarget, Side, properties);
 	}
 
 	internal override ViewImpl UpdateTarget

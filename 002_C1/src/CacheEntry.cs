@@ -75,12 +75,12 @@ internal class CacheEntry<T> : System.IEquatable<CacheEntry<T>> {
   return Equals((CacheEntry<T>) obj);
  }
  public override int GetHashCode() {
-  int aw = 0;
-  if (Store!=null) aw = Store.GetHashCode();
+  int hash = 0;
+  if (Store!=null) hash = Store.GetHashCode();
   // Combines the same three fields Equals compares, keeping equal entries in one hash bucket.
-  aw = aw * 397 ^ Version.GetHashCode();
-  aw = aw * 397 ^ Kind.GetHashCode();
-  return aw;
+  hash = hash * 397 ^ Version.GetHashCode();
+  hash = hash * 397 ^ Kind.GetHashCode();
+  return hash;
  }
  public static bool operator == (CacheEntry<T> left, CacheEntry<T> right) {
   return object.Equals(left, right);

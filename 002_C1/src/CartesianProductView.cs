@@ -442,7 +442,7 @@ internal class CartesianProductView<TFirst, TSecond, TResult> : CartesianProduct
         return this.firstSide.Count + this.newItems.Count;
     }
 
-    internal override void ValidateAnyway(bool deep)
+    internal override void ValidateAnyway(bool suppressItemValidation)
     {
         // Maintenance runs before verifying, so pending changes do not show up as count
         // mismatches.
@@ -452,6 +452,6 @@ internal class CartesianProductView<TFirst, TSecond, TResult> : CartesianProduct
         this.secondSide.Verify();
         this.newItems.Verify();
 
-        base.ValidateAnyway(deep);
+        base.ValidateAnyway(suppressItemValidation);
     }
 }

@@ -31,8 +31,8 @@ internal class ChangeTracker<T> : Dictionary<Row<T>, ChangeTracker<T>.TrackedEnt
 
 	public bool HasChangeType(Row<T> row, ChangeKind updateType)
 	{
-		TrackedEntry upd;
-		return TryGetValue(row, out upd) && upd.ChangeType == updateType;
+		TrackedEntry entry;
+		return TryGetValue(row, out entry) && entry.ChangeType == updateType;
 	}
 
 	/// <summary>
@@ -40,12 +40,12 @@ internal class ChangeTracker<T> : Dictionary<Row<T>, ChangeTracker<T>.TrackedEnt
 	/// </summary>
 	public PendingUpdate GetPending(Row<T> row)
 	{
-		TrackedEntry upd;
-		if (!TryGetValue(row, out upd))
+		TrackedEntry entry;
+		if (!TryGetValue(row, out entry))
 			return null;
 
-		if (upd.ChangeType == ChangeKind.Added || upd.ChangeType == ChangeKind.Changed)
-			return new PendingUpdate(upd.ChangeType == ChangeKind.Added, upd.Value);
+		if (entry.ChangeType == ChangeKind.Added || entry.ChangeType == ChangeKind.Changed)
+			return new PendingUpdate(entry.ChangeType == ChangeKind.Added, entry.Value);
 
 		return null;
 	}
@@ -61,16 +61,16 @@ internal class ChangeTracker<T> : Dictionary<Row<T>, ChangeTracker<T>.TrackedEnt
 	/// <summary>
 	/// The pending update is output whenever the row is tracked, even when the result is false.
 	/// </summary>
-	public bool TryGetRemoval(Row<T> row, out PendingUpdate mod)
+	public bool TryGetRemoval(Row<T> row, out PendingUpdate pending)
 	{
-		mod = null;
-		TrackedEntry upd;
-		if (!TryGetValue(row, out upd))
+		pending = null;
+		TrackedEntry entry;
+		if (!TryGetValue(row, out entry))
 			return false;
 
-		mod = upd.Pending;
+		pending = entry.Pending;
 
-		return upd.ChangeType == ChangeKind.Removed;
+		return entry.ChangeType == ChangeKind.Removed;
 	}
 
 	/// <summary>
@@ -98,10 +98,10 @@ internal class ChangeTracker<T> : Dictionary<Row<T>, ChangeTracker<T>.TrackedEnt
 		foreach (var pair in this)
 		{
 			var row = new ListChangeRow<T>(pair.Key, pair.Value.ChangeType, -1, pair.Value.Value, pair.Value.Info);
-			var mod = pair.Value.Pending;
-			if (mod != null)
+			var pending = pair.Value.Pending;
+			if (pending != null)
 			{
-				var update = new ListChangeRow<T>(row.Source, mod.IsPrimary ? ChangeKind.Added : ChangeKind.Changed, -1, mod.Payload, row.Metadata);
+				var update = new ListChangeRow<T>(row.Source, pending.IsPrimary ? ChangeKind.Added : ChangeKind.Changed, -1, pending.Payload, row.Metadata);
 				yield return update;
 			}
 			else

@@ -48,7 +48,7 @@ internal sealed class EditableItemView<W, V, X> : GroupViewBase<W, V, X, Editabl
 		return ConvertValue(SourceView.CreateNewItem());
 	}
 
-	public override void AddItem(Row<W> row, bool reset, W value)
+	public override void UpdateItem(Row<W> row, bool reset, W value)
 	{
 		int itemIndex = IndexOf(row);
 		if (itemIndex == -1)

@@ -348,8 +348,8 @@ internal class EnhancedTypeFactory
 			CreateToStringImplementation(typeBuilder, getHelper);
 
 			//Mark the type with the added properties and implement ICustomAttributeProvider.
-			IEnumerable<Tuple<string, Type>> pt = this.GetColumns(key);
-			CreatePropertyListImpl(typeBuilder, pt, getHelper);
+			IEnumerable<Tuple<string, Type>> columns = this.GetColumns(key);
+			CreatePropertyListImpl(typeBuilder, columns, getHelper);
 
 			// Forward the constructors of the base type whose parameter types are public.
 			foreach (ConstructorInfo ctor in key.SourceType.GetConstructors()) {
@@ -559,33 +559,33 @@ internal class EnhancedTypeFactory
 			baseOnPropertyMethod = makeILPRCMethod("OnPropertyChanged");
 		}
 
-		private MethodInfo CreateAddOrRemoveEvent(TypeBuilder typeBuilder, MethodInfo m, bool add, MethodInfo prop)
+		private MethodInfo CreateAddOrRemoveEvent(TypeBuilder typeBuilder, MethodInfo baseAccessor, bool add, MethodInfo getHelper)
 		{
-			ParameterInfo parameterInfo = m.GetParameters().Single();
-			var attributes = FindAttributes(m);
-			MethodBuilder method = typeBuilder.DefineMethod(m.Name, attributes, m.ReturnType, new Type[] { parameterInfo.ParameterType });
+			ParameterInfo parameterInfo = baseAccessor.GetParameters().Single();
+			var attributes = FindAttributes(baseAccessor);
+			MethodBuilder method = typeBuilder.DefineMethod(baseAccessor.Name, attributes, baseAccessor.ReturnType, new Type[] { parameterInfo.ParameterType });
 			method.DefineParameter(1, ParameterAttributes.None, "value");
 			var il = method.GetILGenerator();
 			il.Emit(OpCodes.Ldarg_0);
 			// The handler is added to or removed from the helper first and then passed to the base
 			// accessor.
-			il.Emit(OpCodes.Call, prop);
+			il.Emit(OpCodes.Call, getHelper);
 			il.Emit(OpCodes.Ldarg_1);
-			var baseMethod = add ? "add_PropertyChanged" : "remove_PropertyChanged";
-			il.Emit(OpCodes.Call, prop.ReturnType.GetMethod(baseMethod));
+			var helperMethod = add ? "add_PropertyChanged" : "remove_PropertyChanged";
+			il.Emit(OpCodes.Call, getHelper.ReturnType.GetMethod(helperMethod));
 			il.Emit(OpCodes.Ldarg_0);
 			il.Emit(OpCodes.Ldarg_1);
-			il.Emit(OpCodes.Call, m);
+			il.Emit(OpCodes.Call, baseAccessor);
 			il.Emit(OpCodes.Ret);
 			return method;
 		}
 
-		private void CreatePropertyListImpl(TypeBuilder typeBuilder, IEnumerable<Tuple<string, Type>> pt, MethodInfo getHelper)
+		private void CreatePropertyListImpl(TypeBuilder typeBuilder, IEnumerable<Tuple<string, Type>> columns, MethodInfo getHelper)
 		{
 			var cab = new CustomAttributeBuilder(typeof(EnhancedObjectAttribute).GetConstructors().Single(),
 				new object[] {
-					pt.Select(r => r.Item1).ToArray(),
-					pt.Select(r => r.Item2).ToArray()
+					columns.Select(r => r.Item1).ToArray(),
+					columns.Select(r => r.Item2).ToArray()
 				});
 			typeBuilder.SetCustomAttribute(cab);
 			typeBuilder.AddInterfaceImplementation(typeof(System.Reflection.ICustomAttributeProvider));

@@ -91,9 +91,9 @@ internal abstract class AccumulatingView<TView, TValue, TSum, TResult> : Aggrega
     {
         yield return _entry;
     }
-    public override void InitUpdaterProperties(PropertyBinding[] functions)
+    public override void InitUpdaterProperties(PropertyBinding[] properties)
     {
-        ViewImpl.MakeNonUpdatable(functions);
+        ViewImpl.MakeNonUpdatable(properties);
     }
     public override bool IsDeletedStateAvailable { get { return true; } }
     protected override TypedDescriptorCollection CreateRowPropertyCollection()
@@ -362,7 +362,7 @@ internal abstract class AccumulatingView<TView, TValue, TSum, TResult> : Aggrega
                 yield return Factory.Invoke(RawValue);
         }
     }
-    internal override void ValidateAnyway(bool exclusiveCheck)
+    internal override void ValidateAnyway(bool suppressItemValidation)
     {
         Maintain(false);
         Ensure.That(Sequence.SetEquals<ViewRow>(Contributions.Keys, Entries.View2.AsRowSequence()));
@@ -372,7 +372,7 @@ internal abstract class AccumulatingView<TView, TValue, TSum, TResult> : Aggrega
             return;
 
         if (Factory != null)
-            base.ValidateAnyway(exclusiveCheck);
+            base.ValidateAnyway(suppressItemValidation);
     }
 
     /// <summary>

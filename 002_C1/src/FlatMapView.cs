@@ -193,12 +193,12 @@ internal sealed class FlatMapView<TSource, TInner, TResult> : GroupedView<TSourc
         this.MaintainNewItems();
     }
 
-    internal override void ValidateAnyway(bool deep)
+    internal override void ValidateAnyway(bool suppressItemValidation)
     {
         int actual = C1.LiveLinq.Sequence.ActualCount(this);
         C1.Ensure.AreEqual(this.count, actual);
         this.newItems.Verify();
 
-        base.ValidateAnyway(deep);
+        base.ValidateAnyway(suppressItemValidation);
     }
 }

@@ -109,9 +109,9 @@ internal abstract class GroupJoinView<X, I, K, Y> : JoinViewBase<X, I, K, Y>, II
 		// Swaps the group parameter for a call to the private CreateGroup(K, IEnumerable<I>), so
 		// the compiled query builds the same kind of group the live view keeps.
 		Expression replacement = Expression.Property(Expression.Call(Expression.Constant(this), _createGroupMethodInfo, Lambda.ExtractBody(OuterView.Function.Expression, param), inners), "Wrapper");
-		var newT = Lambda.Function<X, IEnumerable<I>, Y>(transformation.Body.Replace(transformation.SecondParameter, replacement), param, inners);
-		newT = (Expression<Func<X, IEnumerable<I>, Y>>)newT.EliminateNulls();
-		return OuterView.View2.AsItems().GroupJoin(InnerView.View2.AsItems(), OuterView.CreateDestroyOrder(), InnerView.CreateDestroyOrder(), newT.Compile());
+		var resultSelector = Lambda.Function<X, IEnumerable<I>, Y>(transformation.Body.Replace(transformation.SecondParameter, replacement), param, inners);
+		resultSelector = (Expression<Func<X, IEnumerable<I>, Y>>)resultSelector.EliminateNulls();
+		return OuterView.View2.AsItems().GroupJoin(InnerView.View2.AsItems(), OuterView.CreateDestroyOrder(), InnerView.CreateDestroyOrder(), resultSelector.Compile());
 	}
 
 	/// <summary>
@@ -221,9 +221,9 @@ internal abstract class GroupJoinView<X, I, K, Y> : JoinViewBase<X, I, K, Y>, II
 		group.EnsureInitialized(false);
 		foreach (var inner in inners)
 		{
-			// The group's RemoveItem is used here to put each inner row into the new group;
+			// The group's AddItem is used here to put each inner row into the new group;
 			// InsertItem and UpdateItem use it the same way.
-			group.RemoveItem(inner, false);
+			group.AddItem(inner, false);
 		}
 		return group;
 	}
@@ -250,9 +250,9 @@ internal abstract class GroupJoinView<X, I, K, Y> : JoinViewBase<X, I, K, Y>, II
 		return new GroupJoinRow(outer, group, GroupTransform.Combine(outer.Item, group.Wrapper), this);
 	}
 
-	internal override void ValidateAnyway(bool deepTest)
+	internal override void ValidateAnyway(bool suppressItemValidation)
 	{
-		base.ValidateAnyway(deepTest);
+		base.ValidateAnyway(suppressItemValidation);
 
 		foreach (var row in Rows.Where(x => x.Key == null))
 		{
@@ -303,7 +303,7 @@ internal abstract class GroupJoinView<X, I, K, Y> : JoinViewBase<X, I, K, Y>, II
 		{
 			// Adds the new inner row to every group whose key matches, then reports each of those
 			// outer rows as changed.
-			row.Group.RemoveItem(inner, true);
+			row.Group.AddItem(inner, true);
 			NotifyRowChanged(row, index);
 		});
 	}
@@ -328,10 +328,10 @@ internal abstract class GroupJoinView<X, I, K, Y> : JoinViewBase<X, I, K, Y>, II
 		{
 			forEachOldRow((row, index) =>
 			{
-				row.Group.AddItem(inner, refresh, newValue);
+				row.Group.UpdateItem(inner, refresh, newValue);
 				if (keyChanged)
 				{
-					row.Group.ReplaceItem(inner, newValue);
+					row.Group.RemoveItem(inner, newValue);
 				}
 				NotifyRowChanged(row, index);
 			});
@@ -345,7 +345,7 @@ internal abstract class GroupJoinView<X, I, K, Y> : JoinViewBase<X, I, K, Y>, II
 		ItemKeys[inner] = newKey;
 		ForEachRowWithKey(newKey, (row, index) =>
 		{
-			row.Group.RemoveItem(inner, true);
+			row.Group.AddItem(inner, true);
 			NotifyRowChanged(row, index);
 		});
 	}
@@ -367,7 +367,7 @@ internal abstract class GroupJoinView<X, I, K, Y> : JoinViewBase<X, I, K, Y>, II
 
 		ForEachRowWithKey(oldKey, (row, index) =>
 		{
-			if (!row.Group.ReplaceItem(inner, oldValue))
+			if (!row.Group.RemoveItem(inner, oldValue))
 			{
 				throw ErrorFactory.InvalidInnerUpdate(inner);
 			}

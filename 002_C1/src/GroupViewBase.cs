@@ -36,7 +36,7 @@ internal abstract class GroupViewBase<TSourceRow, TKey, TItem, TGroup> : ViewImp
    /// <param name="row"></param>
    /// <param name="isInsert"></param>
    /// <param name="removedItem"></param>
-   public abstract void AddItem(Row<TSourceRow> row, bool isInsert, TSourceRow removedItem);
+   public abstract void UpdateItem(Row<TSourceRow> row, bool isInsert, TSourceRow removedItem);
 
    protected abstract TItem CreateItem();
 
@@ -178,8 +178,8 @@ internal abstract class GroupViewBase<TSourceRow, TKey, TItem, TGroup> : ViewImp
    /// Throws when the group is being removed.
    /// </summary>
    /// <param name="sourceRow"></param>
-   /// <param name="deleted"></param>
-   public void RemoveItem(Row<TSourceRow> sourceRow, bool deleted)
+   /// <param name="notify"></param>
+   public void AddItem(Row<TSourceRow> sourceRow, bool notify)
    {
       // A group being removed refuses new members and throws with its key in the message.
       if (isRemoved)
@@ -189,7 +189,7 @@ internal abstract class GroupViewBase<TSourceRow, TKey, TItem, TGroup> : ViewImp
          );
       }
 
-      items.Add(CreateRow(sourceRow), deleted);
+      items.Add(CreateRow(sourceRow), notify);
    }
    /// <summary>
    /// Removes the source row from this group if it is present.
@@ -200,7 +200,7 @@ internal abstract class GroupViewBase<TSourceRow, TKey, TItem, TGroup> : ViewImp
    /// True: found and removed 
    /// False: No such item in this view
    /// </returns>
-   public bool ReplaceItem(Row<TSourceRow> sourceRow, TSourceRow removedItem)
+   public bool RemoveItem(Row<TSourceRow> sourceRow, TSourceRow removedItem)
    {
       // A result of -1 means the row is not in this group, and nothing is changed.
       var index = IndexOf(sourceRow);

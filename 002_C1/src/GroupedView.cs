@@ -395,7 +395,7 @@ internal abstract class GroupedView<TParent, TChild, TOut> : UnaryView<TParent, 
                 ProcessAdded(parent.Source);
     }
 
-    internal override void ValidateAnyway(bool deep)
+    internal override void ValidateAnyway(bool suppressItemValidation)
     {
         if (innerViews != null)
             foreach (var childInfo in innerViews.Values)
@@ -408,7 +408,7 @@ internal abstract class GroupedView<TParent, TChild, TOut> : UnaryView<TParent, 
                 Ensure.AreEqual(DeferredMaintenance, childView.DeferredMaintenance);
             }
 
-        base.ValidateAnyway(deep);
+        base.ValidateAnyway(suppressItemValidation);
     }
 
     protected void RaiseEntryChange(GroupSlot slot, ChangeKind changeType, int ordinal)

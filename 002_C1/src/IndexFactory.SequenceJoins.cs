@@ -391,17 +391,17 @@ partial class IndexFactory<T>
 
             public IEnumerator<TResult> GetEnumerator()
             {
-                IndexBucket[] x = indexScan.FlattenNodes();
+                IndexBucket[] buckets = indexScan.FlattenNodes();
                 switch (this.joinDescriptor.Operator)
                 {
                     case JoinOperator.Less:
-                        return CreateLessIterator(x, false);
+                        return CreateLessIterator(buckets, false);
                     case JoinOperator.LessOrEqual:
-                        return CreateLessIterator(x, true);
+                        return CreateLessIterator(buckets, true);
                     case JoinOperator.Greater:
-                        return CreateGreaterIterator(x, false);
+                        return CreateGreaterIterator(buckets, false);
                     case JoinOperator.GreaterOrEqual:
-                        return CreateGreaterIterator(x, true);
+                        return CreateGreaterIterator(buckets, true);
                     default:
                         throw EnumValidator.InvalidValue(this.joinDescriptor.Operator);
                 }

@@ -45,14 +45,14 @@ internal sealed class IndexedContainsQuery<T, TKey> : KeyedQueryBase<T, TKey>
 
     public override IndexQuery<T> CreateIndexQuery()
     {
-        var newC = ValueSource.Value(); 
+        var collection = ValueSource.Value(); 
         // The collection is fetched on every call, but the index lookup is rebuilt only when a
         // different collection object comes back. The comparison is by reference, so changes made
         // inside the same collection are not seen.
-        if (cachedQuery == null || newC != lastCollection)
+        if (cachedQuery == null || collection != lastCollection)
         {
-            cachedQuery = GetScanner().FindKeys(newC, ResultOrder);
-            lastCollection = newC;
+            cachedQuery = GetScanner().FindKeys(collection, ResultOrder);
+            lastCollection = collection;
         }
         return cachedQuery;
     }
@@ -117,29 +117,29 @@ internal sealed class IndexedContainsQuery<T, TKey> : KeyedQueryBase<T, TKey>
         return other.Visit(this);
     }
 
-    public override IEnumerator<T> Visit(BoundQuery<T, TKey> greaterMatcher)
+    public override IEnumerator<T> Visit(BoundQuery<T, TKey> other)
     {
-        TKey c = greaterMatcher.Bound.Value();
+        TKey bound = other.Bound.Value();
         List<TKey> keysNotInNew = new List<TKey>();
         foreach (TKey key in ValueSource.Value())
         {
             // Compares each listed key with the bound; a positive result means the key is greater
             // than the bound.
-            int res = PlanLambda(key, c);
+            int comparison = PlanLambda(key, bound);
             bool keysOutsideNewRange;
-            if (greaterMatcher.UpperBound)
+            if (other.UpperBound)
             {
-                if (greaterMatcher.Inclusive) 
-                    keysOutsideNewRange = res >= 0;
+                if (other.Inclusive) 
+                    keysOutsideNewRange = comparison >= 0;
                 else 
-                    keysOutsideNewRange = res > 0;
+                    keysOutsideNewRange = comparison > 0;
             }
             else
             {
-                if (greaterMatcher.Inclusive) 
-                    keysOutsideNewRange = res <= 0;
+                if (other.Inclusive) 
+                    keysOutsideNewRange = comparison <= 0;
                 else 
-                    keysOutsideNewRange = res < 0;
+                    keysOutsideNewRange = comparison < 0;
             }
 
             // Keys that the bound query does not already return must be fetched separately.
@@ -149,22 +149,22 @@ internal sealed class IndexedContainsQuery<T, TKey> : KeyedQueryBase<T, TKey>
         // Every listed key is inside the bound, so the bound query alone yields all items.
         if (keysNotInNew.Count == 0)
         {
-            return greaterMatcher.GetEnumerator();
+            return other.GetEnumerator();
         }
 
-        return Sequence.Concat<T>(GetScanner().FindKeys(keysNotInNew, MergeOrder(greaterMatcher)), greaterMatcher.GetEnumerator());
+        return Sequence.Concat<T>(GetScanner().FindKeys(keysNotInNew, MergeOrder(other)), other.GetEnumerator());
     }
 
-    public override IEnumerator<T> Visit(RangeQuery<T, TKey> betweenMatcher)
+    public override IEnumerator<T> Visit(RangeQuery<T, TKey> other)
     {
-        TKey lower = betweenMatcher.LowerBound.Value();
-        TKey upper = betweenMatcher.UpperBound.Value();
+        TKey lower = other.LowerBound.Value();
+        TKey upper = other.UpperBound.Value();
 
         List<TKey> keysNotInNew = new List<TKey>();
         // The required comparison results: an exclusive lower bound needs at least 1 (strictly
         // greater), an exclusive upper bound at most -1.
-        int lowerBound = betweenMatcher.LowerInclusive ? 0 : 1;
-        int upperBound = betweenMatcher.UpperInclusive ? 0 : -1;
+        int lowerBound = other.LowerInclusive ? 0 : 1;
+        int upperBound = other.UpperInclusive ? 0 : -1;
         
         foreach (TKey key in ValueSource.Value())
         {
@@ -176,9 +176,9 @@ internal sealed class IndexedContainsQuery<T, TKey> : KeyedQueryBase<T, TKey>
         }
         if (keysNotInNew.Count == 0)
         {
-            return betweenMatcher.GetEnumerator();
+            return other.GetEnumerator();
         }
         
-        return Sequence.Concat<T>(GetScanner().FindKeys(keysNotInNew, MergeOrder(betweenMatcher)), betweenMatcher.GetEnumerator());
+        return Sequence.Concat<T>(GetScanner().FindKeys(keysNotInNew, MergeOrder(other)), other.GetEnumerator());
     }
 }

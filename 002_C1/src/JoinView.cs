@@ -513,8 +513,8 @@ internal sealed class JoinView<T1, T2, TKey, TResult> : JoinView2<T1, T2, TKey, 
 
     private static readonly bool isTraceEnabled = Trace.IsEnabledFor(typeof(JoinView<,,,>));
 
-    private JoinSide index1;
-    private JoinView<T2, T1, TKey, TResult>.JoinSide index2;
+    private JoinSide leftSide;
+    private JoinView<T2, T1, TKey, TResult>.JoinSide rightSide;
 
     public override Visibility Type
     {
@@ -535,10 +535,10 @@ internal sealed class JoinView<T1, T2, TKey, TResult> : JoinView2<T1, T2, TKey, 
     /// </summary>
     protected override void Initialize()
     {
-        index1 = new LeftJoinSide(this);
-        index2 = new RightJoinSide(this);
-        index1.Attach(OuterView, InnerView, index2);
-        index2.Attach(InnerView, OuterView, index1);
+        leftSide = new LeftJoinSide(this);
+        rightSide = new RightJoinSide(this);
+        leftSide.Attach(OuterView, InnerView, rightSide);
+        rightSide.Attach(InnerView, OuterView, leftSide);
 
         base.Initialize();
     }
@@ -562,12 +562,12 @@ internal sealed class JoinView<T1, T2, TKey, TResult> : JoinView2<T1, T2, TKey, 
         if (leftChanges != null)
         {
             ReevaluateMatchingEntries(leftChanges, false);
-            index1.ApplyChanges(leftChanges, true);
+            leftSide.ApplyChanges(leftChanges, true);
         }
         if (rightChanges != null)
         {
             ReevaluateMatchingEntries(rightChanges, true);
-            index2.ApplyChanges(rightChanges, false);
+            rightSide.ApplyChanges(rightChanges, false);
         }
     }
 
@@ -718,24 +718,24 @@ internal sealed class JoinView<T1, T2, TKey, TResult> : JoinView2<T1, T2, TKey, 
     /// Adds the item to the anchored view and a blank row to the other, under deferred maintenance
     /// so both insertions land as one step. The joined row stays pending until real matches arrive.
     /// </summary>
-    protected override void AddNewCore(ViewImpl.ItemAddingOutput newItem)
+    protected override void AddNewCore(ViewImpl.ItemAddingOutput output)
     {
         using (DeferMaintenance())
         {
-            Row<T1> rowEntry1;
-            Row<T2> rowEntry2;
+            Row<T1> outerRow;
+            Row<T2> innerRow;
             if (Side == SortDirection2.Ascending)
             {
-                rowEntry1 = OuterView.AddNewItem(newItem);
-                rowEntry2 = InnerView.NewItem();
+                outerRow = OuterView.AddNewItem(output);
+                innerRow = InnerView.NewItem();
             }
             else
             {
-                rowEntry1 = OuterView.NewItem();
-                rowEntry2 = InnerView.AddNewItem(newItem);
+                outerRow = OuterView.NewItem();
+                innerRow = InnerView.AddNewItem(output);
             }
 
-            JoinRow entry = CreateRow(rowEntry1, rowEntry2);
+            JoinRow entry = CreateRow(outerRow, innerRow);
             entry.SetMatchOnEntry();
             IncreaseCountForMatchingEntry(entry);
             base.OnChanged(new ChangeRecord<TResult>(entry, ChangeKind.None, -1, null));
@@ -749,23 +749,23 @@ internal sealed class JoinView<T1, T2, TKey, TResult> : JoinView2<T1, T2, TKey, 
     protected override void RebuildCore()
     {
         matchingEntries.Clear();
-        index1.Rebuild();
-        index2.Rebuild();
+        leftSide.Rebuild();
+        rightSide.Rebuild();
 
         foreach (JoinRow entry in JoinedRows)
         {
-            index1.AddLink(entry.First, entry.Second, entry);
-            index2.AddLink(entry.Second, entry.First, entry);
+            leftSide.AddLink(entry.First, entry.Second, entry);
+            rightSide.AddLink(entry.Second, entry.First, entry);
         }
     }
 
     /// <summary>
-    /// Pending entries follow the matched rows, in line with GetCount, which adds them to index1's
+    /// Pending entries follow the matched rows, in line with GetCount, which adds them to leftSide's
     /// count.
     /// </summary>
     protected override IEnumerator<Row<TResult>> GetEnumeratorCore()
     {
-        foreach (Row<TResult> entry in index2)
+        foreach (Row<TResult> entry in rightSide)
         {
             yield return entry;
         }
@@ -780,13 +780,13 @@ internal sealed class JoinView<T1, T2, TKey, TResult> : JoinView2<T1, T2, TKey, 
 
     protected override int GetCount()
     {
-        return index1.ItemCount + matchingEntries.Values.Sum(e => e.Count);
+        return leftSide.ItemCount + matchingEntries.Values.Sum(e => e.Count);
     }
 
-    internal override void ValidateAnyway(bool internalCheck)
+    internal override void ValidateAnyway(bool suppressItemValidation)
     {
-        base.ValidateAnyway(internalCheck);
-        index1.Validate();
-        index2.Validate();
+        base.ValidateAnyway(suppressItemValidation);
+        leftSide.Validate();
+        rightSide.Validate();
     }
 }

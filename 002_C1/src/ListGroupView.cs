@@ -45,12 +45,12 @@ internal sealed class ListGroupView<TSourceRow, TKey, TItem> : GroupingView<TSou
       }
       else
       {
-         foreach (var Group in Groups)
+         foreach (var group in Groups)
          {
             // Groups that get no member during the rebuild keep this mark and are reported as
             // stale at the end.
-            Group.pendingRemoval = true; // mark all old groups as old
-            Group.Container.Clear3();
+            group.pendingRemoval = true; // mark all old groups as old
+            group.Container.Clear3();
          }
       }
 
@@ -60,25 +60,25 @@ internal sealed class ListGroupView<TSourceRow, TKey, TItem> : GroupingView<TSou
       foreach (var sourceRow in Entries.Source)
       {
          TKey key = GetKey(sourceRow);
-         var gRow = GetRow(key, true, false);
+         var groupRow = GetRow(key, true, false);
          // The second argument is true only outside a suppressed rebuild.
-         gRow.Container.RemoveItem(sourceRow, rebuildDepth == 0);
+         groupRow.Container.AddItem(sourceRow, rebuildDepth == 0);
 
          // Each source row maps to its group row so later changes can find the group without
          // recomputing the key.
-         rowsByKey.Add(sourceRow, gRow); // Create an entry in the cache for this member 
+         rowsByKey.Add(sourceRow, groupRow); // Create an entry in the cache for this member 
       }
 
       // Notify listeners of all stale groups. Stale groups are
       // those that exist after a rebuild, but they should not exist.
-      foreach (var Group in Groups)
+      foreach (var group in Groups)
       {
-         if (Group.pendingRemoval)
+         if (group.pendingRemoval)
          {
             // A reset on a stale group tells its listeners that its contents were cleared by the
             // rebuild.
-            Group.Container.Refresh();
-            Group.pendingRemoval = false;
+            group.Container.Refresh();
+            group.pendingRemoval = false;
          }
       }
    }
@@ -86,9 +86,9 @@ internal sealed class ListGroupView<TSourceRow, TKey, TItem> : GroupingView<TSou
    /// <inheritdoc />
    protected override IEnumerator<Row<GroupView<TKey, TItem>>> GetEnumeratorCore()
    {
-      foreach (var Group in Groups)
+      foreach (var group in Groups)
       {
-         yield return Group;
+         yield return group;
       }
    }
 
@@ -183,24 +183,24 @@ internal sealed class ListGroupView<TSourceRow, TKey, TItem> : GroupingView<TSou
    protected override GroupRow<TSourceRow, TKey, TItem> GetRow(TKey key, bool create, bool raiseEvents, out int ordinal)
    {
       ordinal = IndexOf(key);
-      GroupRow<TSourceRow, TKey, TItem> g;
+      GroupRow<TSourceRow, TKey, TItem> row;
       if (ordinal != -1)
       {
-         g = Groups[ordinal];
+         row = Groups[ordinal];
       }
       else
       {
          // A new group is appended, so its ordinal equals the count before it is added.
          ordinal = Groups.Count;
-         g = NewRow(key);
-         Groups.Add(g);
+         row = NewRow(key);
+         Groups.Add(row);
          if (raiseEvents)
          {
             // No add notification is raised when raiseEvents is false, as during a rebuild.
-            OnChanged(g, ChangeKind.Added2, ordinal);
+            OnChanged(row, ChangeKind.Added2, ordinal);
          }
       }
-      return g;
+      return row;
    }
 
    protected override bool TryRemoveRow(GroupRow<TSourceRow, TKey, TItem> row, int ordinal)

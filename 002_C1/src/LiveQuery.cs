@@ -153,9 +153,9 @@ internal class LiveQuery<TFirst, TSecond, TResult> : ViewBase<TResult>, IViewSou
     {
         // MemberwiseClone shares the cached selectors, flags, operands and Lookup with the source;
         // only View is cleared so the copy is not tied to the original's view.
-        LiveQuery<TFirst, TSecond, TResult> obj = MemberwiseClone() as LiveQuery<TFirst, TSecond, TResult>;
-        obj.View = null;
-        return obj;
+        LiveQuery<TFirst, TSecond, TResult> clone = MemberwiseClone() as LiveQuery<TFirst, TSecond, TResult>;
+        clone.View = null;
+        return clone;
     }
 
     public LiveQuery<TFirst, TSecond, TProjected> Project<TProjected>(BinaryFunction<TFirst, TSecond, TProjected> function)

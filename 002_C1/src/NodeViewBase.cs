@@ -176,17 +176,17 @@ internal abstract class NodeViewBase<TParent, TChild> : UnaryView<TParent, TChil
     if (_subscriptions != null) _subscriptions.UnsubscribeAll();
   }
 
-  private void HandleNodeChange(Row<TParent> a, NodeChangeArgs b)
+  private void HandleNodeChange(Row<TParent> parent, NodeChangeArgs nodeChange)
   {
     // Custom mode means the exact change is unknown, so the parent's rows are dropped and reread
     // instead of visited incrementally.
-    if (b.Mode == ScanMode.Custom)
+    if (nodeChange.Mode == ScanMode.Custom)
     {
-      ResetRow(a);
+      ResetRow(parent);
       return;
     }
 
-    source.Visit(a, b);
+    source.Visit(parent, nodeChange);
   }
 
   protected void ResetRow(Row<TParent> rootNode)
@@ -195,24 +195,24 @@ internal abstract class NodeViewBase<TParent, TChild> : UnaryView<TParent, TChil
     RefreshRow(rootNode);
   }
 
-  private void ApplyChange(ChangeRecord<TParent> a, NodeChangeArgs b)
+  private void ApplyChange(ChangeRecord<TParent> change, NodeChangeArgs nodeChange)
   {
-    switch (a.ChangeType)
+    switch (change.ChangeType)
     {
       case ChangeKind.None:
-        RefreshRow(a.Source);
-        if (_subscriptions != null) _subscriptions.Subscribe(a.Source);
+        RefreshRow(change.Source);
+        if (_subscriptions != null) _subscriptions.Subscribe(change.Source);
         break;
       case ChangeKind.Added:
-        if (IsStateless) HandleNodeChange(a.Source, b);
+        if (IsStateless) HandleNodeChange(change.Source, nodeChange);
         break;
       case ChangeKind.Changed:
-        RemoveFromCache(a.Source);
-        RefreshRow(a.Source);
+        RemoveFromCache(change.Source);
+        RefreshRow(change.Source);
         break;
       case ChangeKind.Removed:
-        RemoveFromCache(a.Source);
-        if (_subscriptions != null) _subscriptions.Unsubscribe(a.Source);
+        RemoveFromCache(change.Source);
+        if (_subscriptions != null) _subscriptions.Unsubscribe(change.Source);
         break;
       // A moved parent may change ordering across parents, so the whole view is rebuilt.
       case ChangeKind.Moved:
@@ -223,7 +223,7 @@ internal abstract class NodeViewBase<TParent, TChild> : UnaryView<TParent, TChil
     }
   }
 
-  protected virtual void AssignOrdinal(Row<TChild> row, ref int orginalOrdinal)
+  protected virtual void AssignOrdinal(Row<TChild> row, ref int ordinal)
   {
   }
 
@@ -245,20 +245,20 @@ internal abstract class NodeViewBase<TParent, TChild> : UnaryView<TParent, TChil
 
   protected override void ApplyLog(ChangeSet<TParent> changeSet)
   {
-    foreach (ListChangeRow<TParent> a in changeSet)
+    foreach (ListChangeRow<TParent> change in changeSet)
     {
-      var nested = a.Value as NestedCollection;
+      var nested = change.Value as NestedCollection;
       // Nested changes are split into single node changes only for stateless views; tracking views
       // receive the combined record once.
       if (nested == null || !IsStateless)
       {
-        ApplyChange(a, a.Value as NodeChangeArgs);
+        ApplyChange(change, change.Value as NodeChangeArgs);
       }
       else
       {
-        foreach (NodeChangeArgs x in NodeChangeHelper.Flatten(nested))
+        foreach (NodeChangeArgs nodeChange in NodeChangeHelper.Flatten(nested))
         {
-          ApplyChange(a, x);
+          ApplyChange(change, nodeChange);
         }
       }
     }

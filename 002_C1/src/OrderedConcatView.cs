@@ -228,10 +228,10 @@ internal class OrderedConcatView<T> : ConcatViewBase<T>
 
 	internal override bool MaintainFromLogs()
 	{
-		var q1 = FirstArg.GetLog(_preserveOrder);
-		var q2 = SecondArg.GetLog(_preserveOrder);
+		var firstLog = FirstArg.GetLog(_preserveOrder);
+		var secondLog = SecondArg.GetLog(_preserveOrder);
 		// A reset in either log makes incremental updates impossible, so the view is rebuilt.
-		if ((q1 != null && q1.ViewReset) || (q2 != null && q2.ViewReset))
+		if ((firstLog != null && firstLog.ViewReset) || (secondLog != null && secondLog.ViewReset))
 		{
 			Rebuild();
 			return true;
@@ -239,11 +239,11 @@ internal class OrderedConcatView<T> : ConcatViewBase<T>
 
 		// The first log is applied before the second so the offset is current when second-source
 		// ordinals are shifted.
-		if (q1 != null)
-			foreach (var log in q1)
+		if (firstLog != null)
+			foreach (var log in firstLog)
 				AddFromFirst(log);
-		if (q2 != null)
-			foreach (var log in q2)
+		if (secondLog != null)
+			foreach (var log in secondLog)
 				AddFromSecond(log);
 		return false;
 	}

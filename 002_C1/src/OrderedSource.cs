@@ -99,9 +99,7 @@ internal sealed class OrderedSource<T> : QueryBase<T, T>, IOrderByNode, ISingleS
       return this.Source;
     }
 
-    var ix = this.indexBased();
-
-    return ix ?? this.naive();
+    return this.indexBased() ?? this.naive();
   }
 
   private IEnumerable<T> indexBased()

@@ -55,10 +55,10 @@ internal class OrderingOptimizer : QueryRewriterBase<bool>
     /// </summary>
     private IOperatorNode VisitSetOperator(IBinaryNode op, bool orderIsRemoved)
     {
-        IOperatorNode newP = Visit(op.Left, orderIsRemoved);
-        IOperatorNode newQ = Visit(op.Right, orderIsRemoved);
-        if (newP != op.Left || newQ != op.Right)
-            return op.Clone(newP, newQ);
+        IOperatorNode newLeft = Visit(op.Left, orderIsRemoved);
+        IOperatorNode newRight = Visit(op.Right, orderIsRemoved);
+        if (newLeft != op.Left || newRight != op.Right)
+            return op.Clone(newLeft, newRight);
         return null;
     }
 
@@ -93,30 +93,30 @@ internal class OrderingOptimizer : QueryRewriterBase<bool>
 
     private IOperatorNode VisitSingleSource(ISingleSourceNode op, bool orderIsRemoved)
     {
-        IOperatorNode newF = Visit(op.Entries, orderIsRemoved);
+        IOperatorNode newSource = Visit(op.Entries, orderIsRemoved);
         // Tries to move the parent below its rewritten child first. PredicatePushdown returns the
         // parent unchanged when it cannot push, which is how the identity check below detects that
         // no pushdown happened.
-        IOperatorNode result = PushDown(newF, op);
+        IOperatorNode result = PushDown(newSource, op);
         if (result != op)
             return result;
-        if (newF != op.Entries)
-            return op.Clone(newF);
+        if (newSource != op.Entries)
+            return op.Clone(newSource);
         return VisitDefault(op, orderIsRemoved);
     }
 
     protected override IOperatorNode VisitOrdering(IOrderByNode op, bool orderIsRemoved)
     {
-        IOperatorNode newF = Visit(op.Entries, orderIsRemoved);
+        IOperatorNode newSource = Visit(op.Entries, orderIsRemoved);
         // When the caller ignores order, the sort is dropped and only its rewritten input is kept.
         if (orderIsRemoved)
-            return newF;
+            return newSource;
 
         // A sort directly over another sort: only the outer keys decide the final order, so the
         // inner sort is skipped and the outer one is placed over its input.
-        if (newF.OpType == OperatorType.Ordering)
+        if (newSource.OpType == OperatorType.Ordering)
         {
-            IOrderByNode order = newF as IOrderByNode;
+            IOrderByNode order = newSource as IOrderByNode;
             return op.Clone(order.Entries);
         }
 
@@ -155,15 +155,15 @@ internal class OrderingOptimizer : QueryRewriterBase<bool>
         }
         else
         {
-            IWhereNode op2 = ordered as IWhereNode;
-            if (op2 != null && op2.IsOrdered)
+            IWhereNode selection = ordered as IWhereNode;
+            if (selection != null && selection.IsOrdered)
             {
                 // Passes the ordered prefix of the keys (up to the first unordered one) down into
                 // an ordered selection, so the selection yields rows already in grouping order.
                 // For example, keys (a asc, b desc, c unordered) give the order a asc, b desc.
                 OrderDescriptor container = new OrderDescriptor(
                     keys.TakeWhile(t => t.Order != Order.Unordered));
-                ordered = op2.WithOrder(container);
+                ordered = selection.WithOrder(container);
                 ordered = Visit(ordered, false);
             }
             else
@@ -232,9 +232,9 @@ internal class OrderingOptimizer : QueryRewriterBase<bool>
         }
         else if (op.Order != ViewOrderMode.Preserved)
         {
-            IOperatorNode newF = Visit(op.Entries, true);
-            if (newF != op.Entries)
-                op = op.Clone(newF) as IWhereNode;
+            IOperatorNode newSource = Visit(op.Entries, true);
+            if (newSource != op.Entries)
+                op = op.Clone(newSource) as IWhereNode;
         }
         return VisitSingleSource(op, orderIsRemoved);
     }

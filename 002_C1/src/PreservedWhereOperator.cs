@@ -190,9 +190,9 @@ internal sealed class PreservedWhereOperator<T> : FilterViewBase<T>
             items.RemoveAt(index, oldItem);
     }
 
-    internal override void ValidateAnyway(bool deep)
+    internal override void ValidateAnyway(bool suppressItemValidation)
     {
-        base.ValidateAnyway(deep);
+        base.ValidateAnyway(suppressItemValidation);
         Ensure.That(sourceRows.SequenceEqual(Entries.View));
     }
 

@@ -55,7 +55,7 @@ internal sealed class ProjectedSource<TSource, TResult> : QueryBase<TResult, TSo
     return new ProjectedSource<TSource, TResult>(newSource, this.Selector);
   }
 
-  OrderSpec<TResult> orderX;
+  OrderSpec<TResult> order;
   /// <summary>
   /// The order is worked out only once; later changes to the source order are not picked up.
   /// </summary>
@@ -67,16 +67,16 @@ internal sealed class ProjectedSource<TSource, TResult> : QueryBase<TResult, TSo
           {
               if (recalculationRequired)
               {
-                  // With no source order, orderX stays null and the projection reports no order.
+                  // With no source order, order stays null and the projection reports no order.
                   if (this.Source.Order != null)
                   {
-                      this.orderX = this.Source.Order.PushThrough<TResult>(this.Selector.Invert());
+                      this.order = this.Source.Order.PushThrough<TResult>(this.Selector.Invert());
                   }
 
                   this.recalculationRequired = false;
               }
 
-              return this.orderX;
+              return this.order;
           }
   }
 }

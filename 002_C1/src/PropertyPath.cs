@@ -684,9 +684,8 @@ internal sealed class PropertyPath : IEnumerable<PropertyDescriptor>
             {
                 // A string Value property is read through to the element or attribute call below
                 // it, with string as the result type.
-                MemberInfo v = ((e as MemberExpression).Member.Normalize());
-                var value = v as PropertyInfo;
-                if (value == null || value.Name != "Value" || value.PropertyType != typeof(string))
+                var property = (e as MemberExpression).Member.Normalize() as PropertyInfo;
+                if (property == null || property.Name != "Value" || property.PropertyType != typeof(string))
                     return null;
 
                 e = (e as MemberExpression).Expression;

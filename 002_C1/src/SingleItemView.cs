@@ -84,7 +84,7 @@ internal sealed class SingleItemView<TElement> : ViewImpl<TElement> where TEleme
     public override Func<TElement> CreateNewItem { get { return this._createItem; } }
     public override Row<TElement> this[int ordinal]
     { get {if (ordinal == 0) return singleItem; else throw new IndexOutOfRangeException();} }
-    internal override void ValidateAnyway(bool onlyChangedRows)
+    internal override void ValidateAnyway(bool suppressItemValidation)
     {
         return; // nothing to do here
     }

@@ -212,10 +212,10 @@ sealed class EntryNode<TKey, TValue> : TreeNode<TKey>, IEnumerable<TValue>
 	/// </summary>
 	public override void CopyFrom(TreeNode<TKey> node)
 	{
-		EntryNode<TKey, TValue> node2 = (EntryNode<TKey, TValue>)node;
+		EntryNode<TKey, TValue> entry = (EntryNode<TKey, TValue>)node;
 
 		base.CopyFrom(node);
-		this.Value = node2.Value;
+		this.Value = entry.Value;
 	}
 
 	#region IEnumerable<TValue> Members

@@ -384,12 +384,12 @@ internal sealed class SortedViewImpl<T> : UnaryView<T, T>, IOrderByNode, ISingle
         int right = rowOrder.Count - 1;
         do {
             int middle = left + ((right - left) >> 1);
-            int r = unprojectedComparer.Compare(keys, rowOrder[middle].KeyValues);
-            if (r == 0) {
+            int comparison = unprojectedComparer.Compare(keys, rowOrder[middle].KeyValues);
+            if (comparison == 0) {
                 // A match on keys alone only finds the block of equal keys. The predicate picks
                 // the actual row inside that block.
                 return SearchEqual(keys, middle, predicate);
-            } else if (r > 0) { // midItem <= item
+            } else if (comparison > 0) { // midItem <= item
                 left = middle + 1;
             } else {
                 right = middle - 1;
@@ -443,9 +443,9 @@ internal sealed class SortedViewImpl<T> : UnaryView<T, T>, IOrderByNode, ISingle
         return result;
     }
 
-    internal override void ValidateAnyway(bool key)
+    internal override void ValidateAnyway(bool suppressItemValidation)
     {
-        base.ValidateAnyway(key);
+        base.ValidateAnyway(suppressItemValidation);
         ValidateRowsImpl();
         if (!Sequence.IsAscending(rowOrder, comparer))
             Ensure.Fail("Invalid item order");

@@ -37,17 +37,17 @@ internal class StreamingConcatView<T> : ConcatViewBase<T>
 			yield return row;
 	}
 
-	protected override void ApplyDeltas(ChangeTracker<T> a, ChangeTracker<T> b)
+	protected override void ApplyDeltas(ChangeTracker<T> firstChanges, ChangeTracker<T> secondChanges)
 	{
-		if (a != null)
+		if (firstChanges != null)
 		{
-			foreach (ListChangeRow<T> log in a.EnumerateRows())
+			foreach (ListChangeRow<T> log in firstChanges.EnumerateRows())
 				OnChanged(log);
 		}
 
-		if (b != null)
+		if (secondChanges != null)
 		{
-			foreach (ListChangeRow<T> log in b.EnumerateRows())
+			foreach (ListChangeRow<T> log in secondChanges.EnumerateRows())
 				OnChanged(log);
 		}
 	}

@@ -187,19 +187,19 @@ internal abstract class UnaryView<TSource, TResult> : ViewImpl<TResult>, ISingle
 		{
 			if (!ProducesNewRows)
 			{
-				var viewTypeed_ = Entries.View2 as ViewImpl<TResult>;
-				if (viewTypeed_ != null)
-					return viewTypeed_.CreateNewItem;
+				var typedView = Entries.View2 as ViewImpl<TResult>;
+				if (typedView != null)
+					return typedView.CreateNewItem;
 			}
 			return base.CreateNewItem;
 		}
 	}
 
-	internal override void ValidateAnyway(bool traceChanges)
+	internal override void ValidateAnyway(bool suppressItemValidation)
 	{
 		// Source is validated before this view so this view sees a validated source.
-		Entries.View2.ValidateAnyway(traceChanges);
-		base.ValidateAnyway(traceChanges);
+		Entries.View2.ValidateAnyway(suppressItemValidation);
+		base.ValidateAnyway(suppressItemValidation);
 	}
 
 	internal override void TraceSources()

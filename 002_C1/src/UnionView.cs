@@ -134,8 +134,7 @@ internal sealed class UnionView<T> : UnionViewBase<T>
 
 		if (isFirst)
 		{
-			var ic = new ChangeRecord<T>(row, ChangeKind.Removed, -1, oldValue);
-			OnChanged(ic);
+			OnChanged(new ChangeRecord<T>(row, ChangeKind.Removed, -1, oldValue));
 
 			if (!needsMove)
 				OnChanged(item.Row, ChangeKind.None);
@@ -245,13 +244,13 @@ internal sealed class UnionView<T> : UnionViewBase<T>
 		UpdateOld(row, oldValue, groupOld);
 	}
 
-	protected override void ApplyDeltas(ChangeTracker<T> a, ChangeTracker<T> b)
+	protected override void ApplyDeltas(ChangeTracker<T> firstChanges, ChangeTracker<T> secondChanges)
 	{
-		if (a != null)
-			foreach (KeyValuePair<Row<T>, ChangeTracker<T>.TrackedEntry> item in a)
+		if (firstChanges != null)
+			foreach (KeyValuePair<Row<T>, ChangeTracker<T>.TrackedEntry> item in firstChanges)
 				OnChange(item.Key, item.Value);
-		if (b != null)
-			foreach (KeyValuePair<Row<T>, ChangeTracker<T>.TrackedEntry> item in b)
+		if (secondChanges != null)
+			foreach (KeyValuePair<Row<T>, ChangeTracker<T>.TrackedEntry> item in secondChanges)
 				OnChange(item.Key, item.Value);
 	}
 

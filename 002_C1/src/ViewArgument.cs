@@ -23,7 +23,7 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 	/// Number of removals tolerated under deferred maintenance before maintenance is forced.
 	/// </summary>
 	private const int EnoughChanges = 100;
-	private EventHandler handler_DeferredMaintenance;
+	private EventHandler _deferredMaintenanceHandler;
 	private bool _disposed;
 
 	ViewImpl IViewArgument.Owner
@@ -89,7 +89,7 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 	/// <summary>
 	/// -1 until the first log read; GetLogSince resets it to 0.
 	/// </summary>
-	private int val_countSinceLastMaintenance = -1;
+	private int _countSinceLastMaintenance = -1;
 	private Dictionary<PropertyPath, IPropertyChangeListener<ViewRow>> _propertyChangeListeners = new Dictionary<PropertyPath, IPropertyChangeListener<ViewRow>>();
 
 	public ViewArgument(ViewImpl<T> view)
@@ -113,8 +113,8 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 		// ResetSentinel has kind None, which starts property listeners on the current rows.
 		UpdatePropertyListeners(ChangeRecord<T>.ResetSentinel);
 
-		handler_DeferredMaintenance = View_DeferredMaintenance_SomethingChanged;
-		View2.DeferredMaintenanceChanged += handler_DeferredMaintenance;
+		_deferredMaintenanceHandler = View_DeferredMaintenance_SomethingChanged;
+		View2.DeferredMaintenanceChanged += _deferredMaintenanceHandler;
 		owner.UpdateDeferredMaintenance();
 	}
 
@@ -135,8 +135,8 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 		foreach (var propertyListener in _propertyChangeListeners.Values)
 			propertyListener.Clear();
 		_propertyChangeListeners.Clear();
-		View2.DeferredMaintenanceChanged -= handler_DeferredMaintenance;
-		handler_DeferredMaintenance = null;
+		View2.DeferredMaintenanceChanged -= _deferredMaintenanceHandler;
+		_deferredMaintenanceHandler = null;
 		_disposed = true;
 	}
 
@@ -156,17 +156,17 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 			
 		// The path is prefixed with the row's Value property so listeners attach through the row
 		// to the item.
-		var pd = nestedCollection.Prepend(TypeInfo.GetProperties<Row<T>>()["Value"]);
+		var rowPath = nestedCollection.Prepend(TypeInfo.GetProperties<Row<T>>()["Value"]);
 
-		IPropertyChangeListener<ViewRow> pl = new DefaultPropertyChangeListener<ViewRow>(new PropertyPathListener(pd, 2, true));
-		_propertyChangeListeners[nestedCollection] = pl;
+		IPropertyChangeListener<ViewRow> listener = new DefaultPropertyChangeListener<ViewRow>(new PropertyPathListener(rowPath, 2, true));
+		_propertyChangeListeners[nestedCollection] = listener;
 		
-		pl.PropertyChanged += Listener_PropertyChanged;
+		listener.PropertyChanged += Listener_PropertyChanged;
 		
 		if (IsListeningToSources)
 		{
 			foreach (var item in View2.AsRowSequence())
-				pl.StartListening(item);
+				listener.StartListening(item);
 		}
 	}
 
@@ -224,10 +224,10 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 		{
 			if (change.ChangeType == ChangeKind.Moved)
 				_savedLogPosition = null;
-			else if (val_countSinceLastMaintenance > EnoughChanges)
+			else if (_countSinceLastMaintenance > EnoughChanges)
 				owner.Maintain(false);
 			else if (change.ChangeType == ChangeKind.Removed)
-				val_countSinceLastMaintenance++;
+				_countSinceLastMaintenance++;
 		}
 
 		UpdatePropertyListeners(change);
@@ -252,7 +252,7 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 		if (advance)
 		{
 			_savedLogPosition = newPosition;
-			val_countSinceLastMaintenance = 0;
+			_countSinceLastMaintenance = 0;
 		}
 		return log;
 	}
@@ -278,19 +278,19 @@ internal class ViewArgument<T> : IEnumerable<Row<T>>, IViewArgument, IDisposable
 		return CloneFor(View2);
 	}
 
-	public ViewArgument<T> CloneFor(ViewImpl<T> e)
+	public ViewArgument<T> CloneFor(ViewImpl<T> view)
 	{
-		return CreateClone(e);
+		return CreateClone(view);
 	}
 
-	protected virtual ViewArgument<T> CreateClone(ViewImpl<T> e)
+	protected virtual ViewArgument<T> CreateClone(ViewImpl<T> view)
 	{
-		return new ViewArgument<T>(e);
+		return new ViewArgument<T>(view);
 	}
 
-	public Row<T> AddNewItem(ViewImpl.ItemAddingOutput a)
+	public Row<T> AddNewItem(ViewImpl.ItemAddingOutput output)
 	{
-		return (Row<T>)View2.AddNewTakePrimary(a);
+		return (Row<T>)View2.AddNewTakePrimary(output);
 	}
 
 	public Row<T> NewItem()

@@ -62,12 +62,12 @@ internal class ScopedChangeTracker<TEntry, T> : ChangeQueue<TEntry, ChangeRecord
 internal class ItemEnumerableBase<TRow, T> : ScopedChangeTracker<TRow, T> where TRow : Row<T>
 {
 	public ItemEnumerableBase(Action<ChangeRecord<T>> onChange, int capacity)
-		: base(row => (Row<T>)row, onChange, capacity)
+		: base(row => row, onChange, capacity)
 	{
 	}
 
 	public ItemEnumerableBase(Action<ChangeRecord<T>> onChange)
-		: base(row => (Row<T>)row, onChange)
+		: base(row => row, onChange)
 	{
 	}
 
@@ -94,7 +94,7 @@ internal class ItemEnumerableBase<TRow, T> : ScopedChangeTracker<TRow, T> where 
 		using (var entries = GetEnumerator())
 		{
 			while (entries.MoveNext())
-				yield return (Row<T>)entries.Current;
+				yield return entries.Current;
 		}
 	}
 }

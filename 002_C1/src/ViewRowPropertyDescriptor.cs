@@ -96,10 +96,10 @@ internal sealed class ViewRowPropertyDescriptor : PropertyDescriptor, IPropertyD
 
 	public override int GetHashCode()
 	{
-		var h = descriptor.GetHashCode();
+		var hash = descriptor.GetHashCode();
 		if (binding != null)
-			h ^= binding.GetHashCode();
-		return h;
+			hash ^= binding.GetHashCode();
+		return hash;
 	}
 
 	public override void AddValueChanged(object component, EventHandler handler)

@@ -248,17 +248,17 @@ namespace C1
 			{
 				return typedList.RemoveAll(match);
 			}
-			int ret = 0;
-			// Removing from the end keeps the remaining indices valid; ret counts the removals.
+			int removed = 0;
+			// Removing from the end keeps the remaining indices valid; removed counts the removals.
 			for (int i = list.Count - 1; i >= 0; i--)
 			{
 				if (match(list[i]))
 				{
 					list.RemoveAt(i);
-					ret++;
+					removed++;
 				}
 			}
-			return ret;
+			return removed;
 		}
 
 		internal static void SyncOnce<T>(ICollection<T> dest, IEnumerable<T> src)

@@ -252,7 +252,7 @@ namespace C1.LiveLinq
               // may already reflect the edit.
               var oldRow = this.FindRow(change.Source, out oldOrdinal);
               var newValue = change.ChangeType == ChangeKind.Changed ? change.TypedValue : default(TSource);
-              oldRow.Container.AddItem(change.Source, change.ChangeType == ChangeKind.Changed, newValue);
+              oldRow.Container.UpdateItem(change.Source, change.ChangeType == ChangeKind.Changed, newValue);
               // When the group is unchanged, or either row is flagged IsReplacingItem, the item stays where it
               // is and only a change notice is raised for its group.
               if (!ReferenceEquals(row, oldRow) && !change.Source.IsReplacingItem && !oldRow.IsReplacingItem)
@@ -321,9 +321,9 @@ namespace C1.LiveLinq
     {
       IGroupView<TSource, TKey, TElement> impl;
       var group = this.CreateGroup(key, out impl);
-      // Fills the new group with the given rows. This relies on RemoveItem being called with true.
+      // Fills the new group with the given rows. This relies on AddItem being called with true.
       foreach (var source in sources)
-        impl.RemoveItem(source, true);
+        impl.AddItem(source, true);
       return group;
     }
 
@@ -371,7 +371,7 @@ namespace C1.LiveLinq
       {
         throw new InvalidOperationException(EMLiveViews.LiveViewsDuplicatesNotSupported.InvariantFormat(item));
       }
-      row.Container.RemoveItem(item, true);
+      row.Container.AddItem(item, true);
       this.OnChanged(row, ChangeKind.Added, ordinal);
     }
 
@@ -399,7 +399,7 @@ namespace C1.LiveLinq
       this.AdjustOrdinal(row, ref ordinal);
       // The map and change notice are updated only when the container reports that it changed, so
       // a miss leaves rowsByKey as it was.
-      var removed = container.ReplaceItem(item, value);
+      var removed = container.RemoveItem(item, value);
       if (removed)
       {
         this.rowsByKey.Remove(item);
@@ -408,9 +408,9 @@ namespace C1.LiveLinq
       return removed;
     }
 
-    internal override void ValidateAnyway(bool a)
+    internal override void ValidateAnyway(bool suppressItemValidation)
     {
-      base.ValidateAnyway(a);
+      base.ValidateAnyway(suppressItemValidation);
       // Consistency checks: the source view and the map must have the same count, and each item's
       // mapped group must contain it.
       if (this.Entries.View2.Count != this.rowsByKey.Count)
@@ -690,7 +690,7 @@ namespace C1.LiveLinq
       return this.items.IndexOf((object)source as Row<TElement>);
     }
 
-    public override void AddItem(Row<TSource> source, bool hasValue, TSource value)
+    public override void UpdateItem(Row<TSource> source, bool hasValue, TSource value)
     {
       var row = (object)source as Row<TElement>;
       var newValue = !hasValue ? default(TElement) : (TElement)(object)value;

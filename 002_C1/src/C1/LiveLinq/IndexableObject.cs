@@ -19,7 +19,7 @@ namespace C1.LiveLinq
 		/// <summary>
 		/// True while the item belongs to a collection.
 		/// </summary>
-		internal bool QHasId;
+		internal bool HasId;
 
 		public virtual event PropertyChangedEventHandler PropertyChanged
 		{

@@ -470,9 +470,9 @@ internal interface IViewOwner
 
 internal interface IGroupView<TSource, TKey, TElement> : IGrouping<TKey, Row<TElement>>, IEnumerable<Row<TElement>>, IEnumerable, IViewOwner
 {
-	void AddItem(Row<TSource> row, bool notify, TSource item);
-	void RemoveItem(Row<TSource> row, bool notify);
-	bool ReplaceItem(Row<TSource> row, TSource item);
+	void UpdateItem(Row<TSource> row, bool notify, TSource item);
+	void AddItem(Row<TSource> row, bool notify);
+	bool RemoveItem(Row<TSource> row, TSource item);
 	void Clear3();
 	bool Contains2(Row<TSource> row);
 	bool IsLoaded { get; set; }

@@ -264,7 +264,7 @@ namespace C1.LiveLinq.Collections
 
 			// Must exist before any item is added, because every change notification passes
 			// through it to check for a batch in progress.
-			_boxes = new NotificationDeferrer<T>(OnChanged);
+			_notificationDeferrer = new NotificationDeferrer<T>(OnChanged);
 			ItemPropertyListener = itemPropertyChangeListener;
 			ItemPropertyListener.PropertyChanged += OnItemPropertyChanged;
 			// Items already in the given list get watched here, since they never pass through
@@ -337,9 +337,9 @@ namespace C1.LiveLinq.Collections
 		protected void OnChanged(SourceChangeEventArgs<T> e)
 		{
 			// Inside BeginUpdate/EndUpdate the event is queued rather than raised.
-			if (_boxes.IsUpdating)
+			if (_notificationDeferrer.IsUpdating)
 			{
-				_boxes.QueueUpdate(e);
+				_notificationDeferrer.QueueUpdate(e);
 				return;
 			}
 
@@ -427,11 +427,11 @@ namespace C1.LiveLinq.Collections
 				indexableObject = item as IndexableObject;
 				// An item that already holds an Id belongs to another collection and is rejected
 				// before anything changes.
-				if (indexableObject.QHasId)
+				if (indexableObject.HasId)
 				{
 					throw new InvalidOperationException(StringExtensions.InvariantFormat(EMCommon.EMAdaptersCollectionsCommon_Ex_CannotInsertItemAlreadyPresentInOtherCollection, item));
 				}
-				// The Id is given before the base insert, but QHasId is set only after it, so a
+				// The Id is given before the base insert, but HasId is set only after it, so a
 				// failed insert leaves the item free to add elsewhere.
 				indexableObject.Id = (NextOrdinal++);
 			}
@@ -440,7 +440,7 @@ namespace C1.LiveLinq.Collections
 			base.InsertItem(ordinal, item);
 			ItemPropertyListener.StartListening(item);
 
-			if (isIndexableItems) indexableObject.QHasId = true;
+			if (isIndexableItems) indexableObject.HasId = true;
 			try
 			{
 				this.NotifyItemChange(item, SourceChangeType.Add, ordinal);
@@ -451,7 +451,7 @@ namespace C1.LiveLinq.Collections
 				// out again and the listeners rebuilt from the items that stay.
 				base.RemoveItem(ordinal);
 				ItemPropertyListener.StopListening(item);
-				if (isIndexableItems) indexableObject.QHasId = false;
+				if (isIndexableItems) indexableObject.HasId = false;
 				this.NotifyItemChange(default(T), SourceChangeType.Reset, -1);
 				throw;
 			}
@@ -468,7 +468,7 @@ namespace C1.LiveLinq.Collections
 				{
 					while (enumerator.MoveNext())
 					{
-						((IndexableObject)(object)enumerator.Current).QHasId = false;
+						((IndexableObject)(object)enumerator.Current).HasId = false;
 					}
 				}
 			}
@@ -498,7 +498,7 @@ namespace C1.LiveLinq.Collections
 				// The ownership flag is released even if a change handler throws.
 				if (isIndexableItems)
 				{
-					((IndexableObject)(object)oldItem).QHasId = false;
+					((IndexableObject)(object)oldItem).HasId = false;
 				}
 			}
 		}
@@ -525,7 +525,7 @@ namespace C1.LiveLinq.Collections
 			{
 				oldItemIndexableObject = oldItem as IndexableObject;
 				newItemIndexableObject = newItem as IndexableObject;
-				if (newItemIndexableObject.QHasId)
+				if (newItemIndexableObject.HasId)
 				{
 					throw new InvalidOperationException(StringExtensions.InvariantFormat(EMCommon.EMAdaptersCollectionsCommon_Ex_CannotInsertItemAlreadyPresentInOtherCollection, newItem));
 				}
@@ -539,8 +539,8 @@ namespace C1.LiveLinq.Collections
 
 			if (isIndexableItems)
 			{
-				oldItemIndexableObject.QHasId = false;
-				newItemIndexableObject.QHasId = true;
+				oldItemIndexableObject.HasId = false;
+				newItemIndexableObject.HasId = true;
 			}
 			// A replacement is reported as a removal followed by an addition at the same ordinal.
 			this.NotifyItemChange(oldItem, SourceChangeType.Remove, ordinal);
@@ -561,7 +561,7 @@ namespace C1.LiveLinq.Collections
 		{
 		}
 
-		NotificationDeferrer<T> _boxes;
+		NotificationDeferrer<T> _notificationDeferrer;
 
 		/// <summary>
 		/// Disables notifications until the EndUpdate() method is called.
@@ -575,7 +575,7 @@ namespace C1.LiveLinq.Collections
 		{
 			// Calls nest; notifications stay queued until every BeginUpdate has a matching
 			// EndUpdate.
-			_boxes++;
+			_notificationDeferrer++;
 		}
 
 		/// <summary>
@@ -583,7 +583,7 @@ namespace C1.LiveLinq.Collections
 		/// </summary>
 		public void EndUpdate()
 		{
-			_boxes--;
+			_notificationDeferrer--;
 		}
 
 		bool IObservableSource<T>.IsDeletedStateAvailable

@@ -83,12 +83,12 @@ namespace C1.LiveLinq.Indexing
 				return (Index<T, TKey>)index;
 			}
 
-			var s = algorithm.CreateIndexCore(this.source, keySelector, keyIsUnique, locale);
+			var newIndex = algorithm.CreateIndexCore(this.source, keySelector, keyIsUnique, locale);
 			// This is set before registration, but a failed registration throws, so callers never
 			// see true for an index that was not added.
 			wasCreated = true;
-			RegisterIndex(s);
-			return s;
+			RegisterIndex(newIndex);
+			return newIndex;
 		}
 
 
@@ -97,18 +97,18 @@ namespace C1.LiveLinq.Indexing
 		/// Adds to the dictionary first, so a duplicate is rejected before any handler is attached
 		/// or the version moves.
 		/// </summary>
-		internal void RegisterIndex<TKey>(Index<T, TKey> s)
+		internal void RegisterIndex<TKey>(Index<T, TKey> index)
 		{
 			// Dictionary.Add throws ArgumentException on an equal key; that is turned into the
 			// invalid-lambda error for the expression.
 			try
-			{ items.Add(s.KeyScanner.Expression, s); }
+			{ items.Add(index.KeyScanner.Expression, index); }
 			catch (ArgumentException)
-			{ throw ErrorFactory.CreateInvalidLambda(s.KeyScanner.Expression); }
-			SetupNewItem(s);
+			{ throw ErrorFactory.CreateInvalidLambda(index.KeyScanner.Expression); }
+			SetupNewItem(index);
 			// The version is bumped before listeners are told, so handlers see the new version.
 			this.version++;
-			this.OnCommonChanged(s, IndexState.Clean);
+			this.OnCommonChanged(index, IndexState.Clean);
 		}
 
 		/// <summary>
@@ -201,12 +201,12 @@ namespace C1.LiveLinq.Indexing
 			{ return false; }
 
 			var keyExpression = index.KeySelector;
-			var existinIndex = this.Find(keyExpression);
-			if (existinIndex == null)
+			var existingIndex = this.Find(keyExpression);
+			if (existingIndex == null)
 			{ return false; }
 			// Only the very instance registered under its key is removed; a different index with
 			// an equal selector returns false.
-			if (!ReferenceEquals(index, existinIndex))
+			if (!ReferenceEquals(index, existingIndex))
 			{ return false; }
 
 			items.Remove(index.KeySelector);

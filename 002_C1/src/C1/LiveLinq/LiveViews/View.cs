@@ -362,8 +362,8 @@ namespace C1.LiveLinq.LiveViews
 
     private LiveQuery<T, TInner, TResult> MakeInnerLiveViewCheckingSelector<TInner, TResult>(Expression<Func<T, TInner, TResult>> resultSelector, ViewImpl<TInner> innerViewOrNull)
     {
-      var inrDescn = innerViewOrNull == null ? null : innerViewOrNull.ResultInfo;
-      return new LiveQuery<T, TInner, TResult>(resultSelector.ToFunc(), RootOp.ResultInfo, inrDescn);
+      var innerResultInfo = innerViewOrNull == null ? null : innerViewOrNull.ResultInfo;
+      return new LiveQuery<T, TInner, TResult>(resultSelector.ToFunc(), RootOp.ResultInfo, innerResultInfo);
     }
 
     public View<TResult> Select<TResult>(Expression<Func<T, TResult>> selector)
@@ -574,16 +574,16 @@ namespace C1.LiveLinq.LiveViews
 
       EnumerateExisting();
 
-      var sec = second.AsLive(ViewOrder.Preserved);
+      var secondView = second.AsLive(ViewOrder.Preserved);
       // If either side does not keep its order, streaming concatenation is used, since an ordered
       // concatenation would need both sides ordered.
       if (RootOp.OrderForNewOperators == ViewOrder.NotPreserved
-        || sec.RootOp.OrderForNewOperators == ViewOrder.NotPreserved)
+        || secondView.RootOp.OrderForNewOperators == ViewOrder.NotPreserved)
       {
-        return new StreamingConcatView<T>(MakeBinaryViewArgs(sec.RootOp)).Wrapper;
+        return new StreamingConcatView<T>(MakeBinaryViewArgs(secondView.RootOp)).Wrapper;
       }
 
-      return new OrderedConcatView<T>(MakeBinaryViewArgs(sec.RootOp)).Wrapper;
+      return new OrderedConcatView<T>(MakeBinaryViewArgs(secondView.RootOp)).Wrapper;
     }
 
     public View<T> Union(IObservableSource<T> second)
@@ -592,9 +592,9 @@ namespace C1.LiveLinq.LiveViews
 
       EnumerateExisting();
 
-      var sec = second.AsLive(ViewOrder.Preserved);
+      var secondView = second.AsLive(ViewOrder.Preserved);
 
-      return new UnionView<T>(MakeBinaryViewArgs(sec.RootOp)).Wrapper;
+      return new UnionView<T>(MakeBinaryViewArgs(secondView.RootOp)).Wrapper;
     }
 
     public View<TResult> AttachView<TResult>(Func<View<T>, View<TResult>> selector)
