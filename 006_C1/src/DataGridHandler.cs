@@ -20,16 +20,16 @@ internal class DataGridHandler : ControlHandler
     internal override bool ApplyToLookupColumn(dynamic columns, int columnIndex)
     {
         if (Source == null) return false;
-        var dgbc = columns[columnIndex] as DataGridBoundColumn;
-        if (dgbc == null) return false;
-        Binding b = dgbc.Binding as Binding;
+        var boundColumn = columns[columnIndex] as DataGridBoundColumn;
+        if (boundColumn == null) return false;
+        Binding binding = boundColumn.Binding as Binding;
         // Only simple single-property paths qualify; dotted or indexed paths cannot be mapped to
         // one lookup table.
-        if (b == null || b.Path == null || b.Path.Path.Contains(".") || b.Path.PathParameters.Any()) return false;
+        if (binding == null || binding.Path == null || binding.Path.Path.Contains(".") || binding.Path.PathParameters.Any()) return false;
 
-        var table = GetLookupInfo(b.Path.Path);
+        var table = GetLookupInfo(binding.Path.Path);
         if (table == null) return false;
-        DataGridComboBoxColumn lookupColumn = LookUp(b.Path.Path, dgbc, table);
+        DataGridComboBoxColumn lookupColumn = LookUp(binding.Path.Path, boundColumn, table);
         // The bound column is replaced in place by a combo box column, keeping its position in the
         // collection.
         columns[columnIndex] = lookupColumn;
@@ -54,10 +54,10 @@ internal class DataGridHandler : ControlHandler
 
         // The selected entity is written straight back to the original property as soon as the
         // selection changes.
-        Binding b = new Binding(target);
-        b.Mode = BindingMode.TwoWay;
-        b.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
-        column.SelectedItemBinding = b;
+        Binding binding = new Binding(target);
+        binding.Mode = BindingMode.TwoWay;
+        binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
+        column.SelectedItemBinding = binding;
 
         column.SortMemberPath = table.SortPath;
         column.CanUserSort = true;
@@ -76,7 +76,7 @@ internal class DataGridHandler : ControlHandler
         firstVisibleRowIndex = visibleRowCount = 0;
         var clientViewSource = Source as ClientViewSource;
         if (clientViewSource == null) return false;
-        var impl = new DataGridScrollHelper();
-        return impl.TryGetScrollRange(clientViewSource, HostControl, scrollBar, out firstVisibleRowIndex, out visibleRowCount);
+        var scrollHelper = new DataGridScrollHelper();
+        return scrollHelper.TryGetScrollRange(clientViewSource, HostControl, scrollBar, out firstVisibleRowIndex, out visibleRowCount);
     }
 }

@@ -19,7 +19,7 @@ internal class DataGridScrollHelper
 	/// <param name="grid">
 	/// The data grid.
 	/// </param>
-	/// <param name="sBar">
+	/// <param name="scrollBar">
 	/// The vertical scroll bar of the grid.
 	/// </param>
 	/// <param name="fastScrollPosition">
@@ -31,7 +31,7 @@ internal class DataGridScrollHelper
 	/// <returns>
 	/// If can calculate the scrolling range, then return true; otherwise, return false;
 	/// </returns>
-	internal bool TryGetScrollRange(C1.Data.DataSource.ClientViewSource cvs, mswc.DataGrid grid, System.Windows.Controls.Primitives.ScrollBar sBar, out int fastScrollPosition, out int fastScrollRange)
+	internal bool TryGetScrollRange(C1.Data.DataSource.ClientViewSource cvs, mswc.DataGrid grid, System.Windows.Controls.Primitives.ScrollBar scrollBar, out int fastScrollPosition, out int fastScrollRange)
 	{
 		// Both outputs stay -1 whenever the method returns false.
 		fastScrollPosition = fastScrollRange = -1;
@@ -39,22 +39,22 @@ internal class DataGridScrollHelper
 			return false;
 
 		// A dead scroll bar is treated as absent so the height-based estimate can still be used.
-		if (!C1.Data.Util.ControlUtil.IsAlive(sBar))
-			sBar = null;
+		if (!C1.Data.Util.ControlUtil.IsAlive(scrollBar))
+			scrollBar = null;
 
 		// Exact path: needs rows and a scroll bar whose Maximum is positive.
-		if (grid.Items.Count > 0 && sBar != null && sBar.Maximum > 0.0)
+		if (grid.Items.Count > 0 && scrollBar != null && scrollBar.Maximum > 0.0)
 		{ // can get position and range
-			fastScrollPosition = (int)sBar.Value;
+			fastScrollPosition = (int)scrollBar.Value;
 			// Range is the gap between row count and scroll maximum, e.g. 100 items with Maximum
 			// 80 gives 20; Abs keeps it non-negative.
-			fastScrollRange = Math.Abs(grid.Items.Count - (int)sBar.Maximum);
+			fastScrollRange = Math.Abs(grid.Items.Count - (int)scrollBar.Maximum);
 			return true;
 		}
 
 		// The height estimate only holds at the top, so a scrolled bar with no usable Maximum
 		// yields false.
-		if (sBar == null || sBar.Value == 0.0)
+		if (scrollBar == null || scrollBar.Value == 0.0)
 		{ // can get a approximate position
 			if (CalculateFastRangeFromHeight(grid, out fastScrollRange))
 			{
@@ -70,7 +70,7 @@ internal class DataGridScrollHelper
 	/// </summary>
 	/// <param name="val">The value need to check.</param>
 	/// <returns>If it <paramref name="val"/> less than 1 or NaN, then return true; otherwise, false.</returns>
-	static bool not_positiveNum(double val)
+	static bool IsNotPositive(double val)
 	{
 		// Values below 1, including zero and negatives, count as unusable sizes.
 		return double.IsNaN(val) || val < 1;
@@ -91,17 +91,17 @@ internal class DataGridScrollHelper
 
 		// ActualHeight is 0 or NaN before layout, so the declared Height is tried next.
 		double gridHeight = grid.ActualHeight;
-		if (not_positiveNum(gridHeight))
+		if (IsNotPositive(gridHeight))
 			gridHeight = grid.Height;
-		if (not_positiveNum(gridHeight))
+		if (IsNotPositive(gridHeight))
 			return false;
 
 
 		double rowHeight = grid.RowHeight;
 		// Falls back to the RowHeight metadata default for this grid type, then to 10.
-		if (not_positiveNum(rowHeight))
+		if (IsNotPositive(rowHeight))
 			rowHeight = (double)mswc.DataGrid.RowHeightProperty.GetMetadata(grid.GetType()).DefaultValue;
-		if (not_positiveNum(rowHeight))
+		if (IsNotPositive(rowHeight))
 			rowHeight = 10;
 
 		// Rows that fit plus 3 of slack, e.g. height 200 and row height 25 gives 8 + 3 = 11.

@@ -13,7 +13,7 @@ internal class FlexGridLookupHandler : ControlHandler
 {
     internal const string FlexGridTypeName = "C1.WPF.FlexGrid.C1FlexGrid";
 
-    System.Type dynColumnType;
+    System.Type converterType;
 
     public new object HostControl => base.HostControl;
 
@@ -22,13 +22,13 @@ internal class FlexGridLookupHandler : ControlHandler
         if (Source == null)
             return false;
 
-        dynamic dcol = ((dynamic)columns)[columnIndex];
+        dynamic column = ((dynamic)columns)[columnIndex];
 
         // A column that already has a converter with values is left as it is.
-        if (dcol.ValueConverter != null && dcol.ValueConverter.Values != null)
+        if (column.ValueConverter != null && column.ValueConverter.Values != null)
             return false;
 
-        Binding binding = dcol.Binding as Binding;
+        Binding binding = column.Binding as Binding;
         if (binding == null || binding.Path == null)
             return false;
 
@@ -37,7 +37,7 @@ internal class FlexGridLookupHandler : ControlHandler
         if (String.IsNullOrEmpty(binding.Path.Path) || binding.Path.Path.Contains("."))
             return false;
 
-        return GetLookupInfo(binding.Path.Path, (dict) => SetColumnValueConverter(dcol, dict)) != null;
+        return GetLookupInfo(binding.Path.Path, (dict) => SetColumnValueConverter(column, dict)) != null;
     }
 
     private void SetColumnValueConverter(dynamic column, IDictionary dict)
@@ -46,26 +46,26 @@ internal class FlexGridLookupHandler : ControlHandler
         column.Binding = value;
         // The converter type is looked up again whenever the column comes from a different
         // assembly than the cached one.
-        if (dynColumnType == null || dynColumnType.Assembly != column.GetType().Assembly)
+        if (converterType == null || converterType.Assembly != column.GetType().Assembly)
         {
-            dynColumnType = (System.Type)column.GetType().Assembly.GetType("C1.WPF.FlexGrid.ColumnValueConverter");
+            converterType = (System.Type)column.GetType().Assembly.GetType("C1.WPF.FlexGrid.ColumnValueConverter");
         }
-        column.ValueConverter = Activator.CreateInstance(dynColumnType, new object[] { dict });
+        column.ValueConverter = Activator.CreateInstance(converterType, new object[] { dict });
     }
 
     public override bool SupportsVirtualMode => true;
 
     internal override bool GetVisibleRows(ScrollBar targetBar, out int rowTop, out int rowBottomDelta)
     {
-        dynamic vr = ((dynamic)HostControl).ViewRange;
-        if (!(bool)vr.IsValid || (int)vr.Row2 < (int)vr.Row)
+        dynamic viewRange = ((dynamic)HostControl).ViewRange;
+        if (!(bool)viewRange.IsValid || (int)viewRange.Row2 < (int)viewRange.Row)
         {
             rowBottomDelta = rowTop = -1;
             return false;
         }
-        rowTop = (int)vr.Row;
+        rowTop = (int)viewRange.Row;
         // Delta is the row span, for example Row 10 and Row2 25 give 15.
-        rowBottomDelta = ((int)vr.Row2) - rowTop;
+        rowBottomDelta = ((int)viewRange.Row2) - rowTop;
         return true;
     }
 }

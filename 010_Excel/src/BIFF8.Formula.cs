@@ -147,9 +147,9 @@ internal class Ref3dToken : XLPtgToken
         // The base call consumes the token byte and takes the value class from its top bits.
         base.ReadFrom(reader);
 
-        ushort val = reader.ReadUInt16();
-        _xtiIndex = (short)val;
-        XLExternSheetEntry entry = XLExternSheetEntry.ParseXti(Book, val);
+        ushort xti = reader.ReadUInt16();
+        _xtiIndex = (short)xti;
+        XLExternSheetEntry entry = XLExternSheetEntry.ParseXti(Book, xti);
         _index = entry.Index;
 
         _row = reader.ReadUInt16();
@@ -313,15 +313,15 @@ internal class Ref3dToken : XLPtgToken
         if (current != null && current.Formula != null)
         {
             VT vt = VT.Missing;
-            FormulaToken[] tks = current.Formula.Tokens;
+            FormulaToken[] tokens = current.Formula.Tokens;
 
             // Tracks the first class seen: an Exp token with the same class turns it into
             // Reference, and a second, different class settles on Value.
-            for (int i = 0; i < tks.Length; i++)
+            for (int i = 0; i < tokens.Length; i++)
             {
-                if (tks[i].ValueClass == vt)
+                if (tokens[i].ValueClass == vt)
                 {
-                    if (tks[i] is XLPtgExp)
+                    if (tokens[i] is XLPtgExp)
                     {
                         vt = VT.Reference;
                     }
@@ -333,10 +333,10 @@ internal class Ref3dToken : XLPtgToken
                 }
                 else
                 {
-                    vt = tks[i].ValueClass;
+                    vt = tokens[i].ValueClass;
                     // Skips that token's whole subtree so its children do not count toward the
                     // class.
-                    i += tks[i].TotalChildCount;
+                    i += tokens[i].TotalChildCount;
                 }
             }
 

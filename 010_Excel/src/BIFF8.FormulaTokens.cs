@@ -16,7 +16,7 @@ internal abstract class FormulaToken
     /// formatting.
     /// </summary>
     private C1XLBook _book;
-    private VT _vt = VT.Missing;
+    private VT _valueClass = VT.Missing;
     /// <summary>
     /// Operand tokens below this one; composite operators format them after their own text.
     /// </summary>
@@ -88,12 +88,12 @@ internal abstract class FormulaToken
     /// </summary>
     public VT ValueClass
     {
-        get { return _vt; }
+        get { return _valueClass; }
         set
         {
-            if (_vt != value)
+            if (_valueClass != value)
             {
-                _vt = value;
+                _valueClass = value;
             }
         }
     }
@@ -113,7 +113,7 @@ internal abstract class FormulaToken
     {
         // The value class goes in bits 5-6 and the token kind in bits 0-4, e.g. class 1 and kind
         // 0x1A give 0x3A.
-        get { return (byte)((byte)_vt << 5 | (byte)TokenKind & 0x1f); }
+        get { return (byte)((byte)_valueClass << 5 | (byte)TokenKind & 0x1f); }
     }
 
     /// <summary>
@@ -130,7 +130,7 @@ internal abstract class FormulaToken
     internal void SetValueClass(byte tokenID)
     {
         // Keeps only the top bits of the token byte, which hold the value class.
-        _vt = (VT)(tokenID >> 5);
+        _valueClass = (VT)(tokenID >> 5);
     }
 
     /// <summary>
@@ -394,8 +394,8 @@ internal abstract class FormulaToken
         // can be read as token kinds.
         for (int i = 0; i < stream.BaseStream.Length; i++)
         {
-            TokenType exTkID = (TokenType)stream.ReadByte();
-            switch (exTkID)
+            TokenType tokenType = (TokenType)stream.ReadByte();
+            switch (tokenType)
             {
                 case TokenType.No:
                 case TokenType.Exp:

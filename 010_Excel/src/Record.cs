@@ -174,9 +174,9 @@ internal class BiffReader
 	#region Internal Methods
 	internal byte[] CopyData()
 	{
-		byte[] t = new byte[DataLength];
-		Array.Copy(Data, t, t.Length);
-		return t;
+		byte[] copy = new byte[DataLength];
+		Array.Copy(Data, copy, copy.Length);
+		return copy;
 	}
 
 	internal RecordType PeekType()
@@ -276,7 +276,7 @@ internal class BiffReader
 		}
 	}
 
-	internal double ReadDouble2()
+	internal double ReadDouble()
 	{
 		using (MemoryStream memoryStream = new MemoryStream(ReadBytes(8)))
 		{
@@ -464,22 +464,22 @@ internal class BiffWriter
 	#region Internal Methods
 	internal void BeginRecord(RecordType recordType)
 	{
-		MemoryStream s = new MemoryStream();
-		Writer = new BinaryWriter(s);
+		MemoryStream body = new MemoryStream();
+		Writer = new BinaryWriter(body);
 		Opcode = (ushort)recordType;
 	}
 
 	internal void EndRecord()
 	{
-		MemoryStream s = (Writer.BaseStream as MemoryStream);
-		byte[] bytes = s.ToArray();
+		MemoryStream body = (Writer.BaseStream as MemoryStream);
+		byte[] bytes = body.ToArray();
 		Output.WriteByte((byte)(Opcode & 0xFF));
 		Output.WriteByte((byte)(Opcode >> 8));
 		Output.WriteByte((byte)(bytes.Length & 0xFF));
 		Output.WriteByte((byte)(bytes.Length >> 8));
 		Output.Write(bytes, 0, bytes.Length);
 		Writer = null;
-		s.Dispose();
+		body.Dispose();
 		if (_progress != null)
 		{
 			long len = ProgressSize;
@@ -600,10 +600,10 @@ internal class BiffWriter
 				BeginRecord(RecordType.XLCONTINUE);
 			}
 			int len = Math.Min(maxLen, buffer.Length - idx);
-			byte flag = (byte)(isCompressed ? 0 : 1);
+			byte options = (byte)(isCompressed ? 0 : 1);
 			if (formattingRuns.Count > 0)
-				flag = (byte)(flag | 0x8);
-			Writer.Write(flag);
+				options = (byte)(options | 0x8);
+			Writer.Write(options);
 			if (formattingRuns.Count > 0)
 				Writer.Write((ushort)formattingRuns.Count);
 			Writer.Write(buffer, idx, len);

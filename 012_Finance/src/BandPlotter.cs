@@ -13,19 +13,19 @@ class BandPlotter : BasePlotter
 
 	public override void PlotSeries(IRenderEngine engine, ISeries ser)
 	{
-		BandSeries s = ser as BandSeries;
+		BandSeries bandSeries = ser as BandSeries;
 		int index = Chart.Series.IndexOf(ser);
 
 		IAxis ax = ser.AxisX ?? Chart.AxisX;
 		IAxis ay = ser.AxisY ?? Chart.AxisY;
 
-		double[] yVals1 = s.UpperYVals;
-		double[] yVals2 = s.MiddleYVals;
-		double[] yVals3 = s.LowerYVals;
-		double[] xVals = s.XVals;
+		double[] upperYVals = bandSeries.UpperYVals;
+		double[] middleYVals = bandSeries.MiddleYVals;
+		double[] lowerYVals = bandSeries.LowerYVals;
+		double[] xVals = bandSeries.XVals;
 
 		// calculate the number of points
-		int len = (int)MathUtils.Min(yVals1.Length, yVals2.Length, yVals3.Length);
+		int len = (int)MathUtils.Min(upperYVals.Length, middleYVals.Length, lowerYVals.Length);
 		if (xVals != null)
 			len = Math.Min(len, xVals.Length);
 
@@ -43,10 +43,10 @@ class BandPlotter : BasePlotter
 		engine.SetStrokeThickness(thickness);
 
 		List<double> xList = new List<double>();
-		List<double> yList1 = new List<double>();
-		List<double> yList2 = new List<double>();
-		List<double> yList3 = new List<double>();
-		int originalLen = ((IIndicatorSeries)s).OriginalLength;
+		List<double> upperYList = new List<double>();
+		List<double> middleYList = new List<double>();
+		List<double> lowerYList = new List<double>();
+		int originalLen = bandSeries.OriginalLength;
 
 		for (int i = 0; i < len; i++)
 		{
@@ -56,38 +56,38 @@ class BandPlotter : BasePlotter
 			int dataIndex = originalLen-len+i;
 			double x = xVals != null ? xVals[i] : dataIndex;
 			xList.Add(ax.Convert(x));
-			yList1.Add(ay.Convert(yVals1[i]));
+			upperYList.Add(ay.Convert(upperYVals[i]));
 
-			DataPoint dp = new DataPoint(index, dataIndex, x, yVals1[i]);
+			DataPoint dp = new DataPoint(index, dataIndex, x, upperYVals[i]);
 			// The hit radius is half the stroke thickness, so each point's hit circle is as wide
 			// as the drawn line.
-			IHitArea hitArea = new CircleArea(new _Point(xList[i], yList1[i]), 0.5 * thickness);
+			IHitArea hitArea = new CircleArea(new _Point(xList[i], upperYList[i]), 0.5 * thickness);
 			hitArea.Tag = dp;
 			HitTester.Add(hitArea, index);
 
-			yList2.Add(ay.Convert(yVals2[i]));
+			middleYList.Add(ay.Convert(middleYVals[i]));
 
-			dp = new DataPoint(index, dataIndex, x, yVals2[i]);
-			hitArea = new CircleArea(new _Point(xList[i], yList2[i]), 0.5 * thickness);
+			dp = new DataPoint(index, dataIndex, x, middleYVals[i]);
+			hitArea = new CircleArea(new _Point(xList[i], middleYList[i]), 0.5 * thickness);
 			hitArea.Tag = dp;
 			HitTester.Add(hitArea, index);
 
-			yList3.Add(ay.Convert(yVals3[i]));
+			lowerYList.Add(ay.Convert(lowerYVals[i]));
 
-			dp = new DataPoint(index, dataIndex, x, yVals3[i]);
-			hitArea = new CircleArea(new _Point(xList[i], yList3[i]), 0.5 * thickness);
+			dp = new DataPoint(index, dataIndex, x, lowerYVals[i]);
+			hitArea = new CircleArea(new _Point(xList[i], lowerYList[i]), 0.5 * thickness);
 			hitArea.Tag = dp;
 			HitTester.Add(hitArea, index);
 		}
 
-		HitTester.Add(new LinesArea(xList, yList1), index);
-		HitTester.Add(new LinesArea(xList, yList2), index);
-		HitTester.Add(new LinesArea(xList, yList3), index);
+		HitTester.Add(new LinesArea(xList, upperYList), index);
+		HitTester.Add(new LinesArea(xList, middleYList), index);
+		HitTester.Add(new LinesArea(xList, lowerYList), index);
 		engine.SetClipRect(GetClipRect(ax, ay));
 		// here don't check length >= 2, if drops below two, no line will be drew
-		engine.DrawLines(xList.ToArray(), yList1.ToArray());
-		engine.DrawLines(xList.ToArray(), yList2.ToArray());
-		engine.DrawLines(xList.ToArray(), yList3.ToArray());
+		engine.DrawLines(xList.ToArray(), upperYList.ToArray());
+		engine.DrawLines(xList.ToArray(), middleYList.ToArray());
+		engine.DrawLines(xList.ToArray(), lowerYList.ToArray());
 
 		// Reset the clip so that later drawing is not confined to this plot area.
 		engine.SetClipRect(null);

@@ -20,8 +20,8 @@ internal class HeatmapRenderer
     {
         get
         {
-            var v = heatmap.DataSource;
-            if (v is DataTable t)
+            var source = heatmap.DataSource;
+            if (source is DataTable table)
             {
                 string[] columnNames = null;
                 if (!string.IsNullOrEmpty(heatmap.BindingX))
@@ -31,45 +31,45 @@ internal class HeatmapRenderer
                     columnNames = heatmap.BindingX.Split(new char[] { ',' });
                 }
 
-                List<DataColumn> list = new List<DataColumn>();
+                List<DataColumn> columns = new List<DataColumn>();
                 if (columnNames != null)
                 {
-                    foreach (string text in columnNames)
+                    foreach (string name in columnNames)
                     {
-                        if (t.Columns.Contains(text))
+                        if (table.Columns.Contains(name))
                         {
-                            list.Add(t.Columns[text]);
+                            columns.Add(table.Columns[name]);
                         }
                     }
                 }
                 else
                 {
                     // Without BindingX, only columns of type double are used, in table order.
-                    foreach (DataColumn dataColumn in t.Columns)
+                    foreach (DataColumn dataColumn in table.Columns)
                     {
                         if (dataColumn.DataType == typeof(double))
                         {
-                            list.Add(dataColumn);
+                            columns.Add(dataColumn);
                         }
                     }
                 }
 
                 // Rows of the table become the first dimension and the chosen columns become the
                 // second.
-                double[,] array = new double[t.Rows.Count, list.Count];
-                for (int i = 0; i < t.Rows.Count; i++)
+                double[,] values = new double[table.Rows.Count, columns.Count];
+                for (int i = 0; i < table.Rows.Count; i++)
                 {
-                    for (int j = 0; j < list.Count; j++)
+                    for (int j = 0; j < columns.Count; j++)
                     {
-                        array[i, j] = DataUtils.ToDouble(t.Rows[i][list[j]]);
+                        values[i, j] = DataUtils.ToDouble(table.Rows[i][columns[j]]);
                     }
                 }
 
-                return array;
+                return values;
             }
 
             // Any other data source type gives null, and nothing is drawn.
-            return v as double[,];
+            return source as double[,];
         }
     }
 

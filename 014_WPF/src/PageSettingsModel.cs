@@ -44,8 +44,8 @@ internal class PageSettingsModel : INotifyPropertyChanged
     /// </summary>
     internal PageSettingsModel()
     {
-        _w = _sizes[0].W;
-        _h = _sizes[0].H;
+        _customWidth = _sizes[0].Width;
+        _customHeight = _sizes[0].Height;
     }
 
     #endregion
@@ -54,7 +54,7 @@ internal class PageSettingsModel : INotifyPropertyChanged
     private bool _orientation;
     private PageMediaSizeName _sizeName;
     private int _sizeIndex;
-    private double _w, _h;
+    private double _customWidth, _customHeight;
 
     /// <summary>
     /// Gets or sets the value that will determine the orientation of the pages.
@@ -89,7 +89,7 @@ internal class PageSettingsModel : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Index 0 is the custom entry: its width comes from _w, set by SetCustomPageSize, and not from
+    /// Index 0 is the custom entry: its width comes from _customWidth, set by SetCustomPageSize, and not from
     /// the table. Any other index reads the table width.
     /// </summary>
     internal double PageWidth
@@ -97,8 +97,8 @@ internal class PageSettingsModel : INotifyPropertyChanged
         get
         {
             if (_sizeIndex != 0)
-                return _sizes[_sizeIndex].W;
-            return _w;
+                return _sizes[_sizeIndex].Width;
+            return _customWidth;
         }
     }
 
@@ -110,8 +110,8 @@ internal class PageSettingsModel : INotifyPropertyChanged
         get
         {
             if (_sizeIndex != 0)
-                return _sizes[_sizeIndex].H;
-            return _h;
+                return _sizes[_sizeIndex].Height;
+            return _customHeight;
         }
     }
 
@@ -156,8 +156,8 @@ internal class PageSettingsModel : INotifyPropertyChanged
     /// </summary>
     internal void SetCustomPageSize(bool landscape, double w, double h)
     {
-        _w = w;
-        _h = h;
+        _customWidth = w;
+        _customHeight = h;
         IsLandscape = landscape;
         PageSizeIndex = FindPageSizeIndex(landscape, w, h);
     }
@@ -179,7 +179,7 @@ internal class PageSettingsModel : INotifyPropertyChanged
             for (var i = 1; i < count; i++)
             {
                 var size = _sizes[i];
-                if (System.Math.Abs(size.W - w) < 0.1 && System.Math.Abs(size.H - h) < 0.1)
+                if (System.Math.Abs(size.Width - w) < 0.1 && System.Math.Abs(size.Height - h) < 0.1)
                     return i;
             }
         }
@@ -188,7 +188,7 @@ internal class PageSettingsModel : INotifyPropertyChanged
             for (var i = 1; i < count; i++)
             {
                 var size = _sizes[i];
-                if (System.Math.Abs(size.W - h) < 0.1 && System.Math.Abs(size.H - w) < 0.1)
+                if (System.Math.Abs(size.Width - h) < 0.1 && System.Math.Abs(size.Height - w) < 0.1)
                     return i;
             }
         }

@@ -1,374 +1,120 @@
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
+using C1.Document;
 using C1.WPF.FlexViewer;
 using C1.WPF.FlexViewer.Resources;
 
 /// <summary>
-/// One labeled input row: a prompt, an error line that is hidden until needed, and the input
-/// control, stacked in that order. The mask ties the row to one bit in the model's error flags.
+/// The page setup panel of the viewer's tool frame: one row for the orientation, one for the paper
+/// size and one per margin, and an Apply button that gives the settings to the document. The rows
+/// read their styles from this panel's own resources.
 /// </summary>
-internal abstract class PageSettingRow
+internal class PageSettingsView : UserControl
 {
-    #region Fields
+    private readonly C1FlexViewer _viewer;
+    private readonly PageSettingsModel _settings = new PageSettingsModel();
+    private readonly PageSettingRow[] _rows;
 
-    /// <summary>
-    /// isUpdating is set while LoadValue writes into the control, so change handlers do not write
-    /// the value back into the model.
-    /// </summary>
-    protected PageSettingsView settingsView;
-    protected bool isUpdating;
-
-    private const int
-        MaxWidth = 160;
-
-    private StackPanel _container;
-    private Control _control;
-    private TextBlock _err;
-    private int _mask;
-
-    #endregion
-    #region Initialization
-
-    /// <summary>
-    /// Called from the base constructor, before the derived constructor body runs, so overrides
-    /// must not depend on fields set there.
-    /// </summary>
-    protected abstract Control CreateInputControl();
-
-    internal abstract void LoadValue(PageSettingsModel pt);
-
-    protected abstract bool ApplyValue();
-
-    internal PageSettingRow(PageSettingsView ps, int mask, string prompt)
+    internal PageSettingsView(C1FlexViewer viewer)
     {
-        settingsView = ps;
+        _viewer = viewer;
+        AddStyles();
 
-        _mask = mask;
-
-        _container = new StackPanel();
-        // The style keys must exist in the view's resources. Otherwise the cast gets null and the
-        // element keeps its default style.
-        _container.Style = (System.Windows.Style)settingsView.Resources["rpContainer"];
-
-        var txt = new TextBlock();
-        txt.Style = (System.Windows.Style)settingsView.Resources["rpPromptText"];
-        txt.Text = prompt;
-        _container.Children.Add(txt);
-
-        txt = new TextBlock();
-        txt.Style = (System.Windows.Style)settingsView.Resources["rpErrText"];
-        txt.Visibility = System.Windows.Visibility.Collapsed;
-        _err = txt;
-        _container.Children.Add(_err);
-
-        _control = CreateInputControl();
-        _control.Width = ps.Viewer.InputFieldWidth;
-        _container.Children.Add(_control);
-    }
-
-    #endregion
-
-    #region Attributes and Methods
-
-    internal PageSettingsModel SettingsModel
-    {
-        get { return settingsView.Settings; }
-    }
-
-    internal int SettingId
-    {
-        get { return _mask; }
-    }
-
-    #region FE properties
-
-    internal StackPanel RowPanel
-    {
-        get { return _container; }
-    }
-
-    internal Control InputControl
-    {
-        get { return _control; }
-    }
-
-    #endregion
-
-    #region Resizing utility
-
-    internal void SetInputWidth(double width)
-    {
-        _control.Width = width;
-    }
-
-    #endregion
-    #region Error handling
-
-    /// <summary>
-    /// Shows the message and marks this row's setting as holding an error in the model.
-    /// </summary>
-    protected void ShowError(string text)
-    {
-        _err.Visibility = System.Windows.Visibility.Visible;
-        _err.Text = text;
-        SettingsModel.SetChangedFlag(_mask);
-    }
-
-    /// <summary>
-    /// Hides the message and clears this row's error bit.
-    /// </summary>
-    protected void ClearError()
-    {
-        _err.Visibility = System.Windows.Visibility.Collapsed;
-        _err.Text = string.Empty;
-        SettingsModel.ClearChangedFlag(_mask);
-    }
-
-    #endregion
-    #endregion
-}
-
-internal class OrientationRow : PageSettingRow
-{
-    #region Initialization
-
-    internal OrientationRow(PageSettingsView ps, int mask, string prompt)
-        : base(ps, mask, prompt)
-    {
-    }
-
-    protected override Control CreateInputControl()
-    {
-        var cb = new ComboBox
+        _rows = new PageSettingRow[]
         {
-            Style = (System.Windows.Style)settingsView.Resources["rpCombo"],
+            new OrientationRow(this, PageSettingsModel.OrientationFlag, C1_FlexViewer.PageOrientation),
+            new PageSizeRow(this, PageSettingsModel.PageSizeFlag, C1_FlexViewer.PaperSize),
+            new MarginRow(this, PageSettingsModel.MarginLeftFlag, C1_FlexViewer.MarginLeft),
+            new MarginRow(this, PageSettingsModel.MarginRightFlag, C1_FlexViewer.MarginRight),
+            new MarginRow(this, PageSettingsModel.MarginTopFlag, C1_FlexViewer.MarginTop),
+            new MarginRow(this, PageSettingsModel.MarginBottomFlag, C1_FlexViewer.MarginBottom),
         };
-        var item = new ComboBoxItem();
-        item.Content = C1_FlexViewer.Portrait;
-        cb.Items.Add(item);
-        item = new ComboBoxItem();
-        item.Content = C1_FlexViewer.Landscape;
-        cb.Items.Add(item);
-        // Item 0 is portrait and item 1 is landscape; ApplyValue and LoadValue depend on this
-        // order.
-        cb.SelectedIndex = 0;
 
-        cb.SelectionChanged += CmbOrientation_SelectionChanged;
+        var panel = new StackPanel { Margin = new Thickness(6) };
+        foreach (var row in _rows)
+            panel.Children.Add(row.RowPanel);
+        var apply = new Button { Content = C1_FlexViewer.Apply, Margin = new Thickness(0, 8, 0, 0), HorizontalAlignment = HorizontalAlignment.Left };
+        apply.Click += (s, e) => Apply();
+        panel.Children.Add(apply);
+        Content = new ScrollViewer { Content = panel, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
 
-        return cb;
+        Load(viewer.Pane.CachedDocument.PageSettings);
     }
 
-    #endregion
-
-    #region Input Handling
-
-    internal override void LoadValue(PageSettingsModel pt)
+    internal C1FlexViewer Viewer
     {
-        isUpdating = true;
-        ((ComboBox)InputControl).SelectedIndex = pt.IsLandscape ? 1 : 0;
-        isUpdating = false;
-
-        // Loading a stored value also clears any error left from earlier input.
-        ClearError();
+        get { return _viewer; }
     }
 
-    protected override bool ApplyValue()
+    internal PageSettingsModel Settings
     {
-        var idx = ((ComboBox)InputControl).SelectedIndex;
-        // SelectedIndex is -1 when nothing is selected.
-        if (idx < 0)
-        {
-            ShowError(C1_FlexViewer.ValueIsNotSelected);
-            return false;
-        }
-        SettingsModel.IsLandscape = idx == 1;
-        ClearError();
-        return true;
-    }
-
-    private void CmbOrientation_SelectionChanged(object sender, SelectionChangedEventArgs e)
-    {
-        if (isUpdating)
-            return;
-        ApplyValue();
-    }
-
-    #endregion
-}
-
-internal class PageSizeRow : PageSettingRow
-{
-    #region Initialization
-
-    internal PageSizeRow(PageSettingsView ps, int mask, string prompt)
-        : base(ps, mask, prompt)
-    {
-    }
-
-    protected override Control CreateInputControl()
-    {
-        var cb = new ComboBox();
-        cb.Style = (System.Windows.Style)settingsView.Resources["rpCombo"];
-        var sizes = PageSettingsModel.PageSizes;
-        for (var i = 0; i < sizes.Count; i++)
-        {
-            var item = new ComboBoxItem();
-            item.Content = sizes[i].Name;
-            cb.Items.Add(item);
-        }
-        // This selection is made before the handler is attached, so it does not write to the
-        // model.
-        cb.SelectedIndex = 0;
-
-        cb.SelectionChanged += CmbSize_SelectionChanged;
-
-        return cb;
-    }
-
-    #endregion
-
-    #region Input Handling
-
-    internal override void LoadValue(PageSettingsModel pt)
-    {
-        isUpdating = true;
-        ((ComboBox)InputControl).SelectedIndex = pt.PageSizeIndex;
-        isUpdating = false;
-
-        ClearError();
-    }
-
-    protected override bool ApplyValue()
-    {
-        var idx = ((ComboBox)InputControl).SelectedIndex;
-        if (idx < 0)
-        {
-            ShowError(C1_FlexViewer.ValueIsNotSelected);
-            return false;
-        }
-        // The combo box index maps directly to the table index, because the items were built from
-        // PageSizes in order.
-        SettingsModel.PageSizeIndex = idx;
-        ClearError();
-        return true;
-    }
-
-    private void CmbSize_SelectionChanged(object sender, SelectionChangedEventArgs e)
-    {
-        if (isUpdating)
-            return;
-        ApplyValue();
-    }
-
-    #endregion
-}
-
-internal class MarginRow : PageSettingRow
-{
-    #region Initialization
-
-    internal MarginRow(PageSettingsView ps, int mask, string prompt)
-        : base(ps, mask, prompt)
-    {
-    }
-
-    protected override Control CreateInputControl()
-    {
-        var tb = new TextBox
-        {
-            Style = (System.Windows.Style)settingsView.Resources["rpText"],
-            InputScope = new System.Windows.Input.InputScope
-            {
-                Names = { new System.Windows.Input.InputScopeName(System.Windows.Input.InputScopeNameValue.Number) }
-            },
-        };
-        tb.TextChanged += txt_TextChanged;
-        return tb;
-    }
-
-    #endregion
-
-    #region Input Handling
-    internal override void LoadValue(PageSettingsModel pt)
-    {
-        double val = 0;
-        // SettingId selects which margin this row edits. A mask outside the four margin flags
-        // leaves val at 0.
-        switch (SettingId)
-        {
-            case PageSettingsModel.MarginLeftFlag:
-                val = pt.LeftMargin;
-                break;
-            case PageSettingsModel.MarginRightFlag:
-                val = pt.RightMargin;
-                break;
-            case PageSettingsModel.MarginTopFlag:
-                val = pt.TopMargin;
-                break;
-            case PageSettingsModel.MarginBottomFlag:
-                val = pt.BottomMargin;
-                break;
-        }
-
-        isUpdating = true;
-        ((TextBox)InputControl).Text = PageSettingsModel.ToInches(val).ToString("0.0###");
-        isUpdating = false;
-        ClearError();
+        get { return _settings; }
     }
 
     /// <summary>
-    /// Runs on every keystroke. An empty, unparsable or out-of-range entry leaves the model
-    /// unchanged and shows an error instead.
+    /// Puts the document's settings into the model and the rows.
     /// </summary>
-    protected override bool ApplyValue()
+    private void Load(PageSettings pageSettings)
     {
-        double d;
-        var s = ((TextBox)InputControl).Text;
-
-        // Parsing uses the current culture, so the decimal separator depends on the user's locale.
-        if (s.Length == 0 || !double.TryParse(s, out d))
-        {
-            if (s.Length == 0)
-                ShowError(C1_FlexViewer.EmptyNotValid);
-            else
-                ShowError(string.Format(C1_FlexViewer.ErrorParsingNumeric, s));
-            return false;
-        }
-
-        // The accepted range is 0 to 15 inches, both ends included; this is checked before
-        // converting to millimeters.
-        if (d < 0 || d > 15)
-        {
-            ShowError(C1_FlexViewer.ErrorSpacing);
-            return false;
-        }
-
-        d = PageSettingsModel.ToMillimeters(d);
-        var pt = SettingsModel;
-        switch (SettingId)
-        {
-            case PageSettingsModel.MarginLeftFlag:
-                pt.LeftMargin = d;
-                break;
-            case PageSettingsModel.MarginRightFlag:
-                pt.RightMargin = d;
-                break;
-            case PageSettingsModel.MarginTopFlag:
-                pt.TopMargin = d;
-                break;
-            case PageSettingsModel.MarginBottomFlag:
-                pt.BottomMargin = d;
-                break;
-        }
-        ClearError();
-        return true;
+        _settings.SetCustomPageSize(pageSettings.Landscape, pageSettings.Width, pageSettings.Height);
+        _settings.LeftMargin = pageSettings.LeftMargin;
+        _settings.RightMargin = pageSettings.RightMargin;
+        _settings.TopMargin = pageSettings.TopMargin;
+        _settings.BottomMargin = pageSettings.BottomMargin;
+        foreach (var row in _rows)
+            row.LoadValue(_settings);
     }
 
-    void txt_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
+    /// <summary>
+    /// Gives the settings to the document and generates it again, unless a row shows an error.
+    /// The size table lists portrait sizes, and a custom size keeps the shape it was loaded with,
+    /// so width and height are swapped where they do not match the orientation.
+    /// </summary>
+    private void Apply()
     {
-        if (isUpdating)
+        if (_settings.ChangedFlags != 0)
             return;
-        ApplyValue();
+        var document = _viewer.Pane.CachedDocument;
+        if (document == null)
+            return;
+        bool landscape = _settings.IsLandscape;
+        double w = _settings.PageWidth, h = _settings.PageHeight;
+        bool swap = landscape != (w > h);
+        document.PageSettings = new PageSettings
+        {
+            Landscape = landscape,
+            Width = swap ? h : w,
+            Height = swap ? w : h,
+            LeftMargin = _settings.LeftMargin,
+            RightMargin = _settings.RightMargin,
+            TopMargin = _settings.TopMargin,
+            BottomMargin = _settings.BottomMargin,
+        };
+        _viewer.Pane.RefreshCommand.Execute(null);
     }
 
-    #endregion
+    private void AddStyles()
+    {
+        var container = new Style(typeof(StackPanel));
+        container.Setters.Add(new Setter(MarginProperty, new Thickness(0, 0, 0, 6)));
+        Resources.Add("rpContainer", container);
+
+        var prompt = new Style(typeof(TextBlock));
+        prompt.Setters.Add(new Setter(TextBlock.MarginProperty, new Thickness(0, 0, 0, 2)));
+        Resources.Add("rpPromptText", prompt);
+
+        var error = new Style(typeof(TextBlock));
+        error.Setters.Add(new Setter(TextBlock.ForegroundProperty, Brushes.Red));
+        error.Setters.Add(new Setter(TextBlock.TextWrappingProperty, TextWrapping.Wrap));
+        Resources.Add("rpErrText", error);
+
+        var combo = new Style(typeof(ComboBox));
+        combo.Setters.Add(new Setter(HorizontalAlignmentProperty, HorizontalAlignment.Left));
+        Resources.Add("rpCombo", combo);
+
+        var text = new Style(typeof(TextBox));
+        text.Setters.Add(new Setter(HorizontalAlignmentProperty, HorizontalAlignment.Left));
+        Resources.Add("rpText", text);
+    }
 }

@@ -6,19 +6,19 @@ using System.Printing;
 /// </summary>
 internal class PageSizeInfo
 {
-    internal PageSizeInfo(PageMediaSizeName sizeName, double w, double h, string name)
+    internal PageSizeInfo(PageMediaSizeName sizeName, double width, double height, string name)
     {
         SizeName = sizeName;
-        W = w;
-        H = h;
+        Width = width;
+        Height = height;
         Name = name;
     }
 
     internal PageMediaSizeName SizeName { get; private set; }
 
-    internal double W { get; private set; }
+    internal double Width { get; private set; }
 
-    internal double H { get; private set; }
+    internal double Height { get; private set; }
 
     internal string Name { get; private set; }
 }

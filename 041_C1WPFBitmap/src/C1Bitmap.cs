@@ -2059,17 +2059,15 @@ namespace C1.WPF.Bitmap
                 {
                     using (C1.Util.DX.WIC.BitmapLock wlock = _bitmap.Lock(IntPtr.Zero, BitmapLockFlags.Write))
                     {
-                        // Here wdata and wstride walk the source read lock, and rdata and rstride
-                        // walk the target write lock. CopyMemory copies into rdata.
-                        IntPtr wdata = rlock.GetDataPointer();
-                        int wstride = rlock.GetStride();
-                        IntPtr rdata = wlock.GetDataPointer();
-                        int rstride = wlock.GetStride();
+                        IntPtr srcData = rlock.GetDataPointer();
+                        int srcStride = rlock.GetStride();
+                        IntPtr dstData = wlock.GetDataPointer();
+                        int dstStride = wlock.GetStride();
                         for (int row = 0; row < h; row++)
                         {
-                            DXUtil.CopyMemory(rdata, wdata, lineWidthInBytes);
-                            wdata += wstride;
-                            rdata += rstride;
+                            DXUtil.CopyMemory(dstData, srcData, lineWidthInBytes);
+                            srcData += srcStride;
+                            dstData += dstStride;
                         }
                     }
                 }
@@ -2101,15 +2099,15 @@ namespace C1.WPF.Bitmap
                 {
                     using (C1.Util.DX.WIC.BitmapLock wlock = bmp.Lock(IntPtr.Zero, BitmapLockFlags.Write))
                     {
-                        IntPtr wdata = rlock.GetDataPointer();
-                        int wstride = rlock.GetStride();
-                        IntPtr rdata = wlock.GetDataPointer();
-                        int rstride = wlock.GetStride();
+                        IntPtr srcData = rlock.GetDataPointer();
+                        int srcStride = rlock.GetStride();
+                        IntPtr dstData = wlock.GetDataPointer();
+                        int dstStride = wlock.GetStride();
                         for (int row = 0; row < h; row++)
                         {
-                            DXUtil.CopyMemory(rdata, wdata, lineWidthInBytes);
-                            wdata += wstride;
-                            rdata += rstride;
+                            DXUtil.CopyMemory(dstData, srcData, lineWidthInBytes);
+                            srcData += srcStride;
+                            dstData += dstStride;
                         }
                     }
                 }

@@ -49,28 +49,28 @@ namespace C1.Chart
 #region ILegendItemProvider interface
         int ILegendItemProvider.GetItemsCount()
         {
-            var strings = GetIntervals();
-            if (strings == null)
+            var intervals = GetIntervals();
+            if (intervals == null)
                 return 0;
-            return strings.Count;
+            return intervals.Count;
         }
 
         string ILegendItemProvider.GetItemName(int index)
         {
-            var strings = GetIntervals();
+            var intervals = GetIntervals();
             // A negative index is not checked here, unlike the gradient scale.
-            if (strings == null || index >= strings.Count)
+            if (intervals == null || index >= intervals.Count)
                 return null;
-            return strings[index].Name;
+            return intervals[index].Name;
         }
 
         _Style ILegendItemProvider.GetItemStyle(int index)
         {
-            var strings = GetIntervals();
-            if (strings == null || index >= strings.Count)
+            var intervals = GetIntervals();
+            if (intervals == null || index >= intervals.Count)
                 return null;
             // Discrete legend swatches always get a black outline.
-            return new _Style() { Fill = strings[index].Color, Stroke = (int)Colors.Black.ToInt() };
+            return new _Style() { Fill = intervals[index].Color, Stroke = Colors.Black.ToInt() };
         }
 #endregion
 

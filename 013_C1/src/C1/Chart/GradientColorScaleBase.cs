@@ -92,7 +92,7 @@ namespace C1.Chart
             var clrs = GetColors();
             if (clrs == null || index < 0 || index >= clrs.Count)
                 return null;
-            return new _Style() { Fill = (int)clrs[index] };
+            return new _Style() { Fill = clrs[index] };
         }
 #endregion
     }

@@ -93,9 +93,9 @@ namespace C1.WPF.Data
 
         private static void OnDataSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var f = d as ControlHandler;
-            if (f != null && !IsDesignTime)
-                f.ReattachToControl();
+            var handler = d as ControlHandler;
+            if (handler != null && !IsDesignTime)
+                handler.ReattachToControl();
         }
 
         /// <summary>
@@ -135,9 +135,9 @@ namespace C1.WPF.Data
                     if (field != null)
                     {
                         var prop = (DependencyProperty)field.GetValue(null);
-                        var b = BindingOperations.GetBindingExpression(HostControl, prop);
-                        if (b != null)
-                            return b.DataItem as IC1DataSource;
+                        var binding = BindingOperations.GetBindingExpression(HostControl, prop);
+                        if (binding != null)
+                            return binding.DataItem as IC1DataSource;
                     }
                 }
                 catch
@@ -181,13 +181,13 @@ namespace C1.WPF.Data
             return AsDisposable(() =>
             {
                 disposeSourceAttach.Dispose();
-                _vsb = null;
+                _verticalScrollBar = null;
                 ctrl.Loaded -= itemsSourceChangedByNested;
                 unsubBinding.Dispose();
             });
         }
 
-        private ScrollBar _vsb;
+        private ScrollBar _verticalScrollBar;
 
         internal virtual bool GetVisibleRows(ScrollBar scrollBar, out int first, out int count)
         {
@@ -197,7 +197,7 @@ namespace C1.WPF.Data
 
         internal override bool GetVisibleRows(out int first, out int count)
         {
-            return GetVisibleRows(_vsb, out first, out count);
+            return GetVisibleRows(_verticalScrollBar, out first, out count);
         }
 
         internal override IDisposable EnableVirtualMode()
@@ -210,7 +210,7 @@ namespace C1.WPF.Data
             return FindScrollBar<ScrollBar>(HostControl, c => c.Orientation == Orientation.Vertical,
                 sb =>
                 {
-                    _vsb = sb;
+                    _verticalScrollBar = sb;
                     // detect edge to release entities.
                     double oldValue = -1;
                     Action loadVisibleRows = () =>
@@ -220,8 +220,8 @@ namespace C1.WPF.Data
                         int delta = 0;
                         // delta is -1, 0 or 1 for scrolling up, not moving or down; for example a
                         // move from 40 to 55 gives 1.
-                        if (oldValue >= 0) delta = _vsb.Value.CompareTo(oldValue);
-                        oldValue = _vsb.Value;
+                        if (oldValue >= 0) delta = _verticalScrollBar.Value.CompareTo(oldValue);
+                        oldValue = _verticalScrollBar.Value;
                         LoadVisibleRows(delta);
                     };
 
@@ -295,22 +295,22 @@ namespace C1.WPF.Data
             return AsDisposable(() => { fe.Loaded -= loaded; d.Dispose(); });
         }
 
-        static IDisposable FindScrollBar<T>(FrameworkElement fe, Func<T, bool> f, Func<T, IDisposable> g)
+        static IDisposable FindScrollBar<T>(FrameworkElement fe, Func<T, bool> predicate, Func<T, IDisposable> attach)
             where T : DependencyObject
         {
-            if (f == null) f = _ => true;
-            Func<IDisposable> enter = () => EnterDisposable<T>(fe, f, g);
+            if (predicate == null) predicate = _ => true;
+            Func<IDisposable> enter = () => EnterDisposable<T>(fe, predicate, attach);
             // If the scrollbar is not in the visual tree yet, the search is retried on each Loaded
             // of the element.
             return enter() ?? SubscribeLoaded(fe, enter);
         }
 
-        static IDisposable EnterDisposable<T>(FrameworkElement fe, Func<T, bool> f, Func<T, IDisposable> g)
+        static IDisposable EnterDisposable<T>(FrameworkElement fe, Func<T, bool> predicate, Func<T, IDisposable> attach)
             where T : DependencyObject
         {
-            var scrollBar = ControlUtil.FindDescedant<T>(fe, f);
+            var scrollBar = ControlUtil.FindDescedant<T>(fe, predicate);
             if (scrollBar == null) return null;
-            return g(scrollBar);
+            return attach(scrollBar);
         }
     }
 }

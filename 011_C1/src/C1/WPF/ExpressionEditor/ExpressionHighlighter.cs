@@ -79,8 +79,8 @@ internal class ExpressionHighlighter : IHighlighter
         {
             // The regex ignores case here and the name comparison below also ignores case, so
             // "sum" and "SUM" are treated alike.
-            Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            var matches = ex.Matches(textRun);
+            Regex regex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var matches = regex.Matches(textRun);
 
             foreach (Match match in matches)
             {
@@ -94,8 +94,8 @@ internal class ExpressionHighlighter : IHighlighter
         }
         foreach (FunctionsRule rule in _functionsRules)
         {
-            Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            var matches = ex.Matches(textRun);
+            Regex regex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var matches = regex.Matches(textRun);
 
             foreach (Match match in matches)
             {
@@ -109,8 +109,8 @@ internal class ExpressionHighlighter : IHighlighter
         }
         foreach (FieldRule rule in _fieldRules)
         {
-            Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            var matches = ex.Matches(textRun);
+            Regex regex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var matches = regex.Matches(textRun);
 
             foreach (Match match in matches)
             {
@@ -124,8 +124,8 @@ internal class ExpressionHighlighter : IHighlighter
         }
         foreach (NumberRule rule in _numberRules)
         {
-            Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            var matches = ex.Matches(textRun);
+            Regex regex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var matches = regex.Matches(textRun);
 
             foreach (Match match in matches)
             {
@@ -136,8 +136,8 @@ internal class ExpressionHighlighter : IHighlighter
         }
         foreach (StringRule rule in _stringRules)
         {
-            Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            var matches = ex.Matches(textRun);
+            Regex regex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var matches = regex.Matches(textRun);
 
             foreach (Match match in matches)
             {
@@ -147,8 +147,8 @@ internal class ExpressionHighlighter : IHighlighter
         }
         foreach (RegexRule rule in _regexRules)
         {
-            Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            var matches = ex.Matches(textRun);
+            Regex regex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var matches = regex.Matches(textRun);
 
             foreach (Match match in matches)
             {
@@ -186,8 +186,8 @@ internal class ExpressionHighlighter : IHighlighter
         // create highlighting tokens
         foreach (KeyWordsRule rule in _keywordRules)
         {
-            Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            var matches = ex.Matches(inputText);
+            Regex regex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var matches = regex.Matches(inputText);
 
             foreach (Match match in matches)
             {
@@ -199,8 +199,8 @@ internal class ExpressionHighlighter : IHighlighter
         }
         foreach (FunctionsRule rule in _functionsRules)
         {
-            Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            var matches = ex.Matches(inputText);
+            Regex regex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var matches = regex.Matches(inputText);
 
             foreach (Match match in matches)
             {
@@ -211,8 +211,8 @@ internal class ExpressionHighlighter : IHighlighter
         }
         foreach (FieldRule rule in _fieldRules)
         {
-            Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            var matches = ex.Matches(inputText);
+            Regex regex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var matches = regex.Matches(inputText);
 
             foreach (Match match in matches)
             {
@@ -223,24 +223,24 @@ internal class ExpressionHighlighter : IHighlighter
         }
         foreach (NumberRule rule in _numberRules)
         {
-            Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            var matches = ex.Matches(inputText);
+            Regex regex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var matches = regex.Matches(inputText);
 
             foreach (Match match in matches)
                 yield return new Token(match.Index, match.Length, rule);
         }
         foreach (StringRule rule in _stringRules)
         {
-            Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            var matches = ex.Matches(inputText);
+            Regex regex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var matches = regex.Matches(inputText);
 
             foreach (Match match in matches)
                 yield return new Token(match.Index, match.Length, rule);
         }
         foreach (RegexRule rule in _regexRules)
         {
-            Regex ex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            var matches = ex.Matches(inputText);
+            Regex regex = new Regex(rule.Expression, RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            var matches = regex.Matches(inputText);
 
             foreach (Match match in matches)
                 yield return new Token(match.Index, match.Length, rule);

@@ -29,8 +29,8 @@ namespace C1.WPF.ExpressionEditor
 		/// <summary>
 		/// Update of the supplied fields. 
 		/// </summary>
-		/// <param name="fiels"></param>
-		void UpdateFields(List<string> fiels);
+		/// <param name="fields"></param>
+		void UpdateFields(List<string> fields);
 
 		/// <summary>
 		/// Updates of the supplied functions.

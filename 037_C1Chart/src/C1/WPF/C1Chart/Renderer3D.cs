@@ -516,9 +516,9 @@ namespace C1.WPF.C1Chart
                     }
 
                     // The renderer's Symbol is used only for series with CustomStyle set.
-                    DataTemplate datatempt = d.Symbol as DataTemplate;
-                    if (datatempt == null && d.CustomStyle)
-                        datatempt = Symbol as DataTemplate;
+                    DataTemplate symbolTemplate = d.Symbol as DataTemplate;
+                    if (symbolTemplate == null && d.CustomStyle)
+                        symbolTemplate = Symbol as DataTemplate;
                     // Inverted charts swap the point's X and Y.
                     if (Inverted)
                         rc.SetPoint(nPoint, screenY + screenX, screenY0, realX);
@@ -545,9 +545,9 @@ namespace C1.WPF.C1Chart
 
                     // No element is created when there is neither a symbol template nor an editor
                     // symbol template.
-                    if (datatempt != null || d._editorSymbolTemplate != null)
+                    if (symbolTemplate != null || d._editorSymbolTemplate != null)
                     {
-                        Rect3D barB = Rect3D.Empty;
+                        Rect3D barBounds = Rect3D.Empty;
                         // Positive and negative values stack on separate totals. The bar spans
                         // from the matching total to that total plus the value, replacing the span
                         // computed above.
@@ -583,19 +583,19 @@ namespace C1.WPF.C1Chart
                         // Rect3D rejects negative sizes, so a downward bar starts at its lower end
                         // and uses the negated height.
                         if (screenX < 0)
-                            barB = new Rect3D(screenY0 - width, screenY + screenX, realX - expandX,
+                            barBounds = new Rect3D(screenY0 - width, screenY + screenX, realX - expandX,
                                 width * 2, -screenX, expandX * 2);
                         else
-                            barB = new Rect3D(screenY0 - width, screenY, realX - expandX,
+                            barBounds = new Rect3D(screenY0 - width, screenY, realX - expandX,
                                 width * 2, screenX, expandX * 2);
                         if (Inverted)
-                            barB = new Rect3D(barB.Y, barB.X, barB.Z, barB.SizeY, barB.SizeX, barB.SizeZ);
+                            barBounds = new Rect3D(barBounds.Y, barBounds.X, barBounds.Z, barBounds.SizeY, barBounds.SizeX, barBounds.SizeZ);
 
-                        rc.Bounds = barB;
+                        rc.Bounds = barBounds;
 
-                        if (datatempt != null)
+                        if (symbolTemplate != null)
                         {
-                            uie3d = CreateObjectFromTemplate(datatempt, d.SymbolStyle, rc);
+                            uie3d = CreateObjectFromTemplate(symbolTemplate, d.SymbolStyle, rc);
                             if (uie3d != null)
                             {
                                 uie3d.RenderReferenceObject = pointLabel;

@@ -13,15 +13,15 @@ namespace C1.WPF.Chart.Extended
         /// <summary>
         /// Intervals are checked in list order, so when intervals overlap the first match wins.
         /// </summary>
-        List<Interval> list;
+        List<Interval> intervals;
 
         /// <summary>
         /// Gets or sets the color scale.
         /// </summary>
         public List<Interval> Intervals
         {
-            get { return list; }
-            set { list = value; }
+            get { return intervals; }
+            set { intervals = value; }
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace C1.WPF.Chart.Extended
         /// </summary>
         public class Interval : IInterval
         {
-            Color clr;
+            Color color;
             double max;
             double min;
             string name;
@@ -67,11 +67,11 @@ namespace C1.WPF.Chart.Extended
             {
                 get
                 {
-                    return this.clr;
+                    return this.color;
                 }
                 set
                 {
-                    this.clr = value;
+                    this.color = value;
                 }
             }
 

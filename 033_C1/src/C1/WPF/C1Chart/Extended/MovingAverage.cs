@@ -70,7 +70,7 @@ namespace C1.WPF.C1Chart.Extended
                 // Trailing window: each output point is at the x of the window's last point.
                 // Example: 10 points with period 3 give 8 averages, the first placed at point 2.
                 int n = count - period + 1;
-                double[,] pV = new double[2, n];
+                double[,] averages = new double[2, n];
 
                 for (int i = 0; i < n; ++i)
                 {
@@ -83,11 +83,11 @@ namespace C1.WPF.C1Chart.Extended
 
                     yValue /= period;
 
-                    pV[1, i] = xValue;
-                    pV[0, i] = yValue;
+                    averages[1, i] = xValue;
+                    averages[0, i] = yValue;
                 }
 
-                return pV;
+                return averages;
             }
 
             // Null input passes through unchanged.
