@@ -8,11 +8,11 @@ internal enum RecordType : ushort
     /// <summary>Frozen or split pane position.</summary>
     XLPANE = 0x0041,
     /// <summary>Shared string table.</summary>
-    BrtSST = 0x00FC,
+    SST = 0x00FC,
     /// <summary>Conditional formatting header: the ranges and the number of rules that follow.</summary>
-    CONFORMATION = 0x01B0,
+    CFHEADER = 0x01B0,
     /// <summary>One conditional formatting rule.</summary>
-    CONDITIONALFORMATTING14 = 0x01B1,
+    CF = 0x01B1,
     /// <summary>Beginning of a workbook globals or sheet substream.</summary>
     XLBOF = 0x0809,
 }

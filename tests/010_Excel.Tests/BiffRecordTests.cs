@@ -39,7 +39,7 @@ namespace Excel.Tests
             string longText = new string('\u0436', 6000);   // 12000 bytes of UTF-16: needs a CONTINUE record
             var output = new MemoryStream();
             var writer = new BiffWriter(output);
-            writer.BeginRecord(RecordType.BrtSST);
+            writer.BeginRecord(RecordType.SST);
             writer.Write("plain");
             writer.Write(longText);
             writer.WriteByteLengthString("short");
@@ -58,7 +58,7 @@ namespace Excel.Tests
         {
             var output = new MemoryStream();
             var writer = new BiffWriter(output);
-            writer.BeginRecord(RecordType.BrtSST);
+            writer.BeginRecord(RecordType.SST);
             writer.Write((short)2);                     // two characters
             writer.Write((byte)0x08);                   // compressed, with formatting runs
             writer.Write((short)1);                     // one run
@@ -80,7 +80,7 @@ namespace Excel.Tests
             string longText = new string('x', 9000);
             var output = new MemoryStream();
             var writer = new BiffWriter(output);
-            writer.BeginRecord(RecordType.BrtSST);
+            writer.BeginRecord(RecordType.SST);
             writer.Write(longText);
             writer.EndRecord();
 

@@ -32,7 +32,7 @@ namespace Excel.Tests
             var loaded = new SharedStringTable(book);
             var reader = new BiffReader(new MemoryStream(output.ToArray()));
             reader.ReadRecord();
-            Assert.Equal(RecordType.BrtSST, reader.Type);
+            Assert.Equal(RecordType.SST, reader.Type);
             loaded.Load(reader);
 
             Assert.Equal(1005, loaded.TotalCount);

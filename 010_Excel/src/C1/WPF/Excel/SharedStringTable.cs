@@ -126,7 +126,7 @@ namespace C1.WPF.Excel
         internal void Save(BiffWriter writer)
         {
             // write header
-            writer.BeginRecord(RecordType.BrtSST);
+            writer.BeginRecord(RecordType.SST);
             // Written in the same order Load reads it: total references, then the unique count,
             // then each string.
             writer.Write(TotalReferences);

@@ -53,7 +53,7 @@ namespace C1.WPF.Excel
             if (Ranges.Count == 0)
                 rowFirst = colFirst = 0;
 
-            stream.BeginRecord(RecordType.CONFORMATION);
+            stream.BeginRecord(RecordType.CFHEADER);
             stream.Write((ushort)Rules.Count);
             stream.Write((ushort)(index << 1));
             stream.Write((ushort)rowFirst);
@@ -150,7 +150,7 @@ namespace C1.WPF.Excel
         {
             byte[] f1 = WriteFormula(Formula1);
             byte[] f2 = WriteFormula(Formula2);
-            stream.BeginRecord(RecordType.CONDITIONALFORMATTING14);
+            stream.BeginRecord(RecordType.CF);
             stream.Write((byte)Type);
             stream.Write(Operator);
             stream.Write((ushort)f1.Length);

@@ -50,14 +50,14 @@ namespace C1.WPF.Excel
             {
                 // A base record starts a new entry; the extension record that may follow attaches
                 // to the most recently added one.
-                case RecordType.CONFORMATION:
+                case RecordType.CFHEADER:
                     var cf = new XLConditionalFormatting();
                     cf.Load(record);
                     Add(cf);
                     break;
                 // An extension record with no preceding base entry is dropped, because there is
                 // nothing to attach it to.
-                case RecordType.CONDITIONALFORMATTING14:
+                case RecordType.CF:
                     if (this.Count > 0)
                     {
                         var xlCf = this[Count - 1];
