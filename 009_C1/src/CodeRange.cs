@@ -20,24 +20,24 @@ internal struct CodeRange
   /// </summary>
   internal static void MergeRanges(List<CodeRange> ranges)
   {
-    for (int index1 = 0; index1 < ranges.Count; ++index1)
+    for (int index = 0; index < ranges.Count; ++index)
     {
-      CodeRange current = ranges[index1];
+      CodeRange current = ranges[index];
       bool merged = false;
-      for (int index2 = index1 + 1; index2 < ranges.Count; )
+      for (int nextIndex = index + 1; nextIndex < ranges.Count; )
       {
-        CodeRange next = ranges[index2];
+        CodeRange next = ranges[nextIndex];
         if (current.End + 1 >= next.Start)
         {
           current.End = Math.Max(next.End, current.End);
-          ranges.RemoveAt(index2);
+          ranges.RemoveAt(nextIndex);
           merged = true;
         }
         else
           break;
       }
       if (merged)
-        ranges[index1] = current;
+        ranges[index] = current;
     }
   }
 }

@@ -14,13 +14,13 @@ class ControlValueTable : FontTable
 	/// <summary>Construct a new ControlValueTable instance.</summary>
 	internal unsafe ControlValueTable(byte[] data)
 	{
-		int h = data.Length >> 1;
-		short[] cvt = new short[h];
+		int count = data.Length >> 1;
+		short[] cvt = new short[count];
 
 		fixed (short* p = cvt)
 		fixed (byte* pa = data)
 		{
-			BigEndianReader.m(pa, (byte*)p, h);
+			BigEndianReader.m(pa, (byte*)p, count);
 		}
 
 		this.values = cvt;

@@ -219,7 +219,7 @@ internal class EllipseFigure : IBoundedPath
     {
       GeometryMath.TransformPoint(controlPoints[11], matrix)
     };
-        ((IPointCollector)new PolyBezierSegment(controlPoints)).AddPoints(list, matrix);
+        new PolyBezierSegment(controlPoints).AddPoints(list, matrix);
         list.RemoveAt(list.Count - 1);
         PointF previous = list[0];
         // Walks backwards so RemoveAt does not shift the indices still to be visited, dropping

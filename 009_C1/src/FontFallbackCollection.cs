@@ -88,17 +88,17 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
           fallbackFonts = new List<GrapeCity.Documents.Text.Font>();
           this.fallbackFontList = fallbackFonts;
         }
-        for (int index1 = 0; index1 < fonts.Length; ++index1)
+        for (int argIndex = 0; argIndex < fonts.Length; ++argIndex)
         {
-          GrapeCity.Documents.Text.Font font = fonts[index1];
+          GrapeCity.Documents.Text.Font font = fonts[argIndex];
           if (font != null)
           {
             int count = fallbackFonts.Count;
             bool found = false;
-            for (int index2 = 0; index2 < count; ++index2)
+            for (int listIndex = 0; listIndex < count; ++listIndex)
             {
               // Reference equality: two distinct Font objects for the same face are both kept.
-              if ((object) fallbackFonts[index2] == (object) font)
+              if ((object) fallbackFonts[listIndex] == (object) font)
               {
                 found = true;
                 break;
@@ -134,14 +134,14 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       if (fallbackFonts == null)
         return;
       // Walks backwards so RemoveAt does not shift entries that are still to be visited.
-      for (int index1 = fallbackFonts.Count - 1; index1 >= 0; --index1)
+      for (int listIndex = fallbackFonts.Count - 1; listIndex >= 0; --listIndex)
       {
-        GrapeCity.Documents.Text.Font font = fallbackFonts[index1];
-        for (int index2 = 0; index2 < length; ++index2)
+        GrapeCity.Documents.Text.Font font = fallbackFonts[listIndex];
+        for (int argIndex = 0; argIndex < length; ++argIndex)
         {
-          if ((object) fonts[index2] == (object) font)
+          if ((object) fonts[argIndex] == (object) font)
           {
-            fallbackFonts.RemoveAt(index1);
+            fallbackFonts.RemoveAt(listIndex);
             break;
           }
         }
@@ -191,16 +191,16 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
     try
     {
       List<string> fontFamilies = this.fallbackFamilyList;
-      for (int index1 = 0; index1 < families.Length; ++index1)
+      for (int argIndex = 0; argIndex < families.Length; ++argIndex)
       {
-        string family = families[index1];
+        string family = families[argIndex];
         if (!string.IsNullOrEmpty(family))
         {
           int count = fontFamilies.Count;
           bool found = false;
-          for (int index2 = 0; index2 < count; ++index2)
+          for (int listIndex = 0; listIndex < count; ++listIndex)
           {
-            if (string.Compare(fontFamilies[index2], family, StringComparison.OrdinalIgnoreCase) == 0)
+            if (string.Compare(fontFamilies[listIndex], family, StringComparison.OrdinalIgnoreCase) == 0)
             {
               found = true;
               break;
@@ -229,14 +229,14 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
     {
       List<string> fontFamilies = this.fallbackFamilyList;
       // Backwards walk so removal does not skip the following entry.
-      for (int index1 = fontFamilies.Count - 1; index1 >= 0; --index1)
+      for (int listIndex = fontFamilies.Count - 1; listIndex >= 0; --listIndex)
       {
-        string family = fontFamilies[index1];
-        for (int index2 = 0; index2 < length; ++index2)
+        string family = fontFamilies[listIndex];
+        for (int argIndex = 0; argIndex < length; ++argIndex)
         {
-          if (string.Compare(families[index2], family, StringComparison.OrdinalIgnoreCase) == 0)
+          if (string.Compare(families[argIndex], family, StringComparison.OrdinalIgnoreCase) == 0)
           {
-            fontFamilies.RemoveAt(index1);
+            fontFamilies.RemoveAt(listIndex);
             break;
           }
         }
@@ -290,16 +290,16 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
           eudcFonts = new List<GrapeCity.Documents.Text.Font>();
           this.eudcFontList = eudcFonts;
         }
-        for (int index1 = 0; index1 < fonts.Length; ++index1)
+        for (int argIndex = 0; argIndex < fonts.Length; ++argIndex)
         {
-          GrapeCity.Documents.Text.Font font = fonts[index1];
+          GrapeCity.Documents.Text.Font font = fonts[argIndex];
           if (font != null)
           {
             int count = eudcFonts.Count;
             bool found = false;
-            for (int index2 = 0; index2 < count; ++index2)
+            for (int listIndex = 0; listIndex < count; ++listIndex)
             {
-              if ((object) eudcFonts[index2] == (object) font)
+              if ((object) eudcFonts[listIndex] == (object) font)
               {
                 found = true;
                 break;
@@ -331,14 +331,14 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       List<GrapeCity.Documents.Text.Font> eudcFonts = this.eudcFontList;
       if (eudcFonts == null)
         return;
-      for (int index1 = eudcFonts.Count - 1; index1 >= 0; --index1)
+      for (int listIndex = eudcFonts.Count - 1; listIndex >= 0; --listIndex)
       {
-        GrapeCity.Documents.Text.Font font = eudcFonts[index1];
-        for (int index2 = 0; index2 < length; ++index2)
+        GrapeCity.Documents.Text.Font font = eudcFonts[listIndex];
+        for (int argIndex = 0; argIndex < length; ++argIndex)
         {
-          if ((object) fonts[index2] == (object) font)
+          if ((object) fonts[argIndex] == (object) font)
           {
-            eudcFonts.RemoveAt(index1);
+            eudcFonts.RemoveAt(listIndex);
             break;
           }
         }
@@ -530,17 +530,17 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
       // not leak into the next family.
       List<GrapeCity.Documents.Text.Font> fontList = null;
       int count = items.Count;
-      for (int index1 = 0; index1 < familyNames.Length; ++index1)
+      for (int familyIndex = 0; familyIndex < familyNames.Length; ++familyIndex)
       {
-        string family = familyNames[index1];
+        string family = familyNames[familyIndex];
         if (!string.IsNullOrEmpty(family))
         {
           GrapeCity.Documents.Text.Font[] fontArray;
           if (!this.familyCache.TryGetValue(family, out fontArray))
           {
-            for (int index2 = 0; index2 < count; ++index2)
+            for (int fontIndex = 0; fontIndex < count; ++fontIndex)
             {
-              GrapeCity.Documents.Text.Font font = items[index2];
+              GrapeCity.Documents.Text.Font font = items[fontIndex];
               if (font.MatchFontFamilyName(family))
               {
                 if (fontList == null)
@@ -559,9 +559,9 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
             }
             this.familyCache.Add(family, fontArray);
           }
-          for (int index3 = 0; index3 < fontArray.Length; ++index3)
+          for (int candidateIndex = 0; candidateIndex < fontArray.Length; ++candidateIndex)
           {
-            GrapeCity.Documents.Text.Font candidate = fontArray[index3];
+            GrapeCity.Documents.Text.Font candidate = fontArray[candidateIndex];
             FontFlags flags = candidate.Flags & FontFlags.StyleMask;
             if (flags == style)
               return candidate;
@@ -955,9 +955,9 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
           if (fallback.CanEmbed || !onlyFontProgramNotUsed)
           {
             // Scans from cp1 down to cp0. The candidate is nulled on the first missing code point.
-            for (int index1 = cp1; index1 >= cp0; --index1)
+            for (int cpIndex = cp1; cpIndex >= cp0; --cpIndex)
             {
-              if (!fallback.ContainsCodePoint(codePoints[index1]))
+              if (!fallback.ContainsCodePoint(codePoints[cpIndex]))
               {
                 fallback = null;
                 break;
@@ -985,9 +985,9 @@ internal class FontFallbackCollection : System.Collections.ObjectModel.ReadOnlyC
           GrapeCity.Documents.Text.Font candidate = null;
           if (familyFont.CanEmbed || !onlyFontProgramNotUsed)
           {
-            for (int index2 = cp1; index2 >= cp0; --index2)
+            for (int cpIndex = cp1; cpIndex >= cp0; --cpIndex)
             {
-              if (!familyFont.ContainsCodePoint(codePoints[index2]))
+              if (!familyFont.ContainsCodePoint(codePoints[cpIndex]))
               {
                 familyFont = null;
                 break;

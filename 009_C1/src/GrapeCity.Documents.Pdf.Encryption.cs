@@ -59,10 +59,10 @@ internal abstract class StreamFilter : System.IDisposable
     {
     }
 
-    internal virtual void ReadParameters(DocumentContext context, IPageContent obj)
+    internal virtual void ReadParameters(DocumentContext context, IPageContent dictionary)
     {
         // When SubFilter is absent, the key ends up null.
-        if (!PdfObjectUtils.GetString(obj, "SubFilter", out this.SubFilterKey, true))
+        if (!PdfObjectUtils.GetString(dictionary, "SubFilter", out this.SubFilterKey, true))
         {
             this.SubFilterKey = null;
         }
@@ -71,12 +71,12 @@ internal abstract class StreamFilter : System.IDisposable
     /// <summary>
     /// Builds a handler from the Filter name and the V entry, then loads its own parameters.
     /// </summary>
-    internal static StreamFilter Create(DocumentContext context, IPageContent obj)
+    internal static StreamFilter Create(DocumentContext context, IPageContent dictionary)
     {
-        string name = PdfObjectUtils.GetName(obj, "Filter");
+        string name = PdfObjectUtils.GetName(dictionary, "Filter");
         int version;
         // A missing V counts as 1. Zero or negative V also falls into the Standard_RC4 branch.
-        if (!PdfObjectUtils.GetInt32(obj, "V", out version))
+        if (!PdfObjectUtils.GetInt32(dictionary, "V", out version))
         {
             version = 1;
         }
@@ -100,7 +100,7 @@ internal abstract class StreamFilter : System.IDisposable
                 int revision;
                 // With V of 5, a missing R counts as 6, so only an explicit R of 5 selects
                 // Standard_AES256.
-                if (!PdfObjectUtils.GetInt32(obj, "R", out revision))
+                if (!PdfObjectUtils.GetInt32(dictionary, "R", out revision))
                 {
                     revision = 6;
                 }
@@ -122,7 +122,7 @@ internal abstract class StreamFilter : System.IDisposable
         }
         // ReadParameters runs before FilterKey and Revision are assigned, so overrides cannot rely
         // on them yet. Revision holds V, not R.
-        filter.ReadParameters(context, obj);
+        filter.ReadParameters(context, dictionary);
         filter.FilterKey = name;
         filter.Revision = version;
         return filter;

@@ -51,7 +51,7 @@ internal class HeadTable : FontTable
     writer.WriteUSHORT(this.macStyle);
     writer.WriteUSHORT(this.lowestRecPpem);
     writer.WriteSHORT(2);
-    writer.WriteInt_SHORT((this.longLocaFormat != false ? 1 : 0));
+    writer.WriteInt_SHORT(this.longLocaFormat ? 1 : 0);
     writer.WriteSHORT(0);
     record.Length = writer.NextPosition - record.Offset;
     records.Add(record);

@@ -355,8 +355,8 @@ internal class IntRangeSet : IEnumerable<int>
 			return false;
 		}
 		List<IntRange> list = new List<IntRange>();
-		string[] array = aString.Split(new char[1] { ',' });
-		foreach (string entry in array)
+		string[] entries = aString.Split(new char[1] { ',' });
+		foreach (string entry in entries)
 		{
 			string trimmed = entry.Trim();
 			if (string.IsNullOrEmpty(trimmed))

@@ -53,8 +53,7 @@ internal class KernTable : FontTable
       this.rangeByFirstGlyph = new int[8192];
       fixed (int* table = this.rangeByFirstGlyph)
       {
-        int* ranges = table;
-        FontDataHelper.i((long*)ranges);
+        FontDataHelper.i((long*)table);
         int lastGlyph = -1;
         uint[] keys = this.pairKeys;
         this.largeGlyphStart = -1;
@@ -71,7 +70,7 @@ internal class KernTable : FontTable
             }
 
             lastGlyph = firstGlyph;
-            ranges[firstGlyph] = starts.Count;
+            table[firstGlyph] = starts.Count;
             starts.Add(i);
           }
         }
@@ -147,7 +146,7 @@ internal class KernTable : FontTable
       int low, high;
       if (left < 8192)
       {
-        high = this.rangeByFirstGlyph[(int)left];
+        high = this.rangeByFirstGlyph[left];
         if (high < 0)
         {
           return -1;
@@ -250,13 +249,13 @@ internal class KernTable : FontTable
       int index = 0;
       for (int i = 0; i < leftCount; i++)
       {
-        int leftClass = (int)leftClasses[i];
+        int leftClass = leftClasses[i];
         if (leftClass != 0)
         {
           uint leftKey = (uint)(firstLeft + i << 16);
           for (int j = 0; j < rightCount; j++)
           {
-            int rightClass = (int)rightClasses[j];
+            int rightClass = rightClasses[j];
             if (rightClass != 0)
             {
               this.pairKeys[index] = (uint)(firstRight + j) | leftKey;

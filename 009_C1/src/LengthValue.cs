@@ -137,7 +137,7 @@ internal struct LengthValue
   /// Returns a string representation of the <see cref="LengthValue"/>. 
   /// </summary>
   /// <returns>A string representation of the <see cref="LengthValue"/>. </returns>
-  public override string ToString() => this._value.ToString((IFormatProvider) CultureInfo.InvariantCulture) + LengthValue.GetSuffix(this._unit);
+  public override string ToString() => this._value.ToString(CultureInfo.InvariantCulture) + LengthValue.GetSuffix(this._unit);
 
   /// <param name="toUnit"> The unit of the value which will be converted to. </param>
   public float ConvertTo(LengthUnit toUnit) => LengthValue.ConvertUnits(this._value, this._unit, toUnit);
@@ -207,7 +207,7 @@ internal struct LengthValue
       return false;
     // The number is read with the invariant culture, so the decimal separator is always a dot. The
     // unit match ignores case.
-    if (!float.TryParse(s.Substring(0, index + 1), NumberStyles.Any, (IFormatProvider) CultureInfo.InvariantCulture, out value) || !LengthValue.TryParseUnit(s.Substring(index + 1), ref unit))
+    if (!float.TryParse(s.Substring(0, index + 1), NumberStyles.Any, CultureInfo.InvariantCulture, out value) || !LengthValue.TryParseUnit(s.Substring(index + 1), ref unit))
       return false;
     return true;
   }
@@ -251,7 +251,7 @@ internal struct LengthValue
   /// Treats value as a count of pixels at dpi pixels per inch and returns that length in toUnit.
   /// For example, 96 at 96 dpi gives 300 in Doc. Infinities pass through unchanged.
   /// </summary>
-  public static float ConvertToInches(float value, float dpi, LengthUnit toUnit)
+  public static float ConvertFromPixels(float value, float dpi, LengthUnit toUnit)
   {
     if (double.IsPositiveInfinity(value) || double.IsNegativeInfinity(value))
       return value;
@@ -287,7 +287,7 @@ internal struct LengthValue
   /// Turns a length in fromUnit into pixels at dpi pixels per inch. For example, 72 points at 96
   /// dpi gives 96.
   /// </summary>
-  public static float ConvertFromInches(float value, LengthUnit fromUnit, float dpi)
+  public static float ConvertToPixels(float value, LengthUnit fromUnit, float dpi)
   {
     if (double.IsPositiveInfinity(value) || double.IsNegativeInfinity(value))
       return value;

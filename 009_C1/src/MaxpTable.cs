@@ -113,7 +113,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxPoints;
+      return this.maxPoints;
     }
   }
 
@@ -121,7 +121,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxContours;
+      return this.maxContours;
     }
   }
 
@@ -129,7 +129,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxCompositePoints;
+      return this.maxCompositePoints;
     }
   }
 
@@ -137,7 +137,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxCompositeContours;
+      return this.maxCompositeContours;
     }
   }
 
@@ -145,7 +145,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxZones;
+      return this.maxZones;
     }
   }
 
@@ -153,7 +153,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxTwilightPoints;
+      return this.maxTwilightPoints;
     }
   }
 
@@ -161,7 +161,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxStorage;
+      return this.maxStorage;
     }
   }
 
@@ -169,7 +169,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxFunctionDefs;
+      return this.maxFunctionDefs;
     }
   }
 
@@ -177,7 +177,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxInstructionDefs;
+      return this.maxInstructionDefs;
     }
   }
 
@@ -185,7 +185,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxStackElements;
+      return this.maxStackElements;
     }
   }
 
@@ -193,7 +193,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxSizeOfInstructions;
+      return this.maxSizeOfInstructions;
     }
   }
 
@@ -201,7 +201,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxComponentElements;
+      return this.maxComponentElements;
     }
   }
 
@@ -209,7 +209,7 @@ internal class MaxpTable : FontTable
   {
     get
     {
-      return (int)this.maxComponentDepth;
+      return this.maxComponentDepth;
     }
   }
 }

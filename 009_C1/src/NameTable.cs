@@ -78,8 +78,7 @@ internal class NameTable : TableBlock
       this.nameId = BigEndianReader.e(record + 6);
       int length = BigEndianReader.g(record + 8);
       storage += BigEndianReader.g(record + 10);
-      ushort platform = this.platformId;
-      switch (platform)
+      switch (this.platformId)
       {
       case 0:
       case 3:

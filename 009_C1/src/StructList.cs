@@ -42,10 +42,10 @@ internal class StructList<T> where T : struct
   {
     if (collection == null)
       throw new ArgumentNullException("collection");
-    ICollection<T> objs = collection as ICollection<T>;
-    if (objs != null)
+    ICollection<T> sizedCollection = collection as ICollection<T>;
+    if (sizedCollection != null)
     {
-      int count = objs.Count;
+      int count = sizedCollection.Count;
       if (count == 0)
       {
         this._items = StructList<T>.s_emptyArray;
@@ -53,15 +53,15 @@ internal class StructList<T> where T : struct
       else
       {
         this._items = new T[count];
-        objs.CopyTo(this._items, 0);
+        sizedCollection.CopyTo(this._items, 0);
         this._size = count;
       }
     }
     else
     {
       this._items = StructList<T>.s_emptyArray;
-      foreach (T obj in collection)
-        this.Add(in obj);
+      foreach (T item in collection)
+        this.Add(in item);
     }
   }
 
@@ -86,12 +86,12 @@ internal class StructList<T> where T : struct
         return;
       if (value > 0)
       {
-        T[] objArray = new T[value];
+        T[] newItems = new T[value];
         if (this._size > value)
           this._size = value;
         if (this._size > 0)
-          System.Array.Copy(this._items, 0, objArray, 0, this._size);
-        this._items = objArray;
+          System.Array.Copy(this._items, 0, newItems, 0, this._size);
+        this._items = newItems;
       }
       else
       {
@@ -159,11 +159,11 @@ internal class StructList<T> where T : struct
       throw new ArgumentOutOfRangeException(nameof (index));
     if (this._size == this._items.Length)
       this.EnsureCapacity(this._size + 1);
-    T obj = item;
+    T value = item;
     // Shifts the tail up one slot to make room. Inserting at Count simply appends.
     if (index < this._size)
       System.Array.Copy(this._items, index, this._items, index + 1, this._size - index);
-    this._items[index] = obj;
+    this._items[index] = value;
     ++this._size;
   }
 
@@ -215,23 +215,23 @@ internal class StructList<T> where T : struct
       throw new ArgumentOutOfRangeException(nameof (index));
     // Items of a plain enumerable are inserted one at a time, each after the previous one. An
     // ICollection is copied in one step instead.
-    ICollection<T> objs = collection as ICollection<T>;
-    if (objs == null)
+    ICollection<T> sizedCollection = collection as ICollection<T>;
+    if (sizedCollection == null)
     {
-      foreach (T obj in collection)
+      foreach (T item in collection)
       {
-        this.Insert(index++, in obj);
+        this.Insert(index++, in item);
       }
     }
     else
     {
-      int count = objs.Count;
+      int count = sizedCollection.Count;
       if (count <= 0)
         return;
       this.EnsureCapacity(this._size + count);
       if (index < this._size)
         System.Array.Copy(this._items, index, this._items, index + count, this._size - index);
-      objs.CopyTo(this._items, index);
+      sizedCollection.CopyTo(this._items, index);
       this._size += count;
     }
   }
@@ -242,27 +242,27 @@ internal class StructList<T> where T : struct
       throw new ArgumentNullException(nameof (match));
     T[] items = this._items;
     int size = this._size;
-    int index1 = 0;
+    int writeIndex = 0;
     // Finds the first item to remove. Items before it stay where they are, so nothing is moved
     // when no item matches.
-    while (index1 < size && !match(in items[index1]))
-      ++index1;
-    if (index1 >= size)
+    while (writeIndex < size && !match(in items[writeIndex]))
+      ++writeIndex;
+    if (writeIndex >= size)
       return 0;
-    int index2 = index1 + 1;
-    // Compacts in one pass: each kept item is moved down to index1. Order is kept, and the
+    int readIndex = writeIndex + 1;
+    // Compacts in one pass: each kept item is moved down to writeIndex. Order is kept, and the
     // predicate is called once per item.
-    while (index2 < size)
+    while (readIndex < size)
     {
-      while (index2 < size && match(in items[index2]))
-        ++index2;
-      if (index2 < size)
-        items[index1++] = items[index2++];
+      while (readIndex < size && match(in items[readIndex]))
+        ++readIndex;
+      if (readIndex < size)
+        items[writeIndex++] = items[readIndex++];
     }
     // Clears the freed tail so the slots past the new size stay at default.
-    System.Array.Clear(items, index1, size - index1);
-    this._size = index1;
-    return size - index1;
+    System.Array.Clear(items, writeIndex, size - writeIndex);
+    this._size = writeIndex;
+    return size - writeIndex;
   }
 
   public void RemoveAt(int index)
@@ -373,7 +373,7 @@ internal class StructList<T> where T : struct
       return;
     // Ranges of up to 32 items are sorted in place by insertion, which avoids the key array and
     // the copy.
-    if (count <= 32 /*0x20*/)
+    if (count <= 32)
     {
       StructList<T>.ComparisonSort(this._items, index, count, comparison);
     }
@@ -385,28 +385,28 @@ internal class StructList<T> where T : struct
       // Rounds count down to a multiple of 8 so the unrolled loop fills the keys eight at a time.
       // For example, 37 gives 32, and the tail loop fills the last five.
       int blockCount = count & ~7;
-      for (int index1 = 0; index1 < blockCount; index1 += 8)
+      for (int blockStart = 0; blockStart < blockCount; blockStart += 8)
       {
-        int firstKey = index1 + index;
-        keys[index1] = firstKey;
-        keys[index1 + 1] = firstKey + 1;
-        keys[index1 + 2] = firstKey + 2;
-        keys[index1 + 3] = firstKey + 3;
-        keys[index1 + 4] = firstKey + 4;
-        keys[index1 + 5] = firstKey + 5;
-        keys[index1 + 6] = firstKey + 6;
-        keys[index1 + 7] = firstKey + 7;
+        int firstKey = blockStart + index;
+        keys[blockStart] = firstKey;
+        keys[blockStart + 1] = firstKey + 1;
+        keys[blockStart + 2] = firstKey + 2;
+        keys[blockStart + 3] = firstKey + 3;
+        keys[blockStart + 4] = firstKey + 4;
+        keys[blockStart + 5] = firstKey + 5;
+        keys[blockStart + 6] = firstKey + 6;
+        keys[blockStart + 7] = firstKey + 7;
       }
-      for (int index2 = blockCount; index2 < count; ++index2)
-        keys[index2] = index2 + index;
+      for (int keyIndex = blockCount; keyIndex < count; ++keyIndex)
+        keys[keyIndex] = keyIndex + index;
       T[] items = this._items;
       System.Array.Sort<int>(keys, 0, count, new StructList<T>.ComparisonSorter(items, comparison));
       T[] copy = new T[count];
       // Needs a copy because the write loop overwrites items that later keys still point to. Keys
       // are absolute indices, so index is taken off to read the copy.
       System.Array.Copy(items, index, copy, 0, count);
-      for (int index3 = 0; index3 < count; ++index3)
-        items[index3 + index] = copy[keys[index3] - index];
+      for (int offset = 0; offset < count; ++offset)
+        items[offset + index] = copy[keys[offset] - index];
     }
   }
 
@@ -422,7 +422,7 @@ internal class StructList<T> where T : struct
       throw new ArgumentOutOfRangeException(nameof (count));
     if (count <= 1)
       return;
-    if (count <= 32 /*0x20*/)
+    if (count <= 32)
     {
       StructList<T>.ComparerSort(this._items, index, count, comparer);
     }
@@ -430,45 +430,45 @@ internal class StructList<T> where T : struct
     {
       int[] keys = new int[count];
       int blockCount = count & ~7;
-      for (int index1 = 0; index1 < blockCount; index1 += 8)
+      for (int blockStart = 0; blockStart < blockCount; blockStart += 8)
       {
-        int firstKey = index1 + index;
-        keys[index1] = firstKey;
-        keys[index1 + 1] = firstKey + 1;
-        keys[index1 + 2] = firstKey + 2;
-        keys[index1 + 3] = firstKey + 3;
-        keys[index1 + 4] = firstKey + 4;
-        keys[index1 + 5] = firstKey + 5;
-        keys[index1 + 6] = firstKey + 6;
-        keys[index1 + 7] = firstKey + 7;
+        int firstKey = blockStart + index;
+        keys[blockStart] = firstKey;
+        keys[blockStart + 1] = firstKey + 1;
+        keys[blockStart + 2] = firstKey + 2;
+        keys[blockStart + 3] = firstKey + 3;
+        keys[blockStart + 4] = firstKey + 4;
+        keys[blockStart + 5] = firstKey + 5;
+        keys[blockStart + 6] = firstKey + 6;
+        keys[blockStart + 7] = firstKey + 7;
       }
-      for (int index2 = blockCount; index2 < count; ++index2)
-        keys[index2] = index2 + index;
+      for (int keyIndex = blockCount; keyIndex < count; ++keyIndex)
+        keys[keyIndex] = keyIndex + index;
       T[] items = this._items;
       System.Array.Sort<int>(keys, 0, count, new StructList<T>.ComparerSorter(items, comparer));
       T[] copy = new T[count];
       System.Array.Copy(items, index, copy, 0, count);
-      for (int index3 = 0; index3 < count; ++index3)
-        items[index3 + index] = copy[keys[index3] - index];
+      for (int offset = 0; offset < count; ++offset)
+        items[offset + index] = copy[keys[offset] - index];
     }
   }
 
   private static void ComparisonSort(T[] array, int index, int count, ComparisonFunc<T> comparison)
   {
     // Insertion sort for more than three items. Count is reduced by one because each pass places
-    // the item after position index1 into the sorted prefix.
+    // the item after position prefixEnd into the sorted prefix.
     if (count > 3)
     {
       --count;
-      for (int index1 = 0; index1 < count; ++index1)
+      for (int prefixEnd = 0; prefixEnd < count; ++prefixEnd)
       {
-        int index2 = index1 + index;
-        T obj = array[index2 + 1];
+        int position = prefixEnd + index;
+        T item = array[position + 1];
         // Stops on a strict "less than", so equal items keep their order in this path. The
         // index-sort path for more than 32 items gives no such guarantee.
-        for (; index2 >= index && comparison(in obj, in array[index2]) < 0; --index2)
-          array[index2 + 1] = array[index2];
-        array[index2 + 1] = obj;
+        for (; position >= index && comparison(in item, in array[position]) < 0; --position)
+          array[position + 1] = array[position];
+        array[position + 1] = item;
       }
     }
     else if (count == 2)
@@ -493,9 +493,9 @@ internal class StructList<T> where T : struct
   {
     if (comparison(in array[firstIndex], in array[secondIndex]) <= 0)
       return;
-    T obj = array[firstIndex];
+    T first = array[firstIndex];
     array[firstIndex] = array[secondIndex];
-    array[secondIndex] = obj;
+    array[secondIndex] = first;
   }
 
   private static void ComparerSort(T[] array, int index, int count, IStructComparer<T> comparer)
@@ -503,13 +503,13 @@ internal class StructList<T> where T : struct
     if (count > 3)
     {
       --count;
-      for (int index1 = 0; index1 < count; ++index1)
+      for (int prefixEnd = 0; prefixEnd < count; ++prefixEnd)
       {
-        int index2 = index1 + index;
-        T obj = array[index2 + 1];
-        for (; index2 >= index && comparer.Compare(in obj, in array[index2]) < 0; --index2)
-          array[index2 + 1] = array[index2];
-        array[index2 + 1] = obj;
+        int position = prefixEnd + index;
+        T item = array[position + 1];
+        for (; position >= index && comparer.Compare(in item, in array[position]) < 0; --position)
+          array[position + 1] = array[position];
+        array[position + 1] = item;
       }
     }
     else if (count == 2)
@@ -532,9 +532,9 @@ internal class StructList<T> where T : struct
   {
     if (comparer.Compare(in array[firstIndex], in array[secondIndex]) <= 0)
       return;
-    T obj = array[firstIndex];
+    T first = array[firstIndex];
     array[firstIndex] = array[secondIndex];
-    array[secondIndex] = obj;
+    array[secondIndex] = first;
   }
 
   public void ForEach(RefAction<T> action)
@@ -599,25 +599,25 @@ internal class StructList<T> where T : struct
     if (match == null)
       throw new ArgumentNullException(nameof (match));
     T[] items = this._items;
-    int index1 = 0;
+    int index = 0;
     int blockEnd = this._size & ~3;
     int matches = 0;
-    for (; index1 < blockEnd; index1 += 4)
+    for (; index < blockEnd; index += 4)
     {
-      if (match(in items[index1]))
+      if (match(in items[index]))
         ++matches;
-      if (match(in items[index1 + 1]))
+      if (match(in items[index + 1]))
         ++matches;
-      if (match(in items[index1 + 2]))
+      if (match(in items[index + 2]))
         ++matches;
-      if (match(in items[index1 + 3]))
+      if (match(in items[index + 3]))
         ++matches;
     }
-    while (index1 < this._size)
+    while (index < this._size)
     {
-      if (match(in items[index1]))
+      if (match(in items[index]))
         ++matches;
-      ++index1;
+      ++index;
     }
     return matches;
   }
@@ -850,10 +850,10 @@ internal class StructList<T> where T : struct
     int capacity = (int) newCapacity;
     if (capacity < min)
       capacity = min;
-    T[] objArray = new T[capacity];
+    T[] newItems = new T[capacity];
     if (this._size > 0)
-      System.Array.Copy(this._items, 0, objArray, 0, this._size);
-    this._items = objArray;
+      System.Array.Copy(this._items, 0, newItems, 0, this._size);
+    this._items = newItems;
   }
 
   /// <summary>

@@ -54,7 +54,7 @@ internal class TableBlock : FontTable
     {
         // The offset is read before writing so the record points at the first byte of this table's
         // data.
-        var te = new TableRecord
+        var record = new TableRecord
         {
             Table = _tableTag,
             Offset = output.NextPosition
@@ -62,8 +62,8 @@ internal class TableBlock : FontTable
         output.WriteDATA(Bytes);
         // The length is measured before padding, so it covers only the table data; e.g. 10 bytes
         // give a length of 10 even though the next table then starts 12 bytes on.
-        te.Length = output.NextPosition - te.Offset;
-        tableEntries.Add(te);
+        record.Length = output.NextPosition - record.Offset;
+        tableEntries.Add(record);
 
         // Padding follows recording, so the next table begins on a four-byte boundary without the
         // pad bytes being counted in this table's length.

@@ -14,7 +14,7 @@ internal struct TableEntry
   internal unsafe TableEntry(byte* ptr)
   {
     int word = (*ptr << 8) + ptr[1] << 8 | ptr[2];
-    if ((word & 8388608) == 0)
+    if ((word & 0x800000) == 0)
     {
       this.Offset = word;
       this.Length = (ushort) ((ptr[3] << 8) + ptr[4]);
@@ -23,7 +23,7 @@ internal struct TableEntry
     }
     else
     {
-      this.Offset = word & 8388607;
+      this.Offset = word & 0x7FFFFF;
       this.Length = ptr[3];
       this.Kind = ptr[4];
       this.Tag = ptr[5];
@@ -32,29 +32,29 @@ internal struct TableEntry
 
   internal int EndOffset => this.Offset + this.Length;
 
-  internal void WriteTo(byte[] ptr)
+  internal void WriteTo(byte[] bytes)
   {
     uint offset = (uint) this.Offset;
     // A Tag of 255 selects the long form, so the long-form Tag can never be stored. In the short
     // form, a Length above 255 is truncated to its low byte.
     if (this.Tag == byte.MaxValue)
     {
-      ptr[0] = (byte) (offset >> 16 /*0x10*/);
-      ptr[1] = (byte) (offset >> 8);
-      ptr[2] = (byte) offset;
-      ptr[3] = (byte) (this.Length >> 8);
-      ptr[4] = (byte) this.Length;
-      ptr[5] = this.Kind;
+      bytes[0] = (byte) (offset >> 16);
+      bytes[1] = (byte) (offset >> 8);
+      bytes[2] = (byte) offset;
+      bytes[3] = (byte) (this.Length >> 8);
+      bytes[4] = (byte) this.Length;
+      bytes[5] = this.Kind;
     }
     else
     {
-      uint markedOffset = offset | 8388608U /*0x800000*/;
-      ptr[0] = (byte) (markedOffset >> 16 /*0x10*/);
-      ptr[1] = (byte) (markedOffset >> 8);
-      ptr[2] = (byte) markedOffset;
-      ptr[3] = (byte) this.Length;
-      ptr[4] = this.Kind;
-      ptr[5] = this.Tag;
+      uint markedOffset = offset | 0x800000U;
+      bytes[0] = (byte) (markedOffset >> 16);
+      bytes[1] = (byte) (markedOffset >> 8);
+      bytes[2] = (byte) markedOffset;
+      bytes[3] = (byte) this.Length;
+      bytes[4] = this.Kind;
+      bytes[5] = this.Tag;
     }
   }
 }

@@ -168,7 +168,7 @@ internal class CMap
 			}
 			if (dictionary.TryGetValue("/WMode", out value))
 			{
-				this.Result.WritingMode = new int?(NumericConverter.ToInt32(value));
+				this.Result.WritingMode = NumericConverter.ToInt32(value);
 			}
 			if (dictionary.TryGetValue("/UseCMap", out value))
 			{
@@ -187,10 +187,10 @@ internal class CMap
 			{
 				if (key == "/CMapName")
 				{
-					string text = (string)value;
+					string cmapName = (string)value;
 					if (this.Result.CMapName == null)
 					{
-						this.Result.CMapName = text;
+						this.Result.CMapName = cmapName;
 					}
 					return;
 				}
@@ -209,7 +209,7 @@ internal class CMap
 					int mode = NumericConverter.ToInt32(value);
 					if (!this.Result.WritingMode.HasValue)
 					{
-						this.Result.WritingMode = new int?(mode);
+						this.Result.WritingMode = mode;
 					}
 					return;
 				}
@@ -234,9 +234,9 @@ internal class CMap
 				{
 					break;
 				}
-				byte[] array = (byte[])obj;
+				byte[] start = (byte[])obj;
 				byte[] end = (byte[])this.Tokenizer.NextObject();
-				this.Result.CodespaceRanges[array.Length - 1].Add(new CMap.CodespaceRange(array, end));
+				this.Result.CodespaceRanges[start.Length - 1].Add(new CMap.CodespaceRange(start, end));
 			}
 		}
 
@@ -269,10 +269,10 @@ internal class CMap
 				obj = this.Tokenizer.NextObject();
 				if (obj is List<object>)
 				{
-					List<object> list = (List<object>)obj;
+					List<object> destinations = (List<object>)obj;
 					for (uint code = start; code <= end; code += 1u)
 					{
-						this.Result.UnicodeMap.Add(code, new string(NumericConverter.ToChars((byte[])list[(int)(code - start)])));
+						this.Result.UnicodeMap.Add(code, new string(NumericConverter.ToChars((byte[])destinations[(int)(code - start)])));
 					}
 				}
 				else
@@ -301,10 +301,10 @@ internal class CMap
 				obj = this.Tokenizer.NextObject();
 				if (obj is List<object>)
 				{
-					List<object> list = (List<object>)obj;
+					List<object> cids = (List<object>)obj;
 					for (uint code = start; code <= end; code += 1u)
 					{
-						this.Result.cidMap.Add(code, (uint)NumericConverter.ToInt32(list[(int)(code - start)]));
+						this.Result.cidMap.Add(code, (uint)NumericConverter.ToInt32(cids[(int)(code - start)]));
 					}
 				}
 				else
@@ -363,10 +363,10 @@ internal class CMap
 				obj = this.Tokenizer.NextObject();
 				if (obj is List<object>)
 				{
-					List<object> list = (List<object>)obj;
+					List<object> cids = (List<object>)obj;
 					for (uint code = start; code <= end; code += 1u)
 					{
-						this.Result.notDefMap.Add(code, (uint)NumericConverter.ToInt32(list[(int)(code - start)]));
+						this.Result.notDefMap.Add(code, (uint)NumericConverter.ToInt32(cids[(int)(code - start)]));
 					}
 				}
 				else
@@ -523,14 +523,14 @@ internal class CMap
 		string[] manifestResourceNames = typeof(CMapResources).Assembly.GetManifestResourceNames();
 		for (int i = 0; i < manifestResourceNames.Length; i++)
 		{
-			string item = manifestResourceNames[i];
-			int index = item.IndexOf(ResourcePrefix);
+			string resourceName = manifestResourceNames[i];
+			int index = resourceName.IndexOf(ResourcePrefix);
 			if (index >= 0)
 			{
-				string key = "/" + item.Substring(index + ResourcePrefix.Length, item.Length - index - ResourcePrefix.Length - 4);
+				string key = "/" + resourceName.Substring(index + ResourcePrefix.Length, resourceName.Length - index - ResourcePrefix.Length - 4);
 				CMap.predefinedCMaps.Add(key, new CMap.ResourceEntry
 				{
-					ResourceName = item
+					ResourceName = resourceName
 				});
 			}
 		}
@@ -588,9 +588,9 @@ internal class CMap
 			}
 			if (code <= item.End)
 			{
-				char[] array = (char[])item.Chars.Clone();
-				array[array.Length - 1] = (char)(array[array.Length - 1] + (ushort)(code - item.Start));
-				text = new string(array);
+				char[] chars = (char[])item.Chars.Clone();
+				chars[chars.Length - 1] = (char)(chars[chars.Length - 1] + (ushort)(code - item.Start));
+				text = new string(chars);
 				return true;
 			}
 		}

@@ -25,7 +25,7 @@ internal class DifferencesEncoding : GlyphEncoding
         this._baseEncoding = baseEncoding;
 
         // To clone attributes of parent class
-        this.NamesByCode = (string[])baseEncoding.NamesByCode.Clone();
+        this.TextByCode = (string[])baseEncoding.TextByCode.Clone();
         // Copied entry by entry, as the arrays are cloned, so differences never change the base
         // encoding; Add cannot throw because the source keys are unique.
         this.CodeByName = new Dictionary<string, byte>();

@@ -22,7 +22,7 @@ internal abstract partial class GlyphEncoding
     /// <summary>
     /// The character string for each code.
     /// </summary>
-    public string[] NamesByCode;
+    public string[] TextByCode;
 
     protected GlyphEncoding()
     {
@@ -30,11 +30,11 @@ internal abstract partial class GlyphEncoding
         // Every code starts as .notdef with no character, so TryGetName fails for a code until a
         // known name is set for it.
         this.GlyphNames = new string[256];
-        this.NamesByCode = new string[256];
+        this.TextByCode = new string[256];
         for (int i = 0; i < 256; ++i)
         {
             this.GlyphNames[i] = ".notdef";
-            this.NamesByCode[i] = null;
+            this.TextByCode[i] = null;
         }
     }
 
@@ -53,7 +53,7 @@ internal abstract partial class GlyphEncoding
         char ch;
         if (glyphChars.TryGetValue(name, out ch))
         {
-            this.NamesByCode[code] = char.ToString(ch);
+            this.TextByCode[code] = char.ToString(ch);
         }
     }
 
@@ -61,14 +61,14 @@ internal abstract partial class GlyphEncoding
     /// Specify character string by the code.
     /// </summary>
     /// <param name="code"></param>
-    /// <param name="s"></param>
+    /// <param name="text"></param>
     /// <returns></returns>
-    public bool TryGetName(byte code, out string s)
+    public bool TryGetName(byte code, out string text)
     {
-        s = this.NamesByCode[code];
+        text = this.TextByCode[code];
         // Arrays hold 256 entries, so any byte indexes them; false means no character was recorded
         // for the code.
-        return s == null ? false : true;
+        return text == null ? false : true;
     }
 
     /// <summary>

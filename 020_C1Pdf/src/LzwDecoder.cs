@@ -12,7 +12,7 @@ internal class LzwDecoder
     private Stream dst;
     private int m_At;
     private int readIndex;
-    private int position;
+    private int bitBuffer;
     private int residue;
     private int m_Bits = 9;
     internal int[] codeMasks = new int[] { 511, 1023, 2047, 4095 };
@@ -40,11 +40,11 @@ internal class LzwDecoder
         this.buffer = src;
         this.dst = dst;
         readIndex = 0;
-        position = 0;
+        bitBuffer = 0;
         residue = 0;
 
         int code;
-        int p = 0;
+        int previous = 0;
         // Code 257 ends the data; NextCode also returns 257 when input runs out, so truncated
         // input stops quietly.
         while ((code = this.NextCode) != 257)
@@ -60,7 +60,7 @@ internal class LzwDecoder
                     break;
                 }
                 this.Write(m_Decoders[code]);
-                p = code;
+                previous = code;
             }
             else
             {
@@ -72,19 +72,19 @@ internal class LzwDecoder
                     }
                     byte[] out_seg = m_Decoders[code];
                     this.Write(out_seg);
-                    this.AddEntryWithByte(m_Decoders[p], out_seg[0]);
-                    p = code;
+                    this.AddEntryWithByte(m_Decoders[previous], out_seg[0]);
+                    previous = code;
                 }
                 else if (code == m_At)
                 {
                     // code == m_At
-                    byte[] seg = m_Decoders[p];
+                    byte[] seg = m_Decoders[previous];
                     // A code equal to the next free slot is not in the table yet; its string is
                     // the previous one plus its own first byte.
                     seg = Append(seg, seg[0]);
                     this.Write(seg);
                     this.AddEntry(seg);
-                    p = code;
+                    previous = code;
                 }
                 else
                 {
@@ -177,16 +177,16 @@ internal class LzwDecoder
             // Read a code of m_Bits bits and return it.
             try
             {
-                position = (position << 8) | (buffer[readIndex++] & 0xff);
+                bitBuffer = (bitBuffer << 8) | (buffer[readIndex++] & 0xff);
                 residue += 8;
                 // Fewer than 8 bits carry over between calls, so bits shifted off the top are
                 // already used. E.g. the first call reads 16 bits, returns the top 9, keeps 7.
                 if (residue < m_Bits)
                 {
-                    position = (position << 8) | (buffer[readIndex++] & 0xff);
+                    bitBuffer = (bitBuffer << 8) | (buffer[readIndex++] & 0xff);
                     residue += 8;
                 }
-                int res = (position >> (residue - m_Bits)) & codeMasks[m_Bits - 9];
+                int res = (bitBuffer >> (residue - m_Bits)) & codeMasks[m_Bits - 9];
                 residue -= m_Bits;
                 return res;
             }

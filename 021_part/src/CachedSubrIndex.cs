@@ -34,7 +34,6 @@ class CachedSubrIndex : CffIndexBase
         if (this.Count == 0)
             return;
         this.cache = new byte[this.Count][];
-        ushort num = this.Count;
         if (this.charStringType == 1)
         {
             this.bias = 0;
@@ -42,9 +41,9 @@ class CachedSubrIndex : CffIndexBase
         else
         {
             // Type 2 bias grows with the count: for example, 1500 subroutines give a bias of 1131.
-            if (num < 1240)
+            if (this.Count < 1240)
                 this.bias = 107;
-            else if (num < 33900)
+            else if (this.Count < 33900)
                 this.bias = 1131;
             else
                 this.bias = 32768;

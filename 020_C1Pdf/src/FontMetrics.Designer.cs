@@ -1,5 +1,0 @@
-internal partial class FontMetrics {
-
-    private string name;
-
-}
