@@ -81,15 +81,15 @@ namespace C1.LiveLinq.Indexing.Search {
       internal override bool IsLive { get { return true; } }
 
       /// <summary>
-      /// Adding the subindex raises Changed synchronously, and the handler appends its scanner, so
-      /// the new scanner is taken from the end of the list. The cast gives null if the key type
-      /// does not match K.
+      /// Adding a new subindex raises Changed synchronously, and the handler inserts its scanner at
+      /// the subindex's Index; a reused subindex already has its scanner there, so the scanner is
+      /// taken at that position. The cast gives null if the key type does not match K.
       /// </summary>
       internal override IIndexScanner<T, K> GetOrCreateScanner<K>(Function<T, K> key, bool descending, bool isEqualityComparer, IndexingAlgorithm algorithm, CultureInfo culture, out bool reused)
       {
-        query.Definition2.Subindexes.AddSubindex(key, descending, isEqualityComparer, algorithm, culture, out reused);
+        var subindex = query.Definition2.Subindexes.AddSubindex(key, descending, isEqualityComparer, algorithm, culture, out reused);
 
-        return this.subindexes[this.subindexes.Count - 1] as IIndexScanner<T, K>;
+        return this.subindexes[subindex.Index] as IIndexScanner<T, K>;
       }
 
       internal override IIndexScanner<T> FindScanner(LambdaExpression definition)
