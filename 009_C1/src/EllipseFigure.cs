@@ -118,21 +118,17 @@ internal class EllipseFigure : IBoundedPath
       }
     }
 
-    /// <summary>
-    /// Top, Right and Bottom return maxX, minY and maxY, so Left/Top form the X range and
-    /// Right/Bottom the Y range.
-    /// </summary>
     float IBoundedPath.Top
     {
       get  {
-        return maxX;
+        return minY;
       }
     }
 
     float IBoundedPath.Right
     {
       get  {
-        return minY;
+        return maxX;
       }
     }
 

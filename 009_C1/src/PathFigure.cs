@@ -91,14 +91,14 @@ internal class PathFigure : IBoundedPath
     float IBoundedPath.Top
     {
       get  {
-        return maxX;
+        return minY;
       }
     }
 
     float IBoundedPath.Right
     {
       get  {
-        return minY;
+        return maxX;
       }
     }
 

@@ -65,6 +65,22 @@ public class GeometryAndRangeTests
     }
 
     [Fact]
+    public void PreparedFiguresReportTheirBoundsBySide()
+    {
+        var builder = new PathBuilder();
+        builder.StartFigure(1f, 2f);
+        builder.AddLine(5f, 2f);
+        builder.AddLine(5f, 9f);
+        builder.EndFigure(true);
+        builder.Add(new EllipseFigure(1f, 2f, 4f, 7f));
+        foreach (IBoundedPath figure in builder.Build().Figures)
+        {
+            figure.Prepare();
+            Assert.Equal(new[] { 1f, 2f, 5f, 9f }, new[] { figure.Left, figure.Top, figure.Right, figure.Bottom });
+        }
+    }
+
+    [Fact]
     public void RangeSetsParseContainAndPrint()
     {
         var set = new IntRangeSet("7, 1-3, 9-");
