@@ -516,9 +516,11 @@ namespace C1.WPF.Input
         private void C1Tag_LostFocus(object sender, RoutedEventArgs e)
         {
             // Passing false because focus is already leaving, so a veto restores the old content
-            // instead of holding the editor open. This also runs when the tag loses focus while
-            // not editing.
-            AcceptUpdates(false);
+            // instead of holding the editor open. Nothing is accepted while not editing.
+            if (IsInEditMode)
+            {
+                AcceptUpdates(false);
+            }
         }
 
         private void AcceptUpdates(bool setfocus)

@@ -684,6 +684,10 @@ namespace C1.WPF.FlexViewer
             }
             else if (e.Key == Key.Return)
             {
+                // History tracking is turned on only for the page move and the focus change. The
+                // page move that follows Enter is then recorded in the navigation history, and
+                // tracking is turned off again.
+                pane.PageHistoryTracking = true;
                 // Text that can't be parsed is ignored, and the page stays as it was. Range checks
                 // are left to the pane.
                 int pageNumber;
@@ -691,10 +695,6 @@ namespace C1.WPF.FlexViewer
                 {
                     pane.PageNumber = pageNumber;
                 }
-                // History tracking is turned on only for the focus change. The page move that
-                // follows Enter is then recorded in the navigation history, and tracking is turned
-                // off again.
-                pane.PageHistoryTracking = true;
                 pane.FocusFirstElement(false);
                 pane.PageHistoryTracking = false;
                 e.Handled = true;
