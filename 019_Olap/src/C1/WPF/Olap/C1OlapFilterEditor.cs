@@ -572,12 +572,14 @@ namespace C1.WPF.Olap
         }
 
         /// <summary>
-        /// Runs on every close of the condition dialog, which saves the edited copy back into the
-        /// live filter each time.
+        /// Runs on every close of the condition dialog; the edited copy is saved back into the
+        /// live filter only when the dialog was confirmed with OK.
         /// </summary>
         private void OnFilterEditorWindowClosing(object sender, CancelEventArgs e)
         {
             C1Window window = sender as C1Window;
+            if (window.DialogResult != MessageBoxResult.OK)
+                return;
             CustomFilterEditor filterEditor = window.Content as CustomFilterEditor;
             Filter.Save(filterEditor.Filter);
 

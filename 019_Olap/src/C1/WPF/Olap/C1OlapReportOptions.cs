@@ -135,9 +135,9 @@ namespace C1.WPF.Olap
 
     private void BtnOkClick(object sender, RoutedEventArgs e)
     {
-      // Committing after closing relies only on this control's own property values.
-      CloseWindow();
+      // Commits before closing, so a handler of the window's closing sees the new settings.
       CommitChanges();
+      CloseWindow();
     }
 
     private void BtnCancelClick(object sender, RoutedEventArgs e)

@@ -311,10 +311,10 @@ namespace C1.WPF.Olap
               try
               {
                 var dims = XmlAttributeReader.GetStringAttribute(xr, "Margins", null).Split(',');
-                // WPF uses 96 DPI for everything (1 inch = 96).
+                // WPF uses 96 DPI for everything (1 inch = 96). Stored as left,right,top,bottom.
                 Margin = new Thickness(int.Parse(dims[0]) * 0.96,
-                  int.Parse(dims[1]) * 0.96,
                   int.Parse(dims[2]) * 0.96,
+                  int.Parse(dims[1]) * 0.96,
                   int.Parse(dims[3]) * 0.96);
               }
               catch { }
