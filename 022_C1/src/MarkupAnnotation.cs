@@ -221,7 +221,7 @@ internal class MarkupAnnotation : Annotation
         using (C1ZStreamWriter zipWriter = new C1ZStreamWriter(memoryStream))
         {
           ((Stream) zipWriter).Write(defaultBytes, 0, defaultBytes.Length);
-          ((Stream) zipWriter).Flush();
+          ((Stream) zipWriter).Close();
           return memoryStream.ToArray();
         }
       }

@@ -224,12 +224,12 @@ internal class ComStream : Stream, IDisposable
 		// through a temporary buffer that is then copied to buffer[offset..offset+count).
 		if (offset == 0)
 		{
-			ReadFromStream(buffer, count);
+			count = ReadFromStream(buffer, count);
 		}
 		else
 		{
 			byte[] tempBuffer = new byte[count];
-			ReadFromStream(tempBuffer, count);
+			count = ReadFromStream(tempBuffer, count);
 			for (int i = 0; i < count; i++)
 				buffer[i + offset] = tempBuffer[i];
 		}
@@ -276,10 +276,12 @@ internal class ComStream : Stream, IDisposable
 	#endregion
 
 	#region ** implementation
-	internal void ReadFromStream(byte[] buffer, int count)
+	internal unsafe int ReadFromStream(byte[] buffer, int count)
 	{
-		_comStream.Read(buffer, count, IntPtr.Zero);
-		_pos += count;
+		int read = 0;
+		_comStream.Read(buffer, count, (IntPtr)(&read));
+		_pos += read;
+		return read;
 	}
 	internal void WriteToStream(byte[] buffer, int count)
 	{

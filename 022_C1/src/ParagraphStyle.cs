@@ -131,7 +131,7 @@ internal class ParagraphStyle : Style2
                         return;
                     }
 
-                    DocumentSettings.Assert(sectionAbsPos >= reader.Index);
+                    DocumentSettings.Assert(sectionAbsPos < reader.Index);
                     continue;
 
                 case TokenKind.Text:

@@ -501,7 +501,7 @@ internal class Table2 : ContainerBase, IReadable, IElementStore
             writer.WriteControl("intbl");
             int level = Parent.CountAncestors(typeof(RtfParagraphFormat));
             if (level > 1)
-                writer.WriteControl("", level);
+                writer.WriteControl("itap", level);
             writer.WriteSeparator();
         }
     }

@@ -109,6 +109,29 @@ namespace C1_022.Tests
         }
 
         [Fact]
+        public void AStyleWithANestedGroupIsRead()
+        {
+            DocumentRoot document = new DocumentRoot();
+            RtfReader reader = ReaderOn("{\\stylesheet{\\s0 Normal;}{\\s1{\\keycode \\shift n}\\sbasedon0 heading 1;}{\\s2 Quote;}}", "stylesheet");
+
+            document.Styles.Read(reader);
+
+            Assert.Equal(3, document.Styles.Length);
+            Assert.Equal("Quote", document.Styles[2].Name);
+        }
+
+        [Fact]
+        public void ATableInACellOfANestedTableWritesItsLevel()
+        {
+            RtfParagraphFormat outer = new RtfParagraphFormat(null);
+            RtfParagraphFormat inner = new RtfParagraphFormat(outer.Children);
+
+            string rtf = WriteRtf(new Table2(inner.Children));
+
+            Assert.Contains("\\intbl\\itap2", rtf);
+        }
+
+        [Fact]
         public void CharacterSetsMapToTheirCodePages()
         {
             Assert.Equal(932, RtfReaderBase.GetEncoding(128, null).CodePage);

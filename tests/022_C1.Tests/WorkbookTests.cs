@@ -1,5 +1,8 @@
+using System;
 using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
 using C1.C1Excel;
 using Xunit;
 
@@ -154,6 +157,42 @@ namespace C1_022.Tests
 
             Assert.Equal("&LEven", setup.HeaderEvenPage);
             Assert.Equal("&LOdd&C&G", setup.FooterOddPage);
+        }
+
+        // A COM stream over a few bytes: Read reports in pcbRead how many it gave.
+        private sealed class ShortComStream : IStream
+        {
+            private int _left = 5;
+
+            public void Read(byte[] pv, int cb, IntPtr pcbRead)
+            {
+                int read = Math.Min(cb, _left);
+                _left -= read;
+                if (pcbRead != IntPtr.Zero)
+                    Marshal.WriteInt32(pcbRead, read);
+            }
+
+            public void Write(byte[] pv, int cb, IntPtr pcbWritten) { throw new NotSupportedException(); }
+            public void Seek(long dlibMove, int dwOrigin, IntPtr plibNewPosition) { throw new NotSupportedException(); }
+            public void SetSize(long libNewSize) { throw new NotSupportedException(); }
+            public void CopyTo(IStream pstm, long cb, IntPtr pcbRead, IntPtr pcbWritten) { throw new NotSupportedException(); }
+            public void Commit(int grfCommitFlags) { throw new NotSupportedException(); }
+            public void Revert() { throw new NotSupportedException(); }
+            public void LockRegion(long libOffset, long cb, int dwLockType) { throw new NotSupportedException(); }
+            public void UnlockRegion(long libOffset, long cb, int dwLockType) { throw new NotSupportedException(); }
+            public void Stat(out System.Runtime.InteropServices.ComTypes.STATSTG pstatstg, int grfStatFlag) { throw new NotSupportedException(); }
+            public void Clone(out IStream ppstm) { throw new NotSupportedException(); }
+        }
+
+        [Fact]
+        public void AStorageStreamReadsOnlyTheBytesItHas()
+        {
+            ComStream stream = new ComStream(new ShortComStream());
+            byte[] buffer = new byte[8];
+
+            Assert.Equal(5, stream.Read(buffer, 0, 8));
+            Assert.Equal(0, stream.Read(buffer, 2, 6));
+            Assert.Equal(5, stream.Position);
         }
     }
 }
