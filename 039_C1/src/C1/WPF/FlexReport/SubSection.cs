@@ -430,8 +430,8 @@ namespace C1.WPF.FlexReport
 
         internal void ApplyRenderStyle(SubSectionFragment layout)
         {
-            // The shared style is created once, from the first subsection that gets here; later
-            // subsections reuse it and do not apply their own Border or Background.
+            // Each subsection has its own StyleSheets, so the style is built once from this
+            // subsection's Border and Background and shared by its fragments until it is reset.
             if (StyleSheets.SubSectionStyle == null)
             {
                 BorderBrushStyle c = new BorderBrushStyle();
