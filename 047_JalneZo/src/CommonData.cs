@@ -2207,11 +2207,11 @@ namespace JalneZo
         }
         /// <summary>
         /// Sends one ASCII command and returns the reply with its trailing LF and CR removed.
-        /// Returns "" when _Connect is 0 or the stream is null. The outer loop sends the command
-        /// again for as long as the reply is empty, so a reply made only of a line ending sends it
-        /// once more. The loop ends on a non-empty reply, on any exception, or when _Connect
-        /// becomes 0. _Connect is a local copy, so nothing here changes the caller's connection
-        /// flag.
+        /// Returns "" when _Connect is 0 or the stream is null. An empty reply (a closed link, or a
+        /// reply made only of a line ending) is read again, up to five reads in all; after the
+        /// fifth _Connect becomes 0 and "" is returned. An exception while reading sends the
+        /// command again; one while writing ends the loop. _Connect is a local copy, so nothing
+        /// here changes the caller's connection flag.
         /// </summary>
         public static string SendData(NetworkStream p_ns,
                                        string p_strSendTxt, int _Connect, int nContNo)
@@ -2327,7 +2327,7 @@ namespace JalneZo
                                     break;
                                 }
                                 ANum++;
-                            } while (strRetv == "" && ANum >= 5);
+                            } while (strRetv == "" && ANum < 5);
 
                             //最後の状態をチェック
                             if (ANum >= 5)
@@ -2352,8 +2352,8 @@ namespace JalneZo
                         break;
                     }
 
-                    // A reply, a zero _Connect or a caught exception all end the exchange here,
-                    // and the lock is released on return.
+                    // A reply or a zero _Connect ends the exchange here, and the lock is released
+                    // on return.
                     if (_Connect == 0)
                     {
                         break;

@@ -544,7 +544,7 @@ namespace JalneZo.Themes.CustomControls.Function_Window
                     var cnt = DateTime.Now;
                     cmdreceive = "";
                     // Polls @R10 until characters 4 and 5 are "00" or "40". Gives up silently
-                    // after the shared timeout, without sending @W100 or resetting SD_Connect_Flg.
+                    // after the shared timeout; finally then sends @W100 and resets SD_Connect_Flg.
                     while (cmdreceive == "" || (cmdreceive.Substring(4, 2) != "00" && cmdreceive.Substring(4, 2) != "40"))
                     {
                         Console.WriteLine("Read;" + cmdreceive);
@@ -634,6 +634,12 @@ namespace JalneZo.Themes.CustomControls.Function_Window
             }
             finally
             {
+                // SD_Connect_Flg is still set only when the access was not ended with @W100 above,
+                // so an early return or an error ends it here.
+                if (MotoData.m_CommonData.ConnectionStatusData.SD_Connect_Flg != 0 && ns != null)
+                {
+                    Common.CTSearchClass.SendData(ns, nCt, "@W100\r\n", true);
+                }
                 // An early return also gives the link back to the polling.
                 MotoData.m_CommonData.ConnectionStatusData.SD_Connect_Flg = 0;
                 if (bdisconnect)
