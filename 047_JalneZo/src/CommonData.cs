@@ -2209,8 +2209,8 @@ namespace JalneZo
         /// Sends one ASCII command and returns the reply with its trailing LF and CR removed.
         /// Returns "" when _Connect is 0 or the stream is null. An empty reply (a closed link, or a
         /// reply made only of a line ending) is read again, up to five reads in all; after the
-        /// fifth _Connect becomes 0 and "" is returned. An exception while reading sends the
-        /// command again; one while writing ends the loop. _Connect is a local copy, so nothing
+        /// fifth, or after an exception while reading, _Connect becomes 0 and "" is returned. An
+        /// exception while writing ends the loop too. _Connect is a local copy, so nothing
         /// here changes the caller's connection flag.
         /// </summary>
         public static string SendData(NetworkStream p_ns,
@@ -2330,7 +2330,7 @@ namespace JalneZo
                             } while (strRetv == "" && ANum < 5);
 
                             //最後の状態をチェック
-                            if (ANum >= 5)
+                            if (strRetv == "")
                             {
                                 _Connect = 0;
                             }
