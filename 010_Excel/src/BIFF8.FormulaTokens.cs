@@ -320,6 +320,9 @@ internal abstract class FormulaToken
             case TokenType.MemErr:
                 token = new XLPtgMemErr(book);
                 break;
+            case TokenType.MemNoMem:
+                token = new XLPtgMemNoMem(book);
+                break;
             case TokenType.MemFunc:
                 token = new XLPtgMemFunc(book);
                 break;
@@ -337,6 +340,9 @@ internal abstract class FormulaToken
                 break;
             case TokenType.MemAreaN:
                 token = new XLPtgMemAreaN(book);
+                break;
+            case TokenType.MemNoMemN:
+                token = new XLPtgMemNoMemN(book);
                 break;
             case TokenType.NameX:
                 token = new XLPtgNameX(book);

@@ -91,6 +91,26 @@ namespace Excel.Tests
         }
 
         [Fact]
+        public void MemNoMemTokensAreReadAndWrittenBack()
+        {
+            byte[] formula =
+            {
+                0x28, 0x00, 0x00, 0x00, 0x00, 0x05, 0x00,   // MemNoMem, 5 bytes of sub-expression follow
+                0x24, 0x00, 0x00, 0x01, 0xC0,               // Ref B1
+                0x4F, 0x05, 0x00,                           // MemNoMemN, value class
+                0x24, 0x01, 0x00, 0x02, 0xC0,               // Ref C2
+            };
+            List<FormulaToken> tokens = ReadAll(formula, NewBook());
+            Assert.Equal(new TokenType?[] { TokenType.MemNoMem, TokenType.Ref, TokenType.MemNoMemN, TokenType.Ref },
+                tokens.ConvertAll(t => t?.TokenKind));
+
+            var output = new MemoryStream();
+            var writer = new BinaryWriter(output);
+            tokens.ForEach(t => t.WriteTo(writer));
+            Assert.Equal(formula, output.ToArray());
+        }
+
+        [Fact]
         public void UnknownTokenGivesNull()
         {
             var reader = new BinaryReader(new MemoryStream(new byte[] { 0x30, 0x1E, 0x01, 0x00 }));

@@ -731,6 +731,16 @@ namespace C1.WPF.Excel.Tokens
     }
 
     /// <summary>
+    /// ptgMemNoMem: like ptgMemArea for a sub-expression that could not be kept in memory.
+    /// </summary>
+    internal class XLPtgMemNoMem : XLPtgRawToken
+    {
+        public XLPtgMemNoMem(C1XLBook book) : base(book) { }
+        protected override int DataLength { get { return 6; } }
+        public override TokenType TokenKind { get { return TokenType.MemNoMem; } }
+    }
+
+    /// <summary>
     /// ptgMemFunc: the size of a sub-expression that gives a reference.
     /// </summary>
     internal class XLPtgMemFunc : XLPtgRawToken
@@ -748,6 +758,16 @@ namespace C1.WPF.Excel.Tokens
         public XLPtgMemAreaN(C1XLBook book) : base(book) { }
         protected override int DataLength { get { return 2; } }
         public override TokenType TokenKind { get { return TokenType.MemAreaN; } }
+    }
+
+    /// <summary>
+    /// ptgMemNoMemN: the size of a sub-expression of relative references that could not be kept in memory.
+    /// </summary>
+    internal class XLPtgMemNoMemN : XLPtgRawToken
+    {
+        public XLPtgMemNoMemN(C1XLBook book) : base(book) { }
+        protected override int DataLength { get { return 2; } }
+        public override TokenType TokenKind { get { return TokenType.MemNoMemN; } }
     }
 
     /// <summary>
