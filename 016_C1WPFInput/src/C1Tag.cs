@@ -258,7 +258,7 @@ namespace C1.WPF.Input
             C1.Util.Licensing.LicenseHelper.License(typeof(C1Tag), this);
             // Registered with handledEventsToo set to true so Enter and Escape still reach this
             // handler when the editor or a parent has already marked the key as handled. It is
-            // attached to the whole tag, so these keys act even while the tag is not in edit mode.
+            // attached to the whole tag, but acts only while the tag is in edit mode.
             this.AddHandler(UIElement.PreviewKeyDownEvent, new KeyEventHandler(_elementEditor_KeyDown), true);
             this.MouseLeftButtonDown += C1Tag_MouseLeftButtonDown;
             this.MouseDoubleClick += C1Tag_MouseDoubleClick;
@@ -494,6 +494,12 @@ namespace C1.WPF.Input
 
         private void _elementEditor_KeyDown(object sender, KeyEventArgs e)
         {
+            // Outside edit mode the keys are left to their target, e.g. Enter on the remove button.
+            if (!IsInEditMode)
+            {
+                return;
+            }
+
             switch (e.Key)
             {
                 case Key.Return:
@@ -503,9 +509,9 @@ namespace C1.WPF.Input
                     break;
                 case Key.Escape:
                     // The editor is reset before IsInEditMode is cleared so that the commit in
-                    // OnIsInEditModeChanged writes back the unchanged content. ToString throws if
-                    // Content is null. ContentUpdating is not raised here.
-                    _elementEditor.Text = this.Content.ToString();        // cancel the input
+                    // OnIsInEditModeChanged writes back the unchanged content (a null Content as an
+                    // empty text). ContentUpdating is not raised here.
+                    _elementEditor.Text = Convert.ToString(this.Content);        // cancel the input
                     IsInEditMode = false;
                     e.Handled = true;
                     break;
@@ -560,7 +566,7 @@ namespace C1.WPF.Input
                     // The editor text must be restored before IsInEditMode is cleared, because
                     // leaving edit mode copies the editor text into Content; in the other order
                     // the vetoed text would still become the new content.
-                    _elementEditor.Text = Content.ToString();        // Restore from tag
+                    _elementEditor.Text = Convert.ToString(Content);        // Restore from tag
                     IsInEditMode = false;
                 }
             }
