@@ -24,7 +24,7 @@ internal class CMap
 
 		int System.IComparable<CMap.CidRange>.CompareTo(CMap.CidRange other)
 		{
-			return Math.Sign((long)this.Start - (long)this.End);
+			return Math.Sign((long)this.Start - (long)other.Start);
 		}
 	}
 
@@ -38,7 +38,7 @@ internal class CMap
 
 		int System.IComparable<CMap.UnicodeRange>.CompareTo(CMap.UnicodeRange other)
 		{
-			return Math.Sign((long)this.Start - (long)other.End);
+			return Math.Sign((long)this.Start - (long)other.Start);
 		}
 	}
 
@@ -140,6 +140,7 @@ internal class CMap
 				this.Result.CodespaceRanges[i].Sort();
 			}
 			this.Result.UnicodeRanges.Sort();
+			this.Result.notDefRanges.Sort();
 		}
 
 		private void ReadDictionary(PdfObject pdfObject)
@@ -662,7 +663,7 @@ internal class CMap
 			}
 			if (code <= item.End)
 			{
-				cid = code - item.Start;
+				cid = item.FirstCid;
 				return true;
 			}
 		}

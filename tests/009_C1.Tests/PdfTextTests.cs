@@ -98,6 +98,43 @@ public class PdfTextTests
     }
 
     [Fact]
+    public void ManyBfRangesAllMapAfterTheirSort()
+    {
+        // Twenty two-code ranges <00>-<01> -> "AB", <02>-<03> -> "CD", ... in order, but the next-to-last one first.
+        var program = new StringBuilder("1 begincodespacerange <00> <FF> endcodespacerange\n20 beginbfrange\n");
+        for (int n = 0; n < 20; n++)
+        {
+            int i = n == 0 ? 18 : n == 19 ? 19 : n - 1;
+            program.AppendFormat("<{0:X2}> <{1:X2}> <{2:X4}>\n", 2 * i, 2 * i + 1, 'A' + 2 * i);
+        }
+        CMap cmap = CMap.FromPdfObject(CMapStream(program.Append("endbfrange endcmap").ToString()));
+        var codes = new byte[40];
+        var expected = new StringBuilder();
+        for (int i = 0; i < 40; i++)
+        {
+            codes[i] = (byte)i;
+            expected.Append((char)('A' + i));
+        }
+        string text;
+        Assert.True(cmap.TryDecode(codes, out text));
+        Assert.Equal(expected.ToString(), text);
+    }
+
+    [Fact]
+    public void NotDefRangesMapEveryCodeToTheirCidInAnyOrder()
+    {
+        CMap cmap = CMap.FromPdfObject(CMapStream(
+            "1 begincodespacerange <0000> <FFFF> endcodespacerange\n" +
+            "2 beginnotdefrange <0080> <00FF> 231 <0000> <001F> 1 endnotdefrange endcmap"));
+        uint cid;
+        Assert.True(cmap.TryMapNotDef(0x0085, out cid));
+        Assert.Equal(231u, cid);
+        Assert.True(cmap.TryMapNotDef(0x0005, out cid));
+        Assert.Equal(1u, cid);
+        Assert.False(cmap.TryMapNotDef(0x0041, out cid));
+    }
+
+    [Fact]
     public void PredefinedIdentityCMapDecodesTwoByteCodes()
     {
         CMap cmap = CMap.GetPredefined("/Identity-H");
