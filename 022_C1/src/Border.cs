@@ -545,7 +545,7 @@ abstract class RtfShadedBorders : RtfBorders
 	{
 		get
 		{
-			if (ColorHelper.IsEmpty(bcolor) || ColorHelper.IsEmpty(color)) return true;
+			if (!ColorHelper.IsEmpty(bcolor) || !ColorHelper.IsEmpty(color)) return true;
 			if (pattern != RtfPatternType.Automatic) return true;
 			return false;
 		}

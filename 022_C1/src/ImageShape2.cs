@@ -68,9 +68,6 @@ internal class ImageShape2 : GroupShape2 {
         // The picture's natural size in twips, taken from its pixel count and resolution, is the
         // starting point for every scaling mode.
         Size bmpSize = GetTwipsSize(img);
-        // Only the target width is reduced to 85 percent, rounded half up; the height is kept. For
-        // example, a width of 1000 becomes 850.5 and then 850.
-        size.Width = (int)((size.Width * 0.85f) + 0.5f);
 
         switch (scale) {
         case ImageScaling.Stretch:
@@ -135,8 +132,8 @@ internal class ImageShape2 : GroupShape2 {
                 location.Width += location.X;
                 location.X = 0;
             }
-            // Right overflow is measured against the reduced width, so the trim uses the same 85
-            // percent width as the alignment steps.
+            // Right overflow is measured against the target width, the same width the alignment
+            // steps use.
             if (location.Right > size.Width) {
                 OverflowRight = location.Right - size.Width;
                 location.Width = size.Width - location.X;

@@ -176,8 +176,9 @@ internal class MarkupAnnotation : Annotation
 
   private void WriteAppearance(PdfWriter writer, bool pressed)
   {
-    // GetAppearanceBytes dereferences the context, so the writer must be a RenderContext here.
-    byte[] bytes = this.GetAppearanceBytes(writer as RenderContext, pressed);
+    // Drawing the appearance needs a RenderContext; other writers get an empty appearance, as they
+    // get no L entry.
+    byte[] bytes = this.GetAppearanceBytes(writer, pressed);
     int objectNumber = writer.BeginObject("Form view (acrofield)");
     writer.BeginDictionary();
     writer.WriteEntry("Subtype", "/Form");
@@ -211,10 +212,10 @@ internal class MarkupAnnotation : Annotation
     writer.EndObject();
   }
 
-  private byte[] GetAppearanceBytes(RenderContext context, bool pressed)
+  private byte[] GetAppearanceBytes(PdfWriter writer, bool pressed)
   {
-    byte[] defaultBytes = FontSubSet.GetDefaultBytes(this.GetAppearanceString(context));
-    if (context.Compress)
+    byte[] defaultBytes = FontSubSet.GetDefaultBytes(writer is RenderContext context ? this.GetAppearanceString(context) : string.Empty);
+    if (writer.Compress)
     {
       using (MemoryStream memoryStream = new MemoryStream())
       {

@@ -1559,7 +1559,7 @@ internal class Shape : RtfNode2, Canvas2
       if (this.FillOk)
         properties["fFillOK"] = this.FillOk;
       properties["fFilled"] = this.Filled;
-      if (this.Filled && ((GroupShape2) this.shapeData).Fill != null)
+      if (this.Filled && this.shapeData is GroupShape2 && ((GroupShape2) this.shapeData).Fill != null)
         properties["fillType"] = ((int) (byte) ((GroupShape2) this.shapeData).Fill.Pattern).ToString();
       bool hasLine = this.Line && !ColorHelper.IsTransparent(this.LineColor);
       if (hasLine)

@@ -43,10 +43,10 @@ namespace C1_022.Tests
             {
                 bmp.SetResolution(96, 96);
 
-                // 10 pixels at 96 dpi are 150 twips; the area's width is taken at 85 percent (1700).
+                // 10 pixels at 96 dpi are 150 twips; bottom-right in a 2000 x 1000 area.
                 ImageShape2 shape = new ImageShape2(bmp, new Size(2000, 1000), ContentAlignment.BottomRight, ImageScaling.Clip);
 
-                Assert.Equal(new Rectangle(1550, 850, 150, 150), shape.Bounds);
+                Assert.Equal(new Rectangle(1850, 850, 150, 150), shape.Bounds);
             }
         }
     }

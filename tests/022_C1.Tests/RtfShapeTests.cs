@@ -68,6 +68,17 @@ namespace C1_022.Tests
         }
 
         [Fact]
+        public void AShapeWithoutAFillReadAsFilledIsWritten()
+        {
+            Shape read = new Shape(null, ShapeKind.StyledPair01);
+            read.ReadRtf(ReaderOn("{\\shp{\\*\\shpinst{\\sp{\\sn fFilled}{\\sv 1}}}}", "shp"));
+
+            string rtf = WriteRtf(read);
+
+            Assert.Contains("{\\sp{\\sn fFilled}{\\sv 1}}", rtf);
+        }
+
+        [Fact]
         public void ReadingStopsAtTheEndOfTheShapeGroup()
         {
             string rtf = WriteRtf(new Shape(null, ShapeKind.Oval)) + "{\\par after}";
