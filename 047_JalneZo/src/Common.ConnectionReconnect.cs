@@ -119,9 +119,12 @@ namespace JalneZo
                             else
                             {
                                 Console.WriteLine("受信タイムアウト");
-                                // Cancelling the token also gives up the pending read on this
-                                // stream.
+                                // Cancelling the token does not stop a read that is already
+                                // pending on a NetworkStream, so the stream is closed too: the
+                                // read ends and cannot take the reply to a later command. This
+                                // closes the client's link as well.
                                 cts.Cancel();
+                                stream.Close();
                             }
                         }
 

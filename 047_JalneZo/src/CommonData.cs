@@ -2217,6 +2217,10 @@ namespace JalneZo
                                        string p_strSendTxt, int _Connect, int nContNo)
         {
             string strRetv = "";
+            if (p_ns == null)
+            {
+                return strRetv;
+            }
 
             lock (p_ns)//リプライが長時間帰ってこない場合、アプリケーションが落ちるため、別の処理をここでなぜか挟むとおちない
             {
@@ -2896,19 +2900,24 @@ namespace JalneZo
                                         string strDataCheck = strData[17];
 
                                         // SaveFile writes a CR as backslash-r and an LF as
-                                        // backslash-n, and it doubles a backslash. A CRLF saved as
-                                        // backslash-r backslash-n comes back as CRLF here. Body
-                                        // text that literally held backslash-r backslash-n was
-                                        // saved with doubled backslashes and comes back as that
-                                        // literal text.
-                                        if (strDataCheck.Contains("\\r\\n"))
+                                        // backslash-n, and it doubles a backslash. Read from the
+                                        // left, backslash-r comes back as CR, backslash-n as LF and
+                                        // a doubled backslash as one, so a body such as a file path
+                                        // reads back as it was saved.
+                                        StringBuilder strBody = new StringBuilder();
+                                        for (int i = 0; i < strDataCheck.Length; i++)
                                         {
-                                            strDataCheck = strDataCheck.Replace("\\r\\n", "\r\n");
+                                            if (strDataCheck[i] == '\\' && i + 1 < strDataCheck.Length)
+                                            {
+                                                i++;
+                                                strBody.Append(strDataCheck[i] == 'r' ? '\r' : strDataCheck[i] == 'n' ? '\n' : strDataCheck[i]);
+                                            }
+                                            else
+                                            {
+                                                strBody.Append(strDataCheck[i]);
+                                            }
                                         }
-                                        if (strDataCheck.Contains("\\\\r\\\\n"))
-                                        {
-                                            strDataCheck = strDataCheck.Replace("\\\\r\\\\n", "\\r\\n");
-                                        }
+                                        strDataCheck = strBody.ToString();
 
                                         data_Mail.Contents.Body = strDataCheck;
                                         data_Mail.Contents.LogItem.Header = Convert.ToBoolean(Convert.ToInt32(strData[18]));
@@ -3926,7 +3935,7 @@ namespace JalneZo
 
                                 // CR becomes backslash-r, LF becomes backslash-n, and a backslash
                                 // is doubled, which keeps the body on one line. ReadFile turns
-                                // backslash-r backslash-n back into CRLF.
+                                // each of the three back into the character it stands for.
                                 string strData = mail.Contents.Body;
                                 StringBuilder strBuilder = new StringBuilder();
                                 for (int i = 0; i < strData.Length; i++)

@@ -585,6 +585,10 @@ namespace JalneZo
                                       , int nIdx
                                     )
             {
+                if (p_ns == null)
+                {
+                    return false;
+                }
                 // Locking on the stream stops a send and a receive on the same controller from
                 // mixing their bytes.
                 lock (p_ns)
@@ -645,6 +649,10 @@ namespace JalneZo
                                     )
             {
                 string Result = "";
+                if (p_ns == null)
+                {
+                    return Result;
+                }
                 // The lock is held for the whole receive, so sends on this stream wait until a
                 // full reply has been read.
                 lock (p_ns)
@@ -906,8 +914,8 @@ namespace JalneZo
             }
 
             /// <summary>
-            /// Each try writes data and returns true only if ci.LastResponse has already been set.
-            /// Otherwise, it writes again, up to retryCount times.
+            /// Each try writes data and returns true once a write succeeds; the reply is read
+            /// apart. A failed write is tried again, up to retryCount times.
             /// </summary>
             private static async Task<bool> SendWithRetryAsync(TcpClient client, byte[] data, ClientInfo ci, int retryCount = 3)
             {
@@ -919,17 +927,12 @@ namespace JalneZo
                     {
                         await client.GetStream().WriteAsync(data, 0, data.Length);
                         Console.WriteLine($"送信成功 {i + 1}回目: {client.Client.RemoteEndPoint}");
-                        if (ci.LastResponse != null)
-                        {
-                            return true;
-                        }
+                        return true;
                     }
                     catch (Exception ex)
                     {
                         Console.WriteLine($"送信失敗 {i + 1}回目: {ex.Message}");
-                        // There is a 1 s pause only after a failed write, and none after the last
-                        // try. Writes that succeed but have no response are repeated with no
-                        // pause.
+                        // There is a 1 s pause after a failed write, and none after the last try.
                         if (i < retryCount - 1)
                         {
                             await Task.Delay(delayMs); // 一定時間待ってからリトライ

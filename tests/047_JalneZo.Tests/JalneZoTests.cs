@@ -86,6 +86,35 @@ namespace JalneZo.Tests
         }
 
         /// <summary>
+        /// A command sent to a controller whose reply has not come yet counts as sent, and goes out once.
+        /// </summary>
+        [Fact]
+        public void SendBeforeTheReplyIsASuccess()
+        {
+            var listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                using (var client = new TcpClient("127.0.0.1", ((System.Net.IPEndPoint)listener.LocalEndpoint).Port))
+                using (TcpClient peer = listener.AcceptTcpClient())
+                {
+                    Type status = typeof(Common.ConnectionStatusClass);
+                    var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+                    object ci = Activator.CreateInstance(status.GetNestedType("ClientInfo", flags), true);
+                    byte[] command = System.Text.Encoding.ASCII.GetBytes("@R16\r\n");
+                    var send = (System.Threading.Tasks.Task<bool>)status.GetMethod("SendWithRetryAsync", flags).Invoke(null, new object[] { client, command, ci, 3 });
+                    Assert.True(send.Result);
+                    System.Threading.Thread.Sleep(200);
+                    Assert.Equal(command.Length, peer.Available);
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        /// <summary>
         /// The settings file's sections and keys; a missing file gives nothing.
         /// </summary>
         [Fact]
